@@ -1,0 +1,11 @@
+using VelroLix.ThreeD.Presentation;
+using UnityEngine;
+using UnityUtils;
+
+namespace VelroLix {
+    public class ActorsServiceCommunicator : MonoBehaviour {
+        private ActorsService _service;
+
+        public void SayWereDead() => _service.ActorsDead(gameObject);
+    }
+}

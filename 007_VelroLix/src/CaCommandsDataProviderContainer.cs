@@ -1,0 +1,17 @@
+using System;
+using VelroLix;
+using VelroLix.FlashRewrittenClassStructure.config;
+using VelroLix.FlashRewrittenClassStructure.net.packet_handlers;
+using UnityEngine;
+
+namespace VelroLix
+{
+    /// <summary>
+    /// Serializable wrapper over IUnifiedContainer for ICaCommandsDataProvider. It adds no members.
+    /// </summary>
+    [Serializable]
+    public class CaCommandsDataProviderContainer : global::IUnifiedContainer<ICaCommandsDataProvider>
+    {
+
+    }
+}

@@ -1,0 +1,134 @@
+namespace VelroLix.FlashRewrittenClassStructure.net
+{
+    using FlashSubstitutes.flash.events;
+    using FlashSubstitutes.flash.geom;
+    using FlashSubstitutes.flash.net;
+    using FlashSubstitutes.flash.utils;
+    using FlashSubstitutes;
+    using io;
+    using locations;
+    using locations.data.blockDefinitions;
+    using net;
+    using System;
+    using FlashSubstitutes.helpers;
+
+    /// <summary>
+    /// Stands in for the server: answers come from registered functions first, then from fixed
+    /// pairs keyed by name plus arguments.
+    /// </summary>
+    public class ServerEmulator : FlashEventDispatcher
+    {
+        public const string EventServerEventAnswer = "eventServerEventAnswer";
+        public const string EventServerScriptAnswer = "eventServerScriptAnswer";
+        protected FlashObject pairs;
+        protected FlashObject functions;
+
+        public ServerEmulator()
+        {
+            this.pairs = new FlashObject();
+            this.functions = new FlashObject();
+        }
+
+        public void init()
+        {
+        }
+
+        public ServerCommandEvent getCommandAnswer(string name, FlashArray args)
+        {
+            ServerCommandEvent event2 = null;
+            // Key example: name "X" with args [1,2] gives "X 1,2", so a pair only matches the
+            // exact argument values joined by commas.
+            string key = string.Format("{0} {1}", name, args.join(","));
+            FlashArray array = null;
+            if (FlashSubstitutes.FlashSubstitutes.IsTrue(functions[name]))
+            {
+                FlashSubstitutes.FlashSubstitutes.trace("getCommandAnswer: have function: " + name);
+                array = (FlashArray)((FlashFunction)functions[name]).Invoke(args);
+            } else if (FlashSubstitutes.FlashSubstitutes.IsTrue(this.pairs[key]))
+            {
+                array = (FlashArray)this.pairs[key];
+                FlashSubstitutes.FlashSubstitutes.trace("getCommandAnswer: have key: " + key);
+            }
+            if (FlashSubstitutes.FlashSubstitutes.IsTrue(array))
+            {
+                // The answer array holds the command name at index 0 and the argument array at
+                // index 1.
+                event2 = new ServerCommandEvent(null, (string)array[0]);
+                event2.Status = 1;
+                event2.Name = (string)array[0];
+                // Args are sliced so the caller can change them without altering the stored
+                // answer.
+                event2.Args = ((FlashArray)array[1]).Slice();
+            }
+            // Null when neither a function nor a pair matches.
+            return event2;
+        }
+
+        /// <summary>
+        /// Entries from the other emulator overwrite same-named ones here, and its answer events
+        /// are re-dispatched from this emulator.
+        /// </summary>
+        public void concat(ServerEmulator anotherEmulator)
+        {
+            object[] keys = anotherEmulator.pairs.Keys;
+            for (int index = 0; index < keys.Length; index++)
+                this.pairs[keys[index]] = anotherEmulator.pairs[keys[index]];
+            keys = anotherEmulator.functions.Keys;
+            for (int j = 0; j < keys.Length; j++)
+                this.functions[keys[j]] = anotherEmulator.functions[keys[j]];
+            anotherEmulator.addEventListener(EventServerEventAnswer, new FlashEventDispatcher.Listener(this.onConcatedEmulatorEventAnswer), false, 0, false);
+            anotherEmulator.addEventListener(EventServerScriptAnswer, new FlashEventDispatcher.Listener(this.onConcatedEmulatorScriptAnswer), false, 0, false);
+        }
+
+        private void onConcatedEmulatorScriptAnswer(FlashEvent e)
+        {
+            ServerEmulatorEvent event2 = (ServerEmulatorEvent)e;
+            this.dispatchEvent(event2);
+        }
+
+        private void onConcatedEmulatorEventAnswer(FlashEvent e)
+        {
+            ServerEmulatorEvent event2 = (ServerEmulatorEvent)((FlashEvent)e);
+            this.dispatchEvent(event2);
+        }
+
+        public void emulateScriptLaunch(string url, FlashObject @params = null)
+        {
+            object[] keys;
+            FlashSubstitutes.FlashSubstitutes.trace("emulateScriptLaunch " + url);
+            // The URL must contain '?'; without it strArray has one element and reading index 1
+            // throws.
+            string[] strArray = url.Split(new char[] { '?' });
+            string str = strArray[0];
+            if (FlashSubstitutes.FlashSubstitutes.IsTrue(GlobalSettings.OuterPlaceForLocal))
+            {
+                // Removes every occurrence of the outer prefix so the script key matches the local
+                // function name.
+                str = string.Join("", str.Split(new string[] { GlobalSettings.OuterPlaceForLocal }, StringSplitOptions.None));
+            }
+            FlashURLVariables functionParams = new FlashURLVariables(strArray[1]);
+            if (FlashSubstitutes.FlashSubstitutes.IsTrue(@params))
+            {
+                keys = @params.Keys;
+                // Extra params overwrite query-string values with the same key.
+                foreach (object key in keys)
+                    functionParams[key] = @params[key];
+            }
+            if (FlashSubstitutes.FlashSubstitutes.IsTrue(functions[str]))
+            {
+                ((FlashFunction)functions[str]).Invoke(functionParams);
+            }
+            else
+                TMLogger.instance.error("ServerEmulator: emulateScriptLaunch: no script found: " + str);
+        }
+
+        /// <summary>
+        /// After this both tables are null and any further lookup throws.
+        /// </summary>
+        public void dispose()
+        {
+            this.pairs = null;
+            this.functions = null;
+        }
+    }
+}

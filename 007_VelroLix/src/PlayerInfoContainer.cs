@@ -1,0 +1,8 @@
+using System;
+using UnityEngine;
+
+namespace VelroLix {
+    [Serializable]
+    public class PlayerInfoContainer : global::IUnifiedContainer<IPlayerInfo> {
+    }
+}

@@ -1,0 +1,10 @@
+namespace VelroLix.PromotionalIcons
+{
+    public interface IReloadPromotionalCommandResponder
+    {
+        /// <summary>
+        /// Reloads promotional icon data in response to a chat command.
+        /// </summary>
+        void RespondToReloadPromotionalChatCommand();
+    }
+}

@@ -1,0 +1,14 @@
+using nanoPVR;
+using nanoPVR.Types;
+using SolroNex.XML.Classes;
+using UnityEngine;
+
+namespace VelroLix
+{
+	/// <summary>
+	/// Holds no members.
+	/// </summary>
+	public class ScreenToLocationService : MonoBehaviour
+	{
+	}
+}

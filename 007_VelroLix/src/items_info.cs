@@ -1,0 +1,26 @@
+using FlashSubstitutes.flash.display;
+
+using VelroLix.FlashRewrittenClassStructure.config;
+using VelroLix.FlashRewrittenClassStructure.helpers;
+using VelroLix.FlashRewrittenClassStructure.net.data_structures;
+using VelroLix.FlashRewrittenClassStructure.net.packet_handlers;
+using VelroLix.FlashRewrittenClassStructure.popup;
+using VelroLix.FlashRewrittenClassStructure.popup.data_structures;
+
+using UnityEngine;
+
+namespace VelroLix
+{
+    /// <summary>
+    /// Keeps only the given ConfigBase. The base's Cfg and cLog are not set here.
+    /// </summary>
+    public sealed class items_info : xml_parser_base
+    {
+        private ConfigBase configBase;
+
+        public items_info(ConfigBase configBase)
+        {
+            this.configBase = configBase;
+        }
+    }
+}

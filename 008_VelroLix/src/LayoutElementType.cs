@@ -1,0 +1,11 @@
+namespace VelroLix
+{
+	/// <summary>
+	/// Layout element kinds.
+	/// </summary>
+	public enum LayoutElementType
+	{
+		Static,
+		Dynamic
+	}
+}

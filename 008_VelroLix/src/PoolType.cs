@@ -1,0 +1,12 @@
+namespace VelroLix
+{
+	/// <summary>
+	/// Pool kinds.
+	/// </summary>
+	[System.Serializable]
+	internal enum PoolType
+	{
+		Bitch,
+		Lamb
+	}
+}

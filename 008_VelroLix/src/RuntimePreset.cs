@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace VelroLix
+{
+    /// <summary>
+    /// Empty ScriptableObject base class with no members of its own.
+    /// </summary>
+    public class RuntimePreset : ScriptableObject
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace VelroLix
+{
+    /// <summary>
+    /// Concrete generic subclass so Unity can serialize the event in the inspector.
+    /// </summary>
+    [Serializable] public class Vector2IntUnityEvent : UnityEvent<Vector2Int> { }
+    
+}

@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace VelroLix
+{
+    /// <summary>
+    /// Concrete generic subclass so Unity can serialize the event in the inspector.
+    /// </summary>
+    [Serializable] public class Vector2UnityEvent : UnityEvent<Vector2> { }
+}

@@ -1,0 +1,10 @@
+namespace VelroLix
+{
+	/// <summary>
+	/// Only one way of waiting exists.
+	/// </summary>
+	public enum WaitTillType
+	{
+		NextFrame
+	}
+}

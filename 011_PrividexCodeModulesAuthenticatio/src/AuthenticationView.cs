@@ -1,0 +1,41 @@
+using UnityEngine;
+
+namespace Prividex.Code.Modules.Authentication
+{
+    internal class AuthenticationView : MonoBehaviour
+    {
+        [SerializeField] private AuthenticationBindings bindings;
+
+        internal delegate void SubmitDelegate(string login, string password);
+
+        internal event SubmitDelegate OnSubmit;
+
+        internal bool IsProduction
+        {
+            set => bindings.serverChoiceRoot.SetActive(!value);
+        }
+
+        private void Start()
+        {
+            bindings.okButton.onClick.AddListener(HandleOkButtonClick);
+        }
+
+        private void HandleOkButtonClick()
+        {
+            OnSubmit?.Invoke(bindings.loginInput.text, bindings.passwordInput.text);
+        }
+
+        internal void SetCredentials(string login, string password, bool remember)
+        {
+            bindings.loginInput.text = login;
+            bindings.passwordInput.text = password;
+            bindings.rememberMeToggle.SetIsOnWithoutNotify(remember);
+        }
+
+        internal void SetButtonsInteractable(bool isInteractable)
+        {
+            bindings.okButton.interactable = isInteractable;
+            bindings.socialButtons.ForEach(button => button.Interactable = isInteractable);
+        }
+    }
+}

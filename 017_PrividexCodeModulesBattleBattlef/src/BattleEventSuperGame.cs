@@ -1,0 +1,5 @@
+namespace Prividex.Code.Modules.Battle.Battlefield.BattleEvents.Abstractions
+{
+    public class BattleEventSuperGame: AbstractBattleEvent
+    {}
+}

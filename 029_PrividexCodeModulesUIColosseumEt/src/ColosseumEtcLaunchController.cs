@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using Prividex.Code.Abstractions.GameModel;
+using Prividex.Code.Abstractions.GameStates;
+using Prividex.Code.Abstractions.XmlLoader;
+using Prividex.Code.Common.Abstractions;
+using Prividex.Code.Modules.MainConvergenceShortcut;
+using Prividex.Code.Modules.UI.ColosseumEtc.Instance;
+using Prividex.Code.Modules.UI.Management.Abstractions;
+using UnityEngine;
+
+namespace Prividex.Code.Modules.UI.ColosseumEtc
+{
+  /// <summary>
+  /// Opens the shared arena window whenever the game enters the colosseum, tower-and-fortress or
+  /// dark vaults state, passing the server-supplied title and description.
+  /// </summary>
+  internal class ColosseumEtcLaunchController : MonoBehaviour
+  {
+    [SerializeField]
+    private ColosseumEtcInstance prefab;
+    private IUiManager uiManager;
+    private IMainHostNameProvider hostsProvider;
+
+    private void Start()
+    {
+      this.uiManager = MainConvergence.Ask<IUiManager>();
+      this.hostsProvider = MainConvergence.Ask<IMainHostNameProvider>();
+      IGameStateChangeNotifier gameStateChangeNotifier = MainConvergence.Ask<IGameStateChangeNotifier>();
+      gameStateChangeNotifier.AddStateComeListener(GameStates.Colosseum, new Action(this.HandleRelevantStateCome));
+      gameStateChangeNotifier.AddStateComeListener(GameStates.TowerAndFortress, new Action(this.HandleRelevantStateCome));
+      gameStateChangeNotifier.AddStateComeListener(GameStates.DarkVaults, new Action(this.HandleRelevantStateCome));
+    }
+
+    private void HandleRelevantStateCome()
+    {
+      IGameModel gameModel = MainConvergence.Ask<IGameModelProvider>().GetGameModel();
+      GameStates gameState = gameModel.GameState;
+      ColosseumEtcMode mode;
+      string title;
+      string description;
+      XDocument rawData2 = gameModel.RawData;
+      // The params live under left_frame/fv in the raw game data; any missing link in that chain
+      // yields a null list, and title and description then stay null.
+      List<XElement> list = (rawData2 != null ? rawData2.Root?.Element("left_frame")?.Element("fv")?.Elements("param").ToList<XElement>() : (List<XElement>) null);
+      List<XElement> xelementList = list;
+      // A null title or description is passed through as is; Setup then keeps whatever text the
+      // prefab already shows.
+      title = xelementList != null ? xelementList.Find((Predicate<XElement>) (element => element?.Element("name")?.Value == "title"))?.Element("value")?.Value : (string) null;
+      description = xelementList != null ? xelementList.Find((Predicate<XElement>) (element => element?.Element("name")?.Value == "description"))?.Element("value")?.Value : (string) null;
+      switch (gameState)
+      {
+        case GameStates.Colosseum:
+          mode = ColosseumEtcMode.Colosseum;
+          OpenOrRefresh();
+          break;
+        case GameStates.TowerAndFortress:
+          IXmlLoader xmlLoader = MainConvergence.Ask<IXmlLoader>();
+          // For this mode the window opens only after the status request succeeds; the loaded
+          // document itself is ignored here.
+          string urlPath = xelementList?.Find((Predicate<XElement>) (element => element?.Element("name")?.Value == "DespairStatusUrl"))?.Element("value")?.Value;
+          string url = string.Concat(this.hostsProvider.GetMainHostUrl(), urlPath);
+          xmlLoader.FetchAsync(url, (Action<XDocument>) (xDocument =>
+          {
+            mode = ColosseumEtcMode.TowerAndFortress;
+            OpenOrRefresh();
+          }), (Action<string>) (error => throw new Exception("ColosseumEtcLaunchController could not load tower status, sorry. Error: " + error)), showError: false, withTimestamp: true);
+          break;
+        case GameStates.DarkVaults:
+          mode = ColosseumEtcMode.DarkVaults;
+          OpenOrRefresh();
+          break;
+        default:
+          // Only the three states registered in Start should reach here.
+          throw new Exception(string.Format("This is {0}. State '{1}' is not supported, sorry.", "ColosseumEtcLaunchController", gameState));
+      }
+
+      // Local function so each branch shares one open path; it reads mode after the branch has
+      // assigned it, which for the tower mode happens inside the callback.
+      void OpenOrRefresh()
+      {
+        IUiManager uiManager = this.uiManager;
+        ColosseumEtcInstance prefab = this.prefab;
+        
+        uiManager.OpenUiByPrefab(prefab).Setup(mode, title, description);
+      }
+    }
+  }
+}

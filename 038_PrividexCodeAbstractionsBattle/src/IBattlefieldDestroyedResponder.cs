@@ -1,0 +1,7 @@
+namespace Prividex.Code.Abstractions.Battle
+{
+    public interface IBattlefieldDestroyedResponder
+    {
+        void RespondToBattlefieldDestroyed();
+    }
+}

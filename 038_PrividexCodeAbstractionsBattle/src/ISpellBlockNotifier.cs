@@ -1,0 +1,10 @@
+using System;
+using Prividex.Code.Common.Data.Battle.EventDatas.FieldChangeDatas;
+
+namespace Prividex.Code.Abstractions.Battle
+{
+    public interface ISpellBlockNotifier
+    {
+        event Action<BlockSpellData> OnBlockSpellDataInstruction;
+    }
+}

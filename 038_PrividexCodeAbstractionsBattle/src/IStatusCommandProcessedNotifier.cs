@@ -1,0 +1,9 @@
+using System;
+
+namespace Prividex.Code.Abstractions.Battle
+{
+    public interface IStatusCommandProcessedNotifier
+    {
+        event Action OnStatusCommandProcessed;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Prividex.Code.Abstractions.Battle.Log
+{
+    public interface IBattleLogClearButtonClickResponder
+    {
+        void RespondToClearBattleLogButtonClick();
+    }
+}

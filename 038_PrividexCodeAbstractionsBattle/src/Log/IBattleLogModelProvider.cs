@@ -1,0 +1,7 @@
+namespace Prividex.Code.Abstractions.Battle.Log
+{
+    public interface IBattleLogModelProvider
+    {
+        IBattleLogModel GetBattleLogModel();
+    }
+}

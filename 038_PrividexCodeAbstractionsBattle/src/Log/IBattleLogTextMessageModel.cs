@@ -1,0 +1,7 @@
+namespace Prividex.Code.Abstractions.Battle.Log
+{
+    public interface IBattleLogTextMessageModel
+    {
+        string Text { get; }
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using System.Collections.Generic;
+using ZenbeRix.MoneyItem.Scripts;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
+using UnityEngine;
+
+namespace ZenbeRix.DropAlert.Scripts
+{
+    public interface IDropAlertWindow
+    {
+        /// <summary>
+        /// Winner title is optional and may be left null.
+        /// </summary>
+        void SetTitles(string mainTitle, string winnerTitle = null);
+        void SetAcceptButton(Action acceptHandler, string label);
+        void SetCancelButton(Action cancelHandler, string label);
+        void SetCloseAction(Action closeHandler);
+        void SetItems(List<IItemModel> items);
+        /// <summary>
+        /// Each money entry pairs a currency type with its display text.
+        /// </summary>
+        void SetMoney(List<(MoneyType type, string label)> money);
+        /// <summary>
+        /// Custom drops are ready-made objects shown beside items and money.
+        /// </summary>
+        void SetCustom(List<GameObject> customDrop);
+    }
+}

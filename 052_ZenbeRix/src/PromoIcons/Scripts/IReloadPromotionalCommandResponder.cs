@@ -1,0 +1,10 @@
+namespace ZenbeRix.PromoIcons.Scripts
+{
+    public interface IReloadPromotionalCommandResponder
+    {
+        /// <summary>
+        /// Invoked when the promotional reload chat command is received.
+        /// </summary>
+        void RespondToReloadPromotionalChatCommand();
+    }
+}

@@ -1,0 +1,10 @@
+namespace ZenbeRix.TempEffects.Scripts
+{
+    public interface IReloadTempEffectsCommandResponder
+    {
+        /// <summary>
+        /// Invoked when the temp effects reload chat command is received.
+        /// </summary>
+        void RespondToReloadTempEffectsChatCommand();
+    }
+}

@@ -1,0 +1,10 @@
+namespace ZenbeRix.Common.Universal {
+	/// <summary>
+	/// An unset value defaults to DoubleDot, the first member.
+	/// </summary>
+	public enum TimeLocalizationFormat {
+		DoubleDot,
+		HintExpire2,
+		Common
+	}
+}

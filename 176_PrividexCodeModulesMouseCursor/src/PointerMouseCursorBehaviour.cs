@@ -1,0 +1,16 @@
+using Prividex.Code.Common;
+
+namespace Prividex.Code.Modules.MouseCursor
+{
+    internal class PointerMouseCursorBehaviour : AbstractMouseCursorBehaviour
+    {
+        /// <summary>
+        /// Sets the cursor in the constructor because Unity creates components without any Awake
+        /// override here to set it.
+        /// </summary>
+        internal PointerMouseCursorBehaviour()
+        {
+            Cursor = EnumsAndConstants.MouseCursors.Pointer;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Prividex.Code.Common.EnumsAndConstants.Bank;
+
+namespace Prividex.Code.Common.Abstractions.UI.Bank
+{
+    /// <summary>
+    /// Reports which bank tab is open.
+    /// </summary>
+    public interface IBankWindowModel
+    {
+        BankTabNames GetCurrentlyOpenBankTabName();
+    }
+}

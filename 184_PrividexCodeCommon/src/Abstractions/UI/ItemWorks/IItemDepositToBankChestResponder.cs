@@ -1,0 +1,12 @@
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
+
+namespace Prividex.Code.Common.Abstractions.UI.ItemWorks
+{
+    /// <summary>
+    /// newItemId is the id the item has once stored, which may differ from the model's id.
+    /// </summary>
+    public interface IItemDepositToBankChestResponder
+    {
+        void HandleItemDepositedToBankChest(IItemModel itemModel, long newItemId, int amount);
+    }
+}

@@ -1,0 +1,18 @@
+namespace Prividex.Code.Common.EnumsAndConstants
+{
+    /// <summary>
+    /// Order fixes each cursor's numeric value.
+    /// </summary>
+    public enum MouseCursors
+    {
+        Unset,
+        Target,
+        Pointer,
+        TextBlack,
+        TextWhite,
+        ResizeHorizontal,
+        ResizeVertical,
+        ResizeDiagonalNWSE,
+        ResizeDiagonalSWNE,
+    }
+}

@@ -1,0 +1,10 @@
+using Prividex.Code.Common.Data.Battle.EventDatas.FieldChangeDatas.CustomServerMessage;
+
+namespace Prividex.Code.Common.Interfaces.Battle {
+    public interface ITestMessageFromServerResponder {
+        /// <summary>
+        /// Handles a test message from the server.
+        /// </summary>
+        void RespondToTestMessageFromServer(TestMessageData testMessageData);
+    }
+}

@@ -1,0 +1,5 @@
+namespace Prividex.Code.Common.Interfaces.Battle.Log {
+    public interface IBattleLogModelProvider {
+        IBattleLogModel GetBattleLogModel();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Prividex.Code.Common.Interfaces.Battle.Log {
+    public interface IBattleLogTextMessageModel {
+        /// <summary>
+        /// One plain text log line.
+        /// </summary>
+        string Text { get; }
+    }
+}

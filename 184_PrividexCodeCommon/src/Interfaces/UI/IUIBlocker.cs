@@ -1,0 +1,12 @@
+namespace Prividex.Code.Common.Interfaces.UI
+{
+    /// <summary>
+    /// Blocks and unblocks user input.
+    /// </summary>
+    public interface IUIBlocker
+    {
+        void BlockUI();
+
+        void UnblockUI();
+    }
+}

@@ -1,0 +1,12 @@
+using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+
+namespace Prividex.Code.Common.Interfaces.UI.ItemCustomActionForms
+{
+    public interface IMurder
+    {
+        /// <summary>
+        /// Opens this form with action data and an item.
+        /// </summary>
+        void Show(IItemActionData actionData, IItemModel itemModel);
+    }
+}

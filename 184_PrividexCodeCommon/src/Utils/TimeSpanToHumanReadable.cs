@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+
+namespace Prividex.Code.Common.Utils
+{
+	public static class TimeSpanToHumanReadable
+	{
+		public enum ColonDelimitedShortening
+		{
+			NoShortening,
+			ToSeconds,
+			ToMinutes,
+			ToHours,
+			ToDays
+		}
+		
+		/// <summary>
+		/// Leading zero units are dropped, and once one unit is printed all smaller units follow.
+		/// Shortening forces units from the named one down. For example, 65 s gives "1:05", or
+		/// "00:01:05" with ToHours. Zero with NoShortening gives an empty string.
+		/// </summary>
+		public static string ToColonDelimited(TimeSpan timeSpan, ColonDelimitedShortening shortening)
+		{
+			var days = timeSpan.Days;
+			var hours = timeSpan.Hours;
+			var minutes = timeSpan.Minutes;
+			var seconds = timeSpan.Seconds;
+
+			var sb = new List< string >();
+			var alreadyAnyFilled = false;
+			
+			if( days != 0 || shortening >= ColonDelimitedShortening.ToDays )
+			{
+				alreadyAnyFilled = true;
+				sb.Add( $"{days}" );
+			}
+			
+			if( hours != 0 || alreadyAnyFilled || shortening >= ColonDelimitedShortening.ToHours )
+			{
+				alreadyAnyFilled = true;
+				sb.Add( $"{hours:D2}" );
+			}
+			
+			if( minutes != 0 || alreadyAnyFilled || shortening >= ColonDelimitedShortening.ToMinutes )
+			{
+				alreadyAnyFilled = true;
+				sb.Add( $"{minutes:D2}" );
+			}
+			
+			if( seconds != 0 || alreadyAnyFilled )
+			{
+				sb.Add( $"{seconds:D2}" );
+			}
+
+			return string.Join( ':', sb );
+		}
+		
+		public static string ToColonDelimited( long seconds, ColonDelimitedShortening shortening ) => ToColonDelimited( TimeSpan.FromSeconds( seconds ), shortening );
+		
+		/// <summary>
+		/// Days are dropped, so 26 hours gives "02:00".
+		/// </summary>
+		public static string ToColonDelimitedHoursMinutes( TimeSpan timeSpan )
+		{
+			return $"{timeSpan.Hours:D2}:{timeSpan.Minutes:D2}";
+		}
+	}
+}

@@ -1,0 +1,47 @@
+using System.Collections;
+using Prividex.Code.Common.Abstractions.UI;
+using Prividex.Code.Modules.NotificationsSettings.Abstractions;
+using Prividex.Code.Modules.MainConvergenceShortcut;
+using UnityEngine;
+
+namespace Prividex.Code.Modules.UI.NotificationsSettings
+{
+	internal class NotificationsSettings : MonoBehaviour
+	{
+		[SerializeField]
+		private NotificationsSettingsGroup groupPrefab;
+
+		[SerializeField]
+		private Transform groupsContainer;
+
+
+
+		private IEnumerator Start()
+		{
+			// Both services are looked up once, on the first frame this object runs.
+			INotificationsSettingsModelProvider modelProvider = MainConvergence.Ask<INotificationsSettingsModelProvider>();
+			IGlobalPreloader                    blocker       = MainConvergence.Ask<IGlobalPreloader>();
+
+			// The blocker stays up until the provider reports ready, one check per frame; if it
+			// never becomes ready, the blocker is never released.
+			blocker.LoadBegin();
+			while (!modelProvider.IsReady)
+			{
+				yield return null;
+			}
+			blocker.LoadEnd();
+			
+			
+			INotificationsSettingsModel model = modelProvider.GetModel();
+			
+			var groupsModels = model.GetAllGroupsModels();
+			// One group is built per model in the order given; an empty list leaves the container
+			// empty.
+			foreach (var groupModel in groupsModels)
+			{
+				var group = Instantiate(groupPrefab, groupsContainer);
+				group.Run(groupModel);
+			}
+		}
+	}
+}
