@@ -6,7 +6,7 @@ using UnityEngine;
 namespace com.rensavik.Unity.Convergence
 {
     [CreateAssetMenu(fileName = "Convergence", menuName = "Convergence")]
-    public class Convergence : AbstractConvergence
+    public class Convergence : AbstractConvergence, IConvergedBehavioursRegistry, IConvergedScriptableObjectsRegistry
     {
         [NonSerialized] private List<object> convergedObjects;
 
@@ -72,5 +72,11 @@ namespace com.rensavik.Unity.Convergence
         {
             convergedObjects.Remove(objectToUnregister);
         }
+
+        // Converged behaviours and scriptable objects register in the same list, so every door finds them.
+        public void RegisterBehaviour(MonoBehaviour behaviour) => Register(behaviour);
+        public void UnregisterBehaviour(MonoBehaviour behaviour) => Unregister(behaviour);
+        public void RegisterScriptableObject(ScriptableObject scriptableObject) => Register(scriptableObject);
+        public void UnregisterScriptableObject(ScriptableObject scriptableObject) => Unregister(scriptableObject);
     }
 }

@@ -54,6 +54,16 @@ namespace com.rensavik.Unity.Convergence {
             return results;
         }
 
+        public void Register(object objectToRegister) {
+            if (objectToRegister is MonoBehaviour behaviour) RegisterBehaviour(behaviour);
+            else RegisterScriptableObject((ScriptableObject) objectToRegister);
+        }
+
+        public void Unregister(object objectToUnregister) {
+            if (objectToUnregister is MonoBehaviour behaviour) UnregisterBehaviour(behaviour);
+            else UnregisterScriptableObject(objectToUnregister as ScriptableObject);
+        }
+
         public void RegisterBehaviour(MonoBehaviour behaviour) {
             // Duplicates are not checked, so registering twice lists an item twice.
             convergedBehaviours.Add(behaviour);

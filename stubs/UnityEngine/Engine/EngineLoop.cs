@@ -1,0 +1,189 @@
+// Stand-in engine internals: the frame loop (scene loads, Start, Update, coroutines, LateUpdate, destruction)
+// and the console commands that stand in for the screen and the player's input devices.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+
+namespace UnityEngine.Engine
+{
+    public static class EngineLoop
+    {
+        internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+        internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
+        private static readonly List<(Object target, float time)> pendingDestroys = new List<(Object, float)>();
+        internal static readonly List<Action> frameStartActions = new List<Action>();
+        private static readonly ConcurrentQueue<string> commands = new ConcurrentQueue<string>();
+        private static readonly MainThreadContext context = new MainThreadContext();
+        private static DateTime lastFrame = DateTime.UtcNow;
+
+        /// <summary>Console commands (dump, click, type, key, quit) handled by the UI stand-ins.</summary>
+        public static readonly Dictionary<string, Action<string>> Commands = new Dictionary<string, Action<string>>
+        {
+            ["quit"] = _ => Application.Quit(),
+            ["dump"] = _ => Console.WriteLine(Dump()),
+        };
+
+        internal static void ScheduleDestroy(Object target, float delay) => pendingDestroys.Add((target, Time.time + delay));
+
+        /// <summary>Queues a console command; it is applied at the start of the next frame.</summary>
+        public static void Command(string line) => commands.Enqueue(line);
+
+        /// <summary>Runs one frame. <paramref name="deltaTime"/> sets the frame's length; by default it is the real time since the last frame.</summary>
+        public static void Frame(float? deltaTime = null)
+        {
+            SynchronizationContext.SetSynchronizationContext(context);
+            var now = DateTime.UtcNow;
+            var dt = deltaTime ?? (float)Math.Min((now - lastFrame).TotalSeconds, 0.1);
+            lastFrame = now;
+            Time.frameCount++;
+            Time.unscaledDeltaTime = dt;
+            Time.unscaledTime += dt;
+            Time.deltaTime = dt * Time.timeScale;
+            Time.time += Time.deltaTime;
+
+            while (commands.TryDequeue(out var line)) Run(line);
+            foreach (var action in frameStartActions.ToList()) action();
+            SceneData.ProcessPending();
+            context.RunPending();
+
+            RunStarts();
+            foreach (var b in behaviours.ToList())
+                if (b.started && b.isActiveAndEnabled) Lifecycle.Call(b, "Update");
+            StepCoroutines(false);
+            context.RunPending();
+            RunStarts();
+            foreach (var b in behaviours.ToList())
+                if (b.started && b.isActiveAndEnabled) Lifecycle.Call(b, "LateUpdate");
+            StepCoroutines(true);
+
+            foreach (var item in pendingDestroys.Where(d => d.time <= Time.time).ToList())
+            {
+                pendingDestroys.Remove(item);
+                if (item.target) item.target.DestroyNow();
+            }
+            behaviours.RemoveAll(b => b.destroyed);
+            coroutines.RemoveAll(c => c.done);
+        }
+
+        /// <summary>The stand-in's own member for tests: unloads every scene and object so that the next boot starts afresh.</summary>
+        public static void Reset()
+        {
+            foreach (var go in GameObject.All.Where(g => g.transform.parent == null).ToList()) go.DestroyNow();
+            foreach (var so in ScriptableObject.All.ToList()) so.DestroyNow();
+            SceneData.Reset();
+            pendingDestroys.Clear();
+            coroutines.Clear();
+            behaviours.Clear();
+            frameStartActions.Clear();
+            while (commands.TryDequeue(out _)) { }
+            Application.quitRequested = false;
+        }
+
+        /// <summary>Runs frames at about 60 a second until Application.Quit() is called, reading commands from standard input.</summary>
+        public static void Run()
+        {
+            var reader = new Thread(() =>
+            {
+                string line;
+                while ((line = Console.ReadLine()) != null) Command(line);
+            }) { IsBackground = true };
+            reader.Start();
+            while (!Application.quitRequested)
+            {
+                Frame();
+                Thread.Sleep(16);
+            }
+        }
+
+        private static void RunStarts()
+        {
+            foreach (var b in behaviours.ToList())
+            {
+                if (b.started || !b.isActiveAndEnabled) continue;
+                b.started = true;
+                Lifecycle.Call(b, "Start");
+            }
+        }
+
+        private static void StepCoroutines(bool endOfFrame)
+        {
+            foreach (var c in coroutines.ToList())
+            {
+                if (c.done || !c.owner || !c.Ready(endOfFrame)) continue;
+                c.Step();
+            }
+        }
+
+        private static void Run(string line)
+        {
+            var name = line.Trim().Split(' ')[0];
+            var argument = line.Trim().Length > name.Length ? line.Trim().Substring(name.Length + 1) : "";
+            if (Commands.TryGetValue(name, out var command))
+            {
+                try { command(argument); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
+            else if (name.Length > 0) Console.WriteLine($"unknown command: {name}");
+        }
+
+        /// <summary>The path of an object from its root, as the console commands name it.</summary>
+        public static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+
+        /// <summary>The object at a path printed by dump; inactive ones too.</summary>
+        public static GameObject FindPath(string path)
+        {
+            foreach (var root in GameObject.All.Where(g => g && g.transform.parent == null).ToList())
+            {
+                if (root.name == path) return root.gameObject;
+                if (path.StartsWith(root.name + "/"))
+                {
+                    var hit = root.transform.Find(path.Substring(root.name.Length + 1));
+                    if (hit != null) return hit.gameObject;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>The active hierarchy as paths, each with what its components show.</summary>
+        public static string Dump()
+        {
+            var lines = new List<string>();
+            void Walk(Transform t)
+            {
+                if (!t.gameObject.activeInHierarchy) return;
+                var shown = t.gameObject.components.OfType<IShowable>().Select(s => s.Shows()).Where(s => !string.IsNullOrEmpty(s));
+                var text = string.Join(" ", shown);
+                lines.Add(text.Length > 0 ? $"{PathOf(t)}  {text}" : PathOf(t));
+                foreach (var c in t.children.ToList()) Walk(c);
+            }
+            foreach (var root in GameObject.All.Where(g => g && g.transform.parent == null).ToList()) Walk(root.transform);
+            return string.Join(Environment.NewLine, lines);
+        }
+
+        private sealed class MainThreadContext : SynchronizationContext
+        {
+            private readonly ConcurrentQueue<(SendOrPostCallback, object)> queue = new ConcurrentQueue<(SendOrPostCallback, object)>();
+            public override void Post(SendOrPostCallback d, object state) => queue.Enqueue((d, state));
+            public override void Send(SendOrPostCallback d, object state) => d(state);
+            public override SynchronizationContext CreateCopy() => this;
+
+            internal void RunPending()
+            {
+                var count = queue.Count;
+                while (count-- > 0 && queue.TryDequeue(out var item))
+                {
+                    try { item.Item1(item.Item2); }
+                    catch (Exception e) { Debug.LogException(e); }
+                }
+            }
+        }
+    }
+
+    /// <summary>What a component shows on the screen, for the dump command.</summary>
+    public interface IShowable
+    {
+        string Shows();
+    }
+}

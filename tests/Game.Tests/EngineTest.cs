@@ -1,0 +1,39 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.Engine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    /// <summary>Each test starts with an empty engine and its own PlayerPrefs file.</summary>
+    public abstract class EngineTest : IDisposable
+    {
+        protected EngineTest()
+        {
+            EngineLoop.Reset();
+            PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid() + ".txt");
+        }
+
+        public virtual void Dispose() => EngineLoop.Reset();
+
+        protected static void Frames(int count, float deltaTime = 0.02f)
+        {
+            for (var i = 0; i < count; i++) EngineLoop.Frame(deltaTime);
+        }
+
+        /// <summary>Runs frames until the condition holds, failing after the given number of seconds.</summary>
+        protected static void RunUntil(Func<bool> condition, double seconds = 10)
+        {
+            var end = DateTime.UtcNow.AddSeconds(seconds);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > end) throw new TimeoutException("condition not met");
+                EngineLoop.Frame(0.02f);
+                System.Threading.Thread.Sleep(1);
+            }
+        }
+    }
+}
