@@ -14,7 +14,6 @@ using Prividex.Utility.ExtensionMethods;
 using TMPro;
 using VelroLix.Code.UI.ItemWorks.UI.ItemWorksProviders.Item.Drag;
 using UniRx;
-using UniRx.Triggers;
 using UnityEngine;
 using UnityEngine.UI;
 

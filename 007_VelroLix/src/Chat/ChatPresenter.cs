@@ -9,7 +9,6 @@ using TMPro;
 using Prividex.Code.Common.Interfaces.Services;
 using Prividex.Code.Services.UnityServices;
 using Prividex.Code.Services.UnityServicesAbstractions;
-using UniRx.Components;
 
 namespace VelroLix.Chat
 {

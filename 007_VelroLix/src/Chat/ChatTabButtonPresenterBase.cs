@@ -1,4 +1,3 @@
-using UniRx.Components;
 using UnityEngine;
 namespace VelroLix.Chat
 {

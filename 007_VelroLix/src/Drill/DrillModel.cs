@@ -1,5 +1,6 @@
 namespace VelroLix.Drill
 {
+    using System;
     using System.Linq;
     using System.Collections.Generic;
     using System.Xml.Linq;
