@@ -23,6 +23,8 @@ namespace UnityEngine.Engine
         {
             ["quit"] = _ => Application.Quit(),
             ["dump"] = _ => Console.WriteLine(Dump()),
+            ["click"] = EventSystems.Pointer.Click,
+            ["type"] = UI.TypeCommand.Run,
         };
 
         internal static void ScheduleDestroy(Object target, float delay) => pendingDestroys.Add((target, Time.time + delay));
