@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UniRx;
 using JetBrains.Annotations;
-using UnityEngine.Animations;
 
 namespace VelroLix
 {

@@ -7,7 +7,6 @@ using UnityEngine.Networking;
 using UniRx;
 using Unity.Collections.LowLevel.Unsafe;
 using Unity.Jobs;
-using UnityEngine.Apple.ReplayKit;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UnityEngine.UI;

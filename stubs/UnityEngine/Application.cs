@@ -61,6 +61,11 @@ namespace UnityEngine
         public static readonly List<string> OpenedUrls = new List<string>();
         public static void OpenURL(string url) { OpenedUrls.Add(url); Debug.Log("Application.OpenURL: " + url); }
 
+        /// <summary>The stand-in's record of the scripts the program asked the web page to run (there is no page).</summary>
+        public static readonly List<string> ExternalCalls = new List<string>();
+        public static void ExternalEval(string script) => ExternalCalls.Add(script);
+        public static void ExternalCall(string functionName, params object[] args) => ExternalCalls.Add(functionName + "(" + string.Join(", ", args) + ")");
+
         public static void Quit() => Quit(0);
         public static void Quit(int exitCode)
         {

@@ -114,6 +114,20 @@ namespace UnityEngine
         public Vector2Int(int x, int y) { this.x = x; this.y = y; }
         public static Vector2Int zero => new Vector2Int(0, 0);
         public static Vector2Int one => new Vector2Int(1, 1);
+        public static Vector2Int up => new Vector2Int(0, 1);
+        public static Vector2Int down => new Vector2Int(0, -1);
+        public static Vector2Int left => new Vector2Int(-1, 0);
+        public static Vector2Int right => new Vector2Int(1, 0);
+        public float magnitude => (float)Math.Sqrt(x * x + y * y);
+        public int sqrMagnitude => x * x + y * y;
+        public static float Distance(Vector2Int a, Vector2Int b) => (a - b).magnitude;
+        public static Vector2Int Scale(Vector2Int a, Vector2Int b) => new Vector2Int(a.x * b.x, a.y * b.y);
+        public static Vector2Int FloorToInt(Vector2 v) => new Vector2Int(Mathf.FloorToInt(v.x), Mathf.FloorToInt(v.y));
+        public static Vector2Int RoundToInt(Vector2 v) => new Vector2Int(Mathf.RoundToInt(v.x), Mathf.RoundToInt(v.y));
+        public static Vector2Int operator *(Vector2Int a, int d) => new Vector2Int(a.x * d, a.y * d);
+        public static Vector2Int operator *(Vector2Int a, Vector2Int b) => new Vector2Int(a.x * b.x, a.y * b.y);
+        public static Vector2Int operator /(Vector2Int a, int d) => new Vector2Int(a.x / d, a.y / d);
+        public static explicit operator Vector3Int(Vector2Int v) => new Vector3Int(v.x, v.y, 0);
         public static Vector2Int operator +(Vector2Int a, Vector2Int b) => new Vector2Int(a.x + b.x, a.y + b.y);
         public static Vector2Int operator -(Vector2Int a, Vector2Int b) => new Vector2Int(a.x - b.x, a.y - b.y);
         public static bool operator ==(Vector2Int a, Vector2Int b) => a.x == b.x && a.y == b.y;
@@ -130,7 +144,17 @@ namespace UnityEngine
     {
         public int x, y, z;
         public Vector3Int(int x, int y, int z) { this.x = x; this.y = y; this.z = z; }
+        public Vector3Int(int x, int y) : this(x, y, 0) { }
         public static Vector3Int zero => new Vector3Int(0, 0, 0);
+        public static Vector3Int up => new Vector3Int(0, 1, 0);
+        public static Vector3Int right => new Vector3Int(1, 0, 0);
+        public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
+        public static Vector3Int FloorToInt(Vector3 v) => new Vector3Int(Mathf.FloorToInt(v.x), Mathf.FloorToInt(v.y), Mathf.FloorToInt(v.z));
+        public static Vector3Int RoundToInt(Vector3 v) => new Vector3Int(Mathf.RoundToInt(v.x), Mathf.RoundToInt(v.y), Mathf.RoundToInt(v.z));
+        public static Vector3Int operator +(Vector3Int a, Vector3Int b) => new Vector3Int(a.x + b.x, a.y + b.y, a.z + b.z);
+        public static Vector3Int operator -(Vector3Int a, Vector3Int b) => new Vector3Int(a.x - b.x, a.y - b.y, a.z - b.z);
+        public static Vector3Int operator *(Vector3Int a, int d) => new Vector3Int(a.x * d, a.y * d, a.z * d);
+        public static explicit operator Vector2Int(Vector3Int v) => new Vector2Int(v.x, v.y);
         public static bool operator ==(Vector3Int a, Vector3Int b) => a.x == b.x && a.y == b.y && a.z == b.z;
         public static bool operator !=(Vector3Int a, Vector3Int b) => !(a == b);
         public static implicit operator Vector3(Vector3Int v) => new Vector3(v.x, v.y, v.z);
@@ -202,6 +226,21 @@ namespace UnityEngine
         public static Color grey => gray;
         public static Color cyan => new Color(0, 1, 1, 1);
         public static Color magenta => new Color(1, 0, 1, 1);
+        public float grayscale => 0.299f * r + 0.587f * g + 0.114f * b;
+        public static void RGBToHSV(Color rgb, out float H, out float S, out float V)
+        {
+            float max = Math.Max(rgb.r, Math.Max(rgb.g, rgb.b)), min = Math.Min(rgb.r, Math.Min(rgb.g, rgb.b)), d = max - min;
+            V = max; S = max > 0 ? d / max : 0;
+            if (d <= 0) { H = 0; return; }
+            H = max == rgb.r ? (rgb.g - rgb.b) / d : max == rgb.g ? 2 + (rgb.b - rgb.r) / d : 4 + (rgb.r - rgb.g) / d;
+            H = Mathf.Repeat(H / 6f, 1f);
+        }
+        public static Color HSVToRGB(float H, float S, float V)
+        {
+            var h = Mathf.Repeat(H, 1f) * 6f; var i = (int)Math.Floor(h) % 6; var f = h - (float)Math.Floor(h);
+            float p = V * (1 - S), q = V * (1 - S * f), t = V * (1 - S * (1 - f));
+            return i switch { 0 => new Color(V, t, p), 1 => new Color(q, V, p), 2 => new Color(p, V, t), 3 => new Color(p, q, V), 4 => new Color(t, p, V), _ => new Color(V, p, q) };
+        }
         public static Color Lerp(Color x, Color y, float t)
         {
             t = Mathf.Clamp01(t);
@@ -257,6 +296,43 @@ namespace UnityEngine
         public override bool Equals(object obj) => obj is Rect r && Equals(r);
         public override int GetHashCode() => HashCode.Combine(x, y, width, height);
         public override string ToString() => $"(x:{x:F2}, y:{y:F2}, width:{width:F2}, height:{height:F2})";
+    }
+
+    [Serializable]
+    public struct RectInt : IEquatable<RectInt>
+    {
+        public int x, y, width, height;
+        public RectInt(int x, int y, int width, int height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+        public int xMin => Math.Min(x, x + width);
+        public int yMin => Math.Min(y, y + height);
+        public int xMax => Math.Max(x, x + width);
+        public int yMax => Math.Max(y, y + height);
+        public bool Contains(Vector2Int p) => p.x >= xMin && p.y >= yMin && p.x < xMax && p.y < yMax;
+        public bool Equals(RectInt o) => x == o.x && y == o.y && width == o.width && height == o.height;
+        public override bool Equals(object obj) => obj is RectInt r && Equals(r);
+        public override int GetHashCode() => HashCode.Combine(x, y, width, height);
+        public override string ToString() => $"(x:{x}, y:{y}, width:{width}, height:{height})";
+    }
+
+    /// <summary>A 4x4 matrix (row, column) for affine transforms of points and vectors.</summary>
+    [Serializable]
+    public struct Matrix4x4
+    {
+        private float[] m;
+        private float[] M => m ??= new float[] { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 };
+        public float this[int row, int column] { get => M[row * 4 + column]; set { m = (float[])M.Clone(); m[row * 4 + column] = value; } }
+        private void SetColumn(int i, Vector3 v, float w) { this[0, i] = v.x; this[1, i] = v.y; this[2, i] = v.z; this[3, i] = w; }
+        /// <summary>The matrix that maps the unit axes to the given vectors and the origin to the given point.</summary>
+        internal static Matrix4x4 FromAffine(Vector3 origin, Vector3 xAxis, Vector3 yAxis, Vector3 zAxis)
+        {
+            var r = new Matrix4x4();
+            r.SetColumn(0, xAxis, 0); r.SetColumn(1, yAxis, 0); r.SetColumn(2, zAxis, 0); r.SetColumn(3, origin, 1);
+            return r;
+        }
+        public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(
+            this[0, 0] * p.x + this[0, 1] * p.y + this[0, 2] * p.z + this[0, 3],
+            this[1, 0] * p.x + this[1, 1] * p.y + this[1, 2] * p.z + this[1, 3],
+            this[2, 0] * p.x + this[2, 1] * p.y + this[2, 2] * p.z + this[2, 3]);
     }
 
     public static class Mathf

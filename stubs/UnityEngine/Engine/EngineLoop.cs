@@ -23,6 +23,7 @@ namespace UnityEngine.Engine
         {
             ["quit"] = _ => Application.Quit(),
             ["dump"] = _ => Console.WriteLine(Dump()),
+            ["key"] = key => Input.PressKey(key),
         };
 
         internal static void ScheduleDestroy(Object target, float delay) => pendingDestroys.Add((target, Time.time + delay));
@@ -65,6 +66,7 @@ namespace UnityEngine.Engine
             }
             behaviours.RemoveAll(b => b.destroyed);
             coroutines.RemoveAll(c => c.done);
+            Input.EndFrame();
         }
 
         /// <summary>The stand-in's own member for tests: unloads every scene and object so that the next boot starts afresh.</summary>
