@@ -25,6 +25,7 @@ namespace UnityEngine.Engine
             ["dump"] = _ => Console.WriteLine(Dump()),
             ["click"] = EventSystems.Pointer.Click,
             ["type"] = UI.TypeCommand.Run,
+            ["key"] = key => Input.PressKey(key),
         };
 
         internal static void ScheduleDestroy(Object target, float delay) => pendingDestroys.Add((target, Time.time + delay));
@@ -67,6 +68,7 @@ namespace UnityEngine.Engine
             }
             behaviours.RemoveAll(b => b.destroyed);
             coroutines.RemoveAll(c => c.done);
+            Input.EndFrame();
         }
 
         /// <summary>The stand-in's own member for tests: unloads every scene and object so that the next boot starts afresh.</summary>
