@@ -1,5 +1,5 @@
 using com.rensavik.Unity.Converged;
-using Prividex.Code.Common.Data.Battle.BattleProtocol;
+using static Prividex.Code.Common.Data.Battle.BattleProtocol;
 using Prividex.Code.Common.EnumsAndConstants.Battle;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.Battle;

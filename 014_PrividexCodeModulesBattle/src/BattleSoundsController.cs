@@ -3,7 +3,7 @@ using Prividex.Code.Common.Interfaces.Battle;
 using com.rensavik.Unity.Converged;
 using Prividex.Code.Common.EnumsAndConstants.Battle;
 using Prividex.Code.Common.Data.Battle.EventDatas.FieldChangeDatas;
-using Prividex.Code.Common.Data.Battle.BattleProtocol;
+using static Prividex.Code.Common.Data.Battle.BattleProtocol;
 using ZenbeRix.Common.SoundSystem.SoundController;
 
 namespace Prividex.Code.Modules.Battle {

@@ -8,7 +8,7 @@ using Prividex.Code.Abstractions.TexturesFactory;
 using Prividex.Code.Abstractions.XmlLoader;
 using Prividex.Code.Common;
 using Prividex.Code.Common.Data.Battle;
-using Prividex.Code.Common.Data.Battle.BattleProtocol;
+using static Prividex.Code.Common.Data.Battle.BattleProtocol;
 using Prividex.Code.Common.Data.Battle.EventDatas.FieldChangeDatas;
 using Prividex.Code.Common.Data.Battle.EventDatas.FieldChangeDatas.CustomServerMessage;
 using Prividex.Code.Common.EnumsAndConstants;

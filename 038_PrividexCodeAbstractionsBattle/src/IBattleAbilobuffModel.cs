@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Prividex.Code.Common.Data.Battle.BattleProtocol;
+using static Prividex.Code.Common.Data.Battle.BattleProtocol;
 
 namespace Prividex.Code.Abstractions.Battle
 {

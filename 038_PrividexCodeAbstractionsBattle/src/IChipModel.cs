@@ -1,6 +1,6 @@
 using System;
 using Prividex.Code.Common.Data.Battle;
-using Prividex.Code.Common.Data.Battle.BattleProtocol;
+using static Prividex.Code.Common.Data.Battle.BattleProtocol;
 using UnityEngine;
 
 namespace Prividex.Code.Abstractions.Battle

@@ -23,6 +23,7 @@ namespace Prividex.Code.Modules.Tweener.Abstractions
 		OutBounce,
 		InOutQuart,
 		InOutExpo,
+		OutSine,
 	}
 
 	/// <summary>

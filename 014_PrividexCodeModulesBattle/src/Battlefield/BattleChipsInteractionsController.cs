@@ -4,7 +4,7 @@ using System.Collections;
 using com.rensavik.Unity.Converged;
 using com.rensavik.Unity.Convergence.Abstractions;
 using Prividex.Code.Common.Interfaces.Battle;
-using Prividex.Code.Common.Data.Battle.BattleProtocol;
+using static Prividex.Code.Common.Data.Battle.BattleProtocol;
 using Prividex.Code.Common.Utils;
 using Prividex.Code.Common.Data.Battle.ServerToClientCommands;
 

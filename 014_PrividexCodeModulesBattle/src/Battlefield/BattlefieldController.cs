@@ -8,7 +8,7 @@ using com.rensavik.Unity.Convergence.Abstractions;
 using com.rensavik.Unity.Converged;
 using com.rensavik.Unity.MyUpdate.Abstractions;
 using Prividex.Code.Common.Data.Battle;
-using Prividex.Code.Common.Data.Battle.BattleProtocol;
+using static Prividex.Code.Common.Data.Battle.BattleProtocol;
 using Prividex.Code.Common.Data.Battle.EventDatas;
 using Prividex.Code.Common.Data.Battle.EventDatas.FieldChangeDatas;
 using Prividex.Code.Common.Data.Battle.EventDatas.FieldChangeDatas.CustomServerMessage;

@@ -6,7 +6,7 @@ using UnityEngine;
 using Prividex.Code.Common.Data.Battle.EventDatas.FieldChangeDatas;
 using Prividex.Code.Common.Utils;
 using Prividex.Code.Common.Data.Battle;
-using Prividex.Code.Common.Data.Battle.BattleProtocol;
+using static Prividex.Code.Common.Data.Battle.BattleProtocol;
 
 namespace Prividex.Code.Modules.Battle.Battlefield{
     /// <summary>

@@ -2,7 +2,7 @@ using Prividex.Code.Modules.AbstractClient;
 using UnityEngine;
 using System;
 using System.Collections;
-using Prividex.Code.Common.Data.Battle.BattleProtocol;
+using static Prividex.Code.Common.Data.Battle.BattleProtocol;
 using Prividex.Code.Common.Data.Battle.ServerToClientCommands;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.Battle;

@@ -1,4 +1,4 @@
-using Prividex.Code.Common.Data.Battle.BattleProtocol;
+using static Prividex.Code.Common.Data.Battle.BattleProtocol;
 
 namespace Prividex.Code.Modules.Battle.BattleLog.Events
 {

@@ -11,5 +11,6 @@ namespace Prividex.Code.Common.EnumsAndConstants
         BotUnset,
         BotDwarf,
         BotHuman,
+        All,
     }
 }

@@ -45,4 +45,12 @@ namespace Prividex.Code.Common.EnumsAndConstants {
         SoundsVolume,
         MusicVolume
     }
+
+
+    /// <summary>
+    /// Keys for string settings; Unset marks that no key was chosen.
+    /// </summary>
+    public enum StringSettings {
+        Unset
+    }
 }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Prividex.Code.Common;
 using Prividex.Code.Common.Data.Battle;
-using Prividex.Code.Common.Data.Battle.BattleProtocol;
+using static Prividex.Code.Common.Data.Battle.BattleProtocol;
 using Prividex.Code.Common.Data.Battle.EventDatas.FieldChangeDatas;
 using Prividex.Code.Common.Data.Battle.ServerToClientCommands;
 using Prividex.Code.Common.EnumsAndConstants;

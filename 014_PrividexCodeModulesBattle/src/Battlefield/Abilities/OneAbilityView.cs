@@ -1,5 +1,5 @@
 using System;
-using Prividex.Code.Common.Data.Battle.BattleProtocol;
+using static Prividex.Code.Common.Data.Battle.BattleProtocol;
 using Prividex.Code.Common.Interfaces.Battle;
 using Prividex.Code.Common.MyInput;
 using Prividex.Code.Common.Utils;

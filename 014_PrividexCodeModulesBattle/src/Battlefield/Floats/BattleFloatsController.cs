@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
-using Prividex.Code.Common.Data.Battle.BattleProtocol;
+using static Prividex.Code.Common.Data.Battle.BattleProtocol;
 using Prividex.Code.Common.Data.Battle.EventDatas.FieldChangeDatas;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.Battle;

@@ -1,4 +1,4 @@
-using Prividex.Code.Common.Data.Battle.BattleProtocol;
+using static Prividex.Code.Common.Data.Battle.BattleProtocol;
 using Prividex.Code.Common.Data.Battle.EventDatas.FieldChangeDatas;
 using Prividex.Code.Common.EnumsAndConstants.Battle;
 using Prividex.Code.Common.Interfaces.Battle;

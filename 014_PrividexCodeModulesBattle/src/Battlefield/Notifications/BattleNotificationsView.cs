@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Prividex.Code.Common.Data.Battle.BattleProtocol;
+using static Prividex.Code.Common.Data.Battle.BattleProtocol;
 using Prividex.Code.Common.EnumsAndConstants.Battle;
 using Prividex.Code.Common.Interfaces.Battle;
 using Prividex.Code.Common.Utils;

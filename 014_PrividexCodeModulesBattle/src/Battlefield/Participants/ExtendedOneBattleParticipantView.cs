@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Prividex.Code.Common.Data.Battle.BattleProtocol;
+using static Prividex.Code.Common.Data.Battle.BattleProtocol;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.ManagedVideoPlayerSystem;
 using Prividex.Code.Common.Interfaces.UI.Hints;

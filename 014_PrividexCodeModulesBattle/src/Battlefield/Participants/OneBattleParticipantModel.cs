@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Prividex.Code.Common.Data.Battle;
-using Prividex.Code.Common.Data.Battle.BattleProtocol;
+using static Prividex.Code.Common.Data.Battle.BattleProtocol;
 using Prividex.Code.Common.Data.Battle.EventDatas.FieldChangeDatas;
 using Prividex.Code.Common.Interfaces.Battle;
 using Prividex.Code.Common.Utils;

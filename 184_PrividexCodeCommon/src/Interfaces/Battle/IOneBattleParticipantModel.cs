@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Prividex.Code.Common.Data.Battle.BattleProtocol;
+using static Prividex.Code.Common.Data.Battle.BattleProtocol;
 using UnityEngine;
 
 namespace Prividex.Code.Common.Interfaces.Battle {

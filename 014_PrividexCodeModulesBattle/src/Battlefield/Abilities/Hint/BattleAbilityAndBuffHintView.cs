@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using Prividex.Code.Common.Data.Battle.BattleProtocol;
+using static Prividex.Code.Common.Data.Battle.BattleProtocol;
 using Prividex.Code.Common.Interfaces.Battle;
 using Prividex.Code.Common.Utils;
 using Prividex.Code.Modules.Tweener.Abstractions;

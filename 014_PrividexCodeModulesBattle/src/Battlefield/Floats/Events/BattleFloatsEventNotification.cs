@@ -1,6 +1,6 @@
 namespace Prividex.Code.Modules.Battle.Battlefield.Floats.Events
 {
-    using Prividex.Code.Common.Data.Battle.BattleProtocol;
+    using static Prividex.Code.Common.Data.Battle.BattleProtocol;
 
 
     /// <summary>

@@ -144,7 +144,7 @@ namespace Prividex.Code.Common.Data.Battle.ServerToClientCommands
 					}
 
 					consumable.EffectData = new AbilityEffectData();
-					effectData = consumable.EffectData;
+					var effectData = consumable.EffectData;
 
 					effectData.Position = new Vector3(CommandReader.ReadInt16(), CommandReader.ReadInt16());
 					effectData.EulerAngles = new Vector3(0, 0, -CommandReader.ReadInt16());
