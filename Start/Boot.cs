@@ -25,9 +25,17 @@ namespace Start
         public static void RegisterScenes()
         {
             Registry = SceneBuilder.Asset<Convergence>();
+            MandatoryScenes.Clear();
             SceneManager.RegisterScene("Preloader", BuildPreloader);
             SceneManager.RegisterScene("Main", BuildMain);
             SceneManager.RegisterScene("StandaloneTargetAdditions", () => { });
+        }
+
+        /// <summary>Registers a scene that SystemController loads with the mandatory ones.</summary>
+        private static void Mandatory(string name, System.Action build)
+        {
+            SceneManager.RegisterScene(name, build);
+            MandatoryScenes.Add(name);
         }
 
         private static void BuildPreloader()

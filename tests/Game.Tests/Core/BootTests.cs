@@ -34,22 +34,18 @@ namespace Game.Tests.Core
                 SceneBuilder.Add<ProbeModule>("second", ("convergence", Boot.Registry));
             });
             Boot.MandatoryScenes.Add("Probes");
-            try
-            {
-                SceneManager.LoadScene("Preloader");
-                Frames(6);
-                Assert.False(SceneManager.GetSceneByName("Preloader").IsValid());
-                Assert.True(SceneManager.GetSceneByName("StandaloneTargetAdditions").isLoaded);
-                Assert.Equal(new[] { "readied first", "readied second" }, ProbeModule.Log);
+            SceneManager.LoadScene("Preloader");
+            Frames(6);
+            Assert.False(SceneManager.GetSceneByName("Preloader").IsValid());
+            Assert.True(SceneManager.GetSceneByName("StandaloneTargetAdditions").isLoaded);
+            Assert.Equal(new[] { "readied first", "readied second" }, ProbeModule.Log);
 
-                var modules = Boot.Registry.AskAll<ProbeModule>();
-                modules[1].BecomeReady();
-                Assert.Equal(2, ProbeModule.Log.Count);
-                modules[0].BecomeReady();
-                modules[0].BecomeReady();
-                Assert.Equal(new[] { "readied first", "readied second", "all ready first", "all ready second" }, ProbeModule.Log);
-            }
-            finally { Boot.MandatoryScenes.Remove("Probes"); }
+            var modules = Boot.Registry.AskAll<ProbeModule>();
+            modules[1].BecomeReady();
+            Assert.Equal(2, ProbeModule.Log.Count);
+            modules[0].BecomeReady();
+            modules[0].BecomeReady();
+            Assert.Equal(new[] { "readied first", "readied second", "all ready first", "all ready second" }, ProbeModule.Log);
         }
     }
 }
