@@ -31,6 +31,6 @@ namespace Prividex.Code.Common.EnumsAndConstants.Item
         ContextButton = 20,
         SortMode = 22,
         MayShowActions = 23,
-        ItemTagsMax,
+        ItemTagsMax = 25,
     }
 }
