@@ -16,6 +16,6 @@ namespace Prividex.Code.Common.Utils {
 		/// <summary>
 		/// Strips every char outside this set of allowed ranges.
 		/// </summary>
-		private static readonly System.Text.RegularExpressions.Regex Regex = new System.Text.RegularExpressions.Regex(@"[^\u0009\u000a\u000d\u0020-\uD7FF\uE000-\uFFFD\ud800\udbff-\udc00\udfff]");
+		private static readonly System.Text.RegularExpressions.Regex Regex = new System.Text.RegularExpressions.Regex(@"[^\u0009\u000a\u000d\u0020-\uD7FF\uE000-\uFFFD\ud800-\udbff\udc00-\udfff]");
 	}
 }
