@@ -14,7 +14,7 @@ using Prividex.Code.Common.Abstractions.UI.Hints;
 using Prividex.Code.Common.Abstractions.UI.ItemWorks;
 using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.Abstractions.UI.MessageDisplay;
-using Prividex.Code.Common.UI.NumericStepper;
+using static Prividex.Code.Common.UI.NumericStepper;
 using Prividex.Code.Common.Utils;
 using Prividex.Code.Modules.UI.Inventory.Abstractions;
 using Prividex.Code.Modules.UI.Management.Abstractions;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.EnumsAndConstants.Item;
-using Prividex.Code.Common.UI.NumericStepper;
+using static Prividex.Code.Common.UI.NumericStepper;
 using Prividex.Code.Modules.Localization.LocalizationService.Abstractions;
 using Prividex.Code.Modules.UI.AuctionHouse.UnifiedContent.Lot;
 using Prividex.Code.Modules.UI.AuctionHouse.UnifiedContent.Pagination;

@@ -4,7 +4,7 @@ using Prividex.Code.Common.Interfaces.UI;
 using Prividex.Code.Common.Interfaces.UI.ItemWorks;
 using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
-using Prividex.Code.Common.UI.NumericStepper;
+using static Prividex.Code.Common.UI.NumericStepper;
 using Prividex.Code.Common.Utils;
 using Prividex.Code.Modules.Localization.LocalizationService.Abstractions;
 using Prividex.Code.Modules.UI.Management.Abstractions;
