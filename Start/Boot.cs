@@ -3,6 +3,8 @@ using com.rensavik.Unity.Convergence;
 using Prividex.Code.Modules.ApplicationPreloader;
 using Prividex.Code.Modules.MainConvergenceShortcut;
 using Prividex.Code.Modules.MainModule;
+using Prividex.Code.Modules.Purchasing.PurchaseUIMediator;
+using Prividex.Code.Modules.TextureProvider;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
@@ -51,6 +53,8 @@ namespace Start
                 ("convergence", Registry),
                 ("mandatoryScenesToLoad", new List<string>(MandatoryScenes)),
                 ("debugScenesToLoad", new List<string>()));
+            SceneBuilder.Add<TextureProvider>("TextureProvider", ("convergenceScriptableObject", Registry), ("registerInConvergence", true));
+            SceneBuilder.Add<PurchaseUIMediator>("PurchaseUIMediator", ("convergence", Registry));
         }
     }
 }

@@ -398,6 +398,41 @@ namespace Prividex.Code.Modules.PvrSequence
             }
         }
 
+        /// <summary>
+        /// Ends playback: pending atlas loads are aborted, received atlases go back to the factory,
+        /// and the bounds are measured anew on the next run.
+        /// </summary>
+        public override void Stop()
+        {
+            if (!IsRunning)
+            {
+                return;
+            }
+
+            StopAllCoroutines();
+            playCoroutine = null;
+            loadHandlerIds?.ForEach(id => pvrFactory.AbortGetTexture(id));
+            loadHandlerIds = null;
+            if (Atlases != null)
+            {
+                foreach (var tuple in Atlases)
+                {
+                    if (tuple != null)
+                    {
+                        pvrFactory.ReturnTextureToFactory(tuple.Item2);
+                    }
+                }
+
+                Atlases = null;
+            }
+
+            localBoundsAvailable = false;
+            localBoundsMedianAvailable = false;
+            localBounds = new Rect();
+            localBoundsMedian = new Rect();
+            IsRunning = false;
+        }
+
         protected abstract IEnumerator Play();
 
         protected void OnDestroy()

@@ -150,7 +150,8 @@ namespace Prividex.Code.Modules.UI.Management.Abstractions
         BirjaSell,
         TempItemInfoUi,
         BuyVaultSlot,
-        NYLetter
+        NYLetter,
+        Payments
     }
 
     /// <summary>

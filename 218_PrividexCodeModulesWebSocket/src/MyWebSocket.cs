@@ -64,7 +64,9 @@ namespace Prividex.Code.Modules.WebSocket
             this.socket.OnError += this.OnError;
             this.socket.OnClose += this.OnClose;
 
-            this.socket.ConnectAsync();
+            // ConnectAsync uses delegate BeginInvoke, which .NET does not support; Connect runs on the
+            // thread pool instead.
+            System.Threading.Tasks.Task.Run(this.socket.Connect);
 
             while (!this.isConnected && this.Error == null)
             {
@@ -115,6 +117,13 @@ namespace Prividex.Code.Modules.WebSocket
 
         private void OnClose(object sender, WebSocketSharp.CloseEventArgs args)
         {
+            // websocket-sharp reports a failed connect only by closing, so a close before the open
+            // is the error that ends Connect's wait.
+            if (!this.IsOpen && this.Error == null)
+            {
+                this.Error = $"Closed before opening: {args.Code} {args.Reason}";
+            }
+
             this.isConnected = false;
             this.IsOpen = false;
         }

@@ -11,7 +11,7 @@ namespace Prividex.Code.Modules.WebSocket
     /// Unity-side entry point that connects to UriString, polls the socket every frame and raises
     /// open, close, error and message events.
     /// </summary>
-    public class WebSocketFacade : ConvergedMonoBehaviour, IWebSocketFacade
+    public class WebSocketFacade : ConvergedMonoBehaviour, IWebSocketFacade, ISocketFacade
     {
         [SerializeField] private string uriString = null;
         public string UriString { get => this.uriString; set => this.uriString = value; }
@@ -64,6 +64,15 @@ namespace Prividex.Code.Modules.WebSocket
             // Polling starts even when the connection failed; the first pass then reports the
             // close.
             this.StartCoroutine(this.CheckWhileOpen());
+        }
+
+        /// <summary>
+        /// Connects to protocol://host:port, for clients that reach the socket as an ISocketFacade.
+        /// </summary>
+        public IEnumerator Connect(string protocol, string host, int port)
+        {
+            this.uriString = $"{protocol}://{host}:{port}";
+            return this.Connect();
         }
 
         public void Disconnect()

@@ -5,6 +5,7 @@ namespace Prividex.Code.Common.Interfaces {
     public enum ClientConnectionState {
         Disconnected,
         Connecting,
-        Connected
+        Connected,
+        NotConnected = Disconnected
     }
 }
