@@ -29,6 +29,7 @@ namespace Start
             SceneManager.RegisterScene("Preloader", BuildPreloader);
             SceneManager.RegisterScene("Main", BuildMain);
             SceneManager.RegisterScene("StandaloneTargetAdditions", () => { });
+            Mandatory("Helpers", HelpersScene.Build);
         }
 
         /// <summary>Registers a scene that SystemController loads with the mandatory ones.</summary>
@@ -41,12 +42,13 @@ namespace Start
         private static void BuildPreloader()
         {
             SceneBuilder.Asset<MainConvergence>(("convergence", Registry));
-            SceneBuilder.Add<MyUpdateRegistry>("MyUpdate", ("convergence", Registry), ("doAfterAwake", new UnityEvent()));
             SceneBuilder.Add<ApplicationPreloader>("ApplicationPreloader", ("convergence", Registry));
         }
 
         private static void BuildMain()
         {
+            // The update registry outlives the Preloader scene, which is unloaded once Main is up.
+            SceneBuilder.Add<MyUpdateRegistry>("MyUpdate", ("convergence", Registry), ("doAfterAwake", new UnityEvent()));
             SceneBuilder.Add<SystemController>("SystemController",
                 ("convergence", Registry),
                 ("mandatoryScenesToLoad", new List<string>(MandatoryScenes)),

@@ -1,4 +1,4 @@
-using Prividex.Code.Abstractions.MustReadyOnApplicationStart;
+using Prividex.Code.Common.Interfaces;
 
 namespace Prividex.Code.Modules.Analytics.Abstractions
 {

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
-using Prividex.Code.Common.Abstractions.PlayerData;
-using Prividex.Code.Common.Abstractions.UI;
+using Prividex.Code.Common.Interfaces.PlayerData;
+using Prividex.Code.Common.Interfaces.UI;
 using Prividex.Code.Modules.MainConvergenceShortcut;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Prividex.Code.Common.Abstractions.PlayerData;
+using Prividex.Code.Common.Interfaces.PlayerData;
 using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Modules.MainConvergenceShortcut;
 using UnityEngine;

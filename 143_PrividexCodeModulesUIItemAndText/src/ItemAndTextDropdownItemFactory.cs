@@ -34,7 +34,7 @@ namespace Prividex.Code.Modules.UI.ItemAndTextDropdownItemFactory
 		public override void RecycleItem(ItemAndTextDropdownItem item)
 		{
 			// Null-conditional: recycling before Awake has run does nothing.
-			pool?.CollectToPool(item);
+			pool?.CollectUnityObjectToPool(item);
 		}
 	}
 }

@@ -12,10 +12,11 @@ using UnityEngine.SceneManagement;
 
 namespace Prividex.Code.Modules.MainModule
 {
+    using Analytics = UnityEngine.Analytics.Analytics;
 // ReSharper disable once ClassNeverInstantiated.Global
 // ReSharper disable once UnusedType.Global
 // ReSharper disable once InconsistentNaming
-    internal class SystemController : MonoBehaviour
+    internal class SystemController : MonoBehaviour, IOnAllReadyNotifier
     {
         #region -- Fields
 
@@ -26,6 +27,10 @@ namespace Prividex.Code.Modules.MainModule
         [SerializeField] private List<string> debugScenesToLoad;
 
         private List<IMustReadyOnApplicationStart> mustReadyList;
+
+        public bool IsReady { get; private set; }
+
+        public event Action OnAllReady;
 
         #endregion
 
@@ -150,6 +155,9 @@ namespace Prividex.Code.Modules.MainModule
             {
                 handler.HandleAllReady();
             }
+
+            IsReady = true;
+            OnAllReady?.Invoke();
         }
         
         #endregion

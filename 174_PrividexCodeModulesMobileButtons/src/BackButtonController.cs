@@ -3,12 +3,15 @@ using Prividex.Code.Common.Interfaces.UI;
 using Prividex.Code.Common.Interfaces.UI.YesNoWindow;
 using com.rensavik.Unity.Converged;
 using com.rensavik.Unity.MyUpdate.Abstractions;
+using Prividex.Code.Modules.UI.Management.Abstractions;
 using UnityEngine;
 
 namespace Prividex.Code.Modules.MobileButtonsHandling
 {
     public partial class BackButtonController : ConvergedMonoBehaviour
     {
+        IUiManager uiManager;
+
         /// <summary>
         /// Services are wired only after every module reports ready, so Start just subscribes;
         /// asking for the UI manager or update registry here could run before they exist.

@@ -1,4 +1,5 @@
 using Prividex.Code.Common;
+using EnumsAndConstants = Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces;
 using UnityEngine;
 using UnityEngine.EventSystems;

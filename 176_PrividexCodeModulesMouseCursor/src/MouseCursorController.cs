@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using com.rensavik.Unity.Convergence.Abstractions;
 using Prividex.Code.Common;
+using EnumsAndConstants = Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,4 +1,5 @@
 using Prividex.Code.Common;
+using EnumsAndConstants = Prividex.Code.Common.EnumsAndConstants;
 
 namespace Prividex.Code.Modules.MouseCursor
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using Prividex.Code.Common;
+using EnumsAndConstants = Prividex.Code.Common.EnumsAndConstants;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

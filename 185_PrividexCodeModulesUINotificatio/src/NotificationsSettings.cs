@@ -1,5 +1,5 @@
 using System.Collections;
-using Prividex.Code.Common.Abstractions.UI;
+using Prividex.Code.Common.Interfaces.UI;
 using Prividex.Code.Modules.NotificationsSettings.Abstractions;
 using Prividex.Code.Modules.MainConvergenceShortcut;
 using UnityEngine;

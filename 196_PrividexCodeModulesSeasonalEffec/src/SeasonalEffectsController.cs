@@ -1,6 +1,7 @@
-using Prividex.Code.Abstractions.GameModel;
-using Prividex.Code.Abstractions.GameStates;
-using Prividex.Code.Abstractions.Settings;
+using Prividex.Code.Common.EnumsAndConstants;
+using Prividex.Code.Common.Interfaces.GameModel;
+using Prividex.Code.Common.Interfaces.GameState;
+using Prividex.Code.Common.Interfaces.Settings;
 using Prividex.Code.Modules.MainConvergenceShortcut;
 using System;
 using System.Collections;
@@ -48,13 +49,13 @@ namespace Prividex.Code.Modules.SeasonalEffects
 		}
 
 
-		public void RespondToGameStateChange(Prividex.Code.Abstractions.GameStates.GameStates stateWas, Prividex.Code.Abstractions.GameStates.GameStates newGameState)
+		public void RespondToGameStateChange(GameStates stateWas, GameStates newGameState)
 		{
 			Process(true);
 		}
 
 
-		public void RespondToGameStateNoChange(Prividex.Code.Abstractions.GameStates.GameStates state)
+		public void RespondToGameStateNoChange(GameStates state)
 		{
 			Process(true);
 		}

@@ -14,5 +14,7 @@ namespace Prividex.Code.Common.EnumsAndConstants
         ResizeVertical,
         ResizeDiagonalNWSE,
         ResizeDiagonalSWNE,
+        Default = Unset,
+        TargetingBox = Target,
     }
 }

@@ -17,7 +17,8 @@ namespace Prividex.Code.Common.EnumsAndConstants {
         MapGrid,
         UIScalingNonTouch,
         MarkNewInventoryItems,
-        DontTrackQuests
+        DontTrackQuests,
+        SeasonalEffectsActive
     }
 
 

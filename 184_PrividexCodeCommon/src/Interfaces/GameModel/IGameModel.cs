@@ -84,5 +84,7 @@ namespace Prividex.Code.Common.Interfaces.GameModel
         string SteamPurchaseUrl { get; }
 
         string LoaderHintText { get; }
+
+        string Season { get; }
     }
 }
