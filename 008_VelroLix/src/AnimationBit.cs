@@ -1,4 +1,3 @@
-using PrividexCommon;
 using System;
 using System.Collections.Generic;
 using System.Text;

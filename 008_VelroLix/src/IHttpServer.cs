@@ -33,6 +33,9 @@ namespace VelroLix
                                                        IEnumerable<KeyValuePair<string, object>> formValues = null,
                                                        string cookies = null);
 
+        IObservable<byte[]> PutRequestBytesObservable(string url, byte[] bytes, string cookies = null);
+        IObservable<string> PutRequestStringObservable(string url, byte[] bytes, string cookies = null);
+
         /// <summary>
         /// Object reactivity.
         /// </summary>

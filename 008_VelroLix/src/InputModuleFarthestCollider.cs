@@ -1,13 +1,6 @@
 using System;
 using Prividex.Code.Common;
-using Prividex.Code.Common.Interfaces.CellsControlSystem;
-using Prividex.Code.Common.Interfaces.Location.DirectionsControlSystem;
-using Prividex.Code.Common.Scripts.RendererTransform;
-using Prividex.Code.Common.Scripts.SmartContainers;
-using Prividex.Code.Networking;
 using UnityEngine;
-using Attribute = Prividex.Code.Models.Common.Attribute;
-using CommandQueue = Prividex.Code.Common.CommandQueue;
 
 namespace VelroLix
 {

@@ -6,7 +6,7 @@ namespace VelroLix
     public class LayoutElementSizeApplier : FastUpdatableMonoBehaviour
     {
         [SerializeField] private RectTransform _sizeToApply;
-        [SerializeField] private LayoutElement _layoutElement;
+        [SerializeField] private UnityEngine.UI.LayoutElement _layoutElement;
 
         protected override void FastUpdate()
         {

@@ -90,7 +90,7 @@ namespace VelroLix {
         /// step, then completes or errors after the last failed try. The returned disposable does
         /// not stop the request.
         /// </summary>
-        public static IObservable<WebResponse<byte[]>> GetRequest(string url, string cookie = null) {
+        public static IObservable<WebResponse<byte[]>> GetRequest(this string url, string cookie = null) {
             var result = new WebResponse<byte[]>();
             return Observable.Create<WebResponse<byte[]>>(observer => {
                 // result is created once per call to GetRequest, so every subscription to the same

@@ -8,7 +8,7 @@ namespace VelroLix
     /// Stateful value backed by a ReactiveProperty, so late subscribers get the current value at
     /// once.
     /// </summary>
-    public abstract class ReactiveStatefulValueBase<T> : StatefulValueBase<T>, IValueReaderInterface<T>
+    public abstract class ReactiveStatefulValueBase<T> : StatefulValueBase<T>, IValueReaderInterface<T>, IReactiveValueSubscriberInterface<T>
     {
         [SerializeField] private bool _verbose;
         [SerializeField] private void logValue() => Debug.Log(Value);

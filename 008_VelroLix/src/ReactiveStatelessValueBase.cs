@@ -8,7 +8,7 @@ namespace VelroLix
     /// Pushes events without keeping state; subscribers get only values published after they
     /// subscribe.
     /// </summary>
-    public abstract class ReactiveStatelessValueBase<T> : EditorBuildSimulatedScriptableObject, IReactiveValueSubscriberInterface<T>
+    public abstract class ReactiveStatelessValueBase<T> : EditorBuildSimulatedScriptableObject, IReactiveValueSubscriberInterface<T>, IValuePublisherInterface<T>
     {
         public event Action<T> OnNext;
         [SerializeField] private T _lastPublishedValue;

@@ -1,22 +1,8 @@
 using System;
-using Prividex.Code.Common.Location;
 using VelroLix;
 using Prividex.Code.Common;
-using Prividex.Code.Common.Interfaces.CellsControlSystem;
-using Prividex.Code.Common.Scripts.SmartContainers;
-using Prividex.Code.Components.View.ChaseCamera;
-using Prividex.Code.Components.View.Commons;
-using Prividex.Code.Components.View.Networking;
-using Prividex.Code.Components.View.SpriteControlSystem;
-using Prividex.Code.Components.View.SpriteControlSystem.MassiveModel;
-using Prividex.Code.Components.View.SpriteControlSystem.SingleModel;
-using Prividex.Code.Components.View.SpriteControlSystem.SingleModel.Scripts;
-using Prividex.Code.Components.View.UI.Core;
-using Prividex.Code.Components.View.UiElements;
 using UniRx;
 using UnityEngine;
-using ViewModels.Common.Scripts;
-using GameManager = PrividexWidgets.GameManager;
 using Object = System.Object;
 
 namespace VelroLix
@@ -65,7 +51,7 @@ namespace VelroLix
 
             // Both UI open and out-of-scope signals end current hovers and block input until the
             // next FastUpdate.
-            _convergence.Value.Ask<Prividex.Code.Common.Interfaces.UI.IUiManager>().OnUiOpen += _ => hideGraphics();
+            _convergence.Value.Ask<Prividex.Code.Modules.UI.Management.Abstractions.IUiManager>().OnUiOpen += _ => hideGraphics();
             _isOutOfScope.ReactiveValue.Subscribe(_ => hideGraphics());
         }
 

@@ -1,9 +1,4 @@
 using Prividex.Code.Common;
-using Prividex.Code.Common.Location;
-using Prividex.Code.Components.View.SpriteControlSystem.MassiveModel;
-using Prividex.Code.Components.View.SpriteControlSystem.SingleModel.Scripts;
-using Prividex.Code.Models.GameState;
-using Prividex.Code.Networking.NetworkViews.Interface;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

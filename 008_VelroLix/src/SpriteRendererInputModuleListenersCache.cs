@@ -1,14 +1,6 @@
 using System.Linq;
 using Prividex.Code.Common;
-using Prividex.Code.Common.Interfaces.CellsControlSystem;
-using Prividex.Code.Common.Location;
-using Prividex.Code.Common.Scripts.SmartContainers;
-using Prividex.Code.Components.View.SpriteControlSystem.MassiveModel;
 using UnityEngine;
-using Prividex.Code.Components.View.SpriteControlSystem.SingleModel.Scripts;
-using Prividex.Code.Common.Interfaces.Location.DirectionsControlSystem;
-using Prividex.Code.Common.Scripts.RendererTransform;
-using Prividex.Code.Components.View.SpriteControlSystem.SingleModel;
 
 namespace VelroLix
 {

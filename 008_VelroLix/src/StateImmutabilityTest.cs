@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using Prividex.Code.Common.Interfaces.HierarchyConvergence.Gameplay;
-using PrividexWidgets;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -6,7 +6,7 @@ namespace VelroLix
     /// <summary>
     /// Base for assets that restore a default state when loaded.
     /// </summary>
-    public abstract class StatefulValueBase<T> : EditorBuildSimulatedScriptableObject
+    public abstract class StatefulValueBase<T> : EditorBuildSimulatedScriptableObject, IStatefulValuePublisherInterface<T>
     {
         public abstract Action<T> Publish { get; }
         [SerializeField] private T _defaultState;

@@ -1,4 +1,3 @@
-using PrividexWidgets;
 using UnityEngine;
 using UnityEngine.UI;
 

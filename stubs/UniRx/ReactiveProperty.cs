@@ -91,5 +91,6 @@ namespace UniRx
     public static class UnityEqualityComparer
     {
         public static readonly IEqualityComparer<Vector2Int> Vector2Int = EqualityComparer<Vector2Int>.Default;
+        public static readonly IEqualityComparer<RectInt> RectInt = EqualityComparer<RectInt>.Default;
     }
 }

@@ -14,5 +14,12 @@ namespace Prividex.Code.Common.EnumsAndConstants
         ResizeVertical,
         ResizeDiagonalNWSE,
         ResizeDiagonalSWNE,
+        SizeHorizontal = ResizeHorizontal,
+        SizeVertical = ResizeVertical,
+        SizeTopLeftBottomRight = ResizeDiagonalNWSE,
+        SizeTopRightBottomLeft = ResizeDiagonalSWNE,
+        Regular = ResizeDiagonalSWNE + 1,
+        RegularCursor,
+        GunGreenQuarter,
     }
 }

@@ -18,6 +18,7 @@ namespace UnityEngine.Engine
         {
             if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
             if (original is ScriptableObject so) return CloneScriptableObject(so);
+            if (original is Material material) return new Material(material) { name = material.name + "(Clone)" };
             var sourceRoot = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             var cloneRoot = CreateShells(sourceRoot.transform, map);

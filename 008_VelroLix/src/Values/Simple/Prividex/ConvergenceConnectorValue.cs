@@ -1,4 +1,3 @@
-using VelroLix.Managers.Loading;
 using UnityEngine;
 using com.rensavik.Unity.Convergence.Abstractions;
 
