@@ -16,5 +16,12 @@ namespace Prividex.Code.Common.EnumsAndConstants
         ResizeDiagonalSWNE,
         Default = Unset,
         TargetingBox = Target,
+        SizeHorizontal = ResizeHorizontal,
+        SizeVertical = ResizeVertical,
+        SizeTopLeftBottomRight = ResizeDiagonalNWSE,
+        SizeTopRightBottomLeft = ResizeDiagonalSWNE,
+        Regular = ResizeDiagonalSWNE + 1,
+        RegularCursor,
+        GunGreenQuarter,
     }
 }

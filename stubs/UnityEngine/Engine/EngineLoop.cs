@@ -71,15 +71,18 @@ namespace UnityEngine.Engine
             Input.EndFrame();
         }
 
-        /// <summary>The stand-in's own member for tests: unloads every scene and object so that the next boot starts afresh.</summary>
+        /// <summary>
+        /// The stand-in's own member for tests: unloads every scene and object so that the next boot starts afresh.
+        /// Objects hidden from the hierarchy stay: the program's static classes hold them, as statics survive too.
+        /// </summary>
         public static void Reset()
         {
-            foreach (var go in GameObject.All.Where(g => g.transform.parent == null).ToList()) go.DestroyNow();
+            foreach (var go in GameObject.All.Where(g => g.transform.parent == null && (g.hideFlags & HideFlags.HideInHierarchy) == 0).ToList()) go.DestroyNow();
             foreach (var so in ScriptableObject.All.ToList()) so.DestroyNow();
             SceneData.Reset();
             pendingDestroys.Clear();
-            coroutines.Clear();
-            behaviours.Clear();
+            coroutines.RemoveAll(c => c.done || !c.owner);
+            behaviours.RemoveAll(b => !b);
             frameStartActions.Clear();
             while (commands.TryDequeue(out _)) { }
             Application.quitRequested = false;
