@@ -3,6 +3,7 @@ using com.rensavik.Unity.Converged;
 using Prividex.Code.Common;
 using Prividex.Code.Common.Interfaces.UI;
 using Prividex.Code.Common.Interfaces.UI.ErrorDisplay;
+using Prividex.Code.Modules.UI.Management.Abstractions;
 
 namespace Prividex.Code.Modules.UI.ErrorDisplay
 {
@@ -31,7 +32,7 @@ namespace Prividex.Code.Modules.UI.ErrorDisplay
 
         public void ShowError(string errorMessage, string buttonLabel, Action callbackOnClose)
         {
-            var ui = uiManager.OpenArbitraryUi(EnumsAndConstants.Uis.ErrorDisplay);
+            var ui = uiManager.OpenArbitraryUi(Uis.ErrorDisplay);
 
             // When no callback is given, any callback already stored on this dialog's close
             // handler is left in place.

@@ -7,7 +7,7 @@ namespace Prividex.Code.Modules.UI.MessageDisplay
     /// <summary>
     /// Passes the close event to a callback handler
     /// </summary>
-    internal class MessageDisplayCloseHandler : MonoBehaviour, IUiCloseHandler
+    internal class MessageDisplayCloseHandler : MonoBehaviour, IUiCloseHandler, Prividex.Code.Common.Interfaces.UI.IUiCloseHandler
     {
         /// <summary>
         /// Stays null unless a callback is set, in which case closing runs nothing.

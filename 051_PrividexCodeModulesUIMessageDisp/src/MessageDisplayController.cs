@@ -11,7 +11,7 @@ namespace Prividex.Code.Modules.UI.MessageDisplay
     /// <summary>
     /// Controller for opening message dialogs
     /// </summary>
-    internal class MessageDisplayController : MonoBehaviour, IMessageDisplay, IBattleTutorialMessageDisplay
+    internal class MessageDisplayController : MonoBehaviour, IMessageDisplay, IBattleTutorialMessageDisplay, Prividex.Code.Common.Interfaces.UI.MessageDisplay.IMessageDisplay
     {
         [SerializeField]
         private MessageDisplayBindings regularUiPrefab = null;

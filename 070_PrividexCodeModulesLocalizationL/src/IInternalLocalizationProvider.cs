@@ -81,13 +81,27 @@ namespace Prividex.Code.Modules.Localization.LocalizationProvider.LocalizationPr
         ErrorUnknownVerbose,
         Gate,
         CouldntFetchMainHostUrl,
+        Yes, No, Ok, Quit, UpdateButtonText, TryAgain,
+        Register, Play, Yep, Nope, Main, Testing0,
+        Testing1, Testing2, UnknownError, UnknownErrorCanRestart, UnknownErrorTitle, UnknownErrorCodeLabel,
+        ConnectionErrorTitle, ConnectionErrorLabel, AuthenticationFailedLabel, UpdateDialogTitle, UpdateDialogBodyFail, UpdateDialogBodyMandatory,
+        UpdateDialogBodyMandatoryUserCancel, UpdateDialogBodyMandatoryNoUpdate, UpdateDialogBodyDownloading, AuthTitle, AuthTemabarTitle, AuthHeader,
+        AuthSocialsWarning, AuthEmailWarning, AuthServerSwitchLabel, AuthInputEmailPlaceholder, AuthInputPasswordPlaceholder, AuthInputUserNamePlaceholder,
+        AuthInputNewPasswordPlaceholder, AuthInputPasswordConfirmPlaceholder, AuthRememberMe, AuthCharSelectTitle, AuthCharChosenNameTitle, AuthCharRaceHumanDescription,
+        AuthCharRaceOrkDescription, AuthCharRaceDwarfDescription, AuthCharRaceElfDescription, AuthCharAgreement, AuthVersionPrefix, AuthLoginButton,
+        AuthSteamError, AuthSteamNotLoggedError, InputLanguageOverrideWarning, MaintenanceStatusDetails, MaintenanceStatusEta, MainMenuCopyright,
+        MainMenuLostPassword, MainMenuAboutGame, MainMenuLibrary, MainMenuForum, MainMenuGettingStarted, MainMenuBilling,
+        MainMenuSupport, MainMenuPrivacy, MainMenuAgreement, CyclaeRestingHelp, PasswordPlaceholder, PasswordConfirmPlaceholder,
+        AuthBackButton, ExternalAuthLabel, ExternalAuthButton, AuthTitleBar, CantReachMainServerText, SharedTextConnectionError,
+        SharedTextConnectionErrorVerbose, SharedTextUnknownError, SharedTextUnknownErrorVerbose, ServerChoiceMain, ServerChoiceTest, ServerChoicePara,
+        ServerChoiceLocal, ConnectionError, MsgAboutError,
     }
     
     /// <summary>
     /// Unset comes first, so it is the default value of Languages: a field or variable that was
     /// never assigned reads as Unset, not as English.
     /// </summary>
-    public enum Languages { Unset, English, Russian }
+    public enum Languages { Unset, English, Russian, NotSet = Unset, En = English, Ru = Russian }
 
     /// <summary>
     /// OnLanguageChange carries no arguments, so a subscriber that needs the new language or locale

@@ -7,7 +7,7 @@ using UnityEngine;
 
 namespace Prividex.Code.Modules.UI.UiBlockerOnAsync
 {
-    public class FadedUiBlockerOnAsyncOperations : AbstractUiBlocker, IUIBlocker
+    public class FadedUiBlockerOnAsyncOperations : AbstractUiBlocker, IUIBlocker, Prividex.Code.Common.Interfaces.UI.IUIBlocker
     {
         [SerializeField] private CanvasGroup blockerCanvasGroup;
 

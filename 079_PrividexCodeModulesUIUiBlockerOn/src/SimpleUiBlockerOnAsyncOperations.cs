@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace Prividex.Code.Modules.UI.UiBlockerOnAsync
 {
-    public class SimpleUiBlockerOnAsyncOperations : AbstractUiBlocker, IUIBlocker
+    public class SimpleUiBlockerOnAsyncOperations : AbstractUiBlocker, IUIBlocker, Prividex.Code.Common.Interfaces.UI.IUIBlocker
     {
         [SerializeField] private GameObject blockerVisualRoot;
 

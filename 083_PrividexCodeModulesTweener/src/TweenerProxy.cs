@@ -181,6 +181,8 @@ namespace Prividex.Code.Modules.Tweener
                     return Ease.InOutQuart;
                 case TweenerEasing.InOutExpo:
                     return Ease.InOutExpo;
+                case TweenerEasing.OutSine:
+                    return Ease.OutSine;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(easing), easing, null);
             }
@@ -272,6 +274,8 @@ namespace Prividex.Code.Modules.Tweener
                     return Ease.InOutQuart;
                 case TweenerEasing.InOutExpo:
                     return Ease.InOutExpo;
+                case TweenerEasing.OutSine:
+                    return Ease.OutSine;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(easing), easing, null);
             }

@@ -15,7 +15,7 @@ namespace Prividex.Code.Modules.Restart
     /// Restart entry point: a soft restart tells every registered module to reset in place; holding
     /// Ctrl on Windows turns it into a full process restart.
     /// </summary>
-    internal class RestartController : MonoBehaviour, IRestartButtonTriggerResponder
+    internal class RestartController : MonoBehaviour, IRestartButtonTriggerResponder, IRestart
     {
         private void Awake()
         {
@@ -26,6 +26,8 @@ namespace Prividex.Code.Modules.Restart
         {
             MainConvergence.Unregister(this);
         }
+
+        public void Restart() => RespondToRestartButtonTrigger();
 
         public void RespondToRestartButtonTrigger()
         {

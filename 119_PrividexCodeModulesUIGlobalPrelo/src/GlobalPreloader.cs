@@ -8,7 +8,7 @@ namespace Prividex.Code.Modules.UI.GlobalPreloader
     /// Counts overlapping loads so the UI is blocked once at the first and released only after the
     /// last.
     /// </summary>
-    public class GlobalPreloader : MonoBehaviour, IGlobalPreloader
+    public class GlobalPreloader : MonoBehaviour, IGlobalPreloader, Prividex.Code.Common.Abstractions.UI.IGlobalPreloader
     {
         [SerializeField]
         private AbstractConvergence convergence;

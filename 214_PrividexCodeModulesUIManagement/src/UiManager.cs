@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using com.rensavik.Unity.Converged;
 using Prividex.Code.Common.EnumsAndConstants;
-using Prividex.Code.Common.Extensions;
 using Prividex.Code.Common.Interfaces.GameState;
 using Prividex.Code.Common.Interfaces.UI;
 using Prividex.Code.Modules.ChatCommands.Abstractions;

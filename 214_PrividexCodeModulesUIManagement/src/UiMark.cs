@@ -1,4 +1,4 @@
-using Prividex.Code.Common.EnumsAndConstants;
+using Prividex.Code.Modules.UI.Management.Abstractions;
 using Prividex.Code.Common.Interfaces.UI;
 using UnityEngine;
 

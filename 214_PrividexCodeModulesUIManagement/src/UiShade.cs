@@ -1,5 +1,4 @@
 using com.rensavik.Unity.Converged;
-using Prividex.Code.Common.Extensions;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace Prividex.Code.Modules.UI.YesNoWindow
 {
-    public class YesNoWindowController : MonoBehaviour, IYesNoWindow
+    public class YesNoWindowController : MonoBehaviour, IYesNoWindow, Prividex.Code.Common.Interfaces.UI.YesNoWindow.IYesNoWindow
     {
         [SerializeField] private YesNoWindowBindings prefab;
 

@@ -25,6 +25,7 @@ namespace Prividex.Code.Common.EnumsAndConstants {
         SlotsAndDailyBonuses,
         Training,
         LuckyWheel,
-        BattleChaos
+        BattleChaos,
+        Character
     }
 }

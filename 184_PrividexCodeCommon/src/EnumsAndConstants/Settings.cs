@@ -17,7 +17,12 @@ namespace Prividex.Code.Common.EnumsAndConstants {
         MapGrid,
         UIScalingNonTouch,
         MarkNewInventoryItems,
-        DontTrackQuests
+        DontTrackQuests,
+        VSync,
+        CatWhenIdle,
+        CatInTopRight,
+        ShowTimestampOnAllPacketData,
+        LogPackets
     }
 
 
@@ -28,7 +33,9 @@ namespace Prividex.Code.Common.EnumsAndConstants {
         Unset,
         LastServerChoice,
         InternalLanguage,
-        GatewayChoice
+        GatewayChoice,
+        Language,
+        AuthServerChoice
     }
 
 
@@ -43,7 +50,14 @@ namespace Prividex.Code.Common.EnumsAndConstants {
         MapGridAlpha,
         MapGridColor,
         SoundsVolume,
-        MusicVolume
+        MusicVolume,
+        MouseSensitivity,
+        ScreenshotBrightness,
+        BackgroundExposure,
+        BackgroundSaturation,
+        FilterCutoff,
+        FilterResonance,
+        Framerate
     }
 
 

@@ -10,7 +10,7 @@ using UnityEngine;
 
 namespace Prividex.Code.Modules.Localization.LocalizationProvider
 {
-    internal class RawLocalizationDataProvider : MonoBehaviour, IRawLocalizationDataProvider, IMustReadyOnApplicationStart, IReady
+    internal class RawLocalizationDataProvider : MonoBehaviour, IRawLocalizationDataProvider, IMustReadyOnApplicationStart, IReady, Prividex.Code.Common.Abstractions.IRawLocalizationDataProvider
     {
         [SerializeField] private AbstractConvergence convergence;
         public XDocument RawLocalizationData { get; private set; }
