@@ -3,6 +3,7 @@ using com.rensavik.Unity.Convergence;
 using Prividex.Code.Modules.ApplicationPreloader;
 using Prividex.Code.Modules.MainConvergenceShortcut;
 using Prividex.Code.Modules.MainModule;
+using Start.Scenes;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
@@ -19,13 +20,18 @@ namespace Start
         /// <summary>The registry asset that every scene's modules reach.</summary>
         public static Convergence Registry { get; private set; }
 
+        /// <summary>The locations modules' registry asset (InactivityController registers in both).</summary>
+        public static Convergence LocationsRegistry { get; private set; }
+
         /// <summary>The scenes SystemController loads (its mandatoryScenesToLoad).</summary>
         public static readonly List<string> MandatoryScenes = new List<string>();
 
         public static void RegisterScenes()
         {
             Registry = SceneBuilder.Asset<Convergence>();
+            LocationsRegistry = SceneBuilder.Asset<Convergence>();
             MandatoryScenes.Clear();
+            Mandatory("Services", ServicesScene.Build);
             SceneManager.RegisterScene("Preloader", BuildPreloader);
             SceneManager.RegisterScene("Main", BuildMain);
             SceneManager.RegisterScene("StandaloneTargetAdditions", () => { });

@@ -40,7 +40,20 @@ namespace UnityEngine
         public static bool isEditor => platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.LinuxEditor;
         public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
         public static bool isPlaying => true;
-        public static bool isFocused { get; set; } = true;
+        private static bool focused = true;
+        /// <summary>Setting it (the player's window gaining or losing focus) sends OnApplicationFocus to every behaviour.</summary>
+        public static bool isFocused
+        {
+            get => focused;
+            set
+            {
+                if (focused == value) return;
+                focused = value;
+                focusChanged?.Invoke(value);
+                foreach (var b in Engine.EngineLoop.behaviours.ToList())
+                    if (b && b.isActiveAndEnabled) Engine.Lifecycle.CallWith(b, "OnApplicationFocus", value);
+            }
+        }
         public static bool isBatchMode => true;
         public static bool runInBackground { get; set; }
         public static int targetFrameRate { get; set; } = -1;
@@ -76,6 +89,8 @@ namespace UnityEngine
             foreach (var b in Engine.EngineLoop.behaviours.ToList())
                 if (b) Engine.Lifecycle.Call(b, "OnApplicationQuit");
         }
+
+        internal static void Reset() { wantsToQuit = null; quitting = null; focused = true; }
 
         /// <summary>Whether Quit has been called (the stand-in's own member, read by the start and tests).</summary>
         public static bool IsQuitting => quitRequested;

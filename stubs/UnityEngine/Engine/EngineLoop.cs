@@ -83,6 +83,7 @@ namespace UnityEngine.Engine
             frameStartActions.Clear();
             while (commands.TryDequeue(out _)) { }
             Application.quitRequested = false;
+            Application.Reset();
         }
 
         /// <summary>Runs frames at about 60 a second until Application.Quit() is called, reading commands from standard input.</summary>

@@ -33,6 +33,7 @@ namespace Game.Tests.Core
                 SceneBuilder.Add<ProbeModule>("first", ("convergence", Boot.Registry));
                 SceneBuilder.Add<ProbeModule>("second", ("convergence", Boot.Registry));
             });
+            Boot.MandatoryScenes.Clear(); // only the probes: the real modules wait on the game server
             Boot.MandatoryScenes.Add("Probes");
             SceneManager.LoadScene("Preloader");
             Frames(6);

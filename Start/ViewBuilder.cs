@@ -1,0 +1,97 @@
+using System;
+using System.Reflection;
+using Prividex.Code.Modules.UI.Management;
+using Prividex.Code.Modules.UI.Management.Abstractions;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Start
+{
+    /// <summary>
+    /// Builds a view (a scene object or a prefab) in its plainest working form: the component, and
+    /// a child per serialized field it binds, named after the field, holding what the field's type
+    /// names (the project's own components filled the same way). No art.
+    /// </summary>
+    internal static class ViewBuilder
+    {
+        private static GameObject prefabs;
+
+        /// <summary>An object holding a view; the given fields are set first, the others get their children.</summary>
+        public static T Build<T>(string name, Transform parent, params (string field, object value)[] fields) where T : Component
+            => (T)Build(typeof(T), name, parent, fields);
+
+        /// <summary>A prefab: built under an inactive holder, so it stays asleep until instantiated.</summary>
+        public static T Prefab<T>(string name, params (string field, object value)[] fields) where T : Component
+        {
+            if (!prefabs)
+            {
+                prefabs = new GameObject("Prefabs");
+                prefabs.SetActive(false);
+            }
+            return Build<T>(name, prefabs.transform, fields);
+        }
+
+        private static Component Build(Type type, string name, Transform parent, (string field, object value)[] fields)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            if (parent != null) go.transform.SetParent(parent, false);
+            var component = go.AddComponent(type);
+            foreach (var (field, value) in fields) SceneBuilder.Set(component, field, value);
+            Bind(component);
+            go.SetActive(true);
+            return component;
+        }
+
+        /// <summary>Fills each serialized Component or GameObject field still unset with a child named after it.</summary>
+        private static void Bind(Component component)
+        {
+            for (var type = component.GetType(); type != null && type.Assembly != typeof(MonoBehaviour).Assembly; type = type.BaseType)
+            {
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!(field.IsPublic || field.IsDefined(typeof(SerializeField))) || field.GetValue(component) as UnityEngine.Object) continue;
+                    var fieldType = field.FieldType;
+                    if (fieldType == typeof(GameObject))
+                    {
+                        var child = new GameObject(field.Name);
+                        child.transform.SetParent(component.transform, false);
+                        field.SetValue(component, child);
+                    }
+                    else if (typeof(Component).IsAssignableFrom(fieldType) && !fieldType.IsAbstract)
+                    {
+                        field.SetValue(component, fieldType.Assembly == typeof(ViewBuilder).Assembly || fieldType.Assembly == typeof(UiManager).Assembly
+                            ? Build(fieldType, field.Name, component.transform, new (string, object)[0])
+                            : Plain(fieldType, field.Name, component.transform));
+                    }
+                }
+            }
+        }
+
+        private static Component Plain(Type type, string name, Transform parent)
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(parent, false);
+            return typeof(Transform).IsAssignableFrom(type) ? child.GetComponent(type) ?? child.AddComponent(type) : child.AddComponent(type);
+        }
+
+        /// <summary>A button on the object that closes the window holding it, as the dialogs' prefabs wire theirs.</summary>
+        public static void CloseButton(Component on)
+        {
+            var closer = on.gameObject.AddComponent<ViewCloseButton>();
+            (on.GetComponent<Button>() ?? on.gameObject.AddComponent<Button>()).onClick.AddListener(closer.Close);
+        }
+    }
+
+    /// <summary>The window config a plain view's root carries (a prefab's config component).</summary>
+    internal class ViewUiConfig : AbstractUiConfig
+    {
+    }
+
+    /// <summary>Closes the window it sits in through the UI manager, as a dialog's close button does.</summary>
+    internal class ViewCloseButton : MonoBehaviour
+    {
+        public void Close() => Prividex.Code.Modules.MainConvergenceShortcut.MainConvergence.Ask<UiManager>()
+            .CloseUiInstanceWithCloseButton(GetComponentInParent<AbstractUiConfig>().gameObject);
+    }
+}
