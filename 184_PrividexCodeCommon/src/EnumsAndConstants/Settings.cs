@@ -18,6 +18,11 @@ namespace Prividex.Code.Common.EnumsAndConstants {
         UIScalingNonTouch,
         MarkNewInventoryItems,
         DontTrackQuests,
+        VSync,
+        CatWhenIdle,
+        CatInTopRight,
+        ShowTimestampOnAllPacketData,
+        LogPackets,
         SeasonalEffectsActive
     }
 
@@ -29,7 +34,9 @@ namespace Prividex.Code.Common.EnumsAndConstants {
         Unset,
         LastServerChoice,
         InternalLanguage,
-        GatewayChoice
+        GatewayChoice,
+        Language,
+        AuthServerChoice
     }
 
 
@@ -44,7 +51,14 @@ namespace Prividex.Code.Common.EnumsAndConstants {
         MapGridAlpha,
         MapGridColor,
         SoundsVolume,
-        MusicVolume
+        MusicVolume,
+        MouseSensitivity,
+        ScreenshotBrightness,
+        BackgroundExposure,
+        BackgroundSaturation,
+        FilterCutoff,
+        FilterResonance,
+        Framerate
     }
 
 

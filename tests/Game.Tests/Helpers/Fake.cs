@@ -59,6 +59,9 @@ namespace Game.Tests.Helpers
         protected static Convergence BootGame(Action scene, params object[] services)
         {
             Boot.RegisterScenes();
+            // Only the helpers' scene: the services and the sign-in wait for the game server.
+            Boot.MandatoryScenes.RemoveAll(name => name != "Helpers");
+            SceneManager.RegisterScene("StandaloneTargetAdditions", () => { });
             foreach (var service in services) Boot.Registry.Register(service);
             if (scene != null)
             {

@@ -102,7 +102,10 @@ namespace Game.Tests.Helpers
             var xml = Fake<IXmlLoader>.Of(("FetchAsync", a =>
             {
                 asked = (string)a[0];
-                ((Action<XDocument>)a[1])(XDocument.Parse("<root><locobot id=\"7\"><title>Rat</title></locobot></root>"));
+                // Answered on the next frame, as a server answers: by then the Preloader scene is gone.
+                var context = System.Threading.SynchronizationContext.Current;
+                context.Post(_ => context.Post(__ =>
+                    ((Action<XDocument>)a[1])(XDocument.Parse("<root><locobot id=\"7\"><title>Rat</title></locobot></root>")), null), null);
                 return null;
             }));
             var host = Fake<IMainHostNameProvider>.Ready(("GetMainHostUrl", _ => "http://127.0.0.1:1/"));

@@ -73,6 +73,7 @@ namespace Game.Tests.Services
                 SceneBuilder.Add<PurchaseController>("PurchaseController",
                     ("convergenceScriptableObject", Boot.Registry), ("registerInConvergence", true), ("productIds", new List<string> { "crystals_100" }));
             });
+            Boot.MandatoryScenes.Clear();
             Boot.MandatoryScenes.Add("Purchasing");
             SceneManager.LoadScene("Preloader");
             Frames(6);
