@@ -51,7 +51,8 @@ namespace Prividex.Code.Modules.AgreementsChecker
             xmlLoader.FetchAsync(
                          checkUrl,
                          HandleAgreementData,
-                         HandleDataLoadFailure);
+                         HandleDataLoadFailure,
+                         false);
         }
 
         private void HandleDataLoadFailure(string error)
@@ -149,7 +150,8 @@ namespace Prividex.Code.Modules.AgreementsChecker
                     preloader.LoadEnd();
                     convergence.Ask<IMessageDisplay>()
                                .ShowConnectionErrorMessage();
-                });
+                },
+                false);
     }
 
         private void HandleDecline()

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using Prividex.Code.Modules.Authentication.Common;
 
 
 namespace Prividex.Code.Modules.Authentication

@@ -13,6 +13,7 @@ using Prividex.Code.Common.Interfaces.UI.YesNoWindow;
 using Prividex.Code.Common.Utils;
 using Prividex.Code.Common.Xml;
 using Prividex.Code.Modules.Authentication;
+using Prividex.Code.Modules.Authentication.Common;
 using Prividex.Code.Modules.Restart.RestartAbstractions;
 using Prividex.Code.Modules.VersionControl.Abstractions;
 using UnityEngine;
@@ -20,7 +21,7 @@ using UnityEngine.Networking;
 
 
 namespace Prividex.Code.Modules.Authentication {
-    internal class AuthenticationController : ConvergedMonoBehaviour, IAuthenticationNotifier, ILogoutPerformer, IMainHostNameProvider, IMustReadyOnApplicationStart, IRestartImminentResponder
+    internal class AuthenticationController : ConvergedMonoBehaviour, IAuthentication, ILogoutPerformer, IMainHostNameProvider, Prividex.Code.Common.Abstractions.IMainHostNameProvider, IMustReadyOnApplicationStart, IRestartImminentResponder
     {
         [SerializeField] private bool production;
 
@@ -45,7 +46,7 @@ namespace Prividex.Code.Modules.Authentication {
             SetMainHostUrl();
             preloader.BlockUI();
             view.SetButtonsInteractable(false);
-            socialAuthSub.Auth(button.Type, HandleSuccess, Fail);
+            socialAuthSub.Auth(mainHostUrl, button.Type, HandleSuccess, Fail);
         }
 
         private string mainHostUrl;
@@ -74,7 +75,8 @@ namespace Prividex.Code.Modules.Authentication {
 
         private void ReadyUpInternal()
         {
-            Convergence.Ask<ISessionChecker>().OnSessionExpire += LogoutBySessionExpire;
+            var sessionChecker = Convergence.Ask<ISessionChecker>();
+            if (sessionChecker != null) sessionChecker.OnSessionExpire += LogoutBySessionExpire;
             bool isWebGL = Application.platform == RuntimePlatform.WebGLPlayer;
             if (isWebGL)
             {
@@ -109,6 +111,16 @@ namespace Prividex.Code.Modules.Authentication {
 
         private void On()
         {
+            // The sign-in screen of a sub controller (the standalone target's) runs in place of this older one.
+            var subController = Convergence.Ask<IAuthenticationSubController>();
+            if (subController != null)
+            {
+                subController.OnSuccess -= HandleSubControllerSuccess;
+                subController.OnSuccess += HandleSubControllerSuccess;
+                subController.LaunchAuthentication();
+                return;
+            }
+
             uiInstance = Convergence.Ask<IUiManager>().OpenArbitraryUi(Uis.AuthenticationUi); 
             bindings = uiInstance.GetComponent<AuthenticationBindings>();
             preloader = bindings.blockerGameObject.GetComponent<IUIBlocker>();
@@ -232,6 +244,19 @@ namespace Prividex.Code.Modules.Authentication {
             );
         }
 
+        private void HandleSubControllerSuccess()
+        {
+            mainHostUrl = Convergence.Ask<IAuthenticationSubController>().GetMainHostUrl();
+            // The authorization elements (the agreements check) run one after another before sign-in completes.
+            var elements = new Queue<IAuthorizationElement>(Convergence.AskAll<IAuthorizationElement>());
+            void Next()
+            {
+                if (elements.Count > 0) elements.Dequeue().PerformAuthorization(Next);
+                else HandleSuccess();
+            }
+            Next();
+        }
+
         private void HandleSuccess()
         {
             if (ApplicationConfig.IsTouchMode)
@@ -240,7 +265,7 @@ namespace Prividex.Code.Modules.Authentication {
                     DebugTouchHandler);
             }
 
-            preloader.UnblockUI();
+            preloader?.UnblockUI();
             OnAuthenticated?.Invoke();
             Convergence.AskAll<ILogInResponder>().ForEach(responder => responder.RespondAfterLogIn());
             if (!IsReady)
@@ -314,6 +339,10 @@ namespace Prividex.Code.Modules.Authentication {
                 On();
             }
         }
+
+        public void LogoutByInactivity() => LogoutBySessionExpire();
+
+        public void LogoutByEscapeButton() => LogoutByAndroidBackButton();
 
         public void LogoutByAndroidBackButton()
         {

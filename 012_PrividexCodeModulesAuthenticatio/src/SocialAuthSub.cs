@@ -5,7 +5,6 @@ using System.Text;
 using com.rensavik.Unity.Convergence.Abstractions;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
 using Prividex.Code.Modules.Guid.Abstractions;
-using Prividex.Code.Modules.Localization.Provider.Abstractions;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -88,7 +87,7 @@ namespace Prividex.Code.Modules.Authentication.Common {
         }
 
         /// <param name="mainHostUrl">With trailing slash</param>
-        public void Auth(string mainHostUrl, SocialTypes socialType, Action successCallback, Action<string> failureCallback, Dictionary<string, string> attributionParameters) {
+        public void Auth(string mainHostUrl, SocialTypes socialType, Action successCallback, Action<string> failureCallback, Dictionary<string, string> attributionParameters = null) {
             // A type missing from either map, including Unset, fails here before any request or
             // coroutine starts.
             if (!socialTypeToOurAuthUrlSuffix.ContainsKey(socialType) || !socialTypeToSocialOAuthUrl.ContainsKey(socialType)) {

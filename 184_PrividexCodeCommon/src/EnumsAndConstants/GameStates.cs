@@ -25,6 +25,22 @@ namespace Prividex.Code.Common.EnumsAndConstants {
         SlotsAndDailyBonuses,
         Training,
         LuckyWheel,
-        BattleChaos
+        BattleChaos,
+        MainSquare,
+        IncreaseStatsTrade,
+        Cemetery,
+        AutoTrade,
+        Town,
+        IslandScene,
+        Guild,
+        DoubleBattle,
+        DespairRoad,
+        WorldArena,
+        SlotsGame,
+        EvolutionTrainingBattle,
+        LuckyWheels,
+        Chaos,
+        Unknown,
+        None
     }
 }
