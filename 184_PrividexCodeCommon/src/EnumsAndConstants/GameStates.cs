@@ -26,6 +26,7 @@ namespace Prividex.Code.Common.EnumsAndConstants {
         Training,
         LuckyWheel,
         BattleChaos,
+        Character,
         MainSquare,
         IncreaseStatsTrade,
         Cemetery,
