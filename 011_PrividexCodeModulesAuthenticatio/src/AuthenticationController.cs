@@ -15,6 +15,7 @@ using Prividex.Code.Common.Xml;
 using Prividex.Code.Modules.Authentication;
 using Prividex.Code.Modules.Authentication.Common;
 using Prividex.Code.Modules.Restart.RestartAbstractions;
+using Prividex.Code.Modules.UI.Management.Abstractions;
 using Prividex.Code.Modules.VersionControl.Abstractions;
 using UnityEngine;
 using UnityEngine.Networking;

@@ -95,6 +95,7 @@ namespace Prividex.Code.Modules.Localization.LocalizationProvider.LocalizationPr
         AuthBackButton, ExternalAuthLabel, ExternalAuthButton, AuthTitleBar, CantReachMainServerText, SharedTextConnectionError,
         SharedTextConnectionErrorVerbose, SharedTextUnknownError, SharedTextUnknownErrorVerbose, ServerChoiceMain, ServerChoiceTest, ServerChoicePara,
         ServerChoiceLocal, ConnectionError, MsgAboutError,
+        InternetCheckFail,
     }
     
     /// <summary>

@@ -150,7 +150,9 @@ namespace Prividex.Code.Modules.UI.Management.Abstractions
         BirjaSell,
         TempItemInfoUi,
         BuyVaultSlot,
-        NYLetter
+        NYLetter,
+        AUTHENTICATION,
+        AuthenticationUi
     }
 
     /// <summary>

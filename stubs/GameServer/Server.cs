@@ -134,8 +134,9 @@ namespace GameServer
 
             // Anything else is a file under data/www (the localization file, the agreement documents).
             var file = Path.GetFullPath(Path.Combine(DataDir, "www", path));
+            var types = new Dictionary<string, string> { [".xml"] = "text/xml; charset=utf-8", [".html"] = "text/html; charset=utf-8", [".jpg"] = "image/jpeg", [".png"] = "image/png" };
             if (request.HttpMethod == "GET" && file.StartsWith(Path.GetFullPath(Path.Combine(DataDir, "www"))) && File.Exists(file))
-                Answer(context, 200, file.EndsWith(".xml") ? "text/xml; charset=utf-8" : "text/html; charset=utf-8", File.ReadAllText(file));
+                Answer(context, 200, types.GetValueOrDefault(Path.GetExtension(file), "application/octet-stream"), File.ReadAllBytes(file));
             else
                 Answer(context, 404, "text/plain", "Not found: " + path);
         }
@@ -275,8 +276,10 @@ namespace GameServer
             => Answer(context, 200, "text/xml; charset=utf-8", root.ToString(SaveOptions.DisableFormatting).Replace("%HOST%", Url));
 
         private static void Answer(HttpListenerContext context, int code, string contentType, string text)
+            => Answer(context, code, contentType, new UTF8Encoding(false).GetBytes(text));
+
+        private static void Answer(HttpListenerContext context, int code, string contentType, byte[] bytes)
         {
-            var bytes = new UTF8Encoding(false).GetBytes(text);
             context.Response.StatusCode = code;
             context.Response.ContentType = contentType;
             context.Response.ContentLength64 = bytes.Length;

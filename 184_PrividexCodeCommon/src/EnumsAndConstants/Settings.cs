@@ -35,7 +35,8 @@ namespace Prividex.Code.Common.EnumsAndConstants {
         InternalLanguage,
         GatewayChoice,
         Language,
-        AuthServerChoice
+        AuthServerChoice,
+        ServerChoiceId
     }
 
 
