@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using com.rensavik.Unity.Convergence;
 using Prividex.Code.Modules.ApplicationPreloader;
+using Prividex.Code.Modules.Authentication;
 using Prividex.Code.Modules.MainConvergenceShortcut;
 using Prividex.Code.Modules.MainModule;
 using Start.Scenes;
@@ -23,6 +24,9 @@ namespace Start
         /// <summary>The locations modules' registry asset (InactivityController registers in both).</summary>
         public static Convergence LocationsRegistry { get; private set; }
 
+        /// <summary>The game server's URL (the stand-in on 127.0.0.1): the gates the sign-in screen talks to.</summary>
+        public static string ServerUrl { get; set; } = "http://127.0.0.1:8080/";
+
         /// <summary>The scenes SystemController loads (its mandatoryScenesToLoad).</summary>
         public static readonly List<string> MandatoryScenes = new List<string>();
 
@@ -34,7 +38,7 @@ namespace Start
             Mandatory("Services", ServicesScene.Build);
             SceneManager.RegisterScene("Preloader", BuildPreloader);
             SceneManager.RegisterScene("Main", BuildMain);
-            SceneManager.RegisterScene("StandaloneTargetAdditions", () => { });
+            SceneManager.RegisterScene("StandaloneTargetAdditions", LoginScene.Build);
         }
 
         /// <summary>Registers a scene that SystemController loads with the mandatory ones.</summary>
@@ -47,7 +51,6 @@ namespace Start
         private static void BuildPreloader()
         {
             SceneBuilder.Asset<MainConvergence>(("convergence", Registry));
-            SceneBuilder.Add<MyUpdateRegistry>("MyUpdate", ("convergence", Registry), ("doAfterAwake", new UnityEvent()));
             SceneBuilder.Add<ApplicationPreloader>("ApplicationPreloader", ("convergence", Registry));
         }
 
@@ -57,6 +60,16 @@ namespace Start
                 ("convergence", Registry),
                 ("mandatoryScenesToLoad", new List<string>(MandatoryScenes)),
                 ("debugScenesToLoad", new List<string>()));
+            // In "Main", not in "Preloader", which is unloaded once the scenes are loaded: the modules ask for it later.
+            SceneBuilder.Add<MyUpdateRegistry>("MyUpdate", ("convergence", Registry), ("doAfterAwake", new UnityEvent()));
+            SceneBuilder.Add<MainDataProvider>("MainDataProvider", ("convergence", Registry));
+            SceneBuilder.Add<GameController>("GameController", ("convergence", Registry));
+            SceneBuilder.Add<MainCameraGetter>("MainCameraGetter", ("convergence", Registry),
+                ("mainCamera", new GameObject("Main Camera").AddComponent<Camera>()));
+            SceneBuilder.Add<NoBattleCheck>("BattleCheck", ("convergence", Registry));
+            // Here, with GameController, which subscribes to it in its Start; the sign-in it runs is in "StandaloneTargetAdditions".
+            SceneBuilder.Add<AuthenticationController>("Authentication",
+                ("convergenceScriptableObject", Registry), ("registerInConvergence", true), ("production", true));
         }
     }
 }

@@ -11,9 +11,13 @@ namespace Start
         /// <summary>
         /// Loads "Preloader" as the engine player loads the first scene, then runs frames until
         /// Application.Quit() is called. Commands (dump, click, type, key, quit) come from standard input.
+        /// The game server is the stand-in on 127.0.0.1, at the port given as the first argument or in
+        /// GAME_SERVER_PORT (8080 when neither is given).
         /// </summary>
         private static void Main(string[] args)
         {
+            var port = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("GAME_SERVER_PORT") ?? "8080";
+            Boot.ServerUrl = $"http://127.0.0.1:{int.Parse(port)}/";
             PlayerPrefs.FilePath = Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt");
             Boot.RegisterScenes();
             SceneManager.LoadScene("Preloader");

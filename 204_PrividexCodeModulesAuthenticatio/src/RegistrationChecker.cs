@@ -12,9 +12,9 @@ namespace Prividex.Code.Modules.Authentication.StandaloneTarget
     internal class RegistrationChecker : MonoBehaviour
     {
         [SerializeField] private AbstractConvergence convergence;
-        [SerializeField] private TMP_Text nicknameHint;
-        [SerializeField] private TMP_Text emailHint;
-        [SerializeField] private TMP_Text passwordsHint;
+        [SerializeField] private TextMeshProUGUI nicknameHint;
+        [SerializeField] private TextMeshProUGUI emailHint;
+        [SerializeField] private TextMeshProUGUI passwordsHint;
         [SerializeField] private int minimalPasswordLength = 6;
 
         internal void CheckNickname(string mainHostUrl, string nickname)

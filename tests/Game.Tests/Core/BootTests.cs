@@ -21,19 +21,19 @@ namespace Game.Tests.Core
         public void HandleAllReady() => Log.Add("all ready " + name);
     }
 
-    public class BootTests : EngineTest
+    public class BootTests : Game.Tests.Login.LoginTest
     {
         [Fact]
         public void BootLoadsTheScenesAndReadiesEveryModuleBeforeAllReady()
         {
             ProbeModule.Log.Clear();
+            Boot.ServerUrl = Server.Url;
             Boot.RegisterScenes();
             SceneManager.RegisterScene("Probes", () =>
             {
                 SceneBuilder.Add<ProbeModule>("first", ("convergence", Boot.Registry));
                 SceneBuilder.Add<ProbeModule>("second", ("convergence", Boot.Registry));
             });
-            Boot.MandatoryScenes.Clear(); // only the probes: the real modules wait on the game server
             Boot.MandatoryScenes.Add("Probes");
             SceneManager.LoadScene("Preloader");
             Frames(6);
@@ -43,9 +43,12 @@ namespace Game.Tests.Core
 
             var modules = Boot.Registry.AskAll<ProbeModule>();
             modules[1].BecomeReady();
+            modules[0].BecomeReady();
+            modules[0].BecomeReady();
             Assert.Equal(2, ProbeModule.Log.Count);
-            modules[0].BecomeReady();
-            modules[0].BecomeReady();
+            // The real modules too: the authentication module is ready once signed in, the main data after it.
+            SignIn("hero", "hero123");
+            RunUntil(() => ProbeModule.Log.Count == 4);
             Assert.Equal(new[] { "readied first", "readied second", "all ready first", "all ready second" }, ProbeModule.Log);
         }
     }

@@ -1,0 +1,81 @@
+using System;
+using System.IO;
+using System.Linq;
+using GameServer;
+using Prividex.Code.Common.Interfaces;
+using Start;
+using UnityEngine;
+using UnityEngine.Engine;
+using UnityEngine.Networking;
+using UnityEngine.SceneManagement;
+
+namespace Game.Tests.Login
+{
+    /// <summary>
+    /// Starts the program as Program does, against the game server stand-in run in-process on a free port of
+    /// 127.0.0.1 with its own copy of the stand-in's data.
+    /// </summary>
+    public abstract class LoginTest : EngineTest
+    {
+        protected const string Form = "UI/regularContainer/SignIn(Clone)/instance/bindings/";
+        protected readonly Server Server;
+        protected readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        protected bool Authenticated;
+
+        protected LoginTest()
+        {
+            var source = Path.Combine(AppContext.BaseDirectory, "GameServerData");
+            foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+            {
+                var copy = Path.Combine(DataDir, Path.GetRelativePath(source, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            Server = Server.Start(0, DataDir);
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            Server.Dispose();
+        }
+
+        /// <summary>
+        /// A start of the program (the PlayerPrefs file stays, the cookies go, as after a process exit), run until
+        /// its scenes are loaded.
+        /// </summary>
+        protected void StartProgram()
+        {
+            EngineLoop.Reset();
+            UnityWebRequest.ClearCookieCache(null);
+            Authenticated = false;
+            Boot.ServerUrl = Server.Url;
+            Boot.RegisterScenes();
+            SceneManager.LoadScene("Preloader");
+            RunUntil(() => Ask<IAuthentication>() != null && !SceneManager.GetSceneByName("Preloader").IsValid());
+            Ask<IAuthentication>().OnAuthenticated += () => Authenticated = true;
+        }
+
+        protected static T Ask<T>() => Boot.Registry.Ask<T>();
+
+        protected static void Command(string line)
+        {
+            EngineLoop.Command(line);
+            Frames(1);
+        }
+
+        protected void SignIn(string login, string password)
+        {
+            RunUntil(() => EngineLoop.FindPath(Form + "signInButton") != null);
+            Command($"type {Form}loginInput {login}");
+            Command($"type {Form}passwordInput {password}");
+            Command($"click {Form}signInButton");
+        }
+
+        protected static string Shown(string window) =>
+            EngineLoop.FindPath($"UI/overlayContainer/{window}(Clone)/messageTextField")?.GetComponent<TMPro.TextMeshProUGUI>().text;
+
+        protected bool Requested(string pathAndQuery) =>
+            Server.Requests.Any(r => r.Path + (r.Query.Count > 0 ? "?" + string.Join("&", r.Query.Select(q => q.Key + "=" + q.Value)) : "") == pathAndQuery);
+    }
+}
