@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using com.rensavik.Unity.Convergence;
 using Prividex.Code.Modules.ApplicationPreloader;
+using Prividex.Code.Modules.Authentication;
 using Prividex.Code.Modules.MainConvergenceShortcut;
 using Prividex.Code.Modules.MainModule;
 using Prividex.Code.Modules.Purchasing.PurchaseUIMediator;
@@ -25,6 +26,9 @@ namespace Start
         /// <summary>The locations modules' registry asset (InactivityController registers in both).</summary>
         public static Convergence LocationsRegistry { get; private set; }
 
+        /// <summary>The game server's URL (the stand-in on 127.0.0.1): the gates the sign-in screen talks to.</summary>
+        public static string ServerUrl { get; set; } = "http://127.0.0.1:8080/";
+
         /// <summary>The scenes SystemController loads (its mandatoryScenesToLoad).</summary>
         public static readonly List<string> MandatoryScenes = new List<string>();
 
@@ -34,9 +38,10 @@ namespace Start
             LocationsRegistry = SceneBuilder.Asset<Convergence>();
             MandatoryScenes.Clear();
             Mandatory("Services", ServicesScene.Build);
+            Mandatory("Game", BuildGame);
             SceneManager.RegisterScene("Preloader", BuildPreloader);
             SceneManager.RegisterScene("Main", BuildMain);
-            SceneManager.RegisterScene("StandaloneTargetAdditions", () => { });
+            SceneManager.RegisterScene("StandaloneTargetAdditions", LoginScene.Build);
             Mandatory("Helpers", HelpersScene.Build);
         }
 
@@ -63,6 +68,19 @@ namespace Start
                 ("debugScenesToLoad", new List<string>()));
             SceneBuilder.Add<TextureProvider>("TextureProvider", ("convergenceScriptableObject", Registry), ("registerInConvergence", true));
             SceneBuilder.Add<PurchaseUIMediator>("PurchaseUIMediator", ("convergence", Registry));
+        }
+
+        /// <summary>The game's modules: sign-in, main data and game state.</summary>
+        private static void BuildGame()
+        {
+            SceneBuilder.Add<MainDataProvider>("MainDataProvider", ("convergence", Registry));
+            SceneBuilder.Add<GameController>("GameController", ("convergence", Registry));
+            SceneBuilder.Add<MainCameraGetter>("MainCameraGetter", ("convergence", Registry),
+                ("mainCamera", new GameObject("Main Camera").AddComponent<Camera>()));
+            SceneBuilder.Add<NoBattleCheck>("BattleCheck", ("convergence", Registry));
+            // Here, with GameController, which subscribes to it in its Start; the sign-in screen it runs is in "StandaloneTargetAdditions".
+            SceneBuilder.Add<AuthenticationController>("Authentication",
+                ("convergenceScriptableObject", Registry), ("registerInConvergence", true), ("production", true));
         }
     }
 }

@@ -154,6 +154,7 @@ namespace Prividex.Code.Modules.MainModule
                 model.FilesLink = data.FilesLink;
                 model.ItemsInfoLink = data.ItemsInfoLink;
                 model.PreloaderStyle = data.PreloaderStyle;
+                model.Season = data.Season;
                 model.Language = data.Language;
                 model.SoundThemeIndex = data.SoundThemeIndex;
                 model.SoundThemeData = data.SoundThemeData;

@@ -68,6 +68,8 @@ namespace Prividex.Code.Modules.MainModule
 
         public string PreloaderStyle { get; internal set; }
 
+        public string Season { get; internal set; }
+
         public string Language { get; internal set; }
 
         public string SoundThemeIndex { get; internal set; }

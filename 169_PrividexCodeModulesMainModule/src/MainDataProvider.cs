@@ -170,6 +170,7 @@ namespace Prividex.Code.Modules.MainModule
                 topData.SlotsAndDailyBonusesLink = paramElements?.Find(element => element?.Element("name")?.Value == "SlotsLink")?.Element("value")?.Value;
                 topData.FilesLink = paramElements?.Find(element => element?.Element("name")?.Value == "FilesUrl")?.Element("value")?.Value;
                 topData.PreloaderStyle = paramElements?.Find(element => element?.Element("name")?.Value == "preloaderstyle")?.Element("value")?.Value;
+                topData.Season = paramElements?.Find(element => element?.Element("name")?.Value == "season")?.Element("value")?.Value;
                 topData.Language = paramElements?.Find(element => element?.Element("name")?.Value == "lang")?.Element("value")?.Value;
                 // UnEscapeURL decodes percent-escapes, so for example "img%2Fframe.png" becomes
                 // "img/frame.png".

@@ -25,6 +25,7 @@ namespace Prividex.Code.Modules.MainModule
         public string SlotsAndDailyBonusesLink { get; internal set; }
         public string FilesLink { get; internal set; }
         public string PreloaderStyle { get; internal set; }
+        public string Season { get; internal set; }
         public string Language { get; internal set; }
         public string AccountFrameImagePath { get; internal set; }
         /// <summary>

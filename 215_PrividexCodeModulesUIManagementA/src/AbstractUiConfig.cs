@@ -151,7 +151,9 @@ namespace Prividex.Code.Modules.UI.Management.Abstractions
         TempItemInfoUi,
         BuyVaultSlot,
         NYLetter,
-        Payments
+        Payments,
+        AUTHENTICATION,
+        AuthenticationUi
     }
 
     /// <summary>

@@ -30,7 +30,7 @@ namespace Game.Tests
             var end = DateTime.UtcNow.AddSeconds(seconds);
             while (!condition())
             {
-                if (DateTime.UtcNow > end) throw new TimeoutException("condition not met");
+                if (DateTime.UtcNow > end) throw new TimeoutException("condition not met; the screen:\n" + EngineLoop.Dump());
                 EngineLoop.Frame(0.02f);
                 System.Threading.Thread.Sleep(1);
             }

@@ -26,6 +26,22 @@ namespace Prividex.Code.Common.EnumsAndConstants {
         Training,
         LuckyWheel,
         BattleChaos,
-        Character
+        Character,
+        MainSquare,
+        IncreaseStatsTrade,
+        Cemetery,
+        AutoTrade,
+        Town,
+        IslandScene,
+        Guild,
+        DoubleBattle,
+        DespairRoad,
+        WorldArena,
+        SlotsGame,
+        EvolutionTrainingBattle,
+        LuckyWheels,
+        Chaos,
+        Unknown,
+        None
     }
 }

@@ -36,7 +36,8 @@ namespace Prividex.Code.Common.EnumsAndConstants {
         InternalLanguage,
         GatewayChoice,
         Language,
-        AuthServerChoice
+        AuthServerChoice,
+        ServerChoiceId
     }
 
 

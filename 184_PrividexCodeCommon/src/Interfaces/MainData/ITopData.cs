@@ -32,6 +32,7 @@ namespace Prividex.Code.Common.Interfaces.MainData
         string FilesLink { get; }
 
         string PreloaderStyle { get; }
+        string Season { get; }
 
         string Language { get; }
 
