@@ -4,8 +4,13 @@ using Prividex.Code.Modules.ApplicationPreloader;
 using Prividex.Code.Modules.Authentication;
 using Prividex.Code.Modules.MainConvergenceShortcut;
 using Prividex.Code.Modules.MainModule;
+using Prividex.Code.Modules.Prototypes;
+using Prividex.Code.Modules.Purchasing;
 using Prividex.Code.Modules.Purchasing.PurchaseUIMediator;
+using Prividex.Code.Modules.SeasonalEffects;
 using Prividex.Code.Modules.TextureProvider;
+using Prividex.Code.Modules.UI.Management.Abstractions;
+using Prividex.Code.Modules.UI.Purchasing;
 using Start.Scenes;
 using UnityEngine;
 using UnityEngine.Events;
@@ -70,7 +75,7 @@ namespace Start
             SceneBuilder.Add<PurchaseUIMediator>("PurchaseUIMediator", ("convergence", Registry));
         }
 
-        /// <summary>The game's modules: sign-in, main data and game state.</summary>
+        /// <summary>The game's modules: sign-in, main data and game state, prototypes, seasonal effects, purchasing.</summary>
         private static void BuildGame()
         {
             SceneBuilder.Add<MainDataProvider>("MainDataProvider", ("convergence", Registry));
@@ -81,6 +86,32 @@ namespace Start
             // Here, with GameController, which subscribes to it in its Start; the sign-in screen it runs is in "StandaloneTargetAdditions".
             SceneBuilder.Add<AuthenticationController>("Authentication",
                 ("convergenceScriptableObject", Registry), ("registerInConvergence", true), ("production", true));
+            // Loads the locobots' prototypes from the main host once signed in; all-ready waits for it.
+            SceneBuilder.Add<PrototypesDataProvider>("Prototypes", ("convergence", Registry));
+
+            // Snow while the setting is on and the game model's season is winter, in the first half of each hour.
+            var flakes = new GameObject("Flakes");
+            var particles = new GameObject("Particles").AddComponent<ParticleSystem>();
+            particles.transform.SetParent(flakes.transform, false);
+            var snow = SceneBuilder.Add<Snow>("Snow", ("visualRoot", flakes), ("particleSystem", particles),
+                ("referenceScreenSize", new Vector2Int(1280, 720)), ("season", "winter"));
+            flakes.transform.SetParent(snow.transform, false);
+            SceneBuilder.Add<SeasonalEffectsController>("SeasonalEffects", ("reactionDelaySeconds", 1f), ("periodicityMinutes", 30f));
+
+            // The store (no product ids are named anywhere: the payment screens list none) and its progress popup.
+            var ok = new GameObject("okButtonRoot");
+            var popup = ViewBuilder.Prefab<PurchasingIndicationsInstance>("PurchasingIndications",
+                ("convergenceScriptableObject", Registry), ("okButtonRoot", ok));
+            ok.transform.SetParent(popup.transform, false);
+            ViewBuilder.CloseButton(ok.transform);
+            var config = popup.gameObject.AddComponent<ViewUiConfig>();
+            SceneBuilder.Set(config, "ui", Uis.MobilePurchasingIndications);
+            SceneBuilder.Set(config, "layer", UiLayers.Overlay);
+            SceneBuilder.Set(popup, "uiMark", config);
+            SceneBuilder.Add<PurchasingIndicationsController>("PurchasingIndications",
+                ("convergenceScriptableObject", Registry), ("registerInConvergence", true), ("uiPrefab", popup));
+            SceneBuilder.Add<PurchaseController>("PurchaseController",
+                ("convergenceScriptableObject", Registry), ("registerInConvergence", true), ("productIds", new List<string>()));
         }
     }
 }

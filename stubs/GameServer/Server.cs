@@ -102,6 +102,9 @@ namespace GameServer
                 case "reg/reg.php":
                     Register(context, form);
                     return;
+                case "xml/locobotxml.php":
+                    AnswerXml(context, XDocument.Load(Path.Combine(DataDir, "locobots.xml")).Root);
+                    return;
             }
 
             // The scripts below serve a signed-in player; without a session they answer as an expired one.
