@@ -160,7 +160,7 @@ namespace UnityEngine.Engine
             var lines = new List<string>();
             void Walk(Transform t)
             {
-                if (!t.gameObject.activeInHierarchy) return;
+                if (!t.gameObject.activeInHierarchy || (t.gameObject.hideFlags & HideFlags.HideInHierarchy) != 0) return;
                 var shown = t.gameObject.components.OfType<IShowable>().Select(s => s.Shows()).Where(s => !string.IsNullOrEmpty(s));
                 var text = string.Join(" ", shown);
                 lines.Add(text.Length > 0 ? $"{PathOf(t)}  {text}" : PathOf(t));
