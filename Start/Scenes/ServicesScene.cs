@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Prividex.Code.Modules.BugReporterProxy;
 using Prividex.Code.Modules.Guid;
 using Prividex.Code.Modules.Inactivity;
 using Prividex.Code.Modules.Localization.LocalizationProvider;
@@ -18,6 +19,7 @@ using Prividex.Code.Modules.UI.YesNoWindow;
 using Prividex.Code.Modules.XmlLoader;
 using Prividex.Code.Modules.OpenUrlWorkaround;
 using UnityEngine;
+using VelroLix.BugReports;
 
 namespace Start.Scenes
 {
@@ -46,6 +48,8 @@ namespace Start.Scenes
             SceneBuilder.Add<QuitController>("Quit");
             SceneBuilder.Add<RestartController>("Restart");
             SceneBuilder.Add<InactivityController>("Inactivity", ("mainConvergence", registry), ("locationsConvergence", Boot.LocationsRegistry));
+            SceneBuilder.Add<BugReporterProxy>("BugReporter", ("convergenceScriptableObject", registry), ("registerInConvergence", true),
+                ("bugReports", SceneBuilder.Asset<SilentBugReportReactiveStatelessValue>()));
 
             // The UI: the manager with its layers, the shade and window prefabs, the dialogs' controllers.
             var shade = ViewBuilder.Prefab<UiShade>("Shade", Converged);

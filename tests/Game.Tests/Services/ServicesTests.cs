@@ -7,7 +7,6 @@ using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.GameModel;
 using Prividex.Code.Common.Interfaces.Settings;
 using Prividex.Code.Common.Utils;
-using Prividex.Code.Modules.BugReporter.Abstractions;
 using Prividex.Code.Modules.Localization.LocalizationProvider;
 using Prividex.Code.Modules.Localization.LocalizationProvider.LocalizationProviderAbstractions;
 using Prividex.Code.Modules.Restart.RestartAbstractions;
@@ -53,16 +52,18 @@ namespace Game.Tests.Services
         {
             using var server = new LocalServer(request => request.Url.AbsolutePath == "/expired" ? "<r error=\"session_expired\"/>" : "<r><open></r>");
             Fake.Of<ILogoutPerformer>(out var logout);
-            Fake.Of<IBugReporter>(out var reporter);
+            var reports = new List<global::VelroLix.BugReports.SilentBugReport>();
+            UnityEngine.Object.FindObjectOfType<global::VelroLix.BugReports.SilentBugReportReactiveStatelessValue>().OnNext += reports.Add;
             var loader = Ask<IXmlLoader>();
             var heard = new List<string>();
             loader.FetchAsync(server.Url + "expired", d => heard.Add("success"), heard.Add, false);
             loader.FetchAsync(server.Url + "broken", d => heard.Add("success"), heard.Add, false);
-            RunUntil(() => heard.Count == 1 && reporter.Calls.Count == 1);
+            RunUntil(() => heard.Count == 1 && reports.Count == 1);
 
             Assert.Equal(new[] { "session_expired" }, heard);
             Assert.Equal(new[] { "LogoutBySessionExpire" }, logout.Calls);
             Assert.True(EngineLoop.FindPath("UI/overlayContainer/ErrorMessageDisplay(Clone)"));
+            Assert.Equal("XmlLoader could not parse data as XML.", reports[0].MailSubject);
         }
 
         [Fact]
