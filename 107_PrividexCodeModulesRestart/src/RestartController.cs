@@ -56,8 +56,8 @@ namespace Prividex.Code.Modules.Restart
             // Modules are warned before anything else happens, including in the editor where no
             // relaunch follows.
             MainConvergence
-                .AskAll<IHardRestartImminentResponder>()
-                .ForEach(responder => responder.HandleHardRestartImminent());
+                .AskAll<IRestartImminentResponder>()
+                .ForEach(responder => responder.HandleRestartImminent());
 
             if (Application.platform == UnityEngine.RuntimePlatform.WindowsEditor)
             {

@@ -136,7 +136,7 @@ namespace Game.Tests.Services
         public void RestartIsSoftWithoutCtrl()
         {
             Fake.Of<ISoftRestartInstructionResponder>(out var soft);
-            Fake.Of<IHardRestartImminentResponder>(out var hard);
+            Fake.Of<IRestartImminentResponder>(out var hard);
             Ask<IRestart>().Restart();
             Assert.Equal(new[] { "RespondToSoftRestartInstruction" }, soft.Calls);
             Assert.Empty(hard.Calls);
