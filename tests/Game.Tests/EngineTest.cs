@@ -24,6 +24,13 @@ namespace Game.Tests
             for (var i = 0; i < count; i++) EngineLoop.Frame(deltaTime);
         }
 
+        /// <summary>A console command (click, type, key...) and the frame that applies it.</summary>
+        protected static void Command(string line)
+        {
+            EngineLoop.Command(line);
+            Frames(1);
+        }
+
         /// <summary>Runs frames until the condition holds, failing after the given number of seconds.</summary>
         protected static void RunUntil(Func<bool> condition, double seconds = 10)
         {

@@ -37,11 +37,11 @@ namespace Game.Tests.CommonUi
             Assert.Equal(new[] { true, false, false }, tabs.Select(t => t.IsActive));
             Assert.False(linked.activeSelf);
 
-            Do("click Tabs/C");
+            Command("click Tabs/C");
             Assert.Equal(new[] { false, false, true }, tabs.Select(t => t.IsActive));
             Assert.Equal(new[] { false, true, false, true, true, false }, roots.Select(r => r.activeSelf));
             Assert.True(linked.activeSelf);
-            Do("click Tabs/A");
+            Command("click Tabs/A");
             Assert.Same(tabs[0], group.CurrentlyActiveTab);
             Assert.False(linked.activeSelf);
             Assert.Equal(new[] { "A", "C", "A" }, activated);
@@ -50,11 +50,11 @@ namespace Game.Tests.CommonUi
         [Fact]
         public void ScrollIndicatorsShowWhereTheContentCanScrollAndTheirButtonsScrollThere()
         {
-            Registry(Fake.Of<ITweener>((m, a) =>
+            Registry(Fake<ITweener>.Of(("TweenAnythingTo", a =>
             {
                 ((TweenerSetter<float>)a[1])((float)a[2]);
-                return Fake.Of<ITween>((_, _) => null);
-            }));
+                return Fake<ITween>.Of();
+            })));
             var viewport = Rect("Viewport");
             var content = Rect("Content", viewport, 100, 300);
             var scroll = SceneBuilder.Add<MyScrollRect>("Scroll", ("m_Content", content), ("m_Viewport", viewport));
@@ -64,10 +64,10 @@ namespace Game.Tests.CommonUi
             Frames(2);
             Assert.Equal((false, true), (up.activeSelf, down.activeSelf));
 
-            Do("click Down");
+            Command("click Down");
             Assert.Equal(0, scroll.verticalNormalizedPosition);
             Assert.Equal((true, false), (up.activeSelf, down.activeSelf));
-            Do("click Up");
+            Command("click Up");
             Assert.Equal((false, true), (up.activeSelf, down.activeSelf));
             content.sizeDelta = new Vector2(100, 80);
             scroll.verticalNormalizedPosition = 0.5f;
@@ -106,7 +106,7 @@ namespace Game.Tests.CommonUi
 
             foreach (var command in new[] { "click Stepper/Up", "click Stepper/Down", "click Stepper/Down", "click Stepper/Down",
                          "type Stepper/Input 7,5", "type Stepper/Input seven", "click Stepper/Max" })
-                Do(command);
+                Command(command);
             Assert.Equal(new[] { 6m, 2m, 0m, 7.5m, 10m }, seen);
             Assert.Equal(new[] { 6, 2, 0, 7, 10 }, seenWhole);
             Assert.False(stepper.transform.Find("Up").GetComponent<Button>().interactable);
@@ -146,7 +146,7 @@ namespace Game.Tests.CommonUi
             Assert.False(shadeProto.gameObject.activeSelf);
             Assert.False(mobilizedMaxRoot.activeSelf);
 
-            Do("click Canvas/Panel/Mobile/Up");
+            Command("click Canvas/Panel/Mobile/Up");
             Assert.Equal(15m, original.CurrentValue);
             Assert.Equal(new[] { 15 }, originalChanges);
             panel.SetActive(false);

@@ -18,7 +18,7 @@ namespace Game.Tests.CommonUi
         [Fact]
         public void LocalizedStringSetterHandsTheProvidersStringToItsEventAtAwakeAndAFrameAfterStart()
         {
-            Registry(Fake.Of<IRawLocalizationDataProvider>((m, a) => m.Name == "GetLocalizedString" ? "Hello " + a[0] : null));
+            Registry(Fake<IRawLocalizationDataProvider>.Of(("GetLocalizedString", a => "Hello " + a[0])));
             var label = Rect("Label").gameObject.AddComponent<TextMeshProUGUI>();
             var onString = new UnityEvent<string>();
             onString.AddListener(s => label.text = s ?? "(missing)");
@@ -33,7 +33,7 @@ namespace Game.Tests.CommonUi
         public void ClickedHttpLinkOpensAndALinkUnderThePointerShowsThePointerCursor()
         {
             var cursors = new List<MouseCursors>();
-            var registry = Registry(Fake.Of<IMouseCursorController>((m, a) => { cursors.Add((MouseCursors)a[0]); return null; }));
+            var registry = Registry(Fake<IMouseCursorController>.Of(("SetRegularCursorTo", a => { cursors.Add((MouseCursors)a[0]); return null; })));
             SceneBuilder.Add<MyUpdateRegistry>("MyUpdate", ("convergence", registry), ("doAfterAwake", new UnityEvent()));
             var text = Rect("Text", null, 600).gameObject.AddComponent<TextMeshProUGUI>();
             text.text = "See the <link=\"https://127.0.0.1/rules\">rules</link> or <link=\"item:7\">this item</link>.";
@@ -42,8 +42,8 @@ namespace Game.Tests.CommonUi
             Application.OpenedUrls.Clear();
             Frames(1);
 
-            Do("click Text item:7");
-            Do("click Text https://127.0.0.1/rules");
+            Command("click Text item:7");
+            Command("click Text https://127.0.0.1/rules");
             Assert.Equal(new[] { "https://127.0.0.1/rules" }, Application.OpenedUrls);
             Frames(1);
             Assert.Equal(new[] { MouseCursors.Pointer, MouseCursors.Unset }, cursors);

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using com.rensavik.Unity.Convergence;
 using Prividex.Code.Common.UI;
 using Prividex.Code.Modules.MainConvergenceShortcut;
@@ -11,20 +10,6 @@ using UnityEngine.UI;
 
 namespace Game.Tests.CommonUi
 {
-    /// <summary>A test double for an interface the program's module would provide: each call goes to <see cref="On"/>.</summary>
-    public class Fake : DispatchProxy
-    {
-        private Func<MethodInfo, object[], object> on;
-        protected override object Invoke(MethodInfo method, object[] args) => on(method, args);
-
-        public static T Of<T>(Func<MethodInfo, object[], object> on)
-        {
-            var fake = Create<T, Fake>();
-            ((Fake)(object)fake).on = on;
-            return fake;
-        }
-    }
-
     public abstract class UiTest : EngineTest
     {
         /// <summary>A new registry reached through MainConvergence, holding the given services.</summary>
@@ -55,13 +40,6 @@ namespace Game.Tests.CommonUi
                 SceneBuilder.Set(stepper, field, Rect(child, go.transform).gameObject.AddComponent<Button>());
             go.SetActive(true);
             return stepper;
-        }
-
-        /// <summary>A console command (click, type) and the frame that applies it.</summary>
-        protected static void Do(string command)
-        {
-            EngineLoop.Command(command);
-            Frames(1);
         }
     }
 }

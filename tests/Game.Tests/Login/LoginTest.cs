@@ -58,12 +58,6 @@ namespace Game.Tests.Login
 
         protected static T Ask<T>() => Boot.Registry.Ask<T>();
 
-        protected static void Command(string line)
-        {
-            EngineLoop.Command(line);
-            Frames(1);
-        }
-
         protected void SignIn(string login, string password)
         {
             RunUntil(() => EngineLoop.FindPath(Form + "signInButton") != null);

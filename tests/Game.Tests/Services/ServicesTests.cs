@@ -44,14 +44,14 @@ namespace Game.Tests.Services
             RunUntil(() => got.Count == 5);
 
             Assert.Equal(new[] { "first data", "second", "cached" }, got.Take(3));
-            Assert.Equal(new[] { "GET /pic?cb=v7", "GET /top", "POST /login act=login" }, server.Requests.OrderBy(r => r));
+            Assert.Equal(new[] { "GET /pic?cb=v7", "GET /top", "POST /login act=login" }, server.Requests.Select(r => r.ToString()).OrderBy(r => r));
         }
 
         [Fact]
         public void XmlLoaderLogsOutOnAnExpiredSessionAndReportsWhatItCannotParse()
         {
-            using var server = new LocalServer(request => request.Url.AbsolutePath == "/expired" ? "<r error=\"session_expired\"/>" : "<r><open></r>");
-            Fake.Of<ILogoutPerformer>(out var logout);
+            using var server = new LocalServer(request => request.PathAndQuery == "/expired" ? "<r error=\"session_expired\"/>" : "<r><open></r>");
+            Register<ILogoutPerformer>(out var logout);
             var reports = new List<global::VelroLix.BugReports.SilentBugReport>();
             UnityEngine.Object.FindObjectOfType<global::VelroLix.BugReports.SilentBugReportReactiveStatelessValue>().OnNext += reports.Add;
             var loader = Ask<IXmlLoader>();
@@ -70,10 +70,10 @@ namespace Game.Tests.Services
         public void LabelsComeFromTheLocalizationFileAndALanguageSwitchRelabels()
         {
             using var server = new LocalServer(request => "<loc><menu><s id=\"start\">Play</s></menu></loc>");
-            Fake.Of<IMainHostNameProvider>(out _, ("get_IsReady", true), ("GetMainHostUrl", server.Url));
-            var model = Fake.Of<IGameModel>(out _, ("get_LocalizationLink", "xml/loc.php"));
-            Fake.Of<IGameModelProvider>(out _, ("get_IsReady", true), ("GetGameModel", model));
-            Fake.Of<IInternalLanguageChangeResponder>(out var relabel);
+            Register<IMainHostNameProvider>(out _, ("IsReady", _ => true), ("GetMainHostUrl", _ => server.Url));
+            var model = Register<IGameModel>(out _, ("LocalizationLink", _ => "xml/loc.php"));
+            Register<IGameModelProvider>(out _, ("IsReady", _ => true), ("GetGameModel", _ => model));
+            Register<IInternalLanguageChangeResponder>(out var relabel);
             foreach (var module in Boot.Registry.AskAll<IMustReadyOnApplicationStart>()) module.ReadyUp();
 
             var play = Label("Play", out var setPlay);
@@ -81,7 +81,7 @@ namespace Game.Tests.Services
             RunUntil(() => Ask<IRawLocalizationDataProvider>().IsReady);
             fromFile.RunOrThrow();
             Assert.Equal("Play", play.text);
-            Assert.Equal(new[] { "GET /xml/loc.php" }, server.Requests);
+            Assert.Equal(new[] { "GET /xml/loc.php" }, server.Requests.Select(r => r.ToString()));
 
             var yes = Label("Yes", out var setYes);
             var builtIn = SceneBuilder.Add<InternalLocalizedStringSetter>("YesSetter", ("mainConvergence", Boot.Registry), ("localizationKey", "Yes"), ("onLocalizedString", setYes));
@@ -124,19 +124,19 @@ namespace Game.Tests.Services
         public void QuitSendsTheLogoutFirstBehindThePreloader()
         {
             using var server = new LocalServer(request => "");
-            Fake.Of<Prividex.Code.Common.Abstractions.IMainHostNameProvider>(out _, ("get_IsReady", true), ("GetMainHostUrl", server.Url));
+            Register<Prividex.Code.Common.Abstractions.IMainHostNameProvider>(out _, ("IsReady", _ => true), ("GetMainHostUrl", _ => server.Url));
             Application.Quit();
             Assert.False(Application.IsQuitting);
             Assert.True(EngineLoop.FindPath("UiBlocker/blockerCanvasGroup").activeSelf);
             RunUntil(() => Application.IsQuitting);
-            Assert.Equal(new[] { "GET /logout.php" }, server.Requests);
+            Assert.Equal(new[] { "GET /logout.php" }, server.Requests.Select(r => r.ToString()));
         }
 
         [Fact]
         public void RestartIsSoftWithoutCtrl()
         {
-            Fake.Of<ISoftRestartInstructionResponder>(out var soft);
-            Fake.Of<IRestartImminentResponder>(out var hard);
+            Register<ISoftRestartInstructionResponder>(out var soft);
+            Register<IRestartImminentResponder>(out var hard);
             Ask<IRestart>().Restart();
             Assert.Equal(new[] { "RespondToSoftRestartInstruction" }, soft.Calls);
             Assert.Empty(hard.Calls);
@@ -145,7 +145,7 @@ namespace Game.Tests.Services
         [Fact]
         public void InactivityLogsOutAfterItsTimeAwayUnlessFocusComesBack()
         {
-            Fake.Of<ILogoutPerformer>(out var logout);
+            Register<ILogoutPerformer>(out var logout);
             var inactivity = Ask<ILogInResponder>();
             Assert.Same(inactivity, Boot.LocationsRegistry.Ask<ILogInResponder>());
             SceneBuilder.Set(inactivity, "inactivityTimeInSeconds", 1);

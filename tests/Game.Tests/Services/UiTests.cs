@@ -34,7 +34,7 @@ namespace Game.Tests.Services
             ui.OpenUiByPrefab(yesNoPrefab);
             Assert.Equal(new[] { "Shade(Clone)", "ErrorDisplay(Clone)", "Shade(Clone)", "YesNoWindow(Clone)" }, OverlayChildren());
 
-            Click(Overlay + "Shade(Clone)");
+            Command("click " + Overlay + "Shade(Clone)");
             Assert.Equal(new[] { "Shade(Clone)", "ErrorDisplay(Clone)" }, OverlayChildren());
 
             ui.OpenUiByPrefab(yesNoPrefab);
@@ -75,22 +75,22 @@ namespace Game.Tests.Services
             var heard = new List<string>();
             Ask<IMessageDisplay>().ShowMessage("<p>Hello</p>", () => heard.Add("message closed"));
             Assert.Equal("Hello<br>", Text("MessageDisplay(Clone)/messageTextField"));
-            Click(Overlay + "MessageDisplay(Clone)/buttonLabel");
+            Command("click " + Overlay + "MessageDisplay(Clone)/buttonLabel");
 
             Ask<IErrorDisplay>().ShowError("Broken", "Retry", () => heard.Add("error closed"));
             Assert.Equal("Retry", Text("ErrorDisplay(Clone)/buttonLabel"));
-            Click(Overlay + "ErrorDisplay(Clone)/buttonLabel");
+            Command("click " + Overlay + "ErrorDisplay(Clone)/buttonLabel");
 
             Ask<IComingSoonManager>().ShowComingSoonText(() => heard.Add("coming soon closed"));
             Assert.Equal("Coming soon!", Text("ErrorDisplay(Clone)/messageTextField"));
-            Click(Overlay + "ErrorDisplay(Clone)/buttonLabel");
+            Command("click " + Overlay + "ErrorDisplay(Clone)/buttonLabel");
 
             var yesNo = Ask<IYesNoWindow>();
             yesNo.Show("Sure?", "Yes", "No", () => heard.Add("yes"), () => heard.Add("no"));
             Assert.Equal("Sure?", Text("YesNoWindow(Clone)/messageTextField"));
-            Click(Overlay + "YesNoWindow(Clone)/yesButton");
+            Command("click " + Overlay + "YesNoWindow(Clone)/yesButton");
             yesNo.Show("Sure?", "Yes", "No", () => heard.Add("yes"), () => heard.Add("no"));
-            Click(Overlay + "Shade(Clone)");
+            Command("click " + Overlay + "Shade(Clone)");
 
             Assert.Equal(new[] { "message closed", "error closed", "coming soon closed", "yes", "no" }, heard);
             Assert.Empty(OverlayChildren());

@@ -5,16 +5,16 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
-using Start;
-using UnityEngine;
-using VelroLix;
 
-namespace Game.Tests.VelroLix
+namespace Game.Tests
 {
     /// <summary>An HTTP listener on 127.0.0.1 that records each request and answers through <see cref="Reply"/>.</summary>
     public sealed class LocalServer : IDisposable
     {
-        public sealed record Request(string Method, string PathAndQuery, string Cookie, string ContentType, string Body);
+        public sealed record Request(string Method, string PathAndQuery, string Cookie, string ContentType, string Body)
+        {
+            public override string ToString() => $"{Method} {PathAndQuery} {Body}".TrimEnd();
+        }
 
         private readonly HttpListener listener = new HttpListener();
         public readonly ConcurrentQueue<Request> Requests = new ConcurrentQueue<Request>();
@@ -32,6 +32,9 @@ namespace Game.Tests.VelroLix
             Task.Run(Serve);
         }
 
+        /// <summary>A server that answers each request with the text <paramref name="answer"/> gives.</summary>
+        public LocalServer(Func<Request, string> answer) : this() => Reply = r => (200, Encoding.UTF8.GetBytes(answer(r) ?? ""));
+
         private async Task Serve()
         {
             while (listener.IsListening)
@@ -47,17 +50,6 @@ namespace Game.Tests.VelroLix
                 context.Response.OutputStream.Write(body, 0, body.Length);
                 context.Response.Close();
             }
-        }
-
-        /// <summary>The scene's ScriptableObjectsStaticInterface holding the "HttpHost" setting pointed at this server, and more assets.</summary>
-        public void PointHostsHere(params ScriptableObject[] more)
-        {
-            var host = SceneBuilder.Asset<StringValue>(("_defaultState", Url));
-            host.name = "HttpHost";
-            var all = new ScriptableObject[more.Length + 1];
-            all[0] = host;
-            more.CopyTo(all, 1);
-            SceneBuilder.Add<ScriptableObjectsStaticInterface>("ScriptableObjectsStaticInterface", ("_scriptableObjects", all));
         }
 
         public void Dispose() => listener.Close();

@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using com.rensavik.Unity.Convergence;
-using Prividex.Code.Common.Interfaces;
-using Start;
-using UnityEngine.SceneManagement;
 
-namespace Game.Tests.Helpers
+namespace Game.Tests
 {
     /// <summary>
     /// A test double of any interface: named members answer as told (a property by its name), events
@@ -42,38 +38,11 @@ namespace Game.Tests.Helpers
         protected override object Invoke(MethodInfo method, object[] args)
         {
             var name = method.Name;
-            Calls.Add(name);
+            lock (Calls) Calls.Add(name);
             if (name.StartsWith("add_")) { events[name[4..]] = Delegate.Combine(events.GetValueOrDefault(name[4..]), (Delegate)args[0]); return null; }
             if (name.StartsWith("remove_")) { events[name[7..]] = Delegate.Remove(events.GetValueOrDefault(name[7..]), (Delegate)args[0]); return null; }
             if (answers.TryGetValue(name, out var answer) || name.StartsWith("get_") && answers.TryGetValue(name[4..], out answer)) return answer(args);
             return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
         }
-    }
-
-    public abstract class GameTest : EngineTest
-    {
-        /// <summary>
-        /// Boots the program as Start does, with the given services in the registry (and an extra
-        /// mandatory scene), and runs until SystemController reports all ready.
-        /// </summary>
-        protected static Convergence BootGame(Action scene, params object[] services)
-        {
-            Boot.RegisterScenes();
-            // Only the helpers' scene: the services and the sign-in wait for the game server.
-            Boot.MandatoryScenes.RemoveAll(name => name != "Helpers");
-            SceneManager.RegisterScene("StandaloneTargetAdditions", () => { });
-            foreach (var service in services) Boot.Registry.Register(service);
-            if (scene != null)
-            {
-                SceneManager.RegisterScene("Test", scene);
-                Boot.MandatoryScenes.Add("Test");
-            }
-            SceneManager.LoadScene("Preloader");
-            // Objects a test adds afterwards must not land in the Preloader scene, which goes away.
-            RunUntil(() => Boot.Registry.Ask<IOnAllReadyNotifier>()?.IsReady == true && !SceneManager.GetSceneByName("Preloader").IsValid());
-            return Boot.Registry;
-        }
-
-        protected static Convergence BootGame(params object[] services) => BootGame(null, services);
     }
 }
