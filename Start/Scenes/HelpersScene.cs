@@ -9,7 +9,7 @@ using UnityEngine.Video;
 using FullScreenController = Prividex.Code.Modules.FullScreenController.FullScreenController;
 using OpenUrlChatActionHandler = Prividex.Code.Modules.OpenUrlChatActionHandler.OpenUrlChatActionHandler;
 
-namespace Start
+namespace Start.Scenes
 {
     /// <summary>
     /// The scene of the shared helpers: object pool, frame rate, full screen, mouse cursor, back button,
