@@ -18,7 +18,7 @@ namespace UnityEngine
         /// </summary>
         public static T CreateInstance<T>(Action<T> deserialize) where T : ScriptableObject => (T)CreateInstance(typeof(T), o => deserialize((T)o));
 
-        private static ScriptableObject CreateInstance(Type type, Action<ScriptableObject> deserialize)
+        internal static ScriptableObject CreateInstance(Type type, Action<ScriptableObject> deserialize)
         {
             var instance = (ScriptableObject)Activator.CreateInstance(type, true);
             instance.name = type.Name;

@@ -35,21 +35,14 @@ namespace UnityEngine.Engine
 
         private static ScriptableObject CloneScriptableObject(ScriptableObject original)
         {
-            return CreateSo(original, new Dictionary<object, object>(ReferenceEqualityComparer.Instance));
+            var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
+            return ScriptableObject.CreateInstance(original.GetType(), clone =>
+            {
+                map[original] = clone;
+                CopyFields(original, clone, original.GetType(), map);
+                clone.name = original.name + "(Clone)";
+            });
         }
-
-        private static ScriptableObject CreateSo(ScriptableObject original, Dictionary<object, object> map)
-        {
-            var type = original.GetType();
-            var method = typeof(ScriptableObject).GetMethods(BindingFlags.Public | BindingFlags.Static)
-                .First(m => m.Name == "CreateInstance" && m.IsGenericMethodDefinition && m.GetParameters().Length == 1)
-                .MakeGenericMethod(type);
-            Action<ScriptableObject> fill = clone => { map[original] = clone; CopyFields(original, clone, type, map); clone.name = original.name + "(Clone)"; };
-            var typedFill = typeof(Cloner).GetMethod(nameof(Typed), BindingFlags.NonPublic | BindingFlags.Static).MakeGenericMethod(type).Invoke(null, new object[] { fill });
-            return (ScriptableObject)method.Invoke(null, new[] { typedFill });
-        }
-
-        private static Action<T> Typed<T>(Action<ScriptableObject> fill) where T : ScriptableObject => t => fill(t);
 
         private static GameObject CreateShells(Transform source, Dictionary<object, object> map)
         {
