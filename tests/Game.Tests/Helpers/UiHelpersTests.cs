@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using com.rensavik.Unity.UI.Autoscroll;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.UI;
@@ -77,19 +75,12 @@ namespace Game.Tests.Helpers
         [Fact]
         public void OpenUrlChatCommandRequestsTheMainHostPage()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            using var server = new HttpListener { Prefixes = { $"http://127.0.0.1:{port}/" } };
-            server.Start();
-            var request = server.GetContextAsync();
-            var host = Fake<IMainHostNameProvider>.Ready(("GetMainHostUrl", _ => $"http://127.0.0.1:{port}/"));
+            using var server = new LocalServer(_ => "");
+            var host = Fake<IMainHostNameProvider>.Ready(("GetMainHostUrl", _ => server.Url));
             var registry = BootGame(host);
             registry.Ask<IOpenUrlChatCommandResponder>().RespondToOpenUrlChatCommand("news.php?id=7");
-            RunUntil(() => request.IsCompleted);
-            Assert.Equal("/news.php?id=7", request.Result.Request.RawUrl);
-            request.Result.Response.Close();
+            RunUntil(() => server.Requests.Count == 1);
+            Assert.Equal("/news.php?id=7", server.Requests.Single().PathAndQuery);
         }
 
         [Fact]
