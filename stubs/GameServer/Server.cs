@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -16,8 +17,41 @@ namespace GameServer
     /// <summary>One request as the server saw it (method, path without the query, query and form fields).</summary>
     public record ServerRequest(string Method, string Path, Dictionary<string, string> Query, Dictionary<string, string> Form);
 
-    public sealed class Server : IDisposable
+    /// <summary>
+    /// One script call: the request's path, query and form fields, and the signed-in login (null without a session).
+    /// </summary>
+    public sealed class Call
     {
+        public HttpListenerContext Context { get; init; }
+        public string Path { get; init; }
+        public string Login { get; init; }
+        public Dictionary<string, string> Query { get; init; }
+        public Dictionary<string, string> Form { get; init; }
+        /// <summary>A query field, else the form field of that name, else null.</summary>
+        public string this[string field] => Query.GetValueOrDefault(field) ?? Form.GetValueOrDefault(field);
+    }
+
+    /// <summary>
+    /// Marks a method of the server (in any of its partial files, one a game area) that answers a script:
+    /// <c>bool Name(Call call)</c>, true when it answered. Methods that share a path (action.php's acodes) are
+    /// asked in turn; a script that needs a session answers session_expired without one.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+    public sealed class ScriptAttribute : Attribute
+    {
+        public ScriptAttribute(string path) => Path = path;
+        public string Path { get; }
+        /// <summary>False for a script a visitor without a session may call.</summary>
+        public bool SignedIn { get; init; } = true;
+    }
+
+    public sealed partial class Server : IDisposable
+    {
+        private static readonly ILookup<string, (MethodInfo method, ScriptAttribute script)> Scripts = typeof(Server)
+            .GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+            .SelectMany(m => m.GetCustomAttributes<ScriptAttribute>().Select(a => (m, a)))
+            .ToLookup(h => h.a.Path);
+
         private readonly HttpListener listener = new HttpListener();
         private readonly Dictionary<string, string> sessions = new Dictionary<string, string>(); // sid -> login
         private readonly List<ServerRequest> requests = new List<ServerRequest>();
@@ -133,6 +167,18 @@ namespace GameServer
                     player.Save(PlayerPath(login), SaveOptions.DisableFormatting);
                     AnswerXml(context, new XElement("exit", new XAttribute("error", "0")));
                     return;
+            }
+
+            if (Scripts.Contains(path))
+            {
+                if (login == null && Scripts[path].Any(h => h.script.SignedIn))
+                {
+                    AnswerXml(context, new XElement("error", new XAttribute("error", "session_expired")));
+                    return;
+                }
+                var call = new Call { Context = context, Path = path, Login = login, Query = query, Form = form };
+                foreach (var (method, _) in Scripts[path])
+                    if ((bool)method.Invoke(this, new object[] { call })) return;
             }
 
             // Anything else is a file under data/www (the localization file, the agreement documents).
