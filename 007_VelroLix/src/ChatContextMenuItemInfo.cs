@@ -1,7 +1,6 @@
 namespace VelroLix {
 
     using System;
-    using dto;
     /// <summary>
     /// Description of one menu entry. Id, ObjId, ObjType and Chat default to 0 for the built-in
     /// items and are copied into the published ContextMenuAction.

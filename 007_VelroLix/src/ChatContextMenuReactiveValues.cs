@@ -1,12 +1,9 @@
 using System;
-using ReactiveValues;
 using UnityEngine;
-using global::Unified;
 
 namespace VelroLix
 {
     
-    using dto;
 
     /// <summary>
     /// Stateless channel that carries each chosen menu action to its subscribers.

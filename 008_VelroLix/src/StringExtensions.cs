@@ -52,6 +52,8 @@ namespace VelroLix {
             return sb.ToString();
         }
 
+        public static string Fmt(this string format, params object[] args) => string.Format(format, args);
+
         public static int ToInt32(this string str) {
             return string.IsNullOrEmpty(str) ? 0 : Convert.ToInt32(str);
         }

@@ -6,7 +6,6 @@ using RestSharp.Contrib;
 using System.Text.RegularExpressions;
 using VelroLix.Common.Fonts;
 using UnityEngine;
-using VelroLix.Formatters;
 using Debug = UnityEngine.Debug;
 
 namespace VelroLix.Markup

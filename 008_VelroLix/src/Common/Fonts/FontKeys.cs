@@ -40,6 +40,12 @@ namespace VelroLix.Common.Fonts
         VerdanaBold,
         VerdanaBoldShadowed,
         VerdanaItalic,
-        VerdanaRegular
+        VerdanaRegular,
+        MyriadPro,
+        Georgia,
+        HermesFont,
+        LiberationSans,
+        TahomaCyr,
+        TimesNewRoman,
     }
 }
