@@ -12,7 +12,6 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
-using ResponseArray = NetworkExtensions.WebResponse<byte[]>;
 
 namespace VelroLix
 {

@@ -11,7 +11,6 @@ using VelroLix.Chat;
 
 namespace VelroLix
 {
-    using dto;
     
     /// <summary>
     /// Desktop popup menu placed at a screen point. While it is open, _clickOutsideCT is non-null;
@@ -202,7 +201,7 @@ namespace VelroLix
                 // An empty or null code maps to NONE. A non-empty code that names no enum member
                 // makes Enum.Parse throw, and the menu is not shown.
                 if (!string.IsNullOrEmpty(_chatActsValue.Value.Action[i].Code))
-                    action = (ContextMenuActionType) Enum.Parse(typeof(ContextMenuActionType),
+                    action = (ContextMenuActionType) System.Enum.Parse(typeof(ContextMenuActionType),
                         _chatActsValue.Value.Action[i].Code);
                 
                 // These server actions are hidden when the target is the hero.

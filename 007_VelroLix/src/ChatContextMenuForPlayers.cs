@@ -7,11 +7,11 @@ using UnityEngine;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common;
 using UnityEngine.UI;
+using Button = UnityEngine.UI.Button;
 using VelroLix.Chat;
 
 namespace VelroLix
 {
-    using dto;
     /// <summary>
     /// Touch variant: items fill an in-panel list that replaces the player list, and the back
     /// button and title are switched until Hide restores them.
@@ -99,7 +99,7 @@ namespace VelroLix
             {
                 var action = ContextMenuActionType.NONE;
                 if (!string.IsNullOrEmpty(_chatActsValue.Value.Action[i].Code))
-                    action = (ContextMenuActionType) Enum.Parse(typeof(ContextMenuActionType),
+                    action = (ContextMenuActionType) System.Enum.Parse(typeof(ContextMenuActionType),
                         _chatActsValue.Value.Action[i].Code);
                 
                 // These server actions are hidden when the target is the hero.

@@ -1,13 +1,8 @@
 using System;
 using com.rensavik.Unity.Converged;
-using Prividex.BaseElements;
 using Prividex.Code.Common.Interfaces;
-using Prividex.Code.Common.Interfaces.Battle.Actor;
 using Prividex.Code.Common.Interfaces.Battle.Log;
-using Prividex.Code.Common.Interfaces.Battle.State;
-using Prividex.Code.Common.UI.Selections;
 using Prividex.Code.Common.Xml;
-using Prividex.Code.Common.Xml.Models.DefaultBattle;
 using VelroLix.Chat;
 using UniRx;
 using UnityEngine;

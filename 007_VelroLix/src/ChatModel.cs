@@ -9,10 +9,8 @@ using System.Linq;
 using Prividex.Code.Common.Xml;
 using VelroLix.Chat;
 using System.Xml.Linq;
-using Prividex.GlobalScripts.Common;
 using System.Text;
 using VelroLix.XmlModels.GamePhpChat;
-using Prividex.GlobalScripts.Markup;
 
 namespace VelroLix {
 

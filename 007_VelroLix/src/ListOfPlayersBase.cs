@@ -4,11 +4,11 @@ using UnityEngine;
 using UniRx;
 using Prividex.Code.Common;
 using UnityEngine.UI;
+using Button = UnityEngine.UI.Button;
 using VelroLix.Chat;
 
 namespace VelroLix
 {
-    using dto;
     /// <summary>
     /// Keeps one pooled row per user, in the same order and at the same index as the observed
     /// reactive collection.
@@ -34,7 +34,7 @@ namespace VelroLix
         public float RowHeight => ApplicationConfig.IsTouchMode ? 22f : 18f;
         private List<GameObject> _rowsGos;
         
-        public void Initialize()
+        public virtual void Initialize()
         {
             // Only collection changes after this call are mirrored; users already in the
             // collection get no rows.
@@ -121,7 +121,7 @@ namespace VelroLix
         /// <summary>
         /// Stops the mirroring; the existing rows stay where they are.
         /// </summary>
-        public void Deinitialize()
+        public virtual void Deinitialize()
         {
             _addCT?.Dispose();
             _addCT = null;

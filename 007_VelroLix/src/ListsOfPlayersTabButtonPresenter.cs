@@ -156,7 +156,7 @@ namespace VelroLix
 
 				// Drop order matters: the tab rejoins the layout and takes the placeholder's index
 				// before the placeholder is destroyed.
-				GetComponent<LayoutElement>().ignoreLayout = false;
+				GetComponent<UnityEngine.UI.LayoutElement>().ignoreLayout = false;
 				transform.SetSiblingIndex(_falseTab.transform.GetSiblingIndex());
 				_falseTab.transform.SetParent(transform);
 				Destroy(_falseTab);
@@ -175,14 +175,14 @@ namespace VelroLix
 			_falseTab.transform.SetSiblingIndex(transform.GetSiblingIndex());
 			_falseTab.GetComponent<CanvasGroup>().alpha = 0.3f;
 
-			LayoutElement layoutElement;
-			if (TryGetComponent<LayoutElement>(out layoutElement))
+			UnityEngine.UI.LayoutElement layoutElement;
+			if (TryGetComponent<UnityEngine.UI.LayoutElement>(out layoutElement))
 			{
 				layoutElement.ignoreLayout = true;
 			}
 			else
 			{
-				gameObject.AddComponent<LayoutElement>().ignoreLayout = true;
+				gameObject.AddComponent<UnityEngine.UI.LayoutElement>().ignoreLayout = true;
 			}
 
 			transform.SetAsLastSibling();

@@ -1,5 +1,3 @@
-using LocationXmlProvider;
-using SLLib.DataProvider;
 using UnityEngine;
 
 

@@ -37,7 +37,7 @@ namespace VelroLix
 
         public static string GetRaceString(this ActorRace race) {
             switch (race) {
-                case ActorRace.Any: return "Любая";
+                case ActorRace.None: return "Любая";
                 case ActorRace.Dwarf: return "Гном";
                 case ActorRace.Human: return "Хуман";
                 case ActorRace.Mob: return "Моб";

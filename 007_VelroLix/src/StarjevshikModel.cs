@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Prividex.Code.Common.Interfaces;
-using Prividex.Code.Common.Interfaces.Convergence;
 using Prividex.Code.Common.Interfaces.GameState;
 using Prividex.Code.Common.Interfaces.PlayerData;
 using Prividex.Code.Common.Interfaces.UI;
 using Prividex.Code.Common.Interfaces.UI.Inventory;
 using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
-using Prividex.Code.Timeline.Runtime.Exposures;
 using Prividex.Code.Common.Xml;
 using System.Xml;
 using System.Xml.Linq;
@@ -18,8 +16,6 @@ using System.Xml.Serialization;
 using VelroLix.XmlModels.Starjevshik;
 using UniRx;
 using UnityEngine;
-using Prividex.Code.Common.Coherence.HTTP;
-using Prividex.Code.Common.Server.HTTP;
 
 namespace VelroLix {
     public class StarjevshikModel: ServicesInitializerByServerReadyMonoBeh, IMoneyRowModel, IUiCloseHandler {
@@ -71,7 +67,7 @@ namespace VelroLix {
             }, error =>
             {
                 Debug.LogError("StarjevshikModel: XML document  failed to load, sorry. " + error);
-            }, isSlidersIrrelativeUrl: false);
+            });
 
             _inventoryModelProvider = _convergence.Value.Ask<IInventoryModelProvider>();
         }

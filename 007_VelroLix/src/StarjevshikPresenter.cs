@@ -1,4 +1,3 @@
-using PrividexApp.Calculation;
 using Prividex.Code.Common.Interfaces.UI.ItemWorks;
 using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
 using System;
@@ -111,9 +110,9 @@ namespace VelroLix
 
 				_heroRaceCt ??= _heroRaceReactiveStateful.ReactiveValue.Subscribe(race =>
 				{
-					_gnomeGraphic.SetActive(race == ActorRace.Gnome);
+					_gnomeGraphic.SetActive(race == ActorRace.Dwarf);
 					_humanGraphic.SetActive(race == ActorRace.Human);
-					_titleImage.sprite = race == ActorRace.Gnome ? _gnomeTitle : _humanTitle;
+					_titleImage.sprite = race == ActorRace.Dwarf ? _gnomeTitle : _humanTitle;
 					_titleImage.enabled = true;
 				});
 				_itemModelsCT ??= _model.ItemModels.Subscribe(onItemModelsUpdate);

@@ -7,15 +7,11 @@ using System.Xml.Linq;
 using System.Xml.Serialization;
 using com.rensavik.Unity.Convergence.Abstractions;
 using Prividex.Code.Common.Data.Item;
-using Prividex.Code.Common.Interfaces.Configs;
-using Prividex.Code.Common.Interfaces.Controller.Trades;
-using Prividex.Code.Common.Interfaces.Events.UI;
 using Prividex.Code.Common.Interfaces.GameState;
 using Prividex.Code.Common.Interfaces.UI.Inventory;
 using Prividex.Code.Common.Interfaces.UI.ItemWorks;
 using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
-using Prividex.Code.Common.Misc;
 using UniRx;
 using UnityEngine;
 

@@ -1,15 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Code.Utility;
 using com.rensavik.Unity.Convergence.Abstractions;
 using Prividex.Code.Common.Data.Item;
 using Prividex.Code.Common.Interfaces.UI.Inventory;
 using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
-using Prividex.Code.Common.Types.UI.ItemWorks.Item;
-using Prividex.SDK.Converged.Modules;
-using Prividex.SDK.Converged.Representation.ItemWorks;
-using Prividex.SDK.Converged.Utility;
 using VelroLix.XmlModels.Trade;
 using UniRx;
 using UnityEngine;

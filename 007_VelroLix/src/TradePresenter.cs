@@ -1,21 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Code.Utility;
 using com.rensavik.Unity.Convergence.Abstractions;
-using Prividex.Code.Common.Components.Behaviours.DragDrop.Interfaces;
 using Prividex.Code.Common.Data.Item;
 using Prividex.Code.Common.Interfaces.UI.Inventory;
 using Prividex.Code.Common.Interfaces.UI.ItemWorks;
 using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
-using Prividex.Code.Common.Types.UI.ItemWorks.Item;
-using Prividex.SDK.Converged.Representation.Item;
-using Prividex.Utility.ExtensionMethods;
 using TMPro;
-using VelroLix.Code.UI.ItemWorks.UI.ItemWorksProviders.Item.Drag;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
+using Prividex.Scripts.Extensions;
 
 namespace VelroLix
 {

@@ -9,6 +9,7 @@ using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.GameState;
 using Prividex.Code.Common.Interfaces.UI;
+using Prividex.Code.Modules.UI.Management.Abstractions;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
 using Prividex.Code.Common.Xml;
 using VelroLix.XmlModels.Text;
@@ -91,16 +92,16 @@ namespace VelroLix
         {
             // Each screen opens only when its reference is empty, so state changes that repeat do
             // not open a second copy.
-            if (stateNow == GameStates.GUI_TRADING)
+            if (stateNow == GameStates.Trade)
             {
                 if (_tradeUiRef == null)
                 {
                     var uiManager = Convergence.Ask<IUiManager>();
-                    _tradeUiRef = uiManager.OpenArbitraryUi(Uis.TRADING);
+                    _tradeUiRef = uiManager.OpenArbitraryUi(Uis.Trade);
                 }
             }
             
-            if (stateNow == GameStates.GUI_COLLECTION)
+            if (stateNow == GameStates.AutoTrade)
             {
                 if (_starjevshikUiRef == null)
                 {
@@ -109,12 +110,12 @@ namespace VelroLix
                 }
             }
             
-            if (stateNow == GameStates.GUI_DRILLING)
+            if (stateNow == GameStates.IncreaseStatsTrade)
             {
                 if (_drillingUiRef == null)
                 {
                     var uiManager = Convergence.Ask<IUiManager>();
-                    _drillingUiRef = uiManager.OpenArbitraryUi(Uis.Interface_drilling);
+                    _drillingUiRef = uiManager.OpenArbitraryUi(Uis.CustomDrillingWithInventory);
                 }
             }
         }

@@ -2,8 +2,6 @@ using com.rensavik.Unity.Convergence.Abstractions;
 using Prividex.Code.Common.Data.Item;
 using Prividex.Code.Common.Interfaces.UI.ItemWorks;
 using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
-using Prividex.Network;
-using Prividex.Unity.Unity4.UI.ServicesAndControllers;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -6,14 +6,12 @@ using System.Linq;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
+using Prividex.Scripts.Extensions;
 using com.rensavik.Unity.Convergence.Abstractions;
 using TMPro;
 using Prividex.Code.Common.Data.Item;
 using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
 using System.Xml.Serialization;
-using Prividex.Code.Common.Data.Player;
-using Prividex.Code.Common.Interfaces.Ready;
-using Prividex.Network;
 using System.Xml.Linq;
 
 namespace VelroLix

@@ -11,6 +11,6 @@ namespace VelroLix
 
         public static long GetUnixTimeMilliSeconds() => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 
-        public static uint Get1970Seconds(DateTime dateTime) => (uint)new DateTimeOffset(dateTime).ToUnixTimeSeconds();
+        public static uint Get1970Seconds(this DateTime dateTime) => (uint)new DateTimeOffset(dateTime).ToUnixTimeSeconds();
     }
 }

@@ -8,7 +8,7 @@ namespace VelroLix
     /// Derived classes are told each time the readiness of the pool or the server changes, so both
     /// callbacks can fire repeatedly.
     /// </summary>
-    public abstract class ServerInteractingMonoBehaviour : MonoBehaviour
+    public abstract class ServicesInitializerByServerReadyMonoBeh : MonoBehaviour
     {
         [SerializeField]
         protected HttpServer _httpServer;
@@ -26,8 +26,8 @@ namespace VelroLix
         protected bool _serverInteractionIsAllowed { get; private set; }
 
         
-        protected abstract void serverInteractionIsAllowed();
-        protected abstract void serverInteractionIsForbidden();
+        protected virtual void serverInteractionIsAllowed() { }
+        protected virtual void serverInteractionIsForbidden() { }
 
         /// <summary>
         /// The null checks keep a second Start call from subscribing twice. Overrides must call

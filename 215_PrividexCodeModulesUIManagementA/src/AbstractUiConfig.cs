@@ -153,7 +153,9 @@ namespace Prividex.Code.Modules.UI.Management.Abstractions
         NYLetter,
         Payments,
         AUTHENTICATION,
-        AuthenticationUi
+        AuthenticationUi,
+        SPIRIT_COLLECTOR,
+        PreloaderTradeInvite,
     }
 
     /// <summary>

@@ -6,7 +6,6 @@ using System.Linq;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Events;
-using Stopwatch = Prividex.Code.Common.Utils.Stopwatch;
 
 namespace VelroLix.BugReports
 {

@@ -202,7 +202,7 @@ namespace VelroLix.Chat
         {
             var message = addEvent.Value;
             
-            ChatMessageView newMessageView = _messagePrefab.InstantiateUnder(_textsHolder, true);
+            ChatMessageView newMessageView = _messagePrefab.InstantiateUnder<ChatMessageView>(_textsHolder, true);
                 
             newMessageView.Initialize(_messageViews.Count == 0? 0 : _messageViews[_messageViews.Count-1].Y - _messageViews[_messageViews.Count-1].Height - _gapBetweenMessages,
                 _textsHolder.rect.width, message,_currentSettings);
@@ -330,7 +330,7 @@ namespace VelroLix.Chat
         public readonly string Nick;
         public readonly int RaceId;
 
-        public ToChatUser(User user)
+        public ToChatUser(XmlModels.ChatMessages.User user)
         {
             Id = user.Id.ToInt32();
             Nick = user.Nick;

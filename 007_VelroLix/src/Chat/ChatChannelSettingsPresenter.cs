@@ -28,9 +28,9 @@ namespace VelroLix.Chat {
         [SerializeField]
         private Toggle _infoMessagesToggle;
         [SerializeField]
-        private Button _applyButton;
+        private UnityEngine.UI.Button _applyButton;
         [SerializeField]
-        private Button _closeButton;
+        private UnityEngine.UI.Button _closeButton;
         [SerializeField]
         private BoolReactiveStatefulValue _chatIsMinimized;
         [SerializeField]

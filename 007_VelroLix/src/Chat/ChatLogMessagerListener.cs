@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using com.rensavik.Unity.Convergence.Abstractions;
-using com.rensavik.Unity.Convergence.Extensions;
 using Prividex.Code.Common.Interfaces.Battle.Log;
 using UnityEngine;
 

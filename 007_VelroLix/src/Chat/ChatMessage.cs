@@ -3,7 +3,6 @@ using RestSharp.Contrib;
 using VelroLix.XmlModels.ChatMessages;
 using UnityEngine;
 using Button = VelroLix.XmlModels.ChatMessages.Button;
-using Event = VelroLix.XmlModels.ChatMessages.Event;
 using Medal = VelroLix.Rewards.Medal;
 using Message = VelroLix.XmlModels.ChatMessages.Message;
 

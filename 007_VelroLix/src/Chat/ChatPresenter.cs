@@ -6,9 +6,6 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Prividex.Code.Common.Interfaces.Services;
-using Prividex.Code.Services.UnityServices;
-using Prividex.Code.Services.UnityServicesAbstractions;
 
 namespace VelroLix.Chat
 {

@@ -24,7 +24,7 @@ namespace VelroLix.Chat
         
         void Start()
         {
-            var button = gameObject.GetComponent<Button>();
+            var button = gameObject.GetComponent<UnityEngine.UI.Button>();
             // Removes listeners added in the Inspector so a click only opens settings.
             button.onClick.RemoveAllListeners();
             button.onClick.AddListener(ShowSettingWindow);

@@ -11,5 +11,14 @@ namespace VelroLix.Chat
         {
 
         }
+
+        /// <summary>
+        /// Keeps its own width whatever room the tabs have.
+        /// </summary>
+        internal override float GetPreferredButtonWidth(string caption = null) => GetComponent<UnityEngine.RectTransform>().rect.width;
+
+        internal override void SetMaximumButtonWidth(float width)
+        {
+        }
     }
 }

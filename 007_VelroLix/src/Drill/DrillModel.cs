@@ -8,7 +8,6 @@ namespace VelroLix.Drill
     using UnityEngine;
     using UniRx;
     using com.rensavik.Unity.Convergence.Abstractions;
-    using Prividex.Code.Common.Interfaces.UI.Item;
     using Prividex.Code.Common.EnumsAndConstants.Inventory;
     using Prividex.Code.Common.Data.Item;
     using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;

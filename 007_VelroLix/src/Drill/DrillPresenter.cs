@@ -112,8 +112,8 @@ namespace VelroLix.Drill
                 var inventoryController = _convergence.Value.Ask<IInventoryController>();
                 inventoryController.RequestVariant =
                             newStatus.We.IsContractor
-                                ? InventoryRequestVariants.DrillingDrillMaster
-                                : InventoryRequestVariants.DrillingClient;
+                                ? InventoryRequestVariants.CustomDrillingPerformer
+                                : InventoryRequestVariants.CustomDrillingCustomer;
                 subscribeOnInventory();
             }
             _contractorNickText.text = newStatus.ContractorUser.Name;

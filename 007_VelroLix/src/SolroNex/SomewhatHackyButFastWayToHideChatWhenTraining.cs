@@ -19,7 +19,7 @@ namespace SolroNex
             {
                 switch (state)
                 {
-                    case GameStates.QuestYourOwn:
+                    case GameStates.Training:
                         transform.localScale = Vector3.zero;
                         break;
                     default:

@@ -30,6 +30,15 @@ namespace VelroLix.XmlModels.ChatInfo
         public List<Race> Race { get; set; }
     }
 
+    [XmlRoot(ElementName = "rank")]
+    public class Rank
+    {
+        [XmlAttribute(AttributeName = "id")]
+        public string Id { get; set; }
+        [XmlAttribute(AttributeName = "title")]
+        public string Title { get; set; }
+    }
+
     [XmlRoot(ElementName = "clan")]
     public class Clan
     {
