@@ -80,6 +80,7 @@ namespace Start
         {
             SceneBuilder.Add<MainDataProvider>("MainDataProvider", ("convergence", Registry));
             SceneBuilder.Add<GameController>("GameController", ("convergence", Registry));
+            SceneBuilder.Add<CurrentPlayerModelProvider>("CurrentPlayerModelProvider", ("convergence", Registry));
             SceneBuilder.Add<MainCameraGetter>("MainCameraGetter", ("convergence", Registry),
                 ("mainCamera", new GameObject("Main Camera").AddComponent<Camera>()));
             SceneBuilder.Add<NoBattleCheck>("BattleCheck", ("convergence", Registry));

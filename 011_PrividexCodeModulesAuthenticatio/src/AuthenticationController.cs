@@ -22,7 +22,8 @@ using UnityEngine.Networking;
 
 
 namespace Prividex.Code.Modules.Authentication {
-    internal class AuthenticationController : ConvergedMonoBehaviour, IAuthentication, ILogoutPerformer, IMainHostNameProvider, Prividex.Code.Common.Abstractions.IMainHostNameProvider, IMustReadyOnApplicationStart, IRestartImminentResponder
+    internal class AuthenticationController : ConvergedMonoBehaviour, IAuthentication, ILogoutPerformer, IMainHostNameProvider, Prividex.Code.Common.Abstractions.IMainHostNameProvider, IMustReadyOnApplicationStart, IRestartImminentResponder,
+        IStaticsHostUrlProvider, Prividex.Code.Common.Abstractions.IStaticsHostUrlProvider
     {
         [SerializeField] private bool production;
 
@@ -55,6 +56,9 @@ namespace Prividex.Code.Modules.Authentication {
         private Dictionary<string, string> serverChoiceTextToHostUrl;
 
         public string GetMainHostUrl() => mainHostUrl;
+
+        // The sub controller's sign-in gives the statics host beside the main host; the older screen has only the main host.
+        public string GetStaticsHostUrl() => Convergence.Ask<IAuthenticationSubController>()?.GetStaticsHostUrl() ?? mainHostUrl;
 
         public void ReadyUp()
         {
