@@ -11,20 +11,6 @@ namespace Prividex.Code.Modules.UI.TouchHinting
 {
 	public partial class TouchHintInvokerMaster : ConvergedMonoBehaviour
 	{
-		private void Start()
-		{
-			if(ApplicationConfig.IsTouchMode)
-			{
-				IMyUpdateRegistry myUpdate = Convergence.Ask<IMyUpdateRegistry>();
-				myUpdate.RegisterUpdateFunction(MyUpdate);
-			}
-			else
-			{
-				// Destroying this removes only the component, not its GameObject.
-				Destroy(this); //computer is not in touch-mode
-			}
-		}
-
 		private void MyUpdate()
 		{
 			if(Input.GetMouseButtonDown(0))

@@ -3,7 +3,6 @@ using Prividex.Code.Modules.UI.TouchHinting.Abstractions;
 using UnityEngine;
 using com.rensavik.Unity.MyUpdate.Abstractions;
 using com.rensavik.Unity.Converged;
-using Prividex.Code.Modules.Input.Abstractions;
 
 namespace Prividex.Code.Modules.UI.TouchHinting
 {

@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 
 namespace Prividex.Code.Modules.UI.SimpleHint.Abstractions
@@ -11,5 +12,12 @@ namespace Prividex.Code.Modules.UI.SimpleHint.Abstractions
         /// The text may hold rich text markup for the subclass to render.
         /// </summary>
         public abstract void SetText(string richText);
+
+        /// <summary>
+        /// The hint's text; setting another text raises OnTextChange.
+        /// </summary>
+        public abstract string Text { get; set; }
+
+        public abstract event Action OnTextChange;
     }
 }

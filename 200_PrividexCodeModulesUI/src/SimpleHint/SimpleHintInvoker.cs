@@ -72,6 +72,8 @@ namespace Prividex.Code.Modules.UI.SimpleHint {
             }
         }
 
+        public override void SetText(string richText) => Text = richText;
+
         public void OnPointerEnter(PointerEventData eventData) {
             // In touch mode, pointer events are ignored and touch hinting calls ShowTouchHint
             // instead.
