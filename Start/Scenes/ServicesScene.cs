@@ -29,6 +29,9 @@ namespace Start.Scenes
     /// </summary>
     internal static class ServicesScene
     {
+        /// <summary>The UI manager's window prefabs (its UiPrefabsList); the scenes built after this one add theirs.</summary>
+        public static List<GameObject> UiPrefabs { get; private set; }
+
         public static void Build()
         {
             var registry = Boot.Registry;
@@ -63,7 +66,7 @@ namespace Start.Scenes
             SceneBuilder.Set(error.GetComponent<ViewUiConfig>(), "layer", UiLayers.Overlay);
             error.gameObject.AddComponent<ErrorDisplayCloseHandler>();
             ViewBuilder.CloseButton(error.ButtonLabel);
-            var prefabsList = SceneBuilder.Asset<UiPrefabsList>(("list", new List<GameObject>
+            var prefabsList = SceneBuilder.Asset<UiPrefabsList>(("list", UiPrefabs = new List<GameObject>
                 { message.gameObject, tutorialMessage.gameObject, yesNo.gameObject, error.gameObject }));
 
             ViewBuilder.Build<UiManager>("UI", null, ("convergenceScriptableObject", registry), ("registerInConvergence", true),

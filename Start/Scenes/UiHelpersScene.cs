@@ -1,0 +1,55 @@
+using Prividex.Code.Common.EnumsAndConstants;
+using Prividex.Code.Modules.UI.Management.Abstractions;
+using Prividex.Code.Modules.UI.Settings;
+using Prividex.Code.Modules.UI.SimpleHint;
+using Prividex.Code.Modules.UI.TouchHinting;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Start.Scenes
+{
+    /// <summary>
+    /// The UI helpers' scene: the simple hint with its view, the touch hints' master (it removes itself
+    /// unless in touch mode), and the settings window (Uis.Settings) among the UI manager's prefabs.
+    /// </summary>
+    internal static class UiHelpersScene
+    {
+        public static void Build()
+        {
+            var registry = Boot.Registry;
+
+            // The hint: its root (hidden until shown), with the canvas group it fades and its text.
+            var hint = new GameObject("hint", typeof(RectTransform));
+            var text = new GameObject("textField").AddComponent<TextMeshProUGUI>();
+            text.transform.SetParent(hint.transform, false);
+            var root = hint.GetComponent<RectTransform>();
+            var bindings = SceneBuilder.Add<SimpleHintBindings>("SimpleHint", ("canvasGroup", hint.AddComponent<CanvasGroup>()),
+                ("hintGameObject", hint), ("hintRectTransformRoot", root), ("rectTransformForOverflowCalculation", root), ("textField", text));
+            hint.transform.SetParent(bindings.transform, false);
+            bindings.gameObject.AddComponent<SimpleHintView>();
+            bindings.gameObject.AddComponent<SimpleHintController>();
+
+            SceneBuilder.Add<TouchHintInvokerMaster>("TouchHintInvokerMaster", ("convergenceScriptableObject", registry));
+
+            ServicesScene.UiPrefabs.Add(SettingsWindow().gameObject);
+        }
+
+        /// <summary>The settings window: the sound toggles and volumes, and the button that resets them all.</summary>
+        private static ViewUiConfig SettingsWindow()
+        {
+            var converged = ("convergenceScriptableObject", (object)Boot.Registry);
+            var window = ViewBuilder.Prefab<ViewUiConfig>("Settings", ("ui", Uis.Settings), ("layer", UiLayers.Regular));
+            foreach (var setting in new[] { BoolSettings.Music, BoolSettings.Sounds })
+                ViewBuilder.Build<SettingToggle>(setting.ToString(), window.transform, converged, ("setting", setting));
+            foreach (var setting in new[] { FloatSettings.MusicVolume, FloatSettings.SoundsVolume })
+                ViewBuilder.Build<SettingNormalizedSlider>(setting.ToString(), window.transform, converged, ("setting", setting));
+            var reset = ViewBuilder.Build<ResetAllSettings>("ResetAll", window.transform, converged);
+            reset.gameObject.AddComponent<Button>().onClick.AddListener(reset.ResetAll);
+            var close = new GameObject("close");
+            close.transform.SetParent(window.transform, false);
+            ViewBuilder.CloseButton(close.transform);
+            return window;
+        }
+    }
+}
