@@ -48,6 +48,7 @@ namespace Start
             SceneManager.RegisterScene("Main", BuildMain);
             SceneManager.RegisterScene("StandaloneTargetAdditions", LoginScene.Build);
             Mandatory("Helpers", HelpersScene.Build);
+            Mandatory("ZenbeRix", ZenbeRixScene.Build);
         }
 
         /// <summary>Registers a scene that SystemController loads with the mandatory ones.</summary>
@@ -65,6 +66,7 @@ namespace Start
 
         private static void BuildMain()
         {
+            ZenbeRixScene.Universal();
             // The update registry outlives the Preloader scene, which is unloaded once Main is up.
             SceneBuilder.Add<MyUpdateRegistry>("MyUpdate", ("convergence", Registry), ("doAfterAwake", new UnityEvent()));
             SceneBuilder.Add<SystemController>("SystemController",

@@ -13,14 +13,16 @@ namespace ZenbeRix.Common.Universal
         /// <summary>
         /// Fetches XML from the main host, with url appended directly to its base, and deserialises
         /// the root into T. With isDebugable the root is written through LogError so it appears in
-        /// every log build.
+        /// every log build. With shouldRepeat a failed request is tried again before errorHandler
+        /// is called.
         /// </summary>
         public static void Get<T>
         (
             string url,
             Action<T> successHandler,
-            Action<string> errorHandler,
-            bool isDebugable = false
+            Action<string> errorHandler = null,
+            bool isDebugable = false,
+            bool shouldRepeat = true
         )
         {
 	        Shortcuts.XmlLoader.FetchAsync(
@@ -31,7 +33,9 @@ namespace ZenbeRix.Common.Universal
                         Debug.LogError(xDocument.Root);
                     xDocument.Root.DeserializeAsync(successHandler);
                 },
-                errorHandler
+                errorHandler,
+                false,
+                shouldRepeat
             );
         }
 
@@ -42,7 +46,7 @@ namespace ZenbeRix.Common.Universal
         (
             string url,
             System.Collections.Generic.Dictionary<string, string> dictionary,
-            Action<T> successHandler, Action<string> errorHandler,
+            Action<T> successHandler, Action<string> errorHandler = null,
             bool isDebugable = false
         )
         {
@@ -67,7 +71,7 @@ namespace ZenbeRix.Common.Universal
         (
             Image img, string path,
             Action<Texture2D> callback,
-            Action<Image> errorHandler
+            Action<Image> errorHandler = null
         )
         {
             Shortcuts.TexturesFactory.GetRemoteTextureAsync(
@@ -95,7 +99,7 @@ namespace ZenbeRix.Common.Universal
             );
         }
 
-        public static void SendExit<T>(Action<T> successHandler, Action<string> errorHandler)
+        public static void SendExit<T>(Action<T> successHandler, Action<string> errorHandler = null)
         {
             // The exit path is read from the "ExitLnk" parameter of the game model. First() throws
             // if that parameter is missing.

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using com.rensavik.Unity.Convergence.Abstractions;
 using com.rensavik.Unity.Pool.Abstractions;
-using Prividex.Code.Abstractions.GameModel;
-using Prividex.Code.Abstractions.GameStates;
 using Prividex.Code.Abstractions.TexturesFactory;
 using Prividex.Code.Abstractions.XmlLoader;
 using Prividex.Code.Common.Abstractions;
@@ -14,6 +12,8 @@ using Prividex.Code.Common.Abstractions.UI.ItemWorks;
 using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.Abstractions.UI.MessageDisplay;
 using Prividex.Code.Common.Abstractions.UI.YesNoWindow;
+using Prividex.Code.Common.Interfaces.GameModel;
+using Prividex.Code.Common.Interfaces.GameState;
 using Prividex.Code.Modules.BugReporter.Abstractions;
 using Prividex.Code.Modules.Localization.LocalizationService.Abstractions;
 using Prividex.Code.Modules.Locations.Interactions.Abstractions;
@@ -27,6 +27,7 @@ using Prividex.Code.Modules.UI.ExternalImageDisplay.Abstractions;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 using UnityEngine;
 using IClans = Prividex.Code.Modules.UI.Clans.Abstractions.IClans;
+using ICurrentPlayerModelProvider = Prividex.Code.Common.Interfaces.PlayerData.ICurrentPlayerModelProvider;
 
 namespace ZenbeRix.Common.Universal
 {

@@ -8,7 +8,7 @@ using UnityEngine.EventSystems;
 
 namespace Prividex.Code.Modules.MouseCursor
 {
-    internal class MouseCursorController : MonoBehaviour, IMouseCursorController
+    internal class MouseCursorController : MonoBehaviour, IMouseCursorController, Prividex.Code.Common.Abstractions.IMouseCursorController
     {
         [SerializeField]
         private AbstractConvergence convergence;

@@ -16,7 +16,7 @@ namespace Prividex.Code.Abstractions.XmlLoader
         void FetchAsync(string url, Dictionary<string, string> formData, Action<XDocument> successHandler,
             Action<string> errorHandler, bool allowMultipleAttempts);
 
-        void FetchAsync(string url, Action<XDocument> successHandler, Action<string> errorHandler, bool cache);
+        void FetchAsync(string url, Action<XDocument> successHandler, Action<string> errorHandler, bool cache = false);
 
         void FetchAsync(string url, Action<XDocument> successHandler, Action<string> errorHandler, bool cache,
             bool allowMultipleAttempts);

@@ -158,14 +158,15 @@ namespace GameServer
                     AnswerXml(context, XDocument.Load(Path.Combine(DataDir, "top.xml")).Root);
                     return;
                 case "game_unity.php" when query.GetValueOrDefault("flName") == "main":
-                    AnswerXml(context, LoadPlayer(login).Root.Element("main"));
+                    var main = LoadPlayer(login).Root.Element("main");
+                    AnswerXml(context, new XElement("root", main.Attributes(), main.Nodes())); // the client's GameModelRoot reads <root>
                     return;
                 case "exit.php":
                     // Leaves whatever building the player is in: back to the main square.
                     var player = LoadPlayer(login);
                     player.Root.Element("main").SetAttributeValue("state", "MainObject");
                     player.Save(PlayerPath(login), SaveOptions.DisableFormatting);
-                    AnswerXml(context, new XElement("exit", new XAttribute("error", "0")));
+                    AnswerXml(context, new XElement("root", new XAttribute("error", "0")));
                     return;
             }
 

@@ -31,7 +31,7 @@ namespace Prividex.Code.Common.Utils
             return (T)new XmlSerializer( typeof(T) ).Deserialize( xElement.CreateReader() );
         }
 
-        public static void DeserializeAsync<T>( XElement xElement , Action<T> successHandler , Action<Exception> exceptionHandler = null )
+        public static void DeserializeAsync<T>( this XElement xElement , Action<T> successHandler , Action<Exception> exceptionHandler = null )
         {
             monoBehaviour.StartCoroutine( Go( xElement , successHandler , exceptionHandler ) );
         }
