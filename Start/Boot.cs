@@ -49,6 +49,7 @@ namespace Start
             SceneManager.RegisterScene("StandaloneTargetAdditions", LoginScene.Build);
             Mandatory("Helpers", HelpersScene.Build);
             Mandatory("UiHelpers", UiHelpersScene.Build);
+            Mandatory("ZenbeRix", ZenbeRixScene.Build);
         }
 
         /// <summary>Registers a scene that SystemController loads with the mandatory ones.</summary>
@@ -66,6 +67,7 @@ namespace Start
 
         private static void BuildMain()
         {
+            ZenbeRixScene.Universal();
             // The update registry outlives the Preloader scene, which is unloaded once Main is up.
             SceneBuilder.Add<MyUpdateRegistry>("MyUpdate", ("convergence", Registry), ("doAfterAwake", new UnityEvent()));
             SceneBuilder.Add<SystemController>("SystemController",
