@@ -15,6 +15,7 @@ using Start.Scenes;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
+using VelroLix.BugReports;
 using MyUpdateRegistry = com.rensavik.Unity.MyUpdate.MyUpdateRegistry;
 
 namespace Start
@@ -34,6 +35,12 @@ namespace Start
         /// <summary>The game server's URL (the stand-in on 127.0.0.1): the gates the sign-in screen talks to.</summary>
         public static string ServerUrl { get; set; } = "http://127.0.0.1:8080/";
 
+        /// <summary>The silent bug reports' channel: 120's BugReporterProxy publishes on it, 007's BugReport sends them.</summary>
+        public static SilentBugReportReactiveStatelessValue SilentBugReports { get; private set; }
+
+        /// <summary>The chat's value assets, as the chat scene created them.</summary>
+        public static ChatScene.Values ChatValues { get; set; }
+
         /// <summary>The scenes SystemController loads (its mandatoryScenesToLoad).</summary>
         public static readonly List<string> MandatoryScenes = new List<string>();
 
@@ -41,6 +48,7 @@ namespace Start
         {
             Registry = SceneBuilder.Asset<Convergence>();
             LocationsRegistry = SceneBuilder.Asset<Convergence>();
+            SilentBugReports = SceneBuilder.Asset<SilentBugReportReactiveStatelessValue>();
             MandatoryScenes.Clear();
             Mandatory("Services", ServicesScene.Build);
             Mandatory("Game", BuildGame);
@@ -50,6 +58,7 @@ namespace Start
             Mandatory("Helpers", HelpersScene.Build);
             Mandatory("UiHelpers", UiHelpersScene.Build);
             Mandatory("ZenbeRix", ZenbeRixScene.Build);
+            Mandatory("Chat", ChatScene.Build);
         }
 
         /// <summary>Registers a scene that SystemController loads with the mandatory ones.</summary>

@@ -52,7 +52,7 @@ namespace Start.Scenes
             SceneBuilder.Add<RestartController>("Restart");
             SceneBuilder.Add<InactivityController>("Inactivity", ("mainConvergence", registry), ("locationsConvergence", Boot.LocationsRegistry));
             SceneBuilder.Add<BugReporterProxy>("BugReporter", ("convergenceScriptableObject", registry), ("registerInConvergence", true),
-                ("bugReports", SceneBuilder.Asset<SilentBugReportReactiveStatelessValue>()));
+                ("bugReports", Boot.SilentBugReports));
 
             // The UI: the manager with its layers, the shade and window prefabs, the dialogs' controllers.
             var shade = ViewBuilder.Prefab<UiShade>("Shade", Converged);

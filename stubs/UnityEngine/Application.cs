@@ -90,15 +90,19 @@ namespace UnityEngine
                 if (b) Engine.Lifecycle.Call(b, "OnApplicationQuit");
         }
 
-        internal static void Reset() { wantsToQuit = null; quitting = null; focused = true; }
+        internal static void Reset() { wantsToQuit = null; quitting = null; logMessageReceived = null; logMessageReceivedThreaded = null; focused = true; }
 
         /// <summary>Whether Quit has been called (the stand-in's own member, read by the start and tests).</summary>
         public static bool IsQuitting => quitRequested;
 
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
-            logMessageReceived?.Invoke(condition, stackTrace, type);
-            logMessageReceivedThreaded?.Invoke(condition, stackTrace, type);
+            // As the engine does, a handler that throws is reported on the console and the others still run.
+            foreach (var handler in (logMessageReceived?.GetInvocationList() ?? new Delegate[0]).Concat(logMessageReceivedThreaded?.GetInvocationList() ?? new Delegate[0]))
+            {
+                try { ((LogCallback)handler)(condition, stackTrace, type); }
+                catch (Exception e) { Console.WriteLine("[Exception] in a log handler: " + e.Message); }
+            }
         }
     }
 

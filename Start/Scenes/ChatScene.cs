@@ -1,0 +1,109 @@
+using System.Collections.Generic;
+using Prividex.Code.Common.Xml;
+using Prividex.Code.Modules.HotSwap;
+using UniRx;
+using UnityEngine;
+using VelroLix;
+using VelroLix.Values.Simple;
+using VelroLix.Values.Simple.Prividex;
+using VelroLix.BugReports;
+using VelroLix.Chat;
+using VelroLix.Chat.Interfaces;
+
+namespace Start.Scenes
+{
+    /// <summary>
+    /// The chat's scene (007): its value assets, created once and handed to every component that reads them as
+    /// the scene sets them; the XML provider; ChatOpener with the chat panel it creates once signed in (the
+    /// players lists model, the context menu's action processors); hot swap; the bug report watcher and view.
+    /// </summary>
+    internal static class ChatScene
+    {
+        public static void Build()
+        {
+            var registry = Boot.Registry;
+            var values = Boot.ChatValues = new Values();
+            (string, object)[] Converged = { ("convergenceScriptableObject", registry), ("registerInConvergence", true) };
+
+            SceneBuilder.Add<XmlDataProvider>("XmlDataProvider", ("convergence", registry));
+            SceneBuilder.Add<HttpServerInitializer>("HttpServerInitializer", ("_connector", registry),
+                ("_convergenceConnector", values.Convergence), ("_httpHost", values.HttpHost), ("_httpServer", values.HttpServer));
+            SceneBuilder.Add<PoolsInitializer>("Pools", ("_pools", new[] { Container<PoolBaseContainer>(values.Pool) }));
+
+            // The chat panel, as ChatOpener's prefab: created under the UI manager's chat container once the chat's
+            // settings (game.php flName=chat) are loaded.
+            var prefabs = new GameObject("ChatPrefabs");
+            prefabs.SetActive(false);
+            var panel = new GameObject("ChatAndListOfPlayers", typeof(RectTransform));
+            panel.transform.SetParent(prefabs.transform, false);
+            (string, object)[] server = { ("_httpServer", values.HttpServer), ("_httpHost", values.HttpHost), ("_pool", values.Pool) };
+            SceneBuilder.Add<ListsOfPlayersModel>("ListsOfPlayersModel", panel.transform, Join(server,
+                ("_clans", values.Clans), ("_humanRanks", values.HumanRanks), ("_gnomeRanks", values.GnomeRanks),
+                ("_convergence", values.Convergence), ("_commonUsers", values.CommonUsers), ("_advisersUsers", values.AdvisersUsers),
+                ("_moderatorsUsers", values.ModeratorsUsers), ("_dealersUsers", values.DealersUsers), ("_clanUsers", values.ClanUsers),
+                ("_friendsUsers", values.FriendsUsers), ("_blackListUsers", values.BlackListUsers), ("_gamePhpChatValue", values.GamePhpChat),
+                ("_chatActsValue", values.ChatActs), ("_jsActionReactiveStatelessValue", values.JsActions),
+                ("_listOfPlayersIsMinimizedValue", values.ListOfPlayersIsMinimized)));
+            SceneBuilder.Add<ChatMenuActionProcessors>("ChatMenuActionProcessors", panel.transform, Join(Converged,
+                ("_chatActions", values.MenuActions), ("_systemMessages", values.SystemMessages)));
+            SceneBuilder.Add<ChatContextMenuActionsHandler>("ChatContextMenuActionsHandler", panel.transform, Join(Converged,
+                ("_menuActions", values.MenuActions), ("_actionUrl", values.ActionUrl)));
+            SceneBuilder.Add<ContextMenuActionsProcessor>("ContextMenuActionsProcessor", panel.transform, ("_chatContextMenuActions", values.MenuActions));
+            SceneBuilder.Add<ChatOpener>("ChatOpener", Join(Converged, ("_chatAndListOfPlayersDesktopPrefab", panel),
+                ("_chatAndListOfPlayersMobilePrefab", panel), ("_httpServer", values.HttpServer), ("_gamePhpChatValue", values.GamePhpChat)));
+
+            SceneBuilder.Add<HotSwapController>("HotSwap", Join(Converged, ("ConnectedAsset", SceneBuilder.Asset<BoolValue>()),
+                ("NeedToConnect", SceneBuilder.Asset<BoolValue>()), ("chatJsActions", Container<JsActionReactiveValueSubscriberInterfaceInterfaceContainer>(values.JsActions))));
+
+            // The bug report: the log watcher with its view (the report's form), and the silent reports 120 publishes.
+            var view = ViewBuilder.Build<BugReportView>("BugReportView", null, Join(Converged, ("_sendingUrl", "bugreport.php")));
+            SceneBuilder.Add<BugReport>("BugReport", ("_triggeringMessageTypes", MaskableLogType.Exception), ("_view", view),
+                ("_cheatStrings", SceneBuilder.Asset<StringReactiveStatelessValue>()), ("_convergence", values.Convergence),
+                ("_silentBugs", Boot.SilentBugReports));
+        }
+
+        /// <summary>An inspector container holding the object, as the scene file sets it.</summary>
+        private static T Container<T>(Object held) where T : new()
+        {
+            var container = new T();
+            SceneBuilder.Set(container, "_object", held);
+            return container;
+        }
+
+        private static (string, object)[] Join((string, object)[] first, params (string, object)[] rest)
+        {
+            var all = new List<(string, object)>(first);
+            all.AddRange(rest);
+            return all.ToArray();
+        }
+
+        /// <summary>The chat's value assets (each created once, as the project's assets are).</summary>
+        internal sealed class Values
+        {
+            public readonly ConvergenceConnectorValue Convergence = SceneBuilder.Asset<ConvergenceConnectorValue>();
+            public readonly HttpServer HttpServer = SceneBuilder.Asset<HttpServer>();
+            public readonly StringValue HttpHost = SceneBuilder.Asset<StringValue>();
+            public readonly StringValue ActionUrl = SceneBuilder.Asset<StringValue>(("_defaultState", "action.php"));
+            public readonly GameObjectPool Pool = SceneBuilder.Asset<GameObjectPool>(("_assetsInPool", new GameObjectPoolStruct[0]));
+            public readonly GamePhpChatValue GamePhpChat = SceneBuilder.Asset<GamePhpChatValue>();
+            public readonly JsActionReactiveStatelessValue JsActions = SceneBuilder.Asset<JsActionReactiveStatelessValue>();
+            public readonly ChatActsReactiveStatefuleValue ChatActs = SceneBuilder.Asset<ChatActsReactiveStatefuleValue>();
+            public readonly ChatContextMenuActionReactiveStatelessValue MenuActions = SceneBuilder.Asset<ChatContextMenuActionReactiveStatelessValue>();
+            public readonly ChatMessageListReactiveCollectionValue SystemMessages = Collection<ChatMessageListReactiveCollectionValue>();
+            public readonly IntStringDictionaryValue Clans = SceneBuilder.Asset<IntStringDictionaryValue>();
+            public readonly IntStringDictionaryValue HumanRanks = SceneBuilder.Asset<IntStringDictionaryValue>();
+            public readonly IntStringDictionaryValue GnomeRanks = SceneBuilder.Asset<IntStringDictionaryValue>();
+            public readonly BoolReactiveStatefulValue ListOfPlayersIsMinimized = SceneBuilder.Asset<BoolReactiveStatefulValue>();
+            public readonly ChatUserListReactiveCollectionValue CommonUsers = Collection<ChatUserListReactiveCollectionValue>();
+            public readonly ChatUserListReactiveCollectionValue AdvisersUsers = Collection<ChatUserListReactiveCollectionValue>();
+            public readonly ChatUserListReactiveCollectionValue ModeratorsUsers = Collection<ChatUserListReactiveCollectionValue>();
+            public readonly ChatUserListReactiveCollectionValue DealersUsers = Collection<ChatUserListReactiveCollectionValue>();
+            public readonly ChatUserListReactiveCollectionValue ClanUsers = Collection<ChatUserListReactiveCollectionValue>();
+            public readonly ChatUserListReactiveCollectionValue FriendsUsers = Collection<ChatUserListReactiveCollectionValue>();
+            public readonly ChatUserListReactiveCollectionValue BlackListUsers = Collection<ChatUserListReactiveCollectionValue>();
+
+            /// <summary>A collection value whose collection is made on first read (its asset's auto-initialized flag).</summary>
+            private static T Collection<T>() where T : ScriptableObject => SceneBuilder.Asset<T>(("_autoInitialized", true));
+        }
+    }
+}

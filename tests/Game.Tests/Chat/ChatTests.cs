@@ -1,0 +1,111 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Game.Tests.Login;
+using Prividex.Code.Common.Interfaces.HotSwap;
+using Prividex.Code.Modules.BugReporter.Abstractions;
+using Start;
+using UnityEngine;
+using UnityEngine.Engine;
+using VelroLix.Chat;
+using VelroLix.Markup;
+using Xunit;
+
+namespace Game.Tests.Chat
+{
+    /// <summary>
+    /// The chat's part of the program (007) against the game server stand-in: signed in as hero, the chat panel
+    /// comes up and its models poll the stand-in's chat scripts.
+    /// </summary>
+    public class ChatTests : LoginTest
+    {
+        private Start.Scenes.ChatScene.Values values;
+
+        private void SignedIn()
+        {
+            StartProgram();
+            SignIn("hero", "hero123");
+            values = Boot.ChatValues;
+            RunUntil(() => values.CommonUsers.Value.Count > 0 && values.ChatActs.Value != null && values.Clans.Value != null);
+        }
+
+        private static string[] Nicks(global::VelroLix.ChatUserListReactiveCollectionValue list) => list.Value.Select(u => u.Nick).ToArray();
+
+        [Fact]
+        public void ThePlayersListsAndTheMenusActionsComeFromTheServer()
+        {
+            SignedIn();
+            Assert.Equal(new[] { "hero", "newbie", "Gorm" }, Nicks(values.CommonUsers));
+            Assert.Empty(values.FriendsUsers.Value);
+            Assert.Equal("Iron Beards", values.Clans.Value[7]);
+            Assert.Equal("Knight", values.HumanRanks.Value[2]);
+            Assert.Equal("Master", values.GnomeRanks.Value[2]);
+            Assert.Equal(new[] { "info_new_window", "incr_inv", "tradeinv" }, values.ChatActs.Value.Action.Select(a => a.Code));
+            Assert.True(Requested("xml/chatlist.php?list=3"));
+        }
+
+        [Fact]
+        public void TheMenusFriendAndIgnoreActionsChangeTheListsAndAreToldInTheChat()
+        {
+            SignedIn();
+            var gorm = values.CommonUsers.Value.First(u => u.Nick == "Gorm");
+            void Act(ContextMenuActionType type, string told, global::VelroLix.ChatUserListReactiveCollectionValue list, params string[] then)
+            {
+                values.MenuActions.Publish(new ContextMenuAction(type, gorm, 0, 0, 0, 0));
+                RunUntil(() => values.SystemMessages.Value.Any(m => m.Text == told));
+                RunUntil(() => Nicks(list).SequenceEqual(then));
+            }
+            Act(ContextMenuActionType.addToFriends, "Gorm is now your friend.", values.FriendsUsers, "Gorm");
+            Act(ContextMenuActionType.removeFromFriends, "Gorm is no longer your friend.", values.FriendsUsers);
+            Act(ContextMenuActionType.addToIgnore, "Gorm is ignored.", values.BlackListUsers, "Gorm");
+            Act(ContextMenuActionType.removeFromIgnore, "Gorm is no longer ignored.", values.BlackListUsers);
+            // A second removal is refused by the server, and the chat shows its answer.
+            values.MenuActions.Publish(new ContextMenuAction(ContextMenuActionType.removeFromIgnore, gorm, 0, 0, 0, 0));
+            RunUntil(() => values.SystemMessages.Value.Any(m => m.Text == "Gorm is not on the list."));
+        }
+
+        [Fact]
+        public void TheMenusInfoOpensTheProfilePageAndItsInviteAsksThenSendsTheInvitation()
+        {
+            SignedIn();
+            var gorm = values.CommonUsers.Value.First(u => u.Nick == "Gorm");
+            values.MenuActions.Publish(new ContextMenuAction(ContextMenuActionType.info_new_window, gorm, 1, 0, 0, 0));
+            Frames(1);
+            Assert.Contains(Application.ExternalCalls, call => call.Contains("/userinfo.php?nick=Gorm"));
+
+            values.MenuActions.Publish(new ContextMenuAction(ContextMenuActionType.incr_inv, gorm, 2, 0, 0, 0));
+            RunUntil(() => EngineLoop.FindPath("UI/overlayContainer/YesNoWindow(Clone)") != null);
+            Assert.False(Requested("action.php"));
+            Command("click UI/overlayContainer/YesNoWindow(Clone)/yesButton");
+            RunUntil(() => Shown("MessageDisplay") == "Gorm is invited to a drilling deal.");
+            var invite = Server.Requests.Last(r => r.Path == "action.php");
+            Assert.Equal(("incr_inv", "Gorm", "1003"), (invite.Form["acode"], invite.Form["nick"], invite.Form["id"]));
+        }
+
+        [Fact]
+        public void AReloadFrameJsActionHotSwapsOnceAndRechecksTheGameState()
+        {
+            SignedIn();
+            var swaps = 0;
+            Ask<IHotSwap>().OnHotSwap += () => swaps++;
+            var mainLoads = Server.Requests.Count(r => r.Query.GetValueOrDefault("flName") == "main");
+            values.JsActions.Publish(new JsActionMarkupEvent(new List<string> { "backpack.reload", "reloadFrame", "reloadFrame" }));
+            Assert.Equal(1, swaps);
+            RunUntil(() => Server.Requests.Count(r => r.Query.GetValueOrDefault("flName") == "main") > mainLoads);
+            values.JsActions.Publish(new JsActionMarkupEvent(new List<string> { "reloadobjects" }));
+            Assert.Equal(1, swaps);
+        }
+
+        [Fact]
+        public void ASilentBugReportIsPostedWithItsSubjectAndLogs()
+        {
+            SignedIn();
+            Ask<IBugReporter>().SendSilentBugReport("Failed to parse", "Parameter: OpenUrl:a:b", false);
+            RunUntil(() => Server.Requests.Any(r => r.Path == "bugreport.php"));
+            var report = Server.Requests.Last(r => r.Path == "bugreport.php");
+            Assert.EndsWith(": Failed to parse", report.Form["subject"]);
+            Assert.Contains("Parameter: OpenUrl:a:b", report.Form["message"]);
+            Assert.Contains("Failed to parse", File.ReadAllText(Path.Combine(DataDir, "bugreports.txt")));
+        }
+    }
+}
