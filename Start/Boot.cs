@@ -113,6 +113,8 @@ namespace Start
                 ("convergenceScriptableObject", Registry), ("registerInConvergence", true), ("uiPrefab", popup));
             SceneBuilder.Add<PurchaseController>("PurchaseController",
                 ("convergenceScriptableObject", Registry), ("registerInConvergence", true), ("productIds", new List<string>()));
+
+            HudScene.Build();
         }
     }
 }

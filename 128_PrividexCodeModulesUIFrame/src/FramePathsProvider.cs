@@ -8,6 +8,13 @@ namespace Prividex.Code.Modules.UI.Frame
 	{
 		private IMainHostNameProvider mainPathsProvider;
 
+		// The forum and the info portal are hosts of their own, settings of the scene object.
+		[UnityEngine.SerializeField]
+		private string forumsUrl = "http://forum.game-portal.example/";
+
+		[UnityEngine.SerializeField]
+		private string infoPortalUrl = "http://info.game-portal.example/news/allnews/";
+
 		protected override void Awake()
 		{
 			base.Awake();
@@ -17,7 +24,7 @@ namespace Prividex.Code.Modules.UI.Frame
 
 		public string GetPathToForums()
 		{
-			return "http://forum.game-portal.example/";
+			return forumsUrl;
 		}
 
 		public string GetPathToMap()
@@ -33,7 +40,7 @@ namespace Prividex.Code.Modules.UI.Frame
 
 		public string GetPathToInfoPortal()
 		{
-			return "http://info.game-portal.example/news/allnews/";
+			return infoPortalUrl;
 		}
 	}
 }

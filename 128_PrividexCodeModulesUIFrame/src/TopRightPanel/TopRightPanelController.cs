@@ -4,7 +4,6 @@ using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.GameModel;
 using Prividex.Code.Common.Interfaces.PlayerData;
 using Prividex.Code.Common.Interfaces.Settings;
-using Prividex.Code.Common.Interfaces.UI.PopupMenu;
 using Prividex.Code.Common.Interfaces.UI.YesNoWindow;
 using UnityEngine;
 
@@ -37,8 +36,8 @@ namespace Prividex.Code.Modules.UI.Frame.TopRightPanel
 
 			// Both settings share one handler, so changing either one refreshes the combined
 			// toggle.
-			settings.AddSettingChangeHandler(BoolSettings.SoundStatus, HandleSoundOrMusicSettingChange);
-			settings.AddSettingChangeHandler(BoolSettings.MusicStatus, HandleSoundOrMusicSettingChange);
+			settings.AddSettingChangeHandler(BoolSettings.Sounds, HandleSoundOrMusicSettingChange);
+			settings.AddSettingChangeHandler(BoolSettings.Music, HandleSoundOrMusicSettingChange);
 
 			UpdateAllSoundsToggleCheckbox();
 			
@@ -61,7 +60,7 @@ namespace Prividex.Code.Modules.UI.Frame.TopRightPanel
 		{
 			// The toggle reads on if either music or sound is enabled, and off only when both are
 			// off.
-			bool soundValue = settings.GetSetting(BoolSettings.MusicStatus) || settings.GetSetting(BoolSettings.SoundStatus);
+			bool soundValue = settings.GetSetting(BoolSettings.Music) || settings.GetSetting(BoolSettings.Sounds);
 			view.SetAllSoundsToggleState(soundValue);
 		}
 
@@ -74,8 +73,8 @@ namespace Prividex.Code.Modules.UI.Frame.TopRightPanel
 		{
 			// Turning the one toggle sets both settings to the same value. Each set may call back
 			// into the change handler above.
-			settings.SetSetting(BoolSettings.SoundStatus, value);
-			settings.SetSetting(BoolSettings.MusicStatus, value);
+			settings.SetSetting(BoolSettings.Sounds, value);
+			settings.SetSetting(BoolSettings.Music, value);
 		}
 
 		private void HandleExitButtonClick()
@@ -92,7 +91,7 @@ namespace Prividex.Code.Modules.UI.Frame.TopRightPanel
 					// In WebGL, confirming logs out. Elsewhere, confirming quits the application.
 					if(Application.platform == RuntimePlatform.WebGLPlayer)
 					{
-						Convergence.Ask<ILogoutPerformer>().PerformLogout();
+						Convergence.Ask<ILogoutPerformer>().LogoutByInGameCrossButton();
 					}
 					else
 					{
@@ -102,7 +101,7 @@ namespace Prividex.Code.Modules.UI.Frame.TopRightPanel
 			}
 			else
 			{
-				Convergence.Ask<ILogoutPerformer>().PerformLogout();
+				Convergence.Ask<ILogoutPerformer>().LogoutByInGameCrossButton();
 			}
 		}
 	}

@@ -42,6 +42,19 @@ namespace Prividex.Code.Common.EnumsAndConstants {
         LuckyWheels,
         Chaos,
         Unknown,
-        None
+        None,
+        MyProfile,
+        MessageInbox,
+        MessageOutbox,
+        FirstLogin,
+        MainMenu,
+        Loader,
+        Undefined,
+        Auctions,
+        BootLoaderScreen,
+        LoginScreen,
+        BattleInterface,
+        BattleVisual,
+        TutorialBattle,
     }
 }

@@ -10,7 +10,7 @@ namespace Prividex.Code.Common.Interfaces.UI.YesNoWindow {
 			string yesButtonLabel,
 			string noButtonLabel,
 			System.Action yesHandler,
-			System.Action noHandler
+			System.Action noHandler = null
 		);
 
 		void Show(

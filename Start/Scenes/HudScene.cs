@@ -1,0 +1,90 @@
+using System.Collections.Generic;
+using Prividex.Code.Common.Interfaces;
+using Prividex.Code.Common.Xml;
+using Prividex.Code.Modules.OpenUrlWorkaround;
+using Prividex.Code.Modules.UI.Frame;
+using Prividex.Code.Modules.UI.Frame.BottomRightButtonsPanel;
+using Prividex.Code.Modules.UI.Frame.LocationNameplate;
+using Prividex.Code.Modules.UI.Frame.TopRightPanel;
+using Prividex.Code.Modules.UI.LocationLoadHint;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using VelroLix.Values.Simple;
+
+namespace Start.Scenes
+{
+    /// <summary>
+    /// The HUD, in the "Game" scene: the top frame with its buttons, the top right panel (exit, sound), the bottom
+    /// right buttons (full screen, links), the location nameplate and the location load hint, with the frame's
+    /// paths (the forum and the info portal set to the game server stand-in). Each panel shows itself by game state.
+    /// </summary>
+    internal static class HudScene
+    {
+        /// <summary>The value asset the current location's title is published to; the location nameplate shows it.</summary>
+        public static StringReactiveStatefulValue LocationName { get; private set; }
+
+        public static void Build()
+        {
+            var registry = Boot.Registry;
+            (string, object)[] converged = { ("convergenceScriptableObject", registry), ("registerInConvergence", true) };
+            // The older scene objects (the frame) fetch through this shim of the XML loader.
+            SceneBuilder.Add<XmlDataProvider>("XmlDataProvider", ("convergence", registry));
+            SceneBuilder.Add<NoNewItemsMarker>("NewItemsMarker", ("convergence", registry));
+            SceneBuilder.Add<FramePathsProvider>("FramePathsProvider", converged[0], converged[1],
+                ("forumsUrl", Boot.ServerUrl + "forum/"), ("infoPortalUrl", Boot.ServerUrl + "news/allnews/"));
+            var hud = new GameObject("HUD").transform;
+
+            // The frame: the buttons shown by game state, mail and markers, exit (the in-game cross) and refresh.
+            var buttons = new List<GameObject>();
+            var frame = ViewBuilder.Build<FrameBindings>("Frame", hud, ("buttonsPanelRootElements", buttons));
+            buttons.AddRange(new[] { frame.ShopButton.gameObject, frame.AuctionButton.gameObject, frame.SmithyButton.gameObject,
+                frame.ClansButton.gameObject, frame.PlayerInfoButton.gameObject, frame.SlotsAndDailyBonusesButton.gameObject });
+            frame.FullScreenButton.gameObject.AddComponent<EventTrigger>();
+            Child<Button>(frame.ExitButtonRoot.transform, "exitButton").onClick
+                .AddListener(() => registry.Ask<ILogoutPerformer>().LogoutByInGameCrossButton());
+            var controller = AddTo<FrameController>(frame, converged);
+            Child<Button>(frame.transform.Find("refreshButtonRoot"), "refreshButton").onClick.AddListener(controller.HandleRefreshButtonTrigger);
+            ViewBuilder.Build<GoFlash>("GoFlash", frame.transform);
+
+            var topRight = ViewBuilder.Build<TopRightPanelBindings>("TopRightPanel", hud);
+            foreach (var element in new[] { topRight.ExitButton.gameObject, topRight.ExitButtonAbsenceSpacer, topRight.AllSoundsCheckbox.gameObject })
+                element.transform.SetParent(topRight.PanelRoot.transform, false);
+            AddTo<TopRightPanelView>(topRight);
+            AddTo<TopRightPanelController>(topRight, converged);
+
+            var bottomRight = ViewBuilder.Build<BottomRightButtonsPanelBindings>("BottomRightButtonsPanel", hud);
+            bottomRight.FullScreenButton.gameObject.AddComponent<EventTrigger>();
+            foreach (var link in new[] { bottomRight.ForumsButton, bottomRight.MapButton, bottomRight.BugReportButton, bottomRight.InfoPortalButton })
+                link.gameObject.AddComponent<OpenUrlButtonWorkaround>();
+            AddTo<BottomRightButtonsPanelView>(bottomRight);
+            AddTo<BottomRightButtonsPanelController>(bottomRight, converged);
+
+            LocationName = SceneBuilder.Asset<StringReactiveStatefulValue>();
+            AddTo<LocationNameplateView>(ViewBuilder.Build<LocationNameplateBindings>("LocationNameplate", hud), ("nameReactiveValue", LocationName));
+
+            // Hidden until the locations show it while one loads.
+            var hint = ViewBuilder.Build<LocationLoadHint>("LocationLoadHint", hud, converged[0], ("fadeTime", 0.3f));
+            var root = hint.transform.Find("root");
+            hint.transform.Find("textField").SetParent(root, false);
+            root.gameObject.SetActive(false);
+        }
+
+        /// <summary>Adds a component beside a built view, its fields set before it wakes, as the scene file sets them.</summary>
+        private static T AddTo<T>(Component view, params (string field, object value)[] fields) where T : Component
+        {
+            view.gameObject.SetActive(false);
+            var component = view.gameObject.AddComponent<T>();
+            foreach (var (field, value) in fields) SceneBuilder.Set(component, field, value);
+            view.gameObject.SetActive(true);
+            return component;
+        }
+
+        private static T Child<T>(Transform parent, string name) where T : Component
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(parent, false);
+            return child.AddComponent<T>();
+        }
+    }
+}

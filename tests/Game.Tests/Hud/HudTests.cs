@@ -1,0 +1,78 @@
+using System.IO;
+using Game.Tests.Login;
+using Prividex.Code.Common.EnumsAndConstants;
+using Prividex.Code.Common.Interfaces.GameModel;
+using Prividex.Code.Common.Interfaces.Settings;
+using Prividex.Code.Modules.UI.LocationLoadHint;
+using Start;
+using Start.Scenes;
+using UnityEngine;
+using UnityEngine.Engine;
+using Xunit;
+
+namespace Game.Tests.Hud
+{
+    public class HudTests : LoginTest
+    {
+        private static GameStates State => Ask<IGameModelProvider>().GetGameModel().GameState;
+
+        private void SignInAsHero()
+        {
+            StartProgram();
+            SignIn("hero", "hero123");
+            RunUntil(() => State == GameStates.MainSquare && EngineLoop.FindPath("HUD/Frame/shopButton") != null);
+        }
+
+        [Fact]
+        public void TheFramesLinksTakeThePlayerIntoTheirBuildingAndTheStateFollows()
+        {
+            SignInAsHero();
+            Command("click HUD/Frame/shopButton");
+            RunUntil(() => State == GameStates.Shop);
+            Command("click HUD/Frame/auctionButton");
+            RunUntil(() => State == GameStates.Auction);
+            Assert.Contains("state=\"auctionBuildingObject\"", File.ReadAllText(Path.Combine(DataDir, "players", "hero.xml")));
+        }
+
+        [Fact]
+        public void TheLocationNameplateShowsTheLocationsTitleAndTheLoadHintTheMainDatasHint()
+        {
+            SignInAsHero();
+            HudScene.LocationName.Publish("Old Mill");
+            Assert.Equal("Old Mill", Text("HUD/LocationNameplate/locationNameTextField"));
+            EngineLoop.FindPath("HUD/LocationLoadHint").GetComponent<LocationLoadHint>().Show();
+            Assert.Equal("Welcome back to the main square.", Text("HUD/LocationLoadHint/root/textField"));
+        }
+
+        private static string Text(string path) => EngineLoop.FindPath(path)?.GetComponent<TMPro.TextMeshProUGUI>().text;
+
+        [Fact]
+        public void FullScreenTogglesAndTheSoundCheckboxSetsSoundsAndMusic()
+        {
+            SignInAsHero();
+            Command("click HUD/Frame/fullScreenButton");
+            Assert.True(Screen.fullScreen);
+            Command("click HUD/BottomRightButtonsPanel/fullScreenButton");
+            Assert.False(Screen.fullScreen);
+            Command("click HUD/TopRightPanel/panelRoot/allSoundsCheckbox");
+            var settings = Ask<ISettings>();
+            Assert.True(settings.GetSetting(BoolSettings.Sounds) && settings.GetSetting(BoolSettings.Music));
+            Command("click HUD/BottomRightButtonsPanel/forumsButton");
+            Assert.Contains(Boot.ServerUrl + "forum/", Application.OpenedUrls);
+        }
+
+        [Fact]
+        public void TheCrossLogsOutAndQuitsAndTheExitButtonAsksFirst()
+        {
+            SignInAsHero();
+            Command("click HUD/TopRightPanel/panelRoot/exitButton");
+            RunUntil(() => EngineLoop.FindPath("UI/overlayContainer/YesNoWindow(Clone)") != null);
+            Assert.False(Application.IsQuitting);
+            Command("click UI/overlayContainer/YesNoWindow(Clone)/noButton");
+            Command("click HUD/Frame/exitButtonRoot/exitButton");
+            RunUntil(() => Application.IsQuitting);
+            Assert.True(Requested("logout.php"));
+            Assert.Equal(GameStates.None, State);
+        }
+    }
+}
