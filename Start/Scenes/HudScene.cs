@@ -5,8 +5,10 @@ using Prividex.Code.Modules.OpenUrlWorkaround;
 using Prividex.Code.Modules.UI.Frame;
 using Prividex.Code.Modules.UI.Frame.BottomRightButtonsPanel;
 using Prividex.Code.Modules.UI.Frame.LocationNameplate;
+using Prividex.Code.Modules.UI.Frame.PlayerNameplate;
 using Prividex.Code.Modules.UI.Frame.TopRightPanel;
 using Prividex.Code.Modules.UI.LocationLoadHint;
+using Prividex.Code.Modules.UI.SimpleHint;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -15,7 +17,7 @@ using VelroLix.Values.Simple;
 namespace Start.Scenes
 {
     /// <summary>
-    /// The HUD, in the "Game" scene: the top frame with its buttons, the top right panel (exit, sound), the bottom
+    /// The HUD, in the "Game" scene: the top frame with its buttons, the player's nameplate, the top right panel (exit, sound), the bottom
     /// right buttons (full screen, links), the location nameplate and the location load hint, with the frame's
     /// paths (the forum and the info portal set to the game server stand-in). Each panel shows itself by game state.
     /// </summary>
@@ -46,6 +48,23 @@ namespace Start.Scenes
             var controller = AddTo<FrameController>(frame, converged);
             Child<Button>(frame.transform.Find("refreshButtonRoot"), "refreshButton").onClick.AddListener(controller.HandleRefreshButtonTrigger);
             ViewBuilder.Build<GoFlash>("GoFlash", frame.transform);
+
+            // The player's nameplate: its root shown by game state, the rank picture in its panel, the hints (clan, rank,
+            // health, experience, valor) on the pictures and bars, the bars' hints formatted with the numbers.
+            var plate = ViewBuilder.Build<PlayerNameplateBindings>("PlayerNameplate", hud);
+            foreach (var element in new Component[] { plate.AvatarImage, plate.FrameImage, plate.ClanImage, plate.Nickname, plate.Level,
+                         plate.HealthBar, plate.ExperienceBar, plate.ValorBar, plate.RankPanelRoot.transform })
+                element.transform.SetParent(plate.NameplateRoot.transform, false);
+            plate.RankImage.transform.SetParent(plate.RankPanelRoot.transform, false);
+            foreach (var (hinter, on, text) in new (string, Component, string)[] { ("clanHinter", plate.ClanImage, null), ("rankHinter", plate.RankImage, null),
+                         ("healthHinter", plate.HealthBar, "%current% / %total%"), ("expirienceHinter", plate.ExperienceBar, "%current% / %total%"),
+                         ("valorHinter", plate.ValorBar, "%current% / %total%") })
+            {
+                Object.DestroyImmediate(plate.transform.Find(hinter).gameObject);
+                SceneBuilder.Set(plate, hinter, AddTo<SimpleHintInvoker>(on, ("richText", text)).gameObject);
+            }
+            AddTo<PlayerNameplateView>(plate, converged[0], ("bindings", plate));
+            AddTo<PlayerNameplateController>(plate, converged[0]);
 
             var topRight = ViewBuilder.Build<TopRightPanelBindings>("TopRightPanel", hud);
             foreach (var element in new[] { topRight.ExitButton.gameObject, topRight.ExitButtonAbsenceSpacer, topRight.AllSoundsCheckbox.gameObject })

@@ -1,4 +1,4 @@
-using Prividex.Code.Common.Interfaces.UI.Hints;
+using Prividex.Code.Common.Abstractions.UI.Hints;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -101,7 +101,7 @@ namespace UnityEngine.UI
             if (m_Sprite && rectTransform != null) rectTransform.sizeDelta = m_Sprite.rect.size * (100f / m_Sprite.pixelsPerUnit);
         }
 
-        public string Shows() => m_Sprite ? $"sprite={m_Sprite.name}" : null;
+        public string Shows() => string.Join(" ", new[] { m_Sprite ? $"sprite={m_Sprite.name}" : null, m_FillAmount < 1f ? $"fill={m_FillAmount:0.###}" : null }.Where(s => s != null));
     }
 
     public class RawImage : MaskableGraphic, IShowable

@@ -24,6 +24,24 @@ namespace Game.Tests.Hud
         }
 
         [Fact]
+        public void TheNameplateShowsThePlayerFileAndTheRefreshButtonReadsItAgain()
+        {
+            SignInAsHero();
+            const string plate = "HUD/PlayerNameplate/NameplateRoot/";
+            RunUntil(() => EngineLoop.Dump().Contains(plate + "RankPanelRoot/RankImage  texture="));
+            var dump = EngineLoop.Dump();
+            foreach (var shown in new[] { "Nickname  \"hero\"", "Level  \"5\"", "HealthBar  fill=0.8", "ExperienceBar  fill=0.25", "ValorBar  fill=0.2",
+                         "ClanImage  texture=", "AvatarImage  texture=", "FrameImage  texture=" })
+                Assert.Contains(plate + shown, dump);
+
+            var file = Path.Combine(DataDir, "players", "hero.xml");
+            File.WriteAllText(file, File.ReadAllText(file).Replace("<hp_cur>80", "<hp_cur>45").Replace("<level>5", "<level>6"));
+            Command("click HUD/Frame/refreshButtonRoot/refreshButton");
+            RunUntil(() => EngineLoop.Dump().Contains(plate + "Level  \"6\""));
+            Assert.Contains(plate + "HealthBar  fill=0.45", EngineLoop.Dump());
+        }
+
+        [Fact]
         public void TheFramesLinksTakeThePlayerIntoTheirBuildingAndTheStateFollows()
         {
             SignInAsHero();
