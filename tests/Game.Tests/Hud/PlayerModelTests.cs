@@ -41,5 +41,21 @@ namespace Game.Tests.Hud
             RunUntil(() => responder.Changes == 1);
             Assert.Equal(("health level all", 45, 6), (events, model.CurrentHealth, model.Level));
         }
+
+        [Fact]
+        public void AFlashOrWebmAvatarIsAVideoAndAMissingImageOrFileLeavesNoTexture()
+        {
+            var file = Path.Combine(DataDir, "players", "hero.xml");
+            File.WriteAllText(file, File.ReadAllText(file).Replace("hero_combat.png", "hero.swf").Replace("<clan_icon>files/clans/7.png</clan_icon>", "")
+                .Replace("files/ranks/3.png", "files/ranks/none.png"));
+            StartProgram();
+            SignIn("hero", "hero123");
+            var model = Ask<ICurrentPlayerModelProvider>().GetPlayerModel();
+            var rankChanged = false;
+            model.OnRankTextureChange += () => rankChanged = true;
+            RunUntil(() => rankChanged && model.AvatarTexture != null);
+            Assert.Equal((Server.Url + "files/avatars/hero.webm", null), (model.CombatAvatarVideoUrl, model.CombatAvatarTexture));
+            Assert.Equal((null, null), (model.ClanTexture, model.RankTexture));
+        }
     }
 }
