@@ -1,5 +1,5 @@
 using System;
-using ZenbeRix.Common.Universal.Shortcuts;
+using static ZenbeRix.Common.Universal.Shortcuts;
 using Prividex.Code.Common.Abstractions.UI;
 using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.UI;

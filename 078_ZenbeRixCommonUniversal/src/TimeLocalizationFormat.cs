@@ -5,6 +5,7 @@ namespace ZenbeRix.Common.Universal {
 	public enum TimeLocalizationFormat {
 		DoubleDot,
 		HintExpire2,
-		Common
+		Common,
+		DaysHoursMinutesSeconds,
 	}
 }

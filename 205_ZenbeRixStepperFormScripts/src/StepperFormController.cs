@@ -1,5 +1,5 @@
 using System;
-using ZenbeRix.Common.Universal.Shortcuts;
+using static ZenbeRix.Common.Universal.Shortcuts;
 using UnityEngine;
 
 namespace ZenbeRix.StepperForm.Scripts

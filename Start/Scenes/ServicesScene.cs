@@ -29,6 +29,9 @@ namespace Start.Scenes
     /// </summary>
     internal static class ServicesScene
     {
+        /// <summary>The window prefabs the UI manager opens by kind (its UiPrefabsList); the later scenes add theirs.</summary>
+        public static List<GameObject> Windows { get; private set; }
+
         public static void Build()
         {
             var registry = Boot.Registry;
@@ -63,8 +66,8 @@ namespace Start.Scenes
             SceneBuilder.Set(error.GetComponent<ViewUiConfig>(), "layer", UiLayers.Overlay);
             error.gameObject.AddComponent<ErrorDisplayCloseHandler>();
             ViewBuilder.CloseButton(error.ButtonLabel);
-            var prefabsList = SceneBuilder.Asset<UiPrefabsList>(("list", new List<GameObject>
-                { message.gameObject, tutorialMessage.gameObject, yesNo.gameObject, error.gameObject }));
+            Windows = new List<GameObject> { message.gameObject, tutorialMessage.gameObject, yesNo.gameObject, error.gameObject };
+            var prefabsList = SceneBuilder.Asset<UiPrefabsList>(("list", Windows));
 
             ViewBuilder.Build<UiManager>("UI", null, ("convergenceScriptableObject", registry), ("registerInConvergence", true),
                 ("uiPrefabsList", prefabsList), ("shadePrefab", shade));

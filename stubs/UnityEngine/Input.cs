@@ -64,6 +64,9 @@ namespace UnityEngine
             held.Add(key); down.Add(key); release.Add(key);
         }
 
+        /// <summary>The stand-in's `click` command: the left button goes down and up in this frame.</summary>
+        internal static void Click() { down.Add(KeyCode.Mouse0); up.Add(KeyCode.Mouse0); }
+
         /// <summary>Called by the loop at the end of each frame: a pressed key is let go.</summary>
         internal static void EndFrame()
         {

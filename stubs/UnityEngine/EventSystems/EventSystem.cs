@@ -154,6 +154,7 @@ namespace UnityEngine.EventSystems
             if (target == null) { Console.WriteLine($"click: no object at {argument}"); return; }
             if (!target.activeInHierarchy) { Console.WriteLine($"click: {argument} is not active"); return; }
             Set(target, link);
+            Input.Click();
             var system = EventSystem.current;
             var data = new PointerEventData(system)
             {

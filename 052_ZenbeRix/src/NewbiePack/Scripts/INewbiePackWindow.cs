@@ -8,7 +8,7 @@ namespace ZenbeRix.NewbiePack.Scripts
         /// <summary>
         /// Each art entry pairs an item id with its count in the pack.
         /// </summary>
-        void Set(string description, List<(long itemArt, int count)> arts, int cost, string buyUrl);
+        void Set(string description, List<(long artId, int amount)> arts, int cost, string buyUrl);
         event Action OnBought;
     }
 }
