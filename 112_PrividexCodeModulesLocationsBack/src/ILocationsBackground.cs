@@ -27,6 +27,7 @@ namespace Prividex.Code.Modules.Locations.Backgrounds.Abstractions
         
         public int32              Id                      { get; set; }
         public string             CacheBreaker            { get; set; }
+        public string             StaticsHostUrl          { get; set; }
         public Vector3Int         GlobalCellOfLocation    { get; set; }
         /// <summary>
         /// Nullable colour, so leaving it null is distinct from any real colour, including white or

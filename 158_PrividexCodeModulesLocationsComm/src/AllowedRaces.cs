@@ -15,10 +15,10 @@ namespace Prividex.Code.Modules.Locations.Commons
         {
             switch (race)
             {
-                case Races.human:
+                case Races.Human:
                     Human = true;
                     break;
-                case Races.dwarf:
+                case Races.Dwarf:
                     Dwarf = true;
                     break;
                 default:
@@ -32,8 +32,8 @@ namespace Prividex.Code.Modules.Locations.Commons
         {
             return race switch
             {
-                Races.human => Human,
-                Races.dwarf => Dwarf,
+                Races.Human => Human,
+                Races.Dwarf => Dwarf,
                 _ => false
             };
         }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Modules.Locations.Commons.IncomingCommandsTyped.InnerData;
 using UnityEngine;
 
@@ -28,7 +29,7 @@ namespace Prividex.Code.Modules.Locations.Commons
         public Dictionary<Vector2Int, bool>        CellInLocationToSafety           { get; } = new Dictionary<Vector2Int, bool>();
         public Dictionary<Vector2Int, byte>        CellInLocationToViscosity        { get; } = new Dictionary<Vector2Int, byte>();
         public Dictionary<Vector2Int, byte>        CellInLocationToLevel            { get; } = new Dictionary<Vector2Int, byte>();
-        public Dictionary<Vector2Int, AllowedRaces> CellInLocationToAllowedRaces    { get; } = new Dictionary<Vector2Int, AllowedRaces>();
+        public Dictionary<Vector2Int, List<Races>> CellInLocationToAllowedRaces    { get; } = new Dictionary<Vector2Int, List<Races>>();
     }
 
 }

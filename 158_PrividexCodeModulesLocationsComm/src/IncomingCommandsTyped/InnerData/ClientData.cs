@@ -12,7 +12,7 @@ namespace Prividex.Code.Modules.Locations.Commons.IncomingCommandsTyped.InnerDat
         public Races                             Race      { get; set; }
 
         /// <summary>
-        /// Mokron, elf and clone count as bot races. The value derives from Race, so it is never
+        /// The three bot races count as bot races. The value derives from Race, so it is never
         /// stored or cloned.
         /// </summary>
         public bool IsBotRace
@@ -20,7 +20,7 @@ namespace Prividex.Code.Modules.Locations.Commons.IncomingCommandsTyped.InnerDat
             get
             {
                 var race = Race;
-                return race == Races.mokron || race == Races.elf || race == Races.clone;
+                return race == Races.BotUnset || race == Races.BotDwarf || race == Races.BotHuman;
             }
         }
 
