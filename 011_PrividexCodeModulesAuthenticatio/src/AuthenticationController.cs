@@ -22,7 +22,7 @@ using UnityEngine.Networking;
 
 
 namespace Prividex.Code.Modules.Authentication {
-    internal class AuthenticationController : ConvergedMonoBehaviour, IAuthentication, ILogoutPerformer, IMainHostNameProvider, Prividex.Code.Common.Abstractions.IMainHostNameProvider, IMustReadyOnApplicationStart, IRestartImminentResponder
+    internal class AuthenticationController : ConvergedMonoBehaviour, IAuthentication, ILogoutPerformer, IMainHostNameProvider, Prividex.Code.Common.Abstractions.IMainHostNameProvider, IStaticsHostUrlProvider, Prividex.Code.Common.Abstractions.IStaticsHostUrlProvider, IMustReadyOnApplicationStart, IRestartImminentResponder
     {
         [SerializeField] private bool production;
 
@@ -55,6 +55,9 @@ namespace Prividex.Code.Modules.Authentication {
         private Dictionary<string, string> serverChoiceTextToHostUrl;
 
         public string GetMainHostUrl() => mainHostUrl;
+
+        // The statics host is the sub controller's; the older screen has only the main host.
+        public string GetStaticsHostUrl() => Convergence.Ask<IAuthenticationSubController>()?.GetStaticsHostUrl() ?? mainHostUrl;
 
         public void ReadyUp()
         {

@@ -6,7 +6,7 @@ namespace Prividex.Code.Abstractions.HttpLoader
 	public interface IHttpLoader
 	{
 		void Post(string url, Dictionary<string, string> formData, HttpTextResponseHandler successHandler, Action<string> errorHandler, bool allowMultipleAttempts);
-		void Get(string url, HttpTextResponseHandler successHandler, Action<string> errorHandler, bool cacheToMemory, bool allowMultipleAttempts);
+		void Get(string url, HttpTextResponseHandler successHandler, Action<string> errorHandler, bool cacheToMemory = false, bool allowMultipleAttempts = false);
 		/// <summary>
 		/// Same as the five-argument Get, plus a cacheBreaker value kept apart from the url.
 		/// </summary>

@@ -1,6 +1,6 @@
 using System.IO;
 using Prividex.Code.Modules.Locations.Commons.IncomingCommandsTyped;
-using Prividex.Code.Modules.Locations.Commons.LocationsProtocol;
+using static Prividex.Code.Modules.Locations.Commons.LocationsProtocol;
 using UnityEngine;
 
 namespace Prividex.Code.Modules.Locations.IncomingCommandsDispatching.Parsers {
@@ -14,9 +14,9 @@ namespace Prividex.Code.Modules.Locations.IncomingCommandsDispatching.Parsers {
                 Status = (CommandStatuses) (int) reader.ReadInt16()
             };
 
-            // The two cell bytes are read only for Follow; other statuses carry just the 2-byte
+            // The two cell bytes are read only for Success; other statuses carry just the 2-byte
             // status.
-            if (result.Status == CommandStatuses.Follow) {
+            if (result.Status == CommandStatuses.Success) {
                 // X byte then Y byte, so each coordinate is 0 to 255.
                 result.CellInLocation = new Vector2Int(reader.ReadByte(), reader.ReadByte());
             }

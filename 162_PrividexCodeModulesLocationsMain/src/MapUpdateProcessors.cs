@@ -20,13 +20,13 @@ namespace Prividex.Code.Modules.Locations.Main {
                     CellInLocation = newCellData.CellInLocation
                 };
                 switch(newCellData.Status) {
-                    case LocationsProtocol.CellStatuses.Occupied:
-                    case LocationsProtocol.CellStatuses.OccupiedByMyClient: {
+                    case LocationsProtocol.CellStatuses.Client:
+                    case LocationsProtocol.CellStatuses.Fight: {
                         foreach(var newClientData in newCellData.Clients) {
                             // Clients reported as having left are not copied into a newly seen
                             // cell.
-                            if(newClientData.Status == LocationsProtocol.ClientStatuses.Left) continue;
-                            if(newClientData.Status == LocationsProtocol.ClientStatuses.Unknown) newClientData.Status = LocationsProtocol.ClientStatuses.Idle;
+                            if(newClientData.Status == LocationsProtocol.ClientStatuses.Delete) continue;
+                            if(newClientData.Status == LocationsProtocol.ClientStatuses.Overwrite) newClientData.Status = LocationsProtocol.ClientStatuses.Add;
                             currentCellData.Clients.Add(newClientData);
                         }
                         currentCellsDatas.Add(currentCellData);
@@ -50,13 +50,13 @@ namespace Prividex.Code.Modules.Locations.Main {
         }
         internal static bool ProcessOverwriteCase(CellData newCellData, CellData currentCellData) {
             // Overwrite applies only when at least one incoming client has an unknown status.
-            if(!newCellData.Clients.Any(data => data.Status == LocationsProtocol.ClientStatuses.Unknown)) return false;
+            if(!newCellData.Clients.Any(data => data.Status == LocationsProtocol.ClientStatuses.Overwrite)) return false;
 
             // Clients with a known status are dropped here; only unknown ones are kept, and they
             // are stored as idle.
             currentCellData.Clients.Clear();
-            foreach(var clientData in newCellData.Clients.Where(clientData => clientData.Status == LocationsProtocol.ClientStatuses.Unknown)) {
-                clientData.Status = LocationsProtocol.ClientStatuses.Idle;
+            foreach(var clientData in newCellData.Clients.Where(clientData => clientData.Status == LocationsProtocol.ClientStatuses.Overwrite)) {
+                clientData.Status = LocationsProtocol.ClientStatuses.Add;
                 currentCellData.Clients.Add(clientData);
             }
             currentCellData.Status = newCellData.Status;

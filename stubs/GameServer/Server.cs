@@ -71,6 +71,7 @@ namespace GameServer
             listener.Prefixes.Add(Url);
             listener.Start();
             new Thread(Loop) { IsBackground = true, Name = "GameServer" }.Start();
+            StartLocations();
         }
 
         /// <summary>Starts listening on 127.0.0.1:port (0 takes a free port) with the data in dataDir.</summary>
@@ -89,7 +90,7 @@ namespace GameServer
         /// <summary>Forgets every session, as a server restart does: the next script call answers session_expired.</summary>
         public void DropSessions() { lock (sessions) sessions.Clear(); }
 
-        public void Dispose() { if (listener.IsListening) listener.Close(); }
+        public void Dispose() { if (listener.IsListening) listener.Close(); StopLocations(); }
 
         private void Loop()
         {
@@ -158,7 +159,7 @@ namespace GameServer
                     AnswerXml(context, XDocument.Load(Path.Combine(DataDir, "top.xml")).Root);
                     return;
                 case "game_unity.php" when query.GetValueOrDefault("flName") == "main":
-                    AnswerXml(context, LoadPlayer(login).Root.Element("main"));
+                    AnswerXml(context, WithLocationsParams(login, sid, LoadPlayer(login).Root.Element("main")));
                     return;
                 case "exit.php":
                     // Leaves whatever building the player is in: back to the main square.
@@ -294,7 +295,7 @@ namespace GameServer
         private static Dictionary<string, string> ReadForm(HttpListenerRequest request)
         {
             var form = new Dictionary<string, string>();
-            if (!request.HasEntityBody) return form;
+            if (!request.HasEntityBody || request.ContentType == "application/binary") return form;
             string body;
             using (var reader = new StreamReader(request.InputStream, Encoding.UTF8)) body = reader.ReadToEnd();
             var type = request.ContentType ?? "";

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using Prividex.Code.Modules.Locations.Commons;
-using Prividex.Code.Modules.Locations.Commons.LocationsProtocol;
+using static Prividex.Code.Modules.Locations.Commons.LocationsProtocol;
 using UnityEngine;
 
 namespace Prividex.Code.Modules.LocationsEditor.BlocksParsers
@@ -110,7 +110,7 @@ namespace Prividex.Code.Modules.LocationsEditor.BlocksParsers
 
             // Worked out before the background flag below, which may override it; records without
             // a layer byte count as layer 0.
-            data.RazmapType = blockType == BlockTypes.Objects && ((byte)data.Layer) == 0 ? LocationsObjectData.RazmapTypes.Action : LocationsObjectData.RazmapTypes.Empty;
+            data.RazmapType = blockType == BlockTypes.Objects && ((byte)data.Layer) == 0 ? LocationsObjectData.RazmapTypes.LegacyRazmap : LocationsObjectData.RazmapTypes.NotRazmap;
 
             if (stream.Length - stream.Position != 0)
             {
@@ -171,7 +171,7 @@ namespace Prividex.Code.Modules.LocationsEditor.BlocksParsers
                 var isBackgroundRazmapType = binaryReader.ReadByte() == 1;
                 if (isBackgroundRazmapType)
                 {
-                    data.RazmapType = LocationsObjectData.RazmapTypes.Background;
+                    data.RazmapType = LocationsObjectData.RazmapTypes.NewRazmap;
                 }
             }
 
@@ -254,7 +254,7 @@ namespace Prividex.Code.Modules.LocationsEditor.BlocksParsers
             bytesList.AddRange(System.BitConverter.GetBytes(objectData.PivotOffset.x));
             bytesList.AddRange(System.BitConverter.GetBytes(objectData.PivotOffset.y));
             
-            var isBackgroundRazmapType = objectData.RazmapType == LocationsObjectData.RazmapTypes.Background ? 1 : 0;
+            var isBackgroundRazmapType = objectData.RazmapType == LocationsObjectData.RazmapTypes.NewRazmap ? 1 : 0;
             bytesList.Add(Convert.ToByte(isBackgroundRazmapType));
             
             bytesList.AddRange(System.BitConverter.GetBytes(objectData.Fps));
