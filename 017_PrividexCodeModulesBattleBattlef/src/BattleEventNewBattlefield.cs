@@ -1,4 +1,4 @@
-using Prividex.Code.Abstractions.Battle;
+using Prividex.Code.Common.Interfaces.Battle;
 using UnityEngine;
 
 namespace Prividex.Code.Modules.Battle.Battlefield.BattleEvents.Abstractions

@@ -1,4 +1,4 @@
-using Prividex.Code.Abstractions.Battle;
+using Prividex.Code.Common.Interfaces.Battle;
 using Prividex.Code.Common.Data.Battle.EventDatas.FieldChangeDatas;
 using Prividex.Code.Common.Data.Battle.EventDatas.FieldChangeDatas.CustomServerMessage;
 using com.rensavik.Unity.Convergence.Abstractions;

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using Prividex.Code.Abstractions.Battle;
+using Prividex.Code.Common.Interfaces.Battle;
 using Prividex.Code.Abstractions.GameModel;
 using Prividex.Code.Abstractions.GameStates;
 using Prividex.Code.Abstractions.XmlLoader;
