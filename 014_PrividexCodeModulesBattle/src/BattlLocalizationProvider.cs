@@ -55,48 +55,48 @@ namespace Prividex.Code.Modules.Battle
                             // string.Copy is called before Replace, but Replace already returns a
                             // new string, so the provider's string is not modified either way.
                             return string.Copy(GetLocalizedString("fight.fury_dmg")).Replace(ParameterDamage, value);
-                        case InstantNotificationTypes.NT_ARMOR_PIERCED:
+                        case InstantNotificationTypes.ArmorPierce:
                             return GetLocalizedString("fight.notify_ARMOR_PIERCED");
-                        case InstantNotificationTypes.NT_BLOCK:
+                        case InstantNotificationTypes.Block:
                             return GetLocalizedString("fight.notify_BLOCK");
-                        case InstantNotificationTypes.NT_COUNTER_STRIKE:
+                        case InstantNotificationTypes.CounterStrike:
                             return string.Copy(GetLocalizedString("fight.notify_COUNTER_STRIKE")).Replace(ParameterValue, value);
-                        case InstantNotificationTypes.NT_CRITICAL_HIT:
+                        case InstantNotificationTypes.CriticalHit:
                             return string.Copy(GetLocalizedString("fight.notify_CRITICAL_HIT")).Replace(ParameterValue, value);
-                        case InstantNotificationTypes.NT_FORTUNE:
+                        case InstantNotificationTypes.Fortune:
                             return GetLocalizedString("fight.notify_FORTUNE");
-                        case InstantNotificationTypes.NT_STUN:
+                        case InstantNotificationTypes.Stun:
                             return GetLocalizedString("fight.notify_STUN");
-                        case InstantNotificationTypes.NT_THIEF:
+                        case InstantNotificationTypes.Thief:
                             return GetLocalizedString("fight.notify_THIEF");
-                        case InstantNotificationTypes.NT_VAMP:
+                        case InstantNotificationTypes.Vampire:
                             // The vampirism notification takes its value through %HP%, while most
                             // other notifications use %VALUE%. The template must use the matching
                             // token.
                             return string.Copy(GetLocalizedString("fight.notify_VAMP")).Replace(ParameterHealthPoints, value);
-                        case InstantNotificationTypes.NT_FORCIBLE_START_ROUND:
+                        case InstantNotificationTypes.Push:
                             return GetLocalizedString("fight.notify_PUSH");
-                        case InstantNotificationTypes.NT_ARMOR_PIERCED1:
+                        case InstantNotificationTypes.ArmorPierce1:
                             return GetLocalizedString("fight.notify_ARMOR_PIERCED1");
-                        case InstantNotificationTypes.NT_ARMOR_PIERCED2:
+                        case InstantNotificationTypes.ArmorPierce2:
                             return GetLocalizedString("fight.notify_ARMOR_PIERCED2");
-                        case InstantNotificationTypes.NT_ARMOR_PIERCED3:
+                        case InstantNotificationTypes.ArmorPierce3:
                             return GetLocalizedString("fight.notify_ARMOR_PIERCED3");
-                        case InstantNotificationTypes.NT_ARMOR:
+                        case InstantNotificationTypes.Armor:
                             return string.Copy(GetLocalizedString("fight.notify_NT_ARMOR")).Replace(ParameterValue, value);
-                        case InstantNotificationTypes.NT_NO_ARMOR:
+                        case InstantNotificationTypes.NoArmor:
                             return string.Copy(GetLocalizedString("fight.notify_NT_NO_ARMOR")).Replace(ParameterValue, value);
-                        case InstantNotificationTypes.NT_LUCK:
+                        case InstantNotificationTypes.Luck:
                             return GetLocalizedString("fight.notify_NT_LUCK");
-                        case InstantNotificationTypes.NT_STUN_CHR:
+                        case InstantNotificationTypes.StunChr:
                             return GetLocalizedString("fight.notify_NT_STUN_CHR");
                         case InstantNotificationTypes.NT_OPP_APPLY_DAMAGE:
                             return string.Copy(GetLocalizedString("fight.opp_received_damage")).Replace(ParameterHealthPoints, value);
-                        case InstantNotificationTypes.NT_APPLY_DAMAGE:
+                        case InstantNotificationTypes.ApplyDamage:
                             return string.Copy(GetLocalizedString("fight.received_damage")).Replace(ParameterHealthPoints, value);
                         // Both the wrong-action and action-denied notifications show the same
                         // text.
-                        case InstantNotificationTypes.NT_WRONG_ACTION:
+                        case InstantNotificationTypes.WrongAction:
                         case InstantNotificationTypes.NT_ACTION_DENIED:
                             return GetLocalizedString("fight.notify_NT_WRONG_ACTION");
                         case InstantNotificationTypes.NT_FIGHT_END:
@@ -109,22 +109,22 @@ namespace Prividex.Code.Modules.Battle
                 case CustomBattleNotificationTypes cbnt:
                     switch (cbnt)
                     {
-                        case CustomBattleNotificationTypes.DummyTurn:
+                        case CustomBattleNotificationTypes.ItsPlayerTurn:
                             return GetLocalizedString("fight.turn_pers");
-                        case CustomBattleNotificationTypes.OppRestored:
+                        case CustomBattleNotificationTypes.HealToOpponent:
                         // A disrupted notification reuses the restored-HP text, so it reads as a
                         // heal of the given amount.
                         case CustomBattleNotificationTypes.Disrupted:
                             return string.Copy(GetLocalizedString("fight.restored_hp")).Replace(ParameterHealthPoints, value);
-                        case CustomBattleNotificationTypes.Turn:
+                        case CustomBattleNotificationTypes.ItsOpponentTurn:
                             return GetLocalizedString("fight.turn_opp");
-                        case CustomBattleNotificationTypes.OppReceivedDamage:
+                        case CustomBattleNotificationTypes.DamageToOpponent:
                             return string.Copy(GetLocalizedString("fight.opp_received_damage")).Replace(ParameterHealthPoints, value);
-                        case CustomBattleNotificationTypes.PlayerReceivedDamage:
+                        case CustomBattleNotificationTypes.DamageToPlayer:
                             return string.Copy(GetLocalizedString("fight.received_damage")).Replace(ParameterHealthPoints, value);
                         case CustomBattleNotificationTypes.SinglePlayerNotify:
                             return GetLocalizedString("fight.notify_SINGLE_PLAYER");
-                        case CustomBattleNotificationTypes.OpponentAvatar:
+                        case CustomBattleNotificationTypes.OpponentChange:
                             return GetLocalizedString("fight.opp_change");
                         // Both fury damage variants share the single-level fury text, with the
                         // amount going into %DMG%.
@@ -145,79 +145,79 @@ namespace Prividex.Code.Modules.Battle
                 case BattleLogLineTypes lt:
                     switch (lt)
                     {
-                        case BattleLogLineTypes.LT_BEGIN:
+                        case BattleLogLineTypes.BattleStarts:
                             // Begin and end log lines take an identifier through %ID%. All other
                             // parameterized log lines use %VALUE%.
                             return string.Copy(GetLocalizedString("fight.log_begin")).Replace(ParameterId, value);
-                        case BattleLogLineTypes.LT_NT_OWNER_TURN:
+                        case BattleLogLineTypes.ParticipantMoves:
                             return GetLocalizedString("fight.log_NT_OWNER_TURN");
-                        case BattleLogLineTypes.LT_END:
+                        case BattleLogLineTypes.BattleEnds:
                             return string.Copy(GetLocalizedString("fight.log_end")).Replace(ParameterId, value);
-                        case BattleLogLineTypes.LT_NEW_OPP:
+                        case BattleLogLineTypes.EnemyParticipantAdded:
                             return GetLocalizedString("fight.log_newopp");
-                        case BattleLogLineTypes.LT_NT_FIELD_NUMBER:
+                        case BattleLogLineTypes.BattlefieldNumber:
                             return string.Copy(GetLocalizedString("fight.log_NT_FIELD_NUMBER")).Replace(ParameterValue, value);
-                        case BattleLogLineTypes.LT_NT_MANA_COLLECT:
+                        case BattleLogLineTypes.ParticipantCollectsRedGems:
                             return string.Copy(GetLocalizedString("fight.log_NT_MANA_COLLECT")).Replace(ParameterValue, value);
-                        case BattleLogLineTypes.LT_NT_MANA_COLLECT2:
+                        case BattleLogLineTypes.ParticipantCollectsGreenGems:
                             return string.Copy(GetLocalizedString("fight.log_NT_MANA_COLLECT2")).Replace(ParameterValue, value);
-                        case BattleLogLineTypes.LT_NT_MANA_COLLECT3:
+                        case BattleLogLineTypes.ParticipantCollectsBlueGems:
                             return string.Copy(GetLocalizedString("fight.log_NT_MANA_COLLECT3")).Replace(ParameterValue, value);
-                        case BattleLogLineTypes.LT_NT_MANA_COLLECT10:
+                        case BattleLogLineTypes.ParticipantCollectsYellowGems:
                             return string.Copy(GetLocalizedString("fight.log_NT_MANA_COLLECT10")).Replace(ParameterValue, value);
-                        case BattleLogLineTypes.LT_NT_MANA_COLLECT11:
+                        case BattleLogLineTypes.ParticipantCollectsVioletGems:
                             return string.Copy(GetLocalizedString("fight.log_NT_MANA_COLLECT11")).Replace(ParameterValue, value);
-                        case BattleLogLineTypes.LT_NT_MANA_COLLECT12:
+                        case BattleLogLineTypes.ParticipantCollectsPinkGems:
                             return string.Copy(GetLocalizedString("fight.log_NT_MANA_COLLECT12")).Replace(ParameterValue, value);
-                        case BattleLogLineTypes.LT_NT_TIMEOUT:
+                        case BattleLogLineTypes.ParticipantSkipsATurnByTimeout:
                             return string.Copy(GetLocalizedString("fight.log_NT_TIMEOUT")).Replace(ParameterValue, value);
-                        case BattleLogLineTypes.LT_NT_APPLY_DAMAGE:
+                        case BattleLogLineTypes.ParticipantInflictsDamage:
                             return string.Copy(GetLocalizedString("fight.log_NT_APPLY_DAMAGE")).Replace(ParameterValue, value);
-                        case BattleLogLineTypes.LT_NT_WRONG_ACTION:
+                        case BattleLogLineTypes.ParticipantSkipsATurnByWrongAction:
                             return string.Copy(GetLocalizedString("fight.log_NT_WRONG_ACTION")).Replace(ParameterValue, value);
-                        case BattleLogLineTypes.LT_DISQUAL:
+                        case BattleLogLineTypes.Disqualified:
                             return GetLocalizedString("fight.log_disqual");
-                        case BattleLogLineTypes.LT_KILLED:
+                        case BattleLogLineTypes.ParticipantKilled:
                             return GetLocalizedString("fight.log_killed");
-                        case BattleLogLineTypes.LT_NT_ARMOR:
+                        case BattleLogLineTypes.UsedArmor:
                             return string.Copy(GetLocalizedString("fight.log_NT_ARMOR")).Replace(ParameterValue, value);
-                        case BattleLogLineTypes.LT_NT_ARMOR_PIERCED:
+                        case BattleLogLineTypes.ArmorPierced:
                             return string.Copy(GetLocalizedString("fight.log_NT_ARMOR_PIERCED")).Replace(ParameterValue, value);
-                        case BattleLogLineTypes.LT_NT_BLOCK:
+                        case BattleLogLineTypes.DamageBlocked:
                             return string.Copy(GetLocalizedString("fight.log_NT_BLOCK")).Replace(ParameterValue, value);
-                        case BattleLogLineTypes.LT_NT_COUNTER_STRIKE:
+                        case BattleLogLineTypes.Counterstrike:
                             return string.Copy(GetLocalizedString("fight.log_NT_COUNTER_STRIKE")).Replace(ParameterValue, value);
-                        case BattleLogLineTypes.LT_NT_CRITICAL_HIT:
+                        case BattleLogLineTypes.CriticalHit:
                             return string.Copy(GetLocalizedString("fight.log_NT_CRITICAL_HIT")).Replace(ParameterValue, value);
-                        case BattleLogLineTypes.LT_NT_FORTUNE:
+                        case BattleLogLineTypes.AdditionalMove:
                             return GetLocalizedString("fight.log_NT_FORTUNE");
-                        case BattleLogLineTypes.LT_NT_HEAL:
+                        case BattleLogLineTypes.Heal:
                             return string.Copy(GetLocalizedString("fight.log_NT_HEAL")).Replace(ParameterValue, value);
-                        case BattleLogLineTypes.LT_NT_LUCK:
+                        case BattleLogLineTypes.Luck:
                             return GetLocalizedString("fight.log_NT_LUCK");
-                        case BattleLogLineTypes.LT_NT_MANA_COLLECT_CONS:
+                        case BattleLogLineTypes.GetsRedGems:
                             return string.Copy(GetLocalizedString("fight.log_NT_MANA_COLLECT_CONS")).Replace(ParameterValue, value);
-                        case BattleLogLineTypes.LT_NT_MANA_COLLECT_CONS2:
+                        case BattleLogLineTypes.GetsGreenGems:
                             return string.Copy(GetLocalizedString("fight.log_NT_MANA_COLLECT_CONS2")).Replace(ParameterValue, value);
-                        case BattleLogLineTypes.LT_NT_MANA_COLLECT_CONS3:
+                        case BattleLogLineTypes.GetsBlueGems:
                             return string.Copy(GetLocalizedString("fight.log_NT_MANA_COLLECT_CONS3")).Replace(ParameterValue, value);
-                        case BattleLogLineTypes.LT_NT_SELF_DAMAGE:
+                        case BattleLogLineTypes.SelfDamage:
                             return string.Copy(GetLocalizedString("fight.log_NT_SELF_DAMAGE")).Replace(ParameterValue, value);
-                        case BattleLogLineTypes.LT_NT_SKULL_COLLECT:
+                        case BattleLogLineTypes.SkullCollect:
                             return string.Copy(GetLocalizedString("fight.log_NT_SKULL_COLLECT")).Replace(ParameterValue, value);
-                        case BattleLogLineTypes.LT_NT_STUN:
+                        case BattleLogLineTypes.Stun:
                             return GetLocalizedString("fight.log_NT_STUN");
-                        case BattleLogLineTypes.LT_NT_STUN_CHR:
+                        case BattleLogLineTypes.Stun2:
                             return GetLocalizedString("fight.log_NT_STUN_CHR");
-                        case BattleLogLineTypes.LT_NT_VAMPIR:
+                        case BattleLogLineTypes.Vampire:
                             return string.Copy(GetLocalizedString("fight.log_NT_VAMPIR")).Replace(ParameterValue, value);
-                        case BattleLogLineTypes.LT_USE:
+                        case BattleLogLineTypes.Uses:
                             return GetLocalizedString("fight.log_use");
-                        case BattleLogLineTypes.LT_USE2:
+                        case BattleLogLineTypes.Uses2:
                             return GetLocalizedString("fight.log_use2");
-                        case BattleLogLineTypes.LT_USE3:
+                        case BattleLogLineTypes.Uses3:
                             return GetLocalizedString("fight.log_use3");
-                        case BattleLogLineTypes.LT_USE4:
+                        case BattleLogLineTypes.Uses4:
                             return GetLocalizedString("fight.log_use4");
                     }
 

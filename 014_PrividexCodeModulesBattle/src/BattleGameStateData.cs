@@ -31,5 +31,7 @@ namespace Prividex.Code.Modules.Battle {
 		/// </summary>
 		public int FieldWidth { get; internal set; }
 		public int FieldHeight { get; internal set; }
+
+		public string ChipSetId { get; internal set; }
 	}
 }

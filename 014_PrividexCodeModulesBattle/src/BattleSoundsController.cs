@@ -100,7 +100,7 @@ namespace Prividex.Code.Modules.Battle {
 		private void HandleBattleOver (BattleOverReasons reason) {
 			// Other end reasons play no end cue.
 			switch(reason){
-			case BattleOverReasons.MyForeSlain:
+			case BattleOverReasons.LeftForeParticipantIsDead:
 			case BattleOverReasons.EnemyForeSlain:
 			case BattleOverReasons.ChipsEnded:
 				MyAssert.IsNotNull(soundController, "BattleSoundsController, HandleBattleOver, soundController");

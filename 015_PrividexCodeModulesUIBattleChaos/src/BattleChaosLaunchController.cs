@@ -1,5 +1,6 @@
 #nullable enable
 using com.rensavik.Unity.Convergence.Abstractions;
+using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.GameState;
 using Prividex.Code.Modules.UI.Management.Abstractions;
@@ -60,7 +61,7 @@ namespace Prividex.Code.Modules.UI.BattleChaos
             uiManager = convergence!.Ask<IUiManager>();
             var gameStateChangeNotifier = convergence.Ask<IGameStateChangeNotifier>();
             
-            gameStateChangeNotifier.AddStateComeListener(GameStates.BattleChaos, HandleRelevantStateCome);
+            gameStateChangeNotifier.AddStateComeListener(GameStates.Chaos, HandleRelevantStateCome);
         }
         
         #endregion

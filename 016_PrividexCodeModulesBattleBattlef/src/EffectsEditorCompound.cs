@@ -114,8 +114,8 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Effects.EffectsEditor {
             bindings.opponentToggle.onValueChanged.AddListener(x => EffectsEditorHelper.ChangeParticipantCondition(selectedEffectCompound, bindings.playerToggle.isOn, bindings.opponentToggle.isOn));
             // The over and under toggles each set the layer from their own state, so the last one
             // to fire decides the stored value.
-            bindings.overLayerToggle.onValueChanged.AddListener(value => selectedEffectCompound.EffectData.Layer = value ? AbilityEffectData.Layers.Over : AbilityEffectData.Layers.Under);
-            bindings.underLayerToggle.onValueChanged.AddListener(value => selectedEffectCompound.EffectData.Layer = value ? AbilityEffectData.Layers.Under : AbilityEffectData.Layers.Over);
+            bindings.overLayerToggle.onValueChanged.AddListener(value => selectedEffectCompound.EffectData.Layer = value ? AbilityEffectData.Layers.OverChips : AbilityEffectData.Layers.UnderChips);
+            bindings.underLayerToggle.onValueChanged.AddListener(value => selectedEffectCompound.EffectData.Layer = value ? AbilityEffectData.Layers.UnderChips : AbilityEffectData.Layers.OverChips);
             // Convert.ToInt32 and Convert.ToSingle use the current culture and throw on empty or
             // partial text, for example a lone "-" while typing.
             bindings.xInput.onValueChanged.AddListener(value => selectedEffectCompound.EffectData.Position.x = Convert.ToInt32(value));
@@ -241,7 +241,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Effects.EffectsEditor {
             var newEffectData = new AbilityEffectData {
                 Title = "New Effect Variant",
                 Scale = Vector3.one,
-                Layer = AbilityEffectData.Layers.Over,
+                Layer = AbilityEffectData.Layers.OverChips,
                 Speed = 1
             };
             
@@ -363,8 +363,8 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Effects.EffectsEditor {
             if (entryCompound != null) {
                 var effectData = entryCompound.EffectData;
                 EffectsEditorHelper.SetEffectControlsByData(bindings, effectData);
-                // Races.None uses the human field as well.
-                field = Instantiate(currentRace is Races.Human or Races.None ? bindings.humanFieldPrefab : bindings.dwarfFieldPrefab);
+                // Races.Unset uses the human field as well.
+                field = Instantiate(currentRace is Races.Human or Races.Unset ? bindings.humanFieldPrefab : bindings.dwarfFieldPrefab);
                 
                 var model = Convergence.Ask<IBattlefieldModelFactory>().CreateModel();
                 // Each responder is told about the new field. The third argument is always null

@@ -47,22 +47,22 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Effects.EffectsEditor
             bindings.manyFramesModeToggle.SetIsOnWithoutNotify(data.ManyFramesMode);
             bindings.showAlwaysToggle.SetIsOnWithoutNotify(data.ShowAlways);
 
-            // Races.Both turns on both race toggles, so the two toggles together encode the single
+            // Races.All turns on both race toggles, so the two toggles together encode the single
             // Race value.
-            bindings.humanToggle.SetIsOnWithoutNotify(data.Race == Races.Human || data.Race == Races.Both);
-            bindings.dwarfToggle.SetIsOnWithoutNotify(data.Race == Races.Dwarf || data.Race == Races.Both);
+            bindings.humanToggle.SetIsOnWithoutNotify(data.Race == Races.Human || data.Race == Races.All);
+            bindings.dwarfToggle.SetIsOnWithoutNotify(data.Race == Races.Dwarf || data.Race == Races.All);
 
             bindings.playerToggle.SetIsOnWithoutNotify(
-                data.ParticipantType == BattleParticipantTypes.Player ||
-                data.ParticipantType == BattleParticipantTypes.Both);
+                data.ParticipantType == BattleParticipantTypes.CurrentPlayer ||
+                data.ParticipantType == BattleParticipantTypes.Unset);
 
             bindings.opponentToggle.SetIsOnWithoutNotify(
-                data.ParticipantType == BattleParticipantTypes.Opponent ||
-                data.ParticipantType == BattleParticipantTypes.Both);
+                data.ParticipantType == BattleParticipantTypes.CurrentOpponent ||
+                data.ParticipantType == BattleParticipantTypes.Unset);
 
             // Layers other than OverEveryone and UnderEveryone leave both layer toggles off.
-            bindings.overLayerToggle.SetIsOnWithoutNotify(data.Layer == AbilityEffectData.Layers.OverEveryone);
-            bindings.underLayerToggle.SetIsOnWithoutNotify(data.Layer == AbilityEffectData.Layers.UnderEveryone);
+            bindings.overLayerToggle.SetIsOnWithoutNotify(data.Layer == AbilityEffectData.Layers.OverChips);
+            bindings.underLayerToggle.SetIsOnWithoutNotify(data.Layer == AbilityEffectData.Layers.UnderChips);
 
             bindings.effectTitleInput.SetTextWithoutNotify(data.Title);
             bindings.effectFilenameInput.SetTextWithoutNotify(data.FileName);
@@ -80,7 +80,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Effects.EffectsEditor
         }
 
         /// <summary>
-        /// Both toggles on and both off map to Races.Both, so an effect never ends up tied to no
+        /// Both toggles on and both off map to Races.All, so an effect never ends up tied to no
         /// race; human on alone gives Human, dwarf on alone gives Dwarf.
         /// </summary>
         internal static void ChangeRaceCondition(EffectEntryCompound selectedEffectCompound,
@@ -91,7 +91,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Effects.EffectsEditor
             var data = selectedEffectCompound.EffectData;
             if ((humanToggleSelected && dwarfToggleSelected) || 
                 (!humanToggleSelected && !dwarfToggleSelected))
-                data.Race = Races.Both;
+                data.Race = Races.All;
             else if (humanToggleSelected)
                 data.Race = Races.Human;
             else
@@ -120,11 +120,11 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Effects.EffectsEditor
             var data = selectedEffectCompound.EffectData;
             if ((playerToggleIsOn && opponentToggleIsOn) ||
                 (!playerToggleIsOn && !opponentToggleIsOn))
-                data.ParticipantType = BattleParticipantTypes.Both;
+                data.ParticipantType = BattleParticipantTypes.Unset;
             else if (playerToggleIsOn)
-                data.ParticipantType = BattleParticipantTypes.Player;
+                data.ParticipantType = BattleParticipantTypes.CurrentPlayer;
             else
-                data.ParticipantType = BattleParticipantTypes.Opponent;
+                data.ParticipantType = BattleParticipantTypes.CurrentOpponent;
         }
     }
 }

@@ -11,6 +11,8 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Effects.EffectsEditor
     {
         public string ContentLink => null;
 
+        public string SpellsInfoLink => null;
+
         /// <summary>
         /// These getter-only properties are never assigned, so they stay null or false.
         /// </summary>

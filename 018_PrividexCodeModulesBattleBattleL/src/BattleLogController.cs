@@ -487,7 +487,7 @@ namespace Prividex.Code.Modules.Battle.BattleLog
                     convergence.Ask<IMessageDisplay>().ShowConnectionErrorMessage();
                     isLoading = false;
                     nicknameCallback?.Invoke("NICK_NOT_FOUND");
-                });
+                }, false);
 
             while (isLoading)
             {

@@ -20,6 +20,7 @@ using Prividex.Code.Common.Interfaces.Settings;
 using Prividex.Code.Common.Interfaces.UI;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
 using Prividex.Code.Common.Utils;
+using Prividex.Code.Modules.Battle.Battlefield;
 using Prividex.Code.Modules.Battle.Battlefield.BattleEvents.Abstractions;
 using Prividex.Code.Modules.Tweener.Abstractions;
 using UnityEngine;
@@ -100,7 +101,7 @@ namespace Prividex.Code.Modules.UI.BattleTutorial {
             battlefieldModel.SetSizes(6, 6);
             battlefieldModel.TurnNumber = -1;
             battlefieldModel.ChipsSprites = convergence.Ask<IBattleChipsAtlassing>().GetDefaultChipSprites();
-            battlefieldModel.GameMode = GameModes.SinglePlayer;
+            battlefieldModel.GameMode = GameModes.Single;
             
             participantsView = battlefield.GetComponent<IAllBattleParticipantsView>();
             participantsView.Run(tweener);
@@ -442,7 +443,7 @@ namespace Prividex.Code.Modules.UI.BattleTutorial {
         private IEnumerator PerformDropTable() {
             battlefieldModel.PerformWholeFieldDrop();
             battlefieldModel.IsInteractionBlocked = true;
-            yield return new WaitForSeconds(BattleTimings.FullDrop + BattleTimings.Padding);
+            yield return new WaitForSeconds(Timings.FullDrop + Timings.Padding);
             battlefieldModel.IsInteractionBlocked = false;
         }
 
@@ -469,7 +470,7 @@ namespace Prividex.Code.Modules.UI.BattleTutorial {
             var toCell = new Vector3Int(int.Parse(stepData.Attribute("x2")?.Value ?? "0"), int.Parse(stepData.Attribute("y2")?.Value ?? "0"), 0);
             battlefieldModel.PerformSwap(fromCell, toCell);
             battlefieldModel.IsInteractionBlocked = true;
-            yield return new WaitForSeconds(BattleTimings.ChipSwap + BattleTimings.Padding);
+            yield return new WaitForSeconds(Timings.ChipSwap + Timings.Padding);
             battlefieldModel.IsInteractionBlocked = false;
         }
 
@@ -494,7 +495,7 @@ namespace Prividex.Code.Modules.UI.BattleTutorial {
             };
             battlefieldModel.PerformChipsFall(changeData);
             battlefieldModel.IsInteractionBlocked = true;
-            yield return new WaitForSeconds(BattleTimings.ChipFall + BattleTimings.Padding);
+            yield return new WaitForSeconds(Timings.ChipFall + Timings.Padding);
             battlefieldModel.IsInteractionBlocked = false;
         }
 
@@ -517,7 +518,7 @@ namespace Prividex.Code.Modules.UI.BattleTutorial {
             };
             battlefieldModel.PerformCustomChipsCollection(changeData);
             battlefieldModel.IsInteractionBlocked = true;
-            yield return new WaitForSeconds(BattleTimings.ChipCollect + BattleTimings.Padding);
+            yield return new WaitForSeconds(Timings.ChipCollect + Timings.Padding);
             battlefieldModel.IsInteractionBlocked = false;
         }
 
@@ -582,7 +583,7 @@ namespace Prividex.Code.Modules.UI.BattleTutorial {
             var settings = convergence.Ask<ISettings>();
             // Turbo mode halves every battle timing, so it is read before any of the waits below
             // are computed.
-            BattleTimings.TimingsMultiplier = settings.GetSetting(BoolSettings.TurboModeEnabled) ? .5f : 1f;
+            Timings.TimingsMultiplier = settings.GetSetting(BoolSettings.FasterBattleAnimations) ? .5f : 1f;
             
             yield return new WaitForSeconds(.25f);
             battlefieldModel.Initialize(gameData);
@@ -590,9 +591,9 @@ namespace Prividex.Code.Modules.UI.BattleTutorial {
             // The wait grows with board size: the appearance time plus one per-chip delay for each
             // of the 36 cells, plus padding.
             yield return new WaitForSeconds(
-                BattleTimings.InitialAppearance +
-                BattleTimings.DelayInAppearanceForEachChip * gameData.FieldWidth * gameData.FieldHeight +
-                BattleTimings.Padding
+                Timings.InitialAppearance +
+                Timings.DelayInAppearanceForEachChip * gameData.FieldWidth * gameData.FieldHeight +
+                Timings.Padding
             );
             battlefieldModel.IsInteractionBlocked = false;
         }
@@ -632,7 +633,7 @@ namespace Prividex.Code.Modules.UI.BattleTutorial {
             }
 
             battlefieldModel.IsInteractionBlocked = true;
-            yield return new WaitForSeconds(BattleTimings.ChipSwap + BattleTimings.Padding);
+            yield return new WaitForSeconds(Timings.ChipSwap + Timings.Padding);
             battlefieldModel.IsInteractionBlocked = false;
             
             // The move gate is cleared only after the swap animation finishes, so the next step
@@ -671,7 +672,7 @@ namespace Prividex.Code.Modules.UI.BattleTutorial {
                 // and otherwise to SinglePlayer. It is written only when it actually changes.
                 if (participantsModel.IsLeftParticipantIdGood && participantsModel.IsRightParticipantIdGood) {
                     var newGameMode = participantsModel.LeftForeParticipantId == participantsModel.RightForeParticipantId 
-                        ? GameModes.Pve : GameModes.SinglePlayer;
+                        ? GameModes.Pve : GameModes.Single;
                     
                     if (battlefieldModel.GameMode != newGameMode) {
                         battlefieldModel.GameMode = newGameMode;
@@ -699,7 +700,7 @@ namespace Prividex.Code.Modules.UI.BattleTutorial {
                 eventsDispatcher.DispatchEvent(new BattleEventActionDoneKostyl());
                 eventsDispatcher.DispatchEvent(new BattleEventTurnChangeKostyl {
                     NotificationData = new InstantNotificationData {
-                        Type = InstantNotificationTypes.TurnChange,
+                        Type = InstantNotificationTypes.OwnerTurn,
                         UserOneId = statusData.IsMyTurn ? leftId : rightId,
                         UserTwoId = statusData.IsMyTurn ? rightId : leftId
                     }

@@ -33,12 +33,12 @@ namespace Prividex.Code.Modules.UI.BattleTutorial
         {
             // Lookups wait until Start, after every Awake has registered its services.
             uiManager = convergence.Ask<IUiManager>();
-            convergence.Ask<IGameStateChangeNotifier>().AddStateComeListener(GameStates.BattleTutorial, HandleStateCome);
+            convergence.Ask<IGameStateChangeNotifier>().AddStateComeListener(GameStates.EvolutionTrainingBattle, HandleStateCome);
         }
 
         private void HandleStateCome()
         {
-            uiManager.OpenArbitraryUi(Uis.BattleTutorialWindowCompound);
+            uiManager.OpenArbitraryUi(Uis.BattleTutorial);
         }
 
         public void RespondToJsLocFrameChatCommand() {

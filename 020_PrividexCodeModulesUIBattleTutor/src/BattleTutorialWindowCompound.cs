@@ -60,8 +60,8 @@ namespace Prividex.Code.Modules.UI.BattleTutorial {
             // shows none of either list, and later throws on the button click.
             race = (Races)Convert.ToInt32(raceValue);
 
-            humanThings.ForEach(thing => thing.SetActive(race == Races.Humans));
-            dwarfThings.ForEach(thing => thing.SetActive(race == Races.Dwarves));
+            humanThings.ForEach(thing => thing.SetActive(race == Races.Human));
+            dwarfThings.ForEach(thing => thing.SetActive(race == Races.Dwarf));
         }
 
         private void HandleToBattleButtonClick() {
@@ -71,10 +71,10 @@ namespace Prividex.Code.Modules.UI.BattleTutorial {
             GameObject battlefield;
 
             switch (race) {
-                case Races.Dwarves:
+                case Races.Dwarf:
                     battlefield = Instantiate(smallDwarfBattlefieldPrefab);
                     break;
-                case Races.Humans:
+                case Races.Human:
                     battlefield = Instantiate(smallHumanBattlefieldPrefab);
                     break;
                 default:

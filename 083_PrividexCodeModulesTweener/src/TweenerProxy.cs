@@ -183,6 +183,8 @@ namespace Prividex.Code.Modules.Tweener
                     return Ease.InOutExpo;
                 case TweenerEasing.OutSine:
                     return Ease.OutSine;
+                case TweenerEasing.OutExpo:
+                    return Ease.OutExpo;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(easing), easing, null);
             }
@@ -276,6 +278,8 @@ namespace Prividex.Code.Modules.Tweener
                     return Ease.InOutExpo;
                 case TweenerEasing.OutSine:
                     return Ease.OutSine;
+                case TweenerEasing.OutExpo:
+                    return Ease.OutExpo;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(easing), easing, null);
             }

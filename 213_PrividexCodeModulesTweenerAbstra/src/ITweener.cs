@@ -24,6 +24,7 @@ namespace Prividex.Code.Modules.Tweener.Abstractions
 		InOutQuart,
 		InOutExpo,
 		OutSine,
+		OutExpo,
 	}
 
 	/// <summary>

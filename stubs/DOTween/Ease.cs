@@ -13,6 +13,7 @@ namespace DG.Tweening
         InElastic, OutElastic,
         InBack, OutBack,
         InBounce, OutBounce,
+        OutExpo,
     }
 
     internal static class Easing
@@ -39,6 +40,7 @@ namespace DG.Tweening
                 case Ease.InOutQuart: return t < 0.5f ? 8f * Pow(t, 4) : 1f - Pow(-2f * t + 2f, 4) / 2f;
                 case Ease.InOutQuint: return t < 0.5f ? 16f * Pow(t, 5) : 1f - Pow(-2f * t + 2f, 5) / 2f;
                 case Ease.InOutExpo: return t < 0.5f ? Pow(2f, 20f * t - 10f) / 2f : (2f - Pow(2f, -20f * t + 10f)) / 2f;
+                case Ease.OutExpo: return t >= 1f ? 1f : 1f - Pow(2f, -10f * t);
                 case Ease.InElastic: return -Pow(2f, 10f * t - 10f) * (float)Math.Sin((t * 10f - 10.75f) * Elastic);
                 case Ease.OutElastic: return Pow(2f, -10f * t) * (float)Math.Sin((t * 10f - 0.75f) * Elastic) + 1f;
                 case Ease.InBack: return (Back + 1f) * t * t * t - Back * t * t;

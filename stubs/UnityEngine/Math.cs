@@ -149,6 +149,7 @@ namespace UnityEngine
         public static Vector3Int up => new Vector3Int(0, 1, 0);
         public static Vector3Int right => new Vector3Int(1, 0, 0);
         public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
+        public int sqrMagnitude => x * x + y * y + z * z;
         public static Vector3Int FloorToInt(Vector3 v) => new Vector3Int(Mathf.FloorToInt(v.x), Mathf.FloorToInt(v.y), Mathf.FloorToInt(v.z));
         public static Vector3Int RoundToInt(Vector3 v) => new Vector3Int(Mathf.RoundToInt(v.x), Mathf.RoundToInt(v.y), Mathf.RoundToInt(v.z));
         public static Vector3Int operator +(Vector3Int a, Vector3Int b) => new Vector3Int(a.x + b.x, a.y + b.y, a.z + b.z);

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Xml.Linq;
 using com.rensavik.Unity.Converged;
 using Prividex.Code.Common.EnumsAndConstants.Battle;
-using Prividex.Code.Common.EnumsAndConstants.Fonts;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.GameModel;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
@@ -102,8 +101,8 @@ namespace Prividex.Code.Modules.Battle.Battlefield
                         var size = element?.Attribute("game")?.Value switch
                         {
                             "6x6" => BattlefieldSizes.Small,
-                            "10x10" => BattlefieldSizes.Big,
-                            _ => BattlefieldSizes.Normal,
+                            "10x10" => BattlefieldSizes.Large,
+                            _ => BattlefieldSizes.Large,
                         };
                         // A missing or unparsable manaType becomes 0.
                         byte.TryParse(element?.Attribute("manaType")?.Value, out byte manaKind);

@@ -21,7 +21,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
 		/// one.
 		/// </summary>
 		private bool waitingServerReply;
-		private ChipModel overChipModel;
+		private IChipModel overChipModel;
 
 		private Vector3Int dragBeganOnCell;
 		private bool isDragging;
@@ -131,12 +131,12 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
 					battlefieldModel.PerformSwap (battlefieldModel.FakeSwapFrom, battlefieldModel.FakeSwapTo);
 					battlefieldModel.IsFakeSwapInEffect = false;
 				} else if (AreChipsNeighbours (dragBeganOnCell, newCell)) {
-					ChipModel beganChip = battlefieldModel.GetChipAtPosition (dragBeganOnCell);
-					ChipModel newChip = battlefieldModel.GetChipAtPosition (newCell);
+					IChipModel beganChip = battlefieldModel.GetChipAtPosition (dragBeganOnCell);
+					IChipModel newChip = battlefieldModel.GetChipAtPosition (newCell);
 
 					// A pair of two empty chips isn't previewed; one empty side is enough to allow
 					// it.
-					bool isBothNotEmptyChips = beganChip && newChip && (beganChip.ChipType != ChipTypes.None || newChip.ChipType != ChipTypes.None);
+					bool isBothNotEmptyChips = beganChip != null && newChip != null && (beganChip.ChipType != ChipTypes.Empty || newChip.ChipType != ChipTypes.Empty);
 					if (isBothNotEmptyChips) {
 						battlefieldModel.PerformSwap (dragBeganOnCell, newCell);
 						battlefieldModel.IsFakeSwapInEffect = true;
@@ -151,7 +151,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
 
 			// Hover highlight follows the pointer even while dragging; the previous highlight was
 			// cleared above.
-			ChipModel overChip = battlefieldModel.GetChipAtPosition (newCell);
+			IChipModel overChip = battlefieldModel.GetChipAtPosition (newCell);
 			if (overChip != null) {
 				overChipModel = overChip;
 				overChipModel.IsOver = true;
@@ -179,18 +179,18 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
 				if (battlefieldModel.IsFakeSwapInEffect) {
 					SendSwapCells (battlefieldModel.FakeSwapFrom, battlefieldModel.FakeSwapTo);
 				} else if (dragBeganOnCell == dragEndedOnCell) {
-					ChipModel newSelectedChip = battlefieldModel.GetChipAtPosition (dragEndedOnCell);
+					IChipModel newSelectedChip = battlefieldModel.GetChipAtPosition (dragEndedOnCell);
 					if (newSelectedChip == null) {
 						battlefieldModel.SelectChipInCell ();
 					} else if (!battlefieldModel.SelectedCell.HasValue) {
-						if (newSelectedChip.ChipType != ChipTypes.None)
+						if (newSelectedChip.ChipType != ChipTypes.Empty)
 							battlefieldModel.SelectChipInCell (dragEndedOnCell);
 					} else if (battlefieldModel.SelectedCell.HasValue && battlefieldModel.SelectedCell != dragEndedOnCell) {
 						if (AreChipsNeighbours (battlefieldModel.SelectedCell.Value, dragEndedOnCell)) {
 							SendSwapCells (battlefieldModel.SelectedCell.Value, dragEndedOnCell);
 							battlefieldModel.SelectChipInCell ();
 						} else {
-							if (newSelectedChip.ChipType != ChipTypes.None) {
+							if (newSelectedChip.ChipType != ChipTypes.Empty) {
 								battlefieldModel.SelectChipInCell (dragEndedOnCell);
 							} else {
 								battlefieldModel.SelectChipInCell ();
@@ -230,7 +230,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
 		private void HandleGetFieldCommand (CommandGetField command) {
 			// An error status on a field reply is treated as a rejected move, so the local preview
 			// is rolled back.
-			if (command.CommandStatus == CommandStatuses.ErrorOccurred) {
+			if (command.CommandStatus == CommandStatuses.Failed) {
 				if (battlefieldModel.IsFakeSwapInEffect) {
 					CancelFake ();
 				}

@@ -21,10 +21,10 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
         public void RespondToGameStateChange(GameStates oldGameState, GameStates newGameState) {
             // Only a move into or out of BATTLE acts. A move from BATTLE to BATTLE neither
             // restarts nor shuts down the battle.
-            if (currentGameState == GameStates.BATTLE && newGameState != GameStates.BATTLE) {
+            if (currentGameState == GameStates.Battle && newGameState != GameStates.Battle) {
                 this.Trace(LogType.Log, "Shutting down battle.");
                 ShutdownBattle();
-            } else if (currentGameState != GameStates.BATTLE && newGameState == GameStates.BATTLE) {
+            } else if (currentGameState != GameStates.Battle && newGameState == GameStates.Battle) {
                 this.Trace(LogType.Log, "Starting up battle.");
                 StartupBattle();
             }

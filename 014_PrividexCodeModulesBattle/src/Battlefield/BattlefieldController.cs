@@ -28,6 +28,7 @@ using Prividex.Code.Modules.Battle.Battlefield.Notifications;
 using Prividex.Code.Modules.Battle.Battlefield.Participants;
 using Prividex.Code.Modules.BugReporterProxy.Abstractions;
 using Prividex.Code.Modules.Tweener.Abstractions;
+using Prividex.Code.Modules.UI.Management.Abstractions;
 using VelroLix;
 using VelroLix.Chat.Interfaces;
 using VelroLix.Markup;
@@ -48,7 +49,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
         IIsBattleRunning,
         IBattleOverNotifier, IStateStorageChangeArriveNotifier, ISpellsListArriveNotifier, ISpellBlockNotifier,
         IPlayAbilityAnimationInstructor, IBattleQueueProcessorProvider, IClientDisqualifiedNotifier,
-        IClientDeadNotifier, IOpponentChangeNotifier, IGameModeChangeNotifier, INewBattlefieldNotifier,
+        IBattleClientDeadNotifier, IOpponentChangeNotifier, IGameModeChangeNotifier, INewBattlefieldNotifier,
         ISpellCastNotifier, IBattlefieldDestroyNotifier, IGetChipTypeByPosition, IBuffAddAndEndNotifier,
         IExtendedClientDataProcessedNotifier, IClientAddRemoveNotifier, IBattleModelProvider, IBattleNotificationsDispatcher,
         IStatusCommandProcessedNotifier, IBattleTurnChangeNotifier, IAllBattleParticipantsModelProvider, IBattleParticipantsIdsChangeNotifier,
@@ -341,7 +342,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
                 MyAssert.IsNotNull(command, "BattlefieldController, HandleInitCommand, command");
                 MyAssert.IsNotNull(battleCommandsSender, "BattlefieldController, HandleInitCommand, battleCommandsSender");
 
-                if (command.CommandStatus != CommandStatuses.Ok) {
+                if (command.CommandStatus != CommandStatuses.Success) {
                     StartCoroutine(WaitTheSecondAndInitRepeat());
                 }
 
@@ -434,7 +435,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
                 MyAssert.IsNotNull(cm, "BattlefieldController, PerformGetFieldCommand, command");
                 MyAssert.IsNotNull(battleCommandsSender, "BattlefieldController, PerformGetFieldCommand, battleCommandsSender");
 
-                if (cm.CommandStatus == CommandStatuses.Ok) {
+                if (cm.CommandStatus == CommandStatuses.Success) {
                     MyAssert.IsNotNull(cm.FieldData, "BattlefieldController, PerformGetFieldCommand, FieldData");
 
                     // A zero width or height is reported silently, and the field is requested
@@ -500,7 +501,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
             MyAssert.IsNotNull(settings, "BattlefieldController, PerformInitialize, settings");
 
             DebugTimeTracker.Log("Pre GetSetting.");
-            Timings.TimingsMultiplier = settings.GetSetting(BoolSettings.BattleFast) ? 0.5f : 1.0f;
+            Timings.TimingsMultiplier = settings.GetSetting(BoolSettings.FasterBattleAnimations) ? 0.5f : 1.0f;
             DebugTimeTracker.Log("Post GetSetting.");
 
             yield return new WaitForSeconds(0.25f);
@@ -536,7 +537,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
         private IEnumerator DispatchSpellsList(CommandSpellsList command) {
             MyAssert.IsNotNull(command, "BattlefieldController, DispatchSpellsList, command");
 
-            if (command.CommandStatus == CommandStatuses.Ok) {
+            if (command.CommandStatus == CommandStatuses.Success) {
                 OnSpellsListArrive?.Invoke(command);
             }
 
@@ -556,7 +557,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
             MyAssert.IsNotNull(battlefieldModel, "BattlefieldController, HandleInstantNotificationFromServer, battlefieldModel");
 
             // Only FieldTurnAdded changes the model here; other types are ignored.
-            if (notificationData.Type == InstantNotificationTypes.FieldTurnAdded) {
+            if (notificationData.Type == InstantNotificationTypes.TurnsLeft) {
                 battlefieldModel.TurnsLeft = notificationData.Value + 1;
             }
         }
@@ -653,7 +654,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
             MyAssert.IsNotNull(cm, "BattlefieldController, HandleClientInfoCommand, command");
             MyAssert.IsNotNull(queue, "BattlefieldController, HandleClientInfoCommand, queue");
 
-            if (cm.CommandStatus != CommandStatuses.Ok) {
+            if (cm.CommandStatus != CommandStatuses.Success) {
                 return;
             }
 
@@ -739,7 +740,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
 
                 MyAssert.IsNotNull(command, "BattlefieldController, PerformClientListCommandHandling, command");
 
-                if (command.CommandStatus != CommandStatuses.Ok) {
+                if (command.CommandStatus != CommandStatuses.Success) {
                     yield break;
                 }
 
@@ -752,7 +753,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
                     yield break;
                 }
 
-                this.Trace("#### Initializing participants:", string.Join(", ", command.ClientDatas.Select(data => $"{data.Nickname}:{data.UserId}:{data.TeamId}").ToList()));
+                this.Trace("#### Initializing participants:", string.Join(", ", command.ClientDatas.Select(data => $"{data.FailsafeNickname}:{data.UserId}:{data.TeamId}").ToList()));
 
                 haveClientListInfo = true;
 
@@ -868,7 +869,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
                 MyAssert.IsNotNull(cm, "BattlefieldController, HandleEventCommand, command");
 
                 switch (cm.EventId) {
-                    case EventIds.ClientDisqualification:
+                    case EventIds.ClientDisqualified:
                         var disqualificationData = (ClientDisqualificationData)cm.Data;
                         MyAssert.IsNotNull(disqualificationData, "BattlefieldController, HandleEventCommand, disqualificationData");
 
@@ -893,7 +894,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
 
                                 messageDisplay.ShowMessage(localizations.GetLocalizedString("fight.disqual"));
 
-                                queue.Enqueue(PerformGameOver(BattleOverReasons.Disqualification));
+                                queue.Enqueue(PerformGameOver(BattleOverReasons.LeftForeDisqualification));
                             }
                         } else {
                             // Another participant's disqualification is queued even when the
@@ -903,7 +904,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
 
                         break;
 
-                    case EventIds.Disband:
+                    case EventIds.GameDisbanded:
                         MyAssert.IsNotNull(Convergence, "BattlefieldController, HandleEventCommand, Convergence 2");
 
                         if (!isGameOverAlreadyBeingHandled) {
@@ -918,7 +919,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
 
                             messageDisplay.ShowMessage(localizations.GetLocalizedString("fight.disbanned"));
 
-                            queue.Enqueue(PerformGameOver(BattleOverReasons.Disband));
+                            queue.Enqueue(PerformGameOver(BattleOverReasons.GameDisbanded));
                         }
 
                         break;
@@ -943,7 +944,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
 
                                 messageDisplay.ShowMessage(localizations.GetLocalizedString("fight.defeat"));
 
-                                queue.Enqueue(PerformGameOver(BattleOverReasons.MyDeath));
+                                queue.Enqueue(PerformGameOver(BattleOverReasons.LeftForeParticipantIsDead));
                             }
                         }
 
@@ -951,7 +952,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
 
                     // All three connection events end the battle as BattlefieldDestroy, and no
                     // message is shown.
-                    case EventIds.PlayerDisconnected:
+                    case EventIds.Disconnect:
                     case EventIds.PlayerWentOffline:
                     case EventIds.PlayerWentOnline:
                         if (!isGameOverAlreadyBeingHandled) {
@@ -988,8 +989,8 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
                     var type = clientListEventData.MainClientData.ClientDataType;
 
                     switch (type) {
-                        case ClientListEventTypes.Data:
-                        case ClientListEventTypes.Control: battleCommandsSender.SendClientInfoRequest(clientListEventData.MainClientData.UserId); break;
+                        case ClientListEventTypes.AddNewClient:
+                        case ClientListEventTypes.ClientChange: battleCommandsSender.SendClientInfoRequest(clientListEventData.MainClientData.UserId); break;
                     }
                 } else if (cm.EventId == EventIds.ClientDead) {
                     var deadEventData = (ClientDeadEventData)cm.Data;
@@ -1033,7 +1034,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
                             case ChangeChipsData data: AppendFieldChange(PerformChipsChange(data)); break;
                             // A fall with a zero direction vector is skipped.
                             case FallChipsInDirectionData data: if (data.Direction.magnitude > 0.0f) { AppendFieldChange(PerformChipsFall(data)); } break;
-                            case ChipsLeveleupByTypeData data: AppendFieldChange(PerformChipsLevelUpByType(data)); break;
+                            case ChipsLevelUpByTypeData data: AppendFieldChange(PerformChipsLevelUpByType(data)); break;
                             case GlobalChipsReplaceData data: AppendFieldChange(PerformGlobalChipsReplace(data)); break;
                             case GlobalChipsLevelChangeData data: AppendFieldChange(PerformGlobalChipsLevelChange(data)); break;
 
@@ -1093,7 +1094,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
                 // example, with 12 stored, an event with 13 sends GetField. An event with 0 drops
                 // the field and stores 0, so the next nonzero id also sends GetField.
                 switch (cm.EventId) {
-                    case EventIds.StatusChanged:
+                    case EventIds.Status:
                         if (!haveFieldInfo) {
                             this.Trace("Ignoring Event:", cm.EventId, " because field has not been received yet.");
                             break;
@@ -1120,7 +1121,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
 
                         break;
 
-                    case EventIds.PromptsChanged:
+                    case EventIds.Prompts:
                         if (!haveFieldInfo) {
                             this.Trace("Ignoring Event:", cm.EventId, " because field has not been received yet.");
                             break;
@@ -1139,7 +1140,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
             MyAssert.IsNotNull(clientData, "BattlefieldController, PerformClientDataProcessing, clientData");
 
             switch (clientData.ClientDataType) {
-                case ClientListEventTypes.Data:
+                case ClientListEventTypes.AddNewClient:
                     this.Trace("#### Adding new client:", clientData.UserId);
                     MyAssert.IsNotNull(allBattleParticipantsModel, "BattlefieldController, PerformClientDataProcessing, allBattleParticipantsModel, 1.");
                     // Data adds a client and Control changes one; other types leave the model
@@ -1148,7 +1149,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
                     OnClientAdded?.Invoke(clientData.UserId);
                     break;
 
-                case ClientListEventTypes.Control:
+                case ClientListEventTypes.ClientChange:
                     MyAssert.IsNotNull(allBattleParticipantsModel, "BattlefieldController, PerformClientDataProcessing, allBattleParticipantsModel, 2.");
                     allBattleParticipantsModel.ChangeClient(clientData);
                     break;
@@ -1180,7 +1181,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
             battlefieldModel.IsInteractionBlocked = false;
         }
 
-        private IEnumerator PerformChipsLevelUpByType(ChipsLeveleupByTypeData changeData) {
+        private IEnumerator PerformChipsLevelUpByType(ChipsLevelUpByTypeData changeData) {
             MyAssert.IsNotNull(battlefieldModel, "BattlefieldController, PerformChipsLevelUpByType, battlefieldModel");
             battlefieldModel.PerformChipsLevelupByType(changeData);
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Prividex.Code.Common.EnumsAndConstants.Battle;
 using Prividex.Code.Common.Interfaces.Battle;
 using UnityEngine;
+using LogType = UnityEngine.LogType;
 using Prividex.Code.Common.Data.Battle.EventDatas.FieldChangeDatas;
 using Prividex.Code.Common.Utils;
 using Prividex.Code.Common.Data.Battle;
@@ -23,22 +24,22 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
         /// The string says which operation found the mismatch.
         /// </summary>
         internal event Action<string> OnEmergencyCatapulta;
-        internal event Action OnInitialize;
-        internal event SwapChips OnSwapChips;
-        internal event FailSwapChips OnFailSwapChips;
-        internal event CollectChipsHorizontally OnCollectChipsHorizontally;
-        internal event CollectChipsVertically OnCollectChipsVertically;
-        internal event ChipsExplosion OnChipsExplosion;
-        internal event ChipsCustomCollection OnChipsCustomCollection;
-        internal event ChipsFall OnChipsFall;
-        internal event ChipsChange OnChipsChange;
-        internal event ChipsRegenerate OnChipsRegenerate;
-        internal event ChipsLevelUp OnChipsLevelUp;
-        internal event Action OnDropWholeField;
-        internal event Action<bool> OnInteractiveStateChange;
-        internal event Action OnFastChipsClear;
+        public event Action OnInitialize;
+        public event SwapChips OnSwapChips;
+        public event FailSwapChips OnFailSwapChips;
+        public event CollectChipsHorizontally OnCollectChipsHorizontally;
+        public event CollectChipsVertically OnCollectChipsVertically;
+        public event ChipsExplosion OnChipsExplosion;
+        public event ChipsCustomCollection OnChipsCustomCollection;
+        public event ChipsFall OnChipsFall;
+        public event ChipsChange OnChipsChange;
+        public event ChipsRegenerate OnChipsRegenerate;
+        public event ChipsLevelUp OnChipsLevelUp;
+        public event Action OnDropWholeField;
+        public event Action<bool> OnInteractiveStateChange;
+        public event Action OnFastChipsClear;
         public event Action OnTurnChange;
-        internal event Action OnTimerRemainingSecondsChange;
+        public event Action OnTimerRemainingSecondsChange;
         public event Action OnGameModeChange;
 
         #endregion
@@ -56,29 +57,45 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
 
         public IOneAbilityModel TargetingWithAbility { get; set; }
 
-        internal Vector3Int? SelectedCell { get; private set; }
+        public Vector3Int? SelectedCell { get; private set; }
         private int FieldWidth { get; set; }
         private int FieldHeight { get; set; }
         /// <summary>
-        /// Holds one ChipModel for every cell for the whole battle, empty cells included.
+        /// Holds one IChipModel for every cell for the whole battle, empty cells included.
         /// Collections and explosions clear the model in place rather than removing the key, so a
         /// missing key means the board is out of sync.
         /// </summary>
-        internal Dictionary<Vector3Int, ChipModel> PositionToChipDictionary { get; private set; }
-        internal Dictionary<ChipModel, Vector3Int> ChipToPositionDictionary { get; private set; }
+        public Dictionary<Vector3Int, IChipModel> PositionToChipDictionary { get; private set; }
+        public Dictionary<IChipModel, Vector3Int> ChipToPositionDictionary { get; private set; }
         public int BattleId { get; set; }
         public BattlefieldSizes Size { get; set; }
-        internal String Description { get; private set; }
-        internal int TurnNumber { get; set; }
-        internal Boolean IsFakeSwapInEffect { get; set; }
-        internal Vector3Int FakeSwapFrom { get; set; }
-        internal Vector3Int FakeSwapTo { get; set; }
+        public String Description { get; private set; }
+        public int TurnNumber { get; set; }
+        public Boolean IsFakeSwapInEffect { get; set; }
+        public Vector3Int FakeSwapFrom { get; set; }
+        public Vector3Int FakeSwapTo { get; set; }
 
-        private ChipModel SelectedChip { get; set; }
+        private IChipModel SelectedChip { get; set; }
 
-        internal List<Sprite> ChipsSprites { get; set; }
+        public List<Sprite> ChipsSprites { get; set; }
         internal string StreamingBattleEffectsUrl { get; set; }
-        internal bool AprilJoke { get; set; }
+        public bool AprilJoke { get; set; }
+        public int UserId { get; set; }
+        public int GameId { get; set; }
+        public bool IsTutorialBattle { get; set; }
+
+        private List<Vector3Int> moveRestriction;
+        /// <summary>
+        /// Null lets every move through; a list limits moves to its cells.
+        /// </summary>
+        public List<Vector3Int> MoveRestriction{
+            get => moveRestriction;
+            set{
+                moveRestriction = value;
+                OnMoveRestrictionChange?.Invoke();
+            }
+        }
+        public event Action OnMoveRestrictionChange;
 
         #endregion
 
@@ -89,8 +106,8 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
         /// Every method asserts they are non-null.
         /// </summary>
         protected void OnEnable(){
-            PositionToChipDictionary = new Dictionary<Vector3Int, ChipModel>();
-            ChipToPositionDictionary = new Dictionary<ChipModel, Vector3Int>();
+            PositionToChipDictionary = new Dictionary<Vector3Int, IChipModel>();
+            ChipToPositionDictionary = new Dictionary<IChipModel, Vector3Int>();
         }
 
         #endregion
@@ -98,11 +115,11 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
         #region Public methods
 
         /// <summary>
-        /// Builds one ChipModel per cell and then fills them from fieldData.Chips. SetSizes must
+        /// Builds one IChipModel per cell and then fills them from fieldData.Chips. SetSizes must
         /// run first: with a width or height of 0 no cells are created, and the first chip throws
         /// below.
         /// </summary>
-        internal void Initialize(BattlefieldData fieldData){
+        public void Initialize(BattlefieldData fieldData){
             MyAssert.IsNotNull(fieldData, "BattlefieldModel, Initialize, fieldData");
             Description = fieldData.Description;
             ClearChips();
@@ -112,7 +129,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
             for (Int32 horizontal = 1; horizontal <= FieldWidth; horizontal++){
                 for (Int32 vertical = 1; vertical <= FieldHeight; vertical++){
                     Vector3Int position = new Vector3Int(horizontal, vertical, 0);
-                    ChipModel chipModel = CreateInstance<ChipModel>();
+                    IChipModel chipModel = CreateInstance<ChipModel>();
                     chipModel.StreamingBattleEffectsUrl = StreamingBattleEffectsUrl;
                     MyAssert.IsFalse(PositionToChipDictionary.ContainsKey(position), "BattlefieldModel, Initialize, PositionToChipDictionary");
                     PositionToChipDictionary.Add(position, chipModel);
@@ -133,7 +150,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
                 if (!PositionToChipDictionary.ContainsKey(position)){
                     throw new Exception($"Specific exception 763245. {i}, {vertical}, {horizontal}, {FieldWidth}, {FieldHeight}, {PositionToChipDictionary.Count}, {fieldData.Chips.Count}.");
                 }
-                ChipModel chipModel = PositionToChipDictionary[position];
+                IChipModel chipModel = PositionToChipDictionary[position];
                 MyAssert.IsNotNull(chipModel, "BattlefieldModel, Initialize, chipModel");
                 MyAssert.IsNotNull(ChipsSprites, "BattlefieldModel, Initialize, ChipsSprites");
                 // ChipsSprites is indexed by the numeric value of the chip type, so it needs an
@@ -150,7 +167,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
         /// turnsLeft initializer. The assignments go to the backing fields, so no change events
         /// fire.
         /// </summary>
-        internal void Clear(){
+        public void Clear(){
             FieldWidth = 0;
             FieldHeight = 0;
             TurnNumber = -1;
@@ -172,7 +189,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
         /// Passing null only clears SelectedCell. Any previously selected chip loses its highlight
         /// first, so at most one chip shows as selected.
         /// </summary>
-        internal void SelectChipInCell(Vector3Int? newSelectedCell){
+        public void SelectChipInCell(Vector3Int? newSelectedCell = null){
             if (SelectedChip != null){
                 SelectedChip.IsSelected = false;
             }
@@ -188,9 +205,9 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
         /// Returns null for a cell not on the board, and callers rely on this to skip off-board
         /// cells.
         /// </summary>
-        internal ChipModel GetChipAtPosition(Vector3Int position){
+        public IChipModel GetChipAtPosition(Vector3Int position){
             MyAssert.IsNotNull(PositionToChipDictionary, "BattlefieldModel, GetChipAtPosition, PositionToChipDictionary");
-            ChipModel chipModel;
+            IChipModel chipModel;
             PositionToChipDictionary.TryGetValue(position, out chipModel);
             return chipModel;
         }
@@ -220,7 +237,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
         /// Both maps are updated together so they stay inverses. Listeners receive the chips in
         /// their pre-swap roles: fromChipModel now sits at toCell.
         /// </summary>
-        internal void PerformSwap(Vector3Int fromCell, Vector3Int toCell){
+        public void PerformSwap(Vector3Int fromCell, Vector3Int toCell){
             MyAssert.IsNotNull(PositionToChipDictionary, "BattlefieldModel, PerformSwap, PositionToChipDictionary");
             if (!PositionToChipDictionary.ContainsKey(fromCell) || !PositionToChipDictionary.ContainsKey(toCell)){
                 this.Trace(LogType.Error, "====");
@@ -235,8 +252,8 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
                 OnEmergencyCatapulta?.Invoke("Emergency Catapulta! PerformSwap failed.");
                 return;
             }
-            ChipModel fromChipModel = PositionToChipDictionary[fromCell];
-            ChipModel toChipModel = PositionToChipDictionary[toCell];
+            IChipModel fromChipModel = PositionToChipDictionary[fromCell];
+            IChipModel toChipModel = PositionToChipDictionary[toCell];
             PositionToChipDictionary[fromCell] = toChipModel;
             PositionToChipDictionary[toCell] = fromChipModel;
             MyAssert.IsNotNull(ChipToPositionDictionary, "BattlefieldModel, PerformSwap, ChipToPositionDictionary");
@@ -249,15 +266,15 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
         /// Leaves the board unchanged and only reports the two chips involved. FromCell is checked
         /// softly, while ToCell is only asserted.
         /// </summary>
-        internal void PerformSwapFail(FailSwapChipsData changeData){
+        public void PerformSwapFail(FailSwapChipsData changeData){
             MyAssert.IsNotNull(changeData, "BattlefieldModel, PerformSwapFail, changeData");
             if (!PositionToChipDictionary.ContainsKey(changeData.FromCell)){
                 OnEmergencyCatapulta?.Invoke("PerformSwapFail");
                 return;
             }
-            ChipModel fromChipModel = PositionToChipDictionary[changeData.FromCell];
+            IChipModel fromChipModel = PositionToChipDictionary[changeData.FromCell];
             MyAssert.IsTrue(PositionToChipDictionary.ContainsKey(changeData.ToCell), "BattlefieldModel, PerformSwapFail, PositionToChipDictionary");
-            ChipModel toChipModel = PositionToChipDictionary[changeData.ToCell];
+            IChipModel toChipModel = PositionToChipDictionary[changeData.ToCell];
             OnFailSwapChips?.Invoke(fromChipModel, toChipModel);
         }
 
@@ -266,14 +283,14 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
         /// skipped silently, so the list can be shorter than Length.
         /// </summary>
         internal void PerformHorizontalCollection(CollectHorizontalData changeData){
-            List<ChipModel> collectedChipModels = new List<ChipModel>();
+            List<IChipModel> collectedChipModels = new List<IChipModel>();
             MyAssert.IsNotNull(changeData, "BattlefieldModel, PerformHorizontalCollection, changeData");
             MyAssert.IsNotNull(PositionToChipDictionary, "BattlefieldModel, PerformHorizontalCollection, PositionToChipDictionary");
             if (!PositionToChipDictionary.ContainsKey(changeData.LeftmostCell)){
                 OnEmergencyCatapulta?.Invoke("Emergency Catapulta! PerformHorizontalCollection failed.");
                 return;
             }
-            ChipModel leftmostChipModel = PositionToChipDictionary[changeData.LeftmostCell];
+            IChipModel leftmostChipModel = PositionToChipDictionary[changeData.LeftmostCell];
             collectedChipModels.Add(leftmostChipModel);
             ClearChipModelInPosition(changeData.LeftmostCell);
             // Starting at 1 because the leftmost cell was handled above. For a Length of 3 from
@@ -293,14 +310,14 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
         /// toward higher y values.
         /// </summary>
         internal void PerformVerticalCollection(CollectVerticalData changeData){
-            List<ChipModel> collectedChipModels = new List<ChipModel>();
+            List<IChipModel> collectedChipModels = new List<IChipModel>();
             MyAssert.IsNotNull(changeData, "BattlefieldModel, PerformVerticalCollection, changeData");
             MyAssert.IsNotNull(PositionToChipDictionary, "BattlefieldModel, PerformVerticalCollection, PositionToChipDictionary");
             if (!PositionToChipDictionary.ContainsKey(changeData.TopmostCell)){
                 OnEmergencyCatapulta?.Invoke("PerformVerticalCollection");
                 return;
             }
-            ChipModel leftmostChipModel = PositionToChipDictionary[changeData.TopmostCell];
+            IChipModel leftmostChipModel = PositionToChipDictionary[changeData.TopmostCell];
             collectedChipModels.Add(leftmostChipModel);
             ClearChipModelInPosition(changeData.TopmostCell);
             for (Int32 i = 1; i < changeData.Length; i++){
@@ -319,7 +336,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
         /// an edge need no bounds check.
         /// </summary>
         internal void PerformExplosion(ExplosionData changeData){
-            List<ChipModel> explodedChipModels = new List<ChipModel>();
+            List<IChipModel> explodedChipModels = new List<IChipModel>();
             MyAssert.IsNotNull(changeData, "BattlefieldModel, PerformExplosion, changeData");
             Vector3Int epicenter = changeData.FromCell;
             Vector3Int firstPosition = epicenter - new Vector3Int(
@@ -329,7 +346,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
             for (Int32 horizontal = firstPosition.x; horizontal <= secondPosition.x; horizontal++){
                 for (Int32 vertical = firstPosition.y; vertical <= secondPosition.y; vertical++){
                     Vector3Int position = new Vector3Int(horizontal, vertical, 0);
-                    ChipModel explodingChip = GetChipAtPosition(position);
+                    IChipModel explodingChip = GetChipAtPosition(position);
                     if (explodingChip != null){
                         explodedChipModels.Add(explodingChip);
                         ClearChipModelInPosition(position);
@@ -343,9 +360,9 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
         /// Stops at the first unknown cell. Cells earlier in the list have already been cleared by
         /// then, but no collection event is raised for them.
         /// </summary>
-        internal void PerformCustomChipsCollection(CollectCustomChipsData changeData){
+        public void PerformCustomChipsCollection(CollectCustomChipsData changeData){
             MyAssert.IsNotNull(changeData, "BattlefieldModel, PerformCustomChipsCollection, changeData");
-            List<ChipModel> collectedChips = new List<ChipModel>();
+            List<IChipModel> collectedChips = new List<IChipModel>();
             MyAssert.IsNotNull(changeData.Cells, "BattlefieldModel, PerformCustomChipsCollection, Cells");
             MyAssert.IsNotNull(PositionToChipDictionary, "BattlefieldModel, PerformCustomChipsCollection, PositionToChipDictionary");
             foreach (Vector3Int position in changeData.Cells){
@@ -375,8 +392,8 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
         /// </summary>
         internal void PerformChipsChange(ChangeChipsData changeData){
             MyAssert.IsNotNull(changeData, "BattlefieldModel, PerformChipsChange, changeData");
-            List<ChipModel> changedChipModels = new List<ChipModel>();
-            List<ChipModel> regeneratedChipModels = new List<ChipModel>();
+            List<IChipModel> changedChipModels = new List<IChipModel>();
+            List<IChipModel> regeneratedChipModels = new List<IChipModel>();
             MyAssert.IsNotNull(changeData.ChipsToChange, "BattlefieldModel, PerformChipsChange, ChipsToChange");
             MyAssert.IsNotNull(PositionToChipDictionary, "BattlefieldModel, PerformChipsChange, PositionToChipDictionary");
             foreach (OneChipChangeData chipChangeData in changeData.ChipsToChange){
@@ -387,7 +404,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
                     OnEmergencyCatapulta?.Invoke("Emergency Catapulta! PerformChipsChange failed.");
                     return;
                 }
-                ChipModel changingChipModel = PositionToChipDictionary[chipChangeData.Cell];
+                IChipModel changingChipModel = PositionToChipDictionary[chipChangeData.Cell];
                 MyAssert.IsNotNull(changingChipModel, "BattlefieldModel, PerformChipsChange, chipModel");
                 if (changingChipModel.ChipType == ChipTypes.Empty){
                     regeneratedChipModels.Add(changingChipModel);
@@ -415,8 +432,8 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
         /// destination. Both entries go into the result, so listeners also learn where the empty
         /// models went. A vertical component is applied before a horizontal one.
         /// </summary>
-        internal void PerformChipsFall(FallChipsInDirectionData changeData){
-            Dictionary<ChipModel, Vector3Int> fallenChipsNewPositions = new Dictionary<ChipModel, Vector3Int>();
+        public void PerformChipsFall(FallChipsInDirectionData changeData){
+            Dictionary<IChipModel, Vector3Int> fallenChipsNewPositions = new Dictionary<IChipModel, Vector3Int>();
             MyAssert.IsNotNull(changeData, "BattlefieldModel, PerformChipsFall, changeData");
             if (changeData.Direction.y != 0){
                 for (Int32 horizontal = 1; horizontal <= FieldWidth; horizontal++){
@@ -437,7 +454,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
                         Vector3Int fromPosition = new Vector3Int(horizontal, vertical, 0);
                         Vector3Int toPosition = fromPosition;
                         Vector3Int chipPosition = fromPosition;
-                        ChipModel movingChip = GetChipAtPosition(toPosition);
+                        IChipModel movingChip = GetChipAtPosition(toPosition);
                         if (movingChip == null){
                             this.Trace(LogType.Error, "====");
                             this.Trace(LogType.Error, $"Chip at position {toPosition} does not exist, sorry. This is {nameof(PerformChipsFall)}.");
@@ -459,7 +476,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
                                 if (chipPosition.y > FieldHeight || chipPosition.y <= 0){
                                     break;
                                 }
-                                ChipModel chipAtPosition = GetChipAtPosition(chipPosition);
+                                IChipModel chipAtPosition = GetChipAtPosition(chipPosition);
                                 MyAssert.IsNotNull(chipAtPosition, "BattlefieldModel, PerformChipsFall, chipAtPosition, 1");
                                 if (chipAtPosition.ChipType == ChipTypes.Empty){
                                     toPosition = chipPosition;
@@ -473,9 +490,9 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
                             if (toPosition != fromPosition){
                                 MyAssert.IsNotNull(PositionToChipDictionary, "BattlefieldModel, PerformChipsFall, PositionToChipDictionary, 1");
                                 MyAssert.IsTrue(PositionToChipDictionary.ContainsKey(fromPosition), "BattlefieldModel, PerformChipsFall, PositionToChipDictionary, fromPosition, 1");
-                                ChipModel fromChip = PositionToChipDictionary[fromPosition];
+                                IChipModel fromChip = PositionToChipDictionary[fromPosition];
                                 MyAssert.IsTrue(PositionToChipDictionary.ContainsKey(toPosition), "BattlefieldModel, PerformChipsFall, PositionToChipDictionary, toPosition, 1");
-                                ChipModel toChip = PositionToChipDictionary[toPosition];
+                                IChipModel toChip = PositionToChipDictionary[toPosition];
                                 PositionToChipDictionary[fromPosition] = toChip;
                                 PositionToChipDictionary[toPosition] = fromChip;
                                 MyAssert.IsNotNull(ChipToPositionDictionary, "BattlefieldModel, PerformChipsFall, ChipToPositionDictionary");
@@ -504,7 +521,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
                         Vector3Int fromPosition = new Vector3Int(horizontal, vertical, 0);
                         Vector3Int toPosition = fromPosition;
                         Vector3Int chipPosition = fromPosition;
-                        ChipModel movingChip = GetChipAtPosition(toPosition);
+                        IChipModel movingChip = GetChipAtPosition(toPosition);
                         MyAssert.IsNotNull(movingChip, "BattlefieldModel, PerformChipsFall, movingChip, 2");
                         if (movingChip.ChipType != ChipTypes.Empty){
                             while (true){
@@ -512,7 +529,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
                                 if (chipPosition.x > FieldWidth || chipPosition.x <= 0){
                                     break;
                                 }
-                                ChipModel chipAtPosition = GetChipAtPosition(chipPosition);
+                                IChipModel chipAtPosition = GetChipAtPosition(chipPosition);
                                 MyAssert.IsNotNull(chipAtPosition, "BattlefieldModel, PerformChipsFall, chipAtPosition, 2");
                                 if (chipAtPosition.ChipType == ChipTypes.Empty){
                                     toPosition = chipPosition;
@@ -524,9 +541,9 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
                             if (toPosition != fromPosition){
                                 MyAssert.IsNotNull(PositionToChipDictionary, "BattlefieldModel, PerformChipsFall, PositionToChipDictionary, 2");
                                 MyAssert.IsTrue(PositionToChipDictionary.ContainsKey(fromPosition), "BattlefieldModel, PerformChipsFall, PositionToChipDictionary, fromPosition, 2");
-                                ChipModel fromChip = PositionToChipDictionary[fromPosition];
+                                IChipModel fromChip = PositionToChipDictionary[fromPosition];
                                 MyAssert.IsTrue(PositionToChipDictionary.ContainsKey(toPosition), "BattlefieldModel, PerformChipsFall, PositionToChipDictionary, toPosition, 2");
-                                ChipModel toChip = PositionToChipDictionary[toPosition];
+                                IChipModel toChip = PositionToChipDictionary[toPosition];
                                 PositionToChipDictionary[fromPosition] = toChip;
                                 PositionToChipDictionary[toPosition] = fromChip;
                                 MyAssert.IsNotNull(ChipToPositionDictionary, "BattlefieldModel, PerformChipsFall, ChipToPositionDictionary, 2");
@@ -547,11 +564,11 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
         /// Levels only rise. A chip of the type already at or above ChipLevel is left alone and not
         /// reported.
         /// </summary>
-        internal void PerformChipsLevelupByType(ChipsLeveleupByTypeData changeData){
+        internal void PerformChipsLevelupByType(ChipsLevelUpByTypeData changeData){
             MyAssert.IsNotNull(changeData, "BattlefieldModel, PerformChipsLevelupByType, changeData");
-            List<ChipModel> levelledUpChipModels = new List<ChipModel>();
+            List<IChipModel> levelledUpChipModels = new List<IChipModel>();
             MyAssert.IsNotNull(PositionToChipDictionary, "BattlefieldModel, PerformChipsLevelupByType, PositionToChipDictionary");
-            foreach (ChipModel chip in PositionToChipDictionary.Values){
+            foreach (IChipModel chip in PositionToChipDictionary.Values){
                 MyAssert.IsNotNull(chip, "BattlefieldModel, PerformChipsLevelupByType, chip");
                 if (chip.ChipType == changeData.ChipType && chip.ChipLevel < changeData.ChipLevel){
                     chip.ChipLevel = changeData.ChipLevel;
@@ -566,10 +583,10 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
         /// that case ChangeChip is skipped, so LevelTo is not applied to them.
         /// </summary>
         internal void PerformGlobalChipsReplace(GlobalChipsReplaceData changeData){
-            List<ChipModel> replacedChips = new List<ChipModel>();
+            List<IChipModel> replacedChips = new List<IChipModel>();
             MyAssert.IsNotNull(changeData, "BattlefieldModel, PerformGlobalChipsReplace, changeData");
             MyAssert.IsNotNull(ChipsSprites, "BattlefieldModel, PerformGlobalChipsReplace, ChipsSprites");
-            foreach (ChipModel chip in PositionToChipDictionary.Values){
+            foreach (IChipModel chip in PositionToChipDictionary.Values){
                 MyAssert.IsNotNull(chip, "BattlefieldModel, PerformGlobalChipsReplace, chip");
                 if (chip.ChipType == changeData.TypeFrom && chip.ChipLevel == changeData.LevelFrom){
                     if (chip.ChipType != changeData.TypeTo){
@@ -588,9 +605,9 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
         /// whose clamped level is unchanged are not reported.
         /// </summary>
         internal void PerformGlobalChipsLevelChange(GlobalChipsLevelChangeData changeData){
-            List<ChipModel> change = new List<ChipModel>();
+            List<IChipModel> change = new List<IChipModel>();
             MyAssert.IsNotNull(changeData, "BattlefieldModel, PerformGlobalChipsLevelChange, changeData");
-            foreach (ChipModel chip in PositionToChipDictionary.Values){
+            foreach (IChipModel chip in PositionToChipDictionary.Values){
                 MyAssert.IsNotNull(chip, "BattlefieldModel, PerformGlobalChipsLevelChange, chip");
                 if (chip.ChipType == changeData.ChipType && chip.ChipLevel <= changeData.MaximumChipLevel && chip.ChipLevel >= changeData.MinimumChipLevel){
                     Int32 newLevel = Math.Min(Math.Max(chip.ChipLevel + changeData.Delta, changeData.MinimumChipLevel), changeData.MaximumChipLevel);
@@ -609,7 +626,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
         /// These three all empty the board; they differ only in which event, if any, listeners
         /// receive.
         /// </summary>
-        internal void PerformWholeFieldDrop(){
+        public void PerformWholeFieldDrop(){
             ClearChips();
             OnDropWholeField?.Invoke();
         }
@@ -630,7 +647,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
         internal void PerformPrompt(List<Vector3Int> cellsPositionsList){
             MyAssert.IsNotNull(cellsPositionsList, "BattlefieldModel, PerformPrompt, cellsPositionsList");
             foreach (Vector3Int position in cellsPositionsList){
-                ChipModel chip = GetChipAtPosition(position);
+                IChipModel chip = GetChipAtPosition(position);
                 if (chip != null){
                     chip.Prompt = true;
                 }
@@ -639,7 +656,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
 
         internal void StopPrompts(){
             MyAssert.IsNotNull(PositionToChipDictionary, "BattlefieldModel, StopPrompts, PositionToChipDictionary");
-            foreach (ChipModel chip in PositionToChipDictionary.Values){
+            foreach (IChipModel chip in PositionToChipDictionary.Values){
                 MyAssert.IsNotNull(chip, "BattlefieldModel, StopPrompts, chip");
                 chip.Prompt = false;
             }
@@ -649,7 +666,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
         /// The board size is inferred from the width alone: exactly 6 means Small, and any other
         /// width means Large.
         /// </summary>
-        internal void SetSizes(Int32 fieldWidth, Int32 fieldHeight){
+        public void SetSizes(Int32 fieldWidth, Int32 fieldHeight){
             FieldWidth = fieldWidth;
             FieldHeight = fieldHeight;
             Size = FieldWidth == 6 ? BattlefieldSizes.Small : BattlefieldSizes.Large;
@@ -659,25 +676,15 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
 
         #region Nested
 
-        internal delegate void SwapChips(ChipModel fromChipModel, ChipModel toChipModel);
 
-        internal delegate void FailSwapChips(ChipModel fromChipModel, ChipModel toChipModel);
 
-        internal delegate void CollectChipsHorizontally(List<ChipModel> collectedChipsModels);
 
-        internal delegate void CollectChipsVertically(List<ChipModel> collectedChipsModels);
 
-        internal delegate void ChipsExplosion(List<ChipModel> explodedChipsModels);
 
-        internal delegate void ChipsCustomCollection(List<ChipModel> collectedChipsModels);
 
-        internal delegate void ChipsFall(Dictionary<ChipModel, Vector3Int> finalChipsPositions);
 
-        internal delegate void ChipsChange(List<ChipModel> changedChipModels);
 
-        internal delegate void ChipsRegenerate(List<ChipModel> regeneratedChipModels);
 
-        internal delegate void ChipsLevelUp(List<ChipModel> levelledUpChipModels);
 
         #region Turns, Modes, AdditionalData
 
@@ -689,7 +696,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
         /// This and the state properties below raise their event only when the value actually
         /// changes.
         /// </summary>
-        internal int TurnsLeft{
+        public int TurnsLeft{
             get => turnsLeft;
             set{
                 if (value != turnsLeft){
@@ -707,7 +714,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
                 }
             }
         }
-        internal bool IsInteractive{
+        public bool IsInteractive{
             get => isInteractive;
             set{
                 if (isInteractive != value){
@@ -725,7 +732,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
                 }
             }
         }
-        internal int TimerRemainingSeconds{
+        public int TimerRemainingSeconds{
             get => timerRemainingSeconds;
             set{
                 if (value != timerRemainingSeconds){
@@ -734,20 +741,20 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
                 }
             }
         }
-        internal event Action OnTurnsLeftChange;
+        public event Action OnTurnsLeftChange;
         private bool isQueueInProcess = false;
         /// <summary>
         /// Unlike the other state properties, this one raises its event on every assignment, even
         /// when the value is unchanged.
         /// </summary>
-        internal bool IsQueueInProcess{
+        public bool IsQueueInProcess{
             get => isQueueInProcess;
             set{
                 isQueueInProcess = value;
                 OnQueueProcessStateChange?.Invoke();
             }
         }
-        internal event Action OnQueueProcessStateChange;
+        public event Action OnQueueProcessStateChange;
         
         // InteractionBlocked
         private bool isInteractionBlocked = false;
@@ -761,7 +768,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield{
                 }
             }
         }
-        internal event Action OnInteractionBlockChange;
+        public event Action OnInteractionBlockChange;
 
         #endregion
 

@@ -1,5 +1,6 @@
 using Prividex.Code.Modules.AbstractClient;
 using UnityEngine;
+using LogType = UnityEngine.LogType;
 using System;
 using System.Collections;
 using static Prividex.Code.Common.Data.Battle.BattleProtocol;
@@ -37,17 +38,17 @@ namespace Prividex.Code.Modules.Battle.Client
         protected override void Start()
         {
             base.Start();
-            commandsSender = Convergence.Ask<IBattleCommandsSender>();
+            commandsSender = convergence.Ask<IBattleCommandsSender>();
             
-            var battleStartupInstructor = Convergence.Ask<IBattleStartupInstructor>();
+            var battleStartupInstructor = convergence.Ask<IBattleStartupInstructor>();
             battleStartupInstructor.OnBattleStartupInstruction += HandleBattleStartupInstruction;
             
-            var battleShutdownInstructor = Convergence.Ask<IBattleShutdownInstructor>();
+            var battleShutdownInstructor = convergence.Ask<IBattleShutdownInstructor>();
             battleShutdownInstructor.OnBattleShutdownInstruction += Disconnect;
 
             OnConnectionStateChangeEvent += HandleConnectionStateChange;
 
-            var battleCommandsDispatcher = Convergence.Ask<IBattleCommandsDispatcher>();
+            var battleCommandsDispatcher = convergence.Ask<IBattleCommandsDispatcher>();
             battleCommandsDispatcher.AddCommandHandler<CommandHandshake>(HandleHandshakeCommand);
             // No-op and cast-spell commands are registered with empty handlers so the dispatcher
             // accepts them without further action.
@@ -58,7 +59,7 @@ namespace Prividex.Code.Modules.Battle.Client
 
         private void HandleEventCommand(CommandEvent command)
         {
-            if (command.EventId == EventIds.BattleFinished)
+            if (command.EventId == EventIds.GameOver)
             {
                 Disconnect();
             }
@@ -66,7 +67,7 @@ namespace Prividex.Code.Modules.Battle.Client
 
         private void HandleBattleStartupInstruction()
         {
-            gameStateData = Convergence.Ask<IBattleGameStateDataProvider>().GetStateData();
+            gameStateData = convergence.Ask<IBattleGameStateDataProvider>().GetStateData();
             var protocol = gameStateData.WebSocketProtocol;
             var host = gameStateData.Host;
 
@@ -90,7 +91,7 @@ namespace Prividex.Code.Modules.Battle.Client
             // not report again.
             if (++connectionAttempt == 5)
             {
-                var languageProvider = Convergence.Ask<IRawLocalizationDataProvider>();
+                var languageProvider = convergence.Ask<IRawLocalizationDataProvider>();
 
                 // The message always reports the WebSocket port, whatever port was actually tried.
                 // gameStateData must already be set by the startup instruction.
@@ -98,16 +99,16 @@ namespace Prividex.Code.Modules.Battle.Client
                         .Replace("%PORT%", gameStateData.WebSocketPort.ToString())
                     ;
                 
-                Convergence.Ask<IMessageDisplay>().ShowMessage(message);
+                convergence.Ask<IMessageDisplay>().ShowMessage(message);
                 Disconnect();
                 
-                Convergence.Ask<IBugReporterProxy>().SendSilentBugReport("BattleClientController could not connect to server.", $"URL: {url}", false);
+                convergence.Ask<IBugReporterProxy>().SendSilentBugReport("BattleClientController could not connect to server.", $"URL: {url}", false);
             }
         }
 
         private void HandleHandshakeCommand(CommandHandshake command)
         {
-            if (command.CommandStatus == CommandStatuses.Ok)
+            if (command.CommandStatus == CommandStatuses.Success)
             {
                 // Only an Ok status raises the event. Other statuses are ignored without
                 // disconnecting.
@@ -115,22 +116,22 @@ namespace Prividex.Code.Modules.Battle.Client
             }
         }
 
-        private void HandleConnectionStateChange(ConnectionState connectionState)
+        private void HandleConnectionStateChange(ClientConnectionState connectionState)
         {
             this.Trace(LogType.Log, "#### Battle connection is:", connectionState);
             switch (connectionState)
             {
-                case ConnectionState.Connected:
+                case ClientConnectionState.Connected:
                     // Resetting here gives a later reconnect its own budget of five failures.
                     connectionAttempt = 0;
-                    Convergence.Ask<IBattleCommandsSender>().SendHandshake(gameStateData.GameId, gameStateData.UserId, gameStateData.AuthId);
+                    convergence.Ask<IBattleCommandsSender>().SendHandshake(gameStateData.GameId, gameStateData.UserId, gameStateData.AuthId);
                     // The keep-alive starts after the handshake is sent. A Connected state while a
                     // coroutine is already running would start a second one and drop the reference
                     // to the first.
                     noopCoroutine = StartCoroutine(SendNoopPeriodically());
                     break;
                 
-                case ConnectionState.Disconnected:
+                case ClientConnectionState.Disconnected:
                     // Guarded so a disconnect with no keep-alive running, such as after failed
                     // connects, does not call StopCoroutine with null.
                     if (noopCoroutine == null) break;

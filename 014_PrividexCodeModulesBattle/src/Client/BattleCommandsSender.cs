@@ -32,6 +32,7 @@ namespace Prividex.Code.Modules.Battle.Client
         private readonly byte[] spellsListBytes = BytesOf((short) 14);
         private readonly byte[] castSpellBytes = BytesOf((short) 11);
         private readonly byte[] turnsLeftBytes = BytesOf((short) 17);
+        private readonly byte[] getBotTypeBytes = BytesOf((short) 19);
 
         /// <summary>
         /// Overloads pick the field width: int and uint 4 bytes, short 2, byte 1, so argument types
@@ -107,6 +108,11 @@ namespace Prividex.Code.Modules.Battle.Client
         public void SendClientInfoRequest(int userId)
         {
             this.Send(this.seqIdBytes.Concat(this.clientInfoBytes).Concat(BytesOf(userId)).ToArray());
+        }
+
+        public void SendGetBotTypeRequest(int userId)
+        {
+            this.Send(this.seqIdBytes.Concat(this.getBotTypeBytes).Concat(BytesOf(userId)).ToArray());
         }
 
         public void SendSpellsListRequest(int userId)

@@ -23,5 +23,6 @@ namespace Prividex.Code.Common.EnumsAndConstants
         Regular = ResizeDiagonalSWNE + 1,
         RegularCursor,
         GunGreenQuarter,
+        Heal,
     }
 }

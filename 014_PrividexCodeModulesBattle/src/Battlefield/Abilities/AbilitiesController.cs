@@ -12,7 +12,6 @@ using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.Battle;
 using Prividex.Code.Common.Utils;
 using Prividex.Code.Modules.Battle.Abstractions;
-using Prividex.Code.Modules.Battle.Battlefield.Battlefield;
 using com.rensavik.Unity.Converged;
 using UnityEngine;
 
@@ -187,7 +186,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Abilities
 			{
 				MyAssert.IsNotNull(chipTypeGetter, "AbilitiesController, HandleMouseDownOnCell, chipTypeGetter");
 				var chipType = chipTypeGetter.GetChipTypeByPosition(cell);
-				if (chipType != ChipsTypes.None) // Если в ячейке есть фишка
+				if (chipType != ChipTypes.Empty) // Если в ячейке есть фишка
 				{
 					MyAssert.IsNotNull(commandsSender, "AbilitiesController, HandleMouseDownOnCell, commandsSender");
 					MyAssert.IsNotNull(battlefieldModel, "AbilitiesController, HandleMouseDownOnCell, battlefieldModel");
@@ -196,7 +195,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Abilities
 					// sent as 3 + 1280 = 1283. Only x values from 0 to 255 keep the two parts
 					// apart.
 					commandsSender.SendAbilityUsage(battlefieldModel.BattleId, (byte)battlefieldModel.TargetingWithAbility.Type,
-						battlefieldModel.TargetingWithAbility.Id, (short)AbilityTargetFlags.AbilityOnChip, cell.x + (cell.y << 8));
+						battlefieldModel.TargetingWithAbility.Id, (short)AbilityTargetFlags.FieldChipOrRowOrColumn, cell.x + (cell.y << 8));
 				}
 				// Cleared after the send, whether or not a chip was hit, so the next press on the
 				// board does not fire the same ability again.
@@ -245,7 +244,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Abilities
 			MyAssert.IsNotNull(abilityModel, "AbilitiesController, InvokeAbility, abilityModel");
 
 			// Если способность требует таргета
-			if (abilityModel.HasTargetFlag(AbilityTargetFlags.AbilityOnChip))
+			if (abilityModel.HasTargetFlag(AbilityTargetFlags.FieldChipOrRowOrColumn))
 			{
 				MyAssert.IsNotNull(battlefieldModel, "AbilitiesController, InvokeAbility, battlefieldModel");
 				battlefieldModel.TargetingWithAbility = abilityModel; 
@@ -255,18 +254,18 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Abilities
 					targeter.SetSuperCursorTo(MouseCursors.Heal);
 			}
 			// Если способность кидается на себя
-			else if (abilityModel.HasTargetFlag(AbilityTargetFlags.AbilityOnSelfChip))
+			else if (abilityModel.HasTargetFlag(AbilityTargetFlags.Self))
 			{
 				commandsSender.SendAbilityUsage(battlefieldModel.BattleId,
-					(byte)abilityModel.Type, abilityModel.Id, (short)AbilityTargetFlags.AbilityOnSelfChip, 0);
+					(byte)abilityModel.Type, abilityModel.Id, (short)AbilityTargetFlags.Self, 0);
 			}
 			// Если у нас просто баф
-			else if (abilityModel.HasTargetFlag(AbilityTargetFlags.NoTarget))
+			else if (abilityModel.HasTargetFlag(AbilityTargetFlags.AutoOnly))
 			{
 				MyAssert.IsNotNull(commandsSender, "AbilitiesController, InvokeAbility, commandsSender");
 				MyAssert.IsNotNull(battlefieldModel, "AbilitiesController, InvokeAbility, battlefieldModel");
 				commandsSender.SendAbilityUsage(battlefieldModel.BattleId,
-					(byte)abilityModel.Type, abilityModel.Id, (short)AbilityTargetFlags.NoTarget, 0);
+					(byte)abilityModel.Type, abilityModel.Id, (short)AbilityTargetFlags.AutoOnly, 0);
 			}
 		}
 
@@ -334,7 +333,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Abilities
 		private void HandleSpellCast(SpellCastData spellCastData)
 		{
 			MyAssert.IsNotNull(battlefieldModel, "AbilitiesController, HandleSpellCast, battlefieldModel");
-			if (battlefieldModel.Size == BattlefieldSizes.None)
+			if (battlefieldModel.Size == BattlefieldSizes.Unset)
 				return;
 			MyAssert.IsNotNull(allAbilitiesModel, "AbilitiesController, HandleSpellCast, allAbilitiesModel");
 			MyAssert.IsNotNull(spellCastData, "AbilitiesController, HandleSpellCast, spellCastData");

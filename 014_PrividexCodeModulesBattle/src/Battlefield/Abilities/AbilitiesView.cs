@@ -197,7 +197,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Abilities {
                 GameObject parent = null;
                 // Any other type leaves the parent null, and no button is made for it.
                 switch (oneAbilityModel.Type) {
-                    case AbilityTypes.Ability: {
+                    case AbilityTypes.Spell: {
                         parent = abilitiesContainer;
                         break;
                     }
@@ -262,7 +262,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Abilities {
                 MyAssert.IsNotNull(abilityModel, "AbilitiesView, UpdateAbilitiesActivityState, abilityModel");
                 // Plain abilities are never hidden by amount. Any other type is hidden once its
                 // amount reaches zero.
-                bool hideAbilityByAmount = abilityModel.Type != AbilityTypes.Ability && abilityModel.Amount == 0;
+                bool hideAbilityByAmount = abilityModel.Type != AbilityTypes.Spell && abilityModel.Amount == 0;
                 // The mode's integer value is tested as a bit. For example, a mask of 0b0101 with
                 // a mode value of 4 gives 4, which is greater than 0, so the button is shown in
                 // that mode.

@@ -86,7 +86,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Abilities {
 			var isCooledDown	= abilityModel.CooldownCurrent <= 0;
 			// Only one-time-use abilities are limited by Amount; other types always count as
 			// having uses left.
-			var hasAmount		= abilityModel.Type != AbilityTypes.OneTimeUse || abilityModel.Amount > 0;
+			var hasAmount		= abilityModel.Type != AbilityTypes.Consumable || abilityModel.Amount > 0;
 			MyAssert.IsNotNull(participantModel, "OneAbilityView, UpdateActivityStates, participantModel");
 			// A null mana cost means the ability needs no mana.
 			var hasMana			= abilityModel.ManaPointsByKind == null ||
@@ -161,7 +161,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Abilities {
 
 			// Amount text is only refreshed for one-time-use abilities; for other types
 			// quantityText keeps its existing content.
-			if (AbilityModel.Type == AbilityTypes.OneTimeUse) {
+			if (AbilityModel.Type == AbilityTypes.Consumable) {
 				UpdateAmount();
 			}
 			UpdateCooldown();

@@ -318,7 +318,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Buffs
 
                     // Other entry types with a positive Value only clear the effect; no model is
                     // created for them.
-                    if (entryData.Type == StateEntryData.BuffType.Buff || entryData.Type == StateEntryData.BuffType.State)
+                    if (entryData.Type == StateEntryData.BuffType.Consumable || entryData.Type == StateEntryData.BuffType.Spell)
                     {
                         for (int i = 0; i < entryData.Value; i++)
                         {

@@ -208,7 +208,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Buffs
             // Companions in the right front slot get no icons, though the right counter still
             // counts their buffs.
             if (participantsModel.GetParticipantType(participantsModel.RightForeParticipantId) !=
-                BattleParticipantTypes.Companion)
+                BattleParticipantTypes.Ally)
             {
                 AddAllParticipantBuffsToContainer(participantsModel.RightForeParticipantId);
             }

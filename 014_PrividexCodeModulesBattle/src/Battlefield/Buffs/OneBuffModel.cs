@@ -110,11 +110,11 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Buffs
                 case BattleProtocol.AbilityTypes.Consumable:
                     Type = BuffTypes.Consumable;
                     break;
-                case BattleProtocol.AbilityTypes.Ability:
+                case BattleProtocol.AbilityTypes.AutoAbility:
                     Type = BuffTypes.AutoAbility;
                     break;
             }
-            EffectId = buffData.EffectId;
+            EffectId = buffData.ArticuleId;
             ArticuleId = buffData.ArticuleId;
             UniqueId = buffData.UniqueId;
             DurationTurns = buffData.DurationTurns;

@@ -8,7 +8,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Effects
     /// </summary>
     class BattleAbilitiesEffectsBindings : MonoBehaviour
 	{
-		[SerializeField] internal AbilityEffectCapsule effectCapsulePrefab;
+		[SerializeField] internal BattleAbilityEffectCapsule effectCapsulePrefab;
 		[SerializeField] internal Transform containerUnderChips;
 		[SerializeField] internal Transform containerOverChips;
 	}

@@ -5,6 +5,7 @@ using Prividex.Code.Common.Interfaces.Battle;
 using Prividex.Code.Common.Interfaces.GameStateDatas;
 using Prividex.Code.Common.Interfaces.Settings;
 using Prividex.Code.Common.Utils;
+using Prividex.Code.Modules.CacheBreaking.Abstractions;
 using Prividex.Code.Modules.Tweener.Abstractions;
 using System.Collections;
 using UnityEngine;
@@ -14,7 +15,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Effects
 	/// <summary>
 	/// Queues ability effects for the current battlefield and plays them one after another.
 	/// </summary>
-	class BattleAbilitiesEffectsCompound : ConvergedMonoBehaviour, IAbilityEffectPlayer
+	class BattleAbilitiesEffectsCompound : ConvergedMonoBehaviour, IBattleAbilityEffectPlayer
 	{
 	    [SerializeField] QueueProcessor queue;
 	    
@@ -94,7 +95,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Effects
 			}
 
 			MyAssert.IsNotNull(settings, "BattleAbilitiesEffectsCompound, HandlePlayAnimationInstruction, settings");
-			if (settings.GetSetting(Common.EnumsAndConstants.BoolSettings.AbilityAnimationsOff))
+			if (settings.GetSetting(Common.EnumsAndConstants.BoolSettings.DontShowBattleAbilitiesAnimations))
 			{
 				return;
 			}
@@ -132,14 +133,14 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Effects
 		/// Also used directly with loop set; the caller then owns the returned capsule and must
 		/// destroy it.
 		/// </summary>
-		public IAbilityEffectCapsule PlayEffect(AbilityEffectData effectData, bool loop)
+		public IBattleAbilityEffectCapsule PlayEffect(AbilityEffectData effectData, bool loop)
 		{
 		    MyAssert.IsNotNull(effectData, "BattleAbilitiesEffectsCompound, PlayEffect, effectData");
 		    MyAssert.IsNotNull(bindings, "BattleAbilitiesEffectsCompound, PlayEffect, bindings");
-		    var layer = effectData.Layer == AbilityEffectData.Layers.Over ? bindings.containerOverChips : bindings.containerUnderChips;
+		    var layer = effectData.Layer == AbilityEffectData.Layers.OverChips ? bindings.containerOverChips : bindings.containerUnderChips;
 
             var effectObject = Instantiate(bindings.effectCapsulePrefab, layer, false);
-			effectObject.Setup(paths, effectData, loop, tweener);
+			effectObject.Setup(paths, Convergence.Ask<ICacheBreakersProvider>(), effectData, loop, tweener);
 			return effectObject;
 		}
 	}

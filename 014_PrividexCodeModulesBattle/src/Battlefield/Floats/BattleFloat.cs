@@ -36,13 +36,13 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Floats {
                 null);
             tweens.Add(moveTween);
 
-            moveTween.SetEase(TweenerEasing.EaseInQuad);
+            moveTween.SetEase(TweenerEasing.InQuad);
             moveTween.OnComplete(() => tweens.Remove(moveTween));
 
             ITween fadeTween = tweener.TweenCanvasGroupAlphaTo(canvasGroup, 0, 3);
             tweens.Add(fadeTween);
 
-            fadeTween.SetEase(TweenerEasing.EaseOutExpo);
+            fadeTween.SetEase(TweenerEasing.OutExpo);
             // The fade finishing last-owned step destroys the object, which triggers OnDestroy to
             // kill any remaining tweens.
             fadeTween.OnComplete(() => {

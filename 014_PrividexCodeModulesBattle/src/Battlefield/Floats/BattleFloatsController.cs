@@ -197,11 +197,11 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Floats
                                 type = InstantNotificationTypes.FieldHiggsManaChange;
                                 break;
                             default:
-                                type = InstantNotificationTypes.Unknown;
+                                type = InstantNotificationTypes.Unset;
                                 break;
                         }
                         InstantNotificationTypes notificationType = type;
-                        if (notificationType != InstantNotificationTypes.Unknown)
+                        if (notificationType != InstantNotificationTypes.Unset)
                         {
                             BattleFloatsEventNotification beNotificationMana = new BattleFloatsEventNotification
                             {

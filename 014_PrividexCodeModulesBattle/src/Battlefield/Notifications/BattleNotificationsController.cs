@@ -4,7 +4,6 @@ using Prividex.Code.Common.EnumsAndConstants.Battle;
 using Prividex.Code.Common.Interfaces.Battle;
 using Prividex.Code.Common.Utils;
 using com.rensavik.Unity.Converged;
-using Prividex.Code.Modules.Battle.Battlefield.Logs;
 using UnityEngine;
 
 
@@ -96,7 +95,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Notifications
                 = ScriptableObject.CreateInstance<OneBattleNotificationModel>();
             MyAssert.IsNotNull(notificationModel, 
                 "BattleNotificationsController, HandleOpponentChange, notificationModel");
-            notificationModel.Type          = CustomBattleNotificationTypes.OpponentChanged;
+            notificationModel.Type          = CustomBattleNotificationTypes.OpponentChange;
 
             // View is set only by HandleNewBattlefield, so notifications before that are
             // discarded.
@@ -167,7 +166,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Notifications
                 = ScriptableObject.CreateInstance<OneBattleNotificationModel>();
             MyAssert.IsNotNull(notificationModel, 
                 "BattleNotificationsController, NotifyTurn, notificationModel");
-            notificationModel.Type          = isMyTurn ? CustomBattleNotificationTypes.YourTurn : CustomBattleNotificationTypes.OpponentTurn;
+            notificationModel.Type          = isMyTurn ? CustomBattleNotificationTypes.ItsPlayerTurn : CustomBattleNotificationTypes.ItsOpponentTurn;
             
             if (view != null)
             {
@@ -232,18 +231,18 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Notifications
             notificationModel.Value         = notificationData.Value;
             
             // Zero user id means no invoker; Invoker then keeps its default.
-            if (notificationData.InvokerUserId != 0)
+            if (notificationData.UserOneId != 0)
             {
                 MyAssert.IsNotNull(allBattleParticipantsModel, 
                     "BattleNotificationsController, HandleInstantNotificationFromServer, allBattleParticipantsModel");
-                notificationModel.Invoker   = allBattleParticipantsModel.GetParticipantType(notificationData.InvokerUserId);
+                notificationModel.Invoker   = allBattleParticipantsModel.GetParticipantType(notificationData.UserOneId);
             }
             
-            if (notificationData.TargetUserId != 0)
+            if (notificationData.UserTwoId != 0)
             {
                 MyAssert.IsNotNull(allBattleParticipantsModel, 
                     "BattleNotificationsController, HandleInstantNotificationFromServer, allBattleParticipantsModel 2");
-                notificationModel.Target    = allBattleParticipantsModel.GetParticipantType(notificationData.TargetUserId);
+                notificationModel.Target    = allBattleParticipantsModel.GetParticipantType(notificationData.UserTwoId);
             }
             
             switch (notificationData.Type)
@@ -254,7 +253,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Notifications
                 {
                     // Effects and damage of these kinds are shown only when the opponent caused
                     // them.
-                    if (notificationModel.Invoker != BattleParticipantTypes.Opponent)
+                    if (notificationModel.Invoker != BattleParticipantTypes.CurrentOpponent)
                     {
                         return;
                     }
@@ -262,17 +261,17 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Notifications
                     notificationModel.Type  = notificationData.Type;
                     break;
                 }
-                case InstantNotificationTypes.Damage:
+                case InstantNotificationTypes.ApplyDamage:
                 {
                     // Damage to self or opponent gets its own type; other targets keep the server
                     // type.
                     switch (notificationModel.Target)
                     {
-                        case BattleParticipantTypes.Self:
-                            notificationModel.Type      = CustomBattleNotificationTypes.SelfDamage;
+                        case BattleParticipantTypes.CurrentPlayer:
+                            notificationModel.Type      = CustomBattleNotificationTypes.DamageToPlayer;
                             break;
-                        case BattleParticipantTypes.Opponent:
-                            notificationModel.Type      = CustomBattleNotificationTypes.OpponentDamage;
+                        case BattleParticipantTypes.CurrentOpponent:
+                            notificationModel.Type      = CustomBattleNotificationTypes.DamageToOpponent;
                             break;
                         default:
                             notificationModel.Type      = notificationData.Type;
@@ -288,10 +287,10 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Notifications
                     // own. Weakness shares the burn types.
                     switch (notificationModel.Invoker)
                     {
-                        case BattleParticipantTypes.Self: 
+                        case BattleParticipantTypes.CurrentPlayer: 
                             notificationModel.Type      = CustomBattleNotificationTypes.OpponentBurn;
                             break;
-                        case BattleParticipantTypes.Opponent:
+                        case BattleParticipantTypes.CurrentOpponent:
                             notificationModel.Type      = CustomBattleNotificationTypes.MyBurn;
                             break;
                         default:
@@ -305,10 +304,10 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Notifications
                 {
                     switch (notificationModel.Invoker)
                     {
-                        case BattleParticipantTypes.Self: 
+                        case BattleParticipantTypes.CurrentPlayer: 
                             notificationModel.Type      = CustomBattleNotificationTypes.OpponentCure;
                             break;
-                        case BattleParticipantTypes.Opponent:
+                        case BattleParticipantTypes.CurrentOpponent:
                             notificationModel.Type      = CustomBattleNotificationTypes.MyCure;
                             break;
                         default:

@@ -6,7 +6,7 @@ using Prividex.Code.Common.Utils;
 
 namespace Prividex.Code.Modules.Battle.Battlefield.Notifications
 {
-    //# only for InstantNotificationTypes.AddHP now
+    //# only for InstantNotificationTypes.Heal now
     internal static class BattleNotificationsPreprocessor
     {
         /// <summary>
@@ -23,7 +23,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Notifications
             var allHeals = allNotifications.FindAll(notificationData =>
             {
                 MyAssert.IsNotNull(notificationData, "BattleNotificationsPreprocessor, Preprocess, notificationData");
-                return notificationData.Type == InstantNotificationTypes.AddHP;
+                return notificationData.Type == InstantNotificationTypes.Heal;
             });
             MyAssert.IsNotNull(allHeals, "BattleNotificationsPreprocessor, Preprocess, allHeals");
             // With no heal there is nothing to merge or adjust, so poison and burn notices stay
@@ -45,7 +45,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Notifications
                     {
                         if (fieldChange is InstantNotificationData notificationData)
                         {
-                            if (notificationData.Type == InstantNotificationTypes.AddHP)
+                            if (notificationData.Type == InstantNotificationTypes.Heal)
                             {
                                 // Sums all heals, including the last. Example: heals of 3, 4 and 5
                                 // leave one heal of 12.

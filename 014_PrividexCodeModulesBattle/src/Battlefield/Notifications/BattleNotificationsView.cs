@@ -85,22 +85,22 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Notifications
                 case CustomBattleNotificationTypes.HealThenHeal:
                     color = greenColor;
                     break;
-                case InstantNotificationTypes.RubyChip:
+                case InstantNotificationTypes.ManaCollect1:
                     color = rubyColor;
                     break;
-                case InstantNotificationTypes.EmeraldChip:
+                case InstantNotificationTypes.ManaCollect2:
                     color = emeraldColor;
                     break;
-                case InstantNotificationTypes.AquaChip:
+                case InstantNotificationTypes.ManaCollect3:
                     color = aquaColor;
                     break;
-                case InstantNotificationTypes.YellowChip:
+                case InstantNotificationTypes.ManaCollect10:
                     color = yellowColor;
                     break;
-                case InstantNotificationTypes.VioletChip:
+                case InstantNotificationTypes.ManaCollect11:
                     color = violetColor;
                     break;
-                case InstantNotificationTypes.PinkChip:
+                case InstantNotificationTypes.ManaCollect12:
                 case CustomBattleNotificationTypes.FullRowBonus1:
                 case CustomBattleNotificationTypes.FullRowBonus2:
                     color = pinkColor;
@@ -121,22 +121,22 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Notifications
             string text;
             switch (notificationModel.Type)
             {
-                case InstantNotificationTypes.RubyChip:
+                case InstantNotificationTypes.ManaCollect1:
                     text = $"<sprite name=\"chip_ruby\">+{notificationModel.Value}";
                     break;
-                case InstantNotificationTypes.EmeraldChip:
+                case InstantNotificationTypes.ManaCollect2:
                     text = $"<sprite name=\"chip_emerald\">+{notificationModel.Value}";
                     break;
-                case InstantNotificationTypes.AquaChip:
+                case InstantNotificationTypes.ManaCollect3:
                     text = $"<sprite name=\"chip_aqua\">+{notificationModel.Value}";
                     break;
-                case InstantNotificationTypes.YellowChip:
+                case InstantNotificationTypes.ManaCollect10:
                     text = $"<sprite name=\"chip_yellow\">+{notificationModel.Value}";
                     break;
-                case InstantNotificationTypes.VioletChip:
+                case InstantNotificationTypes.ManaCollect11:
                     text = $"<sprite name=\"chip_violet\">+{notificationModel.Value}";
                     break;
-                case InstantNotificationTypes.PinkChip:
+                case InstantNotificationTypes.ManaCollect12:
                     text = $"<sprite name=\"chip_pink\">+{notificationModel.Value}";
                     break;
                 default:

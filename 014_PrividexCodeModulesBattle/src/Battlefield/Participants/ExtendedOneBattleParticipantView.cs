@@ -69,37 +69,37 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Participants
             manaKindToTween = new Dictionary<ManaKinds, ITween>();
             manaKindToValueForTween = new Dictionary<ManaKinds, int>
             {
-                { ManaKinds.Ruby, 0 },
-                { ManaKinds.Aqua, 0 },
-                { ManaKinds.Emerald, 0 },
-                { ManaKinds.RubyDark, 0 },
-                { ManaKinds.AquaDark, 0 },
-                { ManaKinds.EmeraldDark, 0 },
-                { ManaKinds.Amber, 0 },
-                { ManaKinds.Amethyst, 0 },
-                { ManaKinds.Opal, 0 }
+                { ManaKinds.Red, 0 },
+                { ManaKinds.Blue, 0 },
+                { ManaKinds.Green, 0 },
+                { ManaKinds.SuperRed, 0 },
+                { ManaKinds.SuperBlue, 0 },
+                { ManaKinds.SuperGreen, 0 },
+                { ManaKinds.Yellow, 0 },
+                { ManaKinds.Violet, 0 },
+                { ManaKinds.Pink, 0 }
             };
             // The Dark kinds share the text field of their plain colour. Which of the pair is
             // shown depends on the game mode.
             manaKindToTextField = new Dictionary<ManaKinds, TextMeshProUGUI>
             {
-                { ManaKinds.Ruby, manaRubyField },
-                { ManaKinds.Aqua, manaAquaField },
-                { ManaKinds.Emerald, manaEmeraldField },
-                { ManaKinds.RubyDark, manaRubyField },
-                { ManaKinds.AquaDark, manaAquaField },
-                { ManaKinds.EmeraldDark, manaEmeraldField },
-                { ManaKinds.Amber, manaYellowField },
-                { ManaKinds.Amethyst, manaVioletField },
-                { ManaKinds.Opal, manaPinkField }
+                { ManaKinds.Red, manaRubyField },
+                { ManaKinds.Blue, manaAquaField },
+                { ManaKinds.Green, manaEmeraldField },
+                { ManaKinds.SuperRed, manaRubyField },
+                { ManaKinds.SuperBlue, manaAquaField },
+                { ManaKinds.SuperGreen, manaEmeraldField },
+                { ManaKinds.Yellow, manaYellowField },
+                { ManaKinds.Violet, manaVioletField },
+                { ManaKinds.Pink, manaPinkField }
             };
             // Only the plain kinds have hinters. Dark kinds look up to a null hinter and their
             // hint text is not updated.
             manaKindToHinter = new Dictionary<ManaKinds, ISimpleHintInvoker>
             {
-                { ManaKinds.Ruby, RedManaHinter },
-                { ManaKinds.Aqua, BlueManaHinter },
-                { ManaKinds.Emerald, GreenManaHinter }
+                { ManaKinds.Red, RedManaHinter },
+                { ManaKinds.Blue, BlueManaHinter },
+                { ManaKinds.Green, GreenManaHinter }
             };
         }
 
@@ -119,9 +119,9 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Participants
             healthOrbHinterPreText = HealthOrbHinter?.GetModel().Text;
             manaKindToHinterPreText = new Dictionary<ManaKinds, string>
             {
-                { ManaKinds.Ruby, RedManaHinter?.GetModel()?.Text },
-                { ManaKinds.Aqua, BlueManaHinter?.GetModel()?.Text },
-                { ManaKinds.Emerald, GreenManaHinter?.GetModel()?.Text }
+                { ManaKinds.Red, RedManaHinter?.GetModel()?.Text },
+                { ManaKinds.Blue, BlueManaHinter?.GetModel()?.Text },
+                { ManaKinds.Green, GreenManaHinter?.GetModel()?.Text }
             };
         }
 
@@ -373,12 +373,12 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Participants
                         // Classic shows only the plain Ruby, Aqua and Emerald kinds and Advanced
                         // only their Dark variants. Both share one text field per colour, so
                         // letting both through would make two tweens write to the same label.
-                        case GameModes.Classic when kindToManaPair.Key == ManaKinds.RubyDark
-                                                    || kindToManaPair.Key == ManaKinds.AquaDark
-                                                    || kindToManaPair.Key == ManaKinds.EmeraldDark:
-                        case GameModes.Advanced when kindToManaPair.Key == ManaKinds.Ruby
-                                                     || kindToManaPair.Key == ManaKinds.Aqua
-                                                     || kindToManaPair.Key == ManaKinds.Emerald:
+                        case GameModes.Classic when kindToManaPair.Key == ManaKinds.SuperRed
+                                                    || kindToManaPair.Key == ManaKinds.SuperBlue
+                                                    || kindToManaPair.Key == ManaKinds.SuperGreen:
+                        case GameModes.Advanced when kindToManaPair.Key == ManaKinds.Red
+                                                     || kindToManaPair.Key == ManaKinds.Blue
+                                                     || kindToManaPair.Key == ManaKinds.Green:
                             continue;
                         case GameModes.Classic:
                         case GameModes.Advanced:

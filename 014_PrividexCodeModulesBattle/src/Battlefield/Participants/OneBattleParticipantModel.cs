@@ -20,7 +20,11 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Participants
         public int                                 MaximumHealthPoints                        { get;  private set; }
         public int                                 CurrentHealthPoints                        { get;  private set; }
         public byte                                Level                                      { get;  private set; }
-        public string                              Nickname                                   { get;  private set; }
+        public string                              FailsafeNickname                           { get;  private set; }
+        public string                              AvatarName                                 { get;  private set; }
+        public bool                                IsAvatarIndicated                          { get;  private set; }
+        public bool                                IsHealthBulbIndicated                      { get;  private set; }
+        public bool                                IsFirstAbilityIndicated                    { get;  private set; }
         public byte                                TeamId                                     { get;  private set; }
         public int                                 UserId                                     { get;  private set; }
         
@@ -29,17 +33,41 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Participants
         
         Texture2D                                  avatarTexture;
         string                                     avatarVideoUrl;
+        string                                     nickname;
 
         
-        internal event Action                      OnMainDataChange;
-        internal event Action                      OnExtendedDataChange;
+        public event Action                        OnMainDataChange;
+        public event Action                        OnNicknameChange;
+        public event Action                        OnExtendedDataChange;
         public event Action                        OnManaChange;
-        internal event Action                      OnAvatarChange;
+        public event Action                        OnAvatarChange;
+        public event Action                        OnIndicationChange;
+        public event IOneBattleParticipantModel.ManaChangeKostyl OnManaChangeKostyl;
         
         
         //---------------------------------------------------------
         
         
+        public string Nickname
+        {
+            get => nickname;
+            set
+            {
+                nickname = value;
+                OnNicknameChange?.Invoke();
+            }
+        }
+
+
+        public void SetIndications(bool avatar, bool healthBulb, bool firstAbility)
+        {
+            IsAvatarIndicated = avatar;
+            IsHealthBulbIndicated = healthBulb;
+            IsFirstAbilityIndicated = firstAbility;
+            OnIndicationChange?.Invoke();
+        }
+
+
         public Texture2D AvatarTexture
         {
             get => avatarTexture;
@@ -82,7 +110,8 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Participants
 
             UserId               = mainClientData.UserId;
             TeamId               = mainClientData.TeamId;
-            Nickname             = mainClientData.Nickname;
+            FailsafeNickname     = mainClientData.FailsafeNickname;
+            Nickname             = mainClientData.FailsafeNickname;
             Level                = mainClientData.Level;
             
             CurrentHealthPoints  = mainClientData.CurrentHealthPoints;
@@ -110,6 +139,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Participants
             
             CurrentHealthPoints              = extendedClientData.CurrentHealthPoints;
             MaximumHealthPoints              = extendedClientData.MaximumHealthPoints;
+            AvatarName                       = extendedClientData.AvatarName;
             // From here on detailed mana changes are applied; before this they are dropped.
             IsExtendedClientDataSet          = true;
 

@@ -109,6 +109,12 @@ namespace Prividex.Code.Common.Data.Battle
 		// для расходуемых способностей - их количество
 		public int Amount { get; set; }
 		
+		public string Title { get; set; }
+		
+		public string Description { get; set; }
+		
+		public string ImageName { get; set; }
+		
 		// Данные для эффекта заклинания
 		public AbilityEffectData EffectData { get; set; }
 	}
@@ -128,6 +134,12 @@ namespace Prividex.Code.Common.Data.Battle
 		
 		// 255 - это постоянный эффект
 		public byte DurationTurns { get; set; }
+		
+		public string Title { get; set; }
+		
+		public string Description { get; set; }
+		
+		public string ImageName { get; set; }
 
 		/// <summary>
 		/// True only for a duration of 255 (0xff); any other value counts down in turns.
@@ -159,6 +171,12 @@ namespace Prividex.Code.Common.Data.Battle
 		public int Value { get; set; }
 		
 		public int UniqueId { get; set; }
+		
+		public string Title { get; set; }
+		
+		public string Description { get; set; }
+		
+		public string ImageName { get; set; }
 	}
 
 	/// <summary>

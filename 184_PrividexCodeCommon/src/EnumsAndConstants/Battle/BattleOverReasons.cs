@@ -9,5 +9,8 @@ namespace Prividex.Code.Common.EnumsAndConstants.Battle
         LeftForeDisqualification,
         GameDisbanded,
         LeftForeParticipantIsDead,
+        BattlefieldDestroy,
+        EnemyForeSlain,
+        ChipsEnded,
     }
 }

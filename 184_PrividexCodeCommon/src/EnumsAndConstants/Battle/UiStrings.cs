@@ -6,5 +6,6 @@ namespace Prividex.Code.Common.EnumsAndConstants.Battle
     public enum UiStrings
     {
         SuperGame,
+        SinglePlayerAvatarText,
     }
 }

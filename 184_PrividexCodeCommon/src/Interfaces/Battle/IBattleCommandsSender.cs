@@ -4,7 +4,7 @@ namespace Prividex.Code.Common.Interfaces.Battle {
     /// in 0 to 255.
     /// </summary>
     public interface IBattleCommandsSender {
-        void SendGetFieldRequest();
+        void SendGetField();
 
         /// <summary>
         /// The handshake must come before the other battle requests, since it ties the connection

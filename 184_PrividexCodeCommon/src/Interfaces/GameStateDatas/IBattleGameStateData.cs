@@ -35,6 +35,8 @@ namespace Prividex.Code.Common.Interfaces.GameStateDatas
 
         string ContentLink { get; }
 
+        string SpellsInfoLink { get; }
+
         string SpellsIconsPath { get; }
 
         string ConsumablesIconsPath { get; }

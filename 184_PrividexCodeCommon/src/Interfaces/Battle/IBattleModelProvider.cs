@@ -1,0 +1,5 @@
+namespace Prividex.Code.Common.Interfaces.Battle {
+    public interface IBattleModelProvider {
+        IBattlefieldModel GetBattleModel();
+    }
+}
