@@ -24,5 +24,6 @@ namespace Prividex.Code.Common.EnumsAndConstants
         RegularCursor,
         GunGreenQuarter,
         Link = Pointer,
+        Heal,
     }
 }
