@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Prividex.Code.Common.Abstractions.TexturesFactory;
 using Prividex.Code.Common.Abstractions.UI.ItemWorks;
 using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.Data.Item;
@@ -433,7 +432,7 @@ namespace Prividex.Code.Modules.UI.ItemWorks.Item
             // expire later drops to 0.
             if (expire > 0)
             {
-                AddTag(ItemTags.TEMP);
+                AddTag(ItemTags.Expires);
             }
         }
 
@@ -474,9 +473,9 @@ namespace Prividex.Code.Modules.UI.ItemWorks.Item
             bornTime = fullItemData.BornTime;
             expire = fullItemData.Expire;
 
-            if (expire > 0 && false == tags.Contains(ItemTags.TEMP))
+            if (expire > 0 && false == tags.Contains(ItemTags.Expires))
             {
-                AddTag(ItemTags.TEMP);
+                AddTag(ItemTags.Expires);
             }
 
             PathToForegroundFile = fullItemData.PathToForegroundFile;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using Prividex.Code.Common.Abstractions.TexturesFactory;
 using Prividex.Code.Common.Abstractions.UI.ItemWorks;
 using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.Data.Item;

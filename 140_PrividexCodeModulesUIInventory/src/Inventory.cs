@@ -104,7 +104,7 @@ namespace Prividex.Code.Modules.UI.Inventory {
 
 			// Filters are seeded from the toggles' current state so the model matches what the
 			// screen shows before the first load.
-			inventoryModel.ActiveTabTag = ItemTags.Armor;
+			inventoryModel.ActiveTabTag = ItemTags.TabYourItems;
 
 			inventoryModel.RarityFilterTags = new List<ItemTags>();
 			foreach (var rarityFilterToggle in bindings.RarityFilterToggles) {
@@ -116,10 +116,10 @@ namespace Prividex.Code.Modules.UI.Inventory {
 			
 			inventoryModel.MiscellaneousFilterTags = new List<ItemTags>();
 			if (bindings.ExpiryCheckbox.isOn) {
-				inventoryModel.MiscellaneousFilterTags.Add(ItemTags.Expiring);
+				inventoryModel.MiscellaneousFilterTags.Add(ItemTags.Expires);
 			}
 			if (bindings.WholeInventoryFilter.isOn) {
-				inventoryModel.MiscellaneousFilterTags.Add(ItemTags.WholeInventory);
+				inventoryModel.MiscellaneousFilterTags.Add(ItemTags.FilterWholeInventory);
 			}
 			
 			inventoryModel.ItemModelsFactory = itemModelsFactory;
@@ -219,7 +219,7 @@ namespace Prividex.Code.Modules.UI.Inventory {
 
 				var globalPreloader = MainConvergenceShortcut.MainConvergence.Ask<IGlobalPreloader>();
 				globalPreloader.LoadBegin();
-				dataTransceiver.LoadFullDataAsync(ItemTags.WholeInventory, ids, HandleFullData, HandleFullDataLoadingError);
+				dataTransceiver.LoadFullDataAsync(ItemTags.FilterWholeInventory, ids, HandleFullData, HandleFullDataLoadingError);
 
 				// LoadEnd runs before the destroyed check so the preloader count stays balanced
 				// even when the screen is gone.
@@ -285,7 +285,7 @@ namespace Prividex.Code.Modules.UI.Inventory {
 					itemModel.IsItemInstance = true;
 					AddAdditionalTagsForItem(itemModel);
 
-					if (itemModel.CheckTag(ItemTags.Expiring)) {
+					if (itemModel.CheckTag(ItemTags.Expires)) {
 						expires = Math.Min(expires, itemModel.ExpirySeconds);
 					}
 				}
@@ -551,7 +551,7 @@ namespace Prividex.Code.Modules.UI.Inventory {
 
 		private void UpdateOneItemContextActionAvailability(IItemModel itemModel) {
 			if (itemContextActionCheckFunction != null) {
-				itemModel.SetTag(ItemTags.WithContextAction, itemContextActionCheckFunction(itemModel));
+				itemModel.SetTag(ItemTags.ContextButton, itemContextActionCheckFunction(itemModel));
 			}
 		}
 

@@ -3,8 +3,7 @@ using System.Xml.Linq;
 using System.Xml.Serialization;
 using com.rensavik.Unity.Converged;
 using Prividex.Code.Common.Data.Item;
-using Prividex.Code.Common.EnumsAndConstants.Inventory;
-using Prividex.Code.Common.Interfaces.UI.Inventory;
+using Prividex.Code.Modules.UI.Inventory.Abstractions;
 using Prividex.Code.Common.EnumsAndConstants.Item;
 using Prividex.Code.Common.Xml;
 using System.Collections.Generic;
@@ -51,7 +50,7 @@ internal class InventoryDataTransceiver : ConvergedMonoBehaviour, IInventoryData
             // The error is logged here and then also passed on; errorHandler may be null.
             Debug.LogError($"XML document '{url}' failed to load, sorry.");
             errorHandler?.Invoke(error);
-        }, cached: false);
+        }, cache: false);
     }
 
     /// <summary>
@@ -113,7 +112,7 @@ internal class InventoryDataTransceiver : ConvergedMonoBehaviour, IInventoryData
         Load(paths.GetPathToItemsForTakingOutEnchantment(), handler, errorHandler);
     }
 
-    public void LoadItemsForImproving(string actionCode, Action<IInventoryFullDataRoot> handler, Action<string> errorHandler) {
+    public void LoadItemsForImproving(string actionCode, long articuleId, Action<IInventoryFullDataRoot> handler, Action<string> errorHandler) {
         Load(paths.GetPathToItemsForImproving(actionCode), handler, errorHandler);
     }
 
@@ -160,7 +159,7 @@ internal class InventoryDataTransceiver : ConvergedMonoBehaviour, IInventoryData
             handler(root);
         }, delegate(string error) {
             errorHandler?.Invoke($"XML document '{url}' failed to load, sorry. Error: {error}");
-        }, cached: false);
+        }, cache: false);
     }
 
 }

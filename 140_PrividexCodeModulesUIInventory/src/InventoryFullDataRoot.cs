@@ -1,9 +1,9 @@
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using Prividex.Code.Common.Data.Item;
-using Prividex.Code.Common.Interfaces.UI.Inventory;
+using Prividex.Code.Modules.UI.Inventory.Abstractions;
 
 namespace Prividex.Code.Modules.UI.Inventory {
 /// <summary>

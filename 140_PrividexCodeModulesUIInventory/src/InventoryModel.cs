@@ -2,9 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Prividex.Code.Common.EnumsAndConstants.Item;
-using Prividex.Code.Common.Interfaces.UI.Inventory;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Modules.UI.Inventory.Abstractions;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.Structs;
 using Prividex.Code.Common.Utils;
 using System.Linq;
@@ -151,7 +151,7 @@ internal class InventoryModel : ScriptableObject, IInventoryModel {
             
             // Only the infusion tab gets a total, taken from the capacity; the other tabs get 0.
             // Current starts at 0 and is filled in by AddItems. A repeated tab name throws here.
-            TabFullness.Add(tabTag, new CurrentTotalInt(0, tabTag == ItemTags.TAB_INFUSION ? primaryData.Capacity : 0));
+            TabFullness.Add(tabTag, new CurrentTotalInt(0, tabTag == ItemTags.TabYourItems ? primaryData.Capacity : 0));
         }
         
         // Items are added only after the fullness entries exist, so the count for each tab
@@ -163,7 +163,7 @@ internal class InventoryModel : ScriptableObject, IInventoryModel {
 
     public void AddItems(List<IItemModel> itemModels) {
         foreach (var itemModel in itemModels) {
-            if (!itemModel.CheckTag(ItemTags.FLAG_IN_WAREHOUSE)) itemModel.AddTag(ItemTags.FLAG_IN_WAREHOUSE);
+            if (!itemModel.CheckTag(ItemTags.OwnerInventory)) itemModel.AddTag(ItemTags.OwnerInventory);
             itemsList.Add(itemModel);
             // CurrentTotalInt is read, changed and written back. If it is a struct, changing the
             // read copy alone would not update the map. Items whose tab has no entry are not

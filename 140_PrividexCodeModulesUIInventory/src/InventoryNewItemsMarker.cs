@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Prividex.Code.Abstractions.Settings;
+using Prividex.Code.Common.EnumsAndConstants;
+using Prividex.Code.Common.Interfaces.Settings;
 using Prividex.Code.Modules.UI.Inventory.Abstractions;
 using Prividex.Code.Modules.MainConvergenceShortcut;
 using UnityEngine;
@@ -37,7 +38,7 @@ namespace Prividex.Code.Modules.UI.Inventory
 		private void Start()
 		{
 			settings = MainConvergence.Ask<ISettings>();
-			settings.AddSettingChangeHandler(BoolSettings.MarkInventoryItemsAsNew, HandleMarkSettingChange);
+			settings.AddSettingChangeHandler(BoolSettings.MarkNewInventoryItems, HandleMarkSettingChange);
 		}
 
 		/// <summary>
@@ -61,7 +62,7 @@ namespace Prividex.Code.Modules.UI.Inventory
 		public void RespondToNewInventoryItems(List<long> itemIdsList)
 		{
 			// With the setting off, received items are ignored and no change is signalled.
-			if (settings.GetSetting(BoolSettings.MarkInventoryItemsAsNew))
+			if (settings.GetSetting(BoolSettings.MarkNewInventoryItems))
 			{
 				foreach (var itemId in itemIdsList)
 				{

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using com.rensavik.Unity.Converged;
 using Prividex.Code.Common.Data.Item;
-using Prividex.Code.Common.EnumsAndConstants.Inventory;
+using Prividex.Code.Modules.UI.Inventory.Abstractions;
 using Prividex.Code.Common.EnumsAndConstants.Item;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Utils;
@@ -55,7 +55,7 @@ namespace Prividex.Code.Modules.UI.Inventory
             // The All tab with no ids gives a bare bpxml URL. With ids [5, 9] it gives
             // "bpxml?itemids=5,9". Any other tab always appends itemids, so a null list there
             // makes string.Join throw.
-            return tabTag == ItemTags.All
+            return tabTag == ItemTags.FilterWholeInventory
                 ? itemIds != null && itemIds.Any()
                     ? mainPathsProvider.GetMainHostUrl() + "srv/user/bpxml?itemids=" + string.Join(",", itemIds)
                     : mainPathsProvider.GetMainHostUrl() + "srv/user/bpxml"

@@ -6,11 +6,12 @@ using Prividex.Code.Common;
 using Prividex.Code.Common.EnumsAndConstants.Item;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.Settings;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.Structs;
 using Prividex.Code.Common.UI.Tabs;
 using Prividex.Code.Common.Utils;
+using Prividex.Code.Modules.UI.Inventory.Abstractions;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -121,14 +122,14 @@ namespace Prividex.Code.Modules.UI.Inventory
 			bindings.WholeInventoryFilter.onValueChanged.AddListener(
 					( bool isSelected ) =>
 					{
-						OnMiscellaneousFilterChange?.Invoke( ItemTags.WholeInventory, isSelected );
+						OnMiscellaneousFilterChange?.Invoke( ItemTags.FilterWholeInventory, isSelected );
 					}
 			);
 
 			bindings.ExpiryCheckbox.onValueChanged.AddListener(
 					( bool isSelected ) =>
 					{
-						OnMiscellaneousFilterChange?.Invoke( ItemTags.WithExpiry, isSelected );
+						OnMiscellaneousFilterChange?.Invoke( ItemTags.Expires, isSelected );
 					}
 			);
 
@@ -237,11 +238,11 @@ namespace Prividex.Code.Modules.UI.Inventory
 			bindings.SearchInput.SetTextWithoutNotify( inventoryModel.ItemNameFilter );
 
 			bindings.WholeInventoryFilter.SetIsOnWithoutNotify(
-					inventoryModel.MiscellaneousFilterTags.Contains( ItemTags.WholeInventory )
+					inventoryModel.MiscellaneousFilterTags.Contains( ItemTags.FilterWholeInventory )
 			);
 
 			bindings.ExpiryCheckbox.SetIsOnWithoutNotify(
-					inventoryModel.MiscellaneousFilterTags.Contains( ItemTags.WithExpiry )
+					inventoryModel.MiscellaneousFilterTags.Contains( ItemTags.Expires )
 			);
 
 			foreach ( Toggle toggle in bindings.RarityFilterToggles )
@@ -422,6 +423,7 @@ namespace Prividex.Code.Modules.UI.Inventory
 			// Visibility comes last because it reads containerHeight, which UpdateContainerHeight
 			// sets just before it.
 			UpdateItemsVisibility();
+			UpdateNewItemsTabsMarks();
 
 			OnItemsAdded?.Invoke();
 
@@ -432,8 +434,8 @@ namespace Prividex.Code.Modules.UI.Inventory
 		{
 			bool passedActiveTabFilter = itemModel.CheckTag( inventoryModel.ActiveTabTag );
 
-			bool passedWholeInventoryFilter = inventoryModel.MiscellaneousFilterTags.Contains( ItemTags.WholeInventory )
-											&& itemModel.CheckTag( ItemTags.WholeInventory );
+			bool passedWholeInventoryFilter = inventoryModel.MiscellaneousFilterTags.Contains( ItemTags.FilterWholeInventory )
+											&& itemModel.CheckTag( ItemTags.FilterWholeInventory );
 
 			bool passedRarityFilter = false;
 
@@ -457,8 +459,8 @@ namespace Prividex.Code.Modules.UI.Inventory
 					( string.IsNullOrEmpty( inventoryModel.ItemNameFilter ) )
 					|| itemModel.Title.ToLower().Contains( inventoryModel.ItemNameFilter.ToLower() );
 
-			bool passedWithExpiryFilter = !inventoryModel.MiscellaneousFilterTags.Contains( ItemTags.WithExpiry )
-										  || itemModel.CheckTag( ItemTags.WithExpiry );
+			bool passedWithExpiryFilter = !inventoryModel.MiscellaneousFilterTags.Contains( ItemTags.Expires )
+										  || itemModel.CheckTag( ItemTags.Expires );
 
 			// An item shows if it is in the active tab, or if the whole-inventory filter is on and
 			// the item carries that tag. Rarity, name and expiry must pass in either case. With no
@@ -475,7 +477,7 @@ namespace Prividex.Code.Modules.UI.Inventory
 			passedFiltersItemModels = passedFiltersItemModels.OrderBy( ( itemModel ) => itemModel.Tab )
 					.ThenBy( ( itemModel ) => itemModel.SortNumber ).ToList();
 
-			if ( inventoryModel.MiscellaneousFilterTags.Contains( ItemTags.WithExpiry ) )
+			if ( inventoryModel.MiscellaneousFilterTags.Contains( ItemTags.Expires ) )
 			{
 				// When the expiry filter is on, the list is re-sorted by Expire alone. OrderBy is
 				// stable, so items with equal expiry keep their Tab and SortNumber order.
@@ -615,6 +617,22 @@ namespace Prividex.Code.Modules.UI.Inventory
 
 			// Find returns null if no tab matches ActiveTabTag, and this line would then throw.
 			activeTab.Activate( false );
+		}
+
+		/// <summary>
+		/// Marks the models whose ids the new items marker holds, and each tab that has one of them.
+		/// </summary>
+		internal void UpdateNewItemsTabsMarks()
+		{
+			List<long> newItemsIds = Convergence.Ask<INewInventoryItemsMarker>().GetNewItemsIdsList();
+			allItemModels.ForEach( ( IItemModel itemModel ) => itemModel.IsMarkedAsNew = newItemsIds.Contains( itemModel.Id ) );
+
+			foreach ( Tab tab in bindings.TabGroup.GetRegisteredTabs() )
+			{
+				InventoryTabBindings tabBindings = tab.GetComponent<InventoryTabBindings>();
+				tabBindings.NewItemMark.SetActive( allItemModels.Exists(
+						( IItemModel itemModel ) => itemModel.IsMarkedAsNew && itemModel.CheckTag( tabBindings.TagImplementation.ItemTag ) ) );
+			}
 		}
 
 		internal IEnumerable<IItem> GetVisibleItems()

@@ -1,8 +1,7 @@
-using Prividex.Code.Common.EnumsAndConstants.Inventory;
 using Prividex.Code.Common.Interfaces;
-using Prividex.Code.Common.Interfaces.UI.Inventory;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Modules.UI.Inventory.Abstractions;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.Utils;
 using System.Collections;
 using System.Linq;

@@ -18,6 +18,16 @@ namespace Prividex.Code.Modules.UI.Inventory.Abstractions {
         AuctionCoins,
         CustomDrillingPerformer,
         CustomDrillingCustomer,
-        AuctionCrystals
+        AuctionCrystals,
+        Mail,
+        Bank,
+        Clan,
+        Faction,
+        Auction,
+        Crystals,
+        EnlightingGem,
+        Krin,
+        FullInventory,
+        WholeInventory,
     }
 }

@@ -5,7 +5,7 @@ using com.rensavik.Unity.Converged;
 using Prividex.Code.Abstractions.XmlLoader;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.UI;
-using Prividex.Code.Common.Interfaces.UI.Inventory;
+using Prividex.Code.Modules.UI.Inventory.Abstractions;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
 using Prividex.Code.Common.Utils;
 using Prividex.Code.Modules.BugReporter.Abstractions;

@@ -1,9 +1,9 @@
 using System.Linq;
 using Prividex.Code.Common.Interfaces;
-using Prividex.Code.Common.Interfaces.UI.ItemCustomActionForms;
-using Prividex.Code.Common.Interfaces.UI.Inventory;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.ItemCustomActionForms;
+using Prividex.Code.Modules.UI.Inventory.Abstractions;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
 using Prividex.Code.Common.UI.Dropdowns.ItemAndText;
 using Prividex.Code.Common.Utils;

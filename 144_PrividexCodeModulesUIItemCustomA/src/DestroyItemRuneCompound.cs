@@ -4,10 +4,10 @@ using System.Linq;
 using com.rensavik.Unity.UI.Dropdown;
 using Prividex.Code.Abstractions.XmlLoader;
 using Prividex.Code.Common.Interfaces;
-using Prividex.Code.Common.Interfaces.UI.ItemCustomActionForms;
-using Prividex.Code.Common.Interfaces.UI.Inventory;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.ItemCustomActionForms;
+using Prividex.Code.Modules.UI.Inventory.Abstractions;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
 using Prividex.Code.Common.UI.Dropdowns.ItemAndText;
 using Prividex.Code.Common.Utils;
@@ -42,7 +42,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
 
         public void Show(IItemActionData actionData)
         {
-            Instance = UiManager.OpenArbitraryUi(Uis.DestroyItemRune);
+            Instance = UiManager.OpenArbitraryUi(Uis.DestroyRune);
 
             DestroyItemRuneBindings bindings = Instance.GetComponent<DestroyItemRuneBindings>();
             

@@ -3,10 +3,10 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms {
     using System.Linq;
     using com.rensavik.Unity.UI.Dropdown;
     using Common.Interfaces;
-    using Common.Interfaces.UI.Inventory;
-    using Common.Interfaces.UI.ItemCustomActionForms;
-    using Common.Interfaces.UI.ItemWorks;
-    using Common.Interfaces.UI.ItemWorks.Item;
+    using Prividex.Code.Modules.UI.Inventory.Abstractions;
+    using Common.Abstractions.UI.ItemCustomActionForms;
+    using Common.Abstractions.UI.ItemWorks;
+    using Common.Abstractions.UI.ItemWorks.Item;
     using Common.Interfaces.UI.MessageDisplay;
     using Common.UI.Dropdowns.ItemAndText;
     using Common.Utils;

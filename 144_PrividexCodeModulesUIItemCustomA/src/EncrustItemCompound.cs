@@ -3,10 +3,10 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms {
     using System.Collections.Generic;
     using System.Linq;
     using Common.Interfaces;
-    using Common.Interfaces.UI.Inventory;
-    using Common.Interfaces.UI.ItemCustomActionForms;
-    using Common.Interfaces.UI.ItemWorks;
-    using Common.Interfaces.UI.ItemWorks.Item;
+    using Prividex.Code.Modules.UI.Inventory.Abstractions;
+    using Common.Abstractions.UI.ItemCustomActionForms;
+    using Common.Abstractions.UI.ItemWorks;
+    using Common.Abstractions.UI.ItemWorks.Item;
     using Common.Interfaces.UI.MessageDisplay;
     using Common.UI.Dropdowns.ItemAndText;
     using Common.Utils;

@@ -7,11 +7,10 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
     using UnityEngine;
     using Common.Interfaces;
     using Common.Interfaces.UI;
-    using Common.Interfaces.UI.Inventory;
-    using Common.Interfaces.UI.ItemCustomActionForms;
-    using Common.Interfaces.UI.ItemWorks;
-    using Common.Interfaces.UI.ItemWorks.Item;
-    using Common.Interfaces.UI.Management;
+    using Prividex.Code.Modules.UI.Inventory.Abstractions;
+    using Common.Abstractions.UI.ItemCustomActionForms;
+    using Common.Abstractions.UI.ItemWorks;
+    using Common.Abstractions.UI.ItemWorks.Item;
     using Common.Interfaces.UI.MessageDisplay;
     using Common.UI.Dropdowns.ItemAndText;
     using Common.Utils;
@@ -59,7 +58,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
             string recepientNickname = action.Target.Nick;
             // Instance is overwritten on each open, so the load callback below checks it again
             // before touching the bindings.
-            Instance = UiManager.OpenArbitraryUi(Management.Abstractions.Uis.GiftAnItemSimple);
+            Instance = UiManager.OpenArbitraryUi(Management.Abstractions.Uis.GiftAnItem);
 
             GiftAnItemBindings bindings = Instance.GetComponent<GiftAnItemBindings>();
             bindings.NicknameInput.text = recepientNickname;
@@ -133,7 +132,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
 
                         foreach (IFullItemData fullItemData in itemDatas)
                         {
-                            Common.Interfaces.UI.ItemWorks.Item.IItemModel
+                            Common.Abstractions.UI.ItemWorks.Item.IItemModel
                                 itemModel = Convergence.Ask<IItemModelsFactory>().ProduceEmptyModel().PopulateFromFullData(fullItemData);
                             data.Add(new ItemAndTextDropdownItemData { ItemModel = itemModel, Text = HtmlToTextMeshProTagsConverter.Convert(itemModel.Title) });
                         }
@@ -158,7 +157,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
         /// </summary>
         public void Show(IItemModel itemModel)
         {
-            Instance = UiManager.OpenArbitraryUi(Management.Abstractions.Uis.GiftAnItemSimple);
+            Instance = UiManager.OpenArbitraryUi(Management.Abstractions.Uis.GiftAnItem);
             GiftAnItemBindings bindings = Instance.GetComponent<GiftAnItemBindings>();
 
             bindings.NicknameInput.text = null;

@@ -5,10 +5,9 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
     using UnityEngine.Events;
     using UnityEngine;
     using Common.Interfaces;
-    using Common.Interfaces.UI.ItemCustomActionForms;
-    using Common.Interfaces.UI.ItemWorks;
-    using Common.Interfaces.UI.ItemWorks.Item;
-    using Common.Interfaces.UI.Management;
+    using Common.Abstractions.UI.ItemCustomActionForms;
+    using Common.Abstractions.UI.ItemWorks;
+    using Common.Abstractions.UI.ItemWorks.Item;
     using Common.Interfaces.UI.MessageDisplay;
     using Common.UI.Dropdowns.ItemAndText;
     using Common.Utils;
@@ -24,7 +23,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
         {
             XmlLoader = Convergence.Ask<Abstractions.XmlLoader.IXmlLoader>();
             Paths = Convergence.Ask<IMainHostNameProvider>();
-            InventoryDataTransceiver = Convergence.Ask<Common.Interfaces.UI.Inventory.IInventoryDataTransceiver>();
+            InventoryDataTransceiver = Convergence.Ask<Inventory.Abstractions.IInventoryDataTransceiver>();
             MessageDisplay = Convergence.Ask<IMessageDisplay>();
             Localizations = Convergence.Ask<IRawLocalizationDataProvider>();
             UiManager = Convergence.Ask<IUiManager>();

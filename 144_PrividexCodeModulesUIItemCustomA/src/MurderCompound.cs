@@ -2,9 +2,8 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
 {
     using UnityEngine.Events;
     using Common.Interfaces;
-    using Common.Interfaces.UI.ItemCustomActionForms;
-    using Common.Interfaces.UI.ItemWorks.Item;
-    using Common.Interfaces.UI.Management;
+    using Common.Abstractions.UI.ItemCustomActionForms;
+    using Common.Abstractions.UI.ItemWorks.Item;
     using Common.Interfaces.UI.MessageDisplay;
     using Management.Abstractions;
 

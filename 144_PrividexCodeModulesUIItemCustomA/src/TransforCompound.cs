@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Prividex.Code.Abstractions.XmlLoader;
 using Prividex.Code.Common.Interfaces;
-using Prividex.Code.Common.Interfaces.UI.Inventory;
-using Prividex.Code.Common.Interfaces.UI.ItemCustomActionForms;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Modules.UI.Inventory.Abstractions;
+using Prividex.Code.Common.Abstractions.UI.ItemCustomActionForms;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 using UnityEngine;
@@ -47,7 +47,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
 
 			// The root stays hidden until both the centre and the distributed item are ready, so
 			// the stepper is never shown with unset limits.
-			Instance = UiManager.OpenArbitraryUi(Uis.TransforItems);
+			Instance = UiManager.OpenArbitraryUi(Uis.Transfor);
 			TransforBindings bindings = Instance.GetComponent<TransforBindings>();
 			bindings.UiRoot.SetActive(false);
 			bindings.NumericStepper.OnValueChange += (int newVal) => ShowItemsText();

@@ -1,7 +1,6 @@
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.UI;
 using Prividex.Code.Common.UI.MyUnityUI;
-using Prividex.Code.Modules.CustomItemsAppearance;
 using UnityEngine;
 using UnityEngine.UI;
 

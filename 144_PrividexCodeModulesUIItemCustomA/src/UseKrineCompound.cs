@@ -4,10 +4,10 @@ using System.Linq;
 using Prividex.Code.Abstractions.XmlLoader;
 
 using Prividex.Code.Common.Interfaces;
-using Prividex.Code.Common.Interfaces.UI.Inventory;
-using Prividex.Code.Common.Interfaces.UI.ItemCustomActionForms;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Modules.UI.Inventory.Abstractions;
+using Prividex.Code.Common.Abstractions.UI.ItemCustomActionForms;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 
@@ -42,7 +42,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
         /// </summary>
         public void Show(IItemActionData actionData, IItemModel krineItemModel)
         {
-            Instance = UiManager.OpenArbitraryUi(Uis.CommonItemInteractions);
+            Instance = UiManager.OpenArbitraryUi(Uis.UseKrine);
             UseKrineBindings bindings = Instance.GetComponent<UseKrineBindings>();
             // The form stays hidden until the item list arrives, so an empty result closes it
             // without ever showing it.

@@ -5,11 +5,11 @@ using Prividex.Code.Common.EnumsAndConstants.Item;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.PlayerData;
 using Prividex.Code.Common.Interfaces.UI;
-using Prividex.Code.Common.Interfaces.UI.Inventory;
-using Prividex.Code.Common.Interfaces.UI.ItemCustomActionForms;
-using Prividex.Code.Common.Interfaces.UI.ItemTrashingSystem;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Modules.UI.Inventory.Abstractions;
+using Prividex.Code.Common.Abstractions.UI.ItemCustomActionForms;
+using Prividex.Code.Common.Abstractions.UI.ItemTrashingSystem;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
 using Prividex.Code.Common.Utils;
 using Prividex.Code.Common.Xml;
@@ -67,7 +67,7 @@ namespace Prividex.Code.Modules.UI.ItemWorks.ItemCustomActions
             // from OnScaleDone, anchors to where the item was clicked and not to where the mouse
             // is then.
             originalPosition = Input.mousePosition;
-            GameObject surface = uiManager.OpenArbitraryUi(Uis.ItemCustomActionsPopup);
+            GameObject surface = uiManager.OpenArbitraryUi(Uis.ItemCustomActions);
             bindings = surface.GetComponent<ItemCustomActionsBindings>();
             // Position runs again after the popup finishes scaling, because lossyScale changes and
             // the earlier placement would then be off. The handler is added on every show, so the
@@ -266,7 +266,7 @@ namespace Prividex.Code.Modules.UI.ItemWorks.ItemCustomActions
         {
             // Gift mode takes precedence. If CanDropGift is true, the trash handler opens gifting
             // even when the item can also be discarded.
-            bool trashButtonExists = (itemModel.CanBeTrashed && itemModel.CheckTag(ItemTags.Item_universal)) || itemModel.CanDropGift;
+            bool trashButtonExists = (itemModel.CanBeTrashed && itemModel.CheckTag(ItemTags.OwnerInventory)) || itemModel.CanDropGift;
             bindings.TrashButtonHolder.SetActive(trashButtonExists);
             if (trashButtonExists)
             {
@@ -275,14 +275,14 @@ namespace Prividex.Code.Modules.UI.ItemWorks.ItemCustomActions
             }
             // This flag only marks that buttons are present. It does not show a button of its own.
             bool putOrTakeOffButtonExists =
-                (itemModel.CheckTag(ItemTags.Item_universal) || itemModel.CheckTag(ItemTags.Item_collection)) && (itemModel.CustomActionsList.Any() ||
+                (itemModel.CheckTag(ItemTags.OwnerInventory) || itemModel.CheckTag(ItemTags.Item_collection)) && (itemModel.CustomActionsList.Any() ||
                                                                                                                   itemModel.Destruction);
             if (putOrTakeOffButtonExists)
             {
                 areAnyButtonsPresent = true;
             }
-            bool putOnButtonExists = itemModel.CanBeEquipped && itemModel.CheckTag(ItemTags.Item_universal);
-            bool takeOffButtonExists = itemModel.CanBeUnequipped && itemModel.CheckTag(ItemTags.ItemType_is_on_player);
+            bool putOnButtonExists = itemModel.CanBeEquipped && itemModel.CheckTag(ItemTags.OwnerInventory);
+            bool takeOffButtonExists = itemModel.CanBeUnequipped && itemModel.CheckTag(ItemTags.OwnerPaperdoll);
             // Put on wins over take off when both apply, since the single context button can carry
             // only one handler and label.
             if (putOnButtonExists)
@@ -391,12 +391,12 @@ namespace Prividex.Code.Modules.UI.ItemWorks.ItemCustomActions
             // the trashing UI remains.
             Close();
             uiManager.CloseUiInstancesByType(Uis.ActionsUiSystem);
-            Convergence.Ask<IItemTrashingSystem>().Show(itemModel, itemModel.CanDropGift ? ItemTrashingModes.Gift : ItemTrashingModes.Discard);
+            Convergence.Ask<IItemTrashingSystem>().Show(itemModel, itemModel.CanDropGift ? ItemTrashingModes.DropGift : ItemTrashingModes.TrashItem);
         }
 
         private void Close()
         {
-            uiManager.CloseUiInstancesByType(Uis.ItemCustomActionsPopup);
+            uiManager.CloseUiInstancesByType(Uis.ItemCustomActions);
         }
 
         private void SendAction(IItemActionData actionData)

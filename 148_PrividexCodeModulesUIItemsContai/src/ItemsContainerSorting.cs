@@ -9,8 +9,8 @@ using Prividex.Code.Abstractions.SortableItemsContainer;
 using Prividex.Code.Common.EnumsAndConstants.Item;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.UI;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.UI.MyUnityUI;
 using Prividex.Code.Common.Utils;
 using UnityEngine.UI;
@@ -105,7 +105,7 @@ namespace Prividex.Code.Modules.UI.ItemsContainerSorting
         {
             // Every model's ItChecked tag follows the toggle state, and the tag is also set on
             // items added later.
-            itemModels.ForEach(itemModel => itemModel.SetTag(ItemTags.ItChecked, sortToggle.isOn));
+            itemModels.ForEach(itemModel => itemModel.SetTag(ItemTags.SortMode, sortToggle.isOn));
         }
 
         private void OnApplicationFocus(bool hasFocus)

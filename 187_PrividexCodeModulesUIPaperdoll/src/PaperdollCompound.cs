@@ -342,7 +342,7 @@ namespace Prividex.Code.Modules.UI.Paperdoll {
 			GameObject slotGameObject = !(targetSlotNumber < 0 || bindings.Slots.Count <= targetSlotNumber) ? bindings.Slots[targetSlotNumber] : null;
 			itemToMakeModel.SlotNumber = targetSlotNumber;
 			
-			itemToMakeModel.AddTag(ItemTags.External);
+			itemToMakeModel.AddTag(ItemTags.OwnerPaperdoll);
 			AddAdditionalTagsForItem(itemToMakeModel);
 			itemToMakeModel.CanBeUnequipped = true;
 			itemToMakeModel.CanBeEquipped = false;
@@ -370,7 +370,7 @@ namespace Prividex.Code.Modules.UI.Paperdoll {
 			if (additionalSlotGameObject != null) {
 				itemToMakeModel = itemToMakeModel.CloneUnmodified();
 				itemToMakeModel.SlotNumber = additionalTargetSlotNumber;
-				itemToMakeModel.AddTag(ItemTags.External);
+				itemToMakeModel.AddTag(ItemTags.OwnerPaperdoll);
 				itemToMakeModel.CanBeUnequipped = true;
 				itemToMakeModel.CanBeEquipped = false;
 				itemToMakeModel.IsGhost = true;
@@ -420,7 +420,7 @@ namespace Prividex.Code.Modules.UI.Paperdoll {
 
 		private void UpdateOneItemContextActionAvailability(IItemModel itemModel) {
 			if (itemContextActionCheckFunction != null) {
-				itemModel.SetTag(ItemTags.ContextActionAvailable, itemContextActionCheckFunction.Invoke(itemModel));
+				itemModel.SetTag(ItemTags.ContextButton, itemContextActionCheckFunction.Invoke(itemModel));
 			}
 		}
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using Prividex.Code.Abstractions.XmlLoader;
 using Prividex.Code.Common.Abstractions.UI.ItemWorks;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.Abstractions.UI.Paperdoll;
 using Prividex.Code.Common.Data.Item;
 using Prividex.Code.Modules.MainConvergenceShortcut;

@@ -4,9 +4,9 @@ using com.rensavik.Unity.Converged;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.PlayerData;
 using Prividex.Code.Common.Interfaces.UI;
-using Prividex.Code.Common.Interfaces.UI.ItemTrashingSystem;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.ItemTrashingSystem;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
 using Prividex.Code.Common.Xml;
 using Prividex.Code.Modules.UI.Management.Abstractions;
@@ -42,7 +42,7 @@ namespace Prividex.Code.Modules.UI.ItemWorks.ItemTrashingSystem
             itemModel = originalItemModel.CloneUnmodified();
             this.mode = mode;
 
-            var ui = uiManager.OpenArbitraryUi(Uis.ItemTrashingWindow);
+            var ui = uiManager.OpenArbitraryUi(Uis.TrashItemWindow);
             var bindings = ui.GetComponent<ItemTrashingWindowUiBindings>();
 
             // The localized template's %name% and %suffix% placeholders are filled from the cloned
@@ -79,7 +79,7 @@ namespace Prividex.Code.Modules.UI.ItemWorks.ItemTrashingSystem
             var parameters = new Dictionary<string, string>();
             switch (mode)
             {
-                case ItemTrashingModes.GeneralTrashing:
+                case ItemTrashingModes.TrashItem:
                     parameters.Add("amount", amountToTrash.ToString());
                     parameters.Add("obj_id", itemModel.Id.ToString());
                     parameters.Add("acode", "drop");
@@ -117,7 +117,7 @@ namespace Prividex.Code.Modules.UI.ItemWorks.ItemTrashingSystem
                         },
                         HandleError);
                     break;
-                case ItemTrashingModes.GiftDropping:
+                case ItemTrashingModes.DropGift:
                     parameters.Add("gift_id", itemModel.Id.ToString());
                     NotifyOfStartedAsync();
                     xmlLoader.FetchAsync(primaryActionsPaths.GetPathToDropGift(), parameters, xDocument =>

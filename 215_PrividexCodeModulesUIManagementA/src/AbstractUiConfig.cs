@@ -153,7 +153,10 @@ namespace Prividex.Code.Modules.UI.Management.Abstractions
         NYLetter,
         Payments,
         AUTHENTICATION,
-        AuthenticationUi
+        AuthenticationUi,
+        ActionsUiSystem,
+        ItemInfoUiFactory,
+        Paperdoll,
     }
 
     /// <summary>

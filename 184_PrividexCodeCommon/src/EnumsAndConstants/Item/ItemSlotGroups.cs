@@ -8,5 +8,7 @@ namespace Prividex.Code.Common.EnumsAndConstants.Item
         Undefined,
         Character,
         Pet,
+        ENCRUSTATION_MAIN,
+        ITEM,
     }
 }

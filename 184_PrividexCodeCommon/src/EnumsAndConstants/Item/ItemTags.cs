@@ -32,5 +32,7 @@ namespace Prividex.Code.Common.EnumsAndConstants.Item
         SortMode = 22,
         MayShowActions = 23,
         ItemTagsMax = 25,
+        RARITY_ALL,
+        Item_collection,
     }
 }

@@ -1,5 +1,5 @@
 using com.rensavik.Unity.UI.Dropdown;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

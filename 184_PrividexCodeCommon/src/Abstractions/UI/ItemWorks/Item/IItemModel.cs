@@ -43,7 +43,7 @@ namespace Prividex.Code.Common.Abstractions.UI.ItemWorks.Item
         /// Set while extra data is being fetched, to avoid a second request.
         /// </summary>
         bool IsSupplementaryDataOnTheWay { get; set; }
-        bool IsItemInstance { get; }
+        bool IsItemInstance { get; set; }
         string Timestamp { get; }
         long Id { get; }
         long UserId { get; set; }
@@ -79,6 +79,7 @@ namespace Prividex.Code.Common.Abstractions.UI.ItemWorks.Item
         /// Seconds until the item expires.
         /// </summary>
         long ExpirySeconds { get; }
+        long Expire { get; }
         string KitText { get; }
         string KitId { get; }
         string BnschrsText { get; }
