@@ -48,6 +48,8 @@ namespace Start
             SceneManager.RegisterScene("Main", BuildMain);
             SceneManager.RegisterScene("StandaloneTargetAdditions", LoginScene.Build);
             Mandatory("Helpers", HelpersScene.Build);
+            Mandatory("UiHelpers", UiHelpersScene.Build);
+            Mandatory("ZenbeRix", ZenbeRixScene.Build);
         }
 
         /// <summary>Registers a scene that SystemController loads with the mandatory ones.</summary>
@@ -65,6 +67,7 @@ namespace Start
 
         private static void BuildMain()
         {
+            ZenbeRixScene.Universal();
             // The update registry outlives the Preloader scene, which is unloaded once Main is up.
             SceneBuilder.Add<MyUpdateRegistry>("MyUpdate", ("convergence", Registry), ("doAfterAwake", new UnityEvent()));
             SceneBuilder.Add<SystemController>("SystemController",
@@ -80,6 +83,7 @@ namespace Start
         {
             SceneBuilder.Add<MainDataProvider>("MainDataProvider", ("convergence", Registry));
             SceneBuilder.Add<GameController>("GameController", ("convergence", Registry));
+            SceneBuilder.Add<CurrentPlayerModelProvider>("CurrentPlayerModelProvider", ("convergence", Registry));
             SceneBuilder.Add<MainCameraGetter>("MainCameraGetter", ("convergence", Registry),
                 ("mainCamera", new GameObject("Main Camera").AddComponent<Camera>()));
             SceneBuilder.Add<NoBattleCheck>("BattleCheck", ("convergence", Registry));
