@@ -31,7 +31,7 @@ namespace Prividex.Code.Modules.UI.ItemWorks.AmmunitionGroupInfo
         [SerializeField] private UnityEvent onDone;
         [SerializeField] private UnityEvent<string> onSetTitle;
 
-        private AmmunitionGroupInfoContext context = null!;
+        private AmmunitionGroupInfoContext context;
         private List<IAbstractUiContext> previousContexts = null!;
 
         private IGlobalPreloader blocker = null!;

@@ -6,7 +6,8 @@ namespace Prividex.Code.Modules.UI.ItemWorks.ItemInfo.Abstractions
     public enum ItemInfoModes
     {
         Hint,
-        UI
+        UI,
+        FromInventory,
     }
 
     /// <summary>

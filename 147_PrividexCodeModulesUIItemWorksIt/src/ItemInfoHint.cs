@@ -69,7 +69,7 @@ namespace Prividex.Code.Modules.UI.ItemWorks.ItemInfo
                 itemInfo.Run(new ItemInfoContext
                 {
                     ItemModel = model
-                }, new List<IAbstractUiContext>(), ItemInfoModes.NONE);
+                }, new List<IAbstractUiContext>(), ItemInfoModes.Hint);
 
                 // This flag tells the fade-out callback whether there is content to clear. If the
                 // delay was killed before firing, it stays false.

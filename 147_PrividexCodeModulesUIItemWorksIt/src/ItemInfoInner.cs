@@ -236,11 +236,11 @@ namespace Prividex.Code.Modules.UI.ItemWorks.ItemInfo
             if (mode == ItemInfoModes.FromInventory && itemModel.CheckTag(ItemTags.Quest))
             {
                 showActions |=
-                    (itemModel.CheckTag(ItemTags.UserItem) || itemModel.CheckTag(ItemTags.PublicItem)) &&
+                    (itemModel.CheckTag(ItemTags.OwnerInventory) || itemModel.CheckTag(ItemTags.PublicItem)) &&
                     (itemModel.CustomActionsList.Any() || itemModel.Destruction);
-                showActions |= (itemModel.CanBeTrashed && itemModel.CheckTag(ItemTags.UserItem)) || itemModel.CanDropGift;
-                showActions |= itemModel.CanBeEquipped && itemModel.CheckTag(ItemTags.UserItem);
-                showActions |= itemModel.CanBeUnequipped && itemModel.CheckTag(ItemTags.Detachable);
+                showActions |= (itemModel.CanBeTrashed && itemModel.CheckTag(ItemTags.OwnerInventory)) || itemModel.CanDropGift;
+                showActions |= itemModel.CanBeEquipped && itemModel.CheckTag(ItemTags.OwnerInventory);
+                showActions |= itemModel.CanBeUnequipped && itemModel.CheckTag(ItemTags.OwnerPaperdoll);
                 showActions |= itemModel.CanBeTrashed && itemModel.CheckTag(ItemTags.IndefiniteItem);
                 // The listener is removed before it is added so that repeated setups leave exactly
                 // one ShowItemActions handler.
@@ -291,7 +291,7 @@ namespace Prividex.Code.Modules.UI.ItemWorks.ItemInfo
         /// </summary>
         private void TryToRunExpiryUpdateCoroutine()
         {
-            if (gameObject.activeInHierarchy && itemModel != null && itemModel.CheckTag(ItemTags.Expiry))
+            if (gameObject.activeInHierarchy && itemModel != null && itemModel.CheckTag(ItemTags.Expires))
             {
                 // Any running loop is stopped before a new one starts, so repeated setup or enable
                 // never leaves two loops writing the same text.
@@ -477,7 +477,7 @@ namespace Prividex.Code.Modules.UI.ItemWorks.ItemInfo
                 entriesSorted.Remove(bindings.GiftMoneyViewRoot);
             }
 
-            bindings.GiftExpiryTextGroup.SetActive(itemModel.CheckTag(ItemTags.Expiry));
+            bindings.GiftExpiryTextGroup.SetActive(itemModel.CheckTag(ItemTags.Expires));
             if (bindings.GiftExpiryTextGroup.activeSelf)
             {
                 bindings.GiftExpiryTextBackground.SetActive(entriesSorted.FindIndex(o => o == bindings.GiftExpiryTextGroup) % 2 == 0);
@@ -670,7 +670,7 @@ namespace Prividex.Code.Modules.UI.ItemWorks.ItemInfo
                 entriesSorted.Remove(bindings.ArmbnschrsTextGroup);
             }
 
-            bindings.ExpiryTextGroup.SetActive(itemModel.CheckTag(ItemTags.Expiry));
+            bindings.ExpiryTextGroup.SetActive(itemModel.CheckTag(ItemTags.Expires));
             if (bindings.ExpiryTextGroup.activeSelf)
             {
                 UpdateItemExpiry();

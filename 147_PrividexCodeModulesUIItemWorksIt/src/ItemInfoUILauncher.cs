@@ -40,7 +40,7 @@ namespace Prividex.Code.Modules.UI.ItemWorks.ItemInfo {
             bindings = uiManager.OpenArbitraryUi(Uis.ItemInfo)
                 .GetComponent<ItemInfoUIBindings>();
             ItemInfoInner inner = bindings.Inner;
-            inner.Run(context, previousUiContexts, ItemInfoModes.Default);
+            inner.Run(context, previousUiContexts, ItemInfoModes.UI);
         }
 
         public void Close() {

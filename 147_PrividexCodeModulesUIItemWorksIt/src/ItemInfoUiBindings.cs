@@ -1,4 +1,4 @@
-using Prividex.Code.Common.UI;
+using Prividex.Code.Modules.UI.PositionCorrection;
 using Prividex.Code.Common.UI.MyUnityUI;
 using UnityEngine;
 

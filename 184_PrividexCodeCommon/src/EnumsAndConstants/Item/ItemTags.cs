@@ -34,5 +34,8 @@ namespace Prividex.Code.Common.EnumsAndConstants.Item
         ItemTagsMax = 25,
         RARITY_ALL,
         Item_collection,
+        Quest,
+        PublicItem,
+        IndefiniteItem,
     }
 }
