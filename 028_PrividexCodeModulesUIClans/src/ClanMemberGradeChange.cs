@@ -97,7 +97,7 @@ namespace Prividex.Code.Modules.UI.Clans
         // instance still exists.
         confirmCallback(toggleToGrade[toggleGroup.ActiveToggles().First()]);
         var uiManager = convergence.Ask<IUiManager>();
-        uiManager.CloseUiInstancesByType(Uis.ClanMemberGradeChangeUi);
+        uiManager.CloseUiInstancesByType(Uis.ClanMemberGradeChange);
       }
       else
       {

@@ -11,7 +11,6 @@ using Prividex.Code.Common.Interfaces.UI;
 using Prividex.Code.Common.Interfaces.UI.CharacterInfo;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
 using Prividex.Code.Common.Interfaces.UI.YesNoWindow;
-using Prividex.Code.Common.Models.Game;
 using Prividex.Code.Modules.Localization.LocalizationService.Abstractions;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 using TMPro;
@@ -281,7 +280,7 @@ namespace Prividex.Code.Modules.UI.Clans
 
     private void HandleChangeGradeTrigger(XElement memberData, List<XElement> gradeDatas)
     {
-      uiManager.OpenArbitraryUi(Uis.ClanMemberGradeChangeUi)
+      uiManager.OpenArbitraryUi(Uis.ClanMemberGradeChange)
                .GetComponent<ClanMemberGradeChange>()
                .Run(memberData, gradeDatas, grade =>
                {

@@ -78,7 +78,7 @@ namespace Prividex.Code.Modules.UI.Marriage
                         string message = dataProvider.GetLocalizedString("formManager.no_rings");
                         Convergence.Ask<IMessageDisplay>().ShowMessage(message);
                         Convergence.Ask<IUiManager>().CloseUiInstancesByType(
-                            Management.Abstractions.Uis.MarriageUI
+                            Management.Abstractions.Uis.Marriage
                         );
                         return;
                     }
@@ -114,7 +114,7 @@ namespace Prividex.Code.Modules.UI.Marriage
                     // closing by type is then a no-op for this screen.
                     blocker.LoadEnd();
                     Convergence.Ask<IMessageDisplay>().ShowConnectionErrorMessage();
-                    Convergence.Ask<IUiManager>().CloseUiInstancesByType(Management.Abstractions.Uis.MarriageUI);
+                    Convergence.Ask<IUiManager>().CloseUiInstancesByType(Management.Abstractions.Uis.Marriage);
                 },
                 false
             );
@@ -166,14 +166,14 @@ namespace Prividex.Code.Modules.UI.Marriage
                             messageDisplay.ShowMessage(textValue);
                         }
                         
-                        Convergence.Ask<IUiManager>().CloseUiInstancesByType(Management.Abstractions.Uis.MarriageUI);
+                        Convergence.Ask<IUiManager>().CloseUiInstancesByType(Management.Abstractions.Uis.Marriage);
                     }
                 },
                 errorMessage =>
                 {
                     blocker.LoadEnd();
                     Convergence.Ask<IMessageDisplay>().ShowConnectionErrorMessage();
-                    Convergence.Ask<IUiManager>().CloseUiInstancesByType(Management.Abstractions.Uis.MarriageUI);
+                    Convergence.Ask<IUiManager>().CloseUiInstancesByType(Management.Abstractions.Uis.Marriage);
                 },
                 false
             );

@@ -1,4 +1,3 @@
-using FensanixCommon.Abstractions;
 using com.rensavik.Unity.Converged;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 using VelroLix;
@@ -29,7 +28,7 @@ namespace Prividex.Code.Modules.UI.Marriage
             if (action.Type != ContextMenuActionType.Marriage) return;
             // Closing first keeps only one marriage screen, so an earlier screen's pending reply
             // cannot act on the new one.
-            uiManager.CloseUiInstancesByType(Management.Abstractions.Uis.MarriageUI);
+            uiManager.CloseUiInstancesByType(Management.Abstractions.Uis.Marriage);
             MarriageUIMark instance = uiManager.OpenUiByPrefab(marriageUIPrefab);
             instance.Instance.Setup(action.Target.Nick);
         }

@@ -21,7 +21,7 @@ namespace Prividex.Code.Modules.UI.Migration
 
         private void ShowUI()
         {
-            Convergence.Ask<IUiManager>().OpenArbitraryUi(Uis.MigrationWindow);
+            Convergence.Ask<IUiManager>().OpenArbitraryUi(Uis.Migration);
         }
     }
 }

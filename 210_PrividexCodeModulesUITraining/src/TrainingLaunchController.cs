@@ -1,5 +1,5 @@
 using Prividex.Code.Common.Interfaces.GameState;
-using Prividex.Code.Common.Interfaces.UI;
+using Prividex.Code.Modules.UI.Management.Abstractions;
 using VelroLix.Markup;
 
 namespace Prividex.Code.Modules.UI.Training

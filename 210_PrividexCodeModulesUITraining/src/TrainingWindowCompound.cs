@@ -51,8 +51,8 @@ namespace Prividex.Code.Modules.UI.Training
 			// scene state.
 			var race = (Races) Convert.ToInt32(paramsValue);
 			humanThings.ForEach(thing => thing.SetActive(race == Races.Human));
-			// Races other than Human and Augmer hide both artwork sets.
-			dwarfThings.ForEach(thing => thing.SetActive(race == Races.Augmer));
+			// Races other than Human and Dwarf hide both artwork sets.
+			dwarfThings.ForEach(thing => thing.SetActive(race == Races.Dwarf));
 		}
 
 		private void HandleVideoPrepared()

@@ -589,7 +589,7 @@ namespace Prividex.Code.Modules.UI.WorldMap
         {
             // Returned instances are reused on the next MakeLocations, so nothing else may keep
             // references to them.
-            locations.ForEach(location => pool.CollectToPool(location));
+            locations.ForEach(location => pool.CollectUnityObjectToPool(location));
             locations.Clear();
             locationsContainer.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 0);
             locationsContainer.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 0);
@@ -629,7 +629,7 @@ namespace Prividex.Code.Modules.UI.WorldMap
             // and the prefab is unregistered only during a normal destroy.
             if (!quitting && pool != null)
             {
-                locations.ForEach(location => pool.CollectToPool(location));
+                locations.ForEach(location => pool.CollectUnityObjectToPool(location));
                 pool.UnregisterPrefab(locationPrefab);
             }
         }

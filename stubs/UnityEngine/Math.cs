@@ -289,6 +289,14 @@ namespace UnityEngine
         public float yMax { get => y + height; set => height = value - y; }
         public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
         public bool Contains(Vector3 p) => Contains((Vector2)p);
+        /// <summary>With allowInverse a rect of negative width or height counts as its mirror.</summary>
+        public bool Contains(Vector3 p, bool allowInverse)
+        {
+            var r = this;
+            if (allowInverse && r.width < 0) { r.x += r.width; r.width = -r.width; }
+            if (allowInverse && r.height < 0) { r.y += r.height; r.height = -r.height; }
+            return r.Contains(p);
+        }
         public bool Overlaps(Rect o) => o.xMax > xMin && o.xMin < xMax && o.yMax > yMin && o.yMin < yMax;
         public static bool operator ==(Rect a, Rect b) => a.Equals(b);
         public static bool operator !=(Rect a, Rect b) => !a.Equals(b);
