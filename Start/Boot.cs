@@ -48,6 +48,7 @@ namespace Start
             SceneManager.RegisterScene("Main", BuildMain);
             SceneManager.RegisterScene("StandaloneTargetAdditions", LoginScene.Build);
             Mandatory("Helpers", HelpersScene.Build);
+            Mandatory("Clans", ClansScene.Build);
         }
 
         /// <summary>Registers a scene that SystemController loads with the mandatory ones.</summary>

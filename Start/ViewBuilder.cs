@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using Prividex.Code.Modules.Localization.LocalizationService.Abstractions;
 using Prividex.Code.Modules.UI.Management;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 using UnityEngine;
@@ -93,5 +94,17 @@ namespace Start
     {
         public void Close() => Prividex.Code.Modules.MainConvergenceShortcut.MainConvergence.Ask<UiManager>()
             .CloseUiInstanceWithCloseButton(GetComponentInParent<AbstractUiConfig>().gameObject);
+    }
+
+    /// <summary>
+    /// The localizer a plain view's root carries (a prefab's): the plain views hold their texts in the game's language
+    /// already, so once started it only tells the view's ILocalizationDoneResponders, which wait for it.
+    /// </summary>
+    internal class ViewLocalization : MonoBehaviour
+    {
+        private void Start()
+        {
+            foreach (var responder in GetComponentsInChildren<ILocalizationDoneResponder>(true)) responder.OnLocalizationDone();
+        }
     }
 }

@@ -2,7 +2,9 @@ using System.Collections.Generic;
 using Prividex.Code.Modules.BugReporterProxy;
 using Prividex.Code.Modules.Guid;
 using Prividex.Code.Modules.Inactivity;
+using Prividex.Code.Common.Xml;
 using Prividex.Code.Modules.Localization.LocalizationProvider;
+using Prividex.Code.Modules.Localization.LocalizationService;
 using Prividex.Code.Modules.QuitController;
 using Prividex.Code.Modules.Restart;
 using Prividex.Code.Modules.Settings;
@@ -29,6 +31,9 @@ namespace Start.Scenes
     /// </summary>
     internal static class ServicesScene
     {
+        /// <summary>The UI manager's window prefabs (its UiPrefabsList's list): the other scenes add theirs.</summary>
+        public static List<GameObject> Windows { get; private set; }
+
         public static void Build()
         {
             var registry = Boot.Registry;
@@ -37,9 +42,11 @@ namespace Start.Scenes
 
             SceneBuilder.Add<HttpLoader>("HttpLoader", Convergence);
             SceneBuilder.Add<XmlLoader>("XmlLoader", Convergence);
+            SceneBuilder.Add<XmlDataProvider>("XmlDataProvider", Convergence);
             SceneBuilder.Add<SettingsBackend>("Settings", Convergence);
             SceneBuilder.Add<InternalLocalizationProvider>("InternalLocalization", Convergence);
             SceneBuilder.Add<RawLocalizationDataProvider>("Localization", Convergence);
+            SceneBuilder.Add<LocalizationService>("LocalizationService", Convergence);
             SceneBuilder.Add<TweenerProxy>("Tweener", Convergence);
             SceneBuilder.Add<GuidProvider>("Guid", Convergence);
             SceneBuilder.Add<WebCache>("WebCache", Convergence);
@@ -63,8 +70,8 @@ namespace Start.Scenes
             SceneBuilder.Set(error.GetComponent<ViewUiConfig>(), "layer", UiLayers.Overlay);
             error.gameObject.AddComponent<ErrorDisplayCloseHandler>();
             ViewBuilder.CloseButton(error.ButtonLabel);
-            var prefabsList = SceneBuilder.Asset<UiPrefabsList>(("list", new List<GameObject>
-                { message.gameObject, tutorialMessage.gameObject, yesNo.gameObject, error.gameObject }));
+            Windows = new List<GameObject> { message.gameObject, tutorialMessage.gameObject, yesNo.gameObject, error.gameObject };
+            var prefabsList = SceneBuilder.Asset<UiPrefabsList>(("list", Windows));
 
             ViewBuilder.Build<UiManager>("UI", null, ("convergenceScriptableObject", registry), ("registerInConvergence", true),
                 ("uiPrefabsList", prefabsList), ("shadePrefab", shade));

@@ -155,7 +155,7 @@ namespace GameServer
                     Agreements(context, login, query);
                     return;
                 case "game_unity.php" when query.GetValueOrDefault("flName") == "top":
-                    AnswerXml(context, XDocument.Load(Path.Combine(DataDir, "top.xml")).Root);
+                    AnswerXml(context, Top(login));
                     return;
                 case "game_unity.php" when query.GetValueOrDefault("flName") == "main":
                     AnswerXml(context, LoadPlayer(login).Root.Element("main"));

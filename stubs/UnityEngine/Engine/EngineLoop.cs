@@ -139,19 +139,20 @@ namespace UnityEngine.Engine
         /// <summary>The path of an object from its root, as the console commands name it.</summary>
         public static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 
-        /// <summary>The object at a path printed by dump; inactive ones too.</summary>
+        /// <summary>The object at a path printed by dump; inactive ones too. Where siblings share a name (a list's rows),
+        /// the first object at the path that is active.</summary>
         public static GameObject FindPath(string path)
         {
-            foreach (var root in GameObject.All.Where(g => g && g.transform.parent == null).ToList())
+            IEnumerable<Transform> At(IEnumerable<Transform> level, string rest)
             {
-                if (root.name == path) return root.gameObject;
-                if (path.StartsWith(root.name + "/"))
-                {
-                    var hit = root.transform.Find(path.Substring(root.name.Length + 1));
-                    if (hit != null) return hit.gameObject;
-                }
+                var slash = rest.IndexOf('/');
+                var name = slash < 0 ? rest : rest.Substring(0, slash);
+                foreach (var t in level.Where(t => t.name == name))
+                    foreach (var hit in slash < 0 ? new[] { t } : At(t.children.ToList(), rest.Substring(slash + 1))) yield return hit;
             }
-            return null;
+            var roots = GameObject.All.Where(g => g && g.transform.parent == null).Select(g => g.transform).ToList();
+            var hits = roots.Any(r => r.name == path) ? roots.Where(r => r.name == path).ToList() : At(roots, path).ToList();
+            return (hits.FirstOrDefault(t => t.gameObject.activeInHierarchy) ?? hits.FirstOrDefault())?.gameObject;
         }
 
         /// <summary>The active hierarchy as paths, each with what its components show.</summary>

@@ -1,0 +1,93 @@
+using System.Collections.Generic;
+using Prividex.Code.Common.UI.MyUnityUI;
+using Prividex.Code.Common.UI.Tabs;
+using Prividex.Code.Modules.UI.Clans;
+using Prividex.Code.Modules.UI.Clans.ClanStatistics;
+using Prividex.Code.Modules.UI.Management.Abstractions;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace Start.Scenes
+{
+    /// <summary>
+    /// The clans: the launcher (IClans, which the HUD's clans button asks for) and its windows, the clan panel (info,
+    /// roster and statistics tabs) and the grade change dialog, in their plainest form.
+    /// </summary>
+    internal static class ClansScene
+    {
+        public static void Build()
+        {
+            var registry = Boot.Registry;
+            (string, object) Convergence = ("convergence", registry);
+            SceneBuilder.Add<ClansLauncher>("Clans", Convergence);
+
+            // The panel's parts, built asleep and then put under the panel, as the prefab holds them.
+            var info = ViewBuilder.Prefab<ClanInfoContent>("info", Convergence);
+            var gradeBar = ViewBuilder.Prefab<ClanRosterMemberGradeBar>("grade");
+            var member = ViewBuilder.Prefab<ClanRosterMemberRenderer>("member", Convergence);
+            Get<TextMeshProUGUI>(member, "nicknameField").text = "Clan.MemberNickname";
+            foreach (var action in new[] { "changeGrade", "kick", "quit" })
+                Get<Button>(member, action + "Button").transform.SetParent(Get<GameObject>(member, action + "ButtonRoot").transform, false);
+            var roster = ViewBuilder.Prefab<ClanRosterSubContent>("roster", Convergence, ("clanInfo", info),
+                ("memberGradeBarPrefab", gradeBar), ("memberBarPrefab", member));
+
+            var header = ViewBuilder.Prefab<ClanStatisticHeaderTitle>("column");
+            SceneBuilder.Set(header, "OnSetTitle", Shows(header));
+            header.gameObject.AddComponent<Button>().onClick.AddListener(header.TriggerSort);
+            var value = ViewBuilder.Prefab<ClanStatisticsEntryValue>("value");
+            SceneBuilder.Set(value, "OnSetValueText", Shows(value));
+            var entry = ViewBuilder.Prefab<ClanStatisticsEntry>("row", ("valuePrefab", value));
+            var result = ViewBuilder.Prefab<ClanStatisticsResultsValue>("value");
+            SceneBuilder.Set(result, "OnSetValueText", Shows(result));
+            var statistics = ViewBuilder.Prefab<ClanStatisticsSubContent>("statistics", Convergence, ("defaultSortAscending", true),
+                ("headerTitlePrefab", header), ("entryPrefab", entry), ("resultsValuePrefab", result));
+
+            // The tabs: each shows its content, one at a time.
+            var tabs = ViewBuilder.Prefab<MyHorizontalLayoutGroup>("tabs");
+            var group = tabs.gameObject.AddComponent<TabGroup>();
+            var tabsInOrder = new List<Tab>();
+            foreach (var content in new Component[] { info, roster, statistics })
+                tabsInOrder.Add(ViewBuilder.Build<Tab>(content.name + "Tab", tabs.transform,
+                    ("tabGroup", group), ("linkActivityWithThese", new List<GameObject> { content.gameObject })));
+
+            var panel = ViewBuilder.Prefab<ClansInstance>("Clans", ("topTabsLayout", tabs), ("tabsInOrder", tabsInOrder),
+                ("clanInfoTab", tabsInOrder[0]), ("clanInfo", info), ("clanRoster", roster));
+            foreach (var part in new Component[] { tabs, info, roster, statistics }) part.transform.SetParent(panel.transform, false);
+            var close = new GameObject("closeButton");
+            close.transform.SetParent(panel.transform, false);
+            ViewBuilder.CloseButton(close.transform);
+            Window(panel, Uis.Clans, UiLayers.Regular);
+
+            var gradeToggle = ViewBuilder.Prefab<ClanToggle>("grade");
+            var gradeChange = ViewBuilder.Prefab<ClanMemberGradeChange>("ClanMemberGradeChange", Convergence, ("togglePrefab", gradeToggle));
+            Get<TextMeshProUGUI>(gradeChange, "messageField").text = "The new grade of %NICK%:";
+            Window(gradeChange, Uis.ClanMemberGradeChange, UiLayers.Overlay);
+        }
+
+        /// <summary>A window prefab: its config and localizer on the root, and a place in the UI manager's list.</summary>
+        internal static void Window(Component prefab, Uis ui, UiLayers layer)
+        {
+            var config = prefab.gameObject.AddComponent<ViewUiConfig>();
+            SceneBuilder.Set(config, "ui", ui);
+            SceneBuilder.Set(config, "layer", layer);
+            prefab.gameObject.AddComponent<ViewLocalization>();
+            ServicesScene.Windows.Add(prefab.gameObject);
+        }
+
+        /// <summary>An inspector event that shows its text on a label of the object (cloned with it).</summary>
+        private static UnityEvent<string> Shows(Component on)
+        {
+            var label = new GameObject("label").AddComponent<TextMeshProUGUI>();
+            label.transform.SetParent(on.transform, false);
+            var shows = new UnityEvent<string>();
+            shows.AddListener(label.SetText);
+            return shows;
+        }
+
+        /// <summary>A serialized field's value (a part the view builder made).</summary>
+        internal static T Get<T>(Component view, string field) => (T)view.GetType()
+            .GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(view);
+    }
+}
