@@ -49,6 +49,8 @@ namespace Start
             SceneManager.RegisterScene("StandaloneTargetAdditions", LoginScene.Build);
             Mandatory("Helpers", HelpersScene.Build);
             Mandatory("Clans", ClansScene.Build);
+            Mandatory("Training", TrainingScene.Build);
+            Mandatory("WorldMap", WorldMapScene.Build);
         }
 
         /// <summary>Registers a scene that SystemController loads with the mandatory ones.</summary>

@@ -24,7 +24,7 @@ namespace Prividex.Code.Modules.UI.Training
 		{
 			uiManager = Convergence.Ask<IUiManager>();
 			var stateChangeNotifier = Convergence.Ask<IGameStateChangeNotifier>();
-			stateChangeNotifier.AddStateComeListener(GameStates.Training, HandleStateCome);
+			stateChangeNotifier.AddStateComeListener(GameStates.EvolutionTrainingBattle, HandleStateCome);
 			chatJsActions.Interface.ReactiveValue.Subscribe(OnJsAction);
 		}
 

@@ -67,11 +67,12 @@ namespace Start.Scenes
         }
 
         /// <summary>A window prefab: its config and localizer on the root, and a place in the UI manager's list.</summary>
-        internal static void Window(Component prefab, Uis ui, UiLayers layer)
+        internal static void Window(Component prefab, Uis ui, UiLayers layer, bool closeOnGameStateChange = true)
         {
             var config = prefab.gameObject.AddComponent<ViewUiConfig>();
             SceneBuilder.Set(config, "ui", ui);
             SceneBuilder.Set(config, "layer", layer);
+            SceneBuilder.Set(config, "closeOnGameStateChange", closeOnGameStateChange);
             prefab.gameObject.AddComponent<ViewLocalization>();
             ServicesScene.Windows.Add(prefab.gameObject);
         }
