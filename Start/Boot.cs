@@ -50,6 +50,9 @@ namespace Start
             Mandatory("Helpers", HelpersScene.Build);
             Mandatory("UiHelpers", UiHelpersScene.Build);
             Mandatory("ZenbeRix", ZenbeRixScene.Build);
+            Mandatory("Clans", ClansScene.Build);
+            Mandatory("Training", TrainingScene.Build);
+            Mandatory("WorldMap", WorldMapScene.Build);
         }
 
         /// <summary>Registers a scene that SystemController loads with the mandatory ones.</summary>

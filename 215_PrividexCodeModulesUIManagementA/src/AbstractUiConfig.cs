@@ -159,6 +159,7 @@ namespace Prividex.Code.Modules.UI.Management.Abstractions
         ActionsUiSystem,
         ItemInfoUiFactory,
         Paperdoll,
+        TrainingWindow,
     }
 
     /// <summary>

@@ -2,7 +2,9 @@ using System.Collections.Generic;
 using Prividex.Code.Modules.BugReporterProxy;
 using Prividex.Code.Modules.Guid;
 using Prividex.Code.Modules.Inactivity;
+using Prividex.Code.Common.Xml;
 using Prividex.Code.Modules.Localization.LocalizationProvider;
+using Prividex.Code.Modules.Localization.LocalizationService;
 using Prividex.Code.Modules.QuitController;
 using Prividex.Code.Modules.Restart;
 using Prividex.Code.Modules.Settings;
@@ -40,9 +42,11 @@ namespace Start.Scenes
 
             SceneBuilder.Add<HttpLoader>("HttpLoader", Convergence);
             SceneBuilder.Add<XmlLoader>("XmlLoader", Convergence);
+            SceneBuilder.Add<XmlDataProvider>("XmlDataProvider", Convergence);
             SceneBuilder.Add<SettingsBackend>("Settings", Convergence);
             SceneBuilder.Add<InternalLocalizationProvider>("InternalLocalization", Convergence);
             SceneBuilder.Add<RawLocalizationDataProvider>("Localization", Convergence);
+            SceneBuilder.Add<LocalizationService>("LocalizationService", Convergence);
             SceneBuilder.Add<TweenerProxy>("Tweener", Convergence);
             SceneBuilder.Add<GuidProvider>("Guid", Convergence);
             SceneBuilder.Add<WebCache>("WebCache", Convergence);
