@@ -58,6 +58,9 @@ namespace Start
             Mandatory("Helpers", HelpersScene.Build);
             Mandatory("UiHelpers", UiHelpersScene.Build);
             Mandatory("ZenbeRix", ZenbeRixScene.Build);
+            Mandatory("Clans", ClansScene.Build);
+            Mandatory("Training", TrainingScene.Build);
+            Mandatory("WorldMap", WorldMapScene.Build);
             Mandatory("Chat", ChatScene.Build);
         }
 
@@ -125,6 +128,8 @@ namespace Start
                 ("convergenceScriptableObject", Registry), ("registerInConvergence", true), ("uiPrefab", popup));
             SceneBuilder.Add<PurchaseController>("PurchaseController",
                 ("convergenceScriptableObject", Registry), ("registerInConvergence", true), ("productIds", new List<string>()));
+
+            HudScene.Build();
         }
     }
 }

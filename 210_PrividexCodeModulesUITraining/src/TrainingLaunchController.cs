@@ -1,5 +1,5 @@
 using Prividex.Code.Common.Interfaces.GameState;
-using Prividex.Code.Common.Interfaces.UI;
+using Prividex.Code.Modules.UI.Management.Abstractions;
 using VelroLix.Markup;
 
 namespace Prividex.Code.Modules.UI.Training
@@ -24,7 +24,7 @@ namespace Prividex.Code.Modules.UI.Training
 		{
 			uiManager = Convergence.Ask<IUiManager>();
 			var stateChangeNotifier = Convergence.Ask<IGameStateChangeNotifier>();
-			stateChangeNotifier.AddStateComeListener(GameStates.Training, HandleStateCome);
+			stateChangeNotifier.AddStateComeListener(GameStates.EvolutionTrainingBattle, HandleStateCome);
 			chatJsActions.Interface.ReactiveValue.Subscribe(OnJsAction);
 		}
 

@@ -156,6 +156,10 @@ namespace Prividex.Code.Modules.UI.Management.Abstractions
         AuthenticationUi,
         SPIRIT_COLLECTOR,
         PreloaderTradeInvite,
+        ActionsUiSystem,
+        ItemInfoUiFactory,
+        Paperdoll,
+        TrainingWindow,
     }
 
     /// <summary>
