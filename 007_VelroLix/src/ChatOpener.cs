@@ -65,7 +65,7 @@ namespace VelroLix
 				{
 					Debug.LogError ("ChatOpener: XML document  failed to load, sorry. " + error);
 				},
-				useCache: false);
+				cache: false);
 			});
 		}
 	}

@@ -170,7 +170,7 @@ namespace VelroLix
                                 isAskingPlayer = false;
                                 Debug.LogError("ListsOfPlayersModel: XML document  failed to load, sorry. " + error);
                             },
-                            useCache: false);
+                            cache: false);
             }
         }
 
@@ -248,7 +248,7 @@ namespace VelroLix
                             {
                                 Debug.LogError("ListsOfPlayersModel: XML document  failed to load, sorry. " + error);
                             },
-                            useCache: false);
+                            cache: false);
 
                 string chatActs = _gamePhpChatValue.Value.Chatlist.Fv.Param
                             .Where(p => p.Name == "actionListXmlUrl").First().Value
@@ -267,7 +267,7 @@ namespace VelroLix
                             {
                                 Debug.LogError("ListsOfPlayersModel: XML document  failed to load, sorry. " + error);
                             },
-                            useCache: false);
+                            cache: false);
             }
         }
 
