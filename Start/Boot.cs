@@ -39,7 +39,7 @@ namespace Start
         public static SilentBugReportReactiveStatelessValue SilentBugReports { get; private set; }
 
         /// <summary>The chat's value assets, as the chat scene created them.</summary>
-        public static ChatScene.Values ChatValues { get; set; }
+        public static ChatScene.Values ChatValues { get; private set; }
 
         /// <summary>The scenes SystemController loads (its mandatoryScenesToLoad).</summary>
         public static readonly List<string> MandatoryScenes = new List<string>();
@@ -49,6 +49,7 @@ namespace Start
             Registry = SceneBuilder.Asset<Convergence>();
             LocationsRegistry = SceneBuilder.Asset<Convergence>();
             SilentBugReports = SceneBuilder.Asset<SilentBugReportReactiveStatelessValue>();
+            ChatValues = new ChatScene.Values();
             MandatoryScenes.Clear();
             Mandatory("Services", ServicesScene.Build);
             Mandatory("Game", BuildGame);

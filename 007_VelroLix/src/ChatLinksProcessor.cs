@@ -19,6 +19,7 @@ using Prividex.Code.Common.Xml;
 using Prividex.Code.Modules.UI.ItemWorks.ItemInfo.Abstractions;
 using VelroLix.Chat;
 using VelroLix.Markup;
+using VelroLix.XmlModels.GamePhpTop;
 using UniRx;
 using UnityEngine;
 

@@ -16,7 +16,7 @@ namespace VelroLix
     /// Polls the server for every player list the chat shows, and loads the clan and rank names and
     /// the chat action list once each time server interaction is allowed.
     /// </summary>
-    public class ListsOfPlayersModel : ServicesInitializerByServerReadyMonoBeh
+    public class ListsOfPlayersModel : ServicesInitializerByServerReadyMonoBeh, IReloadListsOfPlayersModelResponder
     {
         [SerializeField] float _listsUpdateRate = 3f;
 
@@ -65,6 +65,16 @@ namespace VelroLix
 
             mainProvider = _convergence.Value.Ask<IMainHostNameProvider>();
             xmlProvider = _convergence.Value.Ask<XmlDataProvider>();
+            _convergence.Value.Register(this);
+        }
+
+        /// <summary>
+        /// The chat command reloadChatActions: the clans, ranks and the action list are loaded again.
+        /// </summary>
+        public void RespondToReloadChatActionsCommand()
+        {
+            isAskingChatInfo = false;
+            askChatInfo();
         }
 
         protected override void Start()

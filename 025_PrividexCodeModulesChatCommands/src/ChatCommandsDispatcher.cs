@@ -168,7 +168,7 @@ namespace Prividex.Code.Modules.ChatCommands
 							break;
 						}
 
-						((IUiManager)(object)MainConvergence.Ask<IUiManager>()).OpenArbitraryUi(Uis.BonusSet);
+						((IUiManager)(object)MainConvergence.Ask<IUiManager>()).OpenArbitraryUi(Uis.BonusSets);
 					}
 					break;
 				}

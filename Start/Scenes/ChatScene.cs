@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Prividex.Code.Common.Xml;
+using Prividex.Code.Modules.ChatCommands;
 using Prividex.Code.Modules.HotSwap;
 using UniRx;
 using UnityEngine;
@@ -15,14 +16,14 @@ namespace Start.Scenes
     /// <summary>
     /// The chat's scene (007): its value assets, created once and handed to every component that reads them as
     /// the scene sets them; the XML provider; ChatOpener with the chat panel it creates once signed in (the
-    /// players lists model, the context menu's action processors); hot swap; the bug report watcher and view.
+    /// players lists model, the context menu's action processors); the chat commands' dispatcher (025), hot swap (134); the bug report watcher and view.
     /// </summary>
     internal static class ChatScene
     {
         public static void Build()
         {
             var registry = Boot.Registry;
-            var values = Boot.ChatValues = new Values();
+            var values = Boot.ChatValues;
             (string, object)[] Converged = { ("convergenceScriptableObject", registry), ("registerInConvergence", true) };
 
             SceneBuilder.Add<XmlDataProvider>("XmlDataProvider", ("convergence", registry));
@@ -52,6 +53,8 @@ namespace Start.Scenes
             SceneBuilder.Add<ChatOpener>("ChatOpener", Join(Converged, ("_chatAndListOfPlayersDesktopPrefab", panel),
                 ("_chatAndListOfPlayersMobilePrefab", panel), ("_httpServer", values.HttpServer), ("_gamePhpChatValue", values.GamePhpChat)));
 
+            SceneBuilder.Add<ChatCommandsDispatcher>("ChatCommandsDispatcher",
+                ("chatJsActions", Container<JsActionReactiveValueSubscriberInterfaceInterfaceContainer>(values.JsActions)));
             SceneBuilder.Add<HotSwapController>("HotSwap", Join(Converged, ("ConnectedAsset", SceneBuilder.Asset<BoolValue>()),
                 ("NeedToConnect", SceneBuilder.Asset<BoolValue>()), ("chatJsActions", Container<JsActionReactiveValueSubscriberInterfaceInterfaceContainer>(values.JsActions))));
 

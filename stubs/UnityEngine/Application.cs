@@ -90,7 +90,7 @@ namespace UnityEngine
                 if (b) Engine.Lifecycle.Call(b, "OnApplicationQuit");
         }
 
-        internal static void Reset() { wantsToQuit = null; quitting = null; logMessageReceived = null; logMessageReceivedThreaded = null; focused = true; }
+        internal static void Reset() { wantsToQuit = null; quitting = null; focused = true; }
 
         /// <summary>Whether Quit has been called (the stand-in's own member, read by the start and tests).</summary>
         public static bool IsQuitting => quitRequested;
