@@ -30,8 +30,6 @@ namespace Start.Scenes
         {
             var registry = Boot.Registry;
             (string, object)[] converged = { ("convergenceScriptableObject", registry), ("registerInConvergence", true) };
-            // The older scene objects (the frame) fetch through this shim of the XML loader.
-            SceneBuilder.Add<XmlDataProvider>("XmlDataProvider", ("convergence", registry));
             SceneBuilder.Add<NoNewItemsMarker>("NewItemsMarker", ("convergence", registry));
             SceneBuilder.Add<FramePathsProvider>("FramePathsProvider", converged[0], converged[1],
                 ("forumsUrl", Boot.ServerUrl + "forum/"), ("infoPortalUrl", Boot.ServerUrl + "news/allnews/"));
