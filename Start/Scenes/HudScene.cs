@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Prividex.Code.Common.Interfaces;
-using Prividex.Code.Common.Xml;
 using Prividex.Code.Modules.OpenUrlWorkaround;
 using Prividex.Code.Modules.UI.Frame;
 using Prividex.Code.Modules.UI.Frame.BottomRightButtonsPanel;
