@@ -1,17 +1,23 @@
+using System.Collections.Generic;
 using Prividex.Code.Common.EnumsAndConstants;
+using Prividex.Code.Modules.UI.ItemWorks.AmmunitionGroupInfo.Abstractions;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 using Prividex.Code.Modules.UI.Settings;
 using Prividex.Code.Modules.UI.SimpleHint;
 using Prividex.Code.Modules.UI.TouchHinting;
+using Prividex.Code.Modules.UI.UiContext;
+using Prividex.Code.Modules.UI.UiContext.Abstractions;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Start.Scenes
 {
     /// <summary>
-    /// The UI helpers' scene: the simple hint with its view, the touch hints' master (it removes itself
-    /// unless in touch mode), and the settings window (Uis.Settings) among the UI manager's prefabs.
+    /// The UI helpers' scene: the simple hint with its view, the item-info back stack's launcher, the touch
+    /// hints' master (it removes itself unless in touch mode), and the settings window (Uis.Settings) among the
+    /// UI manager's prefabs.
     /// </summary>
     internal static class UiHelpersScene
     {
@@ -29,6 +35,11 @@ namespace Start.Scenes
             hint.transform.SetParent(bindings.transform, false);
             bindings.gameObject.AddComponent<SimpleHintView>();
             bindings.gameObject.AddComponent<SimpleHintController>();
+
+            // The back stack of the item-info windows: an item reopens through IItemInfoUI, an ammunition group goes to the
+            // listeners of onLaunchAmmunitionGroupInfo (006's launcher, once the start creates it).
+            SceneBuilder.Add<UiContextLauncher>("UiContextLauncher",
+                ("onLaunchAmmunitionGroupInfo", new UnityEvent<AmmunitionGroupInfoContext, List<IAbstractUiContext>>()));
 
             SceneBuilder.Add<TouchHintInvokerMaster>("TouchHintInvokerMaster", ("convergenceScriptableObject", registry));
 
