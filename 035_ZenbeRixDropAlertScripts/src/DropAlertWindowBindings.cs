@@ -1,4 +1,4 @@
-using ZenbeRix.MoneyItem.Scripts;
+using ZenbeRix.Common.Scripts;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -4,11 +4,9 @@ using ZenbeRix.Common.Universal;
 using ZenbeRix.MoneyItem.Scripts;
 using Prividex.Code.Common.Abstractions.UI;
 using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
-using Prividex.Code.Common.Universal.UiManagement.Base;
 using UnityEngine;
-using ItemsFactory = ZenbeRix.Common.Universal.Shortcuts.ItemsFactory;
-using Pool = ZenbeRix.Common.Universal.Shortcuts.Pool;
-using UIManager = ZenbeRix.Common.Universal.Shortcuts.UIManager;
+using ZenbeRix.Common.Scripts;
+using static ZenbeRix.Common.Universal.Shortcuts;
 
 namespace ZenbeRix.DropAlert.Scripts
 {
@@ -141,6 +139,14 @@ namespace ZenbeRix.DropAlert.Scripts
             customDrop.ForEach(custom => _customList.Add(Instantiate(custom, _bindings.CustomContent.transform)));
             
             _bindings.CustomGroup.SetActive(customDrop.Count > 0);
+        }
+
+        public void Show(string title, List<IItemModel> items, List<(MoneyType type, string value)> money, Action acceptHandler, string acceptLabel)
+        {
+            SetTitles(title);
+            SetItems(items);
+            SetMoney(money);
+            SetAcceptButton(acceptHandler, acceptLabel);
         }
 
         private void OnYesButtonClicked()

@@ -40,6 +40,7 @@ namespace Start.Scenes
 
             SceneBuilder.Add<HttpLoader>("HttpLoader", Convergence);
             SceneBuilder.Add<XmlLoader>("XmlLoader", Convergence);
+            SceneBuilder.Add<Prividex.Code.Common.Xml.XmlDataProvider>("XmlDataProvider", Convergence); // the older callers' face of XmlLoader
             SceneBuilder.Add<SettingsBackend>("Settings", Convergence);
             SceneBuilder.Add<InternalLocalizationProvider>("InternalLocalization", Convergence);
             SceneBuilder.Add<RawLocalizationDataProvider>("Localization", Convergence);

@@ -1,14 +1,22 @@
+using System;
+using System.Linq;
 using Melvera;
 using Prividex.Code.Common.UI.MyUnityUI;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Audio;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using ZenbeRix.ChoiceCurrency.Scripts;
+using ZenbeRix.Common.Scripts;
 using ZenbeRix.Common.Scripts.HTMLGameObjectBuilder;
+using ZenbeRix.Common.Smiles.Scripts;
+using ZenbeRix.Common.SoundSystem.SoundController;
 using ZenbeRix.Common.Universal;
+using ZenbeRix.DropAlert.Scripts;
 using ZenbeRix.ItemCount.Scripts;
+using ZenbeRix.MoneyItem.Scripts;
 using ZenbeRix.NewbiePack.Scripts;
 using ZenbeRix.StepperForm.Scripts;
 
@@ -31,6 +39,36 @@ namespace Start.Scenes
 
         public static void Build()
         {
+            var registry = Boot.Registry;
+            (string, object) Converged = ("convergenceScriptableObject", registry), Registered = ("registerInConvergence", true);
+
+            // ZenbeRix.Common (005): the unread mail count and news checks, the temporary shop flag, the smiles with
+            // the smile prefab the chat clones, the sound effects and the music themes, the silent log sender.
+            SceneBuilder.Add<MailUnreadCountChecker>("MailUnreadCountChecker", Converged, Registered);
+            SceneBuilder.Add<NewsChecker>("NewsChecker", Converged, Registered);
+            SceneBuilder.Add<TempShopAvailabilityChecker>("TempShopAvailabilityChecker", Converged, Registered);
+            var smile = Ui<SmileItemCompound>("SmileItem");
+            var sequence = smile.gameObject.AddComponent<Prividex.Code.Modules.PvrSequence.PvrImageSequence>();
+            SceneBuilder.Set(sequence, "image", smile.Raw);
+            SceneBuilder.Set(sequence, "containerTransform", smile.GetComponent<RectTransform>());
+            var smiles = new GameObject("Smiles");
+            smiles.SetActive(false);
+            SceneBuilder.Set(smiles.AddComponent<SmilesDataProvider>(), "convergenceScriptableObject", registry);
+            var manager = smiles.AddComponent<SmilesManager>();
+            foreach (var (field, value) in new[] { Converged, Registered, ("smileOrigin", smile.gameObject) }) SceneBuilder.Set(manager, field, value);
+            smiles.SetActive(true);
+            SceneBuilder.Add<SoundController>("SoundController", ("_convergence", registry), ("_audioMixer", new AudioMixer { name = "Mixer" }),
+                ("_soundSource", new GameObject("SoundSource").AddComponent<AudioSource>()),
+                ("_soundsList", Enum.GetNames(typeof(SoundFile)).Select(name => new AudioClip { name = name }).ToList()));
+            var music = new GameObject("Music");
+            music.SetActive(false);
+            SceneBuilder.Set(music.AddComponent<ThemePlayer>(), "_convergence", registry);
+            SceneBuilder.Set(music.GetComponent<ThemePlayer>(), "_musicSource", music.AddComponent<AudioSource>());
+            SceneBuilder.Set(music.AddComponent<MusicController>(), "_convergence", registry);
+            SceneBuilder.Set(music.GetComponent<MusicController>(), "_locationsConvergence", Boot.LocationsRegistry);
+            music.SetActive(true);
+            ViewBuilder.Build<SilentLogSender>("SilentLogSender", null, Converged, ("count", 5));
+
             // The HTML builder (135) with its paragraph, image and text blocks; it registers through Shortcuts.
             var block = Ui<MyHorizontalLayoutGroup>("HtmlBlock");
             var image = Ui<Image>("HtmlImage");
@@ -45,6 +83,13 @@ namespace Start.Scenes
             Window<ItemCountWindowController>("ItemCountWindow", Uis.ItemCountWindow);
             Window<StepperFormController>("StepperForm", Uis.StepperForm);
             Window<NewbiePackWindowCompound>("NewbiePackWindow", Uis.BuyNewbiePackageWindow);
+            // The drop alert (035) takes its money rows from the pool, cloned from a money item with a blank icon per currency.
+            var money = ViewBuilder.Prefab<MoneyItemCompound>("MoneyItem", Converged,
+                ("sprites", Enumerable.Range(0, (int)MoneyType.CrystalLittle + 1)
+                    .Select(i => Sprite.Create(new Texture2D(1, 1) { name = ((MoneyType)i).ToString() }, new Rect(0, 0, 1, 1), Vector2.zero)).ToList()));
+            var dropAlert = Window<DropAlertWindowController>("DropAlertWindow", Uis.DropAlertWindow).GetComponentInChildren<DropAlertWindowBindings>(true);
+            UnityEngine.Object.DestroyImmediate(dropAlert.MoneyItem.gameObject);
+            SceneBuilder.Set(dropAlert, "moneyItem", money);
         }
 
         /// <summary>A prefab of a UI object (with a RectTransform) holding the component.</summary>

@@ -4,6 +4,7 @@ using Prividex.Code.Abstractions.TexturesFactory;
 using UnityEngine;
 using UnityEngine.UI;
 using com.rensavik.Unity.Converged;
+using ZenbeRix.MoneyItem.Scripts;
 
 namespace ZenbeRix.Common.Scripts
 {

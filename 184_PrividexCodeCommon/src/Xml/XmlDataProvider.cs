@@ -52,7 +52,7 @@ namespace Prividex.Code.Common.Xml {
         /// Fetches a new XML from given url.
         /// </summary>
         [Obsolete("Use IXmlLoader instead")]
-        public void FetchAsync(String url, Action<XDocument> successHandler, Action<String> errorHandler, Boolean cache) {
+        public void FetchAsync(String url, Action<XDocument> successHandler, Action<String> errorHandler, Boolean cache = false) {
             // Form-less overload; the cache flag is passed to the loader unchanged.
             convergence.Ask<IXmlLoader>().FetchAsync(url, successHandler, errorHandler, cache);
         }

@@ -1,13 +1,28 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using Game.Tests.Login;
+using Prividex.Code.Common.EnumsAndConstants;
+using Prividex.Code.Common.Interfaces.GameModel;
+using Prividex.Code.Common.Interfaces.GameState;
+using Prividex.Code.Common.Interfaces.Settings;
+using Prividex.Code.Common.Interfaces.UI.Frame;
 using Prividex.Code.Common.Abstractions.UI.ItemWorks;
 using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Start;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.Engine;
 using UnityEngine.UI;
+using VelroLix.BugReports;
 using Xunit;
+using ZenbeRix.Common.Scripts;
+using ZenbeRix.Common.Smiles.Scripts;
+using ZenbeRix.Common.SoundSystem.SoundController;
+using ZenbeRix.DropAlert.Scripts;
+using ZenbeRix.MoneyItem.Scripts;
 using ZenbeRix.Common.Scripts.HTMLGameObjectBuilder;
 using ZenbeRix.Common.Universal;
 
@@ -15,6 +30,133 @@ namespace Game.Tests.ZenbeRix
 {
     public class CommonTests : LoginTest
     {
+        private void StartSignedIn()
+        {
+            StartProgram();
+            SignIn("hero", "hero123");
+            RunUntil(() => Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare);
+        }
+
+        private static AudioSource Sounds => (AudioSource)typeof(SoundController).GetField("_soundSource", BindingFlags.Instance | BindingFlags.NonPublic)
+            .GetValue(Object.FindObjectOfType<SoundController>());
+
+        [Fact]
+        public void TheUnreadMailCountIsAskedOnceAllIsReadyAndEveryMinuteARiseRingsTheNewMailSound()
+        {
+            var counts = new List<short>();
+            // Registered through Shortcuts before the program starts: queued until Shortcuts wakes, so the checker finds it.
+            Shortcuts.Register(Fake<IUnreadMailCountChangeResponder>.Of(("RespondToMailCountChange", a => { counts.Add((short)a[0]); return null; })));
+            StartSignedIn();
+            RunUntil(() => counts.Count == 1);
+            Assert.Equal("NewMails", Sounds.PlayedOneShots.Single().name);
+
+            File.WriteAllText(Path.Combine(DataDir, "zenberix", "hero.xml"), "<player unread_mails=\"1\"/>");
+            Frames(1, 30f);
+            Frames(5);
+            Assert.Single(counts);
+            Frames(1, 31f);
+            RunUntil(() => counts.Count == 2);
+            Assert.Equal(new short[] { 2, 1 }, counts);
+            Assert.Single(Sounds.PlayedOneShots);
+        }
+
+        [Fact]
+        public void NewsIsReportedNewUntilReadAndTheTemporaryShopFlagIsToldAfterSignIn()
+        {
+            var news = new List<bool>();
+            var shop = new List<bool>();
+            Shortcuts.Register(Fake<INewsAvailabilityChangeResponder>.Of(("RespondToNewsAvailabilityChange", a => { news.Add((bool)a[0]); return null; })));
+            Shortcuts.Register(Fake<ITempShopAvailabilityChangeResponder>.Of(("RespondToTempShopAvailabilityChange", a => { shop.Add((bool)a[0]); return null; })));
+            StartSignedIn();
+            RunUntil(() => news.Count == 1);
+            Assert.True(news[0]);
+            Assert.Single(shop);
+            Assert.True(Requested("xml/other_menus.php"));
+
+            Ask<INewsChecker>().SetLastReadedNewsPubDate("Mon, 14 Dec 2026 10:00:00 GMT");
+            Assert.Equal(new[] { true, false }, news);
+            Frames(1, 3601f);
+            RunUntil(() => news.Count == 3);
+            Assert.False(news[2]);
+        }
+
+        [Fact]
+        public void TheSmilesAreLoadedOnceAllIsReadyAndASmilePlaysFromTheStaticsHost()
+        {
+            StartSignedIn();
+            RunUntil(() => SmilesManager.Instance.SmilesList != null);
+            Assert.Equal(new[] { "smile", "wink", "admin" }, SmilesManager.Instance.SmilesList.Select(s => s.Code));
+            var smile = Object.Instantiate(SmilesManager.Instance.SmileOrigin).GetComponent<SmileItemCompound>();
+            SmilesManager.Instance.LoadSmile(SmilesManager.Instance.SmilesList[1], smile.PvrImageSequence, smile.Raw);
+            RunUntil(() => Requested("files/smiles/wink.json"));
+        }
+
+        [Fact]
+        public void TheVolumesFollowTheSettingsAndTheMusicThemeFollowsTheGameState()
+        {
+            PlayerPrefs.SetInt("Settings.Sounds", 1);
+            PlayerPrefs.SetFloat("Settings.SoundsVolume", 0.5f);
+            PlayerPrefs.SetInt("Settings.Music", 1);
+            PlayerPrefs.SetFloat("Settings.MusicVolume", 1f);
+            PlayerPrefs.Save();
+            StartSignedIn();
+            var mixer = (AudioMixer)typeof(SoundController).GetField("_audioMixer", BindingFlags.Instance | BindingFlags.NonPublic)
+                .GetValue(Object.FindObjectOfType<SoundController>());
+            float Volume(string name) => mixer.GetFloat(name, out var value) ? value : float.NaN;
+            Assert.Equal((-30f, 20f), (Volume("SoundVolume"), Volume("MusicVolume")));
+            var settings = Ask<ISettings>();
+            settings.SetSetting(BoolSettings.Sounds, false);
+            settings.SetSetting(FloatSettings.MusicVolume, 0.2f);
+            Assert.Equal((-80f, -60f), (Volume("SoundVolume"), Volume("MusicVolume")));
+
+            var music = Object.FindObjectOfType<ThemePlayer>().GetComponent<AudioSource>();
+            RunUntil(() => music.clip?.name == "main_square");
+            var player = Path.Combine(DataDir, "players", "hero.xml");
+            File.WriteAllText(player, File.ReadAllText(player).Replace("MainObject", "CombatObject"));
+            Ask<IGameStateChangeChecker>().CheckGameStateChange();
+            RunUntil(() => music.clip?.name == "battle", 20);
+            Assert.True(Requested("xml/sound_themes.php?mode=theme&t=theme&id=11"));
+        }
+
+        [Fact]
+        public void TheSilentLogSenderSendsAReportAfterFiveClicksWithControlHeld()
+        {
+            StartProgram();
+            var reports = new List<SilentBugReport>();
+            Object.FindObjectOfType<SilentBugReportReactiveStatelessValue>().OnNext += reports.Add;
+            void Click(bool control)
+            {
+                if (control) EngineLoop.Command("key LeftControl");
+                Command("click SilentLogSender/_button");
+            }
+            for (var i = 0; i < 4; i++) Click(true);
+            Click(false);
+            for (var i = 0; i < 4; i++) Click(true);
+            Assert.Empty(reports);
+            Click(true);
+            Assert.Equal("Manual Silent Bug", reports.Single().MailSubject);
+        }
+
+        [Fact]
+        public void TheDropAlertShowsItsTitleAndMoneyAndAcceptingAnswersItsCaller()
+        {
+            StartSignedIn();
+            var accepted = false;
+            var window = Shortcuts.UIManager.OpenArbitraryUi(Prividex.Code.Modules.UI.Management.Abstractions.Uis.DropAlertWindow).GetComponent<IDropAlertWindow>();
+            window.SetTitles("You won");
+            window.SetMoney(new List<(MoneyType, string)> { (MoneyType.Gold1, "3"), (MoneyType.Prem1, "1.5") });
+            window.SetAcceptButton(() => accepted = true, "OK");
+            Frames(1);
+            const string path = "UI/regularContainer/DropAlertWindow(Clone)/_bindings/";
+            Assert.Equal("You won", EngineLoop.FindPath(path + "title").GetComponent<TMP_Text>().text);
+            var rows = EngineLoop.FindPath(path + "moneyContent").GetComponentsInChildren<MoneyItemCompound>();
+            Assert.Equal(new[] { (MoneyType.CoinGold, "3"), (MoneyType.Crystal, "1.5") }, rows.Select(r => r.Deconstruct()));
+            Assert.Equal(MoneyType.Crystal.ToString(), rows[1].GetComponentInChildren<Image>().sprite.texture.name);
+            Assert.False(EngineLoop.FindPath(path + "canselBtnGroup").activeInHierarchy);
+            Command($"click {path}yesButton");
+            Assert.True(accepted);
+            Assert.Null(EngineLoop.FindPath("UI/regularContainer/DropAlertWindow(Clone)"));
+        }
         [Fact]
         public void TheHtmlBuilderTurnsParagraphsImagesItemsAndLinksIntoObjectsAndALinkClickReachesItsHandler()
         {

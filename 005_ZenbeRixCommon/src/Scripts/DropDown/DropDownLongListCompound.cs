@@ -169,7 +169,7 @@ public class DropDownLongListCompound : ConvergedMonoBehaviour {
         selectedItemIndex = -1;
         
         while (itemGoList.Count > 0) {
-            _pool.CollectToPool(itemGoList[0].gameObject);
+            _pool.CollectGameObjectToPool(itemGoList[0].gameObject);
             itemGoList.RemoveAt(0);
         }
         itemGoList.Clear();
@@ -311,7 +311,7 @@ public class DropDownLongListCompound : ConvergedMonoBehaviour {
             if (itemGoList[0].ListIndex == selectedItemIndex) {
                 itemGoList[0].SetSelected(false);
             }
-            _pool.CollectToPool(itemGoList[0].gameObject);
+            _pool.CollectGameObjectToPool(itemGoList[0].gameObject);
             itemGoList.RemoveAt(0);
         }
             
@@ -319,7 +319,7 @@ public class DropDownLongListCompound : ConvergedMonoBehaviour {
             if (itemGoList[itemGoList.Count - 1].ListIndex == selectedItemIndex) {
                 itemGoList[itemGoList.Count - 1].SetSelected(false);
             }
-            _pool.CollectToPool(itemGoList[itemGoList.Count - 1].gameObject);
+            _pool.CollectGameObjectToPool(itemGoList[itemGoList.Count - 1].gameObject);
             itemGoList.RemoveAt(itemGoList.Count - 1);
         }
         

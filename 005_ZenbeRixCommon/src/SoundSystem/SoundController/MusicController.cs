@@ -9,7 +9,6 @@ using Prividex.Code.Abstractions.XmlLoader;
 using Prividex.Code.Common.Interfaces.GameModel;
 using Prividex.Code.Common.Interfaces.GameState;
 using Prividex.Code.Modules.Locations.Main.Abstractions;
-using Prividex.Code.Common.Interfaces.TexturesFactory;
 using Prividex.Code.Common.EnumsAndConstants;
 using static ZenbeRix.Common.SoundSystem.SoundController.ThemesXmlStructures;
 
@@ -93,10 +92,10 @@ namespace ZenbeRix.Common.SoundSystem.SoundController
             // The game model keeps the location as a string and combat as "1"; int.Parse throws if
             // LocID is not numeric.
             UpdateLocationAndFightStatus(int.Parse(_gameModel.LocID), _gameModel.InCombat == "1");
-            // Entering and leaving the KAF state only flips the fight flag and keeps the current
+            // Entering and leaving the battle state only flips the fight flag and keeps the current
             // location.
-            _gameStateChangeNotifier.AddStateComeListener(GameStates.KAF, () => UpdateLocationAndFightStatus(_currentLocId, true));
-            _gameStateChangeNotifier.AddStateGoneListener(GameStates.KAF, () => UpdateLocationAndFightStatus(_currentLocId, false));
+            _gameStateChangeNotifier.AddStateComeListener(GameStates.Battle, () => UpdateLocationAndFightStatus(_currentLocId, true));
+            _gameStateChangeNotifier.AddStateGoneListener(GameStates.Battle, () => UpdateLocationAndFightStatus(_currentLocId, false));
         }
 
         public void RespondToCurrentLocationChange(int newLocationId, Vector2Int a)
@@ -172,8 +171,7 @@ namespace ZenbeRix.Common.SoundSystem.SoundController
         {
             // The index path comes URL-encoded; only %2F, %3F and %3D are decoded before it is
             // appended to the main host.
-            _xmlLoader.FetchAsync($"{_mainProvider.GetMainHostUrl()}{_gameModel.SoundThemeIndexXml.Replace("%2F", "/")
-                    .Replace("%3F", "?").Replace("%3D", "=")}", (xDocument) =>
+            _xmlLoader.FetchAsync($"{_mainProvider.GetMainHostUrl()}{_gameModel.SoundThemeIndexXml.Replace("%2F", "/").Replace("%3F", "?").Replace("%3D", "=")}", (xDocument) =>
                     {
                         if(_isDebug)
                         {
@@ -183,15 +181,14 @@ namespace ZenbeRix.Common.SoundSystem.SoundController
                         var serializer = new XmlSerializer(typeof(LocationThemesDataRoot));
                         var xmlData = (LocationThemesDataRoot)serializer.Deserialize(xDocument.CreateReader());
                         onComplete?.Invoke(xmlData);
-                    }, error:null, false);
+                    }, errorHandler:null, false);
         }
 
         private void LoadThemeData(int id, Action<int, LocationThemeDataRoot> callback)
         {
             // Unlike the index, this path is used as an absolute URL with %3A decoded as well, and
             // the theme id is added as a query parameter.
-            _xmlLoader.FetchAsync($"{_gameModel.SoundThemeData.Replace("%2F", "/")
-                    .Replace("%3F", "?").Replace("%3D", "=").Replace("%3A", ":")}" +
+            _xmlLoader.FetchAsync($"{_gameModel.SoundThemeData.Replace("%2F", "/").Replace("%3F", "?").Replace("%3D", "=").Replace("%3A", ":")}" +
                     $"&t=theme&id={id}", (xDocument) =>
                     {
                         if (_isDebug)
@@ -202,7 +199,7 @@ namespace ZenbeRix.Common.SoundSystem.SoundController
                         var serializer = new XmlSerializer(typeof(LocationThemeDataRoot));
                         var xmlData = (LocationThemeDataRoot)serializer.Deserialize(xDocument.CreateReader());
                         callback?.Invoke(id, xmlData);
-                    }, error:null, false);
+                    }, errorHandler:null, false);
         }
     }
 }

@@ -19,10 +19,14 @@ namespace ZenbeRix.DropAlert.Scripts
         /// <summary>
         /// Each money entry pairs a currency type with its display text.
         /// </summary>
-        void SetMoney(List<(MoneyType type, string label)> money);
+        void SetMoney(List<(MoneyType type, string value)> money);
         /// <summary>
         /// Custom drops are ready-made objects shown beside items and money.
         /// </summary>
         void SetCustom(List<GameObject> customDrop);
+        /// <summary>
+        /// Sets the title, items, money and accept button at once.
+        /// </summary>
+        void Show(string title, List<IItemModel> items, List<(MoneyType type, string value)> money, Action acceptHandler, string acceptLabel);
     }
 }
