@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ZenbeRix.Common.Universal;
-using ZenbeRix.Common.Universal.Shortcuts;
+using static ZenbeRix.Common.Universal.Shortcuts;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using ZenbeRix.Common.Universal;
-using ZenbeRix.Common.Universal.Shortcuts;
+using static ZenbeRix.Common.Universal.Shortcuts;
 using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using TMPro;
 using UnityEngine;

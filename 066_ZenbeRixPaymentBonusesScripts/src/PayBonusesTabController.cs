@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using ZenbeRix.Common.Universal;
-using ZenbeRix.Common.Universal.Shortcuts;
+using static ZenbeRix.Common.Universal.Shortcuts;
 using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.UI;
 using UnityEngine;

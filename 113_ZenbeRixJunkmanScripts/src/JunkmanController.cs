@@ -114,7 +114,7 @@ namespace ZenbeRix.Junkman.Scripts
             // original and selection.
             if (item.Model.Amount > 1)
             {
-                IItemCountWindow itemCountWindow = Shortcuts.UIManager.OpenArbitraryUi(Uis.ITEM_COUNT_WINDOW)
+                IItemCountWindow itemCountWindow = Shortcuts.UIManager.OpenArbitraryUi(Uis.ItemCountWindow)
                     .GetComponent<IItemCountWindow>();
 
                 itemCountWindow.Set(Shortcuts.Localization.GetLocalizedString("shop.items_count"),
@@ -174,7 +174,7 @@ namespace ZenbeRix.Junkman.Scripts
         {
             if (item.Model.Amount > 1)
             {
-                IItemCountWindow itemCountWindow = Shortcuts.UIManager.OpenArbitraryUi(Uis.ITEM_COUNT_WINDOW)
+                IItemCountWindow itemCountWindow = Shortcuts.UIManager.OpenArbitraryUi(Uis.ItemCountWindow)
                     .GetComponent<IItemCountWindow>();
 
                 itemCountWindow.Set(Shortcuts.Localization.GetLocalizedString("shop.items_count"),

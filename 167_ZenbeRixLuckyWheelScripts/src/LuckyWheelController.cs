@@ -300,7 +300,7 @@ namespace ZenbeRix.LuckyWheel.Scripts
             if (prem > 0)
                 items.Add((MoneyType.Prem1, prem.ToString()));
 
-            var dropAlert = Shortcuts.UIManager.OpenArbitraryUi(Uis.DropAlert).GetComponent<IDropAlertWindow>();
+            var dropAlert = Shortcuts.UIManager.OpenArbitraryUi(Uis.DropAlertWindow).GetComponent<IDropAlertWindow>();
             dropAlert.SetTitles(Shortcuts.Localization.GetLocalizedString("Slots.you_won"));
             dropAlert.SetItems(Shortcuts.ItemModelsFactory.ProduceModelsByItemsDatas(prizeItems));
             dropAlert.SetMoney(items);

@@ -1,4 +1,3 @@
-using agj.Unity.Converged;
 using Prividex.Code.Common;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using agj.Unity.Converged;
 using UnityEngine;
 using com.rensavik.Unity.Converged;
 using ZenbeRix.ZenbeRixCommon;
