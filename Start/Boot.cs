@@ -48,7 +48,11 @@ namespace Start
             SceneManager.RegisterScene("Main", BuildMain);
             SceneManager.RegisterScene("StandaloneTargetAdditions", LoginScene.Build);
             Mandatory("Helpers", HelpersScene.Build);
+            Mandatory("UiHelpers", UiHelpersScene.Build);
             Mandatory("ZenbeRix", ZenbeRixScene.Build);
+            Mandatory("Clans", ClansScene.Build);
+            Mandatory("Training", TrainingScene.Build);
+            Mandatory("WorldMap", WorldMapScene.Build);
         }
 
         /// <summary>Registers a scene that SystemController loads with the mandatory ones.</summary>
@@ -82,6 +86,7 @@ namespace Start
         {
             SceneBuilder.Add<MainDataProvider>("MainDataProvider", ("convergence", Registry));
             SceneBuilder.Add<GameController>("GameController", ("convergence", Registry));
+            SceneBuilder.Add<CurrentPlayerModelProvider>("CurrentPlayerModelProvider", ("convergence", Registry));
             SceneBuilder.Add<MainCameraGetter>("MainCameraGetter", ("convergence", Registry),
                 ("mainCamera", new GameObject("Main Camera").AddComponent<Camera>()));
             SceneBuilder.Add<NoBattleCheck>("BattleCheck", ("convergence", Registry));
@@ -114,6 +119,8 @@ namespace Start
                 ("convergenceScriptableObject", Registry), ("registerInConvergence", true), ("uiPrefab", popup));
             SceneBuilder.Add<PurchaseController>("PurchaseController",
                 ("convergenceScriptableObject", Registry), ("registerInConvergence", true), ("productIds", new List<string>()));
+
+            HudScene.Build();
         }
     }
 }

@@ -1,18 +1,13 @@
 using Prividex;
 using Prividex.Code.Common;
-using Prividex.Code.Common.ApplicationSettings;
-using Prividex.Code.Common.I18n;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.UI;
 using Prividex.Code.Common.Interfaces.UI.YesNoWindow;
 using Prividex.Code.Common.Xml;
-using PrividexCommon;
-using Socket;
 using System;
 using System.Linq;
 using System.Xml.Serialization;
 using VelroLix;
-using VelroLix.Converged.Bootstrap;
 using VelroLix.XmlModels.GamePhpChat;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -70,7 +65,7 @@ namespace VelroLix
 				{
 					Debug.LogError ("ChatOpener: XML document  failed to load, sorry. " + error);
 				},
-				useCache: false);
+				cache: false);
 			});
 		}
 	}

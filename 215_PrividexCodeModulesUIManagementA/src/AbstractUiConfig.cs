@@ -153,7 +153,13 @@ namespace Prividex.Code.Modules.UI.Management.Abstractions
         NYLetter,
         Payments,
         AUTHENTICATION,
-        AuthenticationUi
+        AuthenticationUi,
+        SPIRIT_COLLECTOR,
+        PreloaderTradeInvite,
+        ActionsUiSystem,
+        ItemInfoUiFactory,
+        Paperdoll,
+        TrainingWindow,
     }
 
     /// <summary>

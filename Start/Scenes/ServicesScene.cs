@@ -2,7 +2,9 @@ using System.Collections.Generic;
 using Prividex.Code.Modules.BugReporterProxy;
 using Prividex.Code.Modules.Guid;
 using Prividex.Code.Modules.Inactivity;
+using Prividex.Code.Common.Xml;
 using Prividex.Code.Modules.Localization.LocalizationProvider;
+using Prividex.Code.Modules.Localization.LocalizationService;
 using Prividex.Code.Modules.QuitController;
 using Prividex.Code.Modules.Restart;
 using Prividex.Code.Modules.Settings;
@@ -29,8 +31,8 @@ namespace Start.Scenes
     /// </summary>
     internal static class ServicesScene
     {
-        /// <summary>The window prefabs the UI manager opens by kind (its UiPrefabsList); the later scenes add theirs.</summary>
-        public static List<GameObject> Windows { get; private set; }
+        /// <summary>The UI manager's window prefabs (its UiPrefabsList); the scenes built after this one add theirs.</summary>
+        public static List<GameObject> UiPrefabs { get; private set; }
 
         public static void Build()
         {
@@ -40,10 +42,11 @@ namespace Start.Scenes
 
             SceneBuilder.Add<HttpLoader>("HttpLoader", Convergence);
             SceneBuilder.Add<XmlLoader>("XmlLoader", Convergence);
-            SceneBuilder.Add<Prividex.Code.Common.Xml.XmlDataProvider>("XmlDataProvider", Convergence); // the older callers' face of XmlLoader
+            SceneBuilder.Add<XmlDataProvider>("XmlDataProvider", Convergence);
             SceneBuilder.Add<SettingsBackend>("Settings", Convergence);
             SceneBuilder.Add<InternalLocalizationProvider>("InternalLocalization", Convergence);
             SceneBuilder.Add<RawLocalizationDataProvider>("Localization", Convergence);
+            SceneBuilder.Add<LocalizationService>("LocalizationService", Convergence);
             SceneBuilder.Add<TweenerProxy>("Tweener", Convergence);
             SceneBuilder.Add<GuidProvider>("Guid", Convergence);
             SceneBuilder.Add<WebCache>("WebCache", Convergence);
@@ -67,8 +70,8 @@ namespace Start.Scenes
             SceneBuilder.Set(error.GetComponent<ViewUiConfig>(), "layer", UiLayers.Overlay);
             error.gameObject.AddComponent<ErrorDisplayCloseHandler>();
             ViewBuilder.CloseButton(error.ButtonLabel);
-            Windows = new List<GameObject> { message.gameObject, tutorialMessage.gameObject, yesNo.gameObject, error.gameObject };
-            var prefabsList = SceneBuilder.Asset<UiPrefabsList>(("list", Windows));
+            var prefabsList = SceneBuilder.Asset<UiPrefabsList>(("list", UiPrefabs = new List<GameObject>
+                { message.gameObject, tutorialMessage.gameObject, yesNo.gameObject, error.gameObject }));
 
             ViewBuilder.Build<UiManager>("UI", null, ("convergenceScriptableObject", registry), ("registerInConvergence", true),
                 ("uiPrefabsList", prefabsList), ("shadePrefab", shade));

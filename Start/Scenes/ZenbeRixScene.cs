@@ -107,7 +107,7 @@ namespace Start.Scenes
             var config = window.gameObject.AddComponent<ViewUiConfig>();
             SceneBuilder.Set(config, "ui", ui);
             SceneBuilder.Set(config, "layer", UiLayers.Regular);
-            ServicesScene.Windows.Add(window.gameObject);
+            ServicesScene.UiPrefabs.Add(window.gameObject);
             return window;
         }
     }

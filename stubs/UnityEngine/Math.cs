@@ -149,6 +149,7 @@ namespace UnityEngine
         public static Vector3Int up => new Vector3Int(0, 1, 0);
         public static Vector3Int right => new Vector3Int(1, 0, 0);
         public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
+        public int sqrMagnitude => x * x + y * y + z * z;
         public static Vector3Int FloorToInt(Vector3 v) => new Vector3Int(Mathf.FloorToInt(v.x), Mathf.FloorToInt(v.y), Mathf.FloorToInt(v.z));
         public static Vector3Int RoundToInt(Vector3 v) => new Vector3Int(Mathf.RoundToInt(v.x), Mathf.RoundToInt(v.y), Mathf.RoundToInt(v.z));
         public static Vector3Int operator +(Vector3Int a, Vector3Int b) => new Vector3Int(a.x + b.x, a.y + b.y, a.z + b.z);
@@ -289,6 +290,14 @@ namespace UnityEngine
         public float yMax { get => y + height; set => height = value - y; }
         public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
         public bool Contains(Vector3 p) => Contains((Vector2)p);
+        /// <summary>With allowInverse a rect of negative width or height counts as its mirror.</summary>
+        public bool Contains(Vector3 p, bool allowInverse)
+        {
+            var r = this;
+            if (allowInverse && r.width < 0) { r.x += r.width; r.width = -r.width; }
+            if (allowInverse && r.height < 0) { r.y += r.height; r.height = -r.height; }
+            return r.Contains(p);
+        }
         public bool Overlaps(Rect o) => o.xMax > xMin && o.xMin < xMax && o.yMax > yMin && o.yMin < yMax;
         public static bool operator ==(Rect a, Rect b) => a.Equals(b);
         public static bool operator !=(Rect a, Rect b) => !a.Equals(b);

@@ -37,8 +37,7 @@ namespace Game.Tests.ZenbeRix
             RunUntil(() => Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare);
         }
 
-        private static AudioSource Sounds => (AudioSource)typeof(SoundController).GetField("_soundSource", BindingFlags.Instance | BindingFlags.NonPublic)
-            .GetValue(Object.FindObjectOfType<SoundController>());
+        private static AudioSource Sounds => EngineLoop.FindPath("SoundSource").GetComponent<AudioSource>();
 
         [Fact]
         public void TheUnreadMailCountIsAskedOnceAllIsReadyAndEveryMinuteARiseRingsTheNewMailSound()

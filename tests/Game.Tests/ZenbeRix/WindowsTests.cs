@@ -74,7 +74,7 @@ namespace Game.Tests.ZenbeRix
         public void TheItemCountKeepsTheCountWithinTheStackAndAnswersTheItemAndItsCountedCopy()
         {
             StartSignedIn();
-            var prefab = ServicesScene.Windows.Single(w => w.name == "ItemCountWindow").GetComponent<ItemCountWindowController>();
+            var prefab = ServicesScene.UiPrefabs.Single(w => w.name == "ItemCountWindow").GetComponent<ItemCountWindowController>();
             var bindings = prefab.GetComponentInChildren<ItemCountWindowBindings>(true);
             var view = new GameObject("_item").AddComponent<ShownItem>();
             view.transform.SetParent(bindings.transform, false);

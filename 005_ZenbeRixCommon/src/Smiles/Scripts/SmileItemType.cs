@@ -1,11 +1,11 @@
 namespace ZenbeRix.Common.Smiles.Scripts
 {
     /// <summary>
-    /// Where an emoticon cell stands: in the picker, selectable, or in a chat message, as a plain image.
+    /// Where a smile cell is shown: in the selection window (a toggle that picks it) or in a chat message.
     /// </summary>
     public enum SmileItemType
     {
         Selector,
-        Chat
+        Chat,
     }
 }
