@@ -103,7 +103,8 @@ namespace GameServer
                 catch (Exception e)
                 {
                     Log?.Invoke("error: " + e);
-                    Answer(context, 500, "text/plain", e.Message);
+                    // The listener may be closed by now (a test ending while a request is in flight).
+                    try { Answer(context, 500, "text/plain", e.Message); } catch (Exception) { }
                 }
             }
         }
