@@ -44,6 +44,7 @@ namespace Start
             MandatoryScenes.Clear();
             Mandatory("Services", ServicesScene.Build);
             Mandatory("Game", BuildGame);
+            Mandatory("Locations", LocationsScene.Build);
             SceneManager.RegisterScene("Preloader", BuildPreloader);
             SceneManager.RegisterScene("Main", BuildMain);
             SceneManager.RegisterScene("StandaloneTargetAdditions", LoginScene.Build);

@@ -43,7 +43,7 @@ namespace Start
             return component;
         }
 
-        /// <summary>Fills each serialized Component or GameObject field still unset with a child named after it.</summary>
+        /// <summary>Fills each serialized Component or GameObject field still unset with a child named after it, and each event, list or array with an empty one.</summary>
         private static void Bind(Component component)
         {
             for (var type = component.GetType(); type != null && type.Assembly != typeof(MonoBehaviour).Assembly; type = type.BaseType)
@@ -63,6 +63,12 @@ namespace Start
                         field.SetValue(component, fieldType.Assembly == typeof(ViewBuilder).Assembly || fieldType.Assembly == typeof(UiManager).Assembly
                             ? Build(fieldType, field.Name, component.transform, new (string, object)[0])
                             : Plain(fieldType, field.Name, component.transform));
+                    }
+                    else if (field.GetValue(component) == null && (typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(fieldType) || fieldType.IsArray
+                                 || fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>)))
+                    {
+                        // Events, lists and arrays come from a scene empty, never null.
+                        field.SetValue(component, fieldType.IsArray ? Array.CreateInstance(fieldType.GetElementType(), 0) : Activator.CreateInstance(fieldType));
                     }
                 }
             }

@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using Prividex.Code.Abstractions.Settings;
 using Prividex.Code.Abstractions.XmlLoader;
 using Prividex.Code.Common.Abstractions;
-using Prividex.Code.Common.Abstractions.PlayerData;
+using Prividex.Code.Common.Interfaces.PlayerData;
 using Prividex.Code.Common.Abstractions.Quests;
 using Prividex.Code.Common.Abstractions.UI.MessageDisplay;
 using Prividex.Code.Common.EnumsAndConstants;
+using Prividex.Code.Common.Interfaces.Settings;
 using Prividex.Code.Common.Utils;
 using Prividex.Code.Modules.CacheBreaking.Abstractions;
 using Prividex.Code.Modules.ChatCommands.Abstractions;
@@ -183,7 +183,7 @@ namespace Prividex.Code.Modules.Locations.Actors
 			settings = MainConvergence.Ask<ISettings>();
 			tweener = MainConvergence.Ask<ITweener>();
 
-			settings.AddSettingChangeHandler(BoolSettings.SuppressMonsterNames, ProcessSuppressMonsterNamesChange);
+			settings.AddSettingChangeHandler(BoolSettings.SuppressMonsterNamesOnLocations, ProcessSuppressMonsterNamesChange);
 
 			// The nameplate starts at location 0 and the arrow at the default cell until real
 			// location data arrives.
@@ -270,7 +270,7 @@ namespace Prividex.Code.Modules.Locations.Actors
 			if ( ! isLevelDataLoaded)
 				return;
 
-			if (command.Status != LocationsProtocol.CommandStatuses.Allowed)
+			if (command.Status != LocationsProtocol.CommandStatuses.Success)
 				return;
 
 			// If the player has no mapping yet, locationId defaults to 0. A missing list then
@@ -360,7 +360,7 @@ namespace Prividex.Code.Modules.Locations.Actors
 				// the player yet. Level and Gender are narrowed to byte.
 				var clientDataOfMyself = new ClientData
 				{
-					Status = LocationsProtocol.ClientStatuses.Exists,
+					Status = LocationsProtocol.ClientStatuses.Add,
 					Id = userId,
 					Level = (byte) currentPlayerLevel,
 					Gender = (byte) userCharacterGender,
@@ -409,7 +409,7 @@ namespace Prividex.Code.Modules.Locations.Actors
 			if ( ! isLevelDataLoaded)
 				return;
 
-			if (command.Status != LocationsProtocol.CommandStatuses.Allowed)
+			if (command.Status != LocationsProtocol.CommandStatuses.Success)
 				return;
 
 			ProcessLocation(command.LocationId, command.Cells, isMapUpdate: false);
@@ -474,7 +474,7 @@ namespace Prividex.Code.Modules.Locations.Actors
 						continue; // DO NOT FORGET player!
 
 					// Non-Exist locations doesn't count here, since we receive MapUpdateEventData only for Exist ones.
-					if ( ! cellsDatas.Exists(data => data.Status == LocationsProtocol.CellStatuses.Exist && data.Clients.Exists(clientData => ClientData.Compare(clientData, actor.ClientData))))
+					if ( ! cellsDatas.Exists(data => data.Status == LocationsProtocol.CellStatuses.Client && data.Clients.Exists(clientData => ClientData.Compare(clientData, actor.ClientData))))
 					{
 						locationIdToActors[actorIdToLocationId[actor.Id]].Remove(actor);
 						actorIdToLocationId.Remove(actor.Id);
@@ -494,7 +494,7 @@ namespace Prividex.Code.Modules.Locations.Actors
 				var clientsDatas = cellData.Clients;
 
 				// The cell is empty since no clients, so no other actions.
-				if (cellData.Status == LocationsProtocol.CellStatuses.NotExist)
+				if (cellData.Status == LocationsProtocol.CellStatuses.Empty)
 				{
 					// There can't be SOMEBODY (not-player) in this cell, so remove all of them if any.
 					foreach (var data in clientsDatas)
@@ -502,7 +502,7 @@ namespace Prividex.Code.Modules.Locations.Actors
 						if (data.Id == userId)
 							continue;
 
-						if (data.Status != LocationsProtocol.ClientStatuses.Not_Exists)
+						if (data.Status != LocationsProtocol.ClientStatuses.Delete)
 						{
 							var takenActor = actorsRunning.Find(actor => actor.Id == data.Id);
 
@@ -519,7 +519,7 @@ namespace Prividex.Code.Modules.Locations.Actors
 				else
 				{
 					// There can't be somebody at cells that are Exist, so remove actors that are not in non-Exists list.
-					if (clientsDatas.Any(data => data.Status == LocationsProtocol.ClientStatuses.Banned))
+					if (clientsDatas.Any(data => data.Status == LocationsProtocol.ClientStatuses.Overwrite))
 					{
 						var actorIdsOnGlobalCell = actorIdToGlobalCell.Where(pair => pair.Value == globalCell).Select(pair => pair.Key);
 						var notTakenActorIdsOnGlobalCell = actorIdsOnGlobalCell.Where(id => ! clientsDatas.Exists(data => data.Id == id)).ToList();
@@ -540,7 +540,7 @@ namespace Prividex.Code.Modules.Locations.Actors
 					}
 
 					// Then we need to remove all not-player actors not being processed, i.e. are on the cells that are not taken.
-					var clientDatasOfBots = clientsDatas.FindAll(data => data.Status == LocationsProtocol.ClientStatuses.Not_Exists);
+					var clientDatasOfBots = clientsDatas.FindAll(data => data.Status == LocationsProtocol.ClientStatuses.Delete);
 
 					foreach (var clientData in clientDatasOfBots)
 					{
@@ -553,8 +553,8 @@ namespace Prividex.Code.Modules.Locations.Actors
 						if (index + 1 < cellsDatas.Count)
 						{
 							var cellsDatasRange = cellsDatas.GetRange(index + 1, cellsDatas.Count - (index + 1));
-							var isRemainingCellsTaken = cellsDatasRange.Any(data => data.Status != LocationsProtocol.CellStatuses.MobsUnknown
-								&& data.Clients.Any(clientData2 => clientData2.Status == LocationsProtocol.ClientStatuses.Exists || clientData2.Status == LocationsProtocol.ClientStatuses.Banned));
+							var isRemainingCellsTaken = cellsDatasRange.Any(data => data.Status != LocationsProtocol.CellStatuses.Empty
+								&& data.Clients.Any(clientData2 => clientData2.Status == LocationsProtocol.ClientStatuses.Add || clientData2.Status == LocationsProtocol.ClientStatuses.Overwrite));
 
 							if (isRemainingCellsTaken)
 								continue;
@@ -580,12 +580,12 @@ namespace Prividex.Code.Modules.Locations.Actors
 
 					var currentPlayerLevel = playerModelProvider.GetPlayerModel().Level;
 
-					if (cellData.Status == LocationsProtocol.CellStatuses.Exist)
+					if (cellData.Status == LocationsProtocol.CellStatuses.Client)
 					{
 						foreach (var clientData in clientsDatas)
 						{
 							// Clients who has left and client who enter the cell they are already at are doing nothing
-							if (clientData.Status != LocationsProtocol.ClientStatuses.Exists && clientData.Status != LocationsProtocol.ClientStatuses.Banned)
+							if (clientData.Status != LocationsProtocol.ClientStatuses.Add && clientData.Status != LocationsProtocol.ClientStatuses.Overwrite)
 								continue;
 
 							// It means club has already seen the client in some cell.
@@ -773,7 +773,7 @@ namespace Prividex.Code.Modules.Locations.Actors
 			// late reply to 3 is dropped even when it arrives after 4.
 			var requestId = ++waypointsRequestId;
 
-			xmlLoader.FetchAsync(mainHostnameProvider.GetMainHostUrl() + "xml/questxml.php?t=quest_waypoints", FillQuestWaypointsAsync, HandleResponseError, alphabetizeAttributes: false);
+			xmlLoader.FetchAsync(mainHostnameProvider.GetMainHostUrl() + "xml/questxml.php?t=quest_waypoints", FillQuestWaypointsAsync, HandleResponseError, false);
 
 			return;
 
@@ -832,7 +832,7 @@ namespace Prividex.Code.Modules.Locations.Actors
 			// While the setting is off, currentCursorGlobalCell is not updated. After the setting
 			// is turned on, the first move still treats the last cell recorded while it was on as
 			// the old cell.
-			if (settings.GetSetting(BoolSettings.SuppressMonsterNames))
+			if (settings.GetSetting(BoolSettings.SuppressMonsterNamesOnLocations))
 			{
 				// Actors under the old cursor cell are collected before currentCursorGlobalCell
 				// changes, then those under the new cell are added. Both groups are refreshed, so
@@ -849,7 +849,7 @@ namespace Prividex.Code.Modules.Locations.Actors
 		{
 			// A name is hidden only when suppression is on and the cursor is not on the actor's
 			// cell. A null cursor cell never equals an actor's cell.
-			actor.SuppressName = actor.CurrentGlobalCell != currentCursorGlobalCell && settings.GetSetting(BoolSettings.SuppressMonsterNames);
+			actor.SuppressName = actor.CurrentGlobalCell != currentCursorGlobalCell && settings.GetSetting(BoolSettings.SuppressMonsterNamesOnLocations);
 		}
 
 		#endregion

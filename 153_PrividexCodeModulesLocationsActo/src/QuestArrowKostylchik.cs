@@ -1,7 +1,8 @@
 using System.Collections.Generic;
 using System.Xml.Linq;
 using com.rensavik.Unity.MyUpdate.Abstractions;
-using Prividex.Code.Abstractions.Settings;
+using Prividex.Code.Common.EnumsAndConstants;
+using Prividex.Code.Common.Interfaces.Settings;
 using Prividex.Code.Modules.Locations.Commons;
 using Prividex.Code.Modules.Locations.LocationsConvergenceShortcut;
 using Prividex.Code.Modules.MainConvergenceShortcut;
@@ -65,7 +66,7 @@ namespace Prividex.Code.Modules.Locations.Actors
 			cellsTuples = new List<CellTuple>();
 			myUpdateRegistry = MainConvergence.Ask<IMyUpdateRegistry>();
 			settings = MainConvergence.Ask<ISettings>();
-			settings.AddSettingChangeHandler(BoolSettings.DrawPlayerToWaypointArrow, x => PendRefresh());
+			settings.AddSettingChangeHandler(BoolSettings.DontTrackQuests, x => PendRefresh());
 			myUpdateRegistry.RegisterUpdateFunction(MyUpdate);
 		}
 
@@ -126,7 +127,7 @@ namespace Prividex.Code.Modules.Locations.Actors
 		void Refresh()
 		{
 			// The arrow is hidden when the setting reads true.
-			if (cellsTuples.Count < 1 || settings.GetSetting(BoolSettings.DrawPlayerToWaypointArrow) == true || actorTransform == null || playerGlobalCell == null)
+			if (cellsTuples.Count < 1 || settings.GetSetting(BoolSettings.DontTrackQuests) == true || actorTransform == null || playerGlobalCell == null)
 			{
 				ActuallyHide();
 				return;

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using com.rensavik.Unity.MyUpdate.Abstractions;
-using Prividex.Code.Abstractions.Settings;
-using Prividex.Code.Common.Abstractions;
-using Prividex.Code.Common.Abstractions.PlayerData;
+using Prividex.Code.Common.Interfaces;
+using Prividex.Code.Common.Interfaces.PlayerData;
 using Prividex.Code.Common.EnumsAndConstants;
+using Prividex.Code.Common.Interfaces.Settings;
 using Prividex.Code.Modules.CacheBreaking.Abstractions;
 using Prividex.Code.Modules.Locations.Backgrounds.Abstractions;
 using Prividex.Code.Modules.Locations.Commons;
@@ -93,10 +93,10 @@ namespace Prividex.Code.Modules.Locations.Backgrounds {
 		/// </summary>
 		public void HandleAllReady() {
 			ISettings settings = MainConvergence.Ask<ISettings>();
-			settings.AddSettingChangeHandler(BoolSettings.MapGridActivity, UpdateMapGridActivity);
+			settings.AddSettingChangeHandler(BoolSettings.MapGrid, UpdateMapGridActivity);
 			settings.AddSettingChangeHandler(FloatSettings.MapGridAlpha, UpdateMapGridAlpha);
 			settings.AddSettingChangeHandler(FloatSettings.MapGridColor, UpdateMapGridColor);
-			UpdateMapGridActivity(settings.GetSetting(BoolSettings.MapGridActivity));
+			UpdateMapGridActivity(settings.GetSetting(BoolSettings.MapGrid));
 			UpdateMapGridAlpha(settings.GetSetting(FloatSettings.MapGridAlpha));
 			UpdateMapGridColor(settings.GetSetting(FloatSettings.MapGridColor));
 
@@ -195,7 +195,7 @@ namespace Prividex.Code.Modules.Locations.Backgrounds {
 				// Backgrounds removed above for a stale cache breaker are recreated here with the
 				// new breaker.
 				if (!locationsIdsWithRunningBackgrounds.Contains(locationData.Id)) {
-					Vector3Int globalCellOfLocation = (Vector3Int) locationData.LocationCoordinates.LocationCoordinatesToCellOfLocation();
+					Vector3Int globalCellOfLocation = (Vector3Int) LocationsUtils.LocationCoordinatesToCellOfLocation(locationData.LocationCoordinates);
 					LocationsBackgroundRunData runData = new LocationsBackgroundRunData {
 						Tweener = tweener,
 						StaticsHostUrl = staticsHostUrl,
@@ -238,7 +238,7 @@ namespace Prividex.Code.Modules.Locations.Backgrounds {
 		private Rect GetLocationWorldRect(LocationData locationData) {
 			bool hasWorldRect = locationIdToWorldRect.TryGetValue(locationData.Id, out Rect worldRect);
 			if (!hasWorldRect) {
-				worldRect = locationData.LocationCoordinates.GetLocationWorldRect(backgroundsTilemap.layoutGrid);
+				worldRect = LocationsUtils.GetLocationWorldRect(locationData.LocationCoordinates, backgroundsTilemap.layoutGrid);
 				locationIdToWorldRect.Add(locationData.Id, worldRect);
 			}
 			return worldRect;
@@ -256,8 +256,8 @@ namespace Prividex.Code.Modules.Locations.Backgrounds {
 			Vector3 max = cameraa.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height)) + inflate;
 			Vector3Int globalCellMin = grid.WorldToCell(min);
 			Vector3Int globalCellMax = grid.WorldToCell(max);
-			Vector2Int locationCoordinatesMin = ((Vector2Int) globalCellMin).GlobalCellToLocationCoordinates();
-			Vector2Int locationCoordinatesMax = ((Vector2Int) globalCellMax).GlobalCellToLocationCoordinates();
+			Vector2Int locationCoordinatesMin = LocationsUtils.GlobalCellToLocationCoordinates((Vector2Int) globalCellMin);
+			Vector2Int locationCoordinatesMax = LocationsUtils.GlobalCellToLocationCoordinates((Vector2Int) globalCellMax);
 
 			Rect cameraWorldRect = new Rect(min.x, min.y, max.x - min.x, max.y - min.y);
 
@@ -308,7 +308,7 @@ namespace Prividex.Code.Modules.Locations.Backgrounds {
 			for (int x = locationCoordinatesMin.x; x <= locationCoordinatesMax.x; x++) {
 				for (int y = locationCoordinatesMin.y; y >= locationCoordinatesMax.y; y--) {
 					Vector2Int locationCoordinates = new Vector2Int(x, y);
-					Vector2Int locationGridCell = locationCoordinates.LocationCoordinatesToCellOfLocation();
+					Vector2Int locationGridCell = LocationsUtils.LocationCoordinatesToCellOfLocation(locationCoordinates);
 					if (alreadyFilledLocationCoordinates.Contains(locationCoordinates)) {
 						// Marks are tracked in a set that lives across passes, so each tile is set
 						// or cleared only when its state changes.
@@ -331,7 +331,7 @@ namespace Prividex.Code.Modules.Locations.Backgrounds {
 		/// them.
 		/// </summary>
 		private void UnfillGrid(LocationData locationData) {
-			Vector2Int locationGridCell = locationData.LocationCoordinates.LocationCoordinatesToCellOfLocation();
+			Vector2Int locationGridCell = LocationsUtils.LocationCoordinatesToCellOfLocation(locationData.LocationCoordinates);
 			for (int x = 0; x < LocationsConstants.CellsPerLocation.x; x++) {
 				for (int y = 0; y < LocationsConstants.CellsPerLocation.y; y++) {
 					Vector2Int locationCell = new Vector2Int(x, y);
@@ -342,7 +342,7 @@ namespace Prividex.Code.Modules.Locations.Backgrounds {
 		}
 
 		private void FillGrid(LocationData locationData, TileBase tileBase, Races currentPlayerRace) {
-			Vector2Int locationGridCell = locationData.LocationCoordinates.LocationCoordinatesToCellOfLocation();
+			Vector2Int locationGridCell = LocationsUtils.LocationCoordinatesToCellOfLocation(locationData.LocationCoordinates);
 			for (int x = 0; x < LocationsConstants.CellsPerLocation.x; x++) {
 				for (int y = 0; y < LocationsConstants.CellsPerLocation.y; y++) {
 					Vector2Int relativeCell = new Vector2Int(x, y);
@@ -352,7 +352,7 @@ namespace Prividex.Code.Modules.Locations.Backgrounds {
 					bool hasAllowedRace = !locationData.CellInLocationToAllowedRaces.TryGetValue(relativeCell, out List<Races> allowedRaces) ||
 					                      allowedRaces.Contains(currentPlayerRace);
 					// A cell with no passability entry counts as impassable.
-					bool passable = hasPassability && passability.HasFlag(Passability.Passable);
+					bool passable = hasPassability && passability.HasFlag(Passability.SurfacePassable);
 					Vector3Int wholeLevelPosition = LocationsConstants.HexagonTileOffset + (Vector3Int)locationGridCell + (Vector3Int)relativeCell;
 					// Every cell is written, clearing stale tiles from an earlier fill.
 					if (passable && hasAllowedRace) {

@@ -94,7 +94,7 @@ namespace Prividex.Code.Modules.Locations.BattleIndications
             
             foreach (var cell in command.Cells)
             {
-                if (cell.Status != CellStatuses.HasPvp)
+                if (cell.Status != CellStatuses.Fight)
                 {
                     continue;
                 }
@@ -112,7 +112,7 @@ namespace Prividex.Code.Modules.Locations.BattleIndications
                     var clientStatus = clientData.Status;
                     // Only fighters InBattle or Undefined are counted. Fighters with other
                     // statuses, such as leaving, are skipped.
-                    if (clientStatus is not (ClientStatuses.InBattle or ClientStatuses.Undefined))
+                    if (clientStatus is not (ClientStatuses.Add or ClientStatuses.Overwrite))
                     {
                         continue;
                     }
@@ -179,7 +179,7 @@ namespace Prividex.Code.Modules.Locations.BattleIndications
                 
                 switch (cell.Status)
                 {
-                    case CellStatuses.HasPvp:
+                    case CellStatuses.Fight:
                         var alliesData =
                             cell.Clients.FindAll(data => RaceUtils.CompareRacesBotwise(data.Race, playerRace));
                         var enemiesData =
@@ -188,16 +188,16 @@ namespace Prividex.Code.Modules.Locations.BattleIndications
                         // Distinct and the hash sets collapse duplicate ids, so one fighter is
                         // counted once per side.
                         var alliesIds =
-                            alliesData.Where(data => data.Status is ClientStatuses.InBattle or ClientStatuses.Undefined)
+                            alliesData.Where(data => data.Status is ClientStatuses.Add or ClientStatuses.Overwrite)
                                       .Select(data => data.Id).Distinct().ToHashSet();
                         var enemiesIds =
-                            enemiesData.Where(data => data.Status is ClientStatuses.InBattle or ClientStatuses.Undefined)
+                            enemiesData.Where(data => data.Status is ClientStatuses.Add or ClientStatuses.Overwrite)
                                        .Select(data => data.Id).Distinct().ToHashSet();
                         var disappearedAlliesIds =
-                            alliesData.Where(data => data.Status == ClientStatuses.LeavingBattle)
+                            alliesData.Where(data => data.Status == ClientStatuses.Delete)
                                       .Select(data => data.Id).Distinct().ToHashSet();
                         var disappearedEnemiesIds =
-                            enemiesData.Where(data => data.Status == ClientStatuses.LeavingBattle)
+                            enemiesData.Where(data => data.Status == ClientStatuses.Delete)
                                        .Select(data => data.Id).Distinct().ToHashSet();
 
                         // BattleIndicatorMeta is a struct, so when no marker matches, Find returns
@@ -209,7 +209,7 @@ namespace Prividex.Code.Modules.Locations.BattleIndications
                         var indicatorExist = indicatorMeta.Indicator != null;
                         // A single Undefined fighter turns the event into a full replacement of
                         // both lists instead of an incremental change.
-                        var effectWholeUpdate = cell.Clients.Exists(data => data.Status == ClientStatuses.Undefined);
+                        var effectWholeUpdate = cell.Clients.Exists(data => data.Status == ClientStatuses.Overwrite);
 
                         if (!indicatorExist)
                         {

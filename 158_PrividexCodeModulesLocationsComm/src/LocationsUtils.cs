@@ -43,12 +43,12 @@ namespace Prividex.Code.Modules.Locations.Commons
             return cellInLocation.y * LocationsConstants.CellsPerLocation.x + cellInLocation.x;
         }
 
-        public static Vector2Int LocationCoordinatesToCellOfLocation(this Vector2Int locationCoordinates)
+        public static Vector2Int LocationCoordinatesToCellOfLocation(Vector2Int locationCoordinates)
         {
             return Vector2Int.Scale(locationCoordinates, LocationsConstants.CellsPerLocation);
         }
 
-        public static Vector2Int GlobalCellToLocationCoordinates(this Vector2Int globalCell)
+        public static Vector2Int GlobalCellToLocationCoordinates(Vector2Int globalCell)
         {
             // I'm doing cells per location factor division to snap non-essential, irrelevant values to 0,
             // by the assumption that "LocationsConstants.CellsPerLocation" is big enough..
@@ -73,7 +73,7 @@ namespace Prividex.Code.Modules.Locations.Commons
             return globalCell - cellOfLocation;
         }
 
-        public static Rect GetLocationWorldRect(this Vector2Int locationCoordinates, Grid grid)
+        public static Rect GetLocationWorldRect(Vector2Int locationCoordinates, Grid grid)
         {
             var topLeftCorner = LocationCoordinatesToLocationWorldTopLeftCorner(locationCoordinates, grid);
             // Rect takes its bottom edge as y, so the 330-high image extends down from the

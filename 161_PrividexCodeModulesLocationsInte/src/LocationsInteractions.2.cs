@@ -381,7 +381,7 @@ namespace Prividex.Code.Modules.Locations.Interactions {
 					cursorMode = LocationsGridCellIndicator.GridCellIndicatorModes.CursorPathfinding;
 					// The post-search mode is attack only for an enemy cell that is not passable.
 					// Every other cell gets the move mode.
-					if(cursorCellPassability.HasFlag(Passability.Passable) || !cursorCellPassability.HasFlag(Passability.Enemies)) {
+					if(cursorCellPassability.HasFlag(Passability.Safe) || !cursorCellPassability.HasFlag(Passability.ContainsEnemyEntity)) {
 						cursorModeAfterCompletePathfinding = LocationsGridCellIndicator.GridCellIndicatorModes.CursorMove;
 					} else {
 						cursorModeAfterCompletePathfinding = LocationsGridCellIndicator.GridCellIndicatorModes.CursorAttack;
@@ -406,7 +406,7 @@ namespace Prividex.Code.Modules.Locations.Interactions {
 					highlightedObject = interactableLocationsObjectUnderPointer;
 					highlightedObject?.Highlight();
 					pointerCursorController.SetRegularCursorTo(highlightedObject != null
-						? MouseCursors.Interact
+						? MouseCursors.Pointer
 						: MouseCursors.Default);
 				}
 
@@ -440,7 +440,7 @@ namespace Prividex.Code.Modules.Locations.Interactions {
 										LocationId = GetLocationIdByGlobalCell(currentCursorCell),
 										Mode = isPathComplete
 											? cursorModeAfterCompletePathfinding
-											: LocationsGridCellIndicator.GridCellIndicatorModes.CursorCannot
+											: LocationsGridCellIndicator.GridCellIndicatorModes.CursorNoMove
 									});
 								}
 							}
@@ -496,13 +496,13 @@ namespace Prividex.Code.Modules.Locations.Interactions {
 						Passability cursorCellPassability = GetGlobalCellPassability(currentCursorCell);
 						// Cells carrying neither Impassable nor Level are refused with the level
 						// message before any movement starts.
-						if(!cursorCellPassability.HasFlag(Passability.Impassable) && !cursorCellPassability.HasFlag(Passability.Level)) {
+						if(!cursorCellPassability.HasFlag(Passability.Invalid) && !cursorCellPassability.HasFlag(Passability.LevelPassable)) {
 							messagesDisplay.ShowMessage(localizations.GetLocalizedString("LocationClient.LevelTooLow"));
 							return;
 						}
 						// An enemy cell that is not passable becomes the battle target, and it is
 						// the only enemy cell the path may enter.
-						movingToBattleCell = cursorCellPassability.HasFlag(Passability.Passable) || !cursorCellPassability.HasFlag(Passability.Enemies)
+						movingToBattleCell = cursorCellPassability.HasFlag(Passability.Safe) || !cursorCellPassability.HasFlag(Passability.ContainsEnemyEntity)
 							? null
 							: currentCursorCell;
 						DepartPlayerActorTo(new[] { currentCursorCell }, null);
@@ -630,9 +630,9 @@ namespace Prividex.Code.Modules.Locations.Interactions {
 						destinationIndicatorDepth);
 					Passability destinationPassability = GetGlobalCellPassability(destination);
 					destinationIndicator.Run(new LocationsGridCellIndicator.RunData {
-						Mode = destinationPassability.HasFlag(Passability.Enemies) && !destinationPassability.HasFlag(Passability.Passable)
-							? LocationsGridCellIndicator.GridCellIndicatorModes.PlayerDestinationBattle
-							: LocationsGridCellIndicator.GridCellIndicatorModes.PlayerDestination
+						Mode = destinationPassability.HasFlag(Passability.ContainsEnemyEntity) && !destinationPassability.HasFlag(Passability.Safe)
+							? LocationsGridCellIndicator.GridCellIndicatorModes.DestinationAttack
+							: LocationsGridCellIndicator.GridCellIndicatorModes.DestinationMove
 					});
 				} else {
 					ClearPreparedPath();
@@ -652,9 +652,9 @@ namespace Prividex.Code.Modules.Locations.Interactions {
 								destinationIndicatorDepth);
 							Passability destinationPassability = GetGlobalCellPassability(destination);
 							destinationIndicator.Run(new LocationsGridCellIndicator.RunData {
-								Mode = destinationPassability.HasFlag(Passability.Enemies) && !destinationPassability.HasFlag(Passability.Passable)
-									? LocationsGridCellIndicator.GridCellIndicatorModes.PlayerDestinationBattle
-									: LocationsGridCellIndicator.GridCellIndicatorModes.PlayerDestination
+								Mode = destinationPassability.HasFlag(Passability.ContainsEnemyEntity) && !destinationPassability.HasFlag(Passability.Safe)
+									? LocationsGridCellIndicator.GridCellIndicatorModes.DestinationAttack
+									: LocationsGridCellIndicator.GridCellIndicatorModes.DestinationMove
 							});
 						}
 					});
@@ -828,12 +828,12 @@ namespace Prividex.Code.Modules.Locations.Interactions {
 		/// </summary>
 		bool GetCellPassability(Vector2Int globalCell, bool isBattleOk) {
 			Passability globalCellPassability = GetGlobalCellPassability(globalCell);
-			bool isAvailable = globalCellPassability.HasFlag(Passability.Available);
-			bool haveAccessLevel = globalCellPassability.HasFlag(Passability.Level);
-			bool isChecked = globalCellPassability.HasFlag(Passability.Race);
-			bool isPassable = globalCellPassability.HasFlag(Passability.Passable);
-			bool haveEnemies = globalCellPassability.HasFlag(Passability.Enemies);
-			bool haveBattle = globalCellPassability.HasFlag(Passability.Battle);
+			bool isAvailable = globalCellPassability.HasFlag(Passability.SurfacePassable);
+			bool haveAccessLevel = globalCellPassability.HasFlag(Passability.LevelPassable);
+			bool isChecked = globalCellPassability.HasFlag(Passability.RacePassable);
+			bool isPassable = globalCellPassability.HasFlag(Passability.Safe);
+			bool haveEnemies = globalCellPassability.HasFlag(Passability.ContainsEnemyEntity);
+			bool haveBattle = globalCellPassability.HasFlag(Passability.Locked);
 			bool isCellOk = isAvailable && haveAccessLevel && isChecked
 				&& !haveBattle && (!haveEnemies || isPassable || isBattleOk);
 			return isCellOk;
@@ -854,12 +854,12 @@ namespace Prividex.Code.Modules.Locations.Interactions {
 			Vector2Int globalCell) {
 			LocationData locationData = Array.Find(levelData.Locations, data => data.LocationCoordinates == locationCoordinates);
 			if(locationData == null) {
-				return Passability.Impassable;
+				return Passability.Invalid;
 			}
 
 			var isFound = globalCellToNominalPassability.TryGetValue(globalCell, out Passability result);
 			if(!isFound) {
-				return Passability.Impassable;
+				return Passability.Invalid;
 			}
 			
 			CellData cellData = null;
@@ -873,10 +873,10 @@ namespace Prividex.Code.Modules.Locations.Interactions {
 				// A null race list, or no race table at all, means the cell has no race
 				// restriction.
 				if(raceList == null || raceList.Contains(userRace)) {
-					result |= Passability.Race;
+					result |= Passability.RacePassable;
 				}
 			} else {
-				result |= Passability.Race;
+				result |= Passability.RacePassable;
 			}
 
 			int userLevel = userModel.Level;
@@ -884,16 +884,16 @@ namespace Prividex.Code.Modules.Locations.Interactions {
 			// check.
 			locationData.CellInLocationToLevel.TryGetValue(cellInLocation, out byte level);
 			if(level <= userLevel) {
-				result |= Passability.Level;
+				result |= Passability.LevelPassable;
 			}
 
-			if(cellData != null && cellData.Status is LocationsProtocol.CellStatuses.Usual or LocationsProtocol.CellStatuses.Exit
+			if(cellData != null && cellData.Status is LocationsProtocol.CellStatuses.Client or LocationsProtocol.CellStatuses.Fight
 				&& cellData.Clients.Exists(clientData => !RaceUtils.CompareRacesBotwise(clientData.Race, userRace))) {
-				result |= Passability.Enemies;
+				result |= Passability.ContainsEnemyEntity;
 			}
 
-			if(cellData is {Status: LocationsProtocol.CellStatuses.Battle}) {
-				result |= Passability.Battle;
+			if(cellData is {Status: LocationsProtocol.CellStatuses.Locked}) {
+				result |= Passability.Locked;
 			}
 		
 			return result;
@@ -914,9 +914,9 @@ namespace Prividex.Code.Modules.Locations.Interactions {
 		/// </summary>
 		public void RespondToUiOpen(Uis ui) {
 			switch(ui) {
-				case Uis.Quests:
+				case Uis.QuestlogWindow:
 				case Uis.NpcDialog:
-				case Uis.ConfirmDialog:
+				case Uis.YesNoWindow:
 					break;
 				default:
 					StopPlayerMovement();

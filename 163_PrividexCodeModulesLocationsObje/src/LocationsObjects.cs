@@ -289,7 +289,7 @@ namespace Prividex.Code.Modules.Locations.Objects {
         public ILocationsObject GetInteractableLocationsObjectUnderWorldPoint2D(Vector2 worldPoint2D) {
             return LocationsObjectUnderWorldPointStaticResolver.GetTopLocationsObjectUnderWorldPoint2D(
                 runningObjectByTwoIds.Values,
-                worldPoint2D, o => o.ActionId != 0);
+                worldPoint2D, o => o.ActionId != 0, LocationsObjectUnderWorldPointStaticResolver.ResolverModes.Geometry);
         }
     }
 }

@@ -57,8 +57,8 @@ namespace Prividex.Code.Modules.Locations.PinchZoom
                 float conversion = 160 / Screen.dpi;
 
                 // Clamped so the stored value always stays between 0 and 1.
-                settings.SetSetting(FloatSettings.SectorHorizonMinimumScaling,
-                    Mathf.Clamp01(settings.GetSetting(FloatSettings.SectorHorizonMinimumScaling) - difference * conversion * zoomSpeed));
+                settings.SetSetting(FloatSettings.MapScale,
+                    Mathf.Clamp01(settings.GetSetting(FloatSettings.MapScale) - difference * conversion * zoomSpeed));
             }
         }
     }

@@ -2,7 +2,8 @@ namespace Prividex.Code.Modules.Locations.Viewport
 {
     using Prividex.Code.Modules.Locations.Actors.Abstractions;
     using Prividex.Code.Modules.Locations.Commons;
-    using Prividex.Code.Abstractions.Settings;
+    using Prividex.Code.Common.EnumsAndConstants;
+    using Prividex.Code.Common.Interfaces.Settings;
     using System;
     using System.Collections;
     using System.Runtime.CompilerServices;
@@ -91,8 +92,8 @@ namespace Prividex.Code.Modules.Locations.Viewport
             yield return null;
 
             ISettings settings = MainConvergence.Ask<ISettings>();
-            settings.AddSettingChangeHandler(FloatSettings.Map, SetMapScale);
-            SetMapScale(settings.GetSetting(FloatSettings.Map));
+            settings.AddSettingChangeHandler(FloatSettings.MapScale, SetMapScale);
+            SetMapScale(settings.GetSetting(FloatSettings.MapScale));
 
 
             // This forces the first UpdateCamera call to size the camera, even though the scale

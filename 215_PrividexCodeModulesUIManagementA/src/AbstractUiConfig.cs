@@ -153,7 +153,8 @@ namespace Prividex.Code.Modules.UI.Management.Abstractions
         NYLetter,
         Payments,
         AUTHENTICATION,
-        AuthenticationUi
+        AuthenticationUi,
+        NpcDialog,
     }
 
     /// <summary>

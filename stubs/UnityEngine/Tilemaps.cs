@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Grid/GridLayout and UnityEngine.Tilemaps: cell/world conversion for rectangle and
-// (point-top) hexagon layouts; a tilemap keeps its tiles per cell and its color; nothing is drawn.
+// (point-top) hexagon layouts; a tilemap keeps its tiles per cell and its color, and the dump counts them; nothing is drawn.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -52,8 +53,8 @@ namespace UnityEngine.Tilemaps
         public Color color { get; set; } = Color.white;
     }
 
-    /// <summary>Keeps a tile per cell; its cells are those of the Grid above it.</summary>
-    public sealed class Tilemap : GridLayout
+    /// <summary>Keeps a tile per cell; its cells are those of the Grid above it. The dump shows how many of each tile it holds.</summary>
+    public sealed class Tilemap : GridLayout, Engine.IShowable
     {
         private readonly Dictionary<Vector3Int, TileBase> tiles = new Dictionary<Vector3Int, TileBase>();
 
@@ -67,6 +68,7 @@ namespace UnityEngine.Tilemaps
         public void SetTiles(Vector3Int[] positionArray, TileBase[] tileArray) { for (var i = 0; i < positionArray.Length; i++) SetTile(positionArray[i], tileArray[i]); }
         public TileBase GetTile(Vector3Int position) => tiles.TryGetValue(position, out var t) ? t : null;
         public void ClearAllTiles() => tiles.Clear();
+        string Engine.IShowable.Shows() => tiles.Count == 0 ? null : "tiles: " + string.Join(", ", tiles.Values.GroupBy(t => t.name).Select(g => $"{g.Key} x{g.Count()}"));
     }
 
     public sealed class TilemapRenderer : Renderer { }

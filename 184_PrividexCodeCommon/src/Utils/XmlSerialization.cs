@@ -31,6 +31,8 @@ namespace Prividex.Code.Common.Utils
             return (T)new XmlSerializer( typeof(T) ).Deserialize( xElement.CreateReader() );
         }
 
+        public static Task<T> DeserializeAsync<T>( XElement xElement ) => Task.Run( () => Deserialize<T>( xElement ) );
+
         public static void DeserializeAsync<T>( XElement xElement , Action<T> successHandler , Action<Exception> exceptionHandler = null )
         {
             monoBehaviour.StartCoroutine( Go( xElement , successHandler , exceptionHandler ) );

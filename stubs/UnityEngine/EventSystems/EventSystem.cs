@@ -140,7 +140,10 @@ namespace UnityEngine.EventSystems
 
         internal static void Set(GameObject target, string link) { over = target; Link = link; frame = Time.frameCount; }
 
-        /// <summary>`click <path>` (or `click <path> <link id>` to point at a link of the text there): pointer down, up and click.</summary>
+        /// <summary>
+        /// `click <path>` (or `click <path> <link id>` to point at a link of the text there): pointer down, up and click;
+        /// on a world object, the mouse there and its button pressed (`click <tilemap> x,y` for a cell).
+        /// </summary>
         internal static void Click(string argument)
         {
             string link = null;
@@ -153,6 +156,19 @@ namespace UnityEngine.EventSystems
             }
             if (target == null) { Console.WriteLine($"click: no object at {argument}"); return; }
             if (!target.activeInHierarchy) { Console.WriteLine($"click: {argument} is not active"); return; }
+            if (Camera.main && (target.GetComponent<GridLayout>() || target.GetComponentInChildren<Renderer>())
+                && ExecuteEvents.GetEventHandler<IPointerClickHandler>(target) == null && ExecuteEvents.GetEventHandler<IPointerDownHandler>(target) == null)
+            {
+                // A thing in the world (or, with "x,y", that cell of a grid or tilemap): the mouse goes where the main
+                // camera shows it and its left button is pressed, as the game reads the mouse there.
+                var cell = link?.Split(',');
+                var grid = target.GetComponent<GridLayout>();
+                var point = cell?.Length == 2 && grid ? grid.GetCellCenterWorld(new Vector3Int(int.Parse(cell[0]), int.Parse(cell[1]), 0)) : target.transform.position;
+                var screen = Camera.main.WorldToScreenPoint(point);
+                Input.mousePosition = new Vector3(screen.x, screen.y, 0);
+                Input.PressKey("Mouse0");
+                return;
+            }
             Set(target, link);
             var system = EventSystem.current;
             var data = new PointerEventData(system)

@@ -42,15 +42,16 @@ namespace Game.Tests.Login
 
         /// <summary>
         /// A start of the program (the PlayerPrefs file stays, the cookies go, as after a process exit), run until
-        /// its scenes are loaded.
+        /// its scenes are loaded; <paramref name="beforeScenes"/> runs once the registries are there, before any scene is built.
         /// </summary>
-        protected void StartProgram()
+        protected void StartProgram(Action beforeScenes = null)
         {
             EngineLoop.Reset();
             UnityWebRequest.ClearCookieCache(null);
             Authenticated = false;
             Boot.ServerUrl = Server.Url;
             Boot.RegisterScenes();
+            beforeScenes?.Invoke();
             SceneManager.LoadScene("Preloader");
             RunUntil(() => Ask<IAuthentication>() != null && !SceneManager.GetSceneByName("Preloader").IsValid());
             Ask<IAuthentication>().OnAuthenticated += () => Authenticated = true;
