@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using Prividex.Code.Common.EnumsAndConstants;
+using Prividex.Code.Common.Interfaces;
+using Prividex.Code.Common.Interfaces.Settings;
+using Prividex.Code.Modules.ChatCommands.Abstractions;
+using Prividex.Code.Modules.Locations.Client.Abstractions;
+using Start;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.Locations
+{
+    public class ViewTests : LocationsTest
+    {
+        [Fact]
+        public void TheCameraFollowsTheHeroZoomsWithTheMapScaleAndTheQuestArrowShows()
+        {
+            EnterMap();
+            var camera = Find("LocationsCamera").GetComponent<Camera>();
+            RunUntil(() => (Vector2)camera.transform.position == (Vector2)Find("Actors/hero").transform.position);
+            Ask<ISettings>().SetSetting(FloatSettings.MapScale, 0.5f);
+            Frames(2);
+            Assert.Equal(Screen.height / 2f, camera.orthographicSize);
+            // The waypoint is in the location to the east.
+            RunUntil(() => Find("QuestArrow").GetComponent<SpriteRenderer>().enabled);
+        }
+
+        [Fact]
+        public void TheConnectionStateReachesItsRespondersAndTheChatCommandReloadsTheMap()
+        {
+            var states = new List<object>();
+            StartProgram(() =>
+            {
+                Boot.Registry.Register(Fake<Prividex.Code.Common.Interfaces.PlayerData.ICurrentPlayerModelProvider>.Of(("GetPlayerModel", _ => Player)));
+                Boot.LocationsRegistry.Register(Fake<ILocationsClientConnectionStateChangeResponder>.Of(
+                    ("RespondToLocationsConnectionStateChange", args => { states.Add(args[0]); return null; })));
+            });
+            SignIn("hero", "hero123");
+            RunUntil(() => Find("Actors/hero") != null);
+            Assert.Equal(new object[] { ClientConnectionState.Connecting, ClientConnectionState.Connected }, states);
+
+            // As the chat commands' dispatcher (025) calls its responders.
+            Boot.Registry.AskAll<IReloadLocationsModuleChatCommandResponder>().ForEach(r => r.RespondToReloadLocationModuleChatCommand());
+            RunUntil(() => states.Count == 5 && Find("Actors/hero") != null);
+            Assert.Equal(new object[] { ClientConnectionState.NotConnected, ClientConnectionState.Connecting, ClientConnectionState.Connected }, states.GetRange(2, 3));
+        }
+    }
+}
