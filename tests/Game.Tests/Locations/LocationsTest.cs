@@ -1,8 +1,5 @@
 using System;
 using Game.Tests.Login;
-using Prividex.Code.Common.EnumsAndConstants;
-using Prividex.Code.Common.Interfaces.PlayerData;
-using Start;
 using UnityEngine;
 using UnityEngine.Engine;
 
@@ -15,15 +12,9 @@ namespace Game.Tests.Locations
     {
         protected const string Map = "Locations/";
 
-        /// <summary>
-        /// The current player as 169's provider will give it (PENDING(169): registered here until helper i9a's
-        /// implementation lands; then the program has it and this goes).
-        /// </summary>
-        protected static readonly IPlayerModel Player = Fake<IPlayerModel>.Of(("Level", _ => 5), ("Nickname", _ => "hero"), ("Race", _ => Races.Human));
-
         protected void EnterMap()
         {
-            StartProgram(() => Boot.Registry.Register(Fake<ICurrentPlayerModelProvider>.Of(("GetPlayerModel", _ => Player))));
+            StartProgram();
             SignIn("hero", "hero123");
             RunUntil(() => Find("Actors/hero") != null && Find("Actors/Rat") != null, 20);
         }

@@ -31,7 +31,6 @@ namespace Game.Tests.Locations
             var states = new List<object>();
             StartProgram(() =>
             {
-                Boot.Registry.Register(Fake<Prividex.Code.Common.Interfaces.PlayerData.ICurrentPlayerModelProvider>.Of(("GetPlayerModel", _ => Player)));
                 Boot.LocationsRegistry.Register(Fake<ILocationsClientConnectionStateChangeResponder>.Of(
                     ("RespondToLocationsConnectionStateChange", args => { states.Add(args[0]); return null; })));
             });
