@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using VelroLix.ThreeD.Presentation;
 using UniRx;
 using UnityEngine;
-using UnityUtils;
 
 namespace VelroLix {
     /// <summary>

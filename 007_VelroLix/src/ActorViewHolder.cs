@@ -2,7 +2,6 @@ using DG.Tweening;
 using VelroLix.ThreeD.Presentation;
 using UniRx;
 using UnityEngine;
-using UnityUtils;
 
 namespace VelroLix {
     public class ActorViewHolder : MonoBehaviour {

@@ -1,6 +1,5 @@
 using VelroLix.ThreeD.Presentation;
 using UnityEngine;
-using UnityUtils;
 
 namespace VelroLix {
     public class ActorsServiceCommunicator : MonoBehaviour {

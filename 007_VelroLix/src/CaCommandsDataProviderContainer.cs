@@ -1,7 +1,5 @@
 using System;
 using VelroLix;
-using VelroLix.FlashRewrittenClassStructure.config;
-using VelroLix.FlashRewrittenClassStructure.net.packet_handlers;
 using UnityEngine;
 
 namespace VelroLix

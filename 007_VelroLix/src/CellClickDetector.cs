@@ -1,5 +1,4 @@
 using System;
-using TMagic.Core;
 using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,4 +1,3 @@
-using TMConvergence;
 
 namespace VelroLix
 {

@@ -1,5 +1,4 @@
 using Prividex.Code.Mobile;
-using TMConvergence;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using System.Linq;
 using Prividex.Code.Common;
 using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces.UI;
-using TMConvergence;
 using UniRx;
 using UnityEngine;
 

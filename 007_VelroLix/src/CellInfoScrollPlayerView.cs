@@ -1,5 +1,4 @@
 using System.Linq;
-using TMConvergence;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

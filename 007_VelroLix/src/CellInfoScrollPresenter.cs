@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using PrividexCommon.Code.ConvergenceAbstraction;
 using Prividex.Code.Common.Interfaces.UI;
 using TMPro;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using LocationGraph1;
 using UnityEngine;
 
 namespace VelroLix

@@ -1,4 +1,3 @@
-using SLLib.DataProvider;
 using UnityEngine;
 
 namespace VelroLix

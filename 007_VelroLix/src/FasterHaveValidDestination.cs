@@ -1,8 +1,5 @@
 using System;
 using System.Linq;
-using NetMsg;
-using PrividexCommon.ActorInfo;
-using PrividexCommon.MapInfo;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

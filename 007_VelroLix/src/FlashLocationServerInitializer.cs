@@ -1,11 +1,8 @@
-using FlashRewrittenClassStructure.net;
-using FlashRewrittenClassStructure.net.packet_handlers;
 using FlashSubstitutes;
 using System.Reflection;
 using System.Xml;
 using VelroLix.FlashRewrittenClassStructure;
 using VelroLix.FlashRewrittenClassStructure.config;
-using VelroLix.FlashRewrittenClassStructure.net.packet_handlers;
 using VelroLix.FlashRewrittenClassStructure.net.server_types.worldofandrey;
 using VelroLix.FlashRewrittenClassStructure.popup;
 using UnityEngine;

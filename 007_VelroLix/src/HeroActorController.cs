@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Linq;
 using System;
 using UniRx;
-using Domain;
 
 namespace VelroLix
 {

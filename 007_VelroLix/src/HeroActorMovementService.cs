@@ -5,7 +5,6 @@ using DG.Tweening;
 using UniRx;
 using Prividex.Code.Common;
 using Prividex.Code.Common.Interfaces.UI.Panels;
-using Pathfinding;
 using VelroLix.AbstractFactories;
 using VelroLix.Attributes;
 using UnityEngine;

@@ -1,8 +1,4 @@
 using System;
-using TMagic.Abstractions.Facilities;
-using TMagic.Abstractions.Facilities.Viewmodels;
-using TMagic.Abstractions.Models;
-using TMagic.Core;
 using VelroLix;
 using VelroLix.Entities;
 using VelroLix.Infrastructure;
@@ -11,7 +7,6 @@ using UnityEngine;
 using VelroLix.Entities.Controllers;
 using Random = UnityEngine.Random;
 using DG.Tweening;
-using TMagic.Abstractions;
 
 namespace VelroLix
 {

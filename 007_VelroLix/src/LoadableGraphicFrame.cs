@@ -1,4 +1,3 @@
-using TMConvergence;
 using UnityEngine;
 
 namespace VelroLix

@@ -12,7 +12,6 @@ using Prividex.Code.Common.Xml;
 using UnityEngine;
 using UnityEngine.Networking;
 using UniRx;
-using WorldNet.Common;
 using MyStopwatch = VelroLix.Core.HiPerfTimer;
 using Type = VelroLix.XmlModels.Location.Objects.Type;
 using Action = VelroLix.XmlModels.Location.Objects.Action;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using VelroLix.ThreeD.Presentation;
 using UniRx;
 using UnityEngine;
-using UnityUtils;
 
 namespace VelroLix {
     /// <summary>

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using FensanixCommon;
-using FensanixCommon.MonoBehaviourUtils;
 using Prividex.Common.Refactoring;
 using UniRx;
 using UnityEngine;

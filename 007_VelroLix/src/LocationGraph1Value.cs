@@ -1,4 +1,3 @@
-using LocationGraph1;
 using UnityEngine;
 
 namespace VelroLix
@@ -9,14 +8,14 @@ namespace VelroLix
 		/// <summary>
 		/// Null until Initialize and again after Deinitialize; callers must check.
 		/// </summary>
-		public LocationGraph1.LocationGraph1 Value { get; private set; }
+		public LocationGraph1 Value { get; private set; }
 		
 
 		/// <summary>
 		/// Each call replaces the graph with a fresh, empty one.
 		/// </summary>
 		public void Initialize() =>
-			Value = new LocationGraph1.LocationGraph1();
+			Value = new LocationGraph1();
 
 		
 		public void Deinitialize() =>

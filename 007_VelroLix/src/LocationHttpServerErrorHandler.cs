@@ -1,6 +1,4 @@
 using System;
-using nanoPVR.GameRules.Mobs.API.Constants;
-using nanoPVR.Types;
 using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;

@@ -1,4 +1,3 @@
-using Converged;
 using System;
 using System.Collections.Generic;
 using VelroLix;

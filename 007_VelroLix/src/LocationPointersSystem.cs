@@ -1,4 +1,3 @@
-using Converged;
 using System;
 using System.Linq;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
-using nanoPVR.Types;
 using VelroLix.BugReports;
 using UniRx;
 using UnityEngine;

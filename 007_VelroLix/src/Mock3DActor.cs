@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityStandardAssets.Characters.ThirdPerson;
-using UnityUtils;
 
 namespace VelroLix {
     public class Mock3DActor : FastUpdatableActorViewBase, IPoolObject {

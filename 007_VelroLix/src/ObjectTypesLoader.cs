@@ -5,12 +5,9 @@ using System.Xml.Serialization;
 using UnityEngine;
 using UnityEngine.Networking;
 using UniRx;
-using Unity.Collections.LowLevel.Unsafe;
-using Unity.Jobs;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using Vis.ScrollViewPlus;
 
 namespace VelroLix
 {

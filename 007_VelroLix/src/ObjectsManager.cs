@@ -3,7 +3,6 @@ using System;
 using System.Text;
 using System.Collections.Generic;
 using System.Linq;
-using FensanixCommon;
 using UnityEngine;
 using UniRx;
 using VelroLix.XmlModels.Location.Objects;

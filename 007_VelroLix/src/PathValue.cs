@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using NewLocationGraph;
 using UnityEngine;
 
 namespace VelroLix

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using DG.Tweening;
-using nanoPVR.Types;
 using UniRx;
 using UnityEngine;
 

@@ -1,5 +1,3 @@
-using nanoPVR.Types;
-using XMLExtension = Prividex.Code.Common.Extensions.XMLExtension;
 
 namespace VelroLix
 {

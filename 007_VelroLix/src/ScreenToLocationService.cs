@@ -1,5 +1,3 @@
-using nanoPVR;
-using nanoPVR.Types;
 using SolroNex.XML.Classes;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using Prividex.Code.Common.Extensions;
 using System;
 using System.Linq;
-using TMConvergence;
 using UniRx;
 using UnityEngine;
 

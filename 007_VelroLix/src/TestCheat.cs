@@ -1,4 +1,3 @@
-using PrividexCommon.Code.ConvergenceAbstraction;
 using VelroLix.BugReports;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using VelroLix.FlashRewrittenClassStructure.helpers;
-using VelroLix.FlashRewrittenClassStructure.net.packet_handlers;
 using VelroLix.FlashRewrittenClassStructure.net.sockets.events;
 using VelroLix.FlashRewrittenClassStructure.utils;
 using UnityEngine;

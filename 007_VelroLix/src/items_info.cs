@@ -3,7 +3,6 @@ using FlashSubstitutes.flash.display;
 using VelroLix.FlashRewrittenClassStructure.config;
 using VelroLix.FlashRewrittenClassStructure.helpers;
 using VelroLix.FlashRewrittenClassStructure.net.data_structures;
-using VelroLix.FlashRewrittenClassStructure.net.packet_handlers;
 using VelroLix.FlashRewrittenClassStructure.popup;
 using VelroLix.FlashRewrittenClassStructure.popup.data_structures;
 

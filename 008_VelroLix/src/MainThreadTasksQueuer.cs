@@ -36,6 +36,14 @@ namespace VelroLix
             }
         }
 
+        /// <summary>Runs a plain task in the queue's turn and emits what it returns.</summary>
+        public IObservable<T> ScheduleTask<T>(Func<T> task) => ScheduleTask<T>(() => runTask(task));
+
+        IEnumerator runTask<T>(Func<T> task)
+        {
+            yield return task();
+        }
+
         public void ScheduleTask(Func<IEnumerator> task, Action callback)
         {
             _queue.Enqueue((task, null, callback));

@@ -26,13 +26,13 @@ namespace VelroLix.Chat
         private SmilesSelectionWindowCompound _smilesWindow;
 
         [SerializeField]
-        private Button _minimizeButton;
+        private UnityEngine.UI.Button _minimizeButton;
         [SerializeField]
-        private Button _enterButton;
+        private UnityEngine.UI.Button _enterButton;
         [SerializeField]
-        private Button _smilesButton;
+        private UnityEngine.UI.Button _smilesButton;
         [SerializeField]
-        private Button _clearButton;
+        private UnityEngine.UI.Button _clearButton;
 
         [SerializeField]
         private ChatChannelReactiveStatefulValue _chatChannel;

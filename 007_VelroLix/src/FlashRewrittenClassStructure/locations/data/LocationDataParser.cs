@@ -2,7 +2,6 @@ using System.Collections;
 using System.Linq;
 using FlashSubstitutes;
 using FlashSubstitutes.flash.utils;
-using FlashSubstitutes.internalHelpers;
 using UnityEngine;
 
 namespace VelroLix.FlashRewrittenClassStructure.locations.data

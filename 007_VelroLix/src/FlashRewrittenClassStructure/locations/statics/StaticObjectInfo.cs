@@ -2,7 +2,6 @@ using System;
 using FlashSubstitutes;
 using FlashSubstitutes.flash.geom;
 using FlashSubstitutes.flash.utils;
-using FlashSubstitutes.internalHelpers;
 using UnityEngine;
 
 namespace VelroLix.FlashRewrittenClassStructure.locations.statics

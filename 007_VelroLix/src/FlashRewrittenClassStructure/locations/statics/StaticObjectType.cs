@@ -1,7 +1,6 @@
 using System.Xml;
 using FlashSubstitutes;
 using FlashSubstitutes.flash.utils;
-using FlashSubstitutes.internalHelpers;
 
 namespace VelroLix.FlashRewrittenClassStructure.locations.statics
 {

@@ -1,6 +1,5 @@
 using FlashSubstitutes;
 using FlashSubstitutes.flash.utils;
-using FlashSubstitutes.internalHelpers;
 using UnityEngine;
 
 namespace VelroLix.FlashRewrittenClassStructure.locations.statics

@@ -1,6 +1,5 @@
 using FlashSubstitutes;
 using FlashSubstitutes.flash.utils;
-using FlashSubstitutes.internalHelpers;
 using VelroLix.FlashRewrittenClassStructure.locations.data;
 
 namespace VelroLix.FlashRewrittenClassStructure.locations.statics
