@@ -16,7 +16,8 @@ namespace VelroLix
     }
 
     /// <summary>
-    /// Fills an object's [RequireUnityObject] fields from the scene's ScriptableObjectsStaticInterface.
+    /// Fills an object's [RequireUnityObject] fields from the scene's ScriptableObjectsStaticInterface; a field the scene
+    /// holds nothing for stays empty (logged).
     /// </summary>
     public static class InjectorUtil
     {
@@ -33,9 +34,9 @@ namespace VelroLix
                     {
                         field.SetValue(target, _get.MakeGenericMethod(field.FieldType).Invoke(null, new object[] { attribute.Name }));
                     }
-                    catch (TargetInvocationException e)
+                    catch (TargetInvocationException e) when (e.InnerException is ApplicationException)
                     {
-                        throw e.InnerException;
+                        UnityEngine.Debug.LogWarning($"InjectorUtil: {type.Name}.{field.Name} stays empty: {e.InnerException.Message}");
                     }
                 }
             return target;
