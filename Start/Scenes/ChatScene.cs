@@ -45,6 +45,24 @@ namespace Start.Scenes
                 ("_friendsUsers", values.FriendsUsers), ("_blackListUsers", values.BlackListUsers), ("_gamePhpChatValue", values.GamePhpChat),
                 ("_chatActsValue", values.ChatActs), ("_jsActionReactiveStatelessValue", values.JsActions),
                 ("_listOfPlayersIsMinimizedValue", values.ListOfPlayersIsMinimized)));
+            // The chat's model: it polls the chat line's script (ChatProcUrl) into the channels' message lists and sends
+            // the player's messages; the map's location graph is not created here, so no neighbouring locations are sent.
+            SceneBuilder.Add<ChatModel>("ChatModel", panel.transform, Join(server,
+                ("_gamePhpChatValue", values.GamePhpChat), ("_heroLocation", SceneBuilder.Asset<IntValue>()),
+                ("_locationGraph", SceneBuilder.Asset<NewLocationGraphValue>()), ("_convergence", values.Convergence),
+                ("_nothingMessages", values.Messages(ChatChannel.Nothing)), ("_commonMessages", values.Messages(ChatChannel.Common)),
+                ("_tradeMessages", values.Messages(ChatChannel.Trade)), ("_clanMessages", values.Messages(ChatChannel.Clan)),
+                ("_privateMessages", values.Messages(ChatChannel.Private)), ("_raceMessages", values.Messages(ChatChannel.Race)),
+                ("_systemMessages", values.SystemMessages), ("_allMessages", values.Messages(ChatChannel.Logs)),
+                ("_commonTimer", values.Timer(ChatChannel.Common)), ("_tradeTimer", values.Timer(ChatChannel.Trade)),
+                ("_clanTimer", values.Timer(ChatChannel.Clan)), ("_privateTimer", values.Timer(ChatChannel.Private)),
+                ("_raceTimer", values.Timer(ChatChannel.Race)), ("_systemTimer", values.Timer(ChatChannel.System)),
+                ("_logsTimer", values.Timer(ChatChannel.Logs)), ("_chatChannel", SceneBuilder.Asset<ChatChannelReactiveStatefulValue>()),
+                ("_canWriteInClanChat", SceneBuilder.Asset<BoolReactiveStatefulValue>()), ("_canWriteInRaceChat", SceneBuilder.Asset<BoolReactiveStatefulValue>()),
+                ("_canWriteInCommonChat", SceneBuilder.Asset<BoolReactiveStatefulValue>()), ("_canWriteInTradeChat", SceneBuilder.Asset<BoolReactiveStatefulValue>()),
+                ("_canWriteInPrivateChat", SceneBuilder.Asset<BoolReactiveStatefulValue>()), ("_canWriteInSystemChat", SceneBuilder.Asset<BoolReactiveStatefulValue>()),
+                ("_canWriteInLogsChat", SceneBuilder.Asset<BoolReactiveStatefulValue>()), ("_jsActionReactiveStatelessValue", values.JsActions),
+                ("_chatIsMinimized", SceneBuilder.Asset<BoolReactiveStatefulValue>()), ("_requestTriesCount", SceneBuilder.Asset<IntValue>(("_value", 3)))));
             SceneBuilder.Add<ChatMenuActionProcessors>("ChatMenuActionProcessors", panel.transform, Join(Converged,
                 ("_chatActions", values.MenuActions), ("_systemMessages", values.SystemMessages)));
             SceneBuilder.Add<ChatContextMenuActionsHandler>("ChatContextMenuActionsHandler", panel.transform, Join(Converged,
@@ -104,6 +122,17 @@ namespace Start.Scenes
             public readonly ChatUserListReactiveCollectionValue ClanUsers = Collection<ChatUserListReactiveCollectionValue>();
             public readonly ChatUserListReactiveCollectionValue FriendsUsers = Collection<ChatUserListReactiveCollectionValue>();
             public readonly ChatUserListReactiveCollectionValue BlackListUsers = Collection<ChatUserListReactiveCollectionValue>();
+
+            private readonly Dictionary<ChatChannel, ChatMessageListReactiveCollectionValue> _messages = new Dictionary<ChatChannel, ChatMessageListReactiveCollectionValue>();
+            private readonly Dictionary<ChatChannel, FloatReactiveStatefulValue> _timers = new Dictionary<ChatChannel, FloatReactiveStatefulValue>();
+
+            /// <summary>A channel's message list (Logs: all messages).</summary>
+            public ChatMessageListReactiveCollectionValue Messages(ChatChannel channel) =>
+                _messages.TryGetValue(channel, out var list) ? list : _messages[channel] = Collection<ChatMessageListReactiveCollectionValue>();
+
+            /// <summary>A channel's cooldown before the next message.</summary>
+            public FloatReactiveStatefulValue Timer(ChatChannel channel) =>
+                _timers.TryGetValue(channel, out var timer) ? timer : _timers[channel] = SceneBuilder.Asset<FloatReactiveStatefulValue>();
 
             /// <summary>A collection value whose collection is made on first read (its asset's auto-initialized flag).</summary>
             private static T Collection<T>() where T : ScriptableObject => SceneBuilder.Asset<T>(("_autoInitialized", true));

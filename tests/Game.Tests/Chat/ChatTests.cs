@@ -5,8 +5,10 @@ using Game.Tests.Login;
 using Prividex.Code.Common.Interfaces.HotSwap;
 using Prividex.Code.Modules.BugReporter.Abstractions;
 using Start;
+using UniRx;
 using UnityEngine;
 using UnityEngine.Engine;
+using VelroLix;
 using VelroLix.Chat;
 using VelroLix.Markup;
 using Xunit;
@@ -42,6 +44,21 @@ namespace Game.Tests.Chat
             Assert.Equal("Master", values.GnomeRanks.Value[2]);
             Assert.Equal(new[] { "info_new_window", "incr_inv", "tradeinv" }, values.ChatActs.Value.Action.Select(a => a.Code));
             Assert.True(Requested("xml/chatlist.php?list=3"));
+        }
+
+        [Fact]
+        public void TheChatsMessagesArriveAndTheHerosMessageIsSentAndComesBack()
+        {
+            SignedIn();
+            var common = values.Messages(ChatChannel.Common);
+            RunUntil(() => common.Value.Any(m => m.Text == "Hail, travellers!" && m.From.Nick == "Gorm"));
+
+            var sent = false;
+            Object.FindObjectOfType<ChatModel>().SendChatMessage("Well met <b>all</b>", ChatChannel.Common).Subscribe(r => sent = r.Status.MessageWasSent);
+            RunUntil(() => sent && common.Value.Any(m => m.Text == "Well met <b>all</b>" && m.From.Nick == "hero"));
+            Assert.InRange(values.Timer(ChatChannel.Common).Value, 9f, 10f);
+            Assert.Single(common.Value, m => m.Text == "Hail, travellers!");
+            Assert.Contains("Well met", File.ReadAllText(Path.Combine(DataDir, "chat", "messages.xml")));
         }
 
         [Fact]
