@@ -1,6 +1,7 @@
 using System.Linq;
 using com.rensavik.Unity.Converged;
 using Prividex.Code.Common.EnumsAndConstants;
+using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.Battle;
 using Prividex.Code.Common.Interfaces.GameModel;
 using Prividex.Code.Common.Interfaces.GameState;
@@ -10,10 +11,11 @@ using UnityEngine;
 
 namespace Prividex.Code.Modules.Battle.Battlefield {
     class BattleSystemsController : ConvergedMonoBehaviour, IGameStateChangeResponder,
-        IBattleStartupInstructor, IBattleShutdownInstructor, IBattleGameStateDataProvider {
+        IBattleStartupInstructor, IBattleShutdownInstructor, IBattleGameStateDataProvider, IBattleCheck {
 
         public event System.Action OnBattleStartupInstruction;
         public event System.Action OnBattleShutdownInstruction;
+        public event System.Action<bool> OnBattleStateCheck;
 
         GameStates currentGameState;
         private BattleGameStateData battleGameStateData;
@@ -31,6 +33,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
             // Updated after acting, so the checks above compare against the state before this
             // change.
             currentGameState = newGameState;
+            OnBattleStateCheck?.Invoke(currentGameState == GameStates.Battle);
         }
 
         private void StartupBattle() {
@@ -102,6 +105,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
             // Raised only after every param is read, so listeners can call GetStateData and find
             // it filled in.
             OnBattleStartupInstruction?.Invoke();
+            Convergence.AskAll<IBattleStartupResponder>().ForEach(responder => responder.RespondToBattleStartup());
         }
 
         private void ShutdownBattle() {

@@ -24,6 +24,7 @@ using Prividex.Code.Common.Interfaces.UI;
 using Prividex.Code.Common.Interfaces.UI.CharacterInfo;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
 using Prividex.Code.Common.Utils;
+using Prividex.Code.Modules.Battle.Battlefield.BattleEvents.Abstractions;
 using Prividex.Code.Modules.Battle.Battlefield.Notifications;
 using Prividex.Code.Modules.Battle.Battlefield.Participants;
 using Prividex.Code.Modules.BugReporterProxy.Abstractions;
@@ -291,6 +292,8 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
 
             battlefieldModel.SetSizes(battleGameStateData.FieldWidth, battleGameStateData.FieldHeight);
             battlefieldModel.AprilJoke = battleGameStateData.AprilJoke;
+            battlefieldModel.UserId = battleGameStateData.UserId;
+            battlefieldModel.GameId = battleGameStateData.GameId;
 
             var battleChipsAtlassing = Convergence.Ask<BattleChipsAtlassing>();
             this.Trace(string.Format("Battle Diagnostics. Battlefield size: {0}. ChipsSprites from atlassing are not null: {1}", battlefieldModel.Size, battleChipsAtlassing.GetChipSprites(battlefieldModel.Size) != null));
@@ -419,6 +422,9 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
             participantsView.OnCharacterInfoButtonClick += userId =>
                                                                Convergence.AskAll<ICharacterInfoLauncher>()
                                                                           .ForEach(responder => responder.LaunchCharacterInfo(userId));
+
+            // The battle events (log, floats) learn of the field and its models here.
+            Convergence.AskAll<INewBattlefieldResponder>().ForEach(responder => responder.RespondToNewBattlefield(currentBattlefield, battlefieldModel, allBattleParticipantsModel));
         }
 
         /// <summary>
@@ -628,6 +634,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
             }
 
             OnBattlefieldDestroy?.Invoke();
+            Convergence.Ask<IBattleEventsDispatcher>().DispatchEvent(new BattleEventBattleShutdown());
 
             MyAssert.IsNotNull(battlefieldModel, "BattlefieldController, PerformShutdown, battlefieldModel");
             battlefieldModel.Clear();
@@ -1083,6 +1090,9 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
                             }
                         }
                     }
+
+                    // One server action ends here: its battle events are complete.
+                    queue.Enqueue(DispatchBattleEvent(new BattleEventActionDone()));
                 }
 
                 MyAssert.IsNotNull(battleCommandsSender, "BattlefieldController, HandleEventCommand, battleCommandsSender");
@@ -1297,6 +1307,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
             // Raised before RemoveClient, so the participant is still in the model when
             // subscribers run. OnClientRemoved follows the removal.
             OnClientDisqualified?.Invoke(userId);
+            Convergence.Ask<IBattleEventsDispatcher>().DispatchEvent(new BattleEventBeforeClientDisqualification { UserId = userId });
             MyAssert.IsNotNull(allBattleParticipantsModel, "BattlefieldController, PerformClientDisqualification, allBattleParticipantsModel");
             allBattleParticipantsModel.RemoveClient(userId);
             OnClientRemoved?.Invoke(userId);
@@ -1306,6 +1317,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
 
         private IEnumerator PerformClientDead(int userId) {
             OnClientDead?.Invoke(userId);
+            Convergence.Ask<IBattleEventsDispatcher>().DispatchEvent(new BattleEventClientDead { UserId = userId, IsMyOpponent = userId == allBattleParticipantsModel.RightForeParticipantId });
             MyAssert.IsNotNull(allBattleParticipantsModel, "BattlefieldController, PerformClientDead, allBattleParticipantsModel");
             // Called while the participant is still in the model, before RemoveClient.
             allBattleParticipantsModel.ZatychkaZeroParticipantHealthPoints(userId);
@@ -1335,6 +1347,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
 
         private IEnumerator PerformInstantNotification(InstantNotificationData notificationData) {
             OnInstantNotificationFromServer?.Invoke(notificationData);
+            Convergence.AskAll<IBattleNotificationFromServerResponder>().ForEach(responder => responder.RespondToBattleNotificationFromServer(notificationData));
 
             yield break;
         }
@@ -1412,12 +1425,14 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
 
         private IEnumerator PerformSpellCast(SpellCastData spellCastData) {
             OnSpellCast?.Invoke(spellCastData);
+            Convergence.Ask<IBattleEventsDispatcher>().DispatchEvent(new BattleEventSpellCast { SpellCastData = spellCastData });
 
             yield break;
         }
 
         private IEnumerator PerformBuffAddedNotification(BuffAddedData buffAddedData) {
             OnBuffAdded?.Invoke(buffAddedData);
+            Convergence.Ask<IBattleEventsDispatcher>().DispatchEvent(new BattleEventBuffAdded { Data = buffAddedData });
 
             yield break;
         }
@@ -1430,6 +1445,12 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
 
         private IEnumerator PerformPlayAbilityAnimationInstruction(PlayAnimationData data) {
             OnPlayAnimationInstruction?.Invoke(data);
+
+            yield break;
+        }
+
+        private IEnumerator DispatchBattleEvent<T>(T battleEvent) where T : AbstractBattleEvent {
+            Convergence.Ask<IBattleEventsDispatcher>().DispatchEvent(battleEvent);
 
             yield break;
         }
@@ -1459,6 +1480,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
 
                 if (currentOpponentId != 0) {
                     OnOpponentChange?.Invoke();
+                    Convergence.Ask<IBattleEventsDispatcher>().DispatchEvent(new BattleEventOpponentChange(newOpponentId));
                 }
 
                 if (allBattleParticipantsModel.IsLeftParticipantIdGood && allBattleParticipantsModel.IsRightParticipantIdGood) {
@@ -1497,6 +1519,15 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
 
                 if (isBattleResolved) {
                     OnBattleTurnChange?.Invoke(oldIsMyTurn, statusData.IsMyTurn);
+                    var eventsDispatcher = Convergence.Ask<IBattleEventsDispatcher>();
+                    eventsDispatcher.DispatchEvent(new BattleEventActionDoneKostyl());
+                    eventsDispatcher.DispatchEvent(new BattleEventTurnChangeKostyl {
+                        NotificationData = new InstantNotificationData {
+                            Type = InstantNotificationTypes.OwnerTurn,
+                            UserOneId = statusData.IsMyTurn ? allBattleParticipantsModel.LeftForeParticipantId : allBattleParticipantsModel.RightForeParticipantId,
+                            UserTwoId = statusData.IsMyTurn ? allBattleParticipantsModel.RightForeParticipantId : allBattleParticipantsModel.LeftForeParticipantId
+                        }
+                    });
                 }
             }
 
