@@ -53,6 +53,7 @@ namespace Start
             Mandatory("Clans", ClansScene.Build);
             Mandatory("Training", TrainingScene.Build);
             Mandatory("WorldMap", WorldMapScene.Build);
+            Mandatory("Battle", BattleScene.Build);
         }
 
         /// <summary>Registers a scene that SystemController loads with the mandatory ones.</summary>
@@ -89,7 +90,6 @@ namespace Start
             SceneBuilder.Add<CurrentPlayerModelProvider>("CurrentPlayerModelProvider", ("convergence", Registry));
             SceneBuilder.Add<MainCameraGetter>("MainCameraGetter", ("convergence", Registry),
                 ("mainCamera", new GameObject("Main Camera").AddComponent<Camera>()));
-            SceneBuilder.Add<NoBattleCheck>("BattleCheck", ("convergence", Registry));
             // Here, with GameController, which subscribes to it in its Start; the sign-in screen it runs is in "StandaloneTargetAdditions".
             SceneBuilder.Add<AuthenticationController>("Authentication",
                 ("convergenceScriptableObject", Registry), ("registerInConvergence", true), ("production", true));

@@ -32,6 +32,18 @@ namespace Start
             return Build<T>(name, prefabs.transform, fields);
         }
 
+        /// <summary>Another view component on a view's object: the given fields set, the others bound to children.</summary>
+        public static T Add<T>(Component to, params (string field, object value)[] fields) where T : Component
+        {
+            var active = to.gameObject.activeSelf;
+            to.gameObject.SetActive(false);
+            var component = to.gameObject.AddComponent<T>();
+            foreach (var (field, value) in fields) SceneBuilder.Set(component, field, value);
+            Bind(component);
+            to.gameObject.SetActive(active);
+            return component;
+        }
+
         private static Component Build(Type type, string name, Transform parent, (string field, object value)[] fields)
         {
             var go = new GameObject(name);

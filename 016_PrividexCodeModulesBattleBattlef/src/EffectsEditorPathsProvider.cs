@@ -6,6 +6,8 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Effects.EffectsEditor
     internal class EffectsEditorPathsProvider: com.rensavik.Unity.Converged.ConvergedMonoBehaviour,
         IMustReadyOnApplicationStart, IMainHostNameProvider, IStaticsHostUrlProvider
     {
+        [UnityEngine.SerializeField] private string mainHostUrl = "http://test.game-host.example/";
+
         public bool IsReady { get; private set; }
 
         public event Action OnReady;
@@ -24,7 +26,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Effects.EffectsEditor
 
         public string GetMainHostUrl()
         {
-            return "http://test.game-host.example/";
+            return mainHostUrl;
         }
 
         public string GetHardcodedMainHostUrl() => GetMainHostUrl();

@@ -101,7 +101,7 @@ namespace Prividex.Code.Modules.UI.BattleTutorial {
             battlefieldModel.SetSizes(6, 6);
             battlefieldModel.TurnNumber = -1;
             battlefieldModel.ChipsSprites = convergence.Ask<IBattleChipsAtlassing>().GetDefaultChipSprites();
-            battlefieldModel.GameMode = GameModes.Single;
+            battlefieldModel.GameMode = GameModes.Classic;
             
             participantsView = battlefield.GetComponent<IAllBattleParticipantsView>();
             participantsView.Run(tweener);
@@ -672,7 +672,7 @@ namespace Prividex.Code.Modules.UI.BattleTutorial {
                 // and otherwise to SinglePlayer. It is written only when it actually changes.
                 if (participantsModel.IsLeftParticipantIdGood && participantsModel.IsRightParticipantIdGood) {
                     var newGameMode = participantsModel.LeftForeParticipantId == participantsModel.RightForeParticipantId 
-                        ? GameModes.Pve : GameModes.Single;
+                        ? GameModes.Pve : GameModes.Classic;
                     
                     if (battlefieldModel.GameMode != newGameMode) {
                         battlefieldModel.GameMode = newGameMode;

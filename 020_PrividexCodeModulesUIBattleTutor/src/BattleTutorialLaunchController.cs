@@ -33,7 +33,7 @@ namespace Prividex.Code.Modules.UI.BattleTutorial
         {
             // Lookups wait until Start, after every Awake has registered its services.
             uiManager = convergence.Ask<IUiManager>();
-            convergence.Ask<IGameStateChangeNotifier>().AddStateComeListener(GameStates.EvolutionTrainingBattle, HandleStateCome);
+            convergence.Ask<IGameStateChangeNotifier>().AddStateComeListener(GameStates.TutorialBattle, HandleStateCome);
         }
 
         private void HandleStateCome()

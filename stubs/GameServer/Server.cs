@@ -72,6 +72,7 @@ namespace GameServer
             listener.Start();
             new Thread(Loop) { IsBackground = true, Name = "GameServer" }.Start();
             StartLocations();
+            StartBattle();
         }
 
         /// <summary>Starts listening on 127.0.0.1:port (0 takes a free port) with the data in dataDir.</summary>
@@ -90,7 +91,7 @@ namespace GameServer
         /// <summary>Forgets every session, as a server restart does: the next script call answers session_expired.</summary>
         public void DropSessions() { lock (sessions) sessions.Clear(); }
 
-        public void Dispose() { if (listener.IsListening) listener.Close(); StopLocations(); }
+        public void Dispose() { if (listener.IsListening) listener.Close(); StopLocations(); StopBattle(); }
 
         private void Loop()
         {
@@ -159,7 +160,7 @@ namespace GameServer
                     AnswerXml(context, Top(login));
                     return;
                 case "game_unity.php" when query.GetValueOrDefault("flName") == "main":
-                    var main = WithLocationsParams(login, sid, LoadPlayer(login).Root.Element("main"));
+                    var main = WithBattleParams(login, sid, WithLocationsParams(login, sid, LoadPlayer(login).Root.Element("main")));
                     AnswerXml(context, new XElement("root", main.Attributes(), main.Nodes())); // the client's GameModelRoot reads <root>
                     return;
                 case "exit.php":

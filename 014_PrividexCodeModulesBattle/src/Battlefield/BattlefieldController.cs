@@ -1489,7 +1489,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
                     // good, even if the mode stays the same.
                     var newGameMode = allBattleParticipantsModel.LeftForeParticipantId == allBattleParticipantsModel.RightForeParticipantId
                         ? GameModes.Sparring
-                        : GameModes.Battle;
+                        : GameModes.Classic;
 
                     if (battlefieldModel.GameMode != newGameMode) {
                         battlefieldModel.GameMode = newGameMode;

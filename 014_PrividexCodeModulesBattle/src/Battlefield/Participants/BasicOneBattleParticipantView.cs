@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using TMPro;
 using com.rensavik.Unity.Convergence.Abstractions;
 using Prividex.Code.Common.Interfaces;
-using Prividex.Code.Common.Interfaces.UI.Hints;
+using Prividex.Code.Common.Abstractions.UI.Hints;
 using Prividex.Code.Common.Interfaces.OpenUrlWorkaround;
 using Prividex.Code.Common.Utils;
 using Prividex.Code.Modules.Tweener.Abstractions;

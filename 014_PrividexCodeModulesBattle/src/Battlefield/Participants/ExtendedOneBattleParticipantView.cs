@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using static Prividex.Code.Common.Data.Battle.BattleProtocol;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.ManagedVideoPlayerSystem;
-using Prividex.Code.Common.Interfaces.UI.Hints;
+using Prividex.Code.Common.Abstractions.UI.Hints;
 using Prividex.Code.Common.Utils;
 using Prividex.Code.Modules.Tweener.Abstractions;
 using TMPro;
@@ -191,7 +191,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Participants
             MyAssert.IsNotNull(avatarImage, "ExtendedOneBattleParticipantView, UpdateAvatar, avatarImage");
             
             // In Default mode, or with neither a texture nor a URL, the image stays hidden.
-            if ((ModelBackingField.AvatarTexture != null || ModelBackingField.AvatarVideoUrl != null) && gameMode != GameModes.Default)
+            if ((ModelBackingField.AvatarTexture != null || ModelBackingField.AvatarVideoUrl != null) && gameMode != GameModes.NotSet)
             {
                 if (ModelBackingField.AvatarTexture != null)
                 {
@@ -307,7 +307,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Participants
         /// </summary>
         protected override void UpdateClientMainThings()
         {
-            if (gameMode == GameModes.Default) return;
+            if (gameMode == GameModes.NotSet) return;
             base.UpdateClientMainThings();
             if (nameplateGroup != null)
             {
@@ -317,7 +317,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Participants
         
         private void UpdateClientExtendedThings()
         {
-            if (gameMode == GameModes.Default || ModelBackingField == null)
+            if (gameMode == GameModes.NotSet || ModelBackingField == null)
             {
                 return;
             }
@@ -331,7 +331,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Participants
             // No floating number appears on the first update after leaving Default or when
             // LastHealthPoints is 0. This keeps a mode switch or first fill from showing up as a
             // health change.
-            if (lastGameMode != GameModes.Default && LastHealthPoints != 0
+            if (lastGameMode != GameModes.NotSet && LastHealthPoints != 0
                                                   && floatingHealthChangeText != null && deltaValue != 0)
             {
                 var restrainRect = floatingTextRestrain.GetComponent<RectTransform>();
@@ -351,7 +351,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Participants
 
         private void UpdateClientManas()
         {
-            if (gameMode == GameModes.Default)
+            if (gameMode == GameModes.NotSet)
             {
                 return;
             }
@@ -455,7 +455,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Participants
 
         protected override void UpdateClientHealth()
         {
-            if (gameMode == GameModes.Default) return;
+            if (gameMode == GameModes.NotSet) return;
             
             base.UpdateClientHealth();
             MyAssert.IsNotNull(healthPointsField, "ExtendedOneBattleParticipantView, UpdateClientHealth, healthPointsField");
