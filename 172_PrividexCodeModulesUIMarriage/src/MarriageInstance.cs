@@ -6,8 +6,8 @@ using com.rensavik.Unity.Converged;
 using Prividex.Code.Common.Data.Item;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.UI;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
 using Prividex.Code.Common.UI.Dropdowns.ItemAndText;
 using Prividex.Code.Common.Utils;
@@ -94,7 +94,7 @@ namespace Prividex.Code.Modules.UI.Marriage
                         
                         var dropDownItemData = new ItemAndTextDropdownItemData
                         {
-                            ItemModel = model,
+                            ItemModel = (Prividex.Code.Common.Abstractions.UI.ItemWorks.Item.IItemModel)model,
                             Text = HtmlToTextMeshProTagsConverter.Convert(model.Title)
                         };
 
