@@ -1,4 +1,4 @@
-using Prividex.Code.Common.Interfaces.UI.Hints;
+using Prividex.Code.Common.Abstractions.UI.Hints;
 using Prividex.Code.Common.UI.MyUnityUI;
 using Prividex.Code.Common.UI.Tabs;
 using System.Collections.Generic;

@@ -1,0 +1,36 @@
+using System.Linq;
+using Game.Tests.Login;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
+using Prividex.Code.Common.EnumsAndConstants;
+using Prividex.Code.Common.Interfaces;
+using Prividex.Code.Common.Interfaces.GameModel;
+using Prividex.Code.Modules.UI.Management.Abstractions;
+using UnityEngine;
+using UnityEngine.Engine;
+
+namespace Game.Tests.Items
+{
+    /// <summary>The program signed in as hero, its inventory window opened as the HUD's inventory button opens it.</summary>
+    public abstract class ItemsTest : LoginTest
+    {
+        protected const string Window = "UI/regularContainer/InventoryAndPaperdoll(Clone)/";
+        protected const string Inventory = Window + "Inventory/light/";
+
+        protected void OpenInventory()
+        {
+            StartProgram();
+            SignIn("hero", "hero123");
+            RunUntil(() => Ask<IGameModelProvider>().GetGameModel()?.GameState == GameStates.MainSquare && Ask<IRawLocalizationDataProvider>().IsReady);
+            Ask<IUiManager>().OpenArbitraryUi(Uis.InventoryAndPaperdoll);
+            RunUntil(() => Titles().Any() && ItemsIn(Inventory + "itemsContainer").All(item => item.Model.IsFullDataSet));
+        }
+
+        /// <summary>The items shown under the path, top row first, left to right.</summary>
+        protected static IItem[] ItemsIn(string path) => (EngineLoop.FindPath(path)?.GetComponentsInChildren<IItem>() ?? new IItem[0])
+            .OrderBy(item => -item.Transform.localPosition.y).ThenBy(item => item.Transform.localPosition.x).ToArray();
+
+        protected static string[] Titles(string path = Inventory + "itemsContainer") => ItemsIn(path).Select(item => item.Model.Title).ToArray();
+
+        protected static string PathOf(IItem item) => EngineLoop.PathOf(item.Transform);
+    }
+}
