@@ -31,6 +31,15 @@ namespace Game.Tests.Items
 
         protected static string[] Titles(string path = Inventory + "itemsContainer") => ItemsIn(path).Select(item => item.Model.Title).ToArray();
 
-        protected static string PathOf(IItem item) => EngineLoop.PathOf(item.Transform);
+        /// <summary>
+        /// The path of the item with that title under the container. Pooled items all bear the prefab's name, so the
+        /// item is first named after its title to tell it from the others.
+        /// </summary>
+        protected static string ItemPath(string container, string title)
+        {
+            var item = ItemsIn(container).Single(i => i.Model.Title == title);
+            item.GameObject.name = title;
+            return EngineLoop.PathOf(item.Transform);
+        }
     }
 }
