@@ -225,23 +225,34 @@ namespace Start.Scenes
         /// <summary>The fourteen item action forms, each its window with its fields (item lists in dropdowns).</summary>
         private static IEnumerable<Component> Forms()
         {
-            yield return WithDropdown(Window<ApplyRuneToItemBindings>("ApplyRuneToItem", Uis.ApplyRuneToItem), "itemAndTextDropdown");
-            yield return WithItem(WithDropdown(Window<PickRuneOutBindings>("PickRuneOut", Uis.PickRuneOut), "itemAndTextDropdown"), "itemGameObject");
-            yield return WithItem(WithDropdown(Window<DestroyItemRuneBindings>("DestroyRune", Uis.DestroyRune), "itemAndTextDropdown"), "itemGameObject");
+            yield return Rooted(WithDropdown(Window<ApplyRuneToItemBindings>("ApplyRuneToItem", Uis.ApplyRuneToItem), "itemAndTextDropdown"));
+            yield return Rooted(WithItem(WithDropdown(Window<PickRuneOutBindings>("PickRuneOut", Uis.PickRuneOut), "itemAndTextDropdown"), "itemGameObject"));
+            yield return Rooted(WithItem(WithDropdown(Window<DestroyItemRuneBindings>("DestroyRune", Uis.DestroyRune), "itemAndTextDropdown"), "itemGameObject"));
             var toggle = ViewBuilder.Prefab<ToggleBindings>("SlotToggle").gameObject.AddComponent<Toggle>();
-            yield return WithDropdown(Window<EncrustItemBindings>("EncrustItem", Uis.EncrustItem, ("togglePrefab", toggle)), "itemAndTextDropdown");
-            yield return WithDropdown(WithDropdown(Window<PickGemOutBindings>("PickGemOut", Uis.PickGemOut), "itemDropdown"), "gemDropdown");
-            yield return WithDropdown(Window<EnchantItemBindings>("EnchantItem", Uis.EnchantItem), "itemAndTextDropdown");
-            yield return WithDropdown(Window<DisenchantItemBindings>("DisenchantItem", Uis.DisenchantItem), "itemAndTextDropdown");
-            yield return WithDropdown(Window<ImproveItemBindings>("ImproveItem", Uis.ImproveItem), "itemAndTextDropdown");
-            yield return WithItem(Window<UseKrineBindings>("UseKrine", Uis.UseKrine), "leftItem");
-            yield return Window<UnpackItemBindings>("UnpackItem", Uis.UnpackItem);
-            yield return Window<ApplySealBindings>("ApplySeal", Uis.ApplySeal);
-            yield return WithDropdown(Window<GiftAnItemBindings>("GiftAnItem", Uis.GiftAnItem), "itemAndTextDropdown");
+            yield return Rooted(WithDropdown(Window<EncrustItemBindings>("EncrustItem", Uis.EncrustItem, ("togglePrefab", toggle)), "itemAndTextDropdown"));
+            yield return Rooted(WithDropdown(WithDropdown(Window<PickGemOutBindings>("PickGemOut", Uis.PickGemOut), "itemDropdown"), "gemDropdown"));
+            yield return Rooted(WithDropdown(Window<EnchantItemBindings>("EnchantItem", Uis.EnchantItem), "itemAndTextDropdown"));
+            yield return Rooted(WithDropdown(Window<DisenchantItemBindings>("DisenchantItem", Uis.DisenchantItem), "itemAndTextDropdown"));
+            yield return Rooted(WithDropdown(Window<ImproveItemBindings>("ImproveItem", Uis.ImproveItem), "itemAndTextDropdown"));
+            yield return Rooted(WithLayout(WithItem(Window<UseKrineBindings>("UseKrine", Uis.UseKrine), "leftItem")));
+            yield return Rooted(WithLayout(Window<UnpackItemBindings>("UnpackItem", Uis.UnpackItem)));
+            var seal = Window<ApplySealBindings>("ApplySeal", Uis.ApplySeal);
+            yield return Rooted(Replace(seal, "moneyBar", ViewBuilder.Build<GeneralMoneyView>("moneyBarView", seal.transform)));
+            yield return Rooted(WithDropdown(Window<GiftAnItemBindings>("GiftAnItem", Uis.GiftAnItem), "itemAndTextDropdown"));
             var transfor = Window<TransforBindings>("Transfor", Uis.Transfor);
             foreach (var item in new[] { "topItem", "centreItem", "leftItem", "rightItem" }) WithItem(transfor, item);
-            yield return transfor;
-            yield return Window<MurderBindings>("Murder", Uis.Murder);
+            yield return Rooted(transfor);
+            yield return Rooted(Window<MurderBindings>("Murder", Uis.Murder));
+        }
+
+        /// <summary>A form whose root (uiRoot) it hides while its lists load: the form's controls go under that root.</summary>
+        private static T Rooted<T>(T bindings) where T : Component
+        {
+            var root = bindings.transform.Find("uiRoot");
+            if (root == null) return bindings;
+            foreach (var child in bindings.transform.Cast<Transform>().ToList())
+                if (child != root && child.name != "close") child.SetParent(root, false);
+            return bindings;
         }
 
         /// <summary>Puts a field's own child in place of the plain one built for it.</summary>
@@ -249,8 +260,16 @@ namespace Start.Scenes
         {
             var placeholder = bindings.transform.Find(field);
             if (placeholder != null && placeholder != value.transform) Object.DestroyImmediate(placeholder.gameObject);
-            SceneBuilder.Set(bindings, field, value is Item ? value.gameObject : value);
+            SceneBuilder.Set(bindings, field, value is Item || value is GeneralMoneyView ? value.gameObject : value);
             return bindings;
+        }
+
+        /// <summary>The vertical layout a form measures its controls with.</summary>
+        private static T WithLayout<T>(T bindings) where T : Component
+        {
+            var layout = ViewBuilder.Build<MyVerticalLayoutGroup>("controlsLayoutGroup", bindings.transform);
+            Ui(layout.gameObject);
+            return Replace(bindings, "controlsLayout", layout);
         }
 
         /// <summary>Puts the pooled item's component on the object a form's field names, so the form can show a model in it.</summary>

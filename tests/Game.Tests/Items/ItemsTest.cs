@@ -22,8 +22,11 @@ namespace Game.Tests.Items
             SignIn("hero", "hero123");
             RunUntil(() => Ask<IGameModelProvider>().GetGameModel()?.GameState == GameStates.MainSquare && Ask<IRawLocalizationDataProvider>().IsReady);
             Ask<IUiManager>().OpenArbitraryUi(Uis.InventoryAndPaperdoll);
-            RunUntil(() => Titles().Any() && ItemsIn(Inventory + "itemsContainer").All(item => item.Model.IsFullDataSet));
+            Settle();
         }
+
+        /// <summary>Runs until the inventory shows its items with their full data (after a load or a reload).</summary>
+        protected void Settle() => RunUntil(() => Titles().Any() && ItemsIn(Inventory + "itemsContainer").All(item => item.Model.IsFullDataSet));
 
         /// <summary>The items shown under the path, top row first, left to right.</summary>
         protected static IItem[] ItemsIn(string path) => (EngineLoop.FindPath(path)?.GetComponentsInChildren<IItem>() ?? new IItem[0])
@@ -33,13 +36,12 @@ namespace Game.Tests.Items
 
         /// <summary>
         /// The path of the item with that title under the container. Pooled items all bear the prefab's name, so the
-        /// item is first named after its title to tell it from the others.
+        /// items there are first named after their titles to tell them apart.
         /// </summary>
         protected static string ItemPath(string container, string title)
         {
-            var item = ItemsIn(container).Single(i => i.Model.Title == title);
-            item.GameObject.name = title;
-            return EngineLoop.PathOf(item.Transform);
+            foreach (var shown in ItemsIn(container)) shown.GameObject.name = shown.Model.Title;
+            return EngineLoop.PathOf(ItemsIn(container).Single(item => item.Model.Title == title).Transform);
         }
     }
 }
