@@ -154,9 +154,12 @@ namespace Prividex.Code.Modules.UI.Management.Abstractions
         Payments,
         AUTHENTICATION,
         AuthenticationUi,
+        SPIRIT_COLLECTOR,
+        PreloaderTradeInvite,
         ActionsUiSystem,
         ItemInfoUiFactory,
         Paperdoll,
+        TrainingWindow,
     }
 
     /// <summary>
