@@ -8,7 +8,6 @@ using Prividex.Code.Common.UI.Dropdowns.ItemAndText;
 using Prividex.Code.Common.UI.MyUnityUI;
 using Prividex.Code.Common.UI.Tabs;
 using Prividex.Code.Common.Utils;
-using Prividex.Code.Common.Xml;
 using Prividex.Code.Modules.UI.Inventory;
 using Prividex.Code.Modules.UI.Inventory.Abstractions;
 using Prividex.Code.Modules.UI.ItemAndTextDropdownItemFactory;
@@ -22,7 +21,6 @@ using Prividex.Code.Modules.UI.SimpleHint;
 using TMPro;
 using VelroLix;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using ItemsContainerSorting = Prividex.Code.Modules.UI.ItemsContainerSorting.ItemsContainerSorting;
 
@@ -42,8 +40,6 @@ namespace Start.Scenes
         public static void Build()
         {
             var registry = Boot.Registry;
-            SceneBuilder.Add<EventSystem>("EventSystem");
-            SceneBuilder.Add<XmlDataProvider>("XmlDataProvider", ("convergence", registry));
 
             SceneBuilder.Add<ItemModelsFactory>("ItemModelsFactory");
             SceneBuilder.Add<ItemPathsProvider>("ItemPathsProvider");

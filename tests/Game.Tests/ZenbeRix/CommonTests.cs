@@ -19,6 +19,9 @@ namespace Game.Tests.ZenbeRix
         public void TheHtmlBuilderTurnsParagraphsImagesItemsAndLinksIntoObjectsAndALinkClickReachesItsHandler()
         {
             StartProgram();
+            // Items by articule and the pooled items come from doubles here, in place of the program's own.
+            Boot.Registry.Unregister(Boot.Registry.Ask<IItemsInfoProvider>());
+            Boot.Registry.Unregister(Boot.Registry.Ask<IItemsFactory>());
             Boot.Registry.Register(Fake<IItemsInfoProvider>.Of(("FetchItemModelsForItemArticuleIds", a =>
             {
                 ((System.Action<List<IItemModel>>)a[1])(((long[])a[0]).Select(id => Fake<IItemModel>.Of(("ArticuleId", _ => id))).ToList());

@@ -115,6 +115,9 @@ namespace Game.Tests.ZenbeRix
         {
             var produced = new List<IItemModel>();
             StartSignedIn();
+            // Items by articule and the pooled items come from doubles here, in place of the program's own.
+            Boot.Registry.Unregister(Boot.Registry.Ask<IItemsInfoProvider>());
+            Boot.Registry.Unregister(Boot.Registry.Ask<IItemsFactory>());
             Boot.Registry.Register(Fake<IItemsInfoProvider>.Of(("FetchItemModelsForItemArticuleIds",
                 a => { ((System.Action<List<IItemModel>>)a[1])(((long[])a[0]).Select(id => Stack(id, 1)).ToList()); return null; })));
             Boot.Registry.Register(Fake<IItemsFactory>.Of(("ProduceRegularItemFromPool", a => { produced.Add((IItemModel)a[0]); return Fake<IItem>.Of(); })));
