@@ -1,6 +1,6 @@
 using UnityEngine.UI;
 using Prividex.Code.Common.Abstractions;
-using Prividex.Code.Common.Abstractions.ManagedVideoPlayerSystem;
+using Prividex.Code.Common.Interfaces.ManagedVideoPlayerSystem;
 using Prividex.Code.Common.Abstractions.UI;
 using Prividex.Code.Common.Abstractions.UI.MessageDisplay;
 using Prividex.Code.Modules.MainConvergenceShortcut;

@@ -8,7 +8,7 @@ using Prividex.Code.Common.Abstractions.UI.ItemWorks;
 using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.Abstractions.UI.Paperdoll;
 using Prividex.Code.Common.EnumsAndConstants.Item;
-using Prividex.Code.Common.Abstractions.ManagedVideoPlayerSystem;
+using Prividex.Code.Common.Interfaces.ManagedVideoPlayerSystem;
 using Prividex.Code.Common.Abstractions.PlayerData;
 using Prividex.Code.Common.EnumsAndConstants.Paperdoll;
 using Prividex.Code.Modules.CopyToClipboardWorkaround.Abstractions;
