@@ -1,8 +1,11 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Linq;
 using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces.Settings;
 using Prividex.Code.Modules.UI.Inventory.Abstractions;
+using UnityEngine;
 using UnityEngine.Engine;
 using Xunit;
 
@@ -41,6 +44,40 @@ namespace Game.Tests.Items
             Assert.True(EngineLoop.FindPath($"{Inventory}tabGroup/TabProfessionItems/newItemMark").activeSelf);
             Assert.False(EngineLoop.FindPath($"{Inventory}tabGroup/TabQuestItems/newItemMark").activeSelf);
             Assert.Equal(new[] { "Ruby" }, ItemsIn(Inventory + "itemsContainer").Where(item => item.Model.IsMarkedAsNew).Select(item => item.Model.Title));
+        }
+
+        /// <summary>The pointer's place, and the left button held down or let go (the console's key command holds it one frame).</summary>
+        private static void Pointer(float x, float y, bool? held = null)
+        {
+            typeof(Input).GetProperty("mousePosition").SetValue(null, new Vector3(x, y));
+            if (held == null) return;
+            HashSet<KeyCode> Keys(string name) => (HashSet<KeyCode>)typeof(Input).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            if (held.Value) Keys("held").Add(KeyCode.Mouse0);
+            else Keys("held").Remove(KeyCode.Mouse0);
+            Keys(held.Value ? "down" : "up").Add(KeyCode.Mouse0);
+        }
+
+        [Fact]
+        public void DraggingAnItemInSortModeSavesTheTabsNewOrder()
+        {
+            OpenInventory();
+            var sword = ItemPath(Inventory + "itemsContainer", "Iron sword");
+            var cap = ItemPath(Inventory + "itemsContainer", "Leather cap");
+            Command($"click {Inventory}sortToggle");
+
+            Pointer(10, -10, held: true);
+            Frames(1);
+            EngineLoop.Command($"click {sword}/titleField");
+            Frames(1, 0.5f);
+            Assert.NotNull(EngineLoop.FindPath("UI/itemsDraggingContainer/Item(Clone)"));
+            Pointer(155, -10);
+            Command($"click {cap}/titleField");
+            Pointer(155, -10, held: false);
+            Frames(1);
+
+            RunUntil(() => Titles().First() == "Leather cap" && Titles()[1] == "Iron sword");
+            var save = Server.Requests.Single(r => r.Query.GetValueOrDefault("mode") == "save_sort");
+            Assert.Equal(("backpack", "102,101,103,104,106,108"), (save.Query["sort_mode"], save.Form["sort"]));
         }
     }
 }
