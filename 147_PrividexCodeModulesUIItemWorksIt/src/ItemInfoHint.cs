@@ -1,4 +1,4 @@
-using Prividex.Code.Common.Abstractions;
+using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Abstractions.UI.Hints;
 using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Modules.MainConvergenceShortcut;

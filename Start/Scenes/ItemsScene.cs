@@ -18,10 +18,21 @@ using Prividex.Code.Modules.UI.ItemWorks.ItemTrashingSystem;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 using Prividex.Code.Modules.UI.Paperdoll;
 using Prividex.Code.Modules.UI.SimpleHint;
+using System.Reflection;
+using Prividex.Code.Common.MyInput;
+using Prividex.Code.Modules.CopyToClipboardWorkaround;
+using Prividex.Code.Modules.UI.ExternalImageDisplay;
+using Prividex.Code.Modules.UI.ItemWorks.AmmunitionGroupInfo;
+using Prividex.Code.Modules.UI.ItemWorks.AmmunitionGroupInfo.Abstractions;
+using Prividex.Code.Modules.UI.ItemWorks.ItemInfo;
+using Prividex.Code.Modules.UI.UiContext;
+using Prividex.Code.Modules.UI.UiContext.Abstractions;
 using TMPro;
+using UnityEngine.Events;
 using VelroLix;
 using UnityEngine;
 using UnityEngine.UI;
+using HTMLBuilder = ZenbeRix.Common.Scripts.HTMLGameObjectBuilder.HTMLBuilder;
 using ItemsContainerSorting = Prividex.Code.Modules.UI.ItemsContainerSorting.ItemsContainerSorting;
 
 namespace Start.Scenes
@@ -45,9 +56,7 @@ namespace Start.Scenes
             SceneBuilder.Add<ItemPathsProvider>("ItemPathsProvider");
             SceneBuilder.Add<ItemMainActionsPathsProvider>("ItemMainActionsPathsProvider");
             SceneBuilder.Add<ItemsInfoProvider>("ItemsInfoProvider");
-            var item = ViewBuilder.Prefab<Item>("Item");
-            Ui(item.gameObject);
-            SceneBuilder.Add<ItemsFactory>("ItemsFactory", ("itemPrefab", item.gameObject));
+            SceneBuilder.Add<ItemsFactory>("ItemsFactory", ("itemPrefab", ItemPrefab().gameObject));
 
             SceneBuilder.Add<InventoryPathsProvider>("InventoryPathsProvider", Converged);
             SceneBuilder.Add<InventoryDataTransceiver>("InventoryDataTransceiver", Converged);
@@ -77,6 +86,115 @@ namespace Start.Scenes
             ServicesScene.UiPrefabs.AddRange(new[] { inventoryWindow.gameObject, paperdollWindow.gameObject,
                 ActionsPopup().gameObject, MultiInvoker().gameObject, TrashingWindow().gameObject });
             ServicesScene.UiPrefabs.AddRange(Forms().Select(form => form.gameObject));
+
+            // Item info: the window (and its back stack through the UI contexts' launcher), the hint that follows the
+            // pointer, the ammunition group's window and the external image.
+            SceneBuilder.Add<ItemInfoUILauncher>("ItemInfoUILauncher");
+            SceneBuilder.Add<ItemInfoUICloseCallResponder>("ItemInfoUICloseCallResponder");
+            ServicesScene.UiPrefabs.Add(ItemInfoWindow().gameObject);
+            ItemInfoHint();
+            var ammunition = SceneBuilder.Asset<AmmunitionGroupInfoLauncher>(("prefab", AmmunitionGroupInfoWindow()));
+            var contexts = Object.FindObjectOfType<UiContextLauncher>(true);
+            ((UnityEvent<AmmunitionGroupInfoContext, List<IAbstractUiContext>>)typeof(UiContextLauncher)
+                .GetField("onLaunchAmmunitionGroupInfo", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(contexts)).AddListener(ammunition.Launch);
+            var image = ViewBuilder.Prefab<ExternalImageDisplay>("ExternalImageDisplay", ("ui", Uis.ExternalImageDisplay), ("layer", UiLayers.Overlay));
+            ViewBuilder.CloseButton(Child<RectTransform>(image.transform, "close"));
+            SceneBuilder.Add<ExternalImageDisplayLauncher>("ExternalImageDisplay", ("prefab", image));
+        }
+
+        /// <summary>
+        /// The pooled item: its model's texts, image and marks, its buttons; the hint shows while the pointer is over it
+        /// and a click on it opens its info.
+        /// </summary>
+        private static Item ItemPrefab()
+        {
+            var item = ViewBuilder.Prefab<Item>("Item");
+            Ui(item.gameObject);
+            var pointer = item.gameObject.AddComponent<PointerEventsDispatcher>();
+            var hint = item.gameObject.AddComponent<ItemInfoHintInvoker>();
+            SceneBuilder.Set(hint, "pointerEventsDispatcher", pointer);
+            SceneBuilder.Set(hint, "itemModelProviderGameObject", item.gameObject);
+            var info = item.gameObject.AddComponent<ItemInfoUIInvoker>();
+            SceneBuilder.Set(info, "itemModelProviderGameObject", item.gameObject);
+            item.transform.Find("button").GetComponent<Button>().onClick.AddListener(info.ShowInfo);
+            return item;
+        }
+
+        /// <summary>The item info window: its inner view in a scroll area, kept on screen, scrolled to the top when done.</summary>
+        private static ItemInfoUIBindings ItemInfoWindow()
+        {
+            var window = Window<ItemInfoUIBindings>("ItemInfo", Uis.ItemInfo);
+            Replace(window, "inner", ItemInfoInner(window.transform));
+            Ui(window.transform.Find("positionCorrectionSlave").gameObject);
+            SceneBuilder.Set(window.gameObject.AddComponent<ItemInfoUIPositioning>(), "bindings", window);
+            return window;
+        }
+
+        /// <summary>The hint: its own inner view under a root shown while it is on, faded through its canvas group.</summary>
+        private static void ItemInfoHint()
+        {
+            var holder = new GameObject("ItemInfoHint");
+            holder.SetActive(false);
+            var root = Child<RectTransform>(holder.transform, "itemInfoRoot");
+            SceneBuilder.Set(holder.AddComponent<ItemInfoHint>(), "itemInfo", ItemInfoInner(root));
+            var hint = holder.GetComponent<ItemInfoHint>();
+            SceneBuilder.Set(hint, "itemInfoRoot", root.gameObject);
+            SceneBuilder.Set(hint, "itemInfoRectTransform", root);
+            SceneBuilder.Set(hint, "canvasGroup", root.gameObject.AddComponent<CanvasGroup>());
+            holder.SetActive(true);
+        }
+
+        /// <summary>
+        /// An item's info: its rows (title, rarity colour, level, durability, price, type, cooldown, slot, set and bonuses,
+        /// expiry, sockets, rune, stats, description, recipes), texts authored as the localization's keys.
+        /// </summary>
+        private static ItemInfoInner ItemInfoInner(Transform parent)
+        {
+            var clickable = ViewBuilder.Prefab<Prividex.Code.Modules.UI.ItemWorks.ItemInfo.ClickableItemName>("ClickableItemName");
+            var bindings = ViewBuilder.Build<ItemInfoInnerBindings>("bindings", parent,
+                ("clickableItemPrefab", clickable), ("raceIndicators", new GameObject[0]),
+                ("statBarPrefab", ViewBuilder.Prefab<ItemInfoStatView>("StatBar", ("imageObjectsByGrade", new List<GameObject>())).gameObject),
+                ("socketPrefab", ViewBuilder.Prefab<ItemInfoSocketView>("Socket").gameObject),
+                ("forbiddenReasonPrefab", ViewBuilder.Prefab<ItemInfoForbiddenReasonView>("ForbiddenReason")),
+                ("ingredientPrefab", ViewBuilder.Prefab<ItemInfoIngredientView>("Ingredient")));
+            var rows = bindings.transform;
+            GameObject Row(string name) => rows.Find(name).gameObject;
+            SceneBuilder.Set(bindings, "itemContents", new List<GameObject> { Row("statsRoot"), Row("socketsGroup"), Row("bodyTextGroupRoot") });
+            SceneBuilder.Set(bindings, "giftContents", new List<GameObject> { Row("giftMoneyViewRoot"), Row("giftExpiryTextGroup"), Row("giftInShopTextGroup") });
+            SceneBuilder.Set(bindings, "giftEntriesWithAlternatingBackgrounds", new List<GameObject> { Row("giftMoneyViewRoot"), Row("giftExpiryTextGroup") });
+            SceneBuilder.Set(bindings, "itemEntriesWithAlternatingBackgrounds", new[] { "quantityGroup", "moneyViewRoot", "itemTypeGroup",
+                "cooldownGroup", "slotTypeLineRoot", "kitTextGroup", "expiryTextGroup", "runeRoot", "socketsGroup" }.Select(Row).ToList());
+            foreach (var money in new[] { "giftMoneyView", "moneyViewGameObject" }) Replace(bindings, money, ViewBuilder.Build<GeneralMoneyView>(money + "View", rows));
+            foreach (var html in new[] { "giftBodyHtmlBuilder", "bodyHtmlBuilder" })
+            {
+                var builder = ViewBuilder.Build<HTMLBuilder>(html + "View", rows);
+                Ui(builder.gameObject);
+                Replace(bindings, html, builder);
+            }
+            Replace(bindings, "rune", ViewBuilder.Build<ItemInfoRuneView>("runeView", rows));
+            WithItem(bindings, "itemGameObject");
+            bindings.CopyButton.gameObject.AddComponent<CopyToClipboardButtonWorkaround>();
+            foreach (var (field, key) in new[] { ("itemLevelMinMaxTextField", "%MIN%-%MAX%"), ("kitTextField", "itemInfo.kit"),
+                         ("bnschrsTextField", "itemInfo.bnschrs"), ("armbnschrsTextField", "itemInfo.armbnschrs"),
+                         ("durabilityTextField", "itemInfo.durability"), ("buyLimitText", "itemInfo.buy_limit"),
+                         ("boughtOfLimitText", "itemInfo.bought_of_limit"), ("productField", "itemInfo.product") })
+                rows.Find(field).GetComponent<TextMeshProUGUI>().text = key;
+            return ViewBuilder.Build<ItemInfoInner>("inner", parent, ("bindings", bindings),
+                ("onCooldownButtonTrigger", new UnityEvent<AmmunitionGroupInfoContext>()));
+        }
+
+        /// <summary>The ammunition group's window: its title, the names of its items (each opens that item's info) and back.</summary>
+        private static AmmunitionGroupInfoInstance AmmunitionGroupInfoWindow()
+        {
+            var window = ViewBuilder.Prefab<AmmunitionGroupInfoInstance>("AmmunitionGroupInfo", ("ui", Uis.AmmunitionGroupInfo),
+                ("layer", UiLayers.Regular), ("articulePrefab", ViewBuilder.Prefab<Prividex.Code.Modules.UI.ItemWorks.Common.ClickableItemName>("ClickableItemName")),
+                ("onRun", new UnityEvent()), ("onDone", new UnityEvent()), ("onSetTitle", new UnityEvent<string>()));
+            var title = Child<TextMeshProUGUI>(window.transform, "title");
+            ((UnityEvent<string>)typeof(AmmunitionGroupInfoInstance).GetField("onSetTitle", BindingFlags.Instance | BindingFlags.NonPublic)
+                .GetValue(window)).AddListener(title.SetText);
+            Child<Button>(window.transform, "backButton").onClick.AddListener(window.Back);
+            ViewBuilder.CloseButton(Child<RectTransform>(window.transform, "close"));
+            return window;
         }
 
         /// <summary>A converged behaviour's fields, set while its object sleeps, as a scene file sets them.</summary>
@@ -256,7 +374,8 @@ namespace Start.Scenes
         {
             var placeholder = bindings.transform.Find(field);
             if (placeholder != null && placeholder != value.transform) Object.DestroyImmediate(placeholder.gameObject);
-            SceneBuilder.Set(bindings, field, value is Item || value is GeneralMoneyView ? value.gameObject : value);
+            SceneBuilder.Set(bindings, field, bindings.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).FieldType == typeof(GameObject)
+                ? value.gameObject : value);
             return bindings;
         }
 

@@ -18,7 +18,7 @@ namespace Game.Tests.Items
             OpenInventory();
             Command($"click {ItemPath(Inventory + "itemsContainer", "Iron sword")}/customActionsButton");
             RunUntil(() => EngineLoop.FindPath(Popup + "contextButtonHolder")?.activeSelf == true);
-            Assert.Equal("buttons.put_on", EngineLoop.FindPath(Popup + "contextButtonLabel").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.Equal("Put on", EngineLoop.FindPath(Popup + "contextButtonLabel").GetComponent<TMPro.TextMeshProUGUI>().text);
             Assert.True(EngineLoop.FindPath(Popup + "trashButtonHolder").activeSelf);
 
             Command($"click {Popup}contextButton");
@@ -29,7 +29,7 @@ namespace Game.Tests.Items
 
             Command($"click {ItemPath(Window + "Paperdoll/itemsContainer", "Iron sword")}/customActionsButton");
             RunUntil(() => EngineLoop.FindPath(Popup + "contextButtonHolder")?.activeSelf == true);
-            Assert.Equal("buttons.take_off", EngineLoop.FindPath(Popup + "contextButtonLabel").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.Equal("Take off", EngineLoop.FindPath(Popup + "contextButtonLabel").GetComponent<TMPro.TextMeshProUGUI>().text);
             Command($"click {Popup}contextButton");
             RunUntil(() => Titles().Contains("Iron sword"));
             Assert.DoesNotContain("Iron sword", Titles(Window + "Paperdoll/itemsContainer"));

@@ -80,7 +80,7 @@ namespace Game.Tests.Items
             Choose("Use on a player");
             RunUntil(() => EngineLoop.FindPath(Control("Murder", "commitButton")) != null);
             Command($"click {Control("Murder", "commitButton")}");
-            Assert.Equal("formManager.enter_nick", Shown("MessageDisplay"));
+            Assert.Equal("Enter the player's nickname.", Shown("MessageDisplay"));
             Assert.DoesNotContain(Server.Requests, r => r.Path == "action.php");
 
             Command($"type {Control("Murder", "inputField")} nobody");

@@ -25,10 +25,10 @@ namespace Game.Tests.Items
             Assert.IsType<Texture2D>(avatar.texture);
 
             var player = Path.Combine(DataDir, "players", "hero.xml");
-            File.WriteAllText(player, File.ReadAllText(player).Replace("files/avatars/hero.png", "files/gallery/video.webm"));
+            File.WriteAllText(player, File.ReadAllText(player).Replace("files/avatars/hero.png", "files/avatars/hero.webm"));
             Ask<ICurrentPlayerModelUpdater>().UpdateCurrentPlayerModel();
             RunUntil(() => avatar.enabled && avatar.texture is RenderTexture);
-            Assert.EndsWith("files/gallery/video.webm", Ask<ICurrentPlayerModelProvider>().GetPlayerModel().AvatarVideoUrl);
+            Assert.EndsWith("files/avatars/hero.webm", Ask<ICurrentPlayerModelProvider>().GetPlayerModel().AvatarVideoUrl);
         }
     }
 }
