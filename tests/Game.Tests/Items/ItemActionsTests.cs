@@ -53,5 +53,21 @@ namespace Game.Tests.Items
             Assert.Null(EngineLoop.FindPath(trashing));
             Assert.Equal("3", (string)Items.Element("backpack").Elements("item").Single(i => (string)i.Attribute("id") == "103").Attribute("amount"));
         }
+
+        [Fact]
+        public void AnItemTheServerNoLongerHasIsNotPutOnAndItsErrorShows()
+        {
+            OpenInventory();
+            var file = Path.Combine(DataDir, "items", "hero.xml");
+            var items = XDocument.Load(file);
+            items.Root.Element("backpack").Elements("item").Single(i => (string)i.Attribute("id") == "101").Remove();
+            items.Save(file);
+            Command($"click {ItemPath(Inventory + "itemsContainer", "Iron sword")}/customActionsButton");
+            RunUntil(() => EngineLoop.FindPath(Popup + "contextButtonHolder")?.activeSelf == true);
+            Command($"click {Popup}contextButton");
+            RunUntil(() => Shown("MessageDisplay") == "There is no such item.");
+            Assert.Contains("Iron sword", Titles());
+            Assert.Equal(new[] { "Leather armour" }, Titles(Window + "Paperdoll/itemsContainer"));
+        }
     }
 }
