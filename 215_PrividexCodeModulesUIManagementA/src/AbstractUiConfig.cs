@@ -160,6 +160,7 @@ namespace Prividex.Code.Modules.UI.Management.Abstractions
         ItemInfoUiFactory,
         Paperdoll,
         TrainingWindow,
+        NpcDialog,
     }
 
     /// <summary>
