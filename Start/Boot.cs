@@ -65,6 +65,7 @@ namespace Start
             Mandatory("WorldMap", WorldMapScene.Build);
             Mandatory("Battle", BattleScene.Build);
             Mandatory("Chat", ChatScene.Build);
+            Mandatory("Items", ItemsScene.Build);
         }
 
         /// <summary>Registers a scene that SystemController loads with the mandatory ones.</summary>
