@@ -48,6 +48,8 @@ namespace Start
             SceneManager.RegisterScene("Main", BuildMain);
             SceneManager.RegisterScene("StandaloneTargetAdditions", LoginScene.Build);
             Mandatory("Helpers", HelpersScene.Build);
+            Mandatory("UiHelpers", UiHelpersScene.Build);
+            Mandatory("ZenbeRix", ZenbeRixScene.Build);
             Mandatory("Clans", ClansScene.Build);
             Mandatory("Training", TrainingScene.Build);
             Mandatory("WorldMap", WorldMapScene.Build);
@@ -68,6 +70,7 @@ namespace Start
 
         private static void BuildMain()
         {
+            ZenbeRixScene.Universal();
             // The update registry outlives the Preloader scene, which is unloaded once Main is up.
             SceneBuilder.Add<MyUpdateRegistry>("MyUpdate", ("convergence", Registry), ("doAfterAwake", new UnityEvent()));
             SceneBuilder.Add<SystemController>("SystemController",
@@ -83,6 +86,7 @@ namespace Start
         {
             SceneBuilder.Add<MainDataProvider>("MainDataProvider", ("convergence", Registry));
             SceneBuilder.Add<GameController>("GameController", ("convergence", Registry));
+            SceneBuilder.Add<CurrentPlayerModelProvider>("CurrentPlayerModelProvider", ("convergence", Registry));
             SceneBuilder.Add<MainCameraGetter>("MainCameraGetter", ("convergence", Registry),
                 ("mainCamera", new GameObject("Main Camera").AddComponent<Camera>()));
             SceneBuilder.Add<NoBattleCheck>("BattleCheck", ("convergence", Registry));

@@ -74,7 +74,7 @@ namespace Start.Scenes
             SceneBuilder.Set(config, "layer", layer);
             SceneBuilder.Set(config, "closeOnGameStateChange", closeOnGameStateChange);
             prefab.gameObject.AddComponent<ViewLocalization>();
-            ServicesScene.Windows.Add(prefab.gameObject);
+            ServicesScene.UiPrefabs.Add(prefab.gameObject);
         }
 
         /// <summary>An inspector event that shows its text on a label of the object (cloned with it).</summary>

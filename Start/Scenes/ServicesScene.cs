@@ -31,8 +31,8 @@ namespace Start.Scenes
     /// </summary>
     internal static class ServicesScene
     {
-        /// <summary>The UI manager's window prefabs (its UiPrefabsList's list): the other scenes add theirs.</summary>
-        public static List<GameObject> Windows { get; private set; }
+        /// <summary>The UI manager's window prefabs (its UiPrefabsList); the scenes built after this one add theirs.</summary>
+        public static List<GameObject> UiPrefabs { get; private set; }
 
         public static void Build()
         {
@@ -70,8 +70,8 @@ namespace Start.Scenes
             SceneBuilder.Set(error.GetComponent<ViewUiConfig>(), "layer", UiLayers.Overlay);
             error.gameObject.AddComponent<ErrorDisplayCloseHandler>();
             ViewBuilder.CloseButton(error.ButtonLabel);
-            Windows = new List<GameObject> { message.gameObject, tutorialMessage.gameObject, yesNo.gameObject, error.gameObject };
-            var prefabsList = SceneBuilder.Asset<UiPrefabsList>(("list", Windows));
+            var prefabsList = SceneBuilder.Asset<UiPrefabsList>(("list", UiPrefabs = new List<GameObject>
+                { message.gameObject, tutorialMessage.gameObject, yesNo.gameObject, error.gameObject }));
 
             ViewBuilder.Build<UiManager>("UI", null, ("convergenceScriptableObject", registry), ("registerInConvergence", true),
                 ("uiPrefabsList", prefabsList), ("shadePrefab", shade));
