@@ -40,7 +40,7 @@ namespace Prividex.Code.Modules.UI.ClanActions
                         uiManager.CloseUiInstance(instance);
                     }
 
-                    instance = uiManager.OpenArbitraryUi(Uis.ClanActionsInstance);
+                    instance = uiManager.OpenArbitraryUi(Uis.ClanActions);
 
                     instance.GetComponent<ClanActionsInstance>().Setup(action);
                     break;

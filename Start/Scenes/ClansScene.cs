@@ -63,6 +63,8 @@ namespace Start.Scenes
             var gradeToggle = ViewBuilder.Prefab<ClanToggle>("grade");
             var gradeChange = ViewBuilder.Prefab<ClanMemberGradeChange>("ClanMemberGradeChange", Convergence, ("togglePrefab", gradeToggle));
             Get<TextMeshProUGUI>(gradeChange, "messageField").text = "The new grade of %NICK%:";
+            // None is chosen until the player picks one.
+            Get<ToggleGroup>(gradeChange, "toggleGroup").allowSwitchOff = true;
             Window(gradeChange, Uis.ClanMemberGradeChange, UiLayers.Overlay);
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Reflection;
+using Prividex.Code.Common.MyInput;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 using Prividex.Code.Modules.UI.WorldMap;
 using UnityEngine;
@@ -18,7 +19,10 @@ namespace Start.Scenes
             var registry = Boot.Registry;
             (string, object)[] Converged = { ("convergenceScriptableObject", registry), ("registerInConvergence", true) };
 
-            var location = ViewBuilder.Prefab<WorldMapLocation>("location", ("locationObjectIconPrefab", Icon("icon")), ("playerLocationObjectIconPrefab", Icon("player")));
+            var icon = Icon("icon");
+            Hinted<WorldMapLocationObjectHintInvoker>(icon, ("locationObjectIcon", icon), Converged[1]);
+            var location = ViewBuilder.Prefab<WorldMapLocation>("location", ("locationObjectIconPrefab", icon), ("playerLocationObjectIconPrefab", Icon("player")));
+            Hinted<WorldMapLocationHintInvoker>(location, ("location", location));
             var grid = location.gameObject.AddComponent<Grid>();
             grid.cellSize = new Vector3(20, 20, 0);
             SceneBuilder.Set(location, "locationGrid", grid);
@@ -34,6 +38,15 @@ namespace Start.Scenes
             ViewBuilder.Build<WorldMapLocationObjectIconHint>("objectHint", hints, Converged[0], Converged[1],
                 ("hintPartPrefab", ViewBuilder.Prefab<WorldMapLocationObjectIconHintPart>("part"))).gameObject.AddComponent<RectTransform>();
             ClansScene.Window(map, Uis.WorldMap, UiLayers.Regular);
+        }
+
+        /// <summary>The hint invoker on a prefab's root, fed by the pointer's events on it.</summary>
+        private static void Hinted<T>(Component prefab, params (string field, object value)[] fields) where T : Component
+        {
+            var invoker = prefab.gameObject.AddComponent<T>();
+            SceneBuilder.Set(invoker, "convergenceScriptableObject", Boot.Registry);
+            SceneBuilder.Set(invoker, "pointerEventsDispatcher", prefab.gameObject.AddComponent<PointerEventsDispatcher>());
+            foreach (var (field, value) in fields) SceneBuilder.Set(invoker, field, value);
         }
 
         /// <summary>An icon prefab: a blank sprite named after each kind of icon (no art).</summary>

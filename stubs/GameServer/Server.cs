@@ -102,7 +102,8 @@ namespace GameServer
                 catch (Exception e)
                 {
                     Log?.Invoke("error: " + e);
-                    Answer(context, 500, "text/plain", e.Message);
+                    // A request still running when the server is disposed (a test's end) has no response left to answer.
+                    try { Answer(context, 500, "text/plain", e.Message); } catch (ObjectDisposedException) { }
                 }
             }
         }

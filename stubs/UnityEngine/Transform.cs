@@ -121,6 +121,7 @@ namespace UnityEngine
         {
             parentTransform = other.parentTransform;
             if (parentTransform != null) parentTransform.children[parentTransform.children.IndexOf(other)] = this;
+            foreach (var child in other.children) child.parentTransform = this;
             children.AddRange(other.children);
             other.children.Clear();
             CopyValuesFrom(other);

@@ -1,0 +1,122 @@
+using System.IO;
+using Game.Tests.Login;
+using Prividex.Code.Common.EnumsAndConstants;
+using Prividex.Code.Common.Interfaces.GameModel;
+using Prividex.Code.Common.Interfaces.PlayerData;
+using Prividex.Code.Modules.UI.Clans.Abstractions;
+using UnityEngine.Engine;
+using Xunit;
+
+namespace Game.Tests.Clans
+{
+    /// <summary>The clan panel, opened through the clans launcher the HUD's clans button asks for.</summary>
+    public class ClansTests : LoginTest
+    {
+        private const string Panel = "UI/regularContainer/Clans(Clone)/";
+        private const string Member = Panel + "roster/memberGradesContainer/grade(Clone)/memberBarsContainer/member(Clone)/";
+        private const string Dialog = "UI/overlayContainer/YesNoWindow(Clone)/";
+
+        private string ClanFile => File.ReadAllText(Path.Combine(DataDir, "clans", "7.xml"));
+
+        private static bool Shows(string line) => EngineLoop.Dump().Contains(line);
+
+        /// <summary>Signs in, opens the player's clan and its roster.</summary>
+        private void OpenRoster(string login)
+        {
+            StartProgram();
+            SignIn(login, login + "123");
+            RunUntil(() => Ask<ICurrentPlayerModelProvider>().GetPlayerModel().IsPopulated
+                && Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare);
+            Ask<IClans>().ShowMyClanInfo();
+            RunUntil(() => Shows(Panel + "info/titleField  \"Iron Hammers\""));
+            Assert.Contains(Panel + "info/descriptionField  \"Smiths and shield-bearers of the main square.\"", EngineLoop.Dump());
+            Command($"click {Panel}tabs/rosterTab");
+            RunUntil(() => Shows("nicknameField  \"smith [3]\""));
+        }
+
+        [Fact]
+        public void ThePanelShowsTheClanAndItsMembersByGradeWithTheHeadsButtons()
+        {
+            OpenRoster("hero");
+            var dump = EngineLoop.Dump();
+            Assert.True(dump.IndexOf("\"Head\"") < dump.IndexOf("\"hero [5]\"") && dump.IndexOf("\"hero [5]\"") < dump.IndexOf("\"Officer\"")
+                && dump.IndexOf("\"Officer\"") < dump.IndexOf("\"archer [4]\"") && dump.IndexOf("\"archer [4]\"") < dump.IndexOf("\"Recruit\""));
+            // The head may dismiss and regrade the others, and has no button on his own row; nobody may quit.
+            Assert.Equal(2, Count(dump, "kickButtonRoot/kickButton\n"));
+            Assert.Equal(2, Count(dump, "changeGradeButtonRoot/changeGradeButton\n"));
+            Assert.Equal(0, Count(dump, "quitButtonRoot/quitButton\n"));
+        }
+
+        private static int Count(string dump, string line) => (dump.Replace("\r", "") + "\n").Split(line).Length - 1;
+
+        [Fact]
+        public void TheHeadDismissesAMember()
+        {
+            OpenRoster("hero");
+            Command($"click {Member}kickButtonRoot/kickButton");
+            RunUntil(() => Shows(Dialog + "messageTextField  \"Dismiss archer from the clan?\""));
+            Command($"click {Dialog}yesButton");
+            RunUntil(() => Shown("MessageDisplay") == "The member is dismissed." && !Shows("\"archer [4]\""));
+            Assert.DoesNotContain("archer", ClanFile);
+        }
+
+        [Fact]
+        public void AMemberDismissedMeanwhileShowsTheServersError()
+        {
+            OpenRoster("hero");
+            File.WriteAllText(Path.Combine(DataDir, "clans", "7.xml"), ClanFile.Replace("nick=\"archer\"", "nick=\"bowman\""));
+            Command($"click {Member}kickButtonRoot/kickButton");
+            RunUntil(() => Shows(Dialog + "yesButton"));
+            Command($"click {Dialog}yesButton");
+            RunUntil(() => Shown("MessageDisplay") == "There is no such member.");
+            Assert.Contains("bowman", ClanFile);
+        }
+
+        [Fact]
+        public void TheHeadChangesAMembersGradeToTheOneChosen()
+        {
+            OpenRoster("hero");
+            Command($"click {Member}changeGradeButtonRoot/changeGradeButton");
+            const string change = "UI/overlayContainer/ClanMemberGradeChange(Clone)/";
+            RunUntil(() => Shows(change + "messageField  \"The new grade of archer:\""));
+            // The member's own grade is not offered, and nothing is chosen at first.
+            Assert.Contains("togglesContainer/grade(Clone)/labelField  \"Head\"", EngineLoop.Dump());
+            Assert.DoesNotContain("labelField  \"Officer\"", EngineLoop.Dump().Split(change)[1]);
+            Command($"click {change}yesButton");
+            RunUntil(() => Shown("MessageDisplay") == "Select one grade.");
+            Command("click UI/overlayContainer/MessageDisplay(Clone)/buttonLabel");
+            Command($"click {change}togglesContainer/grade(Clone)/toggle");
+            Command($"click {change}yesButton");
+            RunUntil(() => Shown("MessageDisplay") == "The grade is changed.");
+            Assert.Contains("nick=\"archer\" level=\"4\" grade=\"1\"", ClanFile);
+        }
+
+        [Fact]
+        public void AMemberLeavesTheClan()
+        {
+            OpenRoster("smith");
+            Command($"click {Member}quitButtonRoot/quitButton");
+            RunUntil(() => Shows(Dialog + "messageTextField  \"Leave the clan?\""));
+            Command($"click {Dialog}yesButton");
+            RunUntil(() => Ask<ICurrentPlayerModelProvider>().GetPlayerModel().ClanId == 0);
+            Assert.DoesNotContain("smith", ClanFile);
+        }
+
+        [Fact]
+        public void TheStatisticsListTheMembersWithTheTotalLastAndSortByAColumn()
+        {
+            OpenRoster("hero");
+            Command($"click {Panel}tabs/statisticsTab");
+            RunUntil(() => Shows("value(Clone)/label  \"72\""));
+            Assert.Equal(new[] { "archer", "hero", "smith", "Total" }, Names());
+            Assert.Contains(Panel + "statistics/resultsValuesContainer/value(Clone)/label  \"hero\"", EngineLoop.Dump());
+            Command($"click {Panel}statistics/headerTitlesContainer/column(Clone)");
+            Assert.Equal(new[] { "smith", "hero", "archer", "Total" }, Names());
+        }
+
+        /// <summary>The first value of each statistics row, in order.</summary>
+        private static string[] Names() => System.Array.ConvertAll(
+            EngineLoop.FindPath(Panel + "statistics/entriesContainer").GetComponentsInChildren<Prividex.Code.Modules.UI.Clans.ClanStatistics.ClanStatisticsEntry>(),
+            row => row.Values[0]);
+    }
+}
