@@ -154,6 +154,11 @@ namespace Prividex.Code.Modules.UI.Management.Abstractions
         Payments,
         AUTHENTICATION,
         AuthenticationUi,
+        SPIRIT_COLLECTOR,
+        PreloaderTradeInvite,
+        ActionsUiSystem,
+        ItemInfoUiFactory,
+        Paperdoll,
         TrainingWindow,
     }
 
