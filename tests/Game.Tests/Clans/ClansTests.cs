@@ -3,13 +3,12 @@ using Game.Tests.Login;
 using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces.GameModel;
 using Prividex.Code.Common.Interfaces.PlayerData;
-using Prividex.Code.Modules.UI.Clans.Abstractions;
 using UnityEngine.Engine;
 using Xunit;
 
 namespace Game.Tests.Clans
 {
-    /// <summary>The clan panel, opened through the clans launcher the HUD's clans button asks for.</summary>
+    /// <summary>The clan panel, opened by the HUD's clans button.</summary>
     public class ClansTests : LoginTest
     {
         private const string Panel = "UI/regularContainer/Clans(Clone)/";
@@ -26,8 +25,8 @@ namespace Game.Tests.Clans
             StartProgram();
             SignIn(login, login + "123");
             RunUntil(() => Ask<ICurrentPlayerModelProvider>().GetPlayerModel().IsPopulated
-                && Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare);
-            Ask<IClans>().ShowMyClanInfo();
+                && Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare && EngineLoop.FindPath("HUD/Frame/clansButton") != null);
+            Command("click HUD/Frame/clansButton");
             RunUntil(() => Shows(Panel + "info/titleField  \"Iron Hammers\""));
             Assert.Contains(Panel + "info/descriptionField  \"Smiths and shield-bearers of the main square.\"", EngineLoop.Dump());
             Command($"click {Panel}tabs/rosterTab");
