@@ -1,7 +1,11 @@
 using System.Collections.Generic;
+using Prividex.Code.Common.UI.Dropdowns.ItemAndText;
 using Prividex.Code.Common.UI.MyUnityUI;
 using Prividex.Code.Common.UI.Tabs;
+using Prividex.Code.Modules.UI.ClanActions;
 using Prividex.Code.Modules.UI.Clans;
+using Prividex.Code.Modules.UI.ItemAndTextDropdownItemFactory;
+using Prividex.Code.Modules.UI.Marriage;
 using Prividex.Code.Modules.UI.Clans.ClanStatistics;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 using TMPro;
@@ -66,6 +70,46 @@ namespace Start.Scenes
             // None is chosen until the player picks one.
             Get<ToggleGroup>(gradeChange, "toggleGroup").allowSwitchOff = true;
             Window(gradeChange, Uis.ClanMemberGradeChange, UiLayers.Overlay);
+            Window(ClanActions(), Uis.ClanActions, UiLayers.Overlay);
+        }
+
+        /// <summary>The clan action window (invite or dismiss the player of a chat's context menu): a title a mode.</summary>
+        private static ClanActionsInstance ClanActions()
+        {
+            var actions = ViewBuilder.Prefab<ClanActionsInstance>("ClanActions", ("convergenceScriptableObject", Boot.Registry));
+            var bindings = Get<ClanActionsInstanceBindings>(actions, "bindings");
+            foreach (var (mode, title) in new[] { ("Invite", "Invite to the clan:"), ("InviteConfirm", "Join the clan of"), ("Dismiss", "Dismiss from the clan:") })
+            {
+                var label = new GameObject(mode.ToLowerInvariant() + "Title").AddComponent<TextMeshProUGUI>();
+                label.text = title;
+                label.transform.SetParent(bindings.transform, false);
+                label.transform.SetSiblingIndex(0);
+                SceneBuilder.Set(bindings, "activeIn" + mode + "Mode", new List<GameObject> { label.gameObject });
+            }
+            return actions;
+        }
+
+        /// <summary>The marriage window: the partner's nick, the wish and the ring, chosen from a dropdown of the rings.</summary>
+        private static MarriageUIMark Marriage()
+        {
+            var ring = ViewBuilder.Prefab<ItemAndTextDropdownItem>("ring");
+            var dropdown = ViewBuilder.Prefab<ItemAndTextDropdown>("itemAndTextDropdown",
+                ("dataProvider", ViewBuilder.Prefab<ItemAndTextDropdownDataProvider>("rings", ("data", new List<ItemAndTextDropdownItemData>()))),
+                ("itemFactory", ViewBuilder.Prefab<ItemAndTextDropdownItemFactory>("ringsFactory", ("convergenceObject", Boot.Registry), ("itemPrefab", ring))));
+            Get<GameObject>(dropdown, "itemsContainer").transform.SetParent(Get<GameObject>(dropdown, "listRoot").transform, false);
+            foreach (var part in new Component[] { Get<Component>(dropdown, "dataProvider"), Get<Component>(dropdown, "itemFactory") })
+                part.transform.SetParent(dropdown.transform, false);
+            var bindings = ViewBuilder.Prefab<MarriageBindings>("bindings", ("itemAndTextDropdown", dropdown),
+                ("nickname1Field", new GameObject("nickname1Field").AddComponent<TextMeshProUGUI>()));
+            var visual = Get<GameObject>(bindings, "visualRoot").transform;
+            foreach (var part in new[] { "commitButton", "nickname1Field", "nickname2InputField", "wishField", "itemAndTextDropdown" })
+                Get<Component>(bindings, part).transform.SetParent(visual, false);
+            var instance = ViewBuilder.Prefab<MarriageInstance>("instance", ("convergenceScriptableObject", Boot.Registry), ("bindings", bindings));
+            bindings.transform.SetParent(instance.transform, false);
+            var marriage = ViewBuilder.Prefab<MarriageUIMark>("Marriage", ("ui", Uis.Marriage), ("layer", UiLayers.Regular), ("instance", instance));
+            instance.transform.SetParent(marriage.transform, false);
+            marriage.gameObject.AddComponent<ViewLocalization>();
+            return marriage;
         }
 
         /// <summary>A window prefab: its config and localizer on the root, and a place in the UI manager's list.</summary>
