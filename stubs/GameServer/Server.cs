@@ -103,8 +103,8 @@ namespace GameServer
                 catch (Exception e)
                 {
                     Log?.Invoke("error: " + e);
-                    // A request still running when the server is disposed (a test's end) has no response left to answer.
-                    try { Answer(context, 500, "text/plain", e.Message); } catch (ObjectDisposedException) { }
+                    // The listener may be closed by now (a test ending while a request is in flight).
+                    try { Answer(context, 500, "text/plain", e.Message); } catch (Exception) { }
                 }
             }
         }
