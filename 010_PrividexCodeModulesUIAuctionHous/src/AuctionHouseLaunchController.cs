@@ -1,4 +1,5 @@
-using Prividex.Code.Abstractions.GameStates;
+using Prividex.Code.Common.EnumsAndConstants;
+using Prividex.Code.Common.Interfaces.GameState;
 using Prividex.Code.Modules.MainConvergenceShortcut;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 using UnityEngine;
@@ -6,7 +7,7 @@ using UnityEngine;
 namespace Prividex.Code.Modules.UI.AuctionHouse
 {
     /// <summary>
-    /// Opens the auction screen each time the game enters the BirjaUnion state.
+    /// Opens the auction screen each time the game enters the auction state.
     /// </summary>
     internal class AuctionHouseLaunchController : MonoBehaviour
     {
@@ -20,7 +21,7 @@ namespace Prividex.Code.Modules.UI.AuctionHouse
             // reach it.
             uiManager = MainConvergence.Ask<IUiManager>();
 
-            MainConvergence.Ask<IGameStateChangeNotifier>().AddStateComeListener(GameStates.BirjaUnion, HandleStateCome);
+            MainConvergence.Ask<IGameStateChangeNotifier>().AddStateComeListener(GameStates.Auction, HandleStateCome);
         }
 
         private void HandleStateCome()

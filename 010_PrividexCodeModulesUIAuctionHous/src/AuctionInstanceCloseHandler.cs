@@ -1,4 +1,4 @@
-using Prividex.Code.Abstractions.GameStates;
+using Prividex.Code.Common.Interfaces.GameState;
 using Prividex.Code.Abstractions.XmlLoader;
 using Prividex.Code.Common.Abstractions.UI;
 using Prividex.Code.Modules.MainConvergenceShortcut;

@@ -1,4 +1,4 @@
-using Prividex.Code.Abstractions.GameModel;
+using Prividex.Code.Common.Interfaces.GameModel;
 using Prividex.Code.Abstractions.XmlLoader;
 using Prividex.Code.Common.Abstractions.PlayerData;
 using Prividex.Code.Common.Utils;

@@ -1,8 +1,8 @@
 using System;
 using System.Linq;
 using System.Xml.Linq;
-using Prividex.Code.Abstractions.GameModel;
-using Prividex.Code.Abstractions.GameStates;
+using Prividex.Code.Common.Interfaces.GameModel;
+using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Abstractions;
 using Prividex.Code.Modules.MainConvergenceShortcut;
 using UnityEngine;
@@ -34,11 +34,11 @@ namespace Prividex.Code.Modules.UI.AuctionHouse
 
             var gameModel = MainConvergence.Ask<IGameModelProvider>().GetGameModel();
             
-            // Only the magazine-list state carries the param list read below; any other state
+            // Only the auction state carries the param list read below; any other state
             // aborts Awake with an exception.
-            if (gameModel.GameState != GameStates.MAGAZINE_LIST)
+            if (gameModel.GameState != GameStates.Auction)
             {
-                throw new Exception("Game State is expected to be '" + GameStates.MAGAZINE_LIST 
+                throw new Exception("Game State is expected to be '" + GameStates.Auction 
                                                                      + "', but in fact is '" + gameModel.GameState 
                                                                      + "', sorry.");
             }

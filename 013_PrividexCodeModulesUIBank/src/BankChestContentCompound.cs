@@ -6,13 +6,13 @@ using System.Xml.Serialization;
 using com.rensavik.Unity.Convergence.Abstractions;
 using Prividex.Code.Common.Data.Item;
 using Prividex.Code.Common.EnumsAndConstants.Item;
-using Prividex.Code.Common.Interfaces;
-using Prividex.Code.Common.Interfaces.PlayerData;
-using Prividex.Code.Common.Interfaces.UI.Bank;
-using Prividex.Code.Common.Interfaces.UI.Hints;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
-using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
+using Prividex.Code.Common.Abstractions;
+using Prividex.Code.Common.Abstractions.PlayerData;
+using Prividex.Code.Common.Abstractions.UI.Bank;
+using Prividex.Code.Common.Abstractions.UI.Hints;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.MessageDisplay;
 using Prividex.Code.Modules.UI.Bank.SubUis;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 using UnityEngine;
@@ -408,7 +408,7 @@ namespace Prividex.Code.Modules.UI.Bank
 
         private void AddItem(IItemModel itemModel, int targetChestId)
         {
-            itemModel.AddTag(ItemTags.IsChestContent);
+            itemModel.AddTag(ItemTags.OwnerBankChest);
             IItem itemInstance = itemsFactory.ProduceRegularItemFromPool(itemModel);
             // In sort mode a long press on an item is consumed here, so it does not also trigger
             // the item's normal long-press handling.
@@ -507,12 +507,12 @@ namespace Prividex.Code.Modules.UI.Bank
                     // opens. Both send the purchase for the selected chest.
                     if (buyNewCellsQuantity > 1)
                     {
-                        GameObject window = uiManager.OpenArbitraryUi(Uis.BuyBankChestCellsBulkWindow);
+                        GameObject window = uiManager.OpenArbitraryUi(Uis.BuyBankChestCellsBulk);
                         window.GetComponent<BuyBankChestCellsBulkWindowCompound>().Setup(buyNewCellsQuantity, buyNewCellsPrice, SendBuyCell);
                     }
                     else
                     {
-                        GameObject window = uiManager.OpenArbitraryUi(Uis.BuyBankChestCellWindow);
+                        GameObject window = uiManager.OpenArbitraryUi(Uis.BuyBankChestCell);
                         window.GetComponent<BuyBankChestCellWindowCompound>().Setup(buyNewCellsPrice, SendBuyCell);
                     }
                 });

@@ -4,8 +4,8 @@ using System.Linq;
 using com.rensavik.Unity.Convergence.Abstractions;
 using Prividex.Code.Abstractions.SortableItemsContainer;
 using Prividex.Code.Common.EnumsAndConstants.Bank;
-using Prividex.Code.Common.Interfaces.UI.Bank;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.Bank;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using UnityEngine;
 
 namespace Prividex.Code.Modules.UI.Bank

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using com.rensavik.Unity.Convergence.Abstractions;
 using Prividex.Code.Abstractions.XmlLoader;
-using Prividex.Code.Common.Interfaces;
-using Prividex.Code.Common.Interfaces.UI;
-using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
+using Prividex.Code.Common.Abstractions;
+using Prividex.Code.Common.Abstractions.UI;
+using Prividex.Code.Common.Abstractions.UI.MessageDisplay;
 using UnityEngine;
 
 namespace Prividex.Code.Modules.UI.Bank

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using Prividex.Code.Common.EnumsAndConstants.Bank;
-using Prividex.Code.Common.Interfaces.UI.Bank;
+using Prividex.Code.Common.Abstractions.UI.Bank;
 
 namespace Prividex.Code.Modules.UI.Bank
 {
@@ -18,8 +18,8 @@ namespace Prividex.Code.Modules.UI.Bank
             XElement leftFrame = rawData.Root.Element("left_frame");
             XElement frameSetting = leftFrame.Element("fv");
             List<XElement> paramElements = frameSetting.Elements("param").ToList();
-            // The "Tabs" value is split on commas; "bank_safe,bank_exch" gives BankSafe followed
-            // by BankExchange, in that order.
+            // The "Tabs" value is split on commas; "bank_safe,bank_exch" gives Chest followed
+            // by Services, in that order.
             string[] tabElement = paramElements.Find(element => element.Element("name").Value == "Tabs")
                 .Element("value").Value.Split(',');
             // A duplicated name adds the same tab twice, because nothing here removes duplicates.
@@ -28,13 +28,13 @@ namespace Prividex.Code.Modules.UI.Bank
                 switch (tab)
                 {
                     case "bank_safe":
-                        Tabs.Add(BankTabNames.BankSafe);
+                        Tabs.Add(BankTabNames.Chest);
                         break;
                     case "bank_cry_safe":
-                        Tabs.Add(BankTabNames.BankCrySafe);
+                        Tabs.Add(BankTabNames.Safe);
                         break;
                     case "bank_exch":
-                        Tabs.Add(BankTabNames.BankExchange);
+                        Tabs.Add(BankTabNames.Services);
                         break;
                     default:
                         // Any unknown tab name aborts the whole parse, so a new server tab needs a

@@ -2,7 +2,7 @@ using com.rensavik.Unity.Convergence.Abstractions;
 using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces.GameModel;
 using Prividex.Code.Common.Interfaces.GameState;
-using Prividex.Code.Common.Interfaces.UI.Bank;
+using Prividex.Code.Common.Abstractions.UI.Bank;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 using UnityEngine;
 
@@ -52,7 +52,7 @@ namespace Prividex.Code.Modules.UI.Bank
             initialData = new BankInitialData(gameModelProvider.GetGameModel().RawData);
             // The UI is opened only after initialData is set, so it can read InitialData as it
             // opens.
-            uiManager.OpenArbitraryUi(Uis.BankCombined);
+            uiManager.OpenArbitraryUi(Uis.BankWithInventory);
         }
 
         private void HandleStateGone()

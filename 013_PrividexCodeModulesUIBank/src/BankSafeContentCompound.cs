@@ -5,14 +5,13 @@ using System.Xml.Linq;
 using System.Xml.Serialization;
 using Prividex.Code.Common.Data.Item;
 using Prividex.Code.Common.EnumsAndConstants.Item;
-using Prividex.Code.Common.Interfaces;
-using Prividex.Code.Common.Interfaces.AssetFactory;
-using Prividex.Code.Common.Interfaces.PlayerData;
-using Prividex.Code.Common.Interfaces.UI.Bank;
-using Prividex.Code.Common.Interfaces.UI.Hints;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
-using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
+using Prividex.Code.Common.Abstractions;
+using Prividex.Code.Common.Abstractions.PlayerData;
+using Prividex.Code.Common.Abstractions.UI.Bank;
+using Prividex.Code.Common.Abstractions.UI.Hints;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.MessageDisplay;
 using Prividex.Code.Modules.UI.Bank.SubUis;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 using TMPro;
@@ -243,7 +242,7 @@ namespace Prividex.Code.Modules.UI.Bank
 
 		private void AddItem(IItemModel itemModel)
 		{
-			itemModel.AddTag(ItemTags.ItemIsInInventory);
+			itemModel.AddTag(ItemTags.OwnerInventory);
 				
 			IItem item = itemsFactory.ProduceRegularItemFromPool(itemModel);
 			item.GameObject.transform.SetParent(cellsContainer.transform, false);
@@ -277,7 +276,7 @@ namespace Prividex.Code.Modules.UI.Bank
 				addSlotButton = Instantiate(addSlotButtonPrefab, cellsContainer.transform).GetComponent<Button>();
 				addSlotButton.onClick.AddListener(() =>
 				{
-					GameObject window = uiManager.OpenArbitraryUi(Uis.BuyBankSafeCellWindow);
+					GameObject window = uiManager.OpenArbitraryUi(Uis.BuyBankSafeCell);
 					var buyWindow = window.GetComponent<BuyBankSafeCellWindowCompound>();
 					buyWindow.Setup(cellPrice, BuyCell);
 				});

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using com.rensavik.Unity.Convergence.Abstractions;
 using Prividex.Code.Abstractions.SortableItemsContainer;
-using Prividex.Code.Common.Interfaces;
-using Prividex.Code.Common.Interfaces.UI.Bank;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions;
+using Prividex.Code.Common.Abstractions.UI.Bank;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using UnityEngine;
 
 namespace Prividex.Code.Modules.UI.Bank

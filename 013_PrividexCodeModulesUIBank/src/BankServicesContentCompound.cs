@@ -1,13 +1,13 @@
 using System;
 using System.Xml.Linq;
 using Prividex.Code.Abstractions.XmlLoader;
-using Prividex.Code.Common.Interfaces;
+using Prividex.Code.Common.Abstractions;
 using Prividex.Code.Common.Interfaces.GameState;
-using Prividex.Code.Common.Interfaces.PlayerData;
-using Prividex.Code.Common.Interfaces.UI;
-using Prividex.Code.Common.Interfaces.UI.Bank;
-using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
-using Prividex.Code.Common.Interfaces.UI.YesNoWindow;
+using Prividex.Code.Common.Abstractions.PlayerData;
+using Prividex.Code.Common.Abstractions.UI;
+using Prividex.Code.Common.Abstractions.UI.Bank;
+using Prividex.Code.Common.Abstractions.UI.MessageDisplay;
+using Prividex.Code.Common.Abstractions.UI.YesNoWindow;
 using Prividex.Code.Modules.Purchasing.PurchaseUIMediator.Abstractions;
 using Prividex.Code.Modules.Tweener.Abstractions;
 using Prividex.Code.Modules.UI.Bank.SubUis;
@@ -192,7 +192,7 @@ namespace Prividex.Code.Modules.UI.Bank
             // 0.01.
             if (playerModel.PremiumMoney > 0)
             {
-                var window = uiManager.OpenArbitraryUi(Uis.BankExchangeWindow);
+                var window = uiManager.OpenArbitraryUi(Uis.BankExchange);
                 window.GetComponent<BankExchangeWindowCompound>().Setup(
                     convergence.Ask<ICurrentPlayerModelProvider>().GetPlayerModel().PremiumMoney,
                     exchangeQuote,

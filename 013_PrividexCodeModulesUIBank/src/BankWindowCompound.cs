@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Prividex.Code.Common;
 using Prividex.Code.Common.EnumsAndConstants.Bank;
-using Prividex.Code.Common.Interfaces.UI.Bank;
+using Prividex.Code.Common.Abstractions.UI.Bank;
 using Prividex.Code.Common.UI.MyUnityUI;
 using Prividex.Code.Common.UI.Tabs;
 using Prividex.Code.Modules.Localization.LocalizationService.Abstractions;

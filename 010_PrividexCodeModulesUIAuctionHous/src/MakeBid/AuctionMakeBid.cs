@@ -1,6 +1,5 @@
 using Prividex.Code.Abstractions.XmlLoader;
 using Prividex.Code.Common;
-using Prividex.Code.Common.Abstractions.Abstract;
 using Prividex.Code.Common.Abstractions.PlayerData;
 using Prividex.Code.Common.Abstractions.UI;
 using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;

@@ -17,7 +17,6 @@ using Prividex.Code.Modules.Localization.LocalizationService.Abstractions;
 using Prividex.Code.Modules.MainConvergenceShortcut;
 using Prividex.Code.Modules.UI.Inventory.Abstractions;
 using Prividex.Code.Modules.UI.Management.Abstractions;
-using Prividex.Code.Modules.UI.Management.Abstractions.Detailing;
 using Prividex.Code.Common.EnumsAndConstants.Item;
 using TMPro;
 using UnityEngine;
@@ -156,7 +155,7 @@ namespace Prividex.Code.Modules.UI.AuctionHouse.NewLotContent
             bindings.ActiveIfCoinMode.ForEach(element => element.SetActive(!auctionModel.IsCrystal));
             bindings.ActiveIfPremiumMode.ForEach(element => element.SetActive(auctionModel.IsCrystal));
             bindings.DurationDropdown.ClearOptions();
-            bindings.InventoryController.RequestVariant = auctionModel.IsCrystal ? InventoryRequestVariants.CrystalPremiumItems : InventoryRequestVariants.RegularItemsInClan;
+            bindings.InventoryController.RequestVariant = auctionModel.IsCrystal ? InventoryRequestVariants.Crystals : InventoryRequestVariants.Auction;
             int i = 0;
             durationDropdownValueToLifetimeData.Clear();
             // Lifetimes are sorted ascending so the dropdown index maps to increasing duration and

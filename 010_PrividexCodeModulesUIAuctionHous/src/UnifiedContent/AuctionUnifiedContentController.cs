@@ -319,7 +319,7 @@ namespace Prividex.Code.Modules.UI.AuctionHouse.UnifiedContent
 
         private void HandleBirjaSellButtonClick(AuctionLotModel lotModel)
         {
-            var uiObject = MainConvergence.Ask<IUiManager>().OpenArbitraryUi(Uis.AuctionBirjaSell);
+            var uiObject = MainConvergence.Ask<IUiManager>().OpenArbitraryUi(Uis.BirjaSell);
             var bidController = uiObject.GetComponent<BirjaSellInstance.BirjaSell>();
             bidController.Setup(auctionModel, lotModel);
         }

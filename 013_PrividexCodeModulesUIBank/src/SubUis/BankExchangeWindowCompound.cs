@@ -1,6 +1,6 @@
 using System;
-using Prividex.Code.Common.Interfaces;
-using Prividex.Code.Common.Interfaces.UI;
+using Prividex.Code.Common.Abstractions;
+using Prividex.Code.Common.Abstractions.UI;
 using Prividex.Code.Common.UI;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 using UnityEngine;

@@ -1,7 +1,7 @@
 using System;
 using Prividex.Code.Modules.Localization.LocalizationService.Abstractions;
-using Prividex.Code.Common.Interfaces;
-using Prividex.Code.Common.Interfaces.UI;
+using Prividex.Code.Common.Abstractions;
+using Prividex.Code.Common.Abstractions.UI;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 using TMPro;
 using UnityEngine;

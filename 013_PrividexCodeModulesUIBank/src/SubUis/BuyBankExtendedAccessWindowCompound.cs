@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using Prividex.Code.Common.Interfaces.UI;
+using Prividex.Code.Common.Abstractions.UI;
 using Prividex.Code.Modules.Localization.LocalizationService.Abstractions;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 using TMPro;

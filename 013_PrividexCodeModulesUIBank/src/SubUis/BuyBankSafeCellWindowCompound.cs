@@ -1,5 +1,5 @@
 using System;
-using Prividex.Code.Common.Interfaces.UI;
+using Prividex.Code.Common.Abstractions.UI;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 using UnityEngine;
 using UnityEngine.UI;

@@ -33,12 +33,12 @@ namespace Prividex.Code.Common.UI {
             return (int)this.currentValue;
         }
 
-        public void SetValues(decimal minimum, decimal maximum, decimal current, decimal step = 1) {
-            this.Set(minimum, maximum, current, step, true);
+        public void SetValues(decimal minValue, decimal maxValue, decimal currentValue, decimal step = 1) {
+            this.Set(minValue, maxValue, currentValue, step, true);
         }
 
-        public void SetValuesWithoutNotify(decimal minimum, decimal maximum, decimal current, decimal step = 1) {
-            this.Set(minimum, maximum, current, step, false);
+        public void SetValuesWithoutNotify(decimal minValue, decimal maxValue, decimal currentValue, decimal step = 1) {
+            this.Set(minValue, maxValue, currentValue, step, false);
         }
 
         private void Awake() {

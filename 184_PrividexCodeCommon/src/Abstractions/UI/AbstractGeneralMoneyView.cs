@@ -9,9 +9,9 @@ namespace Prividex.Code.Common.Abstractions.UI
     public abstract class AbstractGeneralMoneyView : MonoBehaviour
     {
         /// <summary>
-        /// Crystals are decimal, while the other currencies are whole numbers.
+        /// Crystals are decimal, while the other currencies are whole numbers; those not given are 0.
         /// </summary>
-        public abstract void UpdateFromValues(long coins, decimal crystals, long teeth, long articule);
+        public abstract void UpdateFromValues(long coins, decimal crystals = 0, long chests = 0, long eliteChests = 0);
 
         public abstract bool ShowCoinGroup { get; set; }
 

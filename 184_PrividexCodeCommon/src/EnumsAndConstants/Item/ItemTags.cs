@@ -37,5 +37,9 @@ namespace Prividex.Code.Common.EnumsAndConstants.Item
         Quest,
         PublicItem,
         IndefiniteItem,
+        ClanInventoryItem,
+        DuplicateNameSellItem,
+        PreventTapHandling,
+        WrappedForAuction,
     }
 }

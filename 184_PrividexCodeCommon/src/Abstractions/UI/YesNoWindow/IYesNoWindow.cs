@@ -8,7 +8,7 @@ namespace Prividex.Code.Common.Abstractions.UI.YesNoWindow
     public interface IYesNoWindow
     {
         void Show(string bodyMessage, string yesButtonLabel, string noButtonLabel, Action yesHandler,
-                  Action noHandler);
+                  Action noHandler = null);
 
         void Show(string titleMessage, string bodyMessage, string yesButtonLabel, string noButtonLabel,
                   Action yesHandler, Action noHandler);
