@@ -97,8 +97,12 @@ namespace UnityEngine
 
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
-            logMessageReceived?.Invoke(condition, stackTrace, type);
-            logMessageReceivedThreaded?.Invoke(condition, stackTrace, type);
+            // As the engine does, a handler that throws is reported on the console and the others still run.
+            foreach (var handler in (logMessageReceived?.GetInvocationList() ?? new Delegate[0]).Concat(logMessageReceivedThreaded?.GetInvocationList() ?? new Delegate[0]))
+            {
+                try { ((LogCallback)handler)(condition, stackTrace, type); }
+                catch (Exception e) { Console.WriteLine("[Exception] in a log handler: " + e.Message); }
+            }
         }
     }
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using Game.Tests.Login;
 using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces.GameModel;
@@ -16,9 +17,7 @@ namespace Game.Tests.UiHelpers
     {
         private const string Window = "UI/regularContainer/Settings(Clone)/";
 
-        private Fake<ISoundController> sound;
-
-        /// <summary>The program's start with a sound controller (005's, not in the build yet) and the settings window opened by its id.</summary>
+        /// <summary>The program's start and the settings window opened by its id.</summary>
         private void OpenSettings(bool signedIn = false)
         {
             StartProgram();
@@ -27,7 +26,6 @@ namespace Game.Tests.UiHelpers
                 SignIn("hero", "hero123");
                 RunUntil(() => Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare);
             }
-            Boot.Registry.Register(Fake<ISoundController>.Of(out sound));
             Ask<IUiManager>().OpenArbitraryUi(Uis.Settings);
             Frames(1);
         }
@@ -45,7 +43,7 @@ namespace Game.Tests.UiHelpers
             Command($"type {Window}MusicVolume/slider 0.25");
             Assert.True(Ask<ISettings>().GetSetting(BoolSettings.Music));
             Assert.Equal(0.25f, Ask<ISettings>().GetSetting(FloatSettings.MusicVolume));
-            Assert.Contains("PlaySound", sound.Calls);
+            Assert.Contains(SoundFile.ToggleButtonClick.ToString(), EngineLoop.FindPath("SoundSource").GetComponent<AudioSource>().PlayedOneShots.Select(clip => clip.name));
 
             OpenSettings();
             Assert.Equal((true, false, 0.25f), (IsOn("Music"), IsOn("Sounds"), Value("MusicVolume")));
