@@ -100,6 +100,13 @@ namespace UnityEngine.Engine
                 case Delegate d: return Retarget(d, map);
             }
             var type = value.GetType();
+            if (type.IsValueType && !IsEngineType(type) && type.Assembly != typeof(object).Assembly && type.IsDefined(typeof(SerializableAttribute), false) && !type.IsPrimitive && !type.IsEnum)
+            {
+                // A serializable struct of the project's: its references are pointed at the clones too.
+                var copy = RuntimeHelpers.GetUninitializedObject(type);
+                CopyFields(value, copy, type, map);
+                return copy;
+            }
             if (type.IsPrimitive || type.IsEnum || type.IsValueType) return value;
             if (map.TryGetValue(value, out var done)) return done;
             if (value is Array array)
