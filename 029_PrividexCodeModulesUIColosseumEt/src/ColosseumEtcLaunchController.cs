@@ -2,8 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using Prividex.Code.Abstractions.GameModel;
-using Prividex.Code.Abstractions.GameStates;
+using Prividex.Code.Common.Interfaces.GameModel;
+using Prividex.Code.Common.EnumsAndConstants;
+using Prividex.Code.Common.Interfaces.GameState;
 using Prividex.Code.Abstractions.XmlLoader;
 using Prividex.Code.Common.Abstractions;
 using Prividex.Code.Modules.MainConvergenceShortcut;
@@ -29,9 +30,9 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc
       this.uiManager = MainConvergence.Ask<IUiManager>();
       this.hostsProvider = MainConvergence.Ask<IMainHostNameProvider>();
       IGameStateChangeNotifier gameStateChangeNotifier = MainConvergence.Ask<IGameStateChangeNotifier>();
-      gameStateChangeNotifier.AddStateComeListener(GameStates.Colosseum, new Action(this.HandleRelevantStateCome));
-      gameStateChangeNotifier.AddStateComeListener(GameStates.TowerAndFortress, new Action(this.HandleRelevantStateCome));
-      gameStateChangeNotifier.AddStateComeListener(GameStates.DarkVaults, new Action(this.HandleRelevantStateCome));
+      gameStateChangeNotifier.AddStateComeListener(GameStates.DoubleBattle, new Action(this.HandleRelevantStateCome));
+      gameStateChangeNotifier.AddStateComeListener(GameStates.DespairRoad, new Action(this.HandleRelevantStateCome));
+      gameStateChangeNotifier.AddStateComeListener(GameStates.WorldArena, new Action(this.HandleRelevantStateCome));
     }
 
     private void HandleRelevantStateCome()
@@ -52,11 +53,11 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc
       description = xelementList != null ? xelementList.Find((Predicate<XElement>) (element => element?.Element("name")?.Value == "description"))?.Element("value")?.Value : (string) null;
       switch (gameState)
       {
-        case GameStates.Colosseum:
+        case GameStates.DoubleBattle:
           mode = ColosseumEtcMode.Colosseum;
           OpenOrRefresh();
           break;
-        case GameStates.TowerAndFortress:
+        case GameStates.DespairRoad:
           IXmlLoader xmlLoader = MainConvergence.Ask<IXmlLoader>();
           // For this mode the window opens only after the status request succeeds; the loaded
           // document itself is ignored here.
@@ -64,11 +65,11 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc
           string url = string.Concat(this.hostsProvider.GetMainHostUrl(), urlPath);
           xmlLoader.FetchAsync(url, (Action<XDocument>) (xDocument =>
           {
-            mode = ColosseumEtcMode.TowerAndFortress;
+            mode = ColosseumEtcMode.TowerOfDespair;
             OpenOrRefresh();
-          }), (Action<string>) (error => throw new Exception("ColosseumEtcLaunchController could not load tower status, sorry. Error: " + error)), showError: false, withTimestamp: true);
+          }), (Action<string>) (error => throw new Exception("ColosseumEtcLaunchController could not load tower status, sorry. Error: " + error)));
           break;
-        case GameStates.DarkVaults:
+        case GameStates.WorldArena:
           mode = ColosseumEtcMode.DarkVaults;
           OpenOrRefresh();
           break;

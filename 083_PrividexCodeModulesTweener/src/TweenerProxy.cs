@@ -185,6 +185,8 @@ namespace Prividex.Code.Modules.Tweener
                     return Ease.OutSine;
                 case TweenerEasing.OutExpo:
                     return Ease.OutExpo;
+                case TweenerEasing.InSine:
+                    return Ease.InSine;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(easing), easing, null);
             }
@@ -280,6 +282,8 @@ namespace Prividex.Code.Modules.Tweener
                     return Ease.OutSine;
                 case TweenerEasing.OutExpo:
                     return Ease.OutExpo;
+                case TweenerEasing.InSine:
+                    return Ease.InSine;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(easing), easing, null);
             }

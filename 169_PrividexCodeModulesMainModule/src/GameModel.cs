@@ -198,6 +198,10 @@ namespace Prividex.Code.Modules.MainModule
                     GameState = GameStates.Chaos;
                     break;
 
+                case "craftBuildingObject":
+                    GameState = GameStates.Smithy;
+                    break;
+
                 default:
                     GameState = GameStates.Unknown;
                     Debug.LogError("Game state '" + data.State + "' not supported, sorry");

@@ -22,13 +22,13 @@ namespace Prividex.Code.Modules.UI.Shop
         {
             uiManager = convergence.Ask<IUiManager>();
             IGameStateChangeNotifier gameStateChangeNotifier = convergence.Ask<IGameStateChangeNotifier>();
-            // The shop opens on every entry into the GameShop state, not only the first.
-            gameStateChangeNotifier.AddStateComeListener(GameStates.GameShop, HandleStateCome);
+            // The shop opens on every entry into the Shop state, not only the first.
+            gameStateChangeNotifier.AddStateComeListener(GameStates.Shop, HandleStateCome);
         }
 
         private void HandleStateCome()
         {
-            uiManager.OpenArbitraryUi(Uis.SHOP_INSTANCE);
+            uiManager.OpenArbitraryUi(Uis.Shop);
         }
     }
 }

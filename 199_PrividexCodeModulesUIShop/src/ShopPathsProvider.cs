@@ -1,6 +1,6 @@
 using UnityEngine;
 using com.rensavik.Unity.Convergence.Abstractions;
-using Prividex.Code.Common.Interfaces;
+using Prividex.Code.Common.Abstractions;
 
 namespace Prividex.Code.Modules.UI.Shop
 {

@@ -1,6 +1,6 @@
 using com.rensavik.Unity.Converged;
 using Prividex.Code.Common.EnumsAndConstants;
-using Prividex.Code.Common.Interfaces;
+using Prividex.Code.Common.Abstractions;
 using Prividex.Code.Common.Interfaces.GameModel;
 using System;
 using System.Linq;

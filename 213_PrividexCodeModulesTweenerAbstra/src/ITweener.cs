@@ -25,6 +25,7 @@ namespace Prividex.Code.Modules.Tweener.Abstractions
 		InOutExpo,
 		OutSine,
 		OutExpo,
+		InSine,
 	}
 
 	/// <summary>

@@ -1,6 +1,6 @@
 using System;
 using System.Xml.Linq;
-using Prividex.Code.Abstractions.GameStates;
+using Prividex.Code.Common.Interfaces.GameState;
 using Prividex.Code.Abstractions.XmlLoader;
 using Prividex.Code.Common.Abstractions.UI;
 using Prividex.Code.Common.Abstractions.UI.MessageDisplay;
@@ -53,7 +53,7 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance
           
           messageDisplay.ShowMessage(messageSourceXml);
         }
-      }), (Action<string>) (error => Debug.LogError((object) ("Could not exit ColosseumEtc, sorry. Error: " + error))), showError: false);
+      }), (Action<string>) (error => Debug.LogError((object) ("Could not exit ColosseumEtc, sorry. Error: " + error))));
     }
 
     /// <summary>

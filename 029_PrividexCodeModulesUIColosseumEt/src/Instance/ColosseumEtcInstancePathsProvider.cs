@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using Prividex.Code.Abstractions.GameModel;
-using Prividex.Code.Abstractions.GameStates;
+using Prividex.Code.Common.Interfaces.GameModel;
+using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Abstractions;
 using Prividex.Code.Modules.MainConvergenceShortcut;
 using UnityEngine;
@@ -43,9 +43,9 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance
       // only be opened in one of them.
       switch (gameModel.GameState)
       {
-        case GameStates.Colosseum:
-        case GameStates.TowerAndFortress:
-        case GameStates.DarkVaults:
+        case GameStates.DoubleBattle:
+        case GameStates.DespairRoad:
+        case GameStates.WorldArena:
           IMainHostNameProvider mainHostNameProvider = MainConvergence.Ask<IMainHostNameProvider>();
           XDocument rawData = gameModel.RawData;
           List<XElement> list = (rawData != null ? rawData.Root?.Element("left_frame")?.Element("fv")?.Elements("param").ToList<XElement>() : (List<XElement>) null);

@@ -5,6 +5,6 @@ namespace Prividex.Code.Modules.BugReporter.Abstractions
     /// </summary>
     public interface IBugReporter
     {
-        void SendSilentBugReport(string subject, string message, bool needScreenshot = false);
+        void SendSilentBugReport(string header, string body, bool needScreenshot = false);
     }
 }

@@ -11,7 +11,11 @@ namespace Prividex.Code.Common.Utils
 			ToSeconds,
 			ToMinutes,
 			ToHours,
-			ToDays
+			ToDays,
+			/// <summary>
+			/// As NoShortening, and the first unit without its leading zero: 65 s gives "1:05".
+			/// </summary>
+			TrimLeadingZeros,
 		}
 		
 		/// <summary>
@@ -21,6 +25,8 @@ namespace Prividex.Code.Common.Utils
 		/// </summary>
 		public static string ToColonDelimited(TimeSpan timeSpan, ColonDelimitedShortening shortening)
 		{
+			var trimLeadingZeros = shortening == ColonDelimitedShortening.TrimLeadingZeros;
+			if( trimLeadingZeros ) shortening = ColonDelimitedShortening.NoShortening;
 			var days = timeSpan.Days;
 			var hours = timeSpan.Hours;
 			var minutes = timeSpan.Minutes;
@@ -52,15 +58,17 @@ namespace Prividex.Code.Common.Utils
 				sb.Add( $"{seconds:D2}" );
 			}
 
+			if( trimLeadingZeros && sb.Count > 0 ) sb[0] = sb[0].TrimStart( '0' ).PadLeft( 1, '0' );
+
 			return string.Join( ':', sb );
 		}
 		
-		public static string ToColonDelimited( long seconds, ColonDelimitedShortening shortening ) => ToColonDelimited( TimeSpan.FromSeconds( seconds ), shortening );
+		public static string ToColonDelimited( long seconds, ColonDelimitedShortening shortening = ColonDelimitedShortening.NoShortening ) => ToColonDelimited( TimeSpan.FromSeconds( seconds ), shortening );
 		
 		/// <summary>
 		/// Days are dropped, so 26 hours gives "02:00".
 		/// </summary>
-		public static string ToColonDelimitedHoursMinutes( TimeSpan timeSpan )
+		public static string ToColonDelimitedHoursMinutes( this TimeSpan timeSpan )
 		{
 			return $"{timeSpan.Hours:D2}:{timeSpan.Minutes:D2}";
 		}

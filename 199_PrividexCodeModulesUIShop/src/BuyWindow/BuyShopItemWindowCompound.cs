@@ -1,6 +1,6 @@
-using Prividex.Code.Common.Interfaces.UI;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
-using Prividex.Code.Common.Interfaces.UI.Shop;
+using Prividex.Code.Common.Abstractions.UI;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.Shop;
 using Prividex.Code.Common.UI;
 using Prividex.Code.Modules.UI.Shop.Instance;
 using Prividex.Code.Modules.UI.Shop.Items;

@@ -1,7 +1,7 @@
 using System;
 using com.rensavik.Unity.Converged;
-using Prividex.Code.Common.Interfaces;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.UI;
 using TMPro;
 using UnityEngine;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Prividex.Code.Common.Interfaces.UI;
+using Prividex.Code.Common.Abstractions.UI;
 using Prividex.Code.Common.UI.MyUnityUI;
 using Prividex.Code.Common.UI.Tabs;
 using TMPro;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Prividex.Code.Common.EnumsAndConstants.Item;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Modules.UI.Shop.ShopDiscountChoice;
 using Prividex.Code.Modules.UI.Shop.Tabs;
 using UnityEngine;

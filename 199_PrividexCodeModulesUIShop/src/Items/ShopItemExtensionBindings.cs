@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using Prividex.Code.Common.Interfaces.UI;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,6 @@
-using Prividex.Code.Common.Interfaces.UI.ItemWorks;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
-using Prividex.Code.Common.Interfaces.UI.Shop;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.Shop;
 using com.rensavik.Unity.Convergence.Abstractions;
 using com.rensavik.Unity.Pool.Abstractions;
 using UnityEngine;

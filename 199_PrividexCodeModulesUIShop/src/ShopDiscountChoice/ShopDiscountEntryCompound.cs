@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 using Prividex.Code.Abstractions.TexturesFactory;
-using Prividex.Code.Common.Interfaces;
+using Prividex.Code.Common.Abstractions;
 using Prividex.Code.Modules.Localization.LocalizationService.Abstractions;
 using Prividex.Code.Modules.UI.Shop.Instance;
 using com.rensavik.Unity.Convergence.Abstractions;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using com.rensavik.Unity.Converged;
 using Prividex.Code.Common.EnumsAndConstants;
-using Prividex.Code.Common.Interfaces;
+using Prividex.Code.Common.Abstractions;
 using Prividex.Code.Common.Interfaces.GameModel;
 using UnityEngine.Networking;
 using UnityEngine;
@@ -33,13 +33,13 @@ namespace Prividex.Code.Modules.UI.Smithy.Instance.CraftContent
 
             IGameModel gameModel = Convergence.Ask<IGameModelProvider>().GetGameModel();
 
-            // The endpoints are only read in the forge state; any other state aborts Awake with an
+            // The endpoints are only read in the smithy state; any other state aborts Awake with an
             // exception instead of leaving empty paths.
-            if (gameModel.GameState != GameStates.Forge)
+            if (gameModel.GameState != GameStates.Smithy)
             {
                 throw new Exception(
                     "Game State is expected to be '" +
-                    GameStates.Forge +
+                    GameStates.Smithy +
                     "', but in fact is '" +
                     gameModel.GameState +
                     "', sorry."

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using com.rensavik.Unity.Converged;
 using com.rensavik.Unity.Pool.Abstractions;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Modules.Localization.LocalizationService.Abstractions;
 using Prividex.Code.Modules.UI.Smithy.Instance.CraftContent.Data;
 using UnityEngine;

@@ -66,7 +66,7 @@ namespace Prividex.Code.Modules.UI.Smithy.Instance.CraftContent
                 throw new Exception("Cannot dispose the Recipe because it is null, sorry.");
             }
 
-            pool.CollectToPool(recipe);
+            pool.CollectGameObjectToPool(recipe);
         }
     }
 }

@@ -1,4 +1,4 @@
-using Prividex.Code.Common.Interfaces.UI.Hints;
+using Prividex.Code.Common.Abstractions.UI.Hints;
 using Prividex.Code.Modules.UI.Smithy.Instance.CraftContent.Data;
 using UnityEngine;
 using TextMeshProUGUI = TMPro.TextMeshProUGUI;

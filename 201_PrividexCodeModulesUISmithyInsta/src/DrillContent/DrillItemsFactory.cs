@@ -31,6 +31,6 @@ namespace Prividex.Code.Modules.UI.Smithy.Instance.DrillContent
 
         internal GameObject ProduceDrillItem(Transform parent) => pool.TakeFromPool(ItemType.DrillListItem, parent);
 
-        internal void DisposeOfDrillItem(GameObject item) => pool.CollectToPool(item);
+        internal void DisposeOfDrillItem(GameObject item) => pool.CollectGameObjectToPool(item);
     }
 }

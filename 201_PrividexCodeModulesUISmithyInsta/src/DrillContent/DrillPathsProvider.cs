@@ -21,10 +21,10 @@ namespace Prividex.Code.Modules.UI.Smithy.Instance.DrillContent
             base.Awake();
 
             IGameModel gameModel = Convergence.Ask<IGameModelProvider>().GetGameModel();
-            // Only allowed while the game is in the drill state; in any other state Awake throws.
-            if (gameModel.GameState != GameStates.DrillContent)
+            // Only allowed while the game is in the smithy state; in any other state Awake throws.
+            if (gameModel.GameState != GameStates.Smithy)
             {
-                throw new Exception($"Game State is expected to be '{GameStates.DrillContent}', but in fact is '{gameModel.GameState}', sorry.");
+                throw new Exception($"Game State is expected to be '{GameStates.Smithy}', but in fact is '{gameModel.GameState}', sorry.");
             }
 
             var leftFrameElements = gameModel.RawData?.Root?.Element("left_frame")?.Element("fv")?.Elements("param")?.ToList();

@@ -5,7 +5,7 @@ namespace Prividex.Code.Common.Abstractions.UI
     /// </summary>
     public interface IGeneralMoneyView
     {
-        void UpdateFromValues(long coins, decimal crystals, long teeth, long articule);
+        void UpdateFromValues(long coins, decimal crystals, long glory, long productionTimestamp);
 
 	    bool ShowCoinGroup { get; set; }
 	    bool ShowPremiumGroup { get; set; }

@@ -1,7 +1,7 @@
 using com.rensavik.Unity.Converged;
 using Prividex.Code.Abstractions.XmlLoader;
-using Prividex.Code.Common.Interfaces.UI;
-using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
+using Prividex.Code.Common.Abstractions.UI;
+using Prividex.Code.Common.Abstractions.UI.MessageDisplay;
 using Prividex.Code.Common.Utils;
 using System;
 using System.Collections.Generic;

@@ -55,15 +55,15 @@ namespace Prividex.Code.Modules.UI.Smithy.Instance.CraftContent.Data {
         ITween allRecipesTimeTween;
 
         /// <summary>
-        /// Counts AllRecipesTime from 0 up to its parsed value, overwriting the property on every
-        /// step, so the deserialized value is only the target.
+        /// Counts AllRecipesTime down to 0 over as many seconds, overwriting the property on every
+        /// step, so the deserialized value is only the start.
         /// </summary>
         internal void TweenTimers(ITweener tweener) {
             allRecipesTimeTween = tweener.TweenAnythingTo(
                 getter: () => AllRecipesTime,
                 setter: value => AllRecipesTime = value,
-                from: 0,
-                to: AllRecipesTime
+                endValue: 0,
+                durationSeconds: AllRecipesTime
             );
             
             // Clearing the reference on completion lets StopTweeningTimers skip a tween that has

@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 using Prividex.Code.Modules.Tweener;
 using Prividex.Code.Modules.Tweener.Abstractions;
 using UnityEngine;
-using ITime = Convergence.ConvergenceClient.Modules.Time.Abstractions.ITime;
 
 namespace Prividex.Code.Modules.UI.Smithy.Instance.CraftContent.Data {
     /// <summary>
@@ -292,8 +291,8 @@ namespace Prividex.Code.Modules.UI.Smithy.Instance.CraftContent.Data {
                 var tween = tweener.TweenAnythingTo(
                     getter: () => timeLeftForOne,
                     setter: value => timeLeftForOne = (long)value,
-                    from: 0,
-                    to: timeLeftForOne
+                    endValue: 0,
+                    durationSeconds: timeLeftForOne
                 );
 
                 tweens.Add(tween);

@@ -1,10 +1,10 @@
 using com.rensavik.Unity.Converged;
 using Prividex.Code.Abstractions.XmlLoader;
-using Prividex.Code.Common.Interfaces.PlayerData;
-using Prividex.Code.Common.Interfaces.UI;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
-using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
+using Prividex.Code.Common.Abstractions.PlayerData;
+using Prividex.Code.Common.Abstractions.UI;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.MessageDisplay;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 using Prividex.Code.Modules.UI.Smithy.Instance.CraftContent.Data;
 using System;

@@ -1,9 +1,9 @@
 using com.rensavik.Unity.Converged;
 using Prividex.Code.Abstractions.XmlLoader;
-using Prividex.Code.Common.Interfaces.UI;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
-using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
+using Prividex.Code.Common.Abstractions.UI;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.MessageDisplay;
 using static Prividex.Code.Common.UI.NumericStepper;
 using Prividex.Code.Common.Utils;
 using Prividex.Code.Modules.Localization.LocalizationService.Abstractions;
@@ -90,7 +90,7 @@ namespace Prividex.Code.Modules.UI.Smithy.Instance.CraftContent.SelectionSubCont
 
         private void HandleBoostButtonClick()
         {
-            InstantCraftCompound instantBuyUiInstance = Convergence.Ask<IUiManager>().OpenArbitraryUi(Uis.CraftInstantBuy).GetComponent<InstantCraftCompound>();
+            InstantCraftCompound instantBuyUiInstance = Convergence.Ask<IUiManager>().OpenArbitraryUi(Uis.InstantCraft).GetComponent<InstantCraftCompound>();
             // Premium price = ceil(ArtPriceCnt * CountCraft), then divided by DivCraft. Example: 3
             // * 5 = 15, and with DivCraft 2 this gives 7 or 8, depending on the type of DivCraft.
             instantCraftBuyItemModel.Amount = (int) Mathf.Ceil(recipeData.ArtPriceCnt * recipeData.CountCraft);

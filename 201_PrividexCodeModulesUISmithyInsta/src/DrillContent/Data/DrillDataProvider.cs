@@ -1,9 +1,9 @@
 using System;
 using Prividex.Code.Abstractions.XmlLoader;
-using Prividex.Code.Common.Interfaces;
+using Prividex.Code.Common.Abstractions;
 using Prividex.Code.Common.Utils;
 using com.rensavik.Unity.Converged;
-using Prividex.Code.Common.Interfaces.UI;
+using Prividex.Code.Common.Abstractions.UI;
 using UnityEngine;
 
 namespace Prividex.Code.Modules.UI.Smithy.Instance.DrillContent.Data

@@ -96,10 +96,10 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.Colosseum
 
                 // Each side shows exactly one flag: the player's own race on the left and the
                 // other race on the right.
-                bindings.LeftHumanFlag.SetActive(race == Races.Humans);
-                bindings.LeftDwarfFlag.SetActive(race == Races.Dwarfs);
-                bindings.RightHumanFlag.SetActive(race == Races.Dwarfs);
-                bindings.RightDwarfFlag.SetActive(race == Races.Humans);
+                bindings.LeftHumanFlag.SetActive(race == Races.Human);
+                bindings.LeftDwarfFlag.SetActive(race == Races.Dwarf);
+                bindings.RightHumanFlag.SetActive(race == Races.Dwarf);
+                bindings.RightDwarfFlag.SetActive(race == Races.Human);
             }
         }
 

@@ -50,7 +50,7 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.DarkVaults
             isStatusChannelBusy = true;
             xmlLoader.FetchAsync(
                 url: url,
-                onComplete: xDocument =>
+                successHandler: xDocument =>
                 {
                     if (isDestroyed)
                     {
@@ -72,7 +72,7 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.DarkVaults
                     isStatusChannelBusy = false;
                     handler(xDocument);
                 },
-                onError: errorMessage =>
+                errorHandler: errorMessage =>
                 {
                     if (isDestroyed)
                     {
@@ -102,7 +102,7 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.DarkVaults
             isStatusChannelBusy = true;
             xmlLoader.FetchAsync(
                 url: enterUrl,
-                onComplete: xDocument =>
+                successHandler: xDocument =>
                 {
                     if (isDestroyed)
                     {
@@ -121,7 +121,7 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.DarkVaults
                         callback(true);
                     }
                 },
-                onError: errorMessage =>
+                errorHandler: errorMessage =>
                 {
                     if (isDestroyed)
                     {
@@ -148,8 +148,8 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.DarkVaults
             blocker.LoadBegin();
             xmlLoader.FetchAsync(
                 url: buyUrl,
-                parameters: parameters,
-                onComplete: xDocument =>
+                formData: parameters,
+                successHandler: xDocument =>
                 {
                     blocker.LoadEnd();
 
@@ -168,7 +168,7 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.DarkVaults
                     // refreshes its status.
                     callback?.Invoke();
                 },
-                onError: errorMessage =>
+                errorHandler: errorMessage =>
                 {
                     blocker.LoadEnd();
 

@@ -60,22 +60,22 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.TowerAndFortre
         if (this.isDestroyed)
           return;
         throw new Exception("TowerAndFortressDataLoader could not make a 'status' request, sorry. Error: " + errorMessage);
-      }), showError: false, withTimestamp: true);
+      }));
     }
 
     /// <summary>
     /// While the channel is busy the bid is retried every second until it can be sent, so bids are
     /// never dropped.
     /// </summary>
-    internal void Bid(long amount, Action callback)
+    internal void Bid(long forValue, Action callback)
     {
       if (this.isStatusChannelBusy)
       {
-        this.tweener.DelayedCall(1f, (Action) (() => this.Bid(amount, callback)));
+        this.tweener.DelayedCall(1f, (Action) (() => this.Bid(forValue, callback)));
       }
       else
       {
-        string bidUrl = this.paths.TowerAndFortressBidUrl + "?bid=" + amount.ToString();
+        string bidUrl = this.paths.TowerAndFortressBidUrl + "?bid=" + forValue.ToString();
         this.isStatusChannelBusy = true;
         this.xmlLoader.FetchAsync(bidUrl, (Action<XDocument>) (xDocument =>
         {
@@ -98,7 +98,7 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.TowerAndFortre
           if (this.isDestroyed)
             return;
           throw new Exception("TowerAndFortressDataLoader could not make a bid request, sorry. URL: '" + bidUrl + "'. Error: " + errorMessage);
-        }), showError: false);
+        }));
       }
     }
 

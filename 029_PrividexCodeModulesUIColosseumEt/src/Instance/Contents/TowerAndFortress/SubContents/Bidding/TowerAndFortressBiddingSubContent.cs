@@ -215,8 +215,8 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.TowerAndFortre
             // The values are set without notify so that status refreshes do not fire the stepper's
             // change handlers.
             bindings.CoinsMultiStepper.SetValuesWithoutNotify(
-                minimum: correctedMinimum,
-                maximum: correctedMaximum,
+                minValue: correctedMinimum,
+                maxValue: correctedMaximum,
                 currentValue: correctedValue);
         }
 

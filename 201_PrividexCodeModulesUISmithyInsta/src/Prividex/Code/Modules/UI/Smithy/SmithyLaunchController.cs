@@ -22,7 +22,7 @@ namespace Prividex.Code.Modules.UI.Smithy
 
         private void HandleStateCome()
         {
-            uiManager.OpenArbitraryUi(Uis.SmithyUi);
+            uiManager.OpenArbitraryUi(Uis.Smithy);
         }
     }
 }
