@@ -63,6 +63,8 @@ namespace Start
             Mandatory("Clans", ClansScene.Build);
             Mandatory("Training", TrainingScene.Build);
             Mandatory("WorldMap", WorldMapScene.Build);
+            Mandatory("Shop", ShopScene.Build);
+            Mandatory("Colosseum", ColosseumScene.Build);
             Mandatory("Chat", ChatScene.Build);
         }
 

@@ -161,6 +161,7 @@ namespace GameServer
                     return;
                 case "game_unity.php" when query.GetValueOrDefault("flName") == "main":
                     var main = WithLocationsParams(login, sid, LoadPlayer(login).Root.Element("main"));
+                    main = WithBuildingParams(main);
                     AnswerXml(context, new XElement("root", main.Attributes(), main.Nodes())); // the client's GameModelRoot reads <root>
                     return;
                 case "exit.php":

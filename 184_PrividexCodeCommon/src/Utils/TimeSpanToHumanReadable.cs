@@ -68,7 +68,7 @@ namespace Prividex.Code.Common.Utils
 		/// <summary>
 		/// Days are dropped, so 26 hours gives "02:00".
 		/// </summary>
-		public static string ToColonDelimitedHoursMinutes( this TimeSpan timeSpan )
+		public static string ToColonDelimitedHoursMinutes( TimeSpan timeSpan )
 		{
 			return $"{timeSpan.Hours:D2}:{timeSpan.Minutes:D2}";
 		}

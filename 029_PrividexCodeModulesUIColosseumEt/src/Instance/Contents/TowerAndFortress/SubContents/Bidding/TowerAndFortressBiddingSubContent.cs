@@ -160,7 +160,7 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.TowerAndFortre
                 crystals: isCrystalMode ? bankSum : 0,
                 glory: 0,
                 productionTimestamp: 0);
-            bindings.StartTime.text = activeStartTimeFormat.Replace("%start_time%", activeStartTimeLocal.ToColonDelimitedHoursMinutes());
+            bindings.StartTime.text = activeStartTimeFormat.Replace("%start_time%", TimeSpanToHumanReadable.ToColonDelimitedHoursMinutes(activeStartTimeLocal));
             bindings.MinimumBid.UpdateFromValues(
                 coins: isCrystalMode ? 0 : minBid,
                 crystals: isCrystalMode ? minBid : 0,
