@@ -111,14 +111,12 @@ namespace Start.Scenes
         }
 
         /// <summary>
-        /// A money view (GeneralMoneyView): the coins' gold, silver and copper, the crystals, teeth and articules, each
-        /// amount in its group.
+        /// A money view (GeneralMoneyView): the coins, crystals, teeth and articules, each amount in its group.
         /// </summary>
         internal static GeneralMoneyView Money(string name, Transform parent)
         {
             var view = parent == null ? ViewBuilder.Prefab<GeneralMoneyView>(name) : ViewBuilder.Build<GeneralMoneyView>(name, parent);
-            Under(ClansScene.Get<GameObject>(view, "coinGroup"), ClansScene.Get<TextMeshProUGUI>(view, "goldField"),
-                ClansScene.Get<TextMeshProUGUI>(view, "silverField"), ClansScene.Get<TextMeshProUGUI>(view, "copperField"));
+            Under(ClansScene.Get<GameObject>(view, "coinGroup"), ClansScene.Get<TextMeshProUGUI>(view, "coinField"));
             Under(ClansScene.Get<GameObject>(view, "premiumGroup"), ClansScene.Get<TextMeshProUGUI>(view, "premiumField"));
             Under(ClansScene.Get<GameObject>(view, "teethGroup"), ClansScene.Get<TextMeshProUGUI>(view, "teethField"));
             Under(ClansScene.Get<GameObject>(view, "articuleGroup"), ClansScene.Get<TextMeshProUGUI>(view, "articuleField"));

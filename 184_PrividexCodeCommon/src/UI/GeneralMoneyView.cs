@@ -1,19 +1,17 @@
-namespace Prividex.Code.Common.UI {
-    using System.Globalization;
-    using Prividex.Code.Common.Utils;
-    using TMPro;
-    using UnityEngine;
+using Prividex.Code.Common.Abstractions.UI;
+using TMPro;
+using UnityEngine;
 
+namespace Prividex.Code.Common.UI
+{
     /// <summary>
-    /// The money view the screens' prefabs hold (both IGeneralMoneyView copies and AbstractGeneralMoneyView): coins as
-    /// gold, silver and copper (10000 and 100 copper), crystals, teeth and articules, each in its group. A group shows
-    /// while its Show flag is on and its amount is not 0; with every amount 0 the coins show 0.
+    /// Shows an amount in each currency (coins, crystals, teeth, articules), each in its group, which can be hidden.
+    /// Both copies of the money view contract ask for it.
     /// </summary>
-    public class GeneralMoneyView : Abstractions.UI.AbstractGeneralMoneyView, Interfaces.UI.IGeneralMoneyView, Abstractions.UI.IGeneralMoneyView {
+    public class GeneralMoneyView : AbstractGeneralMoneyView, IGeneralMoneyView, Interfaces.UI.IGeneralMoneyView
+    {
         [SerializeField] private GameObject coinGroup;
-        [SerializeField] private TextMeshProUGUI goldField;
-        [SerializeField] private TextMeshProUGUI silverField;
-        [SerializeField] private TextMeshProUGUI copperField;
+        [SerializeField] private TextMeshProUGUI coinField;
         [SerializeField] private GameObject premiumGroup;
         [SerializeField] private TextMeshProUGUI premiumField;
         [SerializeField] private GameObject teethGroup;
@@ -21,41 +19,17 @@ namespace Prividex.Code.Common.UI {
         [SerializeField] private GameObject articuleGroup;
         [SerializeField] private TextMeshProUGUI articuleField;
 
-        private bool showCoinGroup = true;
-        private bool showPremiumGroup = true;
-        private bool showTeethGroup = true;
-        private bool showArticuleGroup = true;
-        private long coins;
-        private decimal crystals;
-        private long teeth;
-        private long articule;
-
-        public override bool ShowCoinGroup { get => this.showCoinGroup; set { this.showCoinGroup = value; this.Show(); } }
-        public override bool ShowPremiumGroup { get => this.showPremiumGroup; set { this.showPremiumGroup = value; this.Show(); } }
-        public override bool ShowTeethGroup { get => this.showTeethGroup; set { this.showTeethGroup = value; this.Show(); } }
-        public override bool ShowArticuleGroup { get => this.showArticuleGroup; set { this.showArticuleGroup = value; this.Show(); } }
-
-        public override void UpdateFromValues(long coins, decimal crystals, long teeth, long articule) {
-            this.coins = coins;
-            this.crystals = crystals;
-            this.teeth = teeth;
-            this.articule = articule;
-            this.Show();
+        public override void UpdateFromValues(long coins, decimal crystals, long teeth, long articule)
+        {
+            coinField.text = coins.ToString();
+            premiumField.text = crystals.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture);
+            teethField.text = teeth.ToString();
+            articuleField.text = articule.ToString();
         }
 
-        private void Show() {
-            MoneyAndCoinsInterconverter.ConvertMoneyToCoins(this.coins, out int gold, out int silver, out int copper);
-            this.goldField.text = gold.ToString();
-            this.silverField.text = silver.ToString();
-            this.copperField.text = copper.ToString();
-            this.premiumField.text = this.crystals.ToString("0.##", CultureInfo.InvariantCulture);
-            this.teethField.text = this.teeth.ToString();
-            this.articuleField.text = this.articule.ToString();
-            bool none = this.coins == 0 && this.crystals == 0 && this.teeth == 0 && this.articule == 0;
-            this.coinGroup.SetActive(this.showCoinGroup && (this.coins != 0 || none));
-            this.premiumGroup.SetActive(this.showPremiumGroup && this.crystals != 0);
-            this.teethGroup.SetActive(this.showTeethGroup && this.teeth != 0);
-            this.articuleGroup.SetActive(this.showArticuleGroup && this.articule != 0);
-        }
+        public override bool ShowCoinGroup { get => coinGroup.activeSelf; set => coinGroup.SetActive(value); }
+        public override bool ShowPremiumGroup { get => premiumGroup.activeSelf; set => premiumGroup.SetActive(value); }
+        public override bool ShowTeethGroup { get => teethGroup.activeSelf; set => teethGroup.SetActive(value); }
+        public override bool ShowArticuleGroup { get => articuleGroup.activeSelf; set => articuleGroup.SetActive(value); }
     }
 }

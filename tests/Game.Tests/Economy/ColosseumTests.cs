@@ -71,7 +71,7 @@ namespace Game.Tests.Economy
             Command($"click {Window}{form}SlotsRoot/BuySlotButtonRoot/BuySlotButton");
             const string buy = "UI/overlayContainer/BuyVaultSlot(Clone)/";
             RunUntil(() => EngineLoop.FindPath(buy + "yesButton") != null);
-            Assert.Equal("5", EngineLoop.FindPath(buy + "price/coinGroup/silverField").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.Equal("500", EngineLoop.FindPath(buy + "price/coinGroup/coinField").GetComponent<TMPro.TextMeshProUGUI>().text);
             Command($"click {buy}yesButton");
             RunUntil(() => Text(form + "SlotsRoot/AvailableSlotsText") == "Entries 1/2");
             Assert.Contains("<user_money>1000</user_money>", File.ReadAllText(PlayerFile));
@@ -102,11 +102,11 @@ namespace Game.Tests.Economy
             Assert.Equal("Tower of Despair", Text("title"));
             const string bidding = "tower/Bidding/bidding/bindings/";
             RunUntil(() => Find(bidding + "NotParticipatingIndicator") != null && Text(bidding + "DwarfsCount") != "");
-            Assert.Equal(new[] { "6", "4", "20" }, new[] { Text(bidding + "DwarfsCount"), Text(bidding + "HumansCount"), Text(bidding + "bonus/coinGroup/goldField") });
+            Assert.Equal(new[] { "6", "4", "200000" }, new[] { Text(bidding + "DwarfsCount"), Text(bidding + "HumansCount"), Text(bidding + "bonus/coinGroup/coinField") });
             Command($"type {Window}{bidding}CoinsMultiStepper/silverStepper/inputField 3");
             Command($"click {Window}{bidding}MakeBidButton");
             RunUntil(() => Find(bidding + "ParticipatingIndicator") != null);
-            Assert.Equal("3", Text(bidding + "yourBid/coinGroup/silverField"));
+            Assert.Equal("300", Text(bidding + "yourBid/coinGroup/coinField"));
             Assert.Contains("<user_money>1200</user_money>", File.ReadAllText(PlayerFile));
             Assert.Null(Find("closeButton"));
         }
