@@ -64,6 +64,7 @@ namespace Start
             Mandatory("Training", TrainingScene.Build);
             Mandatory("WorldMap", WorldMapScene.Build);
             Mandatory("Shop", ShopScene.Build);
+            Mandatory("Smithy", SmithyScene.Build);
             Mandatory("Colosseum", ColosseumScene.Build);
             Mandatory("Chat", ChatScene.Build);
         }

@@ -131,7 +131,7 @@ namespace Start.Scenes
         }
 
         /// <summary>Puts another object in the place of the child the view builder made for a field.</summary>
-        private static void Replace(Component view, string field, GameObject value)
+        internal static void Replace(Component view, string field, GameObject value)
         {
             Object.DestroyImmediate(ClansScene.Get<GameObject>(view, field));
             SceneBuilder.Set(view, field, value);

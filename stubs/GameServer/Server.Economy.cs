@@ -39,5 +39,46 @@ namespace GameServer
         }
 
         private const string NotEnoughMoney = "You do not have enough money.";
+
+        private string BackpackPath(string login) => Path.Combine(DataDir, "items", login + ".xml");
+
+        /// <summary>The account's items file (the inventory's: data/items/login.xml), an empty one for an account without it.</summary>
+        private XDocument Backpack(string login) => File.Exists(BackpackPath(login))
+            ? XDocument.Load(BackpackPath(login), LoadOptions.PreserveWhitespace)
+            : new XDocument(new XElement("items", new XAttribute("capacity", "0"), new XElement("backpack"), new XElement("paperdoll")));
+
+        /// <summary>How many of that articule the backpack holds.</summary>
+        private static int Holding(XDocument items, string articule) => items.Root.Element("backpack").Elements("item")
+            .Where(item => (string)item.Attribute("art_id") == articule).Sum(item => (int?)item.Attribute("amount") ?? 1);
+
+        /// <summary>Puts so many of the item into the backpack: onto the stack of its articule, else as a new item.</summary>
+        private static void Give(XDocument items, XElement item, int amount)
+        {
+            var backpack = items.Root.Element("backpack");
+            var stack = backpack.Elements("item").FirstOrDefault(i => (string)i.Attribute("art_id") == (string)item.Attribute("art_id"));
+            if (stack != null)
+            {
+                stack.SetAttributeValue("amount", ((int?)stack.Attribute("amount") ?? 1) + amount);
+                return;
+            }
+            var id = items.Root.Descendants("item").Select(i => (long?)i.Attribute("id") ?? 0).DefaultIfEmpty(100).Max() + 1;
+            var given = new XElement("item", new XAttribute("id", id), new XAttribute("tab", "backpack"), item.Attributes()
+                .Where(a => !new[] { "id", "shop_item_id", "cost", "cost_org", "cost_real", "cost_real_org", "cost_teeth", "cost_teeth_org", "amount" }.Contains(a.Name.LocalName)),
+                new XAttribute("amount", amount), item.Elements().Where(e => e.Name != "sid"), new XElement("sid", "%SID%"));
+            backpack.Add(given);
+        }
+
+        /// <summary>Takes so many of that articule from the backpack's stacks (the caller checked it holds them).</summary>
+        private static void Take(XDocument items, string articule, int amount)
+        {
+            foreach (var stack in items.Root.Element("backpack").Elements("item").Where(i => (string)i.Attribute("art_id") == articule).ToList())
+            {
+                var held = (int?)stack.Attribute("amount") ?? 1;
+                var taken = System.Math.Min(held, amount);
+                if (taken == held) stack.Remove();
+                else stack.SetAttributeValue("amount", held - taken);
+                amount -= taken;
+            }
+        }
     }
 }
