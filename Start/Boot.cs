@@ -64,6 +64,9 @@ namespace Start
             Mandatory("Training", TrainingScene.Build);
             Mandatory("WorldMap", WorldMapScene.Build);
             Mandatory("Battle", BattleScene.Build);
+            Mandatory("Shop", ShopScene.Build);
+            Mandatory("Smithy", SmithyScene.Build);
+            Mandatory("Colosseum", ColosseumScene.Build);
             Mandatory("Chat", ChatScene.Build);
             Mandatory("Items", ItemsScene.Build);
         }
