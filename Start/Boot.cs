@@ -69,6 +69,8 @@ namespace Start
             Mandatory("Colosseum", ColosseumScene.Build);
             Mandatory("Chat", ChatScene.Build);
             Mandatory("Items", ItemsScene.Build);
+            Mandatory("Auction", AuctionScene.Build);
+            Mandatory("Bank", BankScene.Build);
         }
 
         /// <summary>Registers a scene that SystemController loads with the mandatory ones.</summary>

@@ -235,7 +235,7 @@ namespace Start.Scenes
         /// The inventory: its controller, view and a light skin (tabs by tab tag, rarity and whole-inventory filters,
         /// search, expiry, capacity hint, an item grid of five columns in a viewport of ten rows), and its drag-sort.
         /// </summary>
-        private static void Inventory(Transform window)
+        internal static Prividex.Code.Modules.UI.Inventory.Inventory Inventory(Transform window)
         {
             var holder = new GameObject("Inventory");
             holder.SetActive(false);
@@ -282,6 +282,7 @@ namespace Start.Scenes
                 ("itemsContainer", container), ("sortToggle", light.SortToggle), ("scrollRect", light.ScrollRect),
                 ("sortPlaceIndicatorPrefab", ViewBuilder.Prefab<RectTransform>("SortPlaceIndicator").gameObject));
             holder.SetActive(true);
+            return inventory;
         }
 
         private static GameObject Tagged(GameObject go, ItemTags tag)

@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Linq;
 using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces.Settings;
 using Prividex.Code.Modules.UI.Inventory.Abstractions;
-using UnityEngine;
 using UnityEngine.Engine;
 using Xunit;
 
@@ -44,17 +42,6 @@ namespace Game.Tests.Items
             Assert.True(EngineLoop.FindPath($"{Inventory}tabGroup/TabProfessionItems/newItemMark").activeSelf);
             Assert.False(EngineLoop.FindPath($"{Inventory}tabGroup/TabQuestItems/newItemMark").activeSelf);
             Assert.Equal(new[] { "Ruby" }, ItemsIn(Inventory + "itemsContainer").Where(item => item.Model.IsMarkedAsNew).Select(item => item.Model.Title));
-        }
-
-        /// <summary>The pointer's place, and the left button held down or let go (the console's key command holds it one frame).</summary>
-        private static void Pointer(float x, float y, bool? held = null)
-        {
-            typeof(Input).GetProperty("mousePosition").SetValue(null, new Vector3(x, y));
-            if (held == null) return;
-            HashSet<KeyCode> Keys(string name) => (HashSet<KeyCode>)typeof(Input).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            if (held.Value) Keys("held").Add(KeyCode.Mouse0);
-            else Keys("held").Remove(KeyCode.Mouse0);
-            Keys(held.Value ? "down" : "up").Add(KeyCode.Mouse0);
         }
 
         [Fact]

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Game.Tests.Login;
 using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.EnumsAndConstants;
@@ -42,6 +44,17 @@ namespace Game.Tests.Items
         {
             foreach (var shown in ItemsIn(container)) shown.GameObject.name = shown.Model.Title;
             return EngineLoop.PathOf(ItemsIn(container).Single(item => item.Model.Title == title).Transform);
+        }
+
+        /// <summary>The pointer's place, and the left button held down or let go (the console's key command holds it one frame).</summary>
+        protected static void Pointer(float x, float y, bool? held = null)
+        {
+            typeof(Input).GetProperty("mousePosition").SetValue(null, new Vector3(x, y));
+            if (held == null) return;
+            HashSet<KeyCode> Keys(string name) => (HashSet<KeyCode>)typeof(Input).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            if (held.Value) Keys("held").Add(KeyCode.Mouse0);
+            else Keys("held").Remove(KeyCode.Mouse0);
+            Keys(held.Value ? "down" : "up").Add(KeyCode.Mouse0);
         }
     }
 }
