@@ -8,7 +8,7 @@ namespace Game.Tests.Economy
     public class AuctionTests : EconomyTest
     {
         [Fact]
-        public void TheListsShowAllLotsByTimeLeftTheCategoryTheFavouritesTheBidsAndThePlayersLots()
+        public void TheListsShowAllLotsByTimeLeftTheCategoryTheFavouritesTheBidsAndThePlayersLotsAndClosingLeaves()
         {
             OpenAuction();
             Assert.Equal(new[] { "Ruby", "Rune of fire", "Iron sword", "Steel dagger" }, Lots("AllLots"));
@@ -21,6 +21,11 @@ namespace Game.Tests.Economy
             Assert.Equal("Rune of fire", Lots("MyBets").Single());
             Tab("MyLots", 1);
             Assert.Equal("Ruby", Lots("MyLots").Single());
+
+            // Closing asks the server to leave; the main square's state closes the window.
+            Command($"click {Auction}closeButton");
+            RunUntil(() => EngineLoop.FindPath(Auction.TrimEnd('/')) == null);
+            Assert.Contains("state=\"MainObject\"", File.ReadAllText(Path.Combine(DataDir, "players", "hero.xml")));
         }
 
         [Fact]

@@ -10,7 +10,7 @@ namespace Game.Tests.Economy
         private static string Text(string path) => EngineLoop.FindPath(path)?.GetComponent<TMPro.TextMeshProUGUI>().text;
 
         [Fact]
-        public void TheChestsShowTheirItemsAndFreeCellsAndACellIsBoughtForCoins()
+        public void TheChestsShowTheirItemsAndFreeCellsACellIsBoughtForCoinsAndClosingLeaves()
         {
             OpenBank();
             Assert.Equal(new[] { "Ruby", "Healing potion" }, Titles(Cells));
@@ -26,6 +26,9 @@ namespace Game.Tests.Economy
             RunUntil(() => FreeCells(Cells) == 3);
             Assert.Equal("5", (string)BankFile().Elements("safe").First().Attribute("cell_count"));
             Assert.Equal(1200, Coins());
+
+            Command($"click {Bank}closeButton");
+            RunUntil(() => EngineLoop.FindPath(Bank.TrimEnd('/')) == null);
         }
 
         [Fact]
