@@ -281,6 +281,7 @@ namespace GameServer
 
         private XDocument World() => XDocument.Load(Path.Combine(DataDir, "locations", "world.xml"));
 
-        private XDocument LocationsPlayer(string login) => XDocument.Load(Path.Combine(DataDir, "locations", login + ".xml"));
+        /// <summary>Read under the lock the locations server writes it in (the scripts read it on another thread).</summary>
+        private XDocument LocationsPlayer(string login) { lock (locationsClients) return XDocument.Load(Path.Combine(DataDir, "locations", login + ".xml")); }
     }
 }

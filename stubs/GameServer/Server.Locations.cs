@@ -18,7 +18,7 @@ namespace GameServer
             var path = Path.Combine(DataDir, "locations", login + ".xml");
             var fv = main.Element("left_frame")?.Element("fv");
             if (!File.Exists(path) || fv == null || sid == null) return main;
-            var player = XDocument.Load(path).Root;
+            var player = LocationsPlayer(login).Root;
             foreach (var (name, value) in new[]
                      {
                          ("host", "127.0.0.1"), ("port", LocationsPort.ToString()), ("user_id", ReadAccounts().First(a => a.login == login).uid),

@@ -57,15 +57,12 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => up.Contains(KeyCode.Mouse0 + button);
 
-        /// <summary>The stand-in's `key` command: the key (or mouse button, Mouse0...) is down for this frame and up the next.</summary>
+        /// <summary>The stand-in's `key` and `click` commands: the key (or mouse button, Mouse0...) is down for this frame and up the next.</summary>
         internal static void PressKey(string name)
         {
             var key = (KeyCode)Enum.Parse(typeof(KeyCode), name.Trim(), true);
             held.Add(key); down.Add(key); release.Add(key);
         }
-
-        /// <summary>The stand-in's `click` command: the left button goes down and up in this frame.</summary>
-        internal static void Click() { down.Add(KeyCode.Mouse0); up.Add(KeyCode.Mouse0); }
 
         /// <summary>Called by the loop at the end of each frame: a pressed key is let go.</summary>
         internal static void EndFrame()

@@ -77,13 +77,17 @@ namespace UnityEngine.Engine
         /// </summary>
         public static void Reset()
         {
-            foreach (var go in GameObject.All.Where(g => g.transform.parent == null && (g.hideFlags & HideFlags.HideInHierarchy) == 0).ToList()) go.DestroyNow();
+            var roots = GameObject.All.Where(g => g.transform.parent == null && (g.hideFlags & HideFlags.HideInHierarchy) == 0).ToList();
+            // As the engine quits: every object is disabled before any is destroyed.
+            foreach (var go in roots) go.SetActive(false);
+            foreach (var go in roots) go.DestroyNow();
             foreach (var so in ScriptableObject.All.ToList()) so.DestroyNow();
             SceneData.Reset();
             pendingDestroys.Clear();
             coroutines.RemoveAll(c => c.done || !c.owner);
             behaviours.RemoveAll(b => !b);
             frameStartActions.Clear();
+            Networking.UnityWebRequest.DropRunning();
             while (commands.TryDequeue(out _)) { }
             Application.quitRequested = false;
             Application.Reset();

@@ -130,13 +130,14 @@ namespace UnityEngine.EventSystems
         }
     }
 
-    /// <summary>The console's pointer: what it last acted on, for this frame only, and the text link named with it.</summary>
+    /// <summary>The console's pointer: what it last acted on, for the frame of the click and the next (where the button is
+    /// let go), and the text link named with it.</summary>
     internal static class Pointer
     {
         private static GameObject over;
         private static int frame = -1;
         internal static string Link { get; private set; }
-        internal static GameObject Over => frame == Time.frameCount && over ? over : null;
+        internal static GameObject Over => Time.frameCount - frame <= 1 && over ? over : null;
 
         internal static void Set(GameObject target, string link) { over = target; Link = link; frame = Time.frameCount; }
 
@@ -170,7 +171,7 @@ namespace UnityEngine.EventSystems
                 return;
             }
             Set(target, link);
-            Input.Click();
+            Input.PressKey("Mouse0");
             var system = EventSystem.current;
             var data = new PointerEventData(system)
             {

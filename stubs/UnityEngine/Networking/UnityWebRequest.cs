@@ -126,6 +126,9 @@ namespace UnityEngine.Networking
             return operation;
         }
 
+        /// <summary>Called by the loop's Reset: requests still running are dropped, as a process exit drops them.</summary>
+        internal static void DropRunning() { lock (running) { running.ForEach(r => r.cancel.Cancel()); running.Clear(); } }
+
         /// <summary>Called by the loop at the start of each frame: finished requests complete on the main thread.</summary>
         private static void CompleteFinished()
         {

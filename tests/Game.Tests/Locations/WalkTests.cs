@@ -14,9 +14,9 @@ namespace Game.Tests.Locations
         public void ClickingACellWalksTheHeroThereCellByCellAndTheServerKeepsItsPlace()
         {
             EnterMap();
-            ClickCell(9, 7);
-            RunUntil(() => HeroCell == new Vector2Int(9, 7));
-            Assert.Contains("cell=\"9,7\"", File.ReadAllText(Path.Combine(DataDir, "locations", "hero.xml")));
+            ClickCell(10, 7);
+            RunUntil(() => HeroCell == new Vector2Int(10, 7));
+            Assert.Contains("cell=\"10,7\"", File.ReadAllText(Path.Combine(DataDir, "locations", "hero.xml")));
         }
 
         [Fact]

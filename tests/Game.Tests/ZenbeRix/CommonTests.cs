@@ -185,6 +185,7 @@ namespace Game.Tests.ZenbeRix
             RunUntil(() => blocks[1].GetComponentInChildren<Image>().sprite != null);
 
             Command("click News/HtmlBlock(Clone)/HtmlText(Clone) artinfo.php?id=7");
+            Frames(1);
             Assert.Equal(7, clicked);
         }
 
