@@ -97,6 +97,7 @@ namespace Start
                 ("debugScenesToLoad", new List<string>()));
             SceneBuilder.Add<TextureProvider>("TextureProvider", ("convergenceScriptableObject", Registry), ("registerInConvergence", true));
             SceneBuilder.Add<PurchaseUIMediator>("PurchaseUIMediator", ("convergence", Registry));
+            SceneBuilder.Add<Prividex.Code.Modules.VersionControl.VersionControl>("VersionControl", ("convergence", Registry));
         }
 
         /// <summary>The game's modules: sign-in, main data and game state, prototypes, seasonal effects, purchasing.</summary>
