@@ -57,6 +57,7 @@ namespace Start
             SceneManager.RegisterScene("Preloader", BuildPreloader);
             SceneManager.RegisterScene("Main", BuildMain);
             SceneManager.RegisterScene("StandaloneTargetAdditions", LoginScene.Build);
+            SceneManager.RegisterScene("EffectsEditor", EffectsEditorScene.Build);
             Mandatory("Helpers", HelpersScene.Build);
             Mandatory("UiHelpers", UiHelpersScene.Build);
             Mandatory("ZenbeRix", ZenbeRixScene.Build);

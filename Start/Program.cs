@@ -12,7 +12,8 @@ namespace Start
         /// Loads "Preloader" as the engine player loads the first scene, then runs frames until
         /// Application.Quit() is called. Commands (dump, click, type, key, quit) come from standard input.
         /// The game server is the stand-in on 127.0.0.1, at the port given as the first argument or in
-        /// GAME_SERVER_PORT (8080 when neither is given).
+        /// GAME_SERVER_PORT (8080 when neither is given). A second argument names another first scene (EffectsEditor, the
+        /// staff's effects editor).
         /// </summary>
         private static void Main(string[] args)
         {
@@ -20,7 +21,7 @@ namespace Start
             Boot.ServerUrl = $"http://127.0.0.1:{int.Parse(port)}/";
             PlayerPrefs.FilePath = Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt");
             Boot.RegisterScenes();
-            SceneManager.LoadScene("Preloader");
+            SceneManager.LoadScene(args.Length > 1 ? args[1] : "Preloader");
             EngineLoop.Run();
         }
     }

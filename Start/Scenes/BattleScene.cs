@@ -27,7 +27,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.UI;
-using JsActionReactiveStatelessValue = VelroLix.Chat.JsActionReactiveStatelessValue;
 using VelroLix.Chat.Interfaces;
 
 namespace Start.Scenes
@@ -39,35 +38,37 @@ namespace Start.Scenes
     /// </summary>
     internal static class BattleScene
     {
-        /// <summary>The chat's JS actions (a "battle_ended" one makes the battlefield check the game state).</summary>
-        public static JsActionReactiveStatelessValue ChatJsActions { get; private set; }
-
         public static void Build()
         {
             var registry = Boot.Registry;
             (string, object) Convergence = ("convergence", registry);
             (string, object)[] Converged = { ("convergenceScriptableObject", registry), ("registerInConvergence", true) };
 
-            ChatJsActions = SceneBuilder.Asset<JsActionReactiveStatelessValue>();
             var chatJsActions = new JsActionReactiveValueSubscriberInterfaceInterfaceContainer();
-            SceneBuilder.Set(chatJsActions, "_object", ChatJsActions);
+            SceneBuilder.Set(chatJsActions, "_object", Boot.ChatValues.JsActions); // the chat's: its "battle_ended" makes the field check the game state
 
             SceneBuilder.Add<BattleSystemsController>("BattleSystems", Converged);
             SceneBuilder.Add<BattlePathsProvider>("BattlePaths", Converged);
             SceneBuilder.Add<BattleLocalizationProvider>("BattleLocalization", Converged);
             SceneBuilder.Add<BattleCommandsSender>("BattleCommandsSender", Converged);
-            SceneBuilder.Add<BattleCommandsDispatcher>("BattleCommandsDispatcher", Converged);
             // The socket: the binary one outside WebGL, with the battle's framing of its bytes.
             var socket = new GameObject("BattleSocket");
             socket.SetActive(false);
             socket.AddComponent<BattleSocketDataFragmentsProcessor>();
             socket.AddComponent<SocketFacade>();
             socket.SetActive(true);
-            SceneBuilder.Add<BattleClientController>("BattleClient", Convergence, ("socketFacadeGameObject", socket));
+            var client = SceneBuilder.Add<BattleClientController>("BattleClient", Convergence, ("socketFacadeGameObject", socket));
+            // The dispatcher takes the messages of every messages dispatcher its registry has: its own registry holds the
+            // battle's client (and the bug reporter) only, as the main one has the locations' client too.
+            var clients = SceneBuilder.Asset<com.rensavik.Unity.Convergence.Convergence>();
+            clients.Register(client);
+            clients.Register(registry.Ask<Prividex.Code.Modules.BugReporterProxy.Abstractions.IBugReporterProxy>());
+            registry.Register(SceneBuilder.Add<BattleCommandsDispatcher>("BattleCommandsDispatcher", ("convergenceScriptableObject", clients),
+                ("registerInConvergence", false)));
             SceneBuilder.Add<BattleEventsDispatcher>("BattleEvents", Convergence);
+            SceneBuilder.Add<BattleSoundsController>("BattleSounds", ("convergenceScriptableObject", registry));
             SceneBuilder.Add<BattlefieldModelFactory>("BattlefieldModels", Convergence);
             SceneBuilder.Add<AllBattleParticipantsModelFactory>("ParticipantsModels", Convergence);
-            SceneBuilder.Add<CacheBreakersProvider>("CacheBreakers", ("convergences", new List<com.rensavik.Unity.Convergence.Abstractions.AbstractConvergence> { registry }));
 
             // What the application waits for before it starts: the chips, the config, the addressables, the effects and
             // the abilities' prototypes.
@@ -152,7 +153,7 @@ namespace Start.Scenes
         /// A battlefield prefab: the board, the participants with their bars, abilities and consumables, buffs,
         /// notifications, floats and the ability effects' layers, each a view on the battlefield's object.
         /// </summary>
-        private static BattlefieldView Battlefield(string name)
+        internal static BattlefieldView Battlefield(string name)
         {
             var registry = Boot.Registry;
             (string, object)[] Converged = { ("convergenceScriptableObject", registry), ("registerInConvergence", false) };
@@ -170,7 +171,9 @@ namespace Start.Scenes
             var capsule = ViewBuilder.Prefab<BattleAbilityEffectCapsule>("Effect", ("nominalFps", 30), ("oneFrameModeDurationSeconds", 1f),
                 ("oneFrameModeFadeInDurationPart", 0.25f), ("oneFrameModeFadeOutDurationPart", 0.25f));
             var sequence = Get<GameObject>(capsule, "pvrSequenceGameObject");
-            SceneBuilder.Set(sequence.AddComponent<PvrImageSequence>(), "image", Get<RawImage>(capsule, "image"));
+            var player = sequence.AddComponent<PvrImageSequence>();
+            SceneBuilder.Set(player, "image", Get<RawImage>(capsule, "image"));
+            SceneBuilder.Set(player, "containerTransform", Get<RawImage>(capsule, "image").rectTransform);
 
             var view = ViewBuilder.Prefab<BattlefieldView>(name, ("convergence", registry));
             var participants = ViewBuilder.Add<AllBattleParticipantsView>(view, ("participantBarPrefab", bar.gameObject));

@@ -142,6 +142,7 @@ namespace GameServer
             SendLocations(client, command, Int16(1), command == Command.Move ? xy : BitConverter.GetBytes(target).Concat(xy).ToArray());
             Leave(client.Login, true, location, cell);
             MapUpdate(target, Cells(LocationCells(target).Where(c => c.cell == targetCell), 1));
+            AttackOnMap(client.Login, target, targetCell);
         }
 
         /// <summary>

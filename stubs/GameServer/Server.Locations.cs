@@ -19,12 +19,15 @@ namespace GameServer
             var fv = main.Element("left_frame")?.Element("fv");
             if (!File.Exists(path) || fv == null || sid == null) return main;
             var player = XDocument.Load(path).Root;
-            foreach (var (name, value) in new[]
-                     {
-                         ("host", "127.0.0.1"), ("port", LocationsPort.ToString()), ("user_id", ReadAccounts().First(a => a.login == login).uid),
-                         ("auth_id", AuthId(sid).ToString()), ("ActorId", (string)player.Attribute("actor")),
-                         ("race_id", (string)player.Attribute("race")), ("gender", (string)player.Attribute("gender"))
-                     })
+            var values = new[]
+            {
+                ("host", "127.0.0.1"), ("port", LocationsPort.ToString()), ("user_id", ReadAccounts().First(a => a.login == login).uid),
+                ("auth_id", AuthId(sid).ToString()), ("ActorId", (string)player.Attribute("actor")),
+                ("race_id", (string)player.Attribute("race")), ("gender", (string)player.Attribute("gender"))
+            };
+            // These take the place of the player file's params of the same names (its race_id).
+            fv.Elements("param").Where(p => values.Any(v => v.Item1 == (string)p.Element("name"))).Remove();
+            foreach (var (name, value) in values)
                 fv.Add(new XElement("param", new XElement("name", name), new XElement("value", value)));
             return main;
         }

@@ -67,12 +67,23 @@ namespace UnityEngine
         /// <summary>The stand-in's `click` command: the left button goes down and up in this frame.</summary>
         internal static void Click() { down.Add(KeyCode.Mouse0); up.Add(KeyCode.Mouse0); }
 
+        private static bool pressNext;
+
+        /// <summary>
+        /// The `click` command on a thing in the world: the left button goes up in this frame (a UI click, down and up in
+        /// one frame, leaves it down for whoever reads down before up), down in the next and up in the one after.
+        /// </summary>
+        internal static void ClickWorld() { up.Add(KeyCode.Mouse0); pressNext = true; }
+
         /// <summary>Called by the loop at the end of each frame: a pressed key is let go.</summary>
         internal static void EndFrame()
         {
             down.Clear(); up.Clear();
             foreach (var key in release) { held.Remove(key); up.Add(key); }
             release.Clear();
+            if (!pressNext) return;
+            pressNext = false;
+            PressKey(nameof(KeyCode.Mouse0));
         }
     }
 

@@ -166,7 +166,7 @@ namespace UnityEngine.EventSystems
                 var point = cell?.Length == 2 && grid ? grid.GetCellCenterWorld(new Vector3Int(int.Parse(cell[0]), int.Parse(cell[1]), 0)) : target.transform.position;
                 var screen = Camera.main.WorldToScreenPoint(point);
                 Input.mousePosition = new Vector3(screen.x, screen.y, 0);
-                Input.PressKey("Mouse0");
+                Input.ClickWorld();
                 return;
             }
             Set(target, link);

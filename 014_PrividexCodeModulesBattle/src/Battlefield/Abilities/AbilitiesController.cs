@@ -12,6 +12,7 @@ using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.Battle;
 using Prividex.Code.Common.Utils;
 using Prividex.Code.Modules.Battle.Abstractions;
+using Prividex.Code.Modules.Battle.Battlefield.AbilitiesPrototypes.Abstractions;
 using com.rensavik.Unity.Converged;
 using UnityEngine;
 
@@ -361,6 +362,17 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Abilities
 			MyAssert.IsNotNull(command.SpellsList, "AbilitiesController, HandleArrivedSpellsList, SpellsList");
 			MyAssert.IsNotNull(command.ConsumablesList, "AbilitiesController, HandleArrivedSpellsList, ConsumablesList");
 			var datas = command.SpellsList.Concat(command.ConsumablesList).ToList();
+			// The list names each ability's articule only: its title, description and icon are its prototype's (049).
+			var prototypes = Convergence.Ask<IBattleAbilitiesPrototypeDataProvider>();
+			foreach (var data in datas)
+			{
+				var prototype = prototypes != null && prototypes.IsReady ? prototypes.GetAbilityPrototypeData(data.EffectId) : null;
+				if (prototype == null)
+					continue;
+				data.Title ??= prototype.Title;
+				data.Description ??= prototype.Description;
+				data.ImageName ??= prototype.ImageName;
+			}
 			MyAssert.IsNotNull(allAbilitiesModel, "AbilitiesController, HandleArrivedSpellsList, allAbilitiesModel");
 			MyAssert.IsNotNull(participantsModel, "AbilitiesController, HandleArrivedSpellsList, participantsModel");
 			allAbilitiesModel.SetAbilitiesDatasForParticipant(command.UserId, datas, command.UserId == participantsModel.LeftForeParticipantId);
