@@ -24,6 +24,8 @@ using Prividex.Code.Modules.Battle.Battlefield;
 using Prividex.Code.Modules.Battle.Battlefield.BattleEvents.Abstractions;
 using Prividex.Code.Modules.Tweener.Abstractions;
 using UnityEngine;
+// The message display (051) implements this one of 184's twins.
+using IBattleTutorialMessageDisplay = Prividex.Code.Common.Abstractions.UI.MessageDisplay.IBattleTutorialMessageDisplay;
 
 namespace Prividex.Code.Modules.UI.BattleTutorial {
     internal class BattleTutorialFieldController : MonoBehaviour, IBattleSwapChipsUserInputResponder, IBattleUseAbilityUserInputResponder {

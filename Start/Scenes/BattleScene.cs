@@ -117,6 +117,8 @@ namespace Start.Scenes
             var chaos = ViewBuilder.Prefab<BattleChaosInstance>("BattleChaos", Convergence, ("canvasGroupInteractableAlpha", 1f),
                 ("canvasGroupNonInteractableAlpha", 0.5f));
             ClansScene.Window(chaos, Uis.BattleChaos, UiLayers.Regular);
+            // Its close button leaves the building (the window answers the close call).
+            SceneBuilder.Set(chaos.GetComponent<AbstractUiConfig>(), "customCloseLogic", true);
             var close = new GameObject("closeButton");
             close.transform.SetParent(chaos.transform, false);
             ViewBuilder.CloseButton(close.transform);
@@ -172,8 +174,9 @@ namespace Start.Scenes
                 ("oneFrameModeFadeInDurationPart", 0.25f), ("oneFrameModeFadeOutDurationPart", 0.25f));
             var sequence = Get<GameObject>(capsule, "pvrSequenceGameObject");
             var player = sequence.AddComponent<PvrImageSequence>();
-            SceneBuilder.Set(player, "image", Get<RawImage>(capsule, "image"));
-            SceneBuilder.Set(player, "containerTransform", Get<RawImage>(capsule, "image").rectTransform);
+            var image = Get<RawImage>(capsule, "image");
+            SceneBuilder.Set(player, "image", image);
+            SceneBuilder.Set(player, "containerTransform", image.GetComponent<RectTransform>() ?? image.gameObject.AddComponent<RectTransform>());
 
             var view = ViewBuilder.Prefab<BattlefieldView>(name, ("convergence", registry));
             var participants = ViewBuilder.Add<AllBattleParticipantsView>(view, ("participantBarPrefab", bar.gameObject));

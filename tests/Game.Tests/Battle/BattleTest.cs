@@ -44,12 +44,12 @@ namespace Game.Tests.Battle
             catch (TimeoutException e) { throw new TimeoutException("the battle log:\n" + string.Join("\n", Log) + "\n" + e.Message); }
         }
 
-        /// <summary>The chips' kinds by cell, as the field shows them.</summary>
+        /// <summary>The chips' kinds by cell, as the field shows them (without the marks of a picked or pointed cell).</summary>
         protected static Dictionary<string, string> Chips()
         {
             var chips = new Dictionary<string, string>();
             foreach (Transform cell in At("cellsContainer").transform)
-                chips[cell.name] = cell.Find("chip")?.GetComponent<TMP_Text>()?.text;
+                chips[cell.name] = cell.Find("chip")?.GetComponent<TMP_Text>()?.text.Split(' ')[0];
             return chips;
         }
 
@@ -60,7 +60,7 @@ namespace Game.Tests.Battle
         {
             var player = Path.Combine(DataDir, "players", "hero.xml");
             File.WriteAllText(player, File.ReadAllText(player).Replace("\"MainObject\"", "\"CombatObject\""));
-            StartProgram(() => Boot.Registry.Register(Fake<ICurrentPlayerModelProvider>.Of(("GetPlayerModel", _ => Player))));
+            StartProgram();
             SignIn("hero", "hero123");
             WaitForMyTurn();
         }

@@ -71,7 +71,7 @@ namespace Game.Tests.Battle
             RunUntil(() => Text("rightForeView/healthPointsField") == "60");
             RunUntil(() => Text("rightBuffsContainer/Buff(Clone)/durationText") == "2");
             RunUntilLogged("Rat (3) is under Fireball.", "hero hits Rat for 40.");
-            Assert.Contains("The opponent loses 40", Texts("notificationsContainer"));
+            RunUntil(() => Texts("notificationsContainer").Contains("The opponent loses 40"));
             Assert.Contains(Server.Requests, r => r.Path == "files/abieffects/dxt5_pvr/fireball.json");
         }
 
@@ -104,7 +104,7 @@ namespace Game.Tests.Battle
             EditBattle(data => data.Replace("<battle ", $"<battle port=\"{port}\" ws_port=\"{port}\" "));
             var player = Path.Combine(DataDir, "players", "hero.xml");
             File.WriteAllText(player, File.ReadAllText(player).Replace("\"MainObject\"", "\"CombatObject\""));
-            StartProgram(() => Boot.Registry.Register(Fake<Prividex.Code.Common.Interfaces.PlayerData.ICurrentPlayerModelProvider>.Of(("GetPlayerModel", _ => Player))));
+            StartProgram();
             SignIn("hero", "hero123");
             RunUntil(() => Shown("MessageDisplay") == $"Could not connect to the battle server (port {port}).", 20);
             RunUntil(() => Server.Requests.Any(r => r.Path == "bugreport.php"));

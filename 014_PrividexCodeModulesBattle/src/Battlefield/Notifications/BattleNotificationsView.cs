@@ -52,6 +52,10 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Notifications
 
         private void Start()
         {
+            // A battle's field gets its convergence from the notifications' controller; the tutorial's field (020), which
+            // no controller is told of, shows no notices.
+            if (Convergence == null)
+                return;
             tweener = Convergence.Ask<ITweener>();
             localizationProvider = Convergence.Ask<IBattleLocalizationProvider>();
             StartCoroutine(QueueProcessor());

@@ -9,6 +9,7 @@ using static Prividex.Code.Common.Data.Battle.BattleProtocol;
 using Prividex.Code.Common.Utils;
 using Prividex.Code.Modules.Tweener.Abstractions;
 using com.rensavik.Unity.Convergence.Abstractions;
+using Prividex.Code.Common.Interfaces.Battle;
 
 namespace Prividex.Code.Modules.Battle.Battlefield.Participants
 {
@@ -17,7 +18,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Participants
     /// the current lead fighters, plus one instantiated bar per added participant, grouped left or
     /// right by team.
     /// </summary>
-    internal class AllBattleParticipantsView : MonoBehaviour
+    internal class AllBattleParticipantsView : MonoBehaviour, IAllBattleParticipantsView
     {
         [SerializeField]
         private ExtendedOneBattleParticipantView leftForeView;
@@ -157,6 +158,19 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Participants
 
             model = null;
         }
+
+        /// <summary>184's contract, as the tutorial's field (020) runs the view: the tweener given, not asked.</summary>
+        void IAllBattleParticipantsView.Run(ITweener givenTweener)
+        {
+            tweener = givenTweener;
+            leftForeView.Tweener = givenTweener;
+            rightForeView.Tweener = givenTweener;
+        }
+
+        void IAllBattleParticipantsView.SetModel(IAllBattleParticipantsModel allBattleParticipantsModel) =>
+            SetModel((AllBattleParticipantsModel)allBattleParticipantsModel);
+
+        void IAllBattleParticipantsView.Shutdown() => Shutdown();
 
         private void HandleParticipantAdded(OneBattleParticipantModel participantModel)
         {
