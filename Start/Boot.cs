@@ -65,7 +65,13 @@ namespace Start
             Mandatory("Training", TrainingScene.Build);
             Mandatory("WorldMap", WorldMapScene.Build);
             Mandatory("Battle", BattleScene.Build);
+            Mandatory("Shop", ShopScene.Build);
+            Mandatory("Smithy", SmithyScene.Build);
+            Mandatory("Colosseum", ColosseumScene.Build);
             Mandatory("Chat", ChatScene.Build);
+            Mandatory("Items", ItemsScene.Build);
+            Mandatory("Auction", AuctionScene.Build);
+            Mandatory("Bank", BankScene.Build);
         }
 
         /// <summary>Registers a scene that SystemController loads with the mandatory ones.</summary>

@@ -18,17 +18,17 @@ namespace GameServer
             var path = Path.Combine(DataDir, "locations", login + ".xml");
             var fv = main.Element("left_frame")?.Element("fv");
             if (!File.Exists(path) || fv == null || sid == null) return main;
-            var player = XDocument.Load(path).Root;
-            var values = new[]
+            var player = LocationsPlayer(login).Root;
+            foreach (var (name, value) in new[]
+                     {
+                         ("host", "127.0.0.1"), ("port", LocationsPort.ToString()), ("user_id", ReadAccounts().First(a => a.login == login).uid),
+                         ("auth_id", AuthId(sid).ToString()), ("ActorId", (string)player.Attribute("actor")),
+                         ("race_id", (string)player.Attribute("race")), ("gender", (string)player.Attribute("gender"))
+                     })
             {
-                ("host", "127.0.0.1"), ("port", LocationsPort.ToString()), ("user_id", ReadAccounts().First(a => a.login == login).uid),
-                ("auth_id", AuthId(sid).ToString()), ("ActorId", (string)player.Attribute("actor")),
-                ("race_id", (string)player.Attribute("race")), ("gender", (string)player.Attribute("gender"))
-            };
-            // These take the place of the player file's params of the same names (its race_id).
-            fv.Elements("param").Where(p => values.Any(v => v.Item1 == (string)p.Element("name"))).Remove();
-            foreach (var (name, value) in values)
+                fv.Elements("param").Where(p => (string)p.Element("name") == name).Remove();
                 fv.Add(new XElement("param", new XElement("name", name), new XElement("value", value)));
+            }
             return main;
         }
 
