@@ -65,7 +65,7 @@ namespace Game.Tests.Items
             Command($"click {ItemPath(Inventory + "itemsContainer", "Iron sword")}/customActionsButton");
             RunUntil(() => EngineLoop.FindPath(Popup + "contextButtonHolder")?.activeSelf == true);
             Command($"click {Popup}contextButton");
-            RunUntil(() => Shown("MessageDisplay") == "There is no such item.");
+            RunUntil(() => ShowsMessage("There is no such item."));
             Assert.Contains("Iron sword", Titles());
             Assert.Equal(new[] { "Leather armour" }, Titles(Window + "Paperdoll/itemsContainer"));
         }

@@ -80,12 +80,12 @@ namespace Game.Tests.Items
             Choose("Use on a player");
             RunUntil(() => EngineLoop.FindPath(Control("Murder", "commitButton")) != null);
             Command($"click {Control("Murder", "commitButton")}");
-            Assert.Equal("Enter the player's nickname.", Shown("MessageDisplay"));
+            Assert.True(ShowsMessage("Enter the player's nickname."));
             Assert.DoesNotContain(Server.Requests, r => r.Path == "action.php");
 
             Command($"type {Control("Murder", "inputField")} nobody");
             Command($"click {Control("Murder", "commitButton")}");
-            RunUntil(() => EngineLoop.FindPath("UI/overlayContainer").GetComponentsInChildren<TextMeshProUGUI>().Any(t => t.text == "There is no player named nobody."));
+            RunUntil(() => ShowsMessage("There is no player named nobody."));
             Assert.Equal("20", (string)System.Xml.Linq.XDocument.Load(System.IO.Path.Combine(DataDir, "items", "hero.xml")).Root
                 .Descendants("item").Single(i => (string)i.Attribute("id") == "104").Attribute("amount"));
         }

@@ -34,6 +34,10 @@ namespace Game.Tests.Items
 
         protected static string[] Titles(string path = Inventory + "itemsContainer") => ItemsIn(path).Select(item => item.Model.Title).ToArray();
 
+        /// <summary>Whether a message window shows the text (other windows may show theirs too).</summary>
+        protected static bool ShowsMessage(string text) =>
+            EngineLoop.FindPath("UI/overlayContainer")?.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Any(field => field.text == text) == true;
+
         /// <summary>
         /// The path of the item with that title under the container. Pooled items all bear the prefab's name, so the
         /// items there are first named after their titles to tell them apart.
