@@ -1,3 +1,4 @@
+using System.Collections;
 using com.rensavik.Unity.Converged;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.PlayerData;
@@ -49,7 +50,8 @@ namespace Prividex.Code.Modules.UI.ItemWorks.ItemCustomActions
                 }
                 if (succeeded && timesLeft > 1)
                 {
-                    Invoke(itemModel, actionData, timesLeft - 1);
+                    // The next request waits a frame: the loader forgets the requests to a link once it has handled them.
+                    StartCoroutine(InvokeNextFrame());
                     return;
                 }
                 Convergence.Ask<IGlobalPreloader>().LoadEnd();
@@ -64,6 +66,12 @@ namespace Prividex.Code.Modules.UI.ItemWorks.ItemCustomActions
                 Convergence.Ask<IGlobalPreloader>().LoadEnd();
                 Convergence.Ask<IMessageDisplay>().ShowMessage(Convergence.Ask<IRawLocalizationDataProvider>().GetLocalizedString("common.ConnectionError"));
             }, false);
+
+            IEnumerator InvokeNextFrame()
+            {
+                yield return null;
+                Invoke(itemModel, actionData, timesLeft - 1);
+            }
         }
     }
 

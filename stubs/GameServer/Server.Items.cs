@@ -12,10 +12,6 @@ namespace GameServer
 {
     public sealed partial class Server
     {
-        /// <summary>The action codes of the item action forms: each uses up one of the item its link names (obj_id).</summary>
-        private static readonly string[] FormActions =
-            { "enchant", "rune_out", "uugrune", "pastegem", "gemgetout", "sharpen", "unsrpn", "sharpen_out", "itemimpr", "random", "unpack", "transfor" };
-
         private string ItemsPath(string login) => Path.Combine(DataDir, "items", login + ".xml");
 
         /// <summary>The account's items; an account without a file has an empty backpack and paperdoll.</summary>
@@ -95,17 +91,19 @@ namespace GameServer
         }
 
         /// <summary>
-        /// action.php, the item actions: dress and undress (signed with the action, the item and the session) move the item
-        /// between backpack and paperdoll; drop takes the amount away; giftme gives the item to the player named; murder
-        /// and pechatinv need a player of that name; the forms' actions use up one of their item.
+        /// action.php, the item actions (dress, undress, drop, and the custom actions its item lists): dress and undress
+        /// (signed with the action, the item and the session) move the item between backpack and paperdoll; drop takes
+        /// the amount away; giftme gives the item to the player named (a param[nick] must name an account); any other
+        /// action uses up one of its item.
         /// </summary>
         [Script("action.php")]
         private bool ItemAction(Call call)
         {
             var acode = call["acode"];
-            if (!new[] { "dress", "undress", "drop", "giftme", "murder", "pechatinv" }.Concat(FormActions).Contains(acode)) return false;
             var items = LoadItems(call.Login);
             var item = AllItems(items).FirstOrDefault(i => (string)i.Attribute("id") == call["obj_id"]);
+            if (!new[] { "dress", "undress", "drop" }.Contains(acode) && item?.Element("actions")?.Elements("action").Any(a => (string)a.Attribute("acode") == acode) != true)
+                return false;
             var nick = call["param[nick]"];
             if (item == null)
             {

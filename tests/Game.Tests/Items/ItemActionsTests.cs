@@ -69,5 +69,21 @@ namespace Game.Tests.Items
             Assert.Contains("Iron sword", Titles());
             Assert.Equal(new[] { "Leather armour" }, Titles(Window + "Paperdoll/itemsContainer"));
         }
+
+        [Fact]
+        public void AnActionAllowedSeveralTimesAsksHowManyAndIsSentThatManyTimes()
+        {
+            OpenInventory();
+            Command($"click {ItemPath(Inventory + "itemsContainer", "Healing potion")}/customActionsButton");
+            RunUntil(() => EngineLoop.FindPath(Popup + "customButtonsContainer/ActionRow(Clone)/button") != null);
+            Command($"click {Popup}customButtonsContainer/ActionRow(Clone)/button");
+            const string invoker = "UI/regularContainer/ItemCustomActionMultiInvoker(Clone)/";
+            RunUntil(() => EngineLoop.FindPath(invoker + "commitButton") != null);
+            Assert.Equal("Drink", EngineLoop.FindPath(invoker + "titleField").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Command($"type {invoker}stepper/inputField 2");
+            Command($"click {invoker}commitButton");
+            RunUntil(() => ItemsIn(Inventory + "itemsContainer").Single(item => item.Model.Title == "Healing potion").Model.Amount == 3);
+            Assert.Equal(2, Server.Requests.Count(r => r.Path == "action.php" && r.Query["acode"] == "drink"));
+        }
     }
 }
