@@ -123,6 +123,7 @@ namespace UnityEngine
             if (parentTransform != null) parentTransform.children[parentTransform.children.IndexOf(other)] = this;
             foreach (var child in other.children) child.parentTransform = this;
             children.AddRange(other.children);
+            foreach (var child in children) child.parentTransform = this;
             other.children.Clear();
             CopyValuesFrom(other);
         }
