@@ -55,7 +55,7 @@ namespace Game.Tests.Clans
             Command($"click {Member}kickButtonRoot/kickButton");
             RunUntil(() => Shows(Dialog + "messageTextField  \"Dismiss archer from the clan?\""));
             Command($"click {Dialog}yesButton");
-            RunUntil(() => Shown("MessageDisplay") == "The member is dismissed." && !Shows("\"archer [4]\""));
+            RunUntil(() => Message("The member is dismissed.") && !Shows("\"archer [4]\""));
             Assert.DoesNotContain("archer", ClanFile);
         }
 
@@ -67,7 +67,7 @@ namespace Game.Tests.Clans
             Command($"click {Member}kickButtonRoot/kickButton");
             RunUntil(() => Shows(Dialog + "yesButton"));
             Command($"click {Dialog}yesButton");
-            RunUntil(() => Shown("MessageDisplay") == "There is no such member.");
+            RunUntil(() => Message("There is no such member."));
             Assert.Contains("bowman", ClanFile);
         }
 
@@ -82,11 +82,10 @@ namespace Game.Tests.Clans
             Assert.Contains("togglesContainer/grade(Clone)/labelField  \"Head\"", EngineLoop.Dump());
             Assert.DoesNotContain("labelField  \"Officer\"", EngineLoop.Dump().Split(change)[1]);
             Command($"click {change}yesButton");
-            RunUntil(() => Shown("MessageDisplay") == "Select one grade.");
-            Command("click UI/overlayContainer/MessageDisplay(Clone)/buttonLabel");
+            RunUntil(() => Message("Select one grade."));
             Command($"click {change}togglesContainer/grade(Clone)/toggle");
             Command($"click {change}yesButton");
-            RunUntil(() => Shown("MessageDisplay") == "The grade is changed.");
+            RunUntil(() => Message("The grade is changed."));
             Assert.Contains("nick=\"archer\" level=\"4\" grade=\"1\"", ClanFile);
         }
 

@@ -70,6 +70,9 @@ namespace Game.Tests.Login
         protected static string Shown(string window) =>
             EngineLoop.FindPath($"UI/overlayContainer/{window}(Clone)/messageTextField")?.GetComponent<TMPro.TextMeshProUGUI>().text;
 
+        /// <summary>Whether a message window shows the text (other messages may show beside it).</summary>
+        protected static bool Message(string text) => EngineLoop.Dump().Contains($"MessageDisplay(Clone)/messageTextField  \"{text}\"");
+
         protected bool Requested(string pathAndQuery) =>
             Server.Requests.Any(r => r.Path + (r.Query.Count > 0 ? "?" + string.Join("&", r.Query.Select(q => q.Key + "=" + q.Value)) : "") == pathAndQuery);
     }

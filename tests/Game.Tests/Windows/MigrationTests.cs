@@ -32,7 +32,7 @@ namespace Game.Tests.Windows
         {
             SignInAsSocial();
             Send("social@example.com", "secret77");
-            RunUntil(() => Shown("MessageDisplay") == "Your account is bound to social@example.com.");
+            RunUntil(() => Message("Your account is bound to social@example.com."));
             Assert.Null(EngineLoop.FindPath(Window + "confirmButton"));
             Assert.Contains("social secret77 1015", File.ReadAllText(Path.Combine(DataDir, "accounts.txt")));
 
@@ -48,12 +48,11 @@ namespace Game.Tests.Windows
         {
             SignInAsSocial();
             Send("social.example.com", "secret77");
-            RunUntil(() => Shown("MessageDisplay") == "The e-mail address is not valid.");
+            RunUntil(() => Message("The e-mail address is not valid."));
             Assert.DoesNotContain(Server.Requests, r => r.Path == "unsoc.php");
-            Command("click UI/overlayContainer/MessageDisplay(Clone)/buttonLabel");
 
             Send("social@example.com", "short");
-            RunUntil(() => Shown("MessageDisplay") == "The password must have at least 6 characters and no spaces.");
+            RunUntil(() => Message("The password must have at least 6 characters and no spaces."));
             Assert.NotNull(EngineLoop.FindPath(Window + "confirmButton"));
         }
     }
