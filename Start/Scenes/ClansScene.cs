@@ -17,7 +17,8 @@ namespace Start.Scenes
 {
     /// <summary>
     /// The clans: the launcher (IClans, which the HUD's clans button asks for) and its windows, the clan panel (info,
-    /// roster and statistics tabs) and the grade change dialog, in their plainest form.
+    /// roster and statistics tabs) and the grade change dialog; the clan action and marriage windows the chat's context
+    /// menu opens; in their plainest form.
     /// </summary>
     internal static class ClansScene
     {
@@ -70,7 +71,12 @@ namespace Start.Scenes
             // None is chosen until the player picks one.
             Get<ToggleGroup>(gradeChange, "toggleGroup").allowSwitchOff = true;
             Window(gradeChange, Uis.ClanMemberGradeChange, UiLayers.Overlay);
+            // The chat context menu's clan and marriage actions open their windows.
+            (string, object)[] Converged = { ("convergenceScriptableObject", registry), ("registerInConvergence", true) };
+            SceneBuilder.Add<ClanActionsLaunchController>("ClanActions", Converged[0], Converged[1], ("chatContextMenuActions", Boot.ChatValues.MenuActions));
             Window(ClanActions(), Uis.ClanActions, UiLayers.Overlay);
+            SceneBuilder.Add<MarriageLaunchController>("Marriage", Converged[0], Converged[1],
+                ("chatContextMenuActions", Boot.ChatValues.MenuActions), ("marriageUIPrefab", Marriage()));
         }
 
         /// <summary>The clan action window (invite or dismiss the player of a chat's context menu): a title a mode.</summary>
@@ -133,8 +139,15 @@ namespace Start.Scenes
             return shows;
         }
 
-        /// <summary>A serialized field's value (a part the view builder made).</summary>
-        internal static T Get<T>(Component view, string field) => (T)view.GetType()
-            .GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(view);
+        /// <summary>A serialized field's value (a part the view builder made), base classes' fields too.</summary>
+        internal static T Get<T>(Component view, string field)
+        {
+            for (var type = view.GetType(); ; type = type.BaseType)
+            {
+                var info = type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic
+                    | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
+                if (info != null) return (T)info.GetValue(view);
+            }
+        }
     }
 }

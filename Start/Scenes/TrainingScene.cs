@@ -5,12 +5,14 @@ using Prividex.Code.Modules.UI.Migration;
 using Prividex.Code.Modules.UI.Training;
 using TMPro;
 using UnityEngine;
+using VelroLix.Chat.Interfaces;
 
 namespace Start.Scenes
 {
     /// <summary>
     /// The newcomer's windows: the migration offer (its launcher opens it once all is ready when the top data carry a
-    /// migration link) and the training window with its video, in their plainest form.
+    /// migration link) and the training window with its video, which its launcher opens in the training state, in their
+    /// plainest form.
     /// </summary>
     internal static class TrainingScene
     {
@@ -31,6 +33,9 @@ namespace Start.Scenes
                 ("humanThings", new List<GameObject> { human }), ("dwarfThings", new List<GameObject> { dwarf }));
             foreach (var part in new[] { video.gameObject, human, dwarf }) part.transform.SetParent(training.transform, false);
             ClansScene.Window(training, Uis.TrainingWindow, UiLayers.Regular);
+            var jsActions = new JsActionReactiveValueSubscriberInterfaceInterfaceContainer();
+            SceneBuilder.Set(jsActions, "_object", Boot.ChatValues.JsActions);
+            SceneBuilder.Add<TrainingLaunchController>("Training", Converged[0], ("chatJsActions", jsActions));
         }
     }
 }

@@ -1,4 +1,5 @@
-// The game server stand-in's marriage scripts (see Server.cs): the player's rings and the proposal, from the files
+// The game server stand-in's marriage script (see Server.cs): the proposal, made with one of the player's rings (the
+// items whose bpmodes name items_married, which srv/user/bpxml?mode=items_married lists); the proposals made are kept in
 // data/marriage/<login>.xml.
 using System.IO;
 using System.Linq;
@@ -8,40 +9,36 @@ namespace GameServer
 {
     public sealed partial class Server
     {
-        private string RingsPath(string login) => Path.Combine(DataDir, "marriage", login + ".xml");
-
-        private XDocument LoadRings(string login) => File.Exists(RingsPath(login)) ? XDocument.Load(RingsPath(login)) : new XDocument(new XElement("root"));
-
-        /// <summary>srv/user/bpxml?mode=items_married: the rings the player may propose with.</summary>
-        [Script("srv/user/bpxml")]
-        private bool MarriageRings(Call call)
-        {
-            if (call["mode"] != "items_married") return false;
-            AnswerXml(call.Context, new XElement("root", LoadRings(call.Login).Root.Elements("item")));
-            return true;
-        }
-
-        /// <summary>action.php?acode=married: a proposal to param[name] with the ring param[item_id] and the wish param[wish].</summary>
+        /// <summary>action.php?acode=married: the proposal of param[nick] and param[name], with the player's ring
+        /// param[item_id] (used up) and the wish param[wish].</summary>
         [Script("action.php")]
         private bool Marry(Call call)
         {
             if (call["acode"] != "married") return false;
-            var rings = LoadRings(call.Login);
-            var ring = rings.Root.Elements("item").FirstOrDefault(i => (string)i.Attribute("id") == call["param[item_id]"]);
-            var partner = call["param[name]"];
+            var items = LoadItems(call.Login);
+            var ring = AllItems(items).FirstOrDefault(i => (string)i.Attribute("id") == call["param[item_id]"]
+                && ((string)i.Attribute("bpmodes") ?? "").Split(' ').Contains("items_married"));
+            var (first, second) = (call["param[nick]"], call["param[name]"]);
             string error = null;
-            if (!ReadAccounts().Any(a => a.login == partner) || partner == call.Login)
-                error = "There is no player " + partner + " to propose to.";
-            else if (ring == null)
+            foreach (var nick in new[] { first, second })
+                if (error == null && !ReadAccounts().Any(a => a.login == nick))
+                    error = "There is no player " + nick + ".";
+            if (error == null && first == second)
+                error = "A player cannot marry himself.";
+            else if (error == null && ring == null)
                 error = "You have no such ring.";
-            else
+            if (error == null)
             {
                 ring.Remove();
-                rings.Root.Add(new XElement("proposal", new XAttribute("to", partner), new XAttribute("wish", call["param[wish]"] ?? "")));
-                rings.Save(RingsPath(call.Login));
+                items.Save(ItemsPath(call.Login), SaveOptions.DisableFormatting);
+                var path = Path.Combine(DataDir, "marriage", call.Login + ".xml");
+                var proposals = File.Exists(path) ? XDocument.Load(path) : new XDocument(new XElement("proposals"));
+                proposals.Root.Add(new XElement("proposal", new XAttribute("nick", first), new XAttribute("name", second), new XAttribute("wish", call["param[wish]"] ?? "")));
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                proposals.Save(path);
             }
             AnswerXml(call.Context, new XElement("action", new XAttribute("error", error ?? "0"),
-                error == null ? new XElement("text", "Your proposal has been sent to " + partner + ".") : null));
+                error == null ? new XElement("text", $"The proposal of {first} and {second} is made.") : null));
             return true;
         }
     }

@@ -3,7 +3,9 @@ using Game.Tests.Login;
 using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces.GameModel;
 using Prividex.Code.Common.Interfaces.PlayerData;
+using Start;
 using UnityEngine.Engine;
+using VelroLix.Chat;
 using Xunit;
 
 namespace Game.Tests.Clans
@@ -110,6 +112,34 @@ namespace Game.Tests.Clans
             Assert.Contains(Panel + "statistics/resultsValuesContainer/value(Clone)/label  \"hero\"", EngineLoop.Dump());
             Command($"click {Panel}statistics/headerTitlesContainer/column(Clone)");
             Assert.Equal(new[] { "smith", "hero", "archer", "Total" }, Names());
+        }
+
+        /// <summary>Signs in as the head and picks a clan action from a player's chat context menu.</summary>
+        private void ChooseFromTheMenu(ContextMenuActionType action, string nick, int id)
+        {
+            StartProgram();
+            SignIn("hero", "hero123");
+            RunUntil(() => Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare);
+            Boot.ChatValues.MenuActions.Publish(new ContextMenuAction(action, new User(nick, id), 0, 4, 17, 0));
+            RunUntil(() => Shows("UI/overlayContainer/ClanActions(Clone)/bindings/nicknameTextField  \"" + nick + "\""));
+            Command("click UI/overlayContainer/ClanActions(Clone)/bindings/commitButton");
+        }
+
+        [Fact]
+        public void TheHeadInvitesAPlayerFromTheChatsMenu()
+        {
+            ChooseFromTheMenu(ContextMenuActionType.ClanPlayerInvite, "newbie", 1002);
+            Assert.Contains("UI/overlayContainer/ClanActions(Clone)/bindings/inviteTitle  \"Invite to the clan:\"", EngineLoop.Dump());
+            RunUntil(() => Message("newbie is invited to the clan."));
+            Assert.Contains("<invite nick=\"newbie\" />", ClanFile);
+        }
+
+        [Fact]
+        public void APlayerInAClanIsNotInvitedAndTheServersErrorShows()
+        {
+            ChooseFromTheMenu(ContextMenuActionType.ClanPlayerInvite, "smith", 1013);
+            RunUntil(() => Message("smith is in a clan already."));
+            Assert.DoesNotContain("<invite ", ClanFile);
         }
 
         /// <summary>The first value of each statistics row, in order.</summary>
