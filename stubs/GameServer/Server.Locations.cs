@@ -25,7 +25,10 @@ namespace GameServer
                          ("auth_id", AuthId(sid).ToString()), ("ActorId", (string)player.Attribute("actor")),
                          ("race_id", (string)player.Attribute("race")), ("gender", (string)player.Attribute("gender"))
                      })
+            {
+                fv.Elements("param").Where(param => (string)param.Element("name") == name).Remove();
                 fv.Add(new XElement("param", new XElement("name", name), new XElement("value", value)));
+            }
             return main;
         }
 
