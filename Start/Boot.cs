@@ -63,10 +63,12 @@ namespace Start
             Mandatory("Clans", ClansScene.Build);
             Mandatory("Training", TrainingScene.Build);
             Mandatory("WorldMap", WorldMapScene.Build);
+            Mandatory("Battle", BattleScene.Build);
             Mandatory("Shop", ShopScene.Build);
             Mandatory("Smithy", SmithyScene.Build);
             Mandatory("Colosseum", ColosseumScene.Build);
             Mandatory("Chat", ChatScene.Build);
+            Mandatory("Items", ItemsScene.Build);
         }
 
         /// <summary>Registers a scene that SystemController loads with the mandatory ones.</summary>
@@ -103,7 +105,6 @@ namespace Start
             SceneBuilder.Add<CurrentPlayerModelProvider>("CurrentPlayerModelProvider", ("convergence", Registry));
             SceneBuilder.Add<MainCameraGetter>("MainCameraGetter", ("convergence", Registry),
                 ("mainCamera", new GameObject("Main Camera").AddComponent<Camera>()));
-            SceneBuilder.Add<NoBattleCheck>("BattleCheck", ("convergence", Registry));
             // Here, with GameController, which subscribes to it in its Start; the sign-in screen it runs is in "StandaloneTargetAdditions".
             SceneBuilder.Add<AuthenticationController>("Authentication",
                 ("convergenceScriptableObject", Registry), ("registerInConvergence", true), ("production", true));

@@ -26,7 +26,7 @@ namespace GameServer
                          ("race_id", (string)player.Attribute("race")), ("gender", (string)player.Attribute("gender"))
                      })
             {
-                fv.Elements("param").Where(param => (string)param.Element("name") == name).Remove();
+                fv.Elements("param").Where(p => (string)p.Element("name") == name).Remove();
                 fv.Add(new XElement("param", new XElement("name", name), new XElement("value", value)));
             }
             return main;
