@@ -38,7 +38,7 @@ namespace Start.Scenes
             SceneBuilder.Set(tab, "tabGroup", null);
             tab.gameObject.AddComponent<ShopTabBindings>();
             SceneBuilder.Set(tab.GetComponent<ShopTabBindings>(), "nameField", Text(tab.transform, "name", ""));
-            SceneBuilder.Set(bindings, "tabPrefab", tab.gameObject);
+            Replace(bindings, "tabPrefab", tab.gameObject);
             foreach (var money in new[] { "playerCoinsRoot", "playerPremiumsRoot", "playerTeethRoot", "clanMoneyViewGameObject" })
                 Replace(bindings, money, Money(money, bindings.transform).gameObject);
             Under(bindings.PlayerMoneyRoot, bindings.PlayerCoinsRoot.transform, bindings.PlayerPremiumsRoot.transform, bindings.PlayerTeethRoot.transform);
@@ -93,7 +93,7 @@ namespace Start.Scenes
             }
             card.AvailableElements.Add(card.AvailableTitleField.gameObject);
             card.UnavailableElements.Add(card.UnavailableTitleField.gameObject);
-            card.YouHaveTextField.text = "You have %1";
+            card.YouHaveTextField.text = "shop.you_have";
             SceneBuilder.Set(card.gameObject.AddComponent<ShopItemViewExtension>(), "convergence", Boot.Registry);
             return card;
         }

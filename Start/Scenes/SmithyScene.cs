@@ -75,7 +75,8 @@ namespace Start.Scenes
             var hint = ShopScene.Child(tab.transform, "hint").AddComponent<SimpleHintInvoker>();
             SceneBuilder.Set(professionTab, "hintInvokerGameObject", hint.gameObject);
 
-            var bindings = ViewBuilder.Build<CraftBindings>("bindings", content.transform, ("tabPrefab", tab.gameObject), ("rarityFilterToggles", Rarities(content.transform)));
+            var bindings = ViewBuilder.Build<CraftBindings>("bindings", content.transform, ("rarityFilterToggles", Rarities(content.transform)));
+            ShopScene.Replace(bindings, "tabPrefab", tab.gameObject);
             Layout(bindings, "tabsLayout");
             ShopScene.Under(bindings.TabsLayout.gameObject, bindings.TabsContainer.transform);
             foreach (var container in new[] { bindings.LargeRecipesContainer, bindings.CompactRecipesContainer })
@@ -91,7 +92,7 @@ namespace Start.Scenes
             var whileNotCrafting = ShopScene.Child(null, "whileNotCrafting");
             var selection = ViewBuilder.Build<CraftSelectionSubContentCompound>("selection", content.transform, Converged[0]);
             var selected = ClansScene.Get<CraftSelectionSubContentBindings>(selection, "bindings");
-            SceneBuilder.Set(selected, "resourceItemPrefab", resource.gameObject);
+            ShopScene.Replace(selected, "resourceItemPrefab", resource.gameObject);
             ShopScene.Replace(selected, "resultItem", Item("resultItem", selected.transform));
             SceneBuilder.Set(selected, "controlsNotInteractableAlpha", 0.5f);
             SceneBuilder.Set(selected, "activeWhileCrafting", new List<GameObject> { whileCrafting });
@@ -104,13 +105,16 @@ namespace Start.Scenes
             ShopScene.Under(selected.ControlsInteractivityCanvasGroup.gameObject, selected.AmountStepper, selected.CraftButton);
             ShopScene.Under(whileNotCrafting, selected.ControlsInteractivityCanvasGroup);
             ShopScene.Under(whileCrafting, selected.CancelButton, selected.BoostButton);
-            selected.InstructionsField.text = "Choose a recipe.";
-            selected.RecipeTitleField.text = "%title%";
-            selected.RecipeMasteryField.text = "Mastery %mastery%";
-            selected.ResultTitleField.text = "%title%";
-            selected.PiecesLeftField.text = "%COUNT% left";
-            selected.CurrentTimeField.text = "One in %ttl_one%";
-            selected.TotalTimeField.text = "All in %ttl_all%";
+            // The texts are the localization's keys (the views localize them).
+            selected.InstructionsField.text = "craft.instructions";
+            selected.RecipeTitleField.text = "craft.recipe_title";
+            selected.RecipeMasteryField.text = "craft.mastery";
+            selected.RecipeMyMasteryField.text = "craft.my_mastery";
+            selected.RecipeClanMasteryField.text = "craft.clan_mastery";
+            selected.ResultTitleField.text = "craft.result_title";
+            selected.PiecesLeftField.text = "craft.pieces_left";
+            selected.CurrentTimeField.text = "craft.time_one";
+            selected.TotalTimeField.text = "craft.time_all";
 
             var compound = Converge<CraftCompound>(content);
             SceneBuilder.Set(compound, "bindings", bindings);
@@ -126,9 +130,9 @@ namespace Start.Scenes
             ShopScene.Under(recipe.gameObject, ClansScene.Get<GameObject>(recipe, "itemGameObject").transform);
             ClansScene.Get<List<Button>>(recipe, "selectionButtons").Add(ShopScene.Child(recipe.transform, "selectButton").AddComponent<Button>());
             foreach (var field in new[] { "titleFieldForSufficientMastery", "titleFieldForInsufficientMastery" })
-                ClansScene.Get<TextMeshProUGUI>(recipe, field).text = "[r2]";
-            ClansScene.Get<TextMeshProUGUI>(recipe, "inProgressField").text = "[r2] in [r1]";
-            ClansScene.Get<TextMeshProUGUI>(recipe, "inQueueField").text = "[r2] queued, [r1]";
+                ClansScene.Get<TextMeshProUGUI>(recipe, field).text = "craft.recipe";
+            ClansScene.Get<TextMeshProUGUI>(recipe, "inProgressField").text = "craft.in_progress";
+            ClansScene.Get<TextMeshProUGUI>(recipe, "inQueueField").text = "craft.in_queue";
             return recipe;
         }
 
@@ -141,15 +145,16 @@ namespace Start.Scenes
             var item = ViewBuilder.Prefab<DrillItemCompound>("drillItem", Converged[0], ("itemGameObject", Item("item", null)), ("selectionButtons", new List<Button>()));
             ShopScene.Under(item.gameObject, ClansScene.Get<GameObject>(item, "itemGameObject").transform);
             ClansScene.Get<List<Button>>(item, "selectionButtons").Add(ShopScene.Child(item.transform, "selectButton").AddComponent<Button>());
-            ClansScene.Get<TextMeshProUGUI>(item, "titleField").text = "%text%";
-            ClansScene.Get<TextMeshProUGUI>(item, "drillSlotsField").text = "%slots% slots";
+            ClansScene.Get<TextMeshProUGUI>(item, "titleField").text = "drill.item";
+            ClansScene.Get<TextMeshProUGUI>(item, "drillSlotsField").text = "drill.slots";
             SceneBuilder.Set(Converge<DrillItemsFactory>(content), "itemPrefab", item.gameObject);
 
             var tab = ViewBuilder.Prefab<Tab>("color", ("linkActivityWithThese", new List<GameObject>()));
             Object.DestroyImmediate(ClansScene.Get<TabGroup>(tab, "tabGroup").gameObject);
             SceneBuilder.Set(tab, "tabGroup", null);
             SceneBuilder.Set(tab.gameObject.AddComponent<DrillTabExtension>(), "titleField", ShopScene.Text(tab.transform, "title", "%color%"));
-            var bindings = ViewBuilder.Build<DrillBindings>("bindings", content.transform, ("tabPrefab", tab.gameObject));
+            var bindings = ViewBuilder.Build<DrillBindings>("bindings", content.transform);
+            ShopScene.Replace(bindings, "tabPrefab", tab.gameObject);
             Layout(bindings, "tabsLayout");
             ShopScene.Under(bindings.TabsLayout.gameObject, bindings.TabsContainer.transform);
             Grid(bindings.ItemsContainer, 3, bindings.ItemsViewport);
@@ -166,11 +171,11 @@ namespace Start.Scenes
             ShopScene.Under(selected.DrillItemGroup, ClansScene.Get<GameObject>(selected, "drillItemGameObject").transform);
             ShopScene.Under(selected.ControlsInteractivityCanvasGroup.gameObject, selected.AmountStepper, selected.DrillButton);
             selected.InstructionsField.text = "Choose an item to drill.";
-            selected.ItemTitleField.text = "%title%";
-            selected.ColorField.text = "%color%";
-            selected.SlotsField.text = "%slots% slots";
-            selected.DrillTimeField.text = "Drilling takes %time%";
-            selected.RelaxTimeField.text = "Rest %time%";
+            selected.ItemTitleField.text = "drill.title";
+            selected.ColorField.text = "drill.color";
+            selected.SlotsField.text = "drill.slots";
+            selected.DrillTimeField.text = "drill.time";
+            selected.RelaxTimeField.text = "drill.rest";
 
             SceneBuilder.Set(Converge<DrillCompound>(content), "bindings", bindings);
             SceneBuilder.Set(content.GetComponent<DrillCompound>(), "selectionSubContent", selection);

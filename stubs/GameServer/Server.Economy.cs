@@ -40,13 +40,6 @@ namespace GameServer
 
         private const string NotEnoughMoney = "You do not have enough money.";
 
-        private string BackpackPath(string login) => Path.Combine(DataDir, "items", login + ".xml");
-
-        /// <summary>The account's items file (the inventory's: data/items/login.xml), an empty one for an account without it.</summary>
-        private XDocument Backpack(string login) => File.Exists(BackpackPath(login))
-            ? XDocument.Load(BackpackPath(login), LoadOptions.PreserveWhitespace)
-            : new XDocument(new XElement("items", new XAttribute("capacity", "0"), new XElement("backpack"), new XElement("paperdoll")));
-
         /// <summary>How many of that articule the backpack holds.</summary>
         private static int Holding(XDocument items, string articule) => items.Root.Element("backpack").Elements("item")
             .Where(item => (string)item.Attribute("art_id") == articule).Sum(item => (int?)item.Attribute("amount") ?? 1);

@@ -19,7 +19,7 @@ namespace GameServer
         [Script("xml/shop.php")]
         private bool ShopScript(Call call)
         {
-            var items = Backpack(call.Login);
+            var items = LoadItems(call.Login);
             switch (call["mode"])
             {
                 case "items":
@@ -43,7 +43,7 @@ namespace GameServer
                         return true;
                     }
                     Give(items, bought, amount);
-                    items.Save(BackpackPath(call.Login), SaveOptions.DisableFormatting);
+                    items.Save(ItemsPath(call.Login), SaveOptions.DisableFormatting);
                     AnswerError(call, "0");
                     return true;
             }

@@ -55,7 +55,7 @@ namespace GameServer
         private bool Craft(Call call)
         {
             var smithy = LoadSmithy(call.Login);
-            var items = Backpack(call.Login);
+            var items = LoadItems(call.Login);
             Finish(smithy, items);
             var recipe = Recipes().Elements("recipe").FirstOrDefault(r => (string)r.Attribute("id") == call["recipe_id"]);
             var craft = smithy.Root.Elements("craft").FirstOrDefault(c => (string)c.Attribute("recipe") == call["recipe_id"]);
@@ -133,7 +133,7 @@ namespace GameServer
         private void Save(XDocument smithy, XDocument items, string login)
         {
             smithy.Save(SmithyPath(login));
-            items.Save(BackpackPath(login), SaveOptions.DisableFormatting);
+            items.Save(ItemsPath(login), SaveOptions.DisableFormatting);
         }
 
         /// <summary>The recipes list as the client reads it: the recipes of the player's professions, the professions, the multipliers.</summary>
@@ -179,7 +179,7 @@ namespace GameServer
         private bool Drill(Call call)
         {
             var smithy = LoadSmithy(call.Login);
-            var items = Backpack(call.Login);
+            var items = LoadItems(call.Login);
             var backpack = items.Root.Element("backpack").Elements("item").ToList();
             var drills = backpack.Where(i => i.Attribute("drill_time") != null).ToList();
             var rest = Math.Max(0, ((long?)smithy.Root.Attribute("rest_until") ?? 0) - Now);

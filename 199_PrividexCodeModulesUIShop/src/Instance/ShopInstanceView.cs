@@ -86,6 +86,7 @@ namespace Prividex.Code.Modules.UI.Shop.Instance
             foreach (ShopTabModel tabModel in model.GetTabsList())
             {
                 GameObject tabObject = Instantiate(bindings.TabPrefab, bindings.TabsContainer.transform);
+                tabObject.name = tabModel.Id;
                 tabObject.GetComponent<ShopTabBindings>().NameField.text = tabModel.Name;
                 Tab tab = tabObject.GetComponent<Tab>();
                 tabs.Add(tab, tabModel);

@@ -1,7 +1,5 @@
 using System.IO;
-using Game.Tests.Login;
 using Prividex.Code.Common.EnumsAndConstants;
-using Prividex.Code.Common.Interfaces.GameModel;
 using UnityEngine;
 using UnityEngine.Engine;
 using Xunit;
@@ -9,25 +7,22 @@ using Xunit;
 namespace Game.Tests.Economy
 {
     /// <summary>The colosseum, dark vaults and tower of despair (029), entered as the main data's state names them.</summary>
-    public class ColosseumTests : LoginTest
+    public class ColosseumTests : EconomyTest
     {
         private const string Window = "UI/regularContainer/ColosseumEtc(Clone)/";
 
-        private string PlayerFile => Path.Combine(DataDir, "players", "hero.xml");
         private string ColosseumFile => Path.Combine(DataDir, "colosseum", "hero.xml");
 
         private void EnterAs(string state)
         {
-            File.WriteAllText(PlayerFile, File.ReadAllText(PlayerFile).Replace("state=\"MainObject\"", $"state=\"{state}\""));
-            StartProgram();
-            SignIn("hero", "hero123");
+            SignInInto(state);
             RunUntil(() => Find("title") != null);
         }
 
         /// <summary>The window's object at that path while it shows (active).</summary>
         private static GameObject Find(string path) => EngineLoop.FindPath(Window + path) is { activeInHierarchy: true } found ? found : null;
 
-        private static string Text(string path) => Find(path)?.GetComponent<TMPro.TextMeshProUGUI>().text;
+        private static new string Text(string path) => EconomyTest.Text(Window + path);
 
         [Fact]
         public void TheColosseumSignsUpAgainstBotsAndThenHoldsThePlayerThere()
@@ -54,11 +49,9 @@ namespace Game.Tests.Economy
             EnterAs("coliseumBuildingObject");
             RunUntil(() => Find("closeButton") != null);
             Command($"click {Window}closeButton");
-            RunUntil(() => Boot().GameState == GameStates.MainSquare && EngineLoop.FindPath(Window.TrimEnd('/')) == null);
+            RunUntil(() => State == GameStates.MainSquare && EngineLoop.FindPath(Window.TrimEnd('/')) == null);
             Assert.Contains("state=\"MainObject\"", File.ReadAllText(PlayerFile));
         }
-
-        private static IGameModel Boot() => Ask<IGameModelProvider>().GetGameModel();
 
         [Fact]
         public void TheDarkVaultsSellAnEntryForMoneyAndSignUpWithIt()
@@ -91,7 +84,7 @@ namespace Game.Tests.Economy
             Command($"click {Window}{form}SlotsRoot/BuySlotButtonRoot/BuySlotButton");
             RunUntil(() => EngineLoop.FindPath("UI/overlayContainer/BuyVaultSlot(Clone)/yesButton") != null);
             Command("click UI/overlayContainer/BuyVaultSlot(Clone)/yesButton");
-            RunUntil(() => Shown("MessageDisplay") == "You do not have enough money.");
+            RunUntil(() => Said("You do not have enough money."));
             Assert.Contains("<user_money>300</user_money>", File.ReadAllText(PlayerFile));
         }
 
