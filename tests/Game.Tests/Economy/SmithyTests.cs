@@ -5,19 +5,20 @@ using Xunit;
 
 namespace Game.Tests.Economy
 {
-    /// <summary>The smithy (201), entered through the HUD's smithy link: crafting and drilling.</summary>
+    /// <summary>The smithy (201), entered through the HUD's smithy link by smith (who has its resources, tokens and drills).</summary>
     public class SmithyTests : EconomyTest
     {
         private const string Craft = "UI/regularContainer/Smithy(Clone)/craft/";
         private const string Recipe = Craft + "bindings/recipesViewport/largeRecipesContainer/recipe(Clone)/";
         private const string Selected = Craft + "selection/bindings/mainPart/";
 
-        private string SmithyFile => Path.Combine(DataDir, "smithy", "hero.xml");
+        private string SmithyFile => Path.Combine(DataDir, "smithy", "smith.xml");
+        private new string ItemsFile => Path.Combine(DataDir, "items", "smith.xml");
 
         private void EnterTheSmithy()
         {
             StartProgram();
-            SignIn("hero", "hero123");
+            SignIn("smith", "smith123");
             RunUntil(() => State == GameStates.MainSquare);
             Command("click HUD/Frame/smithyButton");
             RunUntil(() => Text(Recipe + "titleFieldForSufficientMastery") != null);
