@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections;
 using Prividex.Code.Common.Interfaces.GameModel;
 using com.rensavik.Unity.Converged;
-using PrividexCommon;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,7 +11,6 @@ using RestSharp.Contrib;
 using VelroLix.Markup;
 using VelroLix.Rewards.MedalHint.Layout.Interfaces;
 using DG.Tweening;
-using VelroLix.UI.Interfaces;
 using System.Linq;
 using System;
 

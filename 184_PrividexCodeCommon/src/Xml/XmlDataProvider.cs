@@ -32,7 +32,7 @@ namespace Prividex.Code.Common.Xml {
         /// </summary>
         [Obsolete("Use IXmlLoader instead")]
         public void FetchAsync(String url, Dictionary<String, String> formData, Action<XDocument> successHandler,
-                               Action<String> errorHandler) {
+                               Action<String> errorHandler = null) {
             // The loader is looked up on every call, so a loader registered after Awake is still
             // picked up here.
             convergence.Ask<IXmlLoader>().FetchAsync(url, formData, successHandler, errorHandler);
@@ -52,7 +52,7 @@ namespace Prividex.Code.Common.Xml {
         /// Fetches a new XML from given url.
         /// </summary>
         [Obsolete("Use IXmlLoader instead")]
-        public void FetchAsync(String url, Action<XDocument> successHandler, Action<String> errorHandler, Boolean cache = false) {
+        public void FetchAsync(String url, Action<XDocument> successHandler, Action<String> errorHandler = null, Boolean cache = false) {
             // Form-less overload; the cache flag is passed to the loader unchanged.
             convergence.Ask<IXmlLoader>().FetchAsync(url, successHandler, errorHandler, cache);
         }

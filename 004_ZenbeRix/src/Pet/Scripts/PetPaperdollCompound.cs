@@ -5,11 +5,11 @@ using com.rensavik.Unity.Converged;
 using UnityEngine;
 using UnityEngine.UI;
 using Prividex.Code.Common.Interfaces;
-using Prividex.Code.Common.Interfaces.UI.Hints;
-using Prividex.Code.Common.Interfaces.UI.Inventory;
-using Prividex.Code.Common.Interfaces.UI.InventoryAndPaperdoll;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.Hints;
+using Prividex.Code.Modules.UI.Inventory.Abstractions;
+using Prividex.Code.Common.Abstractions.UI.InventoryAndPaperdoll;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.Data.Item;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
 using Prividex.Code.Common.Interfaces.PlayerData;
@@ -94,9 +94,9 @@ namespace ZenbeRix.Pet.Scripts
             foreach (var key in dressedKeys)
                 dressedItems.Remove(key);
 
-            infoGo.ForEach(go => pool.CollectToPool(go));
+            infoGo.ForEach(go => pool.CollectGameObjectToPool(go));
             infoGo.Clear();
-            spellGo.ForEach(go => pool.CollectToPool(go));
+            spellGo.ForEach(go => pool.CollectGameObjectToPool(go));
             spellGo.Clear();
             foodGo.ForEach(go => itemsFactory.ReturnItemToPool(go));
             foodGo.Clear();
@@ -244,7 +244,7 @@ namespace ZenbeRix.Pet.Scripts
         /// </summary>
         public void HandleItemUnequip(IItemModel itemModel, int amount)
         {
-            if (itemModel.SlotGroup != EnumsAndConstants.Item.ItemSlotGroups.Pets) return;
+            if (itemModel.SlotGroup != EnumsAndConstants.Item.ItemSlotGroups.Pet) return;
             
             itemsFactory.ReturnItemToPool(dressedItems[itemModel.SlotNumber]);
             dressedItems.Remove(itemModel.SlotNumber);
@@ -255,7 +255,7 @@ namespace ZenbeRix.Pet.Scripts
 
         public void HandleItemEquip(IItemModel itemModel, int amount)
         {
-            if (itemModel.SlotGroup != EnumsAndConstants.Item.ItemSlotGroups.Pets) return;
+            if (itemModel.SlotGroup != EnumsAndConstants.Item.ItemSlotGroups.Pet) return;
             
             // The item takes its first allowed slot. Slots must contain at least one entry.
             itemModel.SlotNumber = itemModel.Slots[0];
@@ -309,7 +309,7 @@ namespace ZenbeRix.Pet.Scripts
             if (this == null || gameObject == null) return;
             petData = data;
 
-            infoGo.ForEach(go => pool.CollectToPool(go));
+            infoGo.ForEach(go => pool.CollectGameObjectToPool(go));
             infoGo.Clear();
             foreach (var info in petData.Infos.Info)
             {
@@ -377,7 +377,7 @@ namespace ZenbeRix.Pet.Scripts
                 }
             }
             
-            infoGo.ForEach(go => pool.CollectToPool(go));
+            infoGo.ForEach(go => pool.CollectGameObjectToPool(go));
             infoGo.Clear();
             if (petData.Infos != null)
             {

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.UI;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
 using Prividex.Code.Common.Xml;
 using Prividex.Code.Abstractions.TexturesFactory;

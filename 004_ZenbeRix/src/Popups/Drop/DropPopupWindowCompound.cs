@@ -3,14 +3,15 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using ZenbeRix.Common.Scripts;
+using ZenbeRix.MoneyItem.Scripts;
 using ZenbeRix.Popups.HTML.Scripts;
 using com.rensavik.Unity.Converged;
 using Prividex.Code.Common.Data.Item;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.PlayerData;
 using Prividex.Code.Common.Interfaces.UI;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
 using Prividex.Code.Common.Interfaces.UI.YesNoWindow;
 using Prividex.Code.Common.Xml;
@@ -276,6 +277,15 @@ namespace ZenbeRix.Popups.Drop
             }
             else
                 moneyGroup.SetActive(false);
+        }
+
+        /// <summary>
+        /// The items go back to the pool before the popup is hidden (the next popup shows).
+        /// </summary>
+        public void RespondToCloseCall()
+        {
+            delItems.Concat(addItems).ToList().ForEach(itemsFactory.ReturnItemToPool);
+            popupStarter.Hide();
         }
 
         /// <summary>

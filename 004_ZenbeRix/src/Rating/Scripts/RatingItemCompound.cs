@@ -1,5 +1,4 @@
 using com.rensavik.Unity.Converged;
-using Prividex.Code.Common.ConvergedDefinitions;
 using Prividex.Code.Common.Interfaces.UI.CharacterInfo;
 using Prividex.Code.Modules.UI.Clans.Abstractions;
 using System.Collections.Generic;

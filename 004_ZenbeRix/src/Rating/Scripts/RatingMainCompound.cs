@@ -10,19 +10,13 @@ using Prividex.Code.Common.UI;
 using Prividex.Code.Common.UI.MyUnityUI;
 using Prividex.Code.Common.UI.Tabs;
 using Prividex.Code.Common.Xml;
-using Prividex.Code.Developing.XmlLoader.Local;
 using TMPro;
-using Tools;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Networking;
 using Object = UnityEngine.Object;
 using com.rensavik.Unity.Converged;
-using Com.Rensavik.Converged.SocialStorage.StorageAbstractions;
-using Com.Rensavik.UnityAbstractions.Localization;
 using com.rensavik.Unity.Pool.Abstractions;
-using com.rensavik.Unity.TweenerProxy.Abstractions;
-using com.rensavik.Converged.Abstractions.Purchase.PurchaseUIMediatorAbstractions;
 
 namespace ZenbeRix.Rating.Scripts
 {
@@ -210,13 +204,13 @@ namespace ZenbeRix.Rating.Scripts
             // trimmed from both ends and new rows be added only at the ends.
             while (ratingItems.Count > 0 && ratingItems[0].GetComponent<RatingItemCompound>().Index < startRange)
             {
-                pool.CollectToPool(ratingItems[0]);
+                pool.CollectGameObjectToPool(ratingItems[0]);
                 ratingItems.RemoveAt(0);
             }
 
             while (ratingItems.Count > 0 && ratingItems[ratingItems.Count - 1].GetComponent<RatingItemCompound>().Index > endRange)
             {
-                pool.CollectToPool(ratingItems[ratingItems.Count - 1]);
+                pool.CollectGameObjectToPool(ratingItems[ratingItems.Count - 1]);
                 ratingItems.RemoveAt(ratingItems.Count - 1);
             }
 
@@ -268,7 +262,7 @@ namespace ZenbeRix.Rating.Scripts
 
             //Create Type Tabs
             bindings.TypeTabGroup.OnTabActivation -= OnTypeTabActivation;
-            typeTabs.ForEach(tab => pool.CollectToPool(tab.gameObject));
+            typeTabs.ForEach(tab => pool.CollectGameObjectToPool(tab.gameObject));
             typeTabs.Clear();
 
             foreach (var rating in ratingData.Rating)
@@ -313,7 +307,7 @@ namespace ZenbeRix.Rating.Scripts
         private void UpdateItemsList()
         {
             //Clear a previously shown list
-            ratingItems.ForEach(go => pool.CollectToPool(go));
+            ratingItems.ForEach(go => pool.CollectGameObjectToPool(go));
             ratingItems.Clear();
 
             var player = Convergence.Ask<ICurrentPlayerModelProvider>().GetPlayerModel();

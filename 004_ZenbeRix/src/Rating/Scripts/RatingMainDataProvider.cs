@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 using Prividex.Code.Abstractions.TexturesFactory;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Xml;
-using Prividex.Code.Developing.XmlLoader.Local;
 using UnityEngine;
 using UnityEngine.UI;
 using com.rensavik.Unity.Converged;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using SkillTreeRace = Prividex.Code.Common.EnumsAndConstants.Races;
 
 namespace ZenbeRix.Skills.Scripts
 {

@@ -60,7 +60,7 @@ namespace ZenbeRix.Skills.Scripts
                 UpdateView(_baseUrl, _model, _locked, _add);
         }
 
-        public void UpdateView(string baseUrl, Spell model, bool locked, bool add)
+        public void UpdateView(string baseUrl, Spell model, bool locked, bool add = false)
         {
             _baseUrl = baseUrl;
             _model = model;

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using com.rensavik.Unity.Converged;
-using rensavik.Skills.Scripts;
-using rensavik.Skills.Scripts.Network;
 using Prividex.Code.Abstractions.TexturesFactory;
 using Prividex.Code.Common.Interfaces;
 using TMPro;

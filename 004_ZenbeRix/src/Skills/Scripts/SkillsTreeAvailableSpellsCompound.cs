@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using rensavik.Skills.Scripts.Network;
 using Prividex.Code.Common.Interfaces;
 using TMPro;
 using com.rensavik.Unity.Converged;

@@ -37,5 +37,6 @@ namespace Prividex.Code.Common.EnumsAndConstants.Item
         Quest,
         PublicItem,
         IndefiniteItem,
+        Notinteractable,
     }
 }

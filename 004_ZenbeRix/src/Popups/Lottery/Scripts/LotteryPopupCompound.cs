@@ -1,4 +1,5 @@
 using ZenbeRix.Popups.HTML.Scripts;
+using ZenbeRix.Popups.Drop;
 using ZenbeRix.Popups.Lottery.Scripts;
 using com.rensavik.Unity.Converged;
 using System;
@@ -9,8 +10,8 @@ using Prividex.Code.Common.Data.Item;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.PlayerData;
 using Prividex.Code.Common.Interfaces.UI;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
 using Prividex.Code.Common.Interfaces.UI.YesNoWindow;
 using Prividex.Code.Modules.Purchasing.PurchaseUIMediator.Abstractions;

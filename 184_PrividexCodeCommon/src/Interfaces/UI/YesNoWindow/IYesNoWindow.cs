@@ -19,7 +19,7 @@ namespace Prividex.Code.Common.Interfaces.UI.YesNoWindow {
 			string yesButtonLabel,
 			string noButtonLabel,
 			System.Action yesHandler,
-			System.Action noHandler
+			System.Action noHandler = null
 		);
 		/// <summary>
 		/// The yes button opens yesUrl in urlOpenTarget and takes no handler; only no has a
