@@ -64,6 +64,7 @@ namespace Start
             Mandatory("Training", TrainingScene.Build);
             Mandatory("WorldMap", WorldMapScene.Build);
             Mandatory("Chat", ChatScene.Build);
+            Mandatory("ZenbeRixWindows", ZenbeRixWindowsScene.Build);
         }
 
         /// <summary>Registers a scene that SystemController loads with the mandatory ones.</summary>

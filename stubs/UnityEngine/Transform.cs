@@ -122,6 +122,7 @@ namespace UnityEngine
             parentTransform = other.parentTransform;
             if (parentTransform != null) parentTransform.children[parentTransform.children.IndexOf(other)] = this;
             children.AddRange(other.children);
+            foreach (var child in children) child.parentTransform = this;
             other.children.Clear();
             CopyValuesFrom(other);
         }
