@@ -37,6 +37,10 @@ namespace Prividex.Code.Common.EnumsAndConstants.Item
         Quest,
         PublicItem,
         IndefiniteItem,
+        ClanInventoryItem,
+        DuplicateNameSellItem,
+        PreventTapHandling,
+        WrappedForAuction,
         Notinteractable,
     }
 }
