@@ -72,6 +72,7 @@ namespace Start
             Mandatory("Items", ItemsScene.Build);
             Mandatory("Auction", AuctionScene.Build);
             Mandatory("Bank", BankScene.Build);
+            Mandatory("ZenbeRixWindows", ZenbeRixWindowsScene.Build);
         }
 
         /// <summary>Registers a scene that SystemController loads with the mandatory ones.</summary>
