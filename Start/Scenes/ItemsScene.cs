@@ -29,7 +29,6 @@ using Prividex.Code.Modules.UI.UiContext;
 using Prividex.Code.Modules.UI.UiContext.Abstractions;
 using TMPro;
 using UnityEngine.Events;
-using VelroLix;
 using UnityEngine;
 using UnityEngine.UI;
 using HTMLBuilder = ZenbeRix.Common.Scripts.HTMLGameObjectBuilder.HTMLBuilder;
@@ -66,7 +65,7 @@ namespace Start.Scenes
             SceneBuilder.Add<ItemCustomActionMultiInvokerCompound>("ItemCustomActionMultiInvoker", Converged);
             SceneBuilder.Add<ItemTrashingSystemCompound>("ItemTrashingSystem", Converged);
             // The chat's context menu opens the seal and gift forms for the player it names.
-            var chatActions = SceneBuilder.Asset<ChatContextMenuActionReactiveStatelessValue>();
+            var chatActions = Boot.ChatValues.MenuActions;
             foreach (var form in new[] { typeof(ApplyRuneToItemCompound), typeof(PickRuneOutCompound), typeof(DestroyItemRuneCompound),
                          typeof(EncrustItemCompound), typeof(PickGemOutCompound), typeof(EnchantItemCompound), typeof(DisenchantItemCompound),
                          typeof(ImproveItemCompound), typeof(UseKrineCompound), typeof(UnpackItemCompound), typeof(ApplySealCompound),
