@@ -60,7 +60,7 @@ namespace ZenbeRix.GroupRaid.Scripts
         public void RespondToReloadRaidGroupsCommand()
         {
             // A reload request while the window is not open is dropped.
-            if (!Shortcuts.UIManager.IsUiTypeOpen(Uis.GroupRaidWindow))
+            if (!Shortcuts.UIManager.IsUiTypeOpen(Uis.GroupRaidMainWindow))
                 return;
             
             LoadGroupsData();
@@ -168,7 +168,7 @@ namespace ZenbeRix.GroupRaid.Scripts
 
         private void OnCreateButtonClick()
         {   
-            var window = Shortcuts.UIManager.OpenArbitraryUi(Uis.CountryRaidExtraWindow).GetComponent<GroupRaidExtraWindowCompound>();
+            var window = Shortcuts.UIManager.OpenArbitraryUi(Uis.GroupRaidExtraWindow).GetComponent<GroupRaidExtraWindowCompound>();
 
             window.RaidsModel = _raidsModel;
             window.GroupsModel = _groupsModel;
@@ -181,7 +181,7 @@ namespace ZenbeRix.GroupRaid.Scripts
 
         private void OnUiClose(Uis closedUi)
         {
-            if (closedUi != Uis.CountryRaidExtraWindow)
+            if (closedUi != Uis.GroupRaidExtraWindow)
                 return;
             
             LoadGroupsData();

@@ -137,7 +137,7 @@ namespace ZenbeRix.GroupRaid.Scripts
 
         private void OnPrivateMsgButtonClick()
         {
-            var action = new ContextMenuAction(ContextMenuActionType.ToPrivateMsg, new VelroLix.Chat.User(UserModel.Nick, (int)UserModel.Id));
+            var action = new ContextMenuAction(ContextMenuActionType.sendPrivateMessage, new VelroLix.Chat.User(UserModel.Nick, (int)UserModel.Id));
 
             _bindings.ActionsEmitter.Publish(action);
         }

@@ -1,7 +1,7 @@
 using System.Linq;
 using ZenbeRix.Common;
 using ZenbeRix.Common.Universal;
-using Prividex.Code.Abstractions.GameStates;
+using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 using UnityEngine;
 
@@ -26,7 +26,7 @@ namespace ZenbeRix.GroupRaid.Scripts
         /// </summary>
         private void OnGameStateChange(GameStates stateWas, GameStates stateNow)
         {
-            if (Shortcuts.UIManager.IsUiTypeOpen(Uis.Group))
+            if (Shortcuts.UIManager.IsUiTypeOpen(Uis.GroupRaidMainWindow))
             {
                 return;
             }
@@ -47,7 +47,7 @@ namespace ZenbeRix.GroupRaid.Scripts
             // opens it.
             if (!string.IsNullOrEmpty(groupStatus) && groupStatus != "0")
             {
-                Shortcuts.UIManager.OpenArbitraryUi(Uis.Group);
+                Shortcuts.UIManager.OpenArbitraryUi(Uis.GroupRaidMainWindow);
             }
         }
 

@@ -2,7 +2,7 @@ using System.Collections;
 using com.rensavik.Unity.Converged;
 using Prividex.Code.Common;
 using Prividex.Code.Common.Abstractions;
-using Prividex.Code.Common.EnumsAndConstants.ApplicationDataTypes;
+using EnumsAndConstants = Prividex.Code.Common.EnumsAndConstants;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;

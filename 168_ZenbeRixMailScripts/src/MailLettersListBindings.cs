@@ -1,7 +1,3 @@
-using ZenbeRix.InventoryWindow;
-using ZenbeRix.InventoryWindow.Scripts;
-using Prividex.Code.Common.UI.ItemWorks.ScrollablePanels;
-using Prividex.Code.Common.UI.ItemWorks.ScrollablePanels.Default;
 using Prividex.Code.Common.UI.Tabs;
 using TMPro;
 using UnityEngine;

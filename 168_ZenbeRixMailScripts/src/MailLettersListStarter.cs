@@ -1,4 +1,3 @@
-using agj.Unity.Converged;
 using com.rensavik.Unity.Converged;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 using UnityEngine;
@@ -34,7 +33,7 @@ namespace ZenbeRix.Mail.Scripts
             {
                 // A first opening creates the window through the UI manager; later calls reuse the
                 // existing instance found through Convergence.
-                LettersListWindow = uiManager.OpenArbitraryUi(Uis.Letters_list);
+                LettersListWindow = uiManager.OpenArbitraryUi(Uis.MailMainWindow);
                 LettersListWindow.GetComponent<MailMainWindowCompound>().ShowLettersListWindow(tabType);
             }
             else

@@ -1,9 +1,6 @@
 using UnityEngine;
 using com.rensavik.Unity.Converged;
 using Prividex.Code.Common;
-using Prividex.Code.Modules.Hints.ClientSide;
-using Prividex.Code.Modules.UI.Management.Attributes;
-using Prividex.Code.Modules.UI.Window;
 
 namespace ZenbeRix.Mail.Scripts
 {

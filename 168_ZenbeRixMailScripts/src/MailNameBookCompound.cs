@@ -7,7 +7,6 @@ using System.Xml.Linq;
 using Prividex.Code.Common.Abstractions;
 using Prividex.Code.Common.Abstractions.UI;
 using Prividex.Code.Common.Abstractions.UI.MessageDisplay;
-using Prividex.Code.Modules.UI.Window;
 using com.rensavik.Unity.Converged;
 #pragma warning disable 0169, 0168, 0414, 0162, 0219, 0649, 0618
 

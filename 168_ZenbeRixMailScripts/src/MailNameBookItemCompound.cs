@@ -1,6 +1,5 @@
 using UnityEngine;
 using com.rensavik.Unity.Converged;
-using ZenbeRix.ZenbeRixCommon;
 using Prividex.Code.Abstractions.TexturesFactory;
 using Prividex.Code.Common;
 using Prividex.Code.Common.Abstractions;

@@ -1,9 +1,5 @@
-using agj.Unity.Converged;
 using com.rensavik.Unity.Converged;
 using Prividex.Code.Common.Abstractions;
-using Prividex.Code.Modules.ServerDataStore.Abstractions;
-using Prividex.Code.Modules.ServerDataStore.Abstractions.Models;
-using Prividex.Code.Modules.ServerDataStore.Abstractions.Models.ServerInfo;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 using UnityEngine;
 
@@ -31,7 +27,7 @@ namespace ZenbeRix.Mail.Scripts
         public void Show(System.Action<ContactModel> selectHandler)
         {
             // Show is expected to be called after Start, which assigns uiManager.
-            NameBook = uiManager.OpenArbitraryUi(Uis.NameBook);
+            NameBook = uiManager.OpenArbitraryUi(Uis.MailNameBook);
             NameBook.GetComponent<MailNameBookCompound>().ContactSelectHandler = selectHandler;
         }
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Xml.Linq;
 using ZenbeRix.Common.Universal;
 using ZenbeRix.ItemCount.Scripts;
-using ZenbeRix.Mail.Animations;
 using com.rensavik.Unity.Converged;
 using Prividex.Code.Common;
 using Prividex.Code.Common.Abstractions;
@@ -333,7 +332,7 @@ namespace ZenbeRix.Mail.Scripts
                 AddToAttachedItems(item.Model, item.Model.CloneCurrentShallow());
             else if (item.Model.Amount > 1)
             {
-                var itemCountWindow = Shortcuts.UIManager.OpenArbitraryUi(Uis.PICK_ITEM_RESIZER)
+                var itemCountWindow = Shortcuts.UIManager.OpenArbitraryUi(Uis.ItemCountWindow)
                     .GetComponent<IItemCountWindow>();
                 itemCountWindow.Set(localizations.GetLocalizedString("backpack.put_item"),
                     (originalModel, selectedModel) => { AddToAttachedItems(originalModel, selectedModel); });
@@ -371,7 +370,7 @@ namespace ZenbeRix.Mail.Scripts
                 RemoveFromAttachedItems(item.Model, item.Model);
             else if (item.Model.Amount > 1)
             {
-                var itemCountWindow = Shortcuts.UIManager.OpenArbitraryUi(Uis.PICK_ITEM_RESIZER)
+                var itemCountWindow = Shortcuts.UIManager.OpenArbitraryUi(Uis.ItemCountWindow)
                     .GetComponent<IItemCountWindow>();
                 itemCountWindow.Set(localizations.GetLocalizedString("backpack.back_item"),
                     (originalModel, selectedModel) => { RemoveFromAttachedItems(originalModel, selectedModel); });

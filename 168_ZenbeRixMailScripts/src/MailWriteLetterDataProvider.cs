@@ -5,9 +5,6 @@ using com.rensavik.Unity.Converged;
 using Prividex.Code.Abstractions.XmlLoader;
 using Prividex.Code.Common.Abstractions;
 using Prividex.Code.Common.Data.Item;
-using Prividex.Code.Common.Extensions;
-using Prividex.Code.Modules.Common.Abstractions.Assets.Textures;
-using Prividex.Code.XmlLoaderAbstractions;
 using UnityEngine;
 
 namespace ZenbeRix.Mail.Scripts

@@ -29,7 +29,7 @@ namespace ZenbeRix.Mail.Scripts
             // Only Mail actions from the chat context menu reach this component; other action
             // types are filtered out.
             chatMenuActionsController.ReactiveValue
-                .Where(a => a.Type == VelroLix.Chat.ContextMenuActionType.Mail)
+                .Where(a => a.Type == VelroLix.Chat.ContextMenuActionType.sendMail)
                 .Subscribe(onContextMenuAction);
         }
 
@@ -41,7 +41,7 @@ namespace ZenbeRix.Mail.Scripts
         {
             if (isNew)
             {
-                WriteLetter = uiManager.OpenArbitraryUi(Uis.MailSendLetterWindow);
+                WriteLetter = uiManager.OpenArbitraryUi(Uis.MailMainWindow);
 
                 WriteLetter
                     .GetComponent<MailMainWindowCompound>()

@@ -7,10 +7,10 @@ namespace ZenbeRix.Common.Scripts
     /// </summary>
     public class CustomArticuleMoneyGroup : MonoBehaviour
     {
-        [SerializeField] private GameObject _item;
+        [SerializeField] private Prividex.Code.Common.Abstractions.UI.ItemWorks.Item.AbstractItem _item;
         [SerializeField] private TMPro.TextMeshProUGUI _count;
 
-        public GameObject Item => _item;
+        public Prividex.Code.Common.Abstractions.UI.ItemWorks.Item.AbstractItem Item => _item;
         public string CountValue { get { return _count.text; } set { _count.text = value; } }
     }
 }

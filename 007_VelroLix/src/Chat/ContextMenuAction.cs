@@ -14,7 +14,7 @@ namespace VelroLix.Chat {
         public readonly int ObjType;
         public readonly int Chat;
 
-        public ContextMenuAction(ContextMenuActionType type, User target, int id, int objId, int objType, int chat) {
+        public ContextMenuAction(ContextMenuActionType type, User target, int id = 0, int objId = 0, int objType = 0, int chat = 0) {
             Id = id;
             Type = type;
             Target = target;

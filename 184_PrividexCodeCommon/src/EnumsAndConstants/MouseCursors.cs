@@ -25,5 +25,7 @@ namespace Prividex.Code.Common.EnumsAndConstants
         GunGreenQuarter,
         Link = Pointer,
         Heal,
+        Questionmark,
+        Arrow = Regular,
     }
 }

@@ -33,9 +33,9 @@ namespace Prividex.Code.Common.Utils
 
         public static Task<T> DeserializeAsync<T>( XElement xElement ) => Task.Run( () => Deserialize<T>( xElement ) );
 
-        public static void DeserializeAsync<T>( this XElement xElement , Action<T> successHandler , Action<Exception> exceptionHandler = null )
+        public static void DeserializeAsync<T>( this XElement element , Action<T> outputCallback , Action<Exception> exceptionHandler = null )
         {
-            monoBehaviour.StartCoroutine( Go( xElement , successHandler , exceptionHandler ) );
+            monoBehaviour.StartCoroutine( Go( element , outputCallback , exceptionHandler ) );
         }
 
         private static IEnumerator Go<T>( XElement xElement , Action<T> successHandler , Action<Exception> exceptionHandler )

@@ -15,6 +15,9 @@ namespace ZenbeRix.Common.PublicAccess
         None,
         CreateGroup,
         CheckReady,
-        ExitWarning
+        ExitWarning,
+        GroupMode = CreateGroup,
+        New = CreateGroup,
+        WindowMode = CheckReady,
     }
 }

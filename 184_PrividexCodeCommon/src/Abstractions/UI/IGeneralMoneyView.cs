@@ -5,7 +5,7 @@ namespace Prividex.Code.Common.Abstractions.UI
     /// </summary>
     public interface IGeneralMoneyView
     {
-        void UpdateFromValues(long coins, decimal crystals, long glory, long productionTimestamp);
+        void UpdateFromValues(long coins, decimal crystals = 0, long glory = 0, long productionTimestamp = 0);
 
 	    bool ShowCoinGroup { get; set; }
 	    bool ShowPremiumGroup { get; set; }
