@@ -1,8 +1,8 @@
 using UnityEngine;
-using Prividex.Code.Common.Interfaces.UI.Paperdoll;
+using Prividex.Code.Common.Abstractions.UI.Paperdoll;
 using System.Collections.Generic;
 using System;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.Interfaces.UI.CharacterInfo;
 using Prividex.Code.Common.Interfaces.PlayerData;
 using Prividex.Code.Common.Interfaces.UI;

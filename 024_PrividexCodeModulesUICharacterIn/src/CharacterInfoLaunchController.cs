@@ -1,5 +1,5 @@
 using Prividex.Code.Common.EnumsAndConstants;
-using Prividex.Code.Common.Interfaces.UI;
+using Prividex.Code.Modules.UI.Management.Abstractions;
 using VelroLix;
 using com.rensavik.Unity.Converged;
 using UnityEngine;
@@ -40,14 +40,14 @@ namespace Prividex.Code.Modules.UI.CharacterInfo
         {
             switch (action.Type)
             {
-                case ContextMenuActionType.CharacterInfo:
+                case ContextMenuActionType.info:
                     // Any open panel is closed first so a second one for another player never
                     // stacks on it.
                     if (instance != null)
                     {
                         uiManager.CloseUiInstance(instance);
                     }
-                    instance = uiManager.OpenArbitraryUi(Uis.CharacterInfoInstance);
+                    instance = uiManager.OpenArbitraryUi(Uis.CharacterInfoFromIButton);
                     instance.GetComponent<CharacterInfoInstanceCompound>().Setup(action.Target.Id, CharacterInfoInvoker.Chat);
                     break;
             }
@@ -59,7 +59,7 @@ namespace Prividex.Code.Modules.UI.CharacterInfo
             {
                 uiManager.CloseUiInstance(instance);
             }
-            instance = uiManager.OpenArbitraryUi(Uis.CharacterInfoInstance);
+            instance = uiManager.OpenArbitraryUi(Uis.CharacterInfoFromIButton);
             instance.GetComponent<CharacterInfoInstanceCompound>().Setup(playerId, CharacterInfoInvoker.Chat);
         }
 
@@ -72,9 +72,9 @@ namespace Prividex.Code.Modules.UI.CharacterInfo
             if (instance == null)
             {
                 // Opens Uis.CharacterInfo, while chat and LaunchCharacterInfo open
-                // Uis.CharacterInfoInstance; HandleUiClose clears the reference only for the
+                // Uis.CharacterInfoFromIButton; HandleUiClose clears the reference only for the
                 // latter.
-                instance = uiManager.OpenArbitraryUi(Uis.CharacterInfo);
+                instance = uiManager.OpenArbitraryUi(Uis.CharacterInfoFromTopPanelButton);
                 instance.GetComponent<CharacterInfoInstanceCompound>()
                     .Setup(Convergence.Ask<IUncertainPlayerModelProvider>().GetPlayerModel().PlayerId,
                         CharacterInfoInvoker.PlayerInfoButton);
@@ -93,7 +93,7 @@ namespace Prividex.Code.Modules.UI.CharacterInfo
             {
                 uiManager.CloseUiInstance(instance);
             }
-            instance = uiManager.OpenArbitraryUi(Uis.CharacterInfoInstance);
+            instance = uiManager.OpenArbitraryUi(Uis.CharacterInfoFromIButton);
             // Always uses the Chat invoker, so the right section starts hidden even when launched
             // from a profile button.
             instance.GetComponent<CharacterInfoInstanceCompound>().Setup(playerId, CharacterInfoInvoker.Chat);
@@ -103,7 +103,7 @@ namespace Prividex.Code.Modules.UI.CharacterInfo
         {
             // Forgets the panel when the UI manager closes it elsewhere, so the next launch does
             // not try to close it again.
-            if (closedUi == Uis.CharacterInfoInstance)
+            if (closedUi == Uis.CharacterInfoFromIButton)
             {
                 instance = null;
             }

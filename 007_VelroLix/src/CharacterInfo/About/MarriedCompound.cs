@@ -46,7 +46,7 @@ namespace VelroLix.CharacterInfo.About
             {
                 Run();
                 var itemsInfoProvider = Convergence.Ask<IItemsInfoProvider>();
-                itemsInfoProvider.FetchItemModelsForItemArticuleIds(new[] {married.ArtId}, itemsList =>
+                itemsInfoProvider.FetchItemModelsForItemArticuleIds(new long[] {married.ArtId}, itemsList =>
                 {
                     if (itemsList.Count == 0)
                         return;

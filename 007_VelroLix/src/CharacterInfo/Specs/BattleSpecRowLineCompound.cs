@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using com.rensavik.Unity.Converged;
-using Converged.Unity;
 using Prividex.Code.Common.Interfaces.UI.Hints;
 using TMPro;
 using UnityEngine;

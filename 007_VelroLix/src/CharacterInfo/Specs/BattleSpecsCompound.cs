@@ -5,7 +5,6 @@ using com.rensavik.Unity.Converged;
 using com.rensavik.Unity.Pool.Abstractions;
 using UnityEngine;
 using UnityEngine.UI;
-using Prividex.Code.Common.Interaction;
 using Prividex.Code.Common.Interfaces.UI;
 
 namespace VelroLix.CharacterInfo.Specs
@@ -189,7 +188,7 @@ namespace VelroLix.CharacterInfo.Specs
         {
             foreach (var (_, element) in _itemsShowing)
             {
-                _pool.CollectToPool(element);
+                _pool.CollectGameObjectToPool(element);
             }
 
             _itemsShowing.Clear();
@@ -242,7 +241,7 @@ namespace VelroLix.CharacterInfo.Specs
                 var compound = go.GetComponent<BattleSpecRowCompound>();
                 compound.Deinitialize();
                 go.SetActive(false);
-                _pool.CollectToPool(go);
+                _pool.CollectGameObjectToPool(go);
                 _itemsShowing.Remove(state.Index);
             }
         }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using com.rensavik.Unity.Converged;
-using Converged.Unity;
 using com.rensavik.Unity.Pool.Abstractions;
 using Prividex.Code.Common.Interfaces.UI;
 using VelroLix.Common.UI.OptimizedList;
@@ -39,7 +38,7 @@ namespace VelroLix.CharacterInfo.Specs
             // Every shown item goes back to the pool before the prefab type is unregistered.
             foreach (var (_, item) in _itemsShowing)
             {
-                _pool.CollectToPool(item);
+                _pool.CollectGameObjectToPool(item);
             }
             _itemsShowing.Clear();
             _otherSpecsModel = null;
@@ -81,7 +80,7 @@ namespace VelroLix.CharacterInfo.Specs
                 var reputationController = item.GetComponent<ReputationSpecRowController>();
                 reputationController.Deinitialize();
                 item.SetActive(false);
-                _pool.CollectToPool(item);
+                _pool.CollectGameObjectToPool(item);
                 _itemsShowing.Remove(state.Index);
             }
         }

@@ -2,8 +2,6 @@ using com.rensavik.Unity.Converged;
 using com.rensavik.Unity.Convergence.Abstractions;
 using TMPro;
 using UnityEngine;
-using Prividex.Code.Common.EnumsAndConstants.MVC;
-using Prividex.Code.Common.Interaction;
 using Prividex.Code.Common.Interfaces.UI.Hints;
 
 namespace VelroLix.CharacterInfo.Specs

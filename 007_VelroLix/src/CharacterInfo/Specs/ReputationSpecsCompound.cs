@@ -5,7 +5,6 @@ using com.rensavik.Unity.Converged;
 using com.rensavik.Unity.Pool.Abstractions;
 using UnityEngine;
 using UnityEngine.UI;
-using Prividex.Code.Common.Interaction;
 using Prividex.Code.Common.Interfaces.UI;
 
 namespace VelroLix.CharacterInfo.Specs
@@ -50,7 +49,7 @@ namespace VelroLix.CharacterInfo.Specs
         {
             foreach (var (_, element) in _itemsShowing)
             {
-                _pool.CollectToPool(element);
+                _pool.CollectGameObjectToPool(element);
             }
 
             _itemsShowing.Clear();
@@ -94,7 +93,7 @@ namespace VelroLix.CharacterInfo.Specs
                 var compound = go.GetComponent<ReputationSpecRowController>();
                 compound.Deinitialize();
                 go.SetActive(false);
-                _pool.CollectToPool(go);
+                _pool.CollectGameObjectToPool(go);
                 _itemsShowing.Remove(state.Index);
             }
         }

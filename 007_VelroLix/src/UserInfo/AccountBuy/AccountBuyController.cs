@@ -2,7 +2,6 @@ using System.Linq;
 using com.rensavik.Unity.Converged;
 using Prividex.Code.Common;
 using Prividex.Code.Common.EnumsAndConstants;
-using Prividex.Code.Common.GameModel;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.GameModel;
 using Prividex.Code.Common.Interfaces.UI;
@@ -69,7 +68,7 @@ namespace VelroLix.UserInfo.AccountBuy
         public void OnBuy(int accountId, int selectedCostIndex) {
             var uiManager = Convergence.Ask<IUiManager>();
             
-            _buyAccountDialogUiRef = uiManager.OpenArbitraryUi(Uis.BuyAccountDialogWindow);
+            _buyAccountDialogUiRef = uiManager.OpenArbitraryUi(Uis.BuyAccountDialog);
             
             // First() throws if no account in the loaded model has this id.
             Account account = _model.Accounts.Where(a => a.Id == accountId).First();

@@ -7,5 +7,9 @@ namespace Prividex.Code.Common.EnumsAndConstants.CharacterInfo
     {
         TopPanelButton,
         InfoButton,
+        PlayerInfoButton = TopPanelButton,
+        Top = TopPanelButton,
+        Chat = InfoButton,
+        FromChat = InfoButton,
     }
 }

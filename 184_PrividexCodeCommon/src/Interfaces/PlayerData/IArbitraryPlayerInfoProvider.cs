@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 
 namespace Prividex.Code.Common.Interfaces.PlayerData
 {
