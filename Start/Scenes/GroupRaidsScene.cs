@@ -1,0 +1,70 @@
+using Prividex.Code.Common.UI;
+using Prividex.Code.Modules.UI.ItemWorks.Item;
+using Prividex.Code.Modules.UI.Management.Abstractions;
+using Prividex.Code.Modules.UI.SimpleHint;
+using UnityEngine;
+using ZenbeRix.Common.Scripts;
+using ZenbeRix.GroupRaid.Scripts;
+
+namespace Start.Scenes
+{
+    /// <summary>
+    /// The group raids (133): the starter, which opens the main window when the game model's group_init is set, the
+    /// main window (the raid, its groups and their members) and the extra window (creating a group), in their plainest
+    /// form.
+    /// </summary>
+    internal static class GroupRaidsScene
+    {
+        public static void Build()
+        {
+            SceneBuilder.Add<GroupRaidsStarter>("GroupRaids");
+            (string, object) convergence = ("_convergence", Boot.Registry);
+
+            var player = ViewBuilder.Prefab<GroupRaidPlayerItemBindings>("player", ("_actionsEmitter", Boot.ChatValues.MenuActions));
+            foreach (var hint in new[] { "_privateMsgButtonHint", "_onlineStatusIconHint", "_offlineStatusIconHint", "_infoButtonHint" })
+                Part<SimpleHintInvoker>(player, hint);
+            ViewBuilder.Add<GroupRaidPlayerItemCompound>(player, ("_bindings", player));
+
+            var group = ViewBuilder.Prefab<GroupRaidGroupItemBindings>("group", ("_playerItem", player.GetComponent<GroupRaidPlayerItemCompound>()));
+            player.transform.SetParent(group.transform, false);
+            player.gameObject.SetActive(false);
+            Cost(group);
+            ViewBuilder.Add<GroupRaidGroupItemCompound>(group, ("_bindings", group));
+
+            var main = ViewBuilder.Prefab<GroupRaidMainWindowBindings>("GroupRaidMainWindow", ("_groupItem", group.GetComponent<GroupRaidGroupItemCompound>()));
+            group.transform.SetParent(main.transform, false);
+            group.gameObject.SetActive(false);
+            ViewBuilder.CloseButton(main.CloseButton.transform);
+            ViewBuilder.Add<GroupRaidMainWindowCompound>(main, convergence, ("_bindings", main));
+            Window(main, Uis.GroupRaidMainWindow);
+
+            var extra = ViewBuilder.Prefab<GroupRaidExtraWindowBindings>("GroupRaidExtraWindow");
+            Cost(extra);
+            ViewBuilder.Add<GroupRaidExtraWindowCompound>(extra, convergence, ("_bindings", extra));
+            ViewBuilder.CloseButton(Part<RectTransform>(extra, "close"));
+            Window(extra, Uis.GroupRaidExtraWindow);
+        }
+
+        /// <summary>A window of custom close logic (the compound decides whether it closes).</summary>
+        private static void Window(Component prefab, Uis ui)
+        {
+            ClansScene.Window(prefab, ui, UiLayers.Regular);
+            SceneBuilder.Set(prefab.GetComponent<ViewUiConfig>(), "customCloseLogic", true);
+        }
+
+        /// <summary>The price: a wallet and an articule with its count.</summary>
+        private static void Cost(Component bindings)
+        {
+            Part<GeneralMoneyView>(bindings, "_costWallet");
+            Part<Item>(ClansScene.Get<CustomArticuleMoneyGroup>(bindings, "_costItem"), "_item");
+        }
+
+        /// <summary>A child of the view holding T, set in the view's field of that name when it is one (_name): for fields of abstract types.</summary>
+        private static T Part<T>(Component view, string field) where T : Component
+        {
+            var part = ViewBuilder.Build<T>(field.TrimStart('_'), view.transform);
+            if (field.StartsWith("_")) SceneBuilder.Set(view, field, part);
+            return part;
+        }
+    }
+}
