@@ -74,6 +74,7 @@ namespace Start
             Mandatory("Bank", BankScene.Build);
             Mandatory("ZenbeRixWindows", ZenbeRixWindowsScene.Build);
             Mandatory("GroupRaids", GroupRaidsScene.Build);
+            Mandatory("Mail", MailScene.Build);
         }
 
         /// <summary>Registers a scene that SystemController loads with the mandatory ones.</summary>

@@ -43,6 +43,9 @@ namespace Start.Scenes
             Child<Button>(frame.ExitButtonRoot.transform, "exitButton").onClick
                 .AddListener(() => registry.Ask<ILogoutPerformer>().LogoutByInGameCrossButton());
             var controller = AddTo<FrameController>(frame, converged);
+            // The mail button, read or unread, opens the letters.
+            foreach (var mail in new[] { frame.MailButtonReadState, frame.MailButtonUnreadState })
+                mail.AddComponent<Button>().onClick.AddListener(() => registry.Ask<ZenbeRix.Mail.Scripts.MailLettersListStarter>().Show(true));
             Child<Button>(frame.transform.Find("refreshButtonRoot"), "refreshButton").onClick.AddListener(controller.HandleRefreshButtonTrigger);
             ViewBuilder.Build<GoFlash>("GoFlash", frame.transform);
 
