@@ -17,7 +17,7 @@ namespace Start.Scenes
 {
     /// <summary>
     /// The clans: the launcher (IClans, which the HUD's clans button asks for) and its windows, the clan panel (info,
-    /// roster and statistics tabs) and the grade change dialog; the clan action and marriage windows the chat's context
+    /// roster, statistics and clans list tabs) and the grade change dialog; the clan action and marriage windows the chat's context
     /// menu opens; in their plainest form.
     /// </summary>
     internal static class ClansScene
@@ -49,17 +49,28 @@ namespace Start.Scenes
             var statistics = ViewBuilder.Prefab<ClanStatisticsSubContent>("statistics", Convergence, ("defaultSortAscending", true),
                 ("headerTitlePrefab", header), ("entryPrefab", entry), ("resultsValuePrefab", result));
 
+            // The clans list: a bar per clan (its leader, whom its mail button writes to, and its info button), search and race filters.
+            var bar = ViewBuilder.Prefab<ClansListItemRenderer>("clan", ("convergence", registry));
+            Get<TextMeshProUGUI>(bar, "membersCountField").text = "Clan.ClansListItem_members";
+            Get<TextMeshProUGUI>(bar, "clanLeaderField").text = "Clan.ClansListItem_leader";
+            Get<GameObject>(bar, "urlButtonWorkaroundGameObject").AddComponent<Button>().gameObject.AddComponent<Prividex.Code.Modules.OpenUrlWorkaround.OpenUrlButtonWorkaround>();
+            Get<RawImage>(bar, "clanImage").gameObject.AddComponent<RectTransform>();
+            var list = ViewBuilder.Prefab<ClansListContent>("list", ("convergence", registry), ("clansListItemPrefab", bar));
+            Get<TextMeshProUGUI>(list, "foundCountField").text = "Found: %VALUE%";
+
             // The tabs: each shows its content, one at a time.
             var tabs = ViewBuilder.Prefab<MyHorizontalLayoutGroup>("tabs");
             var group = tabs.gameObject.AddComponent<TabGroup>();
             var tabsInOrder = new List<Tab>();
-            foreach (var content in new Component[] { info, roster, statistics })
+            foreach (var content in new Component[] { info, roster, statistics, list })
                 tabsInOrder.Add(ViewBuilder.Build<Tab>(content.name + "Tab", tabs.transform,
                     ("tabGroup", group), ("linkActivityWithThese", new List<GameObject> { content.gameObject })));
 
             var panel = ViewBuilder.Prefab<ClansInstance>("Clans", ("topTabsLayout", tabs), ("tabsInOrder", tabsInOrder),
                 ("clanInfoTab", tabsInOrder[0]), ("clanInfo", info), ("clanRoster", roster));
-            foreach (var part in new Component[] { tabs, info, roster, statistics }) part.transform.SetParent(panel.transform, false);
+            foreach (var part in new Component[] { tabs, info, roster, statistics, list }) part.transform.SetParent(panel.transform, false);
+            Object.DestroyImmediate(list.transform.Find("clansInstance").gameObject);
+            SceneBuilder.Set(list, "clansInstance", panel);
             var close = new GameObject("closeButton");
             close.transform.SetParent(panel.transform, false);
             ViewBuilder.CloseButton(close.transform);

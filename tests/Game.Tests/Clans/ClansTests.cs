@@ -114,6 +114,26 @@ namespace Game.Tests.Clans
             Assert.Equal(new[] { "smith", "hero", "archer", "Total" }, Names());
         }
 
+        [Fact]
+        public void TheClansListShowsThePlayersRaceAndItsMailButtonWritesToALeader()
+        {
+            StartProgram();
+            SignIn("hero", "hero123");
+            RunUntil(() => Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare && EngineLoop.FindPath("HUD/Frame/clansButton") != null);
+            Command("click HUD/Frame/clansButton");
+            RunUntil(() => Shows(Panel + "info/titleField  \"Iron Hammers\""));
+            Command($"click {Panel}tabs/listTab");
+            const string bars = Panel + "list/clanListItemsContainer/clan(Clone)/";
+            RunUntil(() => Shows(bars + "clanTitleField  \"Iron Hammers\"") && Shows(Panel + "list/foundCountField  \"Found: 1\""));
+            Assert.Contains(bars + "clanLeaderField  \"Leader: hero [5]\"", EngineLoop.Dump());
+            Assert.DoesNotContain("\"Deep Delvers\"", EngineLoop.Dump());
+            // Hero is human: the dwarves' clans show once their filter is on too.
+            Command($"click {Panel}list/dwarfFilterToggle");
+            RunUntil(() => Shows(bars + "clanTitleField  \"Deep Delvers\"") && Shows("\"Found: 2\""));
+            Command($"click {bars}mailButton");
+            RunUntil(() => Shows("UI/regularContainer/MailMainWindow(Clone)/stage/writeLetter(Clone)/ReceiverName  input=\"hero\""));
+        }
+
         /// <summary>Signs in as the head and picks a clan action from a player's chat context menu.</summary>
         private void ChooseFromTheMenu(ContextMenuActionType action, string nick, int id)
         {
