@@ -3,6 +3,7 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
+using Prividex.Scripts.Extensions;
 
 namespace VelroLix
 {

@@ -1,4 +1,4 @@
-using SkillTree;
+using VelroLix.SkillTree;
 using UnityEngine;
 
 namespace VelroLix

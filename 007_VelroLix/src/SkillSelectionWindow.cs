@@ -1,5 +1,7 @@
 using System;
 using Prividex.Code.Common.Interfaces.UI;
+using Prividex.Code.Modules.UI.Management.Abstractions;
+using Prividex.Scripts.Extensions;
 using TMPro;
 using UnityEngine;
 

@@ -14,6 +14,7 @@ using Prividex.Code.Common.Xml;
 using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.UI;
+using Prividex.Code.Modules.UI.Management.Abstractions;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
 using VelroLix.SkillTree;
 using VelroLix.HttpAnswer;
@@ -158,7 +159,7 @@ namespace VelroLix
             {
                 case State.Ready:
                 case State.Occupied:
-                    Convergence.Ask<IMouseCursorController>()?.SetRegularCursorTo(MouseCursors.Hand);
+                    Convergence.Ask<IMouseCursorController>()?.SetRegularCursorTo(MouseCursors.Link);
                     break;
             }
 
@@ -176,7 +177,7 @@ namespace VelroLix
         /// <param name="eventData">Mouse info</param>
         public void OnPointerExit(PointerEventData eventData)
         {
-            Convergence.Ask<IMouseCursorController>()?.SetRegularCursorTo(MouseCursors.Arrow);
+            Convergence.Ask<IMouseCursorController>()?.SetRegularCursorTo(MouseCursors.Default);
             _deleteCtrlr.ParentSlotIsExit();
         }
 

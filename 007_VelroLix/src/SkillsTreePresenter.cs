@@ -4,9 +4,9 @@ using System.Collections.Generic;
 using com.rensavik.Unity.Converged;
 using Prividex.Code.Common;
 using Prividex.Code.Common.EnumsAndConstants;
-using Prividex.Code.Common.Interfaces.LocalData;
 using Prividex.Code.Common.Interfaces.PlayerData;
 using Prividex.Code.Common.Interfaces.UI;
+using Prividex.Code.Modules.UI.Management.Abstractions;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
 using Prividex.Code.Common.Xml;
 using TMPro;
@@ -70,7 +70,7 @@ namespace VelroLix
             if (_root == null) return;
             
             IUiManager uiManager = Convergence.Ask<IUiManager>();
-            GameObject window = uiManager.OpenArbitraryUi(Uis.ResetSkillPoints);
+            GameObject window = uiManager.OpenArbitraryUi(Uis.ResetSkillPointsWindow);
             ResetSkillPointsWindow content = window.GetComponent<ResetSkillPointsWindow>();
             // Captured by the confirm callback so repeated confirms while a request is in flight
             // send only one reset.

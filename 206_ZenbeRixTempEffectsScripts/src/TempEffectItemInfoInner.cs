@@ -6,7 +6,6 @@ using ZenbeRix.Common.Scripts.HTMLGameObjectBuilder;
 using ZenbeRix.Common.Universal;
 using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.EnumsAndConstants.Item;
-using Prividex.Code.Common.UI.Events;
 using Prividex.Code.Common.Utils;
 using Prividex.Code.Modules.UI.ItemWorks.ItemInfo.Abstractions;
 using Prividex.Code.Modules.UI.UiContext.Abstractions;
@@ -105,15 +104,15 @@ namespace ZenbeRix.TempEffects.Scripts
             var needActionsButton = false;
             // The actions button is only considered in the full window mode (ItemInfoUI), never in
             // the hover hint.
-            if (this.mode == ItemInfoModes.ItemInfoUI && itemModel.CheckTag(ItemTags.CustomActionsPossible))
+            if (this.mode == ItemInfoModes.UI && itemModel.CheckTag(ItemTags.MayShowActions))
             {
-                needActionsButton |= (itemModel.CheckTag(ItemTags.Bag) || itemModel.CheckTag(ItemTags.Units)) &&
+                needActionsButton |= (itemModel.CheckTag(ItemTags.OwnerInventory) || itemModel.CheckTag(ItemTags.PublicItem)) &&
                                      (itemModel.CustomActionsList.Any() || itemModel.Destruction);
-                needActionsButton |= itemModel.CanBeTrashed && itemModel.CheckTag(ItemTags.Bag) ||
+                needActionsButton |= itemModel.CanBeTrashed && itemModel.CheckTag(ItemTags.OwnerInventory) ||
                                      itemModel.CanDropGift;
-                needActionsButton |= itemModel.CanBeEquipped && itemModel.CheckTag(ItemTags.Bag);
-                needActionsButton |= itemModel.CanBeUnequipped && itemModel.CheckTag(ItemTags.Equipped);
-                needActionsButton |= itemModel.CanBeTrashed && itemModel.CheckTag(ItemTags.OnlyActions);
+                needActionsButton |= itemModel.CanBeEquipped && itemModel.CheckTag(ItemTags.OwnerInventory);
+                needActionsButton |= itemModel.CanBeUnequipped && itemModel.CheckTag(ItemTags.OwnerPaperdoll);
+                needActionsButton |= itemModel.CanBeTrashed && itemModel.CheckTag(ItemTags.IndefiniteItem);
 
                 // A listener is added on every setup in this mode and none are removed. Each one
                 // reads the itemModel field, so it acts on the current item when clicked.
@@ -162,7 +161,7 @@ namespace ZenbeRix.TempEffects.Scripts
             // StartCoroutine cannot run on an inactive object, so this waits for OnEnable. It also
             // needs a model with expiry data.
             if (gameObject.activeInHierarchy && itemModel != null &&
-                itemModel.CheckTag(ItemTags.HasExpiryInformationObsolete))
+                itemModel.CheckTag(ItemTags.Expires))
             {
                 // Stopped first so two loops never tick the same text.
                 if (updateExpiryCoroutine != null)
@@ -212,7 +211,7 @@ namespace ZenbeRix.TempEffects.Scripts
             // Ordered by hierarchy position, so the index below matches the visual row order.
             var sortedEntries = bindings.ItemEntriesWithAlternatingBackgrounds
                 .OrderBy(o => o.transform.GetSiblingIndex()).ToList();
-            bindings.ExpiryTextGroup.SetActive(itemModel.CheckTag(ItemTags.HasExpiryInformationObsolete));
+            bindings.ExpiryTextGroup.SetActive(itemModel.CheckTag(ItemTags.Expires));
             if (bindings.ExpiryTextGroup.activeSelf)
             {
                 UpdateItemExpiry();

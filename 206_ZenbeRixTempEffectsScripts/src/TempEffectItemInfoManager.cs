@@ -111,7 +111,7 @@ namespace ZenbeRix.TempEffects.Scripts
                     itemInfo.Run(new ItemInfoContext
                     {
                         ItemModel = _hintItem.Model
-                    }, new List<IAbstractUiContext>(), ItemInfoModes.ItemInfo);
+                    }, new List<IAbstractUiContext>(), ItemInfoModes.Hint);
 
                     // This flag lets the fade-out completion tell whether there is content to
                     // clear and hide.
@@ -204,23 +204,23 @@ namespace ZenbeRix.TempEffects.Scripts
             _uiItemId = item.Model.Id;
 
             // Closes any earlier window first, so only one detail window is open at a time.
-            Shortcuts.UIManager.CloseUiInstancesByType(Uis.TempEffectItemInfoUI);
+            Shortcuts.UIManager.CloseUiInstancesByType(Uis.TempItemInfoUi);
             
-            var instance = Shortcuts.UIManager.OpenArbitraryUi(Uis.TempEffectItemInfoUI);
+            var instance = Shortcuts.UIManager.OpenArbitraryUi(Uis.TempItemInfoUi);
             var bindings = instance.GetComponent<TemEffectItemInfoUIBindings>();
             var itemInfoInner = bindings.Inner;
 
             itemInfoInner.Run(new ItemInfoContext
             {
                 ItemModel = _uiItem.Model
-            }, new List<IAbstractUiContext>(), ItemInfoModes.ItemInfoUI);
+            }, new List<IAbstractUiContext>(), ItemInfoModes.UI);
         }
 
         public void CloseWindow()
         {
             _uiItem = null;
             _uiItemId = 0;
-            Shortcuts.UIManager.CloseUiInstancesByType(Uis.TempEffectItemInfoUI);
+            Shortcuts.UIManager.CloseUiInstancesByType(Uis.TempItemInfoUi);
             // Also closes the generic ItemInfo UI when the window closes.
             Shortcuts.UIManager.CloseUiInstancesByType(Uis.ItemInfo);
         }

@@ -1,8 +1,7 @@
 using ZenbeRix.Common.Universal;
-using Prividex.Code.Abstractions.GameStates;
-using Prividex.Code.Abstractions.MustReadyOnApplicationStart;
 using Prividex.Code.Common;
 using Prividex.Code.Common.Abstractions;
+using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 using Prividex.Code.Modules.ChatCommands.Abstractions;
 using UnityEngine;
@@ -62,7 +61,7 @@ namespace ZenbeRix.TempEffects.Scripts
         private void OnUiClosed(Uis ui)
         {
             // Reloads after the inventory closes, because effects can change there.
-            if (ui == Uis.Inventory)
+            if (ui == Uis.InventoryAndPaperdoll)
             {
                 TryLoadModel();
             }

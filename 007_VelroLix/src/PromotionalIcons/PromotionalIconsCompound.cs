@@ -1,8 +1,8 @@
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.Battle;
-using System.Collections.Generic;
 using SolroNex;
 using VelroLix.Common;
+using ZenbeRix.PromoIcons.Scripts;
 using UniRx;
 using UnityEngine;
 
@@ -15,9 +15,7 @@ namespace VelroLix.PromotionalIcons
     public class PromotionalIconsCompound : com.rensavik.Unity.Converged.ConvergedMonoBehaviour, IAllReadyHandler, IPromotionalIcons
     {
         [SerializeField]
-        private GameObject _rowPrefab;
-        [SerializeField]
-        private RectTransform _rowsParent;
+        private PromoIconsWindowController _window;
         [SerializeField]
         private float _refreshTime = 900;
         [SerializeField]
@@ -30,13 +28,14 @@ namespace VelroLix.PromotionalIcons
         [SerializeField]
         private GameStateReactiveStatefulValue _gameStates;
 
-        private List<GameObject> _showedRows = new List<GameObject>();
         private float _counter;
         private PromotionalIconsModelLoaderController _loader;
         private bool isLoaded = false;
         private bool isFightNow = false;
         private void Start()
         {
+            // The window's items ask for a reload when their time runs out or their pack is bought.
+            _window.OnAskForReload += ForseUpdate;
             // The view is offscreen while the preloader shows, except during dungeon loading or a
             // location change.
             _locationPreloaderIsShowing.ReactiveValue
@@ -90,12 +89,15 @@ namespace VelroLix.PromotionalIcons
         {
             Run();
             // The list reloads with a new loader on every authentication and also right away.
-            Convergence.Ask<IAuthenticationNotifier>().OnAuthenticated += start;
+            Convergence.Ask<IAuthentication>().OnAuthenticated += start;
             start();
         }
 
         private void Update()
         {
+            // An icon's open window holds the reload off.
+            if (_window.IsLoopBlocked)
+                return;
             _counter += Time.deltaTime;
             // Once the counter reaches the period, the remainder carries over and a reload starts.
             if (_counter / _refreshTime >= 1)
@@ -107,19 +109,14 @@ namespace VelroLix.PromotionalIcons
 
         private void load()
         {
-            // Nothing loads until start has created the loader.
-            _loader?.LoadModel(model =>
+            // Nothing loads until start has created the loader. The items are shown by the newer
+            // promo icons window (188), which reads the same XML.
+            _loader?.LoadRawModel(root =>
             {
-                // Handlers are removed before old rows are destroyed so that destroyed rows do not
-                // trigger a reload.
-                for (int i = 0; i < _showedRows.Count; i++)
-                {
-                    _showedRows[i].GetComponent<PromotionalIconsRowCompound>().NeedToRefresh -= load;
-                    Destroy(_showedRows[i]);
-                }
-                _showedRows.Clear();
+                PromotionalIconsModel model = new PromotionalIconsModel(root);
                 if (model.Items == null)
                 {
+                    _window.SetActive(false);
                     return;
                 }
                 // A ReloadPeriod of zero keeps the current period. Any other value replaces it, in
@@ -128,35 +125,9 @@ namespace VelroLix.PromotionalIcons
                 {
                     _refreshTime = model.ReloadPeriod;
                 }
-                // All items that are not "ontop" share the first row. Each "ontop" item gets its
-                // own row after it, and the first row is dropped if it ends up empty.
-                List<List<Item>> rows = new List<List<Item>>();
-                List<Item> curRow = new List<Item>();
-                rows.Add(curRow);
-                for (int i = 0; i < model.Items.Length; i++)
-                {
-                    Item item = model.Items[i];
-                    if (item.Visible == "ontop")
-                    {
-                        rows.Add(new List<Item> { item });
-                    }
-                    else
-                    {
-                        curRow.Add(item);
-                    }
-                }
-                if (curRow.Count == 0)
-                {
-                    rows.Remove(curRow);
-                }
-                for (int i = 0; i < rows.Count; i++)
-                {
-                    PromotionalIconsRowCompound row = TransformExtensions.InstantiateUnder<PromotionalIconsRowCompound>(_rowPrefab, _rowsParent, true);
-                    row.SetModel(rows[i]);
-                    row.NeedToRefresh += load;
-                    _showedRows.Add(row.gameObject);
-                }
-            }, () => Debug.LogWarning("PromotionalIconsModel: deserialization error. Probably just logging out."), true);
+                _window.UpdateModel(root);
+                _window.SetActive(model.Items.Length > 0);
+            }, () => Debug.LogWarning("PromotionalIconsModel: deserialization error. Probably just logging out."), string.Empty, true);
         }
 
         private void start()

@@ -1,5 +1,5 @@
 using SolroNex;
-using VelroLix.XmlModels.PromotionalIcons;
+using ZenbeRix.PromoIcons.Scripts;
 
 namespace VelroLix.PromotionalIcons
 {
@@ -12,30 +12,22 @@ namespace VelroLix.PromotionalIcons
         public readonly Item[] Items;
         public readonly int ReloadPeriod;
 
-        public PromotionalIconsModel(Root rawModel)
+        public PromotionalIconsModel(PromoIconsRoot rawModel)
         {
             if (rawModel.Items != null)
             {
-                Items = new Item[rawModel.Items.Item.Count];
+                Items = new Item[rawModel.Items.List.Count];
                 for (int i = 0; i < Items.Length; i++)
                 {
-                    Items[i] = new Item(rawModel.Items.Item[i]);
+                    Items[i] = new Item(rawModel.Items.List[i]);
                 }
             }
             else
             {
                 Items = null;
             }
-            // A missing or empty reload value gives 0, which means keep the current period. Text
-            // that is not a number throws.
-            if (!string.IsNullOrEmpty(rawModel.Reload))
-            {
-                ReloadPeriod = System.Convert.ToInt32(rawModel.Reload);
-            }
-            else
-            {
-                ReloadPeriod = 0;
-            }
+            // A missing reload value gives 0, which means keep the current period.
+            ReloadPeriod = rawModel.ReloadTimer;
         }
     }
 }

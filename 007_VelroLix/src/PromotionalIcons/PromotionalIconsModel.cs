@@ -13,7 +13,7 @@ namespace VelroLix.PromotionalIcons
     {
         public readonly string Url;
 
-        public Action(VelroLix.XmlModels.PromotionalIcons.Action action)
+        public Action(ZenbeRix.PromoIcons.Scripts.ActionUrl action)
         {
             Url = action.Url;
         }
@@ -24,10 +24,10 @@ namespace VelroLix.PromotionalIcons
         public readonly int Id;
         public readonly int Count;
 
-        public Art(VelroLix.XmlModels.PromotionalIcons.Art art)
+        public Art(ZenbeRix.PromoIcons.Scripts.Art art)
         {
-            Id = art.Id.ToInt32();
-            Count = art.Count.ToInt32();
+            Id = (int)art.Id;
+            Count = art.Count;
         }
     }
 
@@ -35,9 +35,9 @@ namespace VelroLix.PromotionalIcons
     {
         public readonly int Count;
 
-        public Cost(VelroLix.XmlModels.PromotionalIcons.Cost cost)
+        public Cost(ZenbeRix.PromoIcons.Scripts.Cost cost)
         {
-            Count = cost.Count.ToInt32();
+            Count = cost.Count;
         }
     }
 
@@ -61,11 +61,11 @@ namespace VelroLix.PromotionalIcons
         public readonly MoneyReal MoneyReal;
         public readonly int Level;
 
-        public Item(VelroLix.XmlModels.PromotionalIcons.Item item)
+        public Item(ZenbeRix.PromoIcons.Scripts.PromoItem item)
         {
             Title = item.Title;
             Description = item.Description;
-            Imgurl = item.Imgurl;
+            Imgurl = item.ImageUrl;
 
             // A Url element with empty text is treated as absent.
             if (item.Url != null && !String.IsNullOrEmpty(item.Url.Text))
@@ -78,17 +78,17 @@ namespace VelroLix.PromotionalIcons
             else
                 Action = null;
 
-            TypeWindow = item.Type_window;
+            TypeWindow = item.TypeWindow;
 
-            Time = item.Time.ToInt32();
+            Time = (int)item.Time;
 
             Visible = item.Visible;
 
             if (item.Arts != null)
             {
-                Arts = new Art[item.Arts.Art.Count];
+                Arts = new Art[item.Arts.List.Count];
                 for (var i = 0; i < Arts.Length; i++)
-                    Arts[i] = new Art(item.Arts.Art[i]);
+                    Arts[i] = new Art(item.Arts.List[i]);
             }
             else
                 Arts = null;
@@ -100,12 +100,12 @@ namespace VelroLix.PromotionalIcons
             else
                 Cost = null;
 
-            if (item.Money_real != null)
-                MoneyReal = new MoneyReal(item.Money_real);
+            if (item.MoneyReal != null)
+                MoneyReal = new MoneyReal(item.MoneyReal);
             else
                 MoneyReal = null;
 
-            Level = item.Level.ToInt32();
+            Level = item.Level;
         }
     }
 
@@ -113,7 +113,7 @@ namespace VelroLix.PromotionalIcons
     {
         public readonly float Count;
 
-        public MoneyReal(VelroLix.XmlModels.PromotionalIcons.Money_real money_real)
+        public MoneyReal(ZenbeRix.PromoIcons.Scripts.MoneyReal money_real)
         {
             Count = money_real.Count.ToFloat();
         }

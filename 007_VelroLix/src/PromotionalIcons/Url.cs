@@ -1,5 +1,3 @@
-using VelroLix.XmlModels.PromotionalIcons;
-
 namespace VelroLix.PromotionalIcons
 {
     /// <summary>
@@ -9,7 +7,7 @@ namespace VelroLix.PromotionalIcons
     {
         public readonly string Target;
         public readonly string Text;
-        public Url(VelroLix.XmlModels.PromotionalIcons.Url url)
+        public Url(ZenbeRix.PromoIcons.Scripts.Url url)
         {
             Target = url.Target;
             Text = url.Text;

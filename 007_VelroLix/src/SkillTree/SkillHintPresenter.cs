@@ -2,6 +2,7 @@ using Prividex.Code.Common;
 using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.UI;
+using Prividex.Code.Modules.UI.Management.Abstractions;
 using System;
 using System.Collections;
 using System.IO;
@@ -97,7 +98,7 @@ namespace VelroLix.SkillTree
                         var ui = _convergence.Value.Ask<IUiManager>();
                         // This runs only while _modal is null, so the modal opens once per dialog.
                         // The third callback clears _modal when the modal finishes.
-                        _modal = ui.OpenArbitraryUi(Uis.SkillTreeHint).GetComponent<FadingModalView>();
+                        _modal = ui.OpenArbitraryUi(Uis.FadingModalView).GetComponent<FadingModalView>();
                         var nativeParent = transform.parent;
                         _modal.Show(delegate (Transform root)
                         {

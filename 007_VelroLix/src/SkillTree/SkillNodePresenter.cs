@@ -4,7 +4,6 @@ using System.IO;
 using System.Xml.Serialization;
 using JetBrains.Annotations;
 using com.rensavik.Unity.Converged;
-using Gameplay.Fight.Field;
 using Prividex.Code.Common;
 using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces;
@@ -12,18 +11,11 @@ using Prividex.Code.Common.Interfaces.PlayerData;
 using Prividex.Code.Common.Interfaces.UI;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
 using Prividex.Code.Common.Xml;
-using Socket.Code.Common.Xml;
-using VelroLix.EnumsAndConstants;
 using VelroLix.HttpAnswer;
-using VelroLix.Window.ResourceBag;
-using VelroLix.Window.Truffles;
-using VelroLix.NetworkExtensions;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
 using System.Linq;
-using Com.TheFallenGames.OSA.Util.UiLockDrivers;
-using Prividex.Code.Common.Interfaces.UI.ResourcesBag;
 using TMPro;
 using UnityEngine.EventSystems;
 
@@ -154,7 +146,7 @@ namespace VelroLix.SkillTree
             // does not clear it.
             if (!_isDialog)
             {
-                Convergence.Ask<IMouseCursorController>()?.SetRegularCursorTo(MouseCursors.REGULAR);
+                Convergence.Ask<IMouseCursorController>()?.SetRegularCursorTo(MouseCursors.Regular);
                 _skillHintInfos.Publish(null);
             }
         }
@@ -183,7 +175,7 @@ namespace VelroLix.SkillTree
             if (ApplicationConfig.IsTouchMode || _hintMode == Mode.InProgress ||
                 (_hintMode == Mode.Full && _node.Cont_WhateverThatMeans.Cur_level.ToInt32() == 0))
             {
-                Convergence.Ask<IMouseCursorController>()?.SetRegularCursorTo(MouseCursors.REGULAR);
+                Convergence.Ask<IMouseCursorController>()?.SetRegularCursorTo(MouseCursors.Regular);
                 // Captured by the confirm callback to ignore repeated confirms while a request is
                 // in flight.
                 var isWaitingForAnswer = false;

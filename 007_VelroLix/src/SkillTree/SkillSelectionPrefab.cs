@@ -3,13 +3,10 @@ using com.rensavik.Unity.Converged;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.UI;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
-using Prividex.Code.Common.UI.ScrollListAdapter;
 using Prividex.Code.Common.Xml;
 using VelroLix.SkillTree;
-using VelroLix.XmlModels.ZestSavageGoddess;
 using UnityEngine;
 using UnityEngine.UI;
-using Com.TheFallenGames.OSA.Core;
 using UniRx;
 using UnityEngine.EventSystems;
 

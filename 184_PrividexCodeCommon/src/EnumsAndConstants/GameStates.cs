@@ -56,5 +56,9 @@ namespace Prividex.Code.Common.EnumsAndConstants {
         BattleInterface,
         BattleVisual,
         TutorialBattle,
+        CountdownBeforeMap,
+        LoadingComputerLabelUiOpen,
+        DUNGEONLOADING,
+        CHANGELOCATION,
     }
 }

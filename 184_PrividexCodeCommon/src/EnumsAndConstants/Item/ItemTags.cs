@@ -42,5 +42,7 @@ namespace Prividex.Code.Common.EnumsAndConstants.Item
         PreventTapHandling,
         WrappedForAuction,
         Notinteractable,
+        NotQuickAddableToQuickSlot,
+        DontDisplayPvpMarks,
     }
 }
