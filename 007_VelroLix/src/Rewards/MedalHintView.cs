@@ -1,6 +1,5 @@
 using Prividex.Code.Common.Interfaces.GameModel;
 using com.rensavik.Unity.Converged;
-using PrividexCommon;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -10,7 +9,6 @@ using RestSharp.Contrib;
 using VelroLix.Markup;
 using VelroLix.Rewards.MedalHint.Layout.Interfaces;
 using DG.Tweening;
-using VelroLix.UI.Interfaces;
 
 namespace VelroLix.Rewards
 {

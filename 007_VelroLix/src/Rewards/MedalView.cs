@@ -1,10 +1,7 @@
 using System;
 using Prividex.Code.Common;
 using Prividex.Code.Common.Interfaces;
-using Prividex.Code.Common.Core.Models;
-using Prividex.Code.Common.EnumsAndConstants.APIEntities;
 using Prividex.Code.Common.EnumsAndConstants.CharacterInfo;
-using Prividex.Code.Common.Interfaces.MegaChat;
 using Prividex.Code.Common.Interfaces.PlayerData;
 using Prividex.Code.Common.Interfaces.UI.CharacterInfo;
 using UnityEngine;

@@ -12,7 +12,7 @@ namespace VelroLix.Rewards
     public class MedalsGroupController : MonoBehaviour
     {
         [SerializeField] private RectTransform _headerRectTransform;
-        [SerializeField] private LayoutElement _headerLayout;
+        [SerializeField] private UnityEngine.UI.LayoutElement _headerLayout;
         [SerializeField] private TextMeshProUGUI _titleLabel;
         [SerializeField] private Button _button;
         [SerializeField] private GameObject _openIcon;
@@ -30,11 +30,11 @@ namespace VelroLix.Rewards
         public OptimizedList List => _list;
         public RectTransform HeaderRectTransform => _headerRectTransform;
         public RectTransform ListRectTransform => _listRectTransform;
-        public LayoutElement ListLayout => _listLayout;
+        public UnityEngine.UI.LayoutElement ListLayout => _listLayout;
 
         private OptimizedList _list;
         private RectTransform _listRectTransform;
-        private LayoutElement _listLayout;
+        private UnityEngine.UI.LayoutElement _listLayout;
 
         private Dictionary<int, (Medal left, Medal right)> _filteredMedals = new Dictionary<int, (Medal left, Medal right)>();
 
@@ -91,7 +91,7 @@ namespace VelroLix.Rewards
         {
             _list = list;
             _listRectTransform = list.GetComponent<RectTransform>();
-            _listLayout = list.GetComponent<LayoutElement>();
+            _listLayout = list.GetComponent<UnityEngine.UI.LayoutElement>();
         }
 
         /// <summary>

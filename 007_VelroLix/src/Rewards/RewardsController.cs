@@ -1,7 +1,5 @@
 using Prividex.Code.Common.Interfaces;
 using com.rensavik.Unity.Converged;
-using Prividex.Code.Common.Core.Models;
-using Prividex.Code.Common.Interfaces.AMTowerDetected;
 using Prividex.Code.Common.Interfaces.PlayerData;
 using VelroLix.CharacterInfo;
 using UnityEngine;

@@ -139,6 +139,14 @@ namespace VelroLix.Rewards
         public bool IsLevelFitOblyFilter { get => _isLevelFitOblyFilter; set { if (_isLevelFitOblyFilter != value) { _isLevelFitOblyFilter = value; OnFiltersChanged?.Invoke(); } } }
 
         /// <summary>
+        /// A medals group's open state, kept between sessions under its key (its tab and group id);
+        /// a group not saved yet is open.
+        /// </summary>
+        internal static bool GetMedalTabState(string key) => PlayerPrefs.GetInt("medals_group_" + key, 1) == 1;
+
+        internal static void SaveMedalTabState(string key, bool isOpen) => PlayerPrefs.SetInt("medals_group_" + key, isOpen ? 1 : 0);
+
+        /// <summary>
         /// Purchase listeners run first, then a reload is requested so currencies and medal states
         /// are fetched again.
         /// </summary>
@@ -175,8 +183,8 @@ namespace VelroLix.Rewards
 
             // Crystals are a float but are filled from an integer parse, so any fractional part in
             // the source string is not kept.
-            Crystals = XmlModels.Rewards.Shop.StringExtensions.ToInt32(persXmlRoot.User_info.User_money_real);
-            Arts = XmlModels.Rewards.Shop.StringExtensions.ToInt32(persXmlRoot.User_info.Art_coin_count);
+            Crystals = StringExtensions.ToInt32(persXmlRoot.User_info.User_money_real);
+            Arts = StringExtensions.ToInt32(persXmlRoot.User_info.Art_coin_count);
 
             var shopRoot = shopRootXDoc.Deserialize<XmlModels.Rewards.Shop.Root>();
             var buyAwardsRoot = shopBuyAwardsRootXDoc.Deserialize<XmlModels.Rewards.Shop.Root>();

@@ -136,7 +136,7 @@ namespace VelroLix.Rewards {
 			var levelWord = _convergence.Ask<Prividex.Code.Common.Interfaces.IRawLocalizationDataProvider>().GetLocalizedString("top.level");
 			// Each permanent medal is paired with the temporary medal of the same Id, or null if
 			// there is none; the result is sorted by title.
-			_allMedalsOrdered = _model.PermanentShop.Medals.Select(permanent => (permanent, _model.TemporaryShop.Medals.Where(m => m.Id == permanent.Id).FirstOrDefault())).Where(m =>
+			_allMedalsOrdered = _model.PermanentShop.Medals.Select(permanent => (permanent, temporary: _model.TemporaryShop.Medals.Where(m => m.Id == permanent.Id).FirstOrDefault())).Where(m =>
 			{
 				//Если вкладка временные
 				if (_tab == RewardTab.TemporaryMedalsAndAchievements)
@@ -233,7 +233,7 @@ namespace VelroLix.Rewards {
 			var go = _pool.TakeFromPool(type, medalsParent);
 			go.SetActive(true);
 
-			go.SetLocalDefaults(TransformProp.All);
+			go.SetLocalDefaults(TransformExtensions.TransformProp.All);
 
 			MedalController controller = go.GetComponent<MedalController>();
 			controller.Run();
@@ -348,7 +348,7 @@ namespace VelroLix.Rewards {
 
 			controller.OnAwardTimePassed = null;
 
-			_pool.CollectToPool(medalGO);
+			_pool.CollectGameObjectToPool(medalGO);
 		}
 
 		private void onOurTabActiveChange(bool isActive)

@@ -1,5 +1,4 @@
 using System;
-using Prividex.Code.Common.Services;
 using TMPro;
 using VelroLix.Common.UI.OptimizedList;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using Prividex.Code.Common.Interfaces;
 using com.rensavik.Unity.Converged;
 using TMPro;
-using VelroLix.TimeConfigs;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,5 @@
 using Prividex.Code.Common.Interfaces.GameModel;
 using com.rensavik.Unity.Converged;
-using Prividex.Code.Common.ChromeCore;
-using PrividexCommon;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -10,7 +8,6 @@ using Prividex.Code.Common.Interfaces;
 using RestSharp.Contrib;
 using VelroLix.Markup;
 using VelroLix.Rewards.MedalHint.Interfaces;
-using Prividex.Code.Common.Interfaces.ChromeCore;
 
 namespace VelroLix.Rewards.MedalHint
 {

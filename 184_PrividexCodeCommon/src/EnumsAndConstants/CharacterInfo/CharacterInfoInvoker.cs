@@ -7,5 +7,6 @@ namespace Prividex.Code.Common.EnumsAndConstants.CharacterInfo
     {
         TopPanelButton,
         InfoButton,
+        OtherPerson,
     }
 }

@@ -60,7 +60,7 @@ namespace VelroLix.Rewards.MedalHint.Layout
 
                 item.offsetMax = new Vector2(0, offset * -1);
                 item.offsetMin = new Vector2(0, offset * -1);
-                var parsedText = VelroLix.Markup.MarkupTextParser.ParseMessage(itemString);
+                var parsedText = VelroLix.Markup.MarkupTextParser.ParseMessage(itemString, false);
 
                 // Height is measured at the text's current width with unlimited height, before the
                 // text is assigned.

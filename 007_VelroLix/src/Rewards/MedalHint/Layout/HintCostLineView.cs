@@ -5,8 +5,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using VelroLix.Rewards.MedalHint.Layout.Interfaces;
-using MedalUI.Scripts;
-using Prividex.Code.Common.Interfaces.GameModel.Localization;
 using VelroLix.Markup;
 
 namespace VelroLix.Rewards.MedalHint.Layout
