@@ -64,6 +64,7 @@ namespace GameServer
         {
             var items = LoadItems(call.Login);
             var mode = call["mode"];
+            if (mode == "timeitems") return false; // the temporary effects (Server.Promotions.cs)
             if (mode == "save_sort")
             {
                 var backpack = items.Root.Element("backpack");

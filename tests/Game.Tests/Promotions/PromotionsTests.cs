@@ -1,0 +1,96 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Game.Tests.Login;
+using Prividex.Code.Common.EnumsAndConstants;
+using Prividex.Code.Common.Interfaces.GameModel;
+using Start;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Engine;
+using VelroLix.Markup;
+using Xunit;
+using ZenbeRix.PromoIcons.Scripts;
+
+namespace Game.Tests.Promotions
+{
+    /// <summary>The temporary effects (206) and the promo icons (188, loaded by 007), as the program shows them once signed in.</summary>
+    public class PromotionsTests : LoginTest
+    {
+        private const string Effects = "TempEffects/bindings/_viewTransform/_listGroupTransform/_listContent/";
+        private const string Icons = "PromoIcons/bindings/_viewTransform/";
+
+        private void StartSignedIn()
+        {
+            StartProgram();
+            SignIn("hero", "hero123");
+            RunUntil(() => Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare);
+        }
+
+        private static List<string> Texts(string pathEnd) => EngineLoop.Dump().Split('\n')
+            .Select(line => Regex.Match(line, "^ *" + Regex.Escape(pathEnd) + " +\"(.*)\"$")).Where(m => m.Success).Select(m => m.Groups[1].Value).ToList();
+
+        private static List<string> EffectTitles() => Texts(Effects + "effect(Clone)/_item/titleField");
+
+        private static string Text(string path) => EngineLoop.FindPath(path).GetComponent<TMP_Text>().text;
+
+        private int EffectLoads() => Server.Requests.Count(r => r.Path == "srv/user/bpxml" && r.Query.GetValueOrDefault("mode") == "timeitems");
+
+        [Fact]
+        public void TheEffectsListShortestFirstAndAClickShowsAnEffectsInfoWithItsTimeLeft()
+        {
+            StartSignedIn();
+            RunUntil(() => EffectTitles().Count == 2);
+            Assert.Equal(new[] { "Haste", "Blessing of strength" }, EffectTitles());
+            Assert.Equal("2", Text("TempEffects/bindings/_viewTransform/_effectsCounterLabel"));
+
+            Command($"click {Effects}effect(Clone)/_item/button");
+            const string info = "UI/regularContainer/TempEffectItemInfo(Clone)/inner/bindings/";
+            RunUntil(() => EngineLoop.FindPath(info + "_titleTextField")?.GetComponent<TMP_Text>().text == "Haste");
+            Assert.Matches("^(9m 5\\ds|10m 0s)$", Text(info + "_expiryTextGroup/_expiryTextField"));
+        }
+
+        [Fact]
+        public void TheListReloadsWhenAnEffectRunsOutAndOnTheChatCommand()
+        {
+            var file = Path.Combine(DataDir, "promotions", "hero.xml");
+            File.WriteAllText(file, File.ReadAllText(file).Replace("expire=\"600\"", "expire=\"4\""));
+            StartSignedIn();
+            RunUntil(() => EffectTitles().Contains("Haste"));
+            var loads = EffectLoads();
+            // Its time runs out on the client, which asks for the list again until the server no longer has it.
+            RunUntil(() => !EffectTitles().Contains("Haste"));
+            Assert.True(EffectLoads() > loads);
+            Assert.Equal(new[] { "Blessing of strength" }, EffectTitles());
+
+            loads = EffectLoads();
+            Boot.ChatValues.JsActions.Publish(new JsActionMarkupEvent(new List<string> { "reloadTemporaryEffects" }));
+            RunUntil(() => EffectLoads() > loads);
+        }
+
+        [Fact]
+        public void ThePromoIconsShowAndOpenThePackWindowThePageAndTheirLink()
+        {
+            StartSignedIn();
+            RunUntil(() => Texts(Icons + "_commonRow/_content/icon(Clone)/_timeLabel").Count == 2);
+            Assert.Equal(new[] { "2h 0m 0s", "10m 0s" }, Texts(Icons + "_commonRow/_content/icon(Clone)/_timeLabel"));
+            Assert.Equal(new[] { "5" }, Texts(Icons + "_commonRow/_content/icon(Clone)/_levelLabel"));
+
+            // The newbie pack, on top, opens its window; its reload waits while the window is open.
+            Command($"click {Icons}_mainContent/icon(Clone)/_button");
+            RunUntil(() => EngineLoop.FindPath("UI/regularContainer/NewbiePackWindow(Clone)/_bindings/_titleLabel") != null);
+            Assert.Equal("Starter pack", Text("UI/regularContainer/NewbiePackWindow(Clone)/_bindings/_titleLabel"));
+            Assert.True(Object.FindObjectOfType<PromoIconsWindowController>().IsLoopBlocked);
+
+            // A link with a target opens the page; one without is asked of the server.
+            var row = EngineLoop.FindPath(Icons + "_commonRow/_content").transform;
+            row.GetChild(0).name = "experience";
+            row.GetChild(1).name = "gift";
+            Command($"click {Icons}_commonRow/_content/experience/_button");
+            Assert.Contains(Server.Url + "news/double_experience.html", Application.OpenedUrls);
+            Command($"click {Icons}_commonRow/_content/gift/_button");
+            RunUntil(() => Requested("xml/promotional.php?mode=gift"));
+        }
+    }
+}
