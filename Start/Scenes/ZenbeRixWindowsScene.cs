@@ -3,14 +3,28 @@ using System.Linq;
 using Prividex.Code.Common.UI.MyUnityUI;
 using Prividex.Code.Common.UI.Tabs;
 using Prividex.Code.Modules.UI.Management.Abstractions;
+using Prividex.Code.Modules.UI.ItemWorks.Item;
+using Prividex.Code.Modules.UI.Paperdoll;
+using Prividex.Code.Modules.UI.SimpleHint;
+using VelroLix.SkillTree;
+using ZenbeRix.Pet.Scripts;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using ZenbeRix.Common.Scripts;
+using ZenbeRix.MoneyItem.Scripts;
+using ZenbeRix.Popups.Drop;
+using ZenbeRix.Popups.HTML.Scripts;
+using ZenbeRix.Popups.Lottery.Scripts;
 using ZenbeRix.Rating.Scripts;
+using ZenbeRix.Skills.Scripts;
 
 namespace Start.Scenes
 {
     /// <summary>
-    /// Part 004's windows among the UI manager's prefabs: the ratings.
+    /// Part 004's windows among the UI manager's prefabs: the ratings, the skills, and the chat's popups (HTML, lottery, drop) with
+    /// their starter, which shows the popup messages the chat's messages bring; and the pet's paperdoll in the pet part
+    /// of the paperdolls the items scene built (built before this one).
     /// </summary>
     internal static class ZenbeRixWindowsScene
     {
@@ -19,6 +33,157 @@ namespace Start.Scenes
         public static void Build()
         {
             Rating();
+            Skills();
+            Popups();
+            foreach (var paperdoll in ServicesScene.UiPrefabs.SelectMany(ui => ui.GetComponentsInChildren<PaperdollBindings>(true)).ToList())
+                PetPaperdoll(paperdoll);
+        }
+
+        /// <summary>
+        /// The skills window: the school's spells as a tree (two branches of two rows, their links) or a list, the base
+        /// spell, and the grid of the spells chosen for battle (cells cloned from one kept under an inactive holder).
+        /// </summary>
+        private static void Skills()
+        {
+            var window = Window<SkillsTreeMainCompound>("SkillTree", Uis.SpellTree, Converged);
+            var templates = Child(window.transform, "Templates");
+            templates.gameObject.SetActive(false);
+            Sprite Named(string name) => Sprite.Create(new Texture2D(1, 1) { name = name }, new Rect(0, 0, 1, 1), Vector2.zero);
+            TransitionSpritesPack Pack(string name) => new TransitionSpritesPack { DownLeft = Named(name + "DownLeft"), DownRight = Named(name + "DownRight"), Down = Named(name + "Down") };
+
+            SkillsTreeAvailableSpellItem Spell(string name, Transform parent)
+            {
+                var spell = ViewBuilder.Build<SkillsTreeAvailableSpellItem>(name, parent, Converged, ("_levelActiveSprite", Named("levelActive")),
+                    ("_levelInactiveSprite", Named("levelInactive")), ("_activeUpperSprite", Named("active")), ("_inactiveUpperSprite", Named("inactive")));
+                Ui(spell.gameObject);
+                var icon = spell.transform.Find("_icon").gameObject;
+                icon.AddComponent<LayoutElement>();
+                icon.AddComponent<CanvasGroup>();
+                SceneBuilder.Set(spell, "_levels", Enumerable.Range(1, 3).Select(i => Child(spell.transform, "level" + i).gameObject.AddComponent<Image>()).ToList());
+                return spell;
+            }
+            var available = window.transform.Find("availableSpells").GetComponent<SkillsTreeAvailableSpellsCompound>();
+            Ui(available.gameObject);
+            SceneBuilder.Set(available, "convergenceScriptableObject", Boot.Registry);
+            var tree = available.transform.Find("_treeGroup");
+            SceneBuilder.Set(available, "_spellBranchs", Enumerable.Range(1, 2).Select(branch => new Branch
+                { Spells = Enumerable.Range(1, 2).Select(row => Spell($"spell{branch}_{row}", tree)).ToList() }).ToList());
+            SceneBuilder.Set(available, "_spellTransitions", Enumerable.Range(1, 2).Select(branch => new Transition
+                { Transitions = new List<Image> { Child(Child(tree, $"link{branch}"), "image").gameObject.AddComponent<Image>() } }).ToList());
+            SceneBuilder.Set(available, "_activatedCommonTreeTransition", Pack("active"));
+            SceneBuilder.Set(available, "_activatedElementTreeTransition", Pack("element"));
+            SceneBuilder.Set(available, "_deactivatedTransition", Pack("inactive"));
+            Object.DestroyImmediate(available.transform.Find("_listItem").gameObject);
+            var listed = ViewBuilder.Build<SkillTreeAvailableListedSpellItem>("listItem", templates);
+            Object.DestroyImmediate(listed.Spell.gameObject);
+            SceneBuilder.Set(listed, "_spell", Spell("_spell", listed.transform));
+            SceneBuilder.Set(available, "_listItem", listed);
+            Object.DestroyImmediate(available.transform.Find("_baseSpell").gameObject);
+            SceneBuilder.Set(available, "_baseSpell", Spell("_baseSpell", available.transform));
+            SceneBuilder.Set(available, "_windowRect", window.GetComponent<RectTransform>());
+
+            var selected = window.transform.Find("selectedSpells").GetComponent<SkillTreeSelectedSpellsCompound>();
+            var content = Ui(selected.transform.Find("_content").gameObject);
+            Object.DestroyImmediate(selected.transform.Find("_grid").gameObject);
+            SceneBuilder.Set(selected, "_grid", content.gameObject.AddComponent<GridLayoutGroup>());
+            SceneBuilder.Set(selected, "_content", content);
+            Object.DestroyImmediate(selected.transform.Find("_item").gameObject);
+            var cell = ViewBuilder.Build<SkillTreeSelectedSpellItem>("cell", templates, Converged, ("_mainSprite", Named("main")),
+                ("_lockedSprite", Named("locked")), ("_addNewSprite", Named("addNew")));
+            Ui(cell.gameObject);
+            cell.transform.Find("_icon").gameObject.AddComponent<LayoutElement>();
+            SceneBuilder.Set(selected, "_item", cell);
+            SceneBuilder.Set(selected, "_windowRect", window.GetComponent<RectTransform>());
+            ViewBuilder.CloseButton(Child(window.transform, "close"));
+        }
+
+        /// <summary>
+        /// The paperdoll's pet tab (shown while an item on the player gives a pet) shows its pet part, the character tab
+        /// (active at first) the character's; the pet's paperdoll sits in the pet part: its worn items' slots, satiety and
+        /// energy bars, info rows and abilities (cloned from rows kept under an inactive holder), its food.
+        /// </summary>
+        private static void PetPaperdoll(PaperdollBindings paperdoll)
+        {
+            SceneBuilder.Set(paperdoll.GetComponent<PaperdollCompound>(), "petFunctionalityAvailable", true);
+            SceneBuilder.Set(paperdoll.CharacterTab, "isActive", true);
+            paperdoll.CharacterTab.LinkActivity(paperdoll.CharacterPartRoot);
+            paperdoll.PetTab.LinkActivity(paperdoll.PetPartRoot);
+            paperdoll.PetPartRoot.SetActive(false);
+
+            var pet = ViewBuilder.Build<PetPaperdollBindings>("PetPaperdoll", paperdoll.PetPartRoot.transform);
+            Ui(pet.gameObject);
+            Ui(pet.Content);
+            foreach (var hinted in new[] { pet.HelmetSlot, pet.LeashSlot, pet.ArmorSlot, pet.TailSlot, pet.PawsSlot, pet.ClawsSlot,
+                         pet.FoodProgressGroup, pet.EnergyPogressGroup, pet.FoodIcon.gameObject, pet.EnergyIcon.gameObject })
+            {
+                Ui(hinted);
+                hinted.AddComponent<SimpleHintInvoker>();
+            }
+            Ui(pet.FoodProgressBar.gameObject);
+            Ui(pet.EnergyPogressBar.gameObject);
+            var templates = Child(pet.transform, "Templates");
+            templates.gameObject.SetActive(false);
+            var info = ViewBuilder.Build<PetInfoItemCompound>("infoListItem", templates);
+            info.gameObject.AddComponent<Image>();
+            var ability = ViewBuilder.Build<Skill>("abilitiesListItem", templates, Converged);
+            ability.gameObject.AddComponent<PetAbilityCompound>();
+            Object.DestroyImmediate(pet.InfoListItem);
+            Object.DestroyImmediate(pet.AbilitiesListItem);
+            SceneBuilder.Set(pet, "infoListItem", info.gameObject);
+            SceneBuilder.Set(pet, "abilitiesListItem", ability.gameObject);
+            SceneBuilder.Set(pet.gameObject.AddComponent<PetPaperdollDataProvider>(), "convergenceScriptableObject", Boot.Registry);
+            var compound = pet.gameObject.AddComponent<PetPaperdollCompound>();
+            SceneBuilder.Set(compound, "convergenceScriptableObject", Boot.Registry);
+            SceneBuilder.Set(compound, "registerInConvergence", true);
+        }
+
+        /// <summary>
+        /// The popups, each closed by its own logic (through the starter, which then shows the next); their action buttons
+        /// are cloned from a button prefab, the lottery's and the drop's items are the items' component.
+        /// </summary>
+        private static void Popups()
+        {
+            SceneBuilder.Add<HTMLPopupStarter>("HTMLPopupStarter", Converged, ("registerInConvergence", true), ("messages", Boot.ChatValues.AllMessages));
+            var button = ViewBuilder.Prefab<HTMLPopupButtonCompound>("PopupButton");
+            Ui(button.gameObject);
+
+            var html = Popup<HTMLPopupCompound>("HTMLPopup", Uis.HTMLPopup, ("buttonItem", button.gameObject));
+            Ui(html.transform.Find("htmlGameObject").gameObject);
+
+            var lottery = Popup<LotteryPopupCompound>("LotteryPopup", Uis.LotteryPopup);
+            Ui(lottery.transform.Find("commonContainer").gameObject);
+            Object.DestroyImmediate(lottery.transform.Find("GettedItem").gameObject);
+            SceneBuilder.Set(lottery, "GettedItem", Item("GettedItem", lottery.transform).gameObject);
+            SceneBuilder.Set(lottery, "Items", Enumerable.Range(1, 3).Select(i =>
+            {
+                var item = Item("Item" + i, lottery.transform).gameObject;
+                item.SetActive(false);
+                return item;
+            }).ToList());
+
+            var money = ViewBuilder.Prefab<MoneyItemCompound>("PopupMoneyItem", Converged,
+                ("sprites", Enumerable.Range(0, (int)MoneyType.CrystalLittle + 1)
+                    .Select(i => Sprite.Create(new Texture2D(1, 1) { name = ((MoneyType)i).ToString() }, new Rect(0, 0, 1, 1), Vector2.zero)).ToList()));
+            var drop = Popup<DropPopupWindowCompound>("DropPopup", Uis.DropPopup, ("buttonItem", button.gameObject), ("moneyItem", money.gameObject));
+            foreach (var group in new[] { "addItemGroup", "delItemGroup" }) drop.transform.Find(group).gameObject.SetActive(false);
+        }
+
+        private static T Popup<T>(string name, Uis ui, params (string field, object value)[] fields) where T : Component
+        {
+            var popup = Window<T>(name, ui, fields.Append(Converged).ToArray());
+            var config = popup.GetComponent<ViewUiConfig>();
+            SceneBuilder.Set(config, "layer", UiLayers.Overlay);
+            SceneBuilder.Set(config, "customCloseLogic", true);
+            ViewBuilder.CloseButton(Child(popup.transform, "close"));
+            return popup;
+        }
+
+        /// <summary>An object holding the items' component, which shows the model set on it.</summary>
+        private static Item Item(string name, Transform parent)
+        {
+            var item = ViewBuilder.Build<Item>(name, parent);
+            Ui(item.gameObject);
+            return item;
         }
 
         /// <summary>
@@ -83,10 +248,7 @@ namespace Start.Scenes
             return window;
         }
 
-        private static void Ui(GameObject go)
-        {
-            if (!go.GetComponent<RectTransform>()) go.AddComponent<RectTransform>();
-        }
+        private static RectTransform Ui(GameObject go) => go.GetComponent<RectTransform>() ?? go.AddComponent<RectTransform>();
 
         private static Transform Child(Transform parent, string name)
         {

@@ -172,7 +172,7 @@ namespace ZenbeRix.Skills.Scripts
 		
 				if (currentLevel > 0)
 				{
-					var prevSpell = _spellBranchs[i + currentBranch].Spells[currentLevel - 1].Model;
+					var prevSpell = _spellBranchs[currentBranch].Spells[currentLevel - 1].Model;
 					// A link is drawn as active only when the spell above it has all its levels
 					// learned.
 					var transitionSprite = prevSpell.CurLevel >= prevSpell.Levels.Count ? _activatedCommonTreeTransition : _deactivatedTransition;
