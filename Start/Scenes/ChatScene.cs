@@ -111,7 +111,6 @@ namespace Start.Scenes
             public readonly ChatActsReactiveStatefuleValue ChatActs = SceneBuilder.Asset<ChatActsReactiveStatefuleValue>();
             public readonly ChatContextMenuActionReactiveStatelessValue MenuActions = SceneBuilder.Asset<ChatContextMenuActionReactiveStatelessValue>();
             public readonly ChatMessageListReactiveCollectionValue SystemMessages = Collection<ChatMessageListReactiveCollectionValue>();
-            public readonly ChatMessageListReactiveCollectionValue AllMessages = Collection<ChatMessageListReactiveCollectionValue>();
             public readonly IntStringDictionaryValue Clans = SceneBuilder.Asset<IntStringDictionaryValue>();
             public readonly IntStringDictionaryValue HumanRanks = SceneBuilder.Asset<IntStringDictionaryValue>();
             public readonly IntStringDictionaryValue GnomeRanks = SceneBuilder.Asset<IntStringDictionaryValue>();

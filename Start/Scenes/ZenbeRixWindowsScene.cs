@@ -143,7 +143,7 @@ namespace Start.Scenes
         /// </summary>
         private static void Popups()
         {
-            SceneBuilder.Add<HTMLPopupStarter>("HTMLPopupStarter", Converged, ("registerInConvergence", true), ("messages", Boot.ChatValues.AllMessages));
+            SceneBuilder.Add<HTMLPopupStarter>("HTMLPopupStarter", Converged, ("registerInConvergence", true), ("messages", Boot.ChatValues.Messages(VelroLix.Chat.ChatChannel.Logs)));
             var button = ViewBuilder.Prefab<HTMLPopupButtonCompound>("PopupButton");
             Ui(button.gameObject);
 

@@ -1,18 +1,15 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Xml.Serialization;
+using System.Xml.Linq;
 using Game.Tests.Login;
 using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces.GameModel;
 using Prividex.Code.Common.Interfaces.PlayerData;
-using Start;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Engine;
-using VelroLix.Chat;
 using Xunit;
-using Message = VelroLix.XmlModels.ChatMessages.Message;
 
 namespace Game.Tests.ZenbeRixWindows
 {
@@ -22,7 +19,7 @@ namespace Game.Tests.ZenbeRixWindows
         private const string Lottery = Overlay + "LotteryPopup(Clone)/";
         private const string YesNo = Overlay + "YesNoWindow(Clone)/";
 
-        private const string LotteryMessage = "<message id=\"2\" type=\"6\" type_window=\"lottery\" time=\"2\"><title>Lottery</title>" +
+        private const string LotteryMessage = "<message id=\"102\" type=\"6\" type_window=\"lottery\" time=\"2\"><title>Lottery</title><text></text>" +
             "<arts_get><art id=\"1001\" count=\"1\"/></arts_get><arts><art id=\"1005\" count=\"1\"/><art id=\"1007\" count=\"1\"/></arts>" +
             "<buttons><button><lable>Roll</lable><action>xml/popups.php?mode=roll</action><cost count=\"5\"/></button>" +
             "<button><lable>Close</lable><action></action></button></buttons></message>";
@@ -34,9 +31,14 @@ namespace Game.Tests.ZenbeRixWindows
             RunUntil(() => Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare);
         }
 
-        /// <summary>A popup message as the chat's messages bring it (the chat model's poll is not in the build yet).</summary>
-        private static void Arrives(string xml) => Boot.ChatValues.AllMessages.Value.Add(
-            new ChatMessage((Message)new XmlSerializer(typeof(Message)).Deserialize(new StringReader(xml))));
+        /// <summary>A message the chat line's next poll brings (kept in the stand-in's chat line).</summary>
+        private void Arrives(string xml)
+        {
+            var file = Path.Combine(DataDir, "chat", "messages.xml");
+            var messages = XDocument.Load(file);
+            messages.Root.Add(XElement.Parse(xml));
+            messages.Save(file);
+        }
 
         private static string[] Texts(string path) => EngineLoop.FindPath(path).GetComponentsInChildren<TextMeshProUGUI>()
             .Select(text => text.text).Where(text => !string.IsNullOrEmpty(text)).ToArray();
@@ -51,13 +53,13 @@ namespace Game.Tests.ZenbeRixWindows
         public void ThePopupMessagesShowOneAtATimeWithTheirContentsAndButtons()
         {
             SignedIn();
-            Arrives("<message id=\"1\" type=\"6\" type_window=\"levelup\" time=\"1\"><title>Level up!</title><text>&lt;p&gt;You reached level 6.&lt;/p&gt;</text>" +
+            Arrives("<message id=\"101\" type=\"6\" type_window=\"levelup\" time=\"1\"><title>Level up!</title><text>&lt;p&gt;You reached level 6.&lt;/p&gt;</text>" +
                     "<buttons><button><lable>Take the reward</lable><action>xml/popups.php?mode=reward&amp;coins=100</action></button></buttons></message>");
             Arrives(LotteryMessage);
-            Arrives("<message id=\"3\" type=\"6\" type_window=\"drop\" time=\"3\"><title>Loot</title><arts><art id=\"1005\" count=\"3\"/></arts>" +
+            Arrives("<message id=\"103\" type=\"6\" type_window=\"drop\" time=\"3\"><title>Loot</title><text></text><arts><art id=\"1005\" count=\"3\"/></arts>" +
                     "<arts_del><art id=\"1001\" count=\"1\"/></arts_del><money count=\"1234567\"/><money_real count=\"250\"/>" +
                     "<buttons><button><lable>OK</lable><action></action></button></buttons></message>");
-            Arrives("<message id=\"4\" type=\"1\" time=\"4\"><text>Not a popup.</text></message>");
+            Arrives("<message id=\"104\" type=\"1\" time=\"4\"><text>Not a popup.</text></message>");
             Frames(5);
 
             Assert.True(Open("HTMLPopup"));
@@ -102,7 +104,6 @@ namespace Game.Tests.ZenbeRixWindows
             var logs = new List<string>();
             Application.logMessageReceived += (text, _, _) => logs.Add(text);
             Command($"click {Lottery}ButtonBuy");
-            System.IO.File.WriteAllText("/tmp/i19a_dump4.txt", EngineLoop.Dump() + "\n" + string.Join("\n", logs) + string.Join("\n", Server.Requests.Select(r => r.Path + " " + string.Join("&", r.Query.Select(q => q.Key + "=" + q.Value)))));
             Assert.Contains("You have not enough crystals.", Texts(YesNo));
             Command($"click {YesNo}yesButton");
             Assert.Contains(logs, log => log.Contains("Payments"));
