@@ -7,7 +7,7 @@ using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces.GameModel;
 using Prividex.Code.Common.Interfaces.GameState;
 using Prividex.Code.Common.Interfaces.UI.Frame;
-using Prividex.Code.Common.Interfaces.UI.Inventory;
+using Prividex.Code.Modules.UI.Inventory.Abstractions;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
 using Prividex.Code.Common.Utils;
 using Prividex.Code.Common.Xml;

@@ -29,7 +29,6 @@ namespace Start.Scenes
         {
             var registry = Boot.Registry;
             (string, object)[] converged = { ("convergenceScriptableObject", registry), ("registerInConvergence", true) };
-            SceneBuilder.Add<NoNewItemsMarker>("NewItemsMarker", ("convergence", registry));
             SceneBuilder.Add<FramePathsProvider>("FramePathsProvider", converged[0], converged[1],
                 ("forumsUrl", Boot.ServerUrl + "forum/"), ("infoPortalUrl", Boot.ServerUrl + "news/allnews/"));
             var hud = new GameObject("HUD").transform;
