@@ -29,7 +29,6 @@ using Prividex.Code.Modules.UI.UiContext;
 using Prividex.Code.Modules.UI.UiContext.Abstractions;
 using TMPro;
 using UnityEngine.Events;
-using VelroLix;
 using UnityEngine;
 using UnityEngine.UI;
 using HTMLBuilder = ZenbeRix.Common.Scripts.HTMLGameObjectBuilder.HTMLBuilder;
@@ -66,7 +65,7 @@ namespace Start.Scenes
             SceneBuilder.Add<ItemCustomActionMultiInvokerCompound>("ItemCustomActionMultiInvoker", Converged);
             SceneBuilder.Add<ItemTrashingSystemCompound>("ItemTrashingSystem", Converged);
             // The chat's context menu opens the seal and gift forms for the player it names.
-            var chatActions = SceneBuilder.Asset<ChatContextMenuActionReactiveStatelessValue>();
+            var chatActions = Boot.ChatValues.MenuActions;
             foreach (var form in new[] { typeof(ApplyRuneToItemCompound), typeof(PickRuneOutCompound), typeof(DestroyItemRuneCompound),
                          typeof(EncrustItemCompound), typeof(PickGemOutCompound), typeof(EnchantItemCompound), typeof(DisenchantItemCompound),
                          typeof(ImproveItemCompound), typeof(UseKrineCompound), typeof(UnpackItemCompound), typeof(ApplySealCompound),
@@ -235,7 +234,7 @@ namespace Start.Scenes
         /// The inventory: its controller, view and a light skin (tabs by tab tag, rarity and whole-inventory filters,
         /// search, expiry, capacity hint, an item grid of five columns in a viewport of ten rows), and its drag-sort.
         /// </summary>
-        private static void Inventory(Transform window)
+        internal static Prividex.Code.Modules.UI.Inventory.Inventory Inventory(Transform window)
         {
             var holder = new GameObject("Inventory");
             holder.SetActive(false);
@@ -282,6 +281,7 @@ namespace Start.Scenes
                 ("itemsContainer", container), ("sortToggle", light.SortToggle), ("scrollRect", light.ScrollRect),
                 ("sortPlaceIndicatorPrefab", ViewBuilder.Prefab<RectTransform>("SortPlaceIndicator").gameObject));
             holder.SetActive(true);
+            return inventory;
         }
 
         private static GameObject Tagged(GameObject go, ItemTags tag)

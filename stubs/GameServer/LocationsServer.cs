@@ -142,6 +142,7 @@ namespace GameServer
             SendLocations(client, command, Int16(1), command == Command.Move ? xy : BitConverter.GetBytes(target).Concat(xy).ToArray());
             Leave(client.Login, true, location, cell);
             MapUpdate(target, Cells(LocationCells(target).Where(c => c.cell == targetCell), 1));
+            AttackOnMap(client.Login, target, targetCell);
         }
 
         /// <summary>
@@ -281,6 +282,7 @@ namespace GameServer
 
         private XDocument World() => XDocument.Load(Path.Combine(DataDir, "locations", "world.xml"));
 
-        private XDocument LocationsPlayer(string login) => XDocument.Load(Path.Combine(DataDir, "locations", login + ".xml"));
+        /// <summary>Read under the lock the locations server writes it in (the scripts read it on another thread).</summary>
+        private XDocument LocationsPlayer(string login) { lock (locationsClients) return XDocument.Load(Path.Combine(DataDir, "locations", login + ".xml")); }
     }
 }

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Game.Tests.Login;
 using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.EnumsAndConstants;
@@ -34,6 +36,10 @@ namespace Game.Tests.Items
 
         protected static string[] Titles(string path = Inventory + "itemsContainer") => ItemsIn(path).Select(item => item.Model.Title).ToArray();
 
+        /// <summary>Whether a message window shows the text (other windows may show theirs too).</summary>
+        protected static bool ShowsMessage(string text) =>
+            EngineLoop.FindPath("UI/overlayContainer")?.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Any(field => field.text == text) == true;
+
         /// <summary>
         /// The path of the item with that title under the container. Pooled items all bear the prefab's name, so the
         /// items there are first named after their titles to tell them apart.
@@ -42,6 +48,17 @@ namespace Game.Tests.Items
         {
             foreach (var shown in ItemsIn(container)) shown.GameObject.name = shown.Model.Title;
             return EngineLoop.PathOf(ItemsIn(container).Single(item => item.Model.Title == title).Transform);
+        }
+
+        /// <summary>The pointer's place, and the left button held down or let go (the console's key command holds it one frame).</summary>
+        protected static void Pointer(float x, float y, bool? held = null)
+        {
+            typeof(Input).GetProperty("mousePosition").SetValue(null, new Vector3(x, y));
+            if (held == null) return;
+            HashSet<KeyCode> Keys(string name) => (HashSet<KeyCode>)typeof(Input).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            if (held.Value) Keys("held").Add(KeyCode.Mouse0);
+            else Keys("held").Remove(KeyCode.Mouse0);
+            Keys(held.Value ? "down" : "up").Add(KeyCode.Mouse0);
         }
     }
 }

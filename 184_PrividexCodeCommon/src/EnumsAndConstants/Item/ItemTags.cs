@@ -41,5 +41,6 @@ namespace Prividex.Code.Common.EnumsAndConstants.Item
         DuplicateNameSellItem,
         PreventTapHandling,
         WrappedForAuction,
+        Notinteractable,
     }
 }
