@@ -60,9 +60,8 @@ namespace Game.Tests.ZenbeRixWindows
                     "<arts_del><art id=\"1001\" count=\"1\"/></arts_del><money count=\"1234567\"/><money_real count=\"250\"/>" +
                     "<buttons><button><lable>OK</lable><action></action></button></buttons></message>");
             Arrives("<message id=\"104\" type=\"1\" time=\"4\"><text>Not a popup.</text></message>");
+            RunUntil(() => Open("HTMLPopup"));
             Frames(5);
-
-            Assert.True(Open("HTMLPopup"));
             Assert.False(Open("LotteryPopup") || Open("DropPopup"));
             Assert.Equal(new[] { "Level up!", "Level up!", "<color=#000000><size=14>You reached level 6.", "Take the reward" }, Texts(Overlay + "HTMLPopup(Clone)"));
             Assert.True(EngineLoop.FindPath(Overlay + "HTMLPopup(Clone)/levelDecor").activeSelf);
@@ -104,7 +103,7 @@ namespace Game.Tests.ZenbeRixWindows
             var logs = new List<string>();
             Application.logMessageReceived += (text, _, _) => logs.Add(text);
             Command($"click {Lottery}ButtonBuy");
-            Assert.Contains("You have not enough crystals.", Texts(YesNo));
+            Assert.Contains("You have not enough crystals.", Texts(YesNo.TrimEnd('/')));
             Command($"click {YesNo}yesButton");
             Assert.Contains(logs, log => log.Contains("Payments"));
             Assert.Equal(2, Server.Requests.Count(request => request.Path == "xml/popups.php"));
