@@ -74,6 +74,7 @@ namespace Start
             Mandatory("Bank", BankScene.Build);
             Mandatory("ZenbeRixWindows", ZenbeRixWindowsScene.Build);
             Mandatory("Promotions", PromotionsScene.Build);
+            Mandatory("SkillTree", SkillTreeScene.Build);
         }
 
         /// <summary>Registers a scene that SystemController loads with the mandatory ones.</summary>

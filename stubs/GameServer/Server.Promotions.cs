@@ -18,7 +18,7 @@ namespace GameServer
         {
             // An icon's own link (one without a target) is asked of the server: it answers done.
             AnswerXml(call.Context, call["mode"] != null ? new XElement("root", new XAttribute("error", "0"))
-                : XDocument.Parse(File.ReadAllText(Path.Combine(DataDir, "promotions", "promotional.xml")).Replace("%HOST%", Url)).Root);
+                : XDocument.Load(Path.Combine(DataDir, "promotions", "promotional.xml")).Root);
             return true;
         }
 

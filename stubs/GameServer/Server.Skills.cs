@@ -11,6 +11,7 @@ namespace GameServer
         [Script("xml/spellxml.php")]
         private bool SkillTree(Call call)
         {
+            if (call["mode"] == "save") return false; // the changes (Server.SkillTree.cs)
             var file = Path.Combine(DataDir, "skills", call.Login + ".xml");
             AnswerXml(call.Context, File.Exists(file) ? XDocument.Load(file).Root : new XElement("root", new XAttribute("error", "No skill tree.")));
             return true;

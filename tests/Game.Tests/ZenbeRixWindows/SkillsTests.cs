@@ -31,6 +31,9 @@ namespace Game.Tests.ZenbeRixWindows
             StartProgram();
             SignIn("hero", "hero123");
             RunUntil(() => Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare);
+            // 007's skill tree (the SkillTree scene) loads the same script once the HTTP server is up.
+            RunUntil(() => EngineLoop.FindPath("SkillTree/left/_skillNodesParent/node(Clone)") != null);
+            var loads = Server.Requests.Count(request => request.Path == "xml/spellxml.php");
             Ask<IUiManager>().OpenArbitraryUi(Uis.SpellTree);
             RunUntil(() => Sprite(Tree + "spell1_1/_upperImage") != null);
 
@@ -50,7 +53,7 @@ namespace Game.Tests.ZenbeRixWindows
             File.WriteAllText(file, File.ReadAllText(file).Replace("cur_level=\"1\" time_left=\"2\"", "cur_level=\"2\""));
             RunUntil(() => Spell("spell2_2") == "active levelActive levelActive");
             Assert.False(EngineLoop.FindPath(Tree + "spell2_2/_timeLeftGroup").activeSelf);
-            Assert.Equal(2, Server.Requests.Count(request => request.Path == "xml/spellxml.php"));
+            Assert.Equal(loads + 2, Server.Requests.Count(request => request.Path == "xml/spellxml.php"));
         }
     }
 }
