@@ -6,6 +6,7 @@ using Prividex.Code.Common.Interfaces.PlayerData;
 using Prividex.Code.Common.Interfaces.UI.CharacterInfo;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
 using TMPro;
+using VelroLix.CharacterInfo;
 using VelroLix.Rewards.BuyMedalWindow;
 using VelroLix.Rewards.MedalHint.Interfaces;
 using UnityEngine;

@@ -41,7 +41,7 @@ namespace VelroLix.Rewards
             if (Convergence != null)
             {
                 var info = Convergence.Ask<ICharacterInfoInstanceInvokerProvider>();
-                if (info != null && info.Invoker == CharacterInfoInvoker.OtherPerson)
+                if (info != null && info.Invoker == CharacterInfoInvoker.InfoButton)
                     _saleSign.enabled = false;
             }
 

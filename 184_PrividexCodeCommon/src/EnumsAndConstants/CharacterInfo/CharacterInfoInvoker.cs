@@ -7,6 +7,5 @@ namespace Prividex.Code.Common.EnumsAndConstants.CharacterInfo
     {
         TopPanelButton,
         InfoButton,
-        OtherPerson,
     }
 }

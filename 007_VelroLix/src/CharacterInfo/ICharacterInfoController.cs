@@ -1,10 +1,10 @@
 using UnityEngine;
 
-namespace Prividex.Code.Common.Interfaces.UI.CharacterInfo
+namespace VelroLix.CharacterInfo
 {
     /// <summary>
-    /// The open character info window: its shade, and the medal hint and buy-medal window it holds,
-    /// which its medals tab shows over the window.
+    /// The open profile window's shared overlays, which the medals' pointer handling shows: the shade, the medal
+    /// hint and the buy-medal window.
     /// </summary>
     public interface ICharacterInfoController
     {
