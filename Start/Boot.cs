@@ -75,6 +75,7 @@ namespace Start
             Mandatory("ZenbeRixWindows", ZenbeRixWindowsScene.Build);
             Mandatory("Promotions", PromotionsScene.Build);
             Mandatory("SkillTree", SkillTreeScene.Build);
+            Mandatory("Rewards", RewardsScene.Build);
         }
 
         /// <summary>Registers a scene that SystemController loads with the mandatory ones.</summary>

@@ -183,8 +183,8 @@ namespace VelroLix.Rewards
 
             // Crystals are a float but are filled from an integer parse, so any fractional part in
             // the source string is not kept.
-            Crystals = StringExtensions.ToInt32(persXmlRoot.User_info.User_money_real);
-            Arts = StringExtensions.ToInt32(persXmlRoot.User_info.Art_coin_count);
+            Crystals = XmlModels.Rewards.Shop.StringExtensions.ToInt32(persXmlRoot.User_info.User_money_real);
+            Arts = XmlModels.Rewards.Shop.StringExtensions.ToInt32(persXmlRoot.User_info.Art_coin_count);
 
             var shopRoot = shopRootXDoc.Deserialize<XmlModels.Rewards.Shop.Root>();
             var buyAwardsRoot = shopBuyAwardsRootXDoc.Deserialize<XmlModels.Rewards.Shop.Root>();
