@@ -4,14 +4,15 @@ using com.rensavik.Unity.Converged;
 using Prividex.Code.Abstractions.TexturesFactory;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.UI.Hints;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using UnityEngine;
 using UnityEngine.UI;
 
 using TMPro;
 
 using ZenbeRix.Common.Scripts;
+using ZenbeRix.MoneyItem.Scripts;
 
 namespace ZenbeRix.SlotAndBonuses.Scripts;
 

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using com.rensavik.Unity.Converged;
 using Prividex.Code.Common.Interfaces;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -101,20 +101,20 @@ namespace ZenbeRix.SlotAndBonuses.Scripts
 				switch (data.MoneyType)
 				{
 					case "1":
-						moneyItem.GetComponent<Common.Scripts.MoneyItemCompound>().Set(Common.Scripts.MoneyType.Gold, data.Amount);
+						moneyItem.GetComponent<Common.Scripts.MoneyItemCompound>().Set(MoneyItem.Scripts.MoneyType.Gold, data.Amount);
 						break;
 					case "2":
-						moneyItem.GetComponent<Common.Scripts.MoneyItemCompound>().Set(Common.Scripts.MoneyType.Silver, data.Amount);
+						moneyItem.GetComponent<Common.Scripts.MoneyItemCompound>().Set(MoneyItem.Scripts.MoneyType.Silver, data.Amount);
 						break;
 					case "3":
-						moneyItem.GetComponent<Common.Scripts.MoneyItemCompound>().Set(Common.Scripts.MoneyType.Bronze, data.Amount);
+						moneyItem.GetComponent<Common.Scripts.MoneyItemCompound>().Set(MoneyItem.Scripts.MoneyType.Bronze, data.Amount);
 						break;
 					case "4":
-						moneyItem.GetComponent<Common.Scripts.MoneyItemCompound>().Set(Common.Scripts.MoneyType.Alien, data.Amount);
+						moneyItem.GetComponent<Common.Scripts.MoneyItemCompound>().Set(MoneyItem.Scripts.MoneyType.Alien, data.Amount);
 						break;
 					// Types "4" and "5" both show as Alien money, though each gets its own sprite.
 					case "5":
-						moneyItem.GetComponent<Common.Scripts.MoneyItemCompound>().Set(Common.Scripts.MoneyType.Alien, data.Amount);
+						moneyItem.GetComponent<Common.Scripts.MoneyItemCompound>().Set(MoneyItem.Scripts.MoneyType.Alien, data.Amount);
 						break;
 				}
 

@@ -2,8 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using ZenbeRix.Common.Scripts;
-using ZenbeRix.Common.Scripts.DropAlertWindow;
+using ZenbeRix.DropAlert.Scripts;
+using ZenbeRix.MoneyItem.Scripts;
 using Prividex.Code.Common.Data.Item;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.GameState;
@@ -11,10 +11,9 @@ using Prividex.Code.Common.Interfaces.PlayerData;
 using Prividex.Code.Common.Interfaces.UI;
 using Prividex.Code.Common.Interfaces.UI.CharacterInfo;
 using Prividex.Code.Common.Interfaces.UI.Frame;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
-using Prividex.Code.Common.Resources.Data.Player;
 using Prividex.Code.Common.UI.MyUnityUI;
 using Prividex.Code.Common.UI.Tabs;
 using Prividex.Code.Common.Utils;
@@ -280,7 +279,7 @@ namespace ZenbeRix.SlotAndBonuses.Scripts
             
             // Buttons from the previous load go back to the pool before the new set is built, so
             // reloads don't add duplicates.
-            rollButtons.ForEach(b => pool.CollectToPool(b));
+            rollButtons.ForEach(b => pool.CollectGameObjectToPool(b));
             rollButtons.Clear();
             if (data != null && data.Buttons != null && (data.Buttons.Button != null)) 
             {
@@ -404,7 +403,7 @@ namespace ZenbeRix.SlotAndBonuses.Scripts
             while (list.Count > 1) 
             {
                 if (list[0] != null) {
-                    pool.CollectToPool(list[0]);
+                    pool.CollectGameObjectToPool(list[0]);
                 }
                 list.RemoveAt(0);
             }

@@ -39,16 +39,16 @@ namespace ZenbeRix.Tavern.Scripts
             // Listeners are registered one frame after the services are fetched.
             yield return null;
 
-            gameStateChangeNotifier.AddStateComeListener(GameStates.JoinTavern, ShowNpcListWindow);
-            gameStateChangeNotifier.AddStateNoChangeListener(GameStates.JoinTavern, ReloadWindow);
-            gameStateChangeNotifier.AddStateGoneListener(GameStates.JoinTavern, CloseWindowForce);
+            gameStateChangeNotifier.AddStateComeListener(GameStates.Tavern, ShowNpcListWindow);
+            gameStateChangeNotifier.AddStateNoChangeListener(GameStates.Tavern, ReloadWindow);
+            gameStateChangeNotifier.AddStateGoneListener(GameStates.Tavern, CloseWindowForce);
         }
 
         public void ShowNpcListWindow()
         {
             Debug.Log("Tavern: ShowNpcListWindow");
             if (Tavern == null)
-                Tavern = uiManager.OpenArbitraryUi(Uis.Tavern);
+                Tavern = uiManager.OpenArbitraryUi(Uis.TavernMainWindow);
             Tavern.GetComponent<TavernMainWindowCompound>().ShowNpcListWindow();
 
             // Vars is set after the list screen is made, which is in time because that screen
@@ -60,7 +60,7 @@ namespace ZenbeRix.Tavern.Scripts
         {
             Debug.Log("Tavern: ShowDialogListWindow");
             if (Tavern == null)
-                Tavern = uiManager.OpenArbitraryUi(Uis.Tavern);
+                Tavern = uiManager.OpenArbitraryUi(Uis.TavernMainWindow);
             Tavern.GetComponent<TavernMainWindowCompound>().ShowDialogListWindow(npc, isAlone);
         }
 
@@ -68,7 +68,7 @@ namespace ZenbeRix.Tavern.Scripts
         {
             Debug.Log("Tavern: ShowDialogWindow");
             if (Tavern == null)
-                Tavern = uiManager.OpenArbitraryUi(Uis.Tavern);
+                Tavern = uiManager.OpenArbitraryUi(Uis.TavernMainWindow);
             Tavern.GetComponent<TavernMainWindowCompound>().ShowDialogWindow(npc, dialog, isAlone);
         }
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Converged.Data.XmlData.Clans;
 using UnityEngine;
 
 namespace ZenbeRix.TownHall.Scripts

@@ -87,7 +87,7 @@ public class DropDownCompound : MonoBehaviour {
         item.SetActive(false);
     }
 
-    public void AddItem(String label, object data) {
+    public void AddItem(String label, object data = null) {
         GameObject item = GameObject.Instantiate(this.item, itemContent.transform);
         item.GetComponent<DropDownItemCompound>().Label = label;
         item.GetComponent<DropDownItemCompound>().Data = data;

@@ -46,5 +46,11 @@ namespace ZenbeRix.MoneyItem.Scripts
         STAMP_SILVER = TeethSilver,
         STAMP_COPPER = TeethCopper,
         CRISTALS = Crystal,
+        Gold = Crystal,
+        Money = CoinGold,
+        /// <summary>
+        /// A currency with no icon of its own (the daily bonus shows its picture beside the amount).
+        /// </summary>
+        Alien = Empty,
     }
 }

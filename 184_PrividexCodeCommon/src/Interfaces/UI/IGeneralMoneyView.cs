@@ -8,7 +8,7 @@ namespace Prividex.Code.Common.Interfaces.UI
         /// <summary>
         /// Crystals come in as decimal, matching IPlayerModel.PremiumMoney.
         /// </summary>
-        void UpdateFromValues(long coins, decimal crystals, long teeth, long articule);
+        void UpdateFromValues(long coins, decimal crystals, long teeth = 0, long articule = 0);
         
         bool ShowCoinGroup{ get; set; }
 
