@@ -73,6 +73,7 @@ namespace Start
             Mandatory("Auction", AuctionScene.Build);
             Mandatory("Bank", BankScene.Build);
             Mandatory("ZenbeRixWindows", ZenbeRixWindowsScene.Build);
+            Mandatory("ZenbeRixBuildings", ZenbeRixBuildingsScene.Build);
         }
 
         /// <summary>Registers a scene that SystemController loads with the mandatory ones.</summary>

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using com.rensavik.Unity.Converged;
 using Prividex.Code.Abstractions.TexturesFactory;
 using Prividex.Code.Common.Interfaces;
-using Prividex.Code.Common.Interfaces.UI.Hints;
+using Prividex.Code.Common.Abstractions.UI.Hints;
 using Prividex.Code.Common.Abstractions.UI.ItemWorks;
 using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using UnityEngine;

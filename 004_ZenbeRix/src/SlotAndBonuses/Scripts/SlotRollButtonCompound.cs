@@ -1,7 +1,7 @@
 using System;
 using com.rensavik.Unity.Converged;
 using Prividex.Code.Common.Interfaces;
-using Prividex.Code.Common.Interfaces.UI.Hints;
+using Prividex.Code.Common.Abstractions.UI.Hints;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -19,6 +19,7 @@ using Prividex.Code.Common.UI.Tabs;
 using Prividex.Code.Common.Utils;
 using Prividex.Code.Modules.Localization.LocalizationService.Abstractions;
 using Prividex.Code.Modules.Tweener.Abstractions;
+using Prividex.Code.Modules.UI.Management.Abstractions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -55,7 +56,8 @@ namespace ZenbeRix.SlotAndBonuses.Scripts
         private IMessageDisplay messageDisplay;
         private com.rensavik.Unity.Pool.Abstractions.IPool pool;
         private IItemModelsFactory itemsModelsFactory;
-        private IDropAlertWindow dropAlertWindow;
+        // The drop alert is a window of the UI manager's, opened anew for each prize.
+        private IDropAlertWindow dropAlertWindow => Convergence.Ask<IUiManager>().OpenArbitraryUi(Uis.DropAlertWindow).GetComponent<IDropAlertWindow>();
         private ITweener tweener;
         private ICharacterInfoLauncher characterInfoResponder;
         private bool isSlotsDataLoaded = false;
@@ -78,7 +80,6 @@ namespace ZenbeRix.SlotAndBonuses.Scripts
             localizations = Convergence.Ask<IRawLocalizationDataProvider>();
             messageDisplay = Convergence.Ask<IMessageDisplay>();
             pool = Convergence.Ask<com.rensavik.Unity.Pool.Abstractions.IPool>();
-            dropAlertWindow = Convergence.Ask<IDropAlertWindow>();
             itemsModelsFactory = Convergence.Ask<IItemModelsFactory>();
             tweener = Convergence.Ask<ITweener>();
             characterInfoResponder = Convergence.Ask<ICharacterInfoLauncher>();

@@ -6,7 +6,7 @@ using com.rensavik.Unity.Converged;
 using Prividex.Code.Common.Interfaces;
 using UnityEngine;
 using UnityEngine.UI;
-using Prividex.Code.Common.Interfaces.UI.Hints;
+using Prividex.Code.Common.Abstractions.UI.Hints;
 
 namespace ZenbeRix.TownHall.Scripts.TownHallCoffers.TownHallCofferMoneyTab
 {
