@@ -90,12 +90,18 @@ namespace Start.Scenes
             var combo = Ui(ViewBuilder.Prefab<SlotCombinationItemCompound>("Combo", Converged,
                 ("chips", Enumerable.Range(1, 3).Select(i => Ui(new GameObject("chip" + i)).AddComponent<Image>()).ToList())));
             foreach (var chip in ClansScene.Get<List<Image>>(combo, "chips")) chip.transform.SetParent(combo.transform, false);
-            ClansScene.Get<GameObject>(combo, "jackpotGroup").AddComponent<SimpleHintInvoker>();
+            var jackpot = ClansScene.Get<GameObject>(combo, "jackpotGroup");
+            jackpot.AddComponent<SimpleHintInvoker>();
+            ShopScene.Under(jackpot, ClansScene.Get<TextMeshProUGUI>(combo, "jackpotLabel"));
+            jackpot.SetActive(false);
             ShopScene.Replace(combo, "moneyItem", Instance(money, combo.transform));
             ClansScene.Get<GameObject>(combo, "moneyItem").SetActive(false);
             var day = Ui(ViewBuilder.Prefab<SlotDailyBonusItemCompound>("Day", Converged, ("bgSprites", Sprites("day", 3)), ("prizeSprites", Sprites("prize", 5))));
             ShopScene.Replace(day, "moneyItem", Instance(money, day.transform));
+            Object.DestroyImmediate(ClansScene.Get<TextMeshProUGUI>(day, "moneyItemValueText").gameObject);
             SceneBuilder.Set(day, "moneyItemValueText", ClansScene.Get<TextMeshProUGUI>(ClansScene.Get<GameObject>(day, "moneyItem").GetComponent<MoneyItemCompound>(), "valueLabel"));
+            // A money prize shows its picture and amount together.
+            ShopScene.Under(ClansScene.Get<GameObject>(day, "noItemGroup"), ClansScene.Get<Image>(day, "prizeImg"), ClansScene.Get<GameObject>(day, "moneyItem").transform);
             ClansScene.Get<GameObject>(day, "noItemGroup").SetActive(false);
 
             var window = Ui(ViewBuilder.Prefab<SlotsAndBonusesCompound>("SlotsAndBonuses", Converged));
