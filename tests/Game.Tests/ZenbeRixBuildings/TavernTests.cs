@@ -49,5 +49,24 @@ namespace Game.Tests.ZenbeRixBuildings
             RunUntil(() => State == GameStates.MainSquare && EngineLoop.FindPath(Tavern) == null);
             Assert.True(Requested("action.php?xml=1&acode=comeout&obj_type=16&obj_id=48"));
         }
+
+        [Fact]
+        public void ALoneCharacterOfNoBuildingOpensItsDialogsAtOnceWithNoWayBack()
+        {
+            var file = Path.Combine(DataDir, "tavern", "tavern.xml");
+            var tavern = System.Xml.Linq.XDocument.Load(file);
+            var barkeep = tavern.Root.Elements("npc").First();
+            barkeep.Remove();
+            barkeep.SetAttributeValue("bldNpc", "0");
+            tavern.Root.Add(barkeep);
+            tavern.Root.Elements("npc").First().Remove();
+            tavern.Save(file);
+
+            SignInInto("tavernBuildingObject");
+            RunUntil(() => Quests().Length == 2);
+            Assert.Null(EngineLoop.FindPath(Tavern + "stage/NpcList(Clone)"));
+            Assert.Null(Text(Dialogs + "backButton/backButtonText"));
+            Assert.Equal("Old Barkeep", Text(Tavern + "mainTitle"));
+        }
     }
 }
