@@ -48,7 +48,7 @@ namespace ZenbeRix.Scripts.BonusSets {
             _listOpenerButton.onClick.AddListener(OnListOpenerButtonClicked);
         }
 
-        public void UpdateView(BonusSetsXmlStructures.ShortBonusSetInfo shortModel, BonusSetsXmlStructures.FullBonusSetInfo fullModel) {
+        public void UpdateView(BonusSetsXmlStructures.ShortBonusSetInfo shortModel, BonusSetsXmlStructures.FullBonusSetInfo fullModel = null) {
             ShortModel = shortModel;
             FullModel = fullModel;
             // The opener arrow is hidden when there is no full model, since opening would then

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.UI.Tabs;
 using Prividex.Code.Modules.UI.ItemWorks.ItemInfo.Abstractions;
+using Prividex.Code.Modules.UI.UiContext.Abstractions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -150,7 +151,7 @@ namespace ZenbeRix.Scripts.BonusSets
 			_bindings.ItemHint.Run(
 				new ItemInfoContext {
 					ItemModel = itemModel
-				});
+				}, new List<IAbstractUiContext>(), ItemInfoModes.Hint);
 			_bindings.ItemHintContainerCanvasGroup.alpha = 1f;
 			_bindings.ItemHintContainerCanvasGroup.blocksRaycasts = true;
 		}

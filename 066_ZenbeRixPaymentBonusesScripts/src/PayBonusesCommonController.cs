@@ -121,7 +121,7 @@ namespace ZenbeRix.PaymentBonuses.Scripts
         {
             GameObject form =
                 Shortcuts.UIManager.OpenArbitraryUi(Prividex.Code.Modules.UI.Management.Abstractions.Uis
-                    .Passcode); //StepperForm
+                    .StepperForm);
             form.GetComponent<StepperForm.Scripts.IStepperForm>()
                 .Show(Shortcuts.Localization.GetLocalizedString("common.window_payment_title"),
                     Shortcuts.Localization.GetLocalizedString("common.window_payment_crystal"), value =>

@@ -198,7 +198,7 @@ namespace ZenbeRix.PaymentBonuses.Scripts
 
                     _artModels[bonus] = models;
                     onLoaded?.Invoke(_artModels[bonus]);
-                }, logRequestFail: false);
+                });
             }
         }
 

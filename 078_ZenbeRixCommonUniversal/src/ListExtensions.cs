@@ -16,5 +16,10 @@ namespace ZenbeRix.Common.Universal
             list.Add(item);
             return true;
         }
+
+        /// <summary>
+        /// Removes the item where the list holds it; returns whether it was removed.
+        /// </summary>
+        public static bool TryRemove<T>(this List<T> list, T item) => list.Remove(item);
     }
 }

@@ -87,7 +87,7 @@ namespace ZenbeRix.Junkman.Scripts
         private void UpdateView()
         {
             // Any race other than Gnome gets the human title and icon.
-            bool isHuman = Shortcuts.CurrentPlayer.GetPlayerModel().Race != EnumsAndConstants.Races.Gnome;
+            bool isHuman = Shortcuts.CurrentPlayer.GetPlayerModel().Race != EnumsAndConstants.Races.Dwarf;
 
             _bindings.TitleLabel.text = Shortcuts.Localization.GetLocalizedString(
                 isHuman ? "building.junkman_title_human" : "building.junkman_title_gnome");

@@ -7,7 +7,7 @@ using ZenbeRix.Common.Universal;
 using Shortcuts = ZenbeRix.Common.Universal.Shortcuts;
 using ZenbeRix.DropAlert.Scripts;
 using ZenbeRix.MoneyItem.Scripts;
-using Prividex.Code.Abstractions.GameStates;
+using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Abstractions.UI;
 using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Item = Prividex.Code.Common.Data.Item;
@@ -50,7 +50,7 @@ namespace ZenbeRix.LuckyWheel.Scripts
         private void Start()
         {
             // Textures loaded here are destroyed when the wheel state goes away.
-            Shortcuts.GameStateChangeNotifier.AddStateGoneListener(GameStates.LuckyWheel, OnWindowClosed);
+            Shortcuts.GameStateChangeNotifier.AddStateGoneListener(GameStates.LuckyWheels, OnWindowClosed);
 
             Shortcuts.GlobalPreloader.LoadBegin();
             // If the data request fails, the preloader is closed and the wheel is never built.

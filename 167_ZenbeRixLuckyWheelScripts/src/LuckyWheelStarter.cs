@@ -1,7 +1,7 @@
 using UnityEngine;
 
 using ZenbeRix.Common.Universal;
-using Prividex.Code.Abstractions.GameStates;
+using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 
 namespace ZenbeRix.LuckyWheel.Scripts
@@ -19,8 +19,8 @@ namespace ZenbeRix.LuckyWheel.Scripts
 
         private void Start()
         {
-            Shortcuts.GameStateChangeNotifier.AddStateComeListener(GameStates.LuckyWheel, OpenLuckyWheel);
-            Shortcuts.GameStateChangeNotifier.AddStateGoneListener(GameStates.LuckyWheel, CloseLuckyWheel);
+            Shortcuts.GameStateChangeNotifier.AddStateComeListener(GameStates.LuckyWheels, OpenLuckyWheel);
+            Shortcuts.GameStateChangeNotifier.AddStateGoneListener(GameStates.LuckyWheels, CloseLuckyWheel);
         }
 
         private void OpenLuckyWheel()

@@ -1,4 +1,3 @@
-using Prividex.Code.Common.UI.Tooltip;
 using Prividex.Code.Modules.UI.SimpleHint.Abstractions;
 using TMPro;
 using UnityEngine;

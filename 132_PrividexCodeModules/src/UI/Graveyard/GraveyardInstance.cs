@@ -4,8 +4,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using Prividex.Code.Common.Interfaces.Battle;
-using Prividex.Code.Abstractions.GameModel;
-using Prividex.Code.Abstractions.GameStates;
+using Prividex.Code.Common.EnumsAndConstants;
+using Prividex.Code.Common.Interfaces.GameModel;
+using Prividex.Code.Common.Interfaces.GameState;
 using Prividex.Code.Abstractions.XmlLoader;
 using Prividex.Code.Common.Abstractions;
 using Prividex.Code.Common.Abstractions.UI;
@@ -227,9 +228,9 @@ namespace Prividex.Code.Modules.UI.Graveyard
             var gameModel             = gameModelProvider.GetGameModel();
             // Reading the graveyard parameters from a model in another state would give nonsense,
             // so this fails loudly instead.
-            if (gameModel.GameState != GameStates.GameStates.GRAVEYARD)
+            if (gameModel.GameState != GameStates.Cemetery)
             {
-                throw new Exception("Game State should be " + GameStates.GameStates.GRAVEYARD
+                throw new Exception("Game State should be " + GameStates.Cemetery
                                                             + ", but is "
                                                             + gameModel.GameState + ", sorry.");
             }
@@ -554,12 +555,12 @@ namespace Prividex.Code.Modules.UI.Graveyard
 
             switch (combination)
             {
-                case PlayWithDeathSpinCombinations.ROW_THREE_DEATH:
-                case PlayWithDeathSpinCombinations.ROW_THREE_COFFIN:
-                case PlayWithDeathSpinCombinations.ROW_THREE_LEAF:
-                case PlayWithDeathSpinCombinations.ROW_THREE_SQUASH:
-                case PlayWithDeathSpinCombinations.ROW_THREE_BOX:
-                case PlayWithDeathSpinCombinations.ROW_THREE_STAR:
+                case PlayWithDeathSpinCombinations.RarePrize:
+                case PlayWithDeathSpinCombinations.MuchLoweredBuyoutPrice:
+                case PlayWithDeathSpinCombinations.LoweredResurrectionTime:
+                case PlayWithDeathSpinCombinations.MuchLoweredResurrectionTime:
+                case PlayWithDeathSpinCombinations.LoweredBuyoutPrice:
+                case PlayWithDeathSpinCombinations.Lose:
                     spinning = false;
                     GoRegularContent();
                     ChangeSpinAndCloseButtonsLock(false);

@@ -1,4 +1,5 @@
-using Prividex.Code.Abstractions.GameStates;
+using Prividex.Code.Common.EnumsAndConstants;
+using Prividex.Code.Common.Interfaces.GameState;
 using Prividex.Code.Modules.MainConvergenceShortcut;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 using UnityEngine;
@@ -21,8 +22,8 @@ namespace Prividex.Code.Modules.UI.Graveyard
         {
             uiManager = MainConvergence.Ask<IUiManager>();
             var gameStateChangeNotifier = MainConvergence.Ask<IGameStateChangeNotifier>();
-            gameStateChangeNotifier.AddStateComeListener(GameStates.GameStates.GRAVEYARD, HandleStateCome);
-            gameStateChangeNotifier.AddStateGoneListener(GameStates.GameStates.GRAVEYARD, HandleStateGone);
+            gameStateChangeNotifier.AddStateComeListener(GameStates.Cemetery, HandleStateCome);
+            gameStateChangeNotifier.AddStateGoneListener(GameStates.Cemetery, HandleStateGone);
         }
 
         private void HandleStateCome()

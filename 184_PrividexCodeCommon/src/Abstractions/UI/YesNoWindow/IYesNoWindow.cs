@@ -11,7 +11,7 @@ namespace Prividex.Code.Common.Abstractions.UI.YesNoWindow
                   Action noHandler = null);
 
         void Show(string titleMessage, string bodyMessage, string yesButtonLabel, string noButtonLabel,
-                  Action yesHandler, Action noHandler);
+                  Action yesHandler, Action noHandler = null);
 
         /// <summary>
         /// Here the yes button opens yesUrl in urlOpenTarget instead of calling a handler.
