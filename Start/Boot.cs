@@ -69,6 +69,7 @@ namespace Start
             Mandatory("Colosseum", ColosseumScene.Build);
             Mandatory("Chat", ChatScene.Build);
             Mandatory("Items", ItemsScene.Build);
+            Mandatory("Economy", EconomyScene.Build);
         }
 
         /// <summary>Registers a scene that SystemController loads with the mandatory ones.</summary>

@@ -25,6 +25,8 @@ namespace ZenbeRix.PaymentBonuses.Scripts
         private List<PurchasingProductItem> _mobileOffers = new List<PurchasingProductItem> ();
         private PaymentsRoot _model;
         [SerializeField] private PayBonusesCommonBindings _bindings;
+        // The web shop is a host of its own, a setting of the window.
+        [SerializeField] private string _shopUrl = "https://shop.game.example/";
         private PayBonusesSummButton _activeSummButton;
 
         public PaymentsRoot Model
@@ -101,7 +103,7 @@ namespace ZenbeRix.PaymentBonuses.Scripts
                 string nickname = Shortcuts.CurrentPlayer.GetPlayerModel().Nickname;
                 // The nickname is escaped so spaces or symbols in it do not break the query
                 // string.
-                shopLink = "https://shop.game.example/?nickname=" + UnityWebRequest.EscapeURL(nickname);
+                shopLink = _shopUrl + "?nickname=" + UnityWebRequest.EscapeURL(nickname);
                 _bindings.OpenPaySystemButton.onClick.AddListener(() => Application.OpenURL(shopLink));
             }
             else

@@ -9,11 +9,7 @@ namespace ZenbeRix.Junkman.Scripts
     {
         private void ResetViewValues()
         {
-            _addedItems.ForEach(item =>
-            {
-                item.ContextButtonClickNotifier.OnItemContextButtonClick -= OnTradeItemClick;
-                Shortcuts.ItemsFactory.ReturnItemToPool(item);
-            });
+            _addedItems.ForEach(item => Shortcuts.ItemsFactory.ReturnItemToPool(item));
             _addedItems.Clear();
             _addedItemModels.Clear();
             _currentTradePrice = 0;

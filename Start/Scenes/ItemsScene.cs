@@ -148,7 +148,7 @@ namespace Start.Scenes
         /// An item's info: its rows (title, rarity colour, level, durability, price, type, cooldown, slot, set and bonuses,
         /// expiry, sockets, rune, stats, description, recipes), texts authored as the localization's keys.
         /// </summary>
-        private static ItemInfoInner ItemInfoInner(Transform parent)
+        internal static ItemInfoInner ItemInfoInner(Transform parent)
         {
             var clickable = ViewBuilder.Prefab<Prividex.Code.Modules.UI.ItemWorks.ItemInfo.ClickableItemName>("ClickableItemName");
             var bindings = ViewBuilder.Build<ItemInfoInnerBindings>("bindings", parent,
@@ -221,7 +221,7 @@ namespace Start.Scenes
             return view;
         }
 
-        private static T Child<T>(Transform parent, string name) where T : Component
+        internal static T Child<T>(Transform parent, string name) where T : Component
         {
             var child = new GameObject(name);
             child.transform.SetParent(parent, false);
@@ -229,13 +229,15 @@ namespace Start.Scenes
         }
 
         /// <summary>Gives a UI object its rect transform, as the prefabs' objects have.</summary>
-        private static RectTransform Ui(GameObject go) => go.GetComponent<RectTransform>() ?? go.AddComponent<RectTransform>();
+        internal static RectTransform Ui(GameObject go) => go.GetComponent<RectTransform>() ?? go.AddComponent<RectTransform>();
 
         /// <summary>
         /// The inventory: its controller, view and a light skin (tabs by tab tag, rarity and whole-inventory filters,
-        /// search, expiry, capacity hint, an item grid of five columns in a viewport of ten rows), and its drag-sort.
+        /// search, expiry, capacity hint, an item grid of five columns in a viewport of ten rows), and its drag-sort; the
+        /// items it asks for (the whole inventory, or a building's) and the tag it gives them.
         /// </summary>
-        private static void Inventory(Transform window)
+        internal static Prividex.Code.Modules.UI.Inventory.Inventory Inventory(Transform window,
+            InventoryRequestVariants variant = InventoryRequestVariants.WholeInventory, ItemTags itemsTag = ItemTags.FilterWholeInventory)
         {
             var holder = new GameObject("Inventory");
             holder.SetActive(false);
@@ -273,15 +275,16 @@ namespace Start.Scenes
             SceneBuilder.Set(view, "darkInventory", Child<RectTransform>(holder.transform, "dark").gameObject);
             var inventory = holder.AddComponent<Prividex.Code.Modules.UI.Inventory.Inventory>();
             SceneBuilder.Set(inventory, "lightInventory", light.gameObject);
-            SceneBuilder.Set(inventory, "requestItemsFor", InventoryRequestVariants.WholeInventory);
+            SceneBuilder.Set(inventory, "requestItemsFor", variant);
             SceneBuilder.Set(inventory, "respondToEquipmentChanges", true);
-            SceneBuilder.Set(inventory, "tagsToAdd", new List<ItemTags> { ItemTags.FilterWholeInventory });
+            SceneBuilder.Set(inventory, "tagsToAdd", new List<ItemTags> { itemsTag });
             var container = ViewBuilder.Build<InventorySortableContainerWrapper>("sortable", holder.transform, ("controller", inventory));
             SceneBuilder.Set(inventory, "sortableItemsContainer", container);
             var sorting = ViewBuilder.Build<ItemsContainerSorting>("sorting", holder.transform, ("convergenceScriptableObject", Boot.Registry),
                 ("itemsContainer", container), ("sortToggle", light.SortToggle), ("scrollRect", light.ScrollRect),
                 ("sortPlaceIndicatorPrefab", ViewBuilder.Prefab<RectTransform>("SortPlaceIndicator").gameObject));
             holder.SetActive(true);
+            return inventory;
         }
 
         private static GameObject Tagged(GameObject go, ItemTags tag)
@@ -370,7 +373,7 @@ namespace Start.Scenes
         }
 
         /// <summary>Puts a field's own child in place of the plain one built for it.</summary>
-        private static T Replace<T>(T bindings, string field, Component value) where T : Component
+        internal static T Replace<T>(T bindings, string field, Component value) where T : Component
         {
             var placeholder = bindings.transform.Find(field);
             if (placeholder != null && placeholder != value.transform) Object.DestroyImmediate(placeholder.gameObject);
@@ -388,7 +391,7 @@ namespace Start.Scenes
         }
 
         /// <summary>Puts the pooled item's component on the object a form's field names, so the form can show a model in it.</summary>
-        private static T WithItem<T>(T bindings, string field) where T : Component
+        internal static T WithItem<T>(T bindings, string field) where T : Component
         {
             var item = ViewBuilder.Build<Item>(field + "Item", bindings.transform);
             Ui(item.gameObject);

@@ -162,7 +162,7 @@ namespace GameServer
                     return;
                 case "game_unity.php" when query.GetValueOrDefault("flName") == "main":
                     var main = WithBattleParams(login, sid, WithLocationsParams(login, sid, LoadPlayer(login).Root.Element("main")));
-                    main = WithBuildingParams(main);
+                    main = WithGraveyardParams(login, WithBuildingParams(main));
                     AnswerXml(context, new XElement("root", main.Attributes(), main.Nodes())); // the client's GameModelRoot reads <root>
                     return;
                 case "exit.php":
