@@ -80,7 +80,8 @@ namespace Start.Scenes
 
             // The generic windows, opened by kind through the UI manager.
             Window<ChoiceCurrencyWindowController>("ChoiceCurrencyWindow", Uis.SmithyRepairChoiceCurrencyWindow);
-            Window<ItemCountWindowController>("ItemCountWindow", Uis.ItemCountWindow);
+            var count = Window<ItemCountWindowController>("ItemCountWindow", Uis.ItemCountWindow).GetComponentInChildren<ItemCountWindowBindings>(true);
+            ItemsScene.WithItem(count, "_item");
             Window<StepperFormController>("StepperForm", Uis.StepperForm);
             Window<NewbiePackWindowCompound>("NewbiePackWindow", Uis.BuyNewbiePackageWindow);
             // The drop alert (035) takes its money rows from the pool, cloned from a money item with a blank icon per currency.

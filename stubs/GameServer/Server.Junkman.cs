@@ -13,12 +13,18 @@ namespace GameServer
         /// <summary>
         /// xml/abxml.php (POST items=ids, counts=amounts, in the same order): the price of those items; mode=sell (the
         /// main data's ActionLnk_autobuy, POST param[items], param[count], param[price]): sells them at that price,
-        /// which must be the quote's (the error when an item is not the player's or the price differs).
+        /// which must be the quote's (the error when an item is not the player's or the price differs; not_in_trade when the
+        /// player is no longer at the junkman).
         /// </summary>
         [Script("xml/abxml.php")]
         private bool Junkman(Call call)
         {
             var selling = call["mode"] == "sell";
+            if (selling && (string)LoadPlayer(call.Login).Root.Element("main").Attribute("state") != "autobuyBuildingObject")
+            {
+                AnswerError(call, "not_in_trade");
+                return true;
+            }
             var items = Backpack(call.Login);
             var offer = Offer(items, call[selling ? "param[items]" : "items"], call[selling ? "param[count]" : "counts"]);
             if (offer == null)

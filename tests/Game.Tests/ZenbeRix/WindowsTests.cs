@@ -22,18 +22,6 @@ namespace Game.Tests.ZenbeRix
 {
     public class WindowsTests : LoginTest
     {
-        /// <summary>The item view of the items parts (not built yet): it shows the model it is given.</summary>
-        private class ShownItem : AbstractItem
-        {
-            public override GameObject GameObject => gameObject;
-            public override RectTransform RectTransform => null;
-            public override Transform Transform => transform;
-            public override IItemModel Model { get; set; }
-            public override IItemView View => null;
-            public override IItemToggling Toggling => null;
-            public override IItemContextButtonClickNotifier ContextButtonClickNotifier => null;
-        }
-
         /// <summary>The program started and signed in (the windows open in the game, with its localization).</summary>
         private void StartSignedIn()
         {
@@ -74,12 +62,6 @@ namespace Game.Tests.ZenbeRix
         public void TheItemCountKeepsTheCountWithinTheStackAndAnswersTheItemAndItsCountedCopy()
         {
             StartSignedIn();
-            var prefab = ServicesScene.UiPrefabs.Single(w => w.name == "ItemCountWindow").GetComponent<ItemCountWindowController>();
-            var bindings = prefab.GetComponentInChildren<ItemCountWindowBindings>(true);
-            var view = new GameObject("_item").AddComponent<ShownItem>();
-            view.transform.SetParent(bindings.transform, false);
-            SceneBuilder.Set(bindings, "_item", view);
-
             var counts = new List<int>();
             var stack = Stack(42, 5, counts);
             (IItemModel original, IItemModel copy) answer = default;
@@ -88,7 +70,7 @@ namespace Game.Tests.ZenbeRix
             window.SetItem(stack);
             Frames(1);
             const string path = "UI/regularContainer/ItemCountWindow(Clone)/_bindings/";
-            Assert.Same(stack, EngineLoop.FindPath(path + "_item").GetComponent<ShownItem>().Model);
+            Assert.Same(stack, EngineLoop.FindPath(path + "_itemItem").GetComponent<IItem>().Model);
             Command($"type {path}_numericStepper/inputField 9");
             Assert.Equal("5", EngineLoop.FindPath(path + "_numericStepper/inputField").GetComponent<TMP_InputField>().text);
             Command($"click {path}_yesButton");
