@@ -160,10 +160,10 @@ namespace Start.Scenes
 
             var window = ViewBuilder.Prefab<LuckyWheelController>("LuckyWheel");
             var bindings = Get<LuckyWheelBindings>(window, "_bindings");
-            SceneBuilder.Set(bindings, "_sectorItem", sector);
+            ItemsScene.Replace(bindings, "_sectorItem", sector);
             ItemsScene.Replace(bindings, "_moneyBar", ShopScene.Money("_moneyBar", bindings.transform));
-            SceneBuilder.Set(bindings, "_moneyBarContent", bindings.MoneyBar.transform);
-            SceneBuilder.Set(bindings, "_artMoneyItem", ViewBuilder.Prefab<ArtMoneyItem>("ArtMoneyItem"));
+            ItemsScene.Replace(bindings, "_moneyBarContent", bindings.MoneyBar.transform);
+            ItemsScene.Replace(bindings, "_artMoneyItem", ViewBuilder.Prefab<ArtMoneyItem>("ArtMoneyItem"));
             foreach (var name in new[] { "goldButton", "crystalButton" })
             {
                 var button = ViewBuilder.Build<LuckyWheelButtonController>(name, bindings.CommonContainer);
@@ -217,7 +217,7 @@ namespace Start.Scenes
             var promoParts = Get<PayBonusesPromoItemBindings>(promo, "_bindings");
             ShopScene.Under(promoParts.TimeGroup, promoParts.TimeLabel);
             ShopScene.Under(promoParts.MoneyGroup.gameObject, promoParts.MoneyAmountLabel);
-            SceneBuilder.Set(promoBindings, "_promoItem", promo);
+            ItemsScene.Replace(promoBindings, "_promoItem", promo);
             Prototypes(promoBindings, "_promoSeparatorItem");
 
             var history = Get<PayBonusesHistoryTabController>(window, "_historyTabController");
@@ -259,7 +259,7 @@ namespace Start.Scenes
             var set = ViewBuilder.Prefab<BonusSetCompound>("Set", ("_subItemPrototype", level), ("_openImg", Blank("open")), ("_closeImg", Blank("closed")));
             Imaged(Get<Button>(set, "_listOpenerButton"));
             var list = bindings.ListGroup;
-            SceneBuilder.Set(list, "_setItem", set);
+            ItemsScene.Replace(list, "_setItem", set);
             foreach (var arrow in new[] { "_arrowUp", "_arrowDown" }) Imaged(Get<Button>(list, arrow));
             foreach (var rect in new[] { "_content", "_viewport" }) ItemsScene.Ui(Get<RectTransform>(list, rect).gameObject);
 
@@ -268,12 +268,12 @@ namespace Start.Scenes
             var slots = Get<RectTransform>(items, "_slotsContent");
             Get<List<Image>>(items, "_slotsIcons").AddRange(Enumerable.Range(0, 8).Select(i => ItemsScene.Child<Image>(slots, "slot" + i)));
             var row = ViewBuilder.Prefab<BonusSetsItemsRow>("ItemsRow");
-            SceneBuilder.Set(items, "_itemRowPrototype", row);
-            SceneBuilder.Set(items, "_falseItemPrototype", ViewBuilder.Prefab<RectTransform>("FalseItem").gameObject);
+            ItemsScene.Replace(items, "_itemRowPrototype", row);
+            ItemsScene.Replace(items, "_falseItemPrototype", ViewBuilder.Prefab<RectTransform>("FalseItem"));
             ShopScene.Under(bindings.DescriptionGroup, items, bindings.StatsGroup);
 
             var stat = ViewBuilder.Prefab<BonusSetsStatItemCompound>("Stat");
-            SceneBuilder.Set(bindings.StatsGroup, "_prototype", stat);
+            ItemsScene.Replace(bindings.StatsGroup, "_prototype", stat);
             ItemsScene.Replace(bindings, "_itemHint", ItemsScene.ItemInfoInner(bindings.ItemHintContainer.transform));
             SceneBuilder.Set(bindings, "_itemHintContainerCanvasGroup", bindings.ItemHintContainer.AddComponent<CanvasGroup>());
             ClansScene.Window(window, Uis.BonusSets, UiLayers.Regular);
