@@ -68,7 +68,8 @@ namespace Game.Tests.Economy
         {
             Die(money: "300");
             Command($"click {Window}regularContentRoot/payButton");
-            RunUntil(() => Shown("MessageDisplay") == "You do not have enough money.");
+            // Among the messages shown (any other the program shows meanwhile stays beside it).
+            RunUntil(() => EngineLoop.Dump().Contains("MessageDisplay(Clone)/messageTextField  \"You do not have enough money.\""));
             Assert.Equal(GameStates.Cemetery, Ask<IGameModelProvider>().GetGameModel().GameState);
             Assert.Contains("<user_money>300</user_money>", File.ReadAllText(PlayerFile));
         }
