@@ -57,6 +57,7 @@ namespace Start
             SceneManager.RegisterScene("Preloader", BuildPreloader);
             SceneManager.RegisterScene("Main", BuildMain);
             SceneManager.RegisterScene("StandaloneTargetAdditions", LoginScene.Build);
+            SceneManager.RegisterScene("EffectsEditor", EffectsEditorScene.Build);
             Mandatory("Helpers", HelpersScene.Build);
             Mandatory("UiHelpers", UiHelpersScene.Build);
             Mandatory("ZenbeRix", ZenbeRixScene.Build);
@@ -69,6 +70,9 @@ namespace Start
             Mandatory("Colosseum", ColosseumScene.Build);
             Mandatory("Chat", ChatScene.Build);
             Mandatory("Items", ItemsScene.Build);
+            Mandatory("Auction", AuctionScene.Build);
+            Mandatory("Bank", BankScene.Build);
+            Mandatory("ZenbeRixWindows", ZenbeRixWindowsScene.Build);
             Mandatory("Economy", EconomyScene.Build);
         }
 
@@ -96,6 +100,7 @@ namespace Start
                 ("debugScenesToLoad", new List<string>()));
             SceneBuilder.Add<TextureProvider>("TextureProvider", ("convergenceScriptableObject", Registry), ("registerInConvergence", true));
             SceneBuilder.Add<PurchaseUIMediator>("PurchaseUIMediator", ("convergence", Registry));
+            SceneBuilder.Add<Prividex.Code.Modules.VersionControl.VersionControl>("VersionControl", ("convergence", Registry));
         }
 
         /// <summary>The game's modules: sign-in, main data and game state, prototypes, seasonal effects, purchasing.</summary>

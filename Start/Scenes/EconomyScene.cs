@@ -135,7 +135,10 @@ namespace Start.Scenes
             ShopScene.Under(bindings.GridItemsGroup.gameObject, bindings.GridItemsContent, bindings.GridItemsScrollbar);
             var row = bindings.RowItemsPrototype;
             row.gameObject.SetActive(false);
-            ItemsScene.Replace(bindings, "_inventory", ItemsScene.Inventory(bindings.transform, InventoryRequestVariants.Junkman, ItemTags.ContextButton));
+            var inventory = ItemsScene.Inventory(bindings.transform);
+            SceneBuilder.Set(inventory, "requestItemsFor", InventoryRequestVariants.Junkman);
+            SceneBuilder.Set(inventory, "tagsToAdd", new List<ItemTags> { ItemTags.ContextButton });
+            ItemsScene.Replace(bindings, "_inventory", inventory);
             ClansScene.Window(window, Uis.Junkman, UiLayers.Regular);
             SceneBuilder.Set(window.GetComponent<ViewUiConfig>(), "customCloseLogic", true);
             ViewBuilder.CloseButton(ItemsScene.Child<RectTransform>(window.transform, "closeButton"));

@@ -29,7 +29,6 @@ using Prividex.Code.Modules.UI.UiContext;
 using Prividex.Code.Modules.UI.UiContext.Abstractions;
 using TMPro;
 using UnityEngine.Events;
-using VelroLix;
 using UnityEngine;
 using UnityEngine.UI;
 using HTMLBuilder = ZenbeRix.Common.Scripts.HTMLGameObjectBuilder.HTMLBuilder;
@@ -66,7 +65,7 @@ namespace Start.Scenes
             SceneBuilder.Add<ItemCustomActionMultiInvokerCompound>("ItemCustomActionMultiInvoker", Converged);
             SceneBuilder.Add<ItemTrashingSystemCompound>("ItemTrashingSystem", Converged);
             // The chat's context menu opens the seal and gift forms for the player it names.
-            var chatActions = SceneBuilder.Asset<ChatContextMenuActionReactiveStatelessValue>();
+            var chatActions = Boot.ChatValues.MenuActions;
             foreach (var form in new[] { typeof(ApplyRuneToItemCompound), typeof(PickRuneOutCompound), typeof(DestroyItemRuneCompound),
                          typeof(EncrustItemCompound), typeof(PickGemOutCompound), typeof(EnchantItemCompound), typeof(DisenchantItemCompound),
                          typeof(ImproveItemCompound), typeof(UseKrineCompound), typeof(UnpackItemCompound), typeof(ApplySealCompound),
@@ -233,11 +232,9 @@ namespace Start.Scenes
 
         /// <summary>
         /// The inventory: its controller, view and a light skin (tabs by tab tag, rarity and whole-inventory filters,
-        /// search, expiry, capacity hint, an item grid of five columns in a viewport of ten rows), and its drag-sort; the
-        /// items it asks for (the whole inventory, or a building's) and the tag it gives them.
+        /// search, expiry, capacity hint, an item grid of five columns in a viewport of ten rows), and its drag-sort.
         /// </summary>
-        internal static Prividex.Code.Modules.UI.Inventory.Inventory Inventory(Transform window,
-            InventoryRequestVariants variant = InventoryRequestVariants.WholeInventory, ItemTags itemsTag = ItemTags.FilterWholeInventory)
+        internal static Prividex.Code.Modules.UI.Inventory.Inventory Inventory(Transform window)
         {
             var holder = new GameObject("Inventory");
             holder.SetActive(false);
@@ -275,9 +272,9 @@ namespace Start.Scenes
             SceneBuilder.Set(view, "darkInventory", Child<RectTransform>(holder.transform, "dark").gameObject);
             var inventory = holder.AddComponent<Prividex.Code.Modules.UI.Inventory.Inventory>();
             SceneBuilder.Set(inventory, "lightInventory", light.gameObject);
-            SceneBuilder.Set(inventory, "requestItemsFor", variant);
+            SceneBuilder.Set(inventory, "requestItemsFor", InventoryRequestVariants.WholeInventory);
             SceneBuilder.Set(inventory, "respondToEquipmentChanges", true);
-            SceneBuilder.Set(inventory, "tagsToAdd", new List<ItemTags> { itemsTag });
+            SceneBuilder.Set(inventory, "tagsToAdd", new List<ItemTags> { ItemTags.FilterWholeInventory });
             var container = ViewBuilder.Build<InventorySortableContainerWrapper>("sortable", holder.transform, ("controller", inventory));
             SceneBuilder.Set(inventory, "sortableItemsContainer", container);
             var sorting = ViewBuilder.Build<ItemsContainerSorting>("sorting", holder.transform, ("convergenceScriptableObject", Boot.Registry),

@@ -23,7 +23,7 @@ namespace GameServer
             var users = root.Element("rating").Elements("user").OrderByDescending(u => (int)u.Attribute("full_value"))
                 .Select((u, i) => new XElement(u.Name, u.Attributes(), new XAttribute("place", i + 1))).ToList();
             var own = users.FirstOrDefault(u => (string)u.Attribute("nick") == call.Login);
-            var items = Backpack(call.Login);
+            var items = LoadItems(call.Login);
             switch (call["mode"])
             {
                 case "info":
@@ -48,7 +48,7 @@ namespace GameServer
                         return true;
                     }
                     Take(items, call["res_art_id"], count);
-                    items.Save(BackpackPath(call.Login), SaveOptions.DisableFormatting);
+                    items.Save(ItemsPath(call.Login), SaveOptions.DisableFormatting);
                     var worth = count * (int)given.Attribute("value");
                     var row = root.Element("rating").Elements("user").FirstOrDefault(u => (string)u.Attribute("nick") == call.Login);
                     if (row == null) root.Element("rating").Add(row = new XElement("user", new XAttribute("nick", call.Login),

@@ -25,7 +25,7 @@ namespace GameServer
                 AnswerError(call, "not_in_trade");
                 return true;
             }
-            var items = Backpack(call.Login);
+            var items = LoadItems(call.Login);
             var offer = Offer(items, call[selling ? "param[items]" : "items"], call[selling ? "param[count]" : "counts"]);
             if (offer == null)
             {
@@ -51,7 +51,7 @@ namespace GameServer
                 if (amount == held) item.Remove();
                 else item.SetAttributeValue("amount", held - amount);
             }
-            items.Save(BackpackPath(call.Login), SaveOptions.DisableFormatting);
+            items.Save(ItemsPath(call.Login), SaveOptions.DisableFormatting);
             Pay(call.Login, -price); // the junkman pays: the player's money grows by the price
             AnswerXml(call.Context, new XElement("root", new XAttribute("error", "0"), new XAttribute("summ", price),
                 new XAttribute("items", call["param[items]"])));

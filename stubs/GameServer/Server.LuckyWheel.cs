@@ -44,9 +44,9 @@ namespace GameServer
             XElement prize;
             if ((long?)item?.Attribute("art_id") > 0)
             {
-                var items = Backpack(call.Login);
+                var items = LoadItems(call.Login);
                 Give(items, item, 1);
-                items.Save(BackpackPath(call.Login), SaveOptions.DisableFormatting);
+                items.Save(ItemsPath(call.Login), SaveOptions.DisableFormatting);
                 prize = new XElement("art", item);
             }
             else

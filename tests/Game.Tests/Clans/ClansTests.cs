@@ -3,7 +3,9 @@ using Game.Tests.Login;
 using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces.GameModel;
 using Prividex.Code.Common.Interfaces.PlayerData;
+using Start;
 using UnityEngine.Engine;
+using VelroLix.Chat;
 using Xunit;
 
 namespace Game.Tests.Clans
@@ -55,7 +57,7 @@ namespace Game.Tests.Clans
             Command($"click {Member}kickButtonRoot/kickButton");
             RunUntil(() => Shows(Dialog + "messageTextField  \"Dismiss archer from the clan?\""));
             Command($"click {Dialog}yesButton");
-            RunUntil(() => Shown("MessageDisplay") == "The member is dismissed." && !Shows("\"archer [4]\""));
+            RunUntil(() => Message("The member is dismissed.") && !Shows("\"archer [4]\""));
             Assert.DoesNotContain("archer", ClanFile);
         }
 
@@ -67,7 +69,7 @@ namespace Game.Tests.Clans
             Command($"click {Member}kickButtonRoot/kickButton");
             RunUntil(() => Shows(Dialog + "yesButton"));
             Command($"click {Dialog}yesButton");
-            RunUntil(() => Shown("MessageDisplay") == "There is no such member.");
+            RunUntil(() => Message("There is no such member."));
             Assert.Contains("bowman", ClanFile);
         }
 
@@ -82,11 +84,10 @@ namespace Game.Tests.Clans
             Assert.Contains("togglesContainer/grade(Clone)/labelField  \"Head\"", EngineLoop.Dump());
             Assert.DoesNotContain("labelField  \"Officer\"", EngineLoop.Dump().Split(change)[1]);
             Command($"click {change}yesButton");
-            RunUntil(() => Shown("MessageDisplay") == "Select one grade.");
-            Command("click UI/overlayContainer/MessageDisplay(Clone)/buttonLabel");
+            RunUntil(() => Message("Select one grade."));
             Command($"click {change}togglesContainer/grade(Clone)/toggle");
             Command($"click {change}yesButton");
-            RunUntil(() => Shown("MessageDisplay") == "The grade is changed.");
+            RunUntil(() => Message("The grade is changed."));
             Assert.Contains("nick=\"archer\" level=\"4\" grade=\"1\"", ClanFile);
         }
 
@@ -111,6 +112,34 @@ namespace Game.Tests.Clans
             Assert.Contains(Panel + "statistics/resultsValuesContainer/value(Clone)/label  \"hero\"", EngineLoop.Dump());
             Command($"click {Panel}statistics/headerTitlesContainer/column(Clone)");
             Assert.Equal(new[] { "smith", "hero", "archer", "Total" }, Names());
+        }
+
+        /// <summary>Signs in as the head and picks a clan action from a player's chat context menu.</summary>
+        private void ChooseFromTheMenu(ContextMenuActionType action, string nick, int id)
+        {
+            StartProgram();
+            SignIn("hero", "hero123");
+            RunUntil(() => Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare);
+            Boot.ChatValues.MenuActions.Publish(new ContextMenuAction(action, new User(nick, id), 0, 4, 17, 0));
+            RunUntil(() => Shows("UI/overlayContainer/ClanActions(Clone)/bindings/nicknameTextField  \"" + nick + "\""));
+            Command("click UI/overlayContainer/ClanActions(Clone)/bindings/commitButton");
+        }
+
+        [Fact]
+        public void TheHeadInvitesAPlayerFromTheChatsMenu()
+        {
+            ChooseFromTheMenu(ContextMenuActionType.ClanPlayerInvite, "newbie", 1002);
+            Assert.Contains("UI/overlayContainer/ClanActions(Clone)/bindings/inviteTitle  \"Invite to the clan:\"", EngineLoop.Dump());
+            RunUntil(() => Message("newbie is invited to the clan."));
+            Assert.Contains("<invite nick=\"newbie\" />", ClanFile);
+        }
+
+        [Fact]
+        public void APlayerInAClanIsNotInvitedAndTheServersErrorShows()
+        {
+            ChooseFromTheMenu(ContextMenuActionType.ClanPlayerInvite, "smith", 1013);
+            RunUntil(() => Message("smith is in a clan already."));
+            Assert.DoesNotContain("<invite ", ClanFile);
         }
 
         /// <summary>The first value of each statistics row, in order.</summary>

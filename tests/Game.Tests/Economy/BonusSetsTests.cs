@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Game.Tests.Login;
 using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Start;
 using UnityEngine;
@@ -11,13 +10,13 @@ using Xunit;
 namespace Game.Tests.Economy
 {
     /// <summary>The bonus sets (021), opened by the chat's "show_window BonusSets" command.</summary>
-    public class BonusSetsTests : LoginTest
+    public class BonusSetsTests : EconomyTest
     {
         private const string Window = "UI/regularContainer/BonusSets(Clone)";
         private const string Bindings = Window + "/_view/_bindings/";
         private const string Set = Bindings + "_listGroup/_content/Set(Clone)/";
         private const string Level = Set + "_subGroup/Level(Clone)/";
-        private const string Items = Bindings + "_descriptionGroup/_itemsGroup";
+        private const string Grid = Bindings + "_descriptionGroup/_itemsGroup";
 
         /// <summary>Opens the window as the chat's command does, then the first set's first level's first sub-set.</summary>
         private void OpenSubSet()
@@ -32,12 +31,10 @@ namespace Game.Tests.Economy
             Command($"click {Level}_chooseButton");
             RunUntil(() => Text(Level + "_subGroup/SubSet(Clone)/_titleLabel") != null);
             Command($"click {Level}_subGroup/SubSet(Clone)/_chooseButton");
-            RunUntil(() => Shown(Items).Length == 3);
+            RunUntil(() => ItemTitles(Grid).Length == 3);
         }
 
-        private static string Text(string path) => EngineLoop.FindPath(path) is { activeInHierarchy: true } found ? found.GetComponent<TMPro.TextMeshProUGUI>().text : null;
-
-        private static string[] Shown(string path) => EngineLoop.FindPath(path)?.GetComponentsInChildren<IItem>().Where(i => i.Model != null)
+        private static string[] ItemTitles(string path) => EngineLoop.FindPath(path)?.GetComponentsInChildren<IItem>().Where(i => i.Model != null)
             .Select(i => i.Model.Title).OrderBy(t => t).ToArray() ?? new string[0];
 
         [Fact]
@@ -47,12 +44,12 @@ namespace Game.Tests.Economy
             Assert.Equal(new[] { "player_game", "bonusset" }, EngineLoop.FindPath(Bindings + "_tabGroup").GetComponentsInChildren<TMPro.TextMeshProUGUI>()
                 .Select(t => t.text));
             Assert.Equal(("Iron set", "Level 1", "Iron pair"), (Text(Set + "_mainTitleLabel"), Text(Level + "_label"), Text(Level + "_subGroup/SubSet(Clone)/_titleLabel")));
-            Assert.Equal(new[] { "Iron sword", "Ruby", "Steel dagger" }, Shown(Items));
+            Assert.Equal(new[] { "Iron sword", "Ruby", "Steel dagger" }, ItemTitles(Grid));
             // A column per slot: the sword alone in the first, the dagger and the ruby in the second.
-            Assert.Equal(2, EngineLoop.FindPath(Items + "/_itemRowParent").transform.Cast<Transform>().Count(row => row.gameObject.activeSelf));
+            Assert.Equal(2, EngineLoop.FindPath(Grid + "/_itemRowParent").transform.Cast<Transform>().Count(row => row.gameObject.activeSelf));
             Assert.Equal(new[] { "Strength:", "Armour:" }, EngineLoop.FindPath(Bindings + "_descriptionGroup/_statsGroup/_content")
                 .GetComponentsInChildren<TMPro.TextMeshProUGUI>().Where(t => t.name == "keyText").Select(t => t.text));
-            Assert.True(EngineLoop.FindPath(Items).GetComponentsInChildren<IItem>().Single(i => i.Model.Title == "Steel dagger").Model.IsGhost);
+            Assert.True(EngineLoop.FindPath(Grid).GetComponentsInChildren<IItem>().Single(i => i.Model.Title == "Steel dagger").Model.IsGhost);
         }
 
         [Fact]
@@ -60,13 +57,13 @@ namespace Game.Tests.Economy
         {
             OpenSubSet();
             Command($"click {Bindings}_filtersGroup/_gameToggle");
-            Assert.Equal(new[] { "Iron sword", "Steel dagger" }, Shown(Items));
+            Assert.Equal(new[] { "Iron sword", "Steel dagger" }, ItemTitles(Grid));
             Command($"click {Bindings}_filtersGroup/_levelToggle");
-            Assert.Equal(new[] { "Iron sword" }, Shown(Items));
+            Assert.Equal(new[] { "Iron sword" }, ItemTitles(Grid));
             Command($"click {Bindings}_filtersGroup/_gameToggle");
             Command($"click {Bindings}_filtersGroup/_levelToggle");
             Command($"click {Bindings}_filtersGroup/_myClanToggle");
-            Assert.Equal(new[] { "Ruby" }, Shown(Items));
+            Assert.Equal(new[] { "Ruby" }, ItemTitles(Grid));
             Assert.False(EngineLoop.FindPath(Bindings + "_filtersGroup/_gameToggle").GetComponent<UnityEngine.UI.Toggle>().interactable);
         }
 
@@ -74,7 +71,7 @@ namespace Game.Tests.Economy
         public void PressingAnItemShowsItsHint()
         {
             OpenSubSet();
-            var sword = EngineLoop.FindPath(Items).GetComponentsInChildren<IItem>().Single(i => i.Model.Title == "Iron sword");
+            var sword = EngineLoop.FindPath(Grid).GetComponentsInChildren<IItem>().Single(i => i.Model.Title == "Iron sword");
             sword.GameObject.name = "sword";
             Command($"click {EngineLoop.PathOf(sword.Transform)}");
             var hint = EngineLoop.FindPath(Bindings + "_itemHintContainer");

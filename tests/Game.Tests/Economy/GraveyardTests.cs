@@ -1,7 +1,5 @@
 using System.IO;
-using Game.Tests.Login;
 using Prividex.Code.Common.EnumsAndConstants;
-using Prividex.Code.Common.Interfaces.GameModel;
 using UnityEngine;
 using UnityEngine.Engine;
 using Xunit;
@@ -9,26 +7,23 @@ using Xunit;
 namespace Game.Tests.Economy
 {
     /// <summary>The graveyard (132), opened on the state of graveyrdBuildingObject as the main data gives it.</summary>
-    public class GraveyardTests : LoginTest
+    public class GraveyardTests : EconomyTest
     {
         private const string Window = "UI/regularContainer/Graveyard(Clone)/root/";
         private const string Result = "UI/overlayContainer/PlayWithDeathResult(Clone)/";
 
-        private string PlayerFile => Path.Combine(DataDir, "players", "hero.xml");
         private string GraveyardFile => Path.Combine(DataDir, "graveyard", "hero.xml");
 
         private void Die(string time = "600", string money = "1500")
         {
-            File.WriteAllText(PlayerFile, File.ReadAllText(PlayerFile).Replace("state=\"MainObject\"", "state=\"graveyrdBuildingObject\"")
-                .Replace("<user_money>1500<", $"<user_money>{money}<"));
+            File.WriteAllText(PlayerFile, File.ReadAllText(PlayerFile).Replace("<user_money>1500<", $"<user_money>{money}<"));
             var graveyard = Path.Combine(DataDir, "graveyard", "default.xml");
             File.WriteAllText(graveyard, File.ReadAllText(graveyard).Replace("time=\"600\"", $"time=\"{time}\""));
-            StartProgram();
-            SignIn("hero", "hero123");
+            SignInInto("graveyrdBuildingObject");
             RunUntil(() => Text("regularContentRoot/feeMoneyBar/coinGroup/coinField") == "400");
         }
 
-        private static string Text(string path) => EngineLoop.FindPath(Window + path)?.GetComponent<TMPro.TextMeshProUGUI>().text;
+        private static new string Text(string path) => EconomyTest.Text(Window + path);
 
         private static bool Shows(string path) => EngineLoop.FindPath(Window + path)?.activeInHierarchy == true;
 
@@ -58,8 +53,7 @@ namespace Game.Tests.Economy
         {
             Die();
             Command($"click {Window}regularContentRoot/payButton");
-            RunUntil(() => Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare
-                && EngineLoop.FindPath("UI/regularContainer/Graveyard(Clone)") == null);
+            RunUntil(() => State == GameStates.MainSquare && EngineLoop.FindPath("UI/regularContainer/Graveyard(Clone)") == null);
             Assert.Contains("<user_money>1100</user_money>", File.ReadAllText(PlayerFile));
         }
 
@@ -68,9 +62,8 @@ namespace Game.Tests.Economy
         {
             Die(money: "300");
             Command($"click {Window}regularContentRoot/payButton");
-            // Among the messages shown (any other the program shows meanwhile stays beside it).
-            RunUntil(() => EngineLoop.Dump().Contains("MessageDisplay(Clone)/messageTextField  \"You do not have enough money.\""));
-            Assert.Equal(GameStates.Cemetery, Ask<IGameModelProvider>().GetGameModel().GameState);
+            RunUntil(() => Said("You do not have enough money."));
+            Assert.Equal(GameStates.Cemetery, State);
             Assert.Contains("<user_money>300</user_money>", File.ReadAllText(PlayerFile));
         }
 

@@ -1,9 +1,7 @@
 using System.IO;
 using System.Linq;
-using Game.Tests.Login;
 using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.EnumsAndConstants;
-using Prividex.Code.Common.Interfaces.GameModel;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 using UnityEngine;
 using UnityEngine.Engine;
@@ -12,7 +10,7 @@ using Xunit;
 namespace Game.Tests.Economy
 {
     /// <summary>The island builder's tabs (142), in their window (Uis.IslandBuilder), which the UI manager opens by its id.</summary>
-    public class IslandBuilderTests : LoginTest
+    public class IslandBuilderTests : EconomyTest
     {
         private const string Window = "UI/regularContainer/IslandBuilder(Clone)/";
         private const string Rating = Window + "rating/_bindings/";
@@ -22,15 +20,13 @@ namespace Game.Tests.Economy
         {
             StartProgram();
             SignIn("hero", "hero123");
-            RunUntil(() => Ask<IGameModelProvider>().GetGameModel()?.GameState == GameStates.MainSquare);
+            RunUntil(() => State == GameStates.MainSquare);
             Ask<IUiManager>().OpenArbitraryUi(Uis.IslandBuilder);
             RunUntil(() => Texts(Window + "info/_bindings", "_levelLabel").Length == 2);
         }
 
         private static string[] Texts(string path, string field) => EngineLoop.FindPath(path).GetComponentsInChildren<TMPro.TextMeshProUGUI>()
             .Where(t => t.name == field).Select(t => t.text).ToArray();
-
-        private static string Text(string path) => EngineLoop.FindPath(path)?.GetComponent<TMPro.TextMeshProUGUI>()?.text;
 
         /// <summary>The rows of the rating in their order: place, nick, this month's value, the all-time value.</summary>
         private static string[] Rows() => EngineLoop.FindPath(Rating + "_userItemsGroup").transform.Cast<Transform>().Where(row => row.gameObject.activeSelf)
@@ -85,7 +81,7 @@ namespace Game.Tests.Economy
             RunUntil(() => Text(Resources + "_selfContributionMoneyLabel") == "330");
             Assert.Equal("1230", Text(Resources + "_clanWalletGroupMoneyLabel"));
             RunUntil(() => EngineLoop.FindPath(Resources + "_resourcesGroup").GetComponentsInChildren<IItem>().FirstOrDefault()?.Model.Amount == 2);
-            Assert.Contains("art_id=\"1003\" color=\"#dc0600\" amount=\"2\"", File.ReadAllText(Path.Combine(DataDir, "items", "hero.xml")));
+            Assert.Contains("art_id=\"1003\" color=\"#dc0600\" amount=\"2\"", File.ReadAllText(ItemsFile));
         }
 
         [Fact]
@@ -94,15 +90,14 @@ namespace Game.Tests.Economy
             Open();
             Command($"click {Window}tabs/resources");
             RunUntil(() => EngineLoop.FindPath(Resources + "_resourcesGroup")?.GetComponentsInChildren<IItem>().Length == 2);
-            var items = Path.Combine(DataDir, "items", "hero.xml");
+            var items = ItemsFile;
             File.WriteAllText(items, File.ReadAllText(items).Replace("art_id=\"1003\" color=\"#dc0600\" amount=\"5\"", "art_id=\"1003\" color=\"#dc0600\" amount=\"1\""));
             EngineLoop.FindPath(Resources + "_resourcesGroup").transform.GetChild(0).name = "potion";
             Command($"type {Resources}_resourcesGroup/potion/_numericStepper/inputField 3");
             Command($"click {Resources}_resourcesGroup/potion/_putButton");
             RunUntil(() => EngineLoop.FindPath("UI/overlayContainer/YesNoWindow(Clone)/yesButton") != null);
             Command("click UI/overlayContainer/YesNoWindow(Clone)/yesButton");
-            // Among the messages shown (any other the program shows meanwhile stays beside it).
-            RunUntil(() => EngineLoop.Dump().Contains("MessageDisplay(Clone)/messageTextField  \"You do not have so many of this resource.\""));
+            RunUntil(() => Said("You do not have so many of this resource."));
             Assert.Contains("res_clan_income=\"1200\"", File.ReadAllText(Path.Combine(DataDir, "island", "island.xml")));
         }
     }

@@ -1,42 +1,33 @@
 using System.IO;
 using System.Linq;
-using Game.Tests.Login;
 using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.EnumsAndConstants;
-using Prividex.Code.Common.Interfaces.GameModel;
 using UnityEngine.Engine;
 using Xunit;
 
 namespace Game.Tests.Economy
 {
     /// <summary>The junkman (113), opened on the state of autobuyBuildingObject as the main data gives it.</summary>
-    public class JunkmanTests : LoginTest
+    public class JunkmanTests : EconomyTest
     {
         private const string Window = "UI/regularContainer/Junkman(Clone)/";
         private const string Bindings = Window + "_bindings/";
-        private const string Inventory = Bindings + "Inventory/light/itemsContainer";
+        private const string Stock = Bindings + "Inventory/light/itemsContainer";
         private const string Tray = Bindings + "_tillEightItemsGroup";
         private const string Count = "UI/regularContainer/ItemCountWindow(Clone)/_bindings/";
 
-        private string PlayerFile => Path.Combine(DataDir, "players", "hero.xml");
-        private string ItemsFile => Path.Combine(DataDir, "items", "hero.xml");
-
         private void Enter()
         {
-            File.WriteAllText(PlayerFile, File.ReadAllText(PlayerFile).Replace("state=\"MainObject\"", "state=\"autobuyBuildingObject\""));
-            StartProgram();
-            SignIn("hero", "hero123");
-            RunUntil(() => Item(Inventory, "Healing potion") != null && ItemsIn(Inventory).All(i => i.Model.IsFullDataSet));
+            SignInInto("autobuyBuildingObject");
+            RunUntil(() => Item(Stock, "Healing potion") != null && ItemsIn(Stock).All(i => i.Model.IsFullDataSet));
         }
-
-        private static IItem[] ItemsIn(string path) => EngineLoop.FindPath(path)?.GetComponentsInChildren<IItem>() ?? new IItem[0];
 
         private static IItem Item(string path, string title) => ItemsIn(path).SingleOrDefault(i => i.Model.Title == title);
 
         /// <summary>Offers the item: its context button, then (for a stack) that many through the item count window.</summary>
         private void Offer(string title, int amount = 0)
         {
-            var item = Item(Inventory, title);
+            var item = Item(Stock, title);
             item.GameObject.name = title;
             Command($"click {EngineLoop.PathOf(item.Transform)}/contextButton");
             if (amount == 0) return;
@@ -57,8 +48,8 @@ namespace Game.Tests.Economy
             RunUntil(() => Price == "49");
             // The picks of one stack make one entry on the tray; the rest of it stays in the inventory.
             Assert.Equal(new[] { ("Healing potion", 3), ("Iron sword", 1) }, ItemsIn(Tray).Select(i => (i.Model.Title, i.Model.Amount)).OrderBy(p => p.Item1));
-            Assert.Equal(2, Item(Inventory, "Healing potion").Model.Amount);
-            Assert.Null(Item(Inventory, "Iron sword"));
+            Assert.Equal(2, Item(Stock, "Healing potion").Model.Amount);
+            Assert.Null(Item(Stock, "Iron sword"));
             Assert.Equal("xml/abxml.php", Server.Requests.Last(r => r.Form.ContainsKey("counts")).Path);
 
             Command($"click {Bindings}_sellButton");
@@ -83,7 +74,7 @@ namespace Game.Tests.Economy
             Command($"type {Count}_numericStepper/inputField 3");
             Command($"click {Count}_yesButton");
             RunUntil(() => Price == "3");
-            Assert.Equal(4, Item(Inventory, "Healing potion").Model.Amount);
+            Assert.Equal(4, Item(Stock, "Healing potion").Model.Amount);
             Assert.Equal(1, Item(Tray, "Healing potion").Model.Amount);
         }
 
@@ -95,8 +86,7 @@ namespace Game.Tests.Economy
             RunUntil(() => Price == "40");
             File.WriteAllText(PlayerFile, File.ReadAllText(PlayerFile).Replace("state=\"autobuyBuildingObject\"", "state=\"MainObject\""));
             Command($"click {Bindings}_sellButton");
-            RunUntil(() => Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare
-                && EngineLoop.FindPath(Window.TrimEnd('/')) == null);
+            RunUntil(() => State == GameStates.MainSquare && EngineLoop.FindPath(Window.TrimEnd('/')) == null);
             Assert.Contains("<user_money>1500</user_money>", File.ReadAllText(PlayerFile));
             Assert.Contains("Iron sword", File.ReadAllText(ItemsFile));
         }
@@ -106,8 +96,7 @@ namespace Game.Tests.Economy
         {
             Enter();
             Command($"click {Window}closeButton");
-            RunUntil(() => Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare
-                && EngineLoop.FindPath(Window.TrimEnd('/')) == null);
+            RunUntil(() => State == GameStates.MainSquare && EngineLoop.FindPath(Window.TrimEnd('/')) == null);
             Assert.Contains("state=\"MainObject\"", File.ReadAllText(PlayerFile));
         }
     }

@@ -1,9 +1,7 @@
 using System.IO;
 using System.Linq;
-using Game.Tests.Login;
 using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.EnumsAndConstants;
-using Prividex.Code.Common.Interfaces.GameModel;
 using UnityEngine.Engine;
 using Xunit;
 using ZenbeRix.Common.Scripts;
@@ -12,25 +10,19 @@ using ZenbeRix.MoneyItem.Scripts;
 namespace Game.Tests.Economy
 {
     /// <summary>The lucky wheel (167), opened on the state of luckywheelsBuildingObject as the main data gives it.</summary>
-    public class LuckyWheelTests : LoginTest
+    public class LuckyWheelTests : EconomyTest
     {
         private const string Window = "UI/regularContainer/LuckyWheel(Clone)/";
         private const string Bindings = Window + "_bindings/";
         private const string Buttons = Bindings + "_commonContainer/";
         private const string DropAlert = "UI/regularContainer/DropAlertWindow(Clone)";
 
-        private string PlayerFile => Path.Combine(DataDir, "players", "hero.xml");
-
         private void Enter(string money = "1500")
         {
-            File.WriteAllText(PlayerFile, File.ReadAllText(PlayerFile).Replace("state=\"MainObject\"", "state=\"luckywheelsBuildingObject\"")
-                .Replace("<user_money>1500<", $"<user_money>{money}<"));
-            StartProgram();
-            SignIn("hero", "hero123");
+            File.WriteAllText(PlayerFile, File.ReadAllText(PlayerFile).Replace("<user_money>1500<", $"<user_money>{money}<"));
+            SignInInto("luckywheelsBuildingObject");
             RunUntil(() => EngineLoop.FindPath(Buttons + "_sectorGroup")?.transform.childCount == 4);
         }
-
-        private static string Text(string path) => EngineLoop.FindPath(path)?.GetComponent<TMPro.TextMeshProUGUI>()?.text;
 
         private static bool Interactable(string button) =>
             EngineLoop.FindPath(Buttons + button + "/_bindings/_button").GetComponent<UnityEngine.UI.Button>().interactable;
@@ -76,8 +68,7 @@ namespace Game.Tests.Economy
         {
             Enter();
             Command($"click {Window}closeButton");
-            RunUntil(() => Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare
-                && EngineLoop.FindPath(Window.TrimEnd('/')) == null);
+            RunUntil(() => State == GameStates.MainSquare && EngineLoop.FindPath(Window.TrimEnd('/')) == null);
             Assert.Contains("state=\"MainObject\"", File.ReadAllText(PlayerFile));
         }
     }
