@@ -73,6 +73,11 @@ namespace Start
             Mandatory("Auction", AuctionScene.Build);
             Mandatory("Bank", BankScene.Build);
             Mandatory("ZenbeRixWindows", ZenbeRixWindowsScene.Build);
+            Mandatory("ZenbeRixBuildings", ZenbeRixBuildingsScene.Build);
+            Mandatory("Economy", EconomyScene.Build);
+            Mandatory("Promotions", PromotionsScene.Build);
+            Mandatory("SkillTree", SkillTreeScene.Build);
+            Mandatory("Rewards", RewardsScene.Build);
             Mandatory("GroupRaids", GroupRaidsScene.Build);
             Mandatory("Mail", MailScene.Build);
         }

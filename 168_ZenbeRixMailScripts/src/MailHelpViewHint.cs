@@ -41,7 +41,7 @@ namespace ZenbeRix.Mail.Scripts
         {
             if (!ApplicationConfig.IsTouchMode)
             {
-                targeter.SetRegularCursorTo(EnumsAndConstants.MouseCursors.Questionmark);
+                targeter.SetRegularCursorTo(EnumsAndConstants.MouseCursors.HELP);
                 // The starting mouse position is stored so the hint moves by how far the mouse has
                 // travelled since entering, not by its absolute screen position.
                 FirstMouseInput = Input.mousePosition;
@@ -58,7 +58,7 @@ namespace ZenbeRix.Mail.Scripts
         {
             if (!ApplicationConfig.IsTouchMode)
             {
-                targeter.SetRegularCursorTo(EnumsAndConstants.MouseCursors.Arrow);
+                targeter.SetRegularCursorTo(EnumsAndConstants.MouseCursors.Default);
                 // Destroying the copy before stopping the coroutine is fine, since the coroutine
                 // cannot run again before this method returns.
                 Destroy(HelpViewCopy);

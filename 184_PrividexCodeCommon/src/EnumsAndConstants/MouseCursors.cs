@@ -25,7 +25,6 @@ namespace Prividex.Code.Common.EnumsAndConstants
         GunGreenQuarter,
         Link = Pointer,
         Heal,
-        Questionmark,
-        Arrow = Regular,
+        HELP,
     }
 }

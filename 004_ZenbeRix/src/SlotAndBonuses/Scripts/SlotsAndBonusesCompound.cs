@@ -2,8 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using ZenbeRix.Common.Scripts;
-using ZenbeRix.Common.Scripts.DropAlertWindow;
+using ZenbeRix.DropAlert.Scripts;
+using ZenbeRix.MoneyItem.Scripts;
 using Prividex.Code.Common.Data.Item;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.GameState;
@@ -11,15 +11,15 @@ using Prividex.Code.Common.Interfaces.PlayerData;
 using Prividex.Code.Common.Interfaces.UI;
 using Prividex.Code.Common.Interfaces.UI.CharacterInfo;
 using Prividex.Code.Common.Interfaces.UI.Frame;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
-using Prividex.Code.Common.Resources.Data.Player;
 using Prividex.Code.Common.UI.MyUnityUI;
 using Prividex.Code.Common.UI.Tabs;
 using Prividex.Code.Common.Utils;
 using Prividex.Code.Modules.Localization.LocalizationService.Abstractions;
 using Prividex.Code.Modules.Tweener.Abstractions;
+using Prividex.Code.Modules.UI.Management.Abstractions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -56,7 +56,8 @@ namespace ZenbeRix.SlotAndBonuses.Scripts
         private IMessageDisplay messageDisplay;
         private com.rensavik.Unity.Pool.Abstractions.IPool pool;
         private IItemModelsFactory itemsModelsFactory;
-        private IDropAlertWindow dropAlertWindow;
+        // The drop alert is a window of the UI manager's, opened anew for each prize.
+        private IDropAlertWindow dropAlertWindow => Convergence.Ask<IUiManager>().OpenArbitraryUi(Uis.DropAlertWindow).GetComponent<IDropAlertWindow>();
         private ITweener tweener;
         private ICharacterInfoLauncher characterInfoResponder;
         private bool isSlotsDataLoaded = false;
@@ -79,7 +80,6 @@ namespace ZenbeRix.SlotAndBonuses.Scripts
             localizations = Convergence.Ask<IRawLocalizationDataProvider>();
             messageDisplay = Convergence.Ask<IMessageDisplay>();
             pool = Convergence.Ask<com.rensavik.Unity.Pool.Abstractions.IPool>();
-            dropAlertWindow = Convergence.Ask<IDropAlertWindow>();
             itemsModelsFactory = Convergence.Ask<IItemModelsFactory>();
             tweener = Convergence.Ask<ITweener>();
             characterInfoResponder = Convergence.Ask<ICharacterInfoLauncher>();
@@ -280,7 +280,7 @@ namespace ZenbeRix.SlotAndBonuses.Scripts
             
             // Buttons from the previous load go back to the pool before the new set is built, so
             // reloads don't add duplicates.
-            rollButtons.ForEach(b => pool.CollectToPool(b));
+            rollButtons.ForEach(b => pool.CollectGameObjectToPool(b));
             rollButtons.Clear();
             if (data != null && data.Buttons != null && (data.Buttons.Button != null)) 
             {
@@ -404,7 +404,7 @@ namespace ZenbeRix.SlotAndBonuses.Scripts
             while (list.Count > 1) 
             {
                 if (list[0] != null) {
-                    pool.CollectToPool(list[0]);
+                    pool.CollectGameObjectToPool(list[0]);
                 }
                 list.RemoveAt(0);
             }

@@ -42,6 +42,8 @@ namespace Prividex.Code.Common.EnumsAndConstants.Item
         PreventTapHandling,
         WrappedForAuction,
         Notinteractable,
+        NotQuickAddableToQuickSlot,
+        DontDisplayPvpMarks,
         AT_WINDOW_VIEW,
         Currency,
     }
