@@ -80,6 +80,7 @@ namespace Start
             Mandatory("Rewards", RewardsScene.Build);
             Mandatory("GroupRaids", GroupRaidsScene.Build);
             Mandatory("Mail", MailScene.Build);
+            Mandatory("CharacterInfo", CharacterInfoScene.Build);
         }
 
         /// <summary>Registers a scene that SystemController loads with the mandatory ones.</summary>

@@ -39,10 +39,16 @@ namespace Start
             to.gameObject.SetActive(false);
             var component = to.gameObject.AddComponent<T>();
             foreach (var (field, value) in fields) SceneBuilder.Set(component, field, value);
-            Bind(component);
+            building.Add(component);
+            try { Bind(component); }
+            finally { building.Remove(component); }
             to.gameObject.SetActive(active);
             return component;
         }
+
+        /// <summary>The views being built, outermost first: a part's field of an outer one's type refers back to it (a child's
+        /// parent), as the prefab wires it.</summary>
+        private static readonly System.Collections.Generic.List<Component> building = new System.Collections.Generic.List<Component>();
 
         private static Component Build(Type type, string name, Transform parent, (string field, object value)[] fields)
         {
@@ -51,7 +57,9 @@ namespace Start
             if (parent != null) go.transform.SetParent(parent, false);
             var component = go.AddComponent(type);
             foreach (var (field, value) in fields) SceneBuilder.Set(component, field, value);
-            Bind(component);
+            building.Add(component);
+            try { Bind(component); }
+            finally { building.Remove(component); }
             go.SetActive(true);
             return component;
         }
@@ -70,6 +78,14 @@ namespace Start
                         var child = new GameObject(field.Name);
                         child.transform.SetParent(component.transform, false);
                         field.SetValue(component, child);
+                    }
+                    else if (fieldType == component.GetType())
+                    {
+                        // Another of its own kind (the next in a chain): a plain view has none.
+                    }
+                    else if (building.FindLast(view => view.GetType() == fieldType) is Component outer)
+                    {
+                        field.SetValue(component, outer);
                     }
                     else if (typeof(Component).IsAssignableFrom(fieldType) && !fieldType.IsAbstract)
                     {
@@ -94,12 +110,34 @@ namespace Start
             return typeof(Transform).IsAssignableFrom(type) ? child.GetComponent(type) ?? child.AddComponent(type) : child.AddComponent(type);
         }
 
+        /// <summary>A button on the object that calls a view's method, with an argument, as a prefab's persistent call does
+        /// (the target and argument are the clone's once the view is instantiated).</summary>
+        public static void Call(Component on, Component target, string method, object argument = null)
+        {
+            var call = on.gameObject.AddComponent<ViewCall>();
+            SceneBuilder.Set(call, "target", target);
+            SceneBuilder.Set(call, "method", method);
+            SceneBuilder.Set(call, "argument", argument);
+            (on.GetComponent<Button>() ?? on.gameObject.AddComponent<Button>()).onClick.AddListener(call.Call);
+        }
+
         /// <summary>A button on the object that closes the window holding it, as the dialogs' prefabs wire theirs.</summary>
         public static void CloseButton(Component on)
         {
             var closer = on.gameObject.AddComponent<ViewCloseButton>();
             (on.GetComponent<Button>() ?? on.gameObject.AddComponent<Button>()).onClick.AddListener(closer.Close);
         }
+    }
+
+    /// <summary>A persistent call of a button: the view's method, with its argument if any.</summary>
+    internal class ViewCall : MonoBehaviour
+    {
+        [SerializeField] private Component target;
+        [SerializeField] private string method;
+        [SerializeField] private object argument;
+
+        public void Call() => target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+            .Invoke(target, argument == null ? new object[0] : new[] { argument });
     }
 
     /// <summary>The window config a plain view's root carries (a prefab's config component).</summary>

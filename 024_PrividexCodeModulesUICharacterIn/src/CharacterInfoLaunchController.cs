@@ -15,7 +15,7 @@ namespace Prividex.Code.Modules.UI.CharacterInfo
     /// Keeps at most one tracked panel open; each entry point closes the current one before opening
     /// another.
     /// </summary>
-    internal class CharacterInfoLaunchController : ConvergedMonoBehaviour, ICharacterInfoLauncher
+    internal class CharacterInfoLaunchController : ConvergedMonoBehaviour, ICharacterInfoLauncher, Common.Abstractions.UI.CharacterInfo.ICharacterInfoLauncher
     {
         [SerializeField]
         private ChatContextMenuActionReactiveStatelessValue chatContextMenuActions;

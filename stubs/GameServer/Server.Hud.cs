@@ -8,14 +8,15 @@ namespace GameServer
 {
     public sealed partial class Server
     {
-        /// <summary>xml/persxml.php?mode=user_info: the signed-in player's data; a new account's name is its login.</summary>
+        /// <summary>xml/persxml.php?mode=user_info: the signed-in player's data (uid: another player's); a new account's name is its login.</summary>
         [Script("xml/persxml.php")]
         private bool PlayerData(Call call)
         {
             if (call["mode"] != "user_info") return false;
-            var info = new XElement(LoadPlayer(call.Login).Root.Element("user_info") ?? new XElement("user_info"));
-            if (info.Element("name") == null) info.Add(new XElement("name", call.Login));
-            if (info.Element("user_id") == null) info.Add(new XElement("user_id", ReadAccounts().First(a => a.login == call.Login).uid));
+            var login = Player(call);
+            var info = new XElement(LoadPlayer(login).Root.Element("user_info") ?? new XElement("user_info"));
+            if (info.Element("name") == null) info.Add(new XElement("name", login));
+            if (info.Element("user_id") == null) info.Add(new XElement("user_id", ReadAccounts().First(a => a.login == login).uid));
             AnswerXml(call.Context, new XElement("root", info));
             return true;
         }

@@ -46,12 +46,12 @@ namespace GameServer
             return true;
         }
 
-        /// <summary>xml/persxml.php?v=3: the items on the player.</summary>
+        /// <summary>xml/persxml.php?v=3: the items on the player (uid: on another player).</summary>
         [Script("xml/persxml.php")]
         private bool Paperdoll(Call call)
         {
             if (call["v"] != "3" || call["mode"] != null) return false;
-            AnswerItems(call, new XElement("root", new XElement("items", LoadItems(call.Login).Root.Element("paperdoll").Elements("item"))));
+            AnswerItems(call, new XElement("root", new XElement("items", LoadItems(Player(call)).Root.Element("paperdoll").Elements("item"))));
             return true;
         }
 

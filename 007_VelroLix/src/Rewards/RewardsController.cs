@@ -29,7 +29,7 @@ namespace VelroLix.Rewards
         /// <summary>
         /// Run must come before ReloadModel, which uses Convergence.
         /// </summary>
-        public void SetModel(UserInfo userInfo)
+        public void SetModel(VelroLix.CharacterInfo.UserInfo userInfo)
         {
             Run();
             _readOnly          = userInfo.ReadOnly;

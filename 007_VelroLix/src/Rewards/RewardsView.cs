@@ -18,7 +18,7 @@ namespace VelroLix.Rewards {
 		[SerializeField] private RectTransform _isUnpassedOnlyToggleRect;
 		[SerializeField] private RectTransform _isLevelFitOnlyToggleRect;
 
-		internal void SetModel(UserInfo userInfo)
+		internal void SetModel(VelroLix.CharacterInfo.UserInfo userInfo)
 		{
 			for (int i = 0; i < _readOnlyInactiveGameObjects.Length; i++)
 				_readOnlyInactiveGameObjects[i].SetActive(!userInfo.ReadOnly);

@@ -55,6 +55,9 @@ namespace Game.Tests.Mail
             Assert.Contains("<title>Whetstone</title>", FileOf("items", "hero"));
             Assert.Contains("<user_money>2000</user_money>", FileOf("players", "hero"));
             Assert.DoesNotContain("<title>Whetstone</title>", MailOf("hero"));
+            // The sender's info button opens his character info.
+            Command($"click {Read}SenderInfo");
+            RunUntil(() => EngineLoop.FindPath("UI/regularContainer/CharacterInfoFromIButton(Clone)/activateRightButton")?.activeInHierarchy == true);
         }
 
         [Fact]

@@ -4,7 +4,7 @@ using Prividex.Code.Common;
 using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.GameModel;
-using Prividex.Code.Common.Interfaces.UI;
+using Prividex.Code.Modules.UI.Management.Abstractions;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
 using Prividex.Code.Common.Interfaces.UI.YesNoWindow;
 using Prividex.Code.Common.Xml;

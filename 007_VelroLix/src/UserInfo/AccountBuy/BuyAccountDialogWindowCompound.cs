@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using com.rensavik.Unity.Converged;
 using Prividex.Code.Common.Interfaces;
-using Prividex.Code.Common.Interfaces.UI;
+using Prividex.Code.Modules.UI.Management.Abstractions;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
 using Prividex.Code.Common.Xml;
 using TMPro;

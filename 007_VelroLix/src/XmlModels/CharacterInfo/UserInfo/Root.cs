@@ -53,7 +53,7 @@ namespace VelroLix.XmlModels.CharacterInfo.UserInfo
 	public class Profs
 	{
 		[XmlElement(ElementName = "prof")]
-		public List<Prof> Prof { get; set; }
+		public List<Prof> Prof { get; set; } = new List<Prof>();
 	}
 
 	public class Prof
@@ -65,7 +65,7 @@ namespace VelroLix.XmlModels.CharacterInfo.UserInfo
 	public class Stats
 	{
 		[XmlElement(ElementName = "stat")]
-		public List<Stat> Stat { get; set; }
+		public List<Stat> Stat { get; set; } = new List<Stat>();
 	}
 
 	public class Stat
@@ -78,7 +78,7 @@ namespace VelroLix.XmlModels.CharacterInfo.UserInfo
 	public class Personal_data
 	{
 		[XmlElement(ElementName = "line")]
-		public List<Line> Line { get; set; }
+		public List<Line> Line { get; set; } = new List<Line>();
 	}
 
 	public class Line

@@ -1,0 +1,279 @@
+using System.Collections.Generic;
+using System.Linq;
+using Prividex.Code.Common.UI.Tabs;
+using Prividex.Code.Modules.MainModule;
+using Prividex.Code.Modules.UI.CharacterInfo;
+using Prividex.Code.Modules.UI.Management.Abstractions;
+using Prividex.Code.Modules.UI.SimpleHint;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using VelroLix.CharacterInfo;
+using VelroLix.CharacterInfo.About;
+using VelroLix.CharacterInfo.Main;
+using VelroLix.CharacterInfo.Specs;
+using VelroLix.Common.UI.OptimizedList;
+using VelroLix.UserInfo.AccountBuy;
+using VelroLix.Values.Simple;
+using VelroLix.Values.Simple.Prividex;
+
+namespace Start.Scenes
+{
+    /// <summary>
+    /// The character info (024 and 007's profile): the launcher (the HUD's player info button, a player's chat context
+    /// menu, the info buttons of other windows), the provider of any player's data, and the window, in its plainest form:
+    /// the player's side (its close button) and the profile (main, about and specs tabs, the paid-account offer within the
+    /// main tab, the medals' controller), with the account purchase dialog.
+    /// </summary>
+    internal static class CharacterInfoScene
+    {
+        private static (string, object) Convergence => ("convergenceScriptableObject", Boot.Registry);
+
+        private static (string, object)[] Converged => new (string, object)[] { Convergence, ("registerInConvergence", true) };
+
+        public static void Build()
+        {
+            SceneBuilder.Add<ArbitraryPlayerInfoProvider>("ArbitraryPlayerInfoProvider", ("convergence", Boot.Registry));
+            // 008's NetworkExtensions.FormatUrl (the profile's clan link) reads the chat's "HttpHost" setting through the static interface.
+            Boot.ChatValues.HttpHost.name = "HttpHost";
+            SceneBuilder.Add<VelroLix.ScriptableObjectsStaticInterface>("ScriptableObjectsStaticInterface",
+                ("_scriptableObjects", new ScriptableObject[] { Boot.ChatValues.HttpHost }));
+            SceneBuilder.Add<CharacterInfoLaunchController>("CharacterInfo", Converged.Concat(new (string, object)[] {
+                ("chatContextMenuActions", Boot.ChatValues.MenuActions), ("chatPlayerInfoButtonClicks", SceneBuilder.Asset<IntReactiveStatelessValue>()) }).ToArray());
+            foreach (var ui in new[] { Uis.CharacterInfoFromTopPanelButton, Uis.CharacterInfoFromIButton })
+                ClansScene.Window(Window(ui.ToString()), ui, UiLayers.Regular);
+            ClansScene.Window(BuyAccountDialog(), Uis.BuyAccountDialog, UiLayers.Overlay);
+        }
+
+        /// <summary>The window: the player's side, whose button shows the profile beside it, and the profile.</summary>
+        private static CharacterInfoInstanceCompound Window(string name)
+        {
+            var window = ViewBuilder.Prefab<CharacterInfoInstanceCompound>(name, Converged);
+            ViewBuilder.CloseButton(ClansScene.Get<GameObject>(window, "leftCloseButton").transform);
+            var right = ClansScene.Get<GameObject>(window, "rightGroup").transform;
+            ViewBuilder.CloseButton(Child<RectTransform>(right, "close"));
+            Profile(right);
+            // The registry for every part: the converged ones' asset, the others' connector value (the chat's).
+            foreach (var part in window.GetComponentsInChildren<MonoBehaviour>(true))
+                for (var type = part.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+                    foreach (var field in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                        if (field.GetValue(part) == null && (field.Name == "convergenceScriptableObject" || field.FieldType == typeof(ConvergenceConnectorValue)))
+                            field.SetValue(part, field.Name == "convergenceScriptableObject" ? Boot.Registry : Boot.ChatValues.Convergence);
+            return Rects(window);
+        }
+
+        /// <summary>The profile: its tabs and their contents, filled by CharacterInfoController.</summary>
+        private static void Profile(Transform parent)
+        {
+            var profile = ViewBuilder.Build<CharacterInfoController>("profile", parent, Converged);
+            var main = ClansScene.Get<MainController>(profile, "_mainController");
+            var about = ClansScene.Get<AboutController>(profile, "_aboutController");
+            var medals = ClansScene.Get<VelroLix.Rewards.RewardsController>(profile, "_rewardsController");
+            var specs = ViewBuilder.Build<SpecsController>("_specsController", profile.transform, Convergence);
+            Specs(specs);
+            var tabs = Child<RectTransform>(profile.transform, "tabs");
+            var group = tabs.gameObject.AddComponent<TabGroup>();
+            var specsTab = default(Tab);
+            // The medals (007's Rewards, whose controller the profile fills) are kept, asleep: their tab's lists are not laid out here.
+            medals.gameObject.SetActive(false);
+            foreach (var (content, active) in new (Component, bool)[] { (main, true), (about, false), (specs, false) })
+            {
+                var tab = ViewBuilder.Build<Tab>(content.name.Trim('_').Replace("Controller", "") + "Tab", tabs, ("tabGroup", group), ("isActive", active),
+                    ("linkActivityWithThese", new List<GameObject> { content.gameObject }));
+                content.gameObject.SetActive(active);
+                if (content == specs) specsTab = tab;
+            }
+            foreach (var overlay in new[] { "shadeObject", "medalHint", "buyMedalWindow" }) ClansScene.Get<GameObject>(profile, overlay).SetActive(false);
+            Object.DestroyImmediate(profile.transform.Find("_view").gameObject);
+            SceneBuilder.Set(profile, "_view", ViewBuilder.Build<CharacterInfoView>("_view", profile.transform, ("_specsButtonGO", specsTab.gameObject)));
+
+            Main(main);
+            About(about);
+            var buy = ClansScene.Get<AccountBuyController>(profile, "_accountBuyController");
+            buy.transform.SetParent(ClansScene.Get<GameObject>(main, "_buyAccountGO").transform, false);
+            AccountBuy(buy, main);
+        }
+
+        /// <summary>The main tab: the personal data (name and birthday, each shown or edited), professions, statistics, the
+        /// player's rows (clan, location, region, status) and the account with its buy button, which shows the offer.</summary>
+        private static void Main(MainController main)
+        {
+            var personal = ClansScene.Get<CharacterInfoPersonalDataController>(main, "_personalDataController");
+            var name = ClansScene.Get<NameController>(personal, "_nameController");
+            Editable(name, ClansScene.Get<NameViewController>(name, "_viewController"), ClansScene.Get<NameEditController>(name, "_editController"),
+                "_viewViewGo", "_editViewGo");
+            var nameEdit = ClansScene.Get<NameEditController>(name, "_editController");
+            Buttons(nameEdit, ("ok", nameEdit.OnOkClicked), ("cancel", nameEdit.OnCancelClicked));
+            var birthday = ClansScene.Get<BirthdayController>(personal, "_birthdayController");
+            var birthdayEdit = ClansScene.Get<BirthdayEditController>(birthday, "_editController");
+            Editable(birthday, ClansScene.Get<BirthdayViewController>(birthday, "_viewController"), birthdayEdit, "_viewGo", "_editGo");
+            Buttons(birthdayEdit, ("ok", birthdayEdit.OnOkClicked), ("cancel", birthdayEdit.OnCancelClicked));
+            foreach (var (dropdown, changed) in new (string, UnityEngine.Events.UnityAction<int>)[] { ("_dayDropdown", birthdayEdit.OnDayChanged),
+                         ("_monthDropdown", birthdayEdit.OnMonthChanged), ("_yearDropdown", birthdayEdit.OnYearChanged) })
+                ClansScene.Get<TMP_Dropdown>(birthdayEdit, dropdown).onValueChanged.AddListener(changed);
+
+            var professions = ClansScene.Get<CharacterInfoProfessionsCompound>(main, "_professionsController");
+            SceneBuilder.Set(professions, "_allTexts", new[] { "alchemy", "smith", "sacredSpeller", "jewellery", "weaver", "constructor" }
+                .SelectMany(p => new[] { ClansScene.Get<TextMeshProUGUI>(professions, $"_{p}Text"), ClansScene.Get<TextMeshProUGUI>(professions, $"_{p}LevelText") }).ToArray());
+            SceneBuilder.Set(professions, "_allGos", Enumerable.Range(1, 3).Select(row => ClansScene.Get<RectTransform>(professions, $"_row{row}Rect").gameObject).ToArray());
+            foreach (var (text, i) in ClansScene.Get<TextMeshProUGUI[]>(professions, "_allTexts").Select((t, i) => (t, i)))
+                text.transform.SetParent(ClansScene.Get<GameObject[]>(professions, "_allGos")[i / 4].transform, false);
+            foreach (var row in ClansScene.Get<GameObject[]>(professions, "_allGos")) row.SetActive(false);
+
+            var statistics = ClansScene.Get<CharacterInfoStatisticsCompound>(main, "_statisticsController");
+            var stat = ViewBuilder.Prefab<StatisticsRowCompound>("stat", Convergence);
+            stat.gameObject.AddComponent<Image>();
+            Object.DestroyImmediate(statistics.transform.Find("_statisticsRowPrefab").gameObject);
+            SceneBuilder.Set(statistics, "_statisticsRowPrefab", Rects(stat).gameObject);
+
+            var rows = ClansScene.Get<CharacterInfoPlayerInfoController>(main, "_playerInfoController");
+            var clan = ClansScene.Get<InfoRowCompound>(rows, "_clanRow");
+            clan.gameObject.AddComponent<Button>().gameObject.AddComponent<Prividex.Code.Modules.OpenUrlWorkaround.OpenUrlButtonWorkaround>();
+            SceneBuilder.Set(clan.gameObject.AddComponent<VelroLix.Common.ArmPointerMouseCursorBehaviour>(), "_convergence", Boot.ChatValues.Convergence);
+            foreach (var (row, caption) in new[] { ("_clanRow", "Clan:"), ("_locationRow", "Location:"), ("_regionRow", "Region:"), ("_statusRow", "Status:"),
+                         ("_invisibilityRow", "Invisibility:"), ("_sentenceRow", "Sentence:") })
+                ClansScene.Get<TextMeshProUGUI>(ClansScene.Get<InfoRowCompound>(rows, row), "_captionText").text = caption;
+
+            var account = ClansScene.Get<CharacterInfoAccountController>(main, "_accountController");
+            ClansScene.Get<GameObject>(account, "_buyAccountGo").AddComponent<Button>().onClick.AddListener(main.GoToBuyAccountView);
+            ClansScene.Get<GameObject>(main, "_buyAccountGO").SetActive(false);
+        }
+
+        /// <summary>The about tab: the spouse, and the motto and the text, each shown or edited (OK saves the profile).</summary>
+        private static void About(AboutController about)
+        {
+            foreach (var field in new[] { "_mottoCompound", "_aboutCompound" })
+            {
+                var part = ClansScene.Get<PersonalDataControllerBase>(about, field);
+                var view = ClansScene.Get<GameObject>(part, "_viewGo");
+                var edit = ClansScene.Get<GameObject>(part, "_editGo");
+                foreach (var shown in new[] { "_text", "_textRect" }) ClansScene.Get<Component>(part, shown).transform.SetParent(view.transform, false);
+                foreach (var edited in new[] { "_inputField", "_inputFieldRect" }) ClansScene.Get<Component>(part, edited).transform.SetParent(edit.transform, false);
+                EditButton(part);
+                ViewBuilder.Call(Child<RectTransform>(edit.transform, "ok"), part, "OnOkClicked");
+            }
+            foreach (var part in new[] { "_marriedCompound", "_mottoCompound", "_aboutCompound" })
+                ClansScene.Get<Component>(about, part).transform.SetParent(ClansScene.Get<GameObject>(about, "_mainGO").transform, false);
+        }
+
+        /// <summary>The specs tab: the battle characteristics and the reputations, each a list showing the rows in view.</summary>
+        private static void Specs(SpecsController specs)
+        {
+            var battleRow = ViewBuilder.Prefab<BattleSpecRowCompound>("characteristic", Convergence);
+            battleRow.gameObject.AddComponent<Image>();
+            var battle = ClansScene.Get<BattleSpecsCompound>(specs, "_battleSpecsController");
+            SceneBuilder.Set(battle, "convergenceScriptableObject", Boot.Registry);
+            List(battle, battle.OnOptimizedListElementStateChange, Rects(battleRow).gameObject);
+            foreach (var column in System.Enum.GetValues(typeof(BattleSpecColumn)).Cast<BattleSpecColumn>())
+            {
+                var header = ViewBuilder.Build<BattleSpecColumnHolder>("order" + column, battle.transform, ("_column", column));
+                ViewBuilder.Call(header, battle, "SetNewOrder", header);
+            }
+            var reputationRow = ViewBuilder.Prefab<ReputationSpecRowController>("reputation", Convergence);
+            reputationRow.gameObject.AddComponent<Image>();
+            var reputation = ClansScene.Get<ReputationSpecsCompound>(specs, "_reputationSpecsController");
+            SceneBuilder.Set(reputation, "convergenceScriptableObject", Boot.Registry);
+            List(reputation, reputation.OnOptimizedListElementStateChange, Rects(reputationRow).gameObject);
+            ClansScene.Get<GameObject>(specs, "_mainGO").SetActive(false);
+            foreach (var part in new Component[] { battle, reputation }) part.transform.SetParent(ClansScene.Get<GameObject>(specs, "_mainGO").transform, false);
+        }
+
+        /// <summary>A specs list: rows of 20 in a viewport of 400, reported to the compound as they come into view.</summary>
+        private static void List(Component compound, UnityEngine.Events.UnityAction<OptimizedListElementState> onChange, GameObject row)
+        {
+            var content = Rects(ClansScene.Get<RectTransform>(compound, "_elementsParent"));
+            var viewport = Child<RectTransform>(compound.transform, "viewport");
+            viewport.sizeDelta = new Vector2(400, 400);
+            var changes = new OptimizedListElementStateUnityEvent();
+            changes.AddListener(onChange);
+            var list = ViewBuilder.Build<OptimizedList>("_optimizedList", compound.transform, ("_layout", OptimizedListLayout.List), ("_elementWidth", 400f),
+                ("_elementHeight", 20f), ("_parent", content), ("_container", content), ("_viewportRect", viewport),
+                ("_scrollRect", compound.gameObject.AddComponent<ScrollRect>()), ("_onElementStateChangeUnityEvent", changes));
+            Object.DestroyImmediate(compound.transform.Find("_optimizedList").gameObject);
+            SceneBuilder.Set(compound, "_optimizedList", list);
+            Object.DestroyImmediate(compound.transform.Find("_itemPrefab").gameObject);
+            SceneBuilder.Set(compound, "_itemPrefab", row);
+        }
+
+        /// <summary>The paid-account offer: the player's current account, then a card per account with its prices (one is
+        /// chosen, then bought) and its reset, and the way back to the main tab.</summary>
+        private static void AccountBuy(AccountBuyController buy, MainController main)
+        {
+            var compound = ClansScene.Get<AccountBuyCompound>(buy, "_compound");
+            Child<Button>(buy.transform, "back").onClick.AddListener(main.GoBack);
+            var card = ClansScene.Get<AccountCompound>(compound, "_accountPrefab");
+            foreach (var account in new[] { card, ClansScene.Get<AccountCompound>(compound, "_currentAccount") })
+            {
+                SceneBuilder.Set(account, "convergenceScriptableObject", Boot.Registry);
+                Card(account);
+            }
+            card.transform.SetParent(ClansScene.Get<RectTransform>(compound, "_accountsRoot"), false);
+            card.gameObject.SetActive(false);
+            Rects(buy);
+        }
+
+        /// <summary>An account card: its feature rows and price rows (templates under their roots), the buy and reset buttons.</summary>
+        private static void Card(AccountCompound card)
+        {
+            card.gameObject.AddComponent<Image>();
+            var spec = ViewBuilder.Build<AccountSpecRowCompound>("spec", ClansScene.Get<RectTransform>(card, "_specsRoot"), Convergence);
+            spec.gameObject.SetActive(false);
+            Replace(card, "_specPrefab", spec.gameObject);
+            var cost = ViewBuilder.Build<AccountCostRowCompound>("cost", ClansScene.Get<RectTransform>(card, "_costsRoot"), Convergence, ("_account", card));
+            cost.gameObject.SetActive(false);
+            Replace(card, "_costPrefab", cost.gameObject);
+            var buyButton = ClansScene.Get<GameObject>(card, "_buyButtonGo");
+            buyButton.transform.SetParent(ClansScene.Get<RectTransform>(card, "_costsRoot"), false);
+            buyButton.AddComponent<CanvasGroup>().interactable = false;
+            buyButton.AddComponent<Button>().onClick.AddListener(card.OnBuyButtonClicked);
+            ClansScene.Get<GameObject>(card, "_resetButtonGo").AddComponent<Button>().onClick.AddListener(card.OnResetButtonClicked);
+        }
+
+        /// <summary>The purchase dialog: the account, term and price, crystals or articules, buy and close.</summary>
+        private static BuyAccountDialogWindowCompound BuyAccountDialog()
+        {
+            var dialog = ViewBuilder.Prefab<BuyAccountDialogWindowCompound>("BuyAccountDialog", Converged);
+            ClansScene.Get<Toggle>(dialog, "_crysToggle").onValueChanged.AddListener(dialog.OnCrystalsToggle);
+            Buttons(dialog, ("buy", dialog.OnBuyClicked), ("close", dialog.Close));
+            return Rects(dialog);
+        }
+
+        /// <summary>A shown-or-edited field: the view and edit controllers under their objects, the edit button.</summary>
+        private static void Editable(Component field, Component view, Component edit, string viewGo, string editGo)
+        {
+            view.transform.SetParent(ClansScene.Get<GameObject>(field, viewGo).transform, false);
+            edit.transform.SetParent(ClansScene.Get<GameObject>(field, editGo).transform, false);
+            EditButton(field);
+        }
+
+        /// <summary>The field's edit button: it shows the field edited.</summary>
+        private static void EditButton(Component field) => ViewBuilder.Call(ClansScene.Get<GameObject>(field, "_editButton").transform, field, "SetEdited", true);
+
+        private static void Buttons(Component on, params (string name, UnityEngine.Events.UnityAction click)[] buttons)
+        {
+            foreach (var (name, click) in buttons) Child<Button>(on.transform, name).onClick.AddListener(click);
+        }
+
+        /// <summary>Puts the object in a view's field in place of the plain child built for it.</summary>
+        private static void Replace(Component view, string field, GameObject value)
+        {
+            Object.DestroyImmediate(view.transform.Find(field).gameObject);
+            SceneBuilder.Set(view, field, value);
+        }
+
+        private static T Child<T>(Transform parent, string name) where T : Component
+        {
+            var child = new GameObject(name, typeof(RectTransform));
+            child.transform.SetParent(parent, false);
+            return child.GetComponent<T>() ?? child.AddComponent<T>();
+        }
+
+        /// <summary>Gives every object of the view a rect transform, as a UI prefab's objects have.</summary>
+        private static T Rects<T>(T view) where T : Component
+        {
+            foreach (var t in view.GetComponentsInChildren<Transform>(true))
+                if (!t.GetComponent<RectTransform>()) t.gameObject.AddComponent<RectTransform>();
+            return view;
+        }
+    }
+}
