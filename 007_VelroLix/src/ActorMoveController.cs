@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using VelroLix.ThreeD.Presentation;
 using UniRx;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using VelroLix.ThreeD.Presentation;
 using UniRx;
 using UnityEngine;
 

@@ -32,7 +32,7 @@ namespace VelroLix {
         private long _timeStamp;
         public long TimeStamp => _timeStamp;
 
-        public ActorsDislocationStruct(int locationId, Vector2Int localCoordinates, Vector2Int globalCoordinates, bool entered, bool left) {
+        public ActorsDislocationStruct(int locationId, Vector2Int localCoordinates, Vector2Int globalCoordinates, bool entered = false, bool left = false) {
             _locationId = locationId;
             _localCoordinates = localCoordinates;
             _globalCoordinates = globalCoordinates;

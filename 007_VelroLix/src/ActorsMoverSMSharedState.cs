@@ -7,7 +7,7 @@ namespace VelroLix {
     /// LocationId, ActorId and CurrentCell.
     /// </summary>
     public class ActorsMoverSMSharedState : MonoBehaviour, IPoolObject {
-        public readonly Queue<(ActorMessage from, object obj)> MapUpdateCommands = new Queue<(ActorMessage from, object obj)>();
+        public readonly Queue<(ActorMessage Message, object Arg)> MapUpdateCommands = new Queue<(ActorMessage Message, object Arg)>();
 
         public bool IgnoreMapUpdates;
         public NewLocationGraph.Cell CurrentCell;

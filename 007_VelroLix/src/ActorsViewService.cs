@@ -201,7 +201,7 @@ namespace VelroLix
                         {
                             // Deserialization is queued on the main thread; the result reaches
                             // loadedMatch only when it is valid.
-                            var match = _mainThreadTasksQueuer.ScheduleTask(() => LoadableGraphic
+                            var match = _mainThreadTasksQueuer.ScheduleTask<LoadableGraphic>(() => LoadableGraphic
                                 .DeserializeCoroutine(bytes, _loadingTimeDiagnosticsStopwatch.Value, "Actors " + (isPlayer ? "(Players)" : "(Bots)"), url));
 
                             match.Subscribe(lg =>
@@ -214,7 +214,7 @@ namespace VelroLix
                         }, exception =>
                         {
                             Debug.Log($"Не хватает арта для {(isPlayer ? "актера" : "моба")}: {clientInfo.Art}");
-                            _mainThreadTasksQueuer.ScheduleTask(() => LoadableGraphic
+                            _mainThreadTasksQueuer.ScheduleTask<LoadableGraphic>(() => LoadableGraphic
                                     .DeserializeCoroutine(_defaultModel.bytes, _loadingTimeDiagnosticsStopwatch.Value, "Actor Default Model", url))
                                 .Subscribe(lg =>
                                 {

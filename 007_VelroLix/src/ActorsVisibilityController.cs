@@ -1,4 +1,3 @@
-using VelroLix.ThreeD.Presentation;
 using UnityEngine;
 
 namespace VelroLix {

@@ -1,6 +1,7 @@
 using TMPro;
 using UniRx;
 using UnityEngine;
+using Prividex.Scripts.Extensions;
 
 namespace VelroLix
 {

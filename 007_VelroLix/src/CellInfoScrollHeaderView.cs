@@ -1,7 +1,7 @@
-using Prividex.Code.Mobile;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using Prividex.Scripts.Extensions;
 
 namespace VelroLix
 {

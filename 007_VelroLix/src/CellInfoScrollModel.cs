@@ -4,6 +4,7 @@ using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces.UI;
 using UniRx;
 using UnityEngine;
+using Prividex.Code.Modules.UI.Management.Abstractions;
 
 namespace VelroLix
 {

@@ -3,6 +3,8 @@ using System.Linq;
 using Prividex.Code.Common.Interfaces.UI;
 using TMPro;
 using UnityEngine;
+using Prividex.Scripts.Extensions;
+using Prividex.Code.Modules.UI.Management.Abstractions;
 
 namespace VelroLix
 {

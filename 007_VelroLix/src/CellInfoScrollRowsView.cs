@@ -1,5 +1,4 @@
 using System.Linq;
-using Prividex.Code.Common.Extensions;
 using UnityEngine;
 
 namespace VelroLix
@@ -18,7 +17,7 @@ namespace VelroLix
             var count = groups.Select(g => g.Count()).Max();
             for (var i = 0; i < count; i++)
             {
-                var rowObject = _rowPrefab.InstantiateUnder(_rowsContainer, true);
+                var rowObject = _rowPrefab.InstantiateUnder<CellInfoScrollRowView>(_rowsContainer, true);
                 // Row i's top is shifted down by i row heights, e.g. with 20-unit rows row 2
                 // starts at -40.
                 rowObject.GetComponent<RectTransform>().offsetMax = new Vector2(0, -rowObject.GetComponent<RectTransform>().sizeDelta.y * i);

@@ -1,4 +1,5 @@
 using UnityEngine;
+using static VelroLix.LocationGraph1;
 
 namespace VelroLix
 {

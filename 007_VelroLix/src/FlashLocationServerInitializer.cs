@@ -3,7 +3,6 @@ using System.Reflection;
 using System.Xml;
 using VelroLix.FlashRewrittenClassStructure;
 using VelroLix.FlashRewrittenClassStructure.config;
-using VelroLix.FlashRewrittenClassStructure.net.server_types.worldofandrey;
 using VelroLix.FlashRewrittenClassStructure.popup;
 using UnityEngine;
                 

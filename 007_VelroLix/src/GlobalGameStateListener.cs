@@ -38,8 +38,8 @@ namespace VelroLix
 			ISettings settings = _convergenceConnector.Value.Ask<ISettings>();
 			// Subscribes before reading the current value, so the grid flag follows the setting
 			// from here on.
-			settings.AddSettingChangeHandler(BoolSettings.necessaryControls, (value) => onGridToggle(value));
-			_gridIsOn.Publish(settings.GetSetting(BoolSettings.necessaryControls));
+			settings.AddSettingChangeHandler(BoolSettings.MapGrid, (value) => onGridToggle(value));
+			_gridIsOn.Publish(settings.GetSetting(BoolSettings.MapGrid));
 		}
 
 		#endregion
@@ -56,13 +56,13 @@ namespace VelroLix
 			Debug.Log($"GlobalGameStateListener state = {stateNow}");
 			switch (stateNow)
 			{
-				case GameStates.battleLocation:
-				case GameStates.consequences:
+				case GameStates.Battle:
+				case GameStates.Cemetery:
 				{
 					// The consequences state always drops the connection, whatever the user
 					// setting says. During battle it is dropped only when the user chose to unload
 					// locations.
-					if (_unloadLocationsWhileInBattleUserSetting.Value || stateNow == GameStates.consequences)
+					if (_unloadLocationsWhileInBattleUserSetting.Value || stateNow == GameStates.Cemetery)
 					{
 						_needToConnect.Publish(false);
 						// Connected is cleared together with the request, so nothing goes on
@@ -76,7 +76,7 @@ namespace VelroLix
 
 					break;
 				}
-				case GameStates.loginScreen:
+				case GameStates.LoginScreen:
 				{
 					_needToConnect.Publish(false);
 					_connected.Publish(false);
@@ -93,9 +93,9 @@ namespace VelroLix
 			// screen included, allows it.
 			switch (stateNow)
 			{
-				case GameStates.battleLocation:
-				case GameStates.battlePlaner:
-				case GameStates.consequences:
+				case GameStates.Battle:
+				case GameStates.Chaos:
+				case GameStates.Cemetery:
 				{
 					_isInteractable.Publish(false);
 					break;

@@ -1,12 +1,8 @@
 using System;
 using System.Linq;
-using com.ootii.Messages;
 using DG.Tweening;
 using UniRx;
 using Prividex.Code.Common;
-using Prividex.Code.Common.Interfaces.UI.Panels;
-using VelroLix.AbstractFactories;
-using VelroLix.Attributes;
 using UnityEngine;
 
 namespace VelroLix

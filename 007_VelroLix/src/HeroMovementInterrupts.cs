@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Prividex.Code.Common;
 using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces.UI;
-using VelroLix.Attributes;
+using Prividex.Code.Modules.UI.Management.Abstractions;
 using UnityEngine;
 
 namespace VelroLix
@@ -22,8 +22,8 @@ namespace VelroLix
 		/// </summary>
 		private List<Uis> uisExceptions = new List<Uis>()
 		                                  {
-			                                  Uis.LocationForm,
-			                                  Uis.ActorInfo,
+			                                  Uis.CellInfo,
+			                                  Uis.MonsterInfo,
 			                                  Uis.EdgeMonitorUi,
 		                                  };
 

@@ -1,10 +1,7 @@
 using System;
 using VelroLix;
-using VelroLix.Entities;
-using VelroLix.Infrastructure;
 using UniRx;
 using UnityEngine;
-using VelroLix.Entities.Controllers;
 using Random = UnityEngine.Random;
 using DG.Tweening;
 

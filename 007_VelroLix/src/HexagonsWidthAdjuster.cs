@@ -1,5 +1,4 @@
 using DG.Tweening;
-using VelroLix.Other;
 using UnityEngine;
 
 namespace VelroLix

@@ -12,9 +12,9 @@ using Prividex.Code.Common.Xml;
 using UnityEngine;
 using UnityEngine.Networking;
 using UniRx;
-using MyStopwatch = VelroLix.Core.HiPerfTimer;
 using Type = VelroLix.XmlModels.Location.Objects.Type;
 using Action = VelroLix.XmlModels.Location.Objects.Action;
+using Prividex.Code.Modules.UI.Management.Abstractions;
 
 namespace VelroLix
 {
@@ -435,7 +435,7 @@ namespace VelroLix
             
             _objectInfoNameData.Publish(_objectXml.Title);
             IUiManager iUiManager = _convergence.Value.Ask<IUiManager>();
-            iUiManager.OpenArbitraryUi(Uis.GenericMapObjectPopup);
+            iUiManager.OpenArbitraryUi(Uis.ObjectInfo);
         }
         
         

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using System;
 using System.Collections.Generic;
-using VelroLix.ThreeD.Presentation;
 using UniRx;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Prividex.Common.Refactoring;
 using UniRx;
 using UnityEngine;
 

@@ -10,13 +10,17 @@ namespace VelroLix
         Refresh,
     }
 
+}
+
+namespace VelroLix.Location.Objects
+{
     /// <summary>A request to load a location's objects again: all of them, or one object (ObjectId &gt;= 0).</summary>
     public class LocationObjectsRefreshQuery
     {
         public readonly bool All;
         public readonly int ObjectId;
 
-        public LocationObjectsRefreshQuery(bool all, int objectId)
+        public LocationObjectsRefreshQuery(bool all, int objectId = -1)
         {
             All = all;
             ObjectId = objectId;

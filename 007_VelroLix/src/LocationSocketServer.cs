@@ -24,72 +24,72 @@ namespace VelroLix
 		/// Initialize casts this to ReactiveProperty&lt;bool&gt;, so it must be backed by one or
 		/// that assignment throws.
 		/// </summary>
-		public IObservable<bool> Initialized { get; }
+		public IObservable<bool> Initialized { get; } = new ReactiveProperty<bool>();
 
 		/// <summary>
 		/// Each handler casts its stream to Subject&lt;T&gt;; a stream backed by any other type
 		/// makes that handler throw.
 		/// </summary>
-		IObservable<MapUpdateStruct> ICaCommandsDataProvider.LocationIdMaps { get; }
+		IObservable<MapUpdateStruct> ICaCommandsDataProvider.LocationIdMaps { get; } = new Subject<MapUpdateStruct>();
 
-		IObservable<Unit> ICaCommandsDataProvider.Maps { get; }
+		IObservable<Unit> ICaCommandsDataProvider.Maps { get; } = new Subject<Unit>();
 
 
-		IObservable<HandshakeInfoStruct> ICaCommandsDataProvider.Handshakes { get; }
+		IObservable<HandshakeInfoStruct> ICaCommandsDataProvider.Handshakes { get; } = new Subject<HandshakeInfoStruct>();
 
-		IObservable<bool> ICaCommandsDataProvider.SpectatorHandshakes { get; }
+		IObservable<bool> ICaCommandsDataProvider.SpectatorHandshakes { get; } = new Subject<bool>();
 
-		IObservable<LocationChangeStruct> ICaCommandsDataProvider.LocationChanges { get; }
+		IObservable<LocationChangeStruct> ICaCommandsDataProvider.LocationChanges { get; } = new Subject<LocationChangeStruct>();
 
-		IObservable<MoveStruct> ICaCommandsDataProvider.Moves { get; }
+		IObservable<MoveStruct> ICaCommandsDataProvider.Moves { get; } = new Subject<MoveStruct>();
 
-		IObservable<Unit> ICaCommandsDataProvider.LocationIdNpcInfos { get; }
+		IObservable<Unit> ICaCommandsDataProvider.LocationIdNpcInfos { get; } = new Subject<Unit>();
 
-		IObservable<Unit> ICaCommandsDataProvider.LocationIdClientsIds { get; }
+		IObservable<Unit> ICaCommandsDataProvider.LocationIdClientsIds { get; } = new Subject<Unit>();
 
-		IObservable<Unit> ICaCommandsDataProvider.LocationIdClientsInfos { get; }
+		IObservable<Unit> ICaCommandsDataProvider.LocationIdClientsInfos { get; } = new Subject<Unit>();
 
-		IObservable<Unit> ICaCommandsDataProvider.Noops { get; }
+		IObservable<Unit> ICaCommandsDataProvider.Noops { get; } = new Subject<Unit>();
 
-		IObservable<PlayerInfoStruct> ICaCommandsDataProvider.Infos { get; }
+		IObservable<PlayerInfoStruct> ICaCommandsDataProvider.Infos { get; } = new Subject<PlayerInfoStruct>();
 
-		IObservable<PlayerStatusStruct> ICaCommandsDataProvider.Statuses { get; }
+		IObservable<PlayerStatusStruct> ICaCommandsDataProvider.Statuses { get; } = new Subject<PlayerStatusStruct>();
 
-		IObservable<MapInfoStruct> ICaCommandsDataProvider.MapInfos { get; }
+		IObservable<MapInfoStruct> ICaCommandsDataProvider.MapInfos { get; } = new Subject<MapInfoStruct>();
 
-		IObservable<Unit> ICaCommandsDataProvider.NpcInfos { get; }
+		IObservable<Unit> ICaCommandsDataProvider.NpcInfos { get; } = new Subject<Unit>();
 
-		IObservable<Unit> ICaCommandsDataProvider.ClientsIds { get; }
+		IObservable<Unit> ICaCommandsDataProvider.ClientsIds { get; } = new Subject<Unit>();
 
-		IObservable<Unit> ICaCommandsDataProvider.ClientsInfos { get; }
+		IObservable<Unit> ICaCommandsDataProvider.ClientsInfos { get; } = new Subject<Unit>();
 
-		IObservable<Unit> IServerDataProvider.ScriptMoves { get; }
+		IObservable<Unit> IServerDataProvider.ScriptMoves { get; } = new Subject<Unit>();
 
-		IObservable<Unit> IServerDataProvider.ScriptMoveFails { get; }
+		IObservable<Unit> IServerDataProvider.ScriptMoveFails { get; } = new Subject<Unit>();
 
-		IObservable<Unit> IServerDataProvider.ScriptTeleports { get; }
+		IObservable<Unit> IServerDataProvider.ScriptTeleports { get; } = new Subject<Unit>();
 
-		IObservable<Unit> IServerDataProvider.ScriptTeleportFails { get; }
+		IObservable<Unit> IServerDataProvider.ScriptTeleportFails { get; } = new Subject<Unit>();
 
-		IObservable<Unit> IServerDataProvider.ScriptMapInfos { get; }
+		IObservable<Unit> IServerDataProvider.ScriptMapInfos { get; } = new Subject<Unit>();
 
-		IObservable<Unit> IServerDataProvider.ScriptConnectionsParameters { get; }
+		IObservable<Unit> IServerDataProvider.ScriptConnectionsParameters { get; } = new Subject<Unit>();
 
-		IObservable<(string host, int port)> IServerDataProvider.ConnectFails { get; }
+		IObservable<(string host, int port)> IServerDataProvider.ConnectFails { get; } = new Subject<(string host, int port)>();
 
-		IObservable<Unit> IServerDataProvider.ConnectCloses { get; }
+		IObservable<Unit> IServerDataProvider.ConnectCloses { get; } = new Subject<Unit>();
 
-		IObservable<Unit> IServerDataProvider.Connections { get; }
+		IObservable<Unit> IServerDataProvider.Connections { get; } = new Subject<Unit>();
 
-		IObservable<MapUpdateStruct> ICeEventsDataProvider.CeMapUpdates { get; }
+		IObservable<MapUpdateStruct> ICeEventsDataProvider.CeMapUpdates { get; } = new Subject<MapUpdateStruct>();
 
-		IObservable<Unit> ICeEventsDataProvider.CeReloads { get; }
+		IObservable<Unit> ICeEventsDataProvider.CeReloads { get; } = new Subject<Unit>();
 
-		IObservable<Unit> ICeEventsDataProvider.CeStatuses { get; }
+		IObservable<Unit> ICeEventsDataProvider.CeStatuses { get; } = new Subject<Unit>();
 
-		IObservable<Unit> ICeEventsDataProvider.CeReconnects { get; }
+		IObservable<Unit> ICeEventsDataProvider.CeReconnects { get; } = new Subject<Unit>();
 
-		IObservable<Unit> ICeEventsDataProvider.CeOnMoves { get; }
+		IObservable<Unit> ICeEventsDataProvider.CeOnMoves { get; } = new Subject<Unit>();
 
 		/// <summary>
 		/// Safe to call before Initialize. The field is not cleared, so a second call disposes the

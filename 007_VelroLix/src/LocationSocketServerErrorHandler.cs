@@ -29,13 +29,13 @@ namespace VelroLix
 				var localization = _convergenceConnector.Value.Ask<IRawLocalizationDataProvider>();
 				// The localized text's %PORT% placeholder is replaced with the failed port number.
 				gameActionPopUp.ShowMessage(
-					localization.GetLocalizedString("err.check_loc_port").Replace("%PORT%", $"{a.toPort}"));
+					localization.GetLocalizedString("err.check_loc_port").Replace("%PORT%", $"{a.port}"));
 				
 				// Sends the failed IP and port as a silent bug report.
 				_silentBugs.Publish(new SilentBugReport
 				{
 					MailSubject = "Couldn't connect to location socket server", 
-					Message = $"URL: {a.toIp}:{a.toPort}"
+					Message = $"URL: {a.host}:{a.port}"
 				});
 				
 				_silentBugreportWasSent = true;

@@ -16,14 +16,14 @@ namespace VelroLix
 		private void Start()
 		{
 			// Any state other than the two battle states removes the screenshot cover.
-			_gameStates.ReactiveValue.Where(s => s != GameStates.EvangelistOnBattle &&
-			                                     s != GameStates.FishingOnBattle2).Subscribe(_ =>
+			_gameStates.ReactiveValue.Where(s => s != GameStates.Battle &&
+			                                     s != GameStates.EvolutionTrainingBattle).Subscribe(_ =>
 			{
 				_screenshootImage.enabled = false;
 				_screenshootImage.sprite = null;
 			});
-			_gameStates.ReactiveValue.Where(s => s == GameStates.EvangelistOnBattle ||
-			                                     s == GameStates.FishingOnBattle2).Subscribe(_ =>
+			_gameStates.ReactiveValue.Where(s => s == GameStates.Battle ||
+			                                     s == GameStates.EvolutionTrainingBattle).Subscribe(_ =>
 			{
 				// A screenshot is taken only when the user setting to unload locations during
 				// battle is on.

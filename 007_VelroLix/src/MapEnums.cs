@@ -52,7 +52,6 @@ namespace VelroLix
     public interface ILoader
     {
         LoaderState State { get; }
-        string WhatWeAreRequestingFor { get; }
     }
 
     /// <summary>A location's name (its digits) and build time, which its loaders read off the same object.</summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using VelroLix.Location;
 using UniRx;
 using UnityEngine;
 

@@ -4,10 +4,7 @@ using System.Linq;
 using UniRx;
 using DG.Tweening;
 using VelroLix.XmlModels;
-using VelroLix.XmlModels.Clan;
-using VelroLix.XmlModels.Common;
 using VelroLix.XmlModels.Location.Objects;
-using VelroLix.XmlModels.Map;
 using UnityEngine;
 using Action = System.Action;
 

@@ -8,6 +8,7 @@ using UnityEngine.Networking;
 using VelroLix.XmlModels.Location.Objects;
 using UniRx;
 using System.Collections;
+using VelroLix.Location.Objects;
 using VelroLix.Markup;
 using VelroLix.FlashRewrittenClassStructure.locations.data;
 

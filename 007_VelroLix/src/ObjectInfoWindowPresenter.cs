@@ -1,6 +1,7 @@
 using Prividex.Code.Common.Interfaces.UI;
 using TMPro;
 using UnityEngine;
+using Prividex.Code.Modules.UI.Management.Abstractions;
 
 namespace VelroLix
 {

@@ -1,6 +1,5 @@
 using System;
 using DG.Tweening;
-using Prividex.Code.Common.Interfaces.Drops;
 using Prividex.Code.Common.Interfaces.GameModel;
 using TMPro;
 using VelroLix.XmlModels.Location.Objects;

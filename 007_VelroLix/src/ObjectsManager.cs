@@ -1,4 +1,3 @@
-using Prividex.Common.Refactoring;
 using System;
 using System.Text;
 using System.Collections.Generic;
@@ -38,7 +37,7 @@ namespace VelroLix
         /// The ??= guards keep a second call from adding duplicate subscriptions. The callback runs
         /// at once, before any data has arrived.
         /// </summary>
-        public void Initialize(Action onFinishCallback = null, params object[] arguments)
+        public void Initialize(System.Action onFinishCallback = null, params object[] arguments)
         {
             State = LocationUtilityState.WaitingForData;
             var objectTypesLoader = GetComponent<ObjectTypesLoader>();
@@ -195,7 +194,7 @@ namespace VelroLix
         /// Removal failures are ignored here, unlike in filter, so teardown finishes even after the
         /// lists drift.
         /// </summary>
-        public void Deinitialize(Action onFinishCallback = null, params object[] arguments)
+        public void Deinitialize(System.Action onFinishCallback = null, params object[] arguments)
         {
             _ct1?.Dispose(); _ct1 = null;
             _ct2?.Dispose(); _ct2 = null;

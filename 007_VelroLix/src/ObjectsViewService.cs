@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using com.rensavik.Unity.Common;
 using UniRx;
 using UnityEngine;
 

@@ -5,7 +5,6 @@ using com.rensavik.Unity.Convergence.Abstractions;
 using DG.Tweening;
 using DG.Tweening.Core;
 using DG.Tweening.Plugins.Options;
-using Prividex.Code.Common.AnalyticsLogging;
 using Prividex.Code.Common.Interfaces.GameModel;
 using Prividex.Code.Modules.Analytics.Abstractions;
 using UniRx;

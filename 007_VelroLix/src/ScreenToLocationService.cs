@@ -1,4 +1,3 @@
-using SolroNex.XML.Classes;
 using UnityEngine;
 
 namespace VelroLix

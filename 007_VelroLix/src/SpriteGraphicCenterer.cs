@@ -1,4 +1,3 @@
-using Prividex.Code.Common.Extensions;
 using System;
 using System.Linq;
 using UniRx;

@@ -2,7 +2,6 @@ using com.rensavik.Unity.Converged;
 using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.Settings;
-using Prividex.Code.Common.Model;
 using UnityEngine;
 
 namespace VelroLix
@@ -28,8 +27,8 @@ namespace VelroLix
             _unloadLocationsWhileInBattleUserSetting.Publish(_settings.GetSetting(BoolSettings.UnloadLocationsWhileInBattle));
             _settings.AddSettingChangeHandler(BoolSettings.UnloadLocationsWhileInBattle, _unloadLocationsWhileInBattleUserSetting.Publish);
 
-            _mapVisibleAreaSetting.Publish(_settings.GetSetting(FloatSettings.MapVisibleArea));
-            _settings.AddSettingChangeHandler(FloatSettings.MapVisibleArea, _mapVisibleAreaSetting.Publish);
+            _mapVisibleAreaSetting.Publish(_settings.GetSetting(FloatSettings.MapAreaEstimatorVisibleRatio));
+            _settings.AddSettingChangeHandler(FloatSettings.MapAreaEstimatorVisibleRatio, _mapVisibleAreaSetting.Publish);
 
             _suppressMonsterNamesOnLocationsSetting.Publish(_settings.GetSetting(BoolSettings.SuppressMonsterNamesOnLocations));
             _settings.AddSettingChangeHandler(BoolSettings.SuppressMonsterNamesOnLocations, _suppressMonsterNamesOnLocationsSetting.Publish);

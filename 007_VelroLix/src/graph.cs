@@ -1,5 +1,3 @@
-using VelroLix.FlashRewrittenClassStructure.helpers;
-using VelroLix.FlashRewrittenClassStructure.net.sockets.events;
 using VelroLix.FlashRewrittenClassStructure.utils;
 using UnityEngine;
 

@@ -1,10 +1,7 @@
 using FlashSubstitutes.flash.display;
 
 using VelroLix.FlashRewrittenClassStructure.config;
-using VelroLix.FlashRewrittenClassStructure.helpers;
-using VelroLix.FlashRewrittenClassStructure.net.data_structures;
 using VelroLix.FlashRewrittenClassStructure.popup;
-using VelroLix.FlashRewrittenClassStructure.popup.data_structures;
 
 using UnityEngine;
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using Prividex.Code.Common.Interfaces;
 
 namespace Prividex.Scripts.Extensions
@@ -9,5 +10,11 @@ namespace Prividex.Scripts.Extensions
         /// </summary>
         public static string GetLocalizedString(this ConvergenceConnectorValue convergence, string key)
             => convergence.Value.Ask<IRawLocalizationDataProvider>().GetLocalizedString(key);
+
+        /// <summary>
+        /// The string for the key with each %name% replaced by its value.
+        /// </summary>
+        public static string GetAndReplaceLocalizedString(this ConvergenceConnectorValue convergence, string key, params (string name, string value)[] replacements)
+            => replacements.Aggregate(convergence.GetLocalizedString(key), (text, replacement) => text.Replace("%" + replacement.name + "%", replacement.value));
     }
 }

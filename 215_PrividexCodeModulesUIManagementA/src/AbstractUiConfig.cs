@@ -161,6 +161,7 @@ namespace Prividex.Code.Modules.UI.Management.Abstractions
         Paperdoll,
         TrainingWindow,
         NpcDialog,
+        EdgeMonitorUi,
     }
 
     /// <summary>

@@ -3,7 +3,6 @@ namespace VelroLix.FlashRewrittenClassStructure
     using FlashSubstitutes;
     using FlashSubstitutes.flash.display;
     using FlashSubstitutes.flash.utils;
-    using VelroLix.FlashRewrittenClassStructure.interfaces;
     
     // Converted from Flash ActionScript
 public sealed class imgs_con {
@@ -31,6 +30,15 @@ public sealed class imgs_con {
 		
 		// cache
 		IMGS = new FlashObject();
+	}
+
+	/// <summary>
+	/// Drops both caches and the configuration.
+	/// </summary>
+	public void destroy() {
+		img_cache = null;
+		IMGS = null;
+		Cfg = null;
 	}
 }
 }

@@ -43,6 +43,6 @@ namespace FlashSubstitutes
             catch (Exception) { return 0; }
         }
 
-        public static string unescape(string value) => value == null ? null : Uri.UnescapeDataString(value);
+        public static string unescape(object value) => value == null ? null : Uri.UnescapeDataString(Convert.ToString(value));
     }
 }

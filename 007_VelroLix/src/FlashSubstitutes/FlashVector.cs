@@ -17,6 +17,8 @@ namespace FlashSubstitutes
 
         public uint Length => (uint) _items.Count;
 
+        public int Count => _items.Count;
+
         public T this[int index]
         {
             get => _items[index];

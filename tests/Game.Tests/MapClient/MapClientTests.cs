@@ -8,6 +8,7 @@ using FlashSubstitutes.flash.utils;
 using Start;
 using UnityEngine;
 using VelroLix;
+using VelroLix.Location.Objects;
 using VelroLix.Values.Simple;
 using VelroLix.FlashRewrittenClassStructure.net;
 using Xunit;

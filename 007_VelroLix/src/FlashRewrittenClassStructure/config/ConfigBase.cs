@@ -1,11 +1,9 @@
 using System;
-using FlashSubstitutes.flash.debugger;
 using VelroLix.FlashRewrittenClassStructure.loader;
 using VelroLix.FlashRewrittenClassStructure.popup;
 using FlashSubstitutes;
 using FlashSubstitutes.flash.display;
 using FlashSubstitutes.flash.net;
-using FlashSubstitutes.flash.system;
 using FlashSubstitutes.flash.utils;
 using VelroLix.FlashRewrittenClassStructure.io;
 using VelroLix.FlashRewrittenClassStructure.net;

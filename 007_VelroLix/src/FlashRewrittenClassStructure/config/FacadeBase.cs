@@ -1,4 +1,3 @@
-using VelroLix.FlashRewrittenClassStructure.debug;
 using VelroLix.FlashRewrittenClassStructure.utils;
 
 namespace VelroLix.FlashRewrittenClassStructure.config {

@@ -6,8 +6,6 @@ using FlashSubstitutes.flash.net;
 using FlashSubstitutes.flash.utils;
 using VelroLix.FlashRewrittenClassStructure.utils;
 using VelroLix.FlashRewrittenClassStructure.loader;
-using VelroLix.FlashRewrittenClassStructure.serialization;
-using VelroLix.FlashRewrittenClassStructure.serialization.parsers;
 
 namespace VelroLix.FlashRewrittenClassStructure.config {
 	/// <summary>

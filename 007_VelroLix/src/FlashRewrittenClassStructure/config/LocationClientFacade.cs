@@ -1,5 +1,4 @@
 using FlashSubstitutes.flash.display;
-using VelroLix.FlashRewrittenClassStructure.debug;
 using VelroLix.FlashRewrittenClassStructure.utils;
 
 namespace VelroLix.FlashRewrittenClassStructure.config {

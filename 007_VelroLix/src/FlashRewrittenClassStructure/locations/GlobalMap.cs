@@ -5,7 +5,6 @@ namespace VelroLix.FlashRewrittenClassStructure.locations
     using FlashSubstitutes.flash.events;
     using FlashSubstitutes.flash.geom;
     using FlashSubstitutes;
-    using io;
     using net;
     using System.Runtime.CompilerServices;
 

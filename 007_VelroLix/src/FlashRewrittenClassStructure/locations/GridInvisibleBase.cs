@@ -1,5 +1,4 @@
 using FlashSubstitutes;
-using FlashSubstitutes.helpers;
 using System.Collections.Generic;
 
 namespace VelroLix.FlashRewrittenClassStructure.locations

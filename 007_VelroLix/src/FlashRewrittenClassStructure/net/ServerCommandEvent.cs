@@ -5,7 +5,6 @@ namespace VelroLix.FlashRewrittenClassStructure.net
     using FlashSubstitutes;
     using System;
     using System.Runtime.CompilerServices;
-    using FlashSubstitutes.helpers;
 
     /// <summary>
     /// Built from one raw command packet; the event type is the command name, so listeners

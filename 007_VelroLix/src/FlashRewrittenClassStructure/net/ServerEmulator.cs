@@ -5,12 +5,11 @@ namespace VelroLix.FlashRewrittenClassStructure.net
     using FlashSubstitutes.flash.net;
     using FlashSubstitutes.flash.utils;
     using FlashSubstitutes;
-    using io;
+    using FlashSubstitutes = global::FlashSubstitutes;
     using locations;
     using locations.data.blockDefinitions;
     using net;
     using System;
-    using FlashSubstitutes.helpers;
 
     /// <summary>
     /// Stands in for the server: answers come from registered functions first, then from fixed

@@ -3,8 +3,8 @@ namespace VelroLix.FlashRewrittenClassStructure.net
     using FlashSubstitutes.flash.events;
     using FlashSubstitutes.flash.utils;
     using FlashSubstitutes;
+    using FlashSubstitutes = global::FlashSubstitutes;
     using System;
-    using FlashSubstitutes.helpers;
 
     /// <summary>
     /// Built from one raw event packet; the event type is the protocol event name, or the type

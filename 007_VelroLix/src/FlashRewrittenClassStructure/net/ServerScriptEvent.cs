@@ -11,5 +11,13 @@ namespace VelroLix.FlashRewrittenClassStructure.net
     {
         public FlashArray Ids;
         public XmlNode Data;
+
+        /// <summary>A script's answer: Data is the root of its XML (no external entities are read).</summary>
+        public ServerScriptEvent(string type, string xml) : base(type)
+        {
+            var document = new XmlDocument { XmlResolver = null };
+            document.LoadXml(xml);
+            Data = document.DocumentElement;
+        }
     }
 }

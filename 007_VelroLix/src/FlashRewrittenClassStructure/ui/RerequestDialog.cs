@@ -25,7 +25,7 @@ namespace VelroLix.FlashRewrittenClassStructure.ui
         public const string EventRetry = "eventOk";
         public const string EventWaitMore = "eventCancel";
 
-        public RerequestDialog(string info, bool haveWaitButton, int timeoutSeconds, bool isWaitForRetry, bool isTextFromInfoParameterOnly=false)
+        public RerequestDialog(string info, bool haveWaitButton, int timeoutSeconds, bool isWaitForRetry = false, bool isTextFromInfoParameterOnly=false)
         {
             _timeoutSeconds = timeoutSeconds;
             _isWaitForRetry = isWaitForRetry;
@@ -58,6 +58,16 @@ namespace VelroLix.FlashRewrittenClassStructure.ui
             // The labels and flags must be set before init builds the form.
             init();
             addEventListener(EventClose, close, false, 0, true);
+        }
+
+        /// <summary>
+        /// Stops the countdown; called from outside (no event), it also closes the dialog. It listens to the dialog's
+        /// own close too, so that close does not close it again.
+        /// </summary>
+        public void close(FlashEvent e)
+        {
+            _timer?.stop();
+            if (e == null) Close();
         }
     }
 }

@@ -8,7 +8,7 @@ namespace VelroLix.FlashRewrittenClassStructure.utils
         /// A null date means the current UTC time; the template goes to DateTime.ToString, so its
         /// letters follow .NET format rules.
         /// </summary>
-        public static string formatDateTime(DateTime? date, string template = "HH:mm:SS DD.MM.YYYY") {
+        public static string formatDateTime(DateTime? date = null, string template = "HH:mm:ss dd.MM.yyyy") {
             if (!date.HasValue) date = DateTime.UtcNow;
 
             return date.Value.ToString(template);

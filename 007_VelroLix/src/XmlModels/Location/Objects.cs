@@ -86,6 +86,9 @@ namespace VelroLix.XmlModels.Location.Objects
 
         [XmlAttribute(AttributeName = "title")]
         public string Title { get; set; }
+
+        [XmlAttribute(AttributeName = "obj_type")]
+        public string Obj_type { get; set; }
     }
 
     /// <summary>Whether the location has objects that come and go (reloaded periodically).</summary>

@@ -20,5 +20,10 @@ namespace FlashSubstitutes.flash.display
             this.height = height;
             this.transparent = transparent;
         }
+
+        /// <summary>Draws the source into the bitmap through the matrix (nothing is drawn here).</summary>
+        public void draw(IFlashBitmapDrawable source, FlashMatrix matrix = null)
+        {
+        }
     }
 }

@@ -1,9 +1,29 @@
 namespace FlashSubstitutes.flash.display
 {
     /// <summary>
-    /// Has no members; it exists only to type FlashSprite.Graphics.
+    /// A sprite's vector drawing (FlashSprite.Graphics). Nothing is drawn here: the calls are accepted and kept
+    /// nowhere.
     /// </summary>
     public class FlashGraphics
     {
+        public void Clear()
+        {
+        }
+
+        public void beginFill(uint color, float alpha = 1f)
+        {
+        }
+
+        public void DrawRect(float x, float y, float width, float height)
+        {
+        }
+
+        public void DrawRoundRect(float x, float y, float width, float height, float ellipseWidth, float ellipseHeight)
+        {
+        }
+
+        public void EndFill()
+        {
+        }
     }
 }

@@ -21,7 +21,7 @@ namespace FlashSubstitutes.flash.utils
 
         public FlashByteArray(byte[] bytes)
         {
-            _bytes.AddRange(bytes);
+            if (bytes != null) _bytes.AddRange(bytes);
         }
 
         public uint Position { get; set; }
@@ -35,6 +35,8 @@ namespace FlashSubstitutes.flash.utils
         public bool BytesAreAvailable => BytesAvailable > 0;
 
         public byte[] ToArray() => _bytes.ToArray();
+
+        public byte[] ToByteArray() => _bytes.ToArray();
 
         public void Uncompress()
         {

@@ -1,0 +1,7 @@
+namespace VelroLix.FlashRewrittenClassStructure
+{
+    /// <summary>The Flash client's resource manager, shared through TMResourceManager.instance.</summary>
+    public interface ITMResourceManager
+    {
+    }
+}
