@@ -27,8 +27,7 @@ namespace Start.Scenes
             (string, object)[] Converged = { ("convergenceScriptableObject", registry), ("registerInConvergence", true) };
 
             SceneBuilder.Add<XmlDataProvider>("XmlDataProvider", ("convergence", registry));
-            SceneBuilder.Add<HttpServerInitializer>("HttpServerInitializer", ("_connector", registry),
-                ("_convergenceConnector", values.Convergence), ("_httpHost", values.HttpHost), ("_httpServer", values.HttpServer));
+            MapClientScene.Build(registry, values);
             SceneBuilder.Add<PoolsInitializer>("Pools", ("_pools", new[] { Container<PoolBaseContainer>(values.Pool) }));
 
             // The chat panel, as ChatOpener's prefab: created under the UI manager's chat container once the chat's

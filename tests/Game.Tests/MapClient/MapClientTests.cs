@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Xml;
+using UniRx;
 using FlashSubstitutes;
 using FlashSubstitutes.flash.utils;
 using Start;
@@ -11,6 +13,7 @@ using VelroLix;
 using VelroLix.Location.Objects;
 using VelroLix.Values.Simple;
 using VelroLix.FlashRewrittenClassStructure.net;
+using VelroLix.FlashRewrittenClassStructure.config;
 using Xunit;
 
 namespace Game.Tests.MapClient
@@ -112,6 +115,72 @@ namespace Game.Tests.MapClient
             ids.Position = 0;
             var clientIds = CommandDataParser.Parse(ids, Protocol.GetCommandInfo(10).argsIn);
             Assert.Equal(new object[] { 55, 66 }, (object[]) clientIds[9]);
+        }
+
+        /// <summary>A packet as the locations server sends it: its sequence id, command id, status (or event id), body.</summary>
+        private static FlashByteArray Packet(uint id, short command, short status, Action<FlashByteArray> body = null)
+        {
+            var packet = new FlashByteArray();
+            packet.WriteUnsignedInt(id);
+            packet.WriteShort(command);
+            packet.WriteShort(status);
+            body?.Invoke(packet);
+            packet.Position = 0;
+            return packet;
+        }
+
+        private static XmlDocument Xml(string text)
+        {
+            var xml = new XmlDocument();
+            xml.LoadXml(text);
+            return xml;
+        }
+
+        [Fact]
+        public void TheFlashServerHandsAnAnswerOnBeforeTheEventsBehindItAndDropsAPacketOutOfSequence()
+        {
+            var initializer = SceneBuilder.Add<FlashLocationServerInitializer>("FlashLocationServerInitializer",
+                ("_stageHolder", SceneBuilder.Add<StageHolder>("StageHolder")), ("_locationSetting", SceneBuilder.Asset<LocationSettings>()),
+                ("_objecttypesXmlUrl", SceneBuilder.Asset<StringValue>()), ("_locationDataPath", SceneBuilder.Asset<StringValue>()),
+                ("_actionIconsXmlUrl", SceneBuilder.Asset<StringValue>()), ("_actionsXmlUrl", SceneBuilder.Asset<StringValue>()),
+                ("_actionUrl", SceneBuilder.Asset<StringValue>()));
+            var server = initializer.Initialize(Xml("<root><left_frame><fv><param><name>host</name><value>127.0.0.1</value></param>" +
+                "<param><name>port</name><value>9001</value></param><param><name>user_id</name><value>1001</value></param></fv></left_frame></root>"), Xml("<root/>"));
+            Assert.Equal((9001, 1001), (LocationClientConfig.instance.Port, LocationClientConfig.instance.UserId));
+            var socketServer = SceneBuilder.Asset<LocationSocketServer>();
+            socketServer.Initialize(server);
+            var seen = new List<string>();
+            ((ICaCommandsDataProvider) socketServer).Statuses.Subscribe(s => seen.Add($"status {s.LocationId} {s.X},{s.Y}"));
+            ((ICeEventsDataProvider) socketServer).CeMapUpdates.Subscribe(u =>
+                seen.AddRange(u.Infos.SelectMany(i => i.Clients.Select(c => $"update {u.LocationId} {i.Position} {i.Status} {c.Name} race {(sbyte) c.Race}"))));
+
+            // Connected through the emulator (no socket); a command is out, its answer awaited: the map update that
+            // comes first waits behind the answer.
+            server.AlwaysUseEmulator = true;
+            server.connect();
+            server.emulateOutput();
+            server.emulateInput(Packet(40, Protocol.CmdEvent, 4, p =>
+            {
+                p.WriteInt(17);
+                p.WriteShort(1);
+                p.WriteByte(3); p.WriteByte(4); p.WriteByte((byte) MapCellStatus.Fight);
+                p.WriteShort(1);
+                p.WriteByte(1); p.WriteInt(100); p.WriteUTF("hero"); p.WriteInt(7); p.WriteByte(2); p.WriteByte(12); p.WriteByte(1);
+            }));
+            Assert.Empty(seen);
+            server.emulateInput(Packet(41, Protocol.GetCommandId("CA_STATUS"), Protocol.CsSuccess, p =>
+            {
+                p.WriteInt(17); p.WriteByte(5); p.WriteByte(6); p.WriteShort(0);
+            }));
+            Assert.Equal(new[] { "status 17 5,6", "update 17 (3, 4) Fight hero race 2" }, seen);
+
+            // A packet whose sequence id skips one drops the connection; nothing of it comes through.
+            server.emulateInput(Packet(43, Protocol.GetCommandId("CA_STATUS"), Protocol.CsSuccess, p =>
+            {
+                p.WriteInt(18); p.WriteByte(1); p.WriteByte(1); p.WriteShort(0);
+            }));
+            Assert.Equal(2, seen.Count);
+            Assert.False(server.IsOnline);
         }
 
         private static NewLocationGraph Graph()

@@ -33,7 +33,8 @@ namespace VelroLix.FlashRewrittenClassStructure.config {
 		public static string BugReportUrl;
 		public static string JsFlashInputFunctionName;
 		
-		public const string OuterPlaceForLocal = "http://192.168.1.61/";
+		// The outer host for local runs (and the locations server's fallback host): a setting, which a run points at its server.
+		public static string OuterPlaceForLocal = "http://192.168.1.61/";
 		
 		private FlashStage _stageLink;
 		private TMAppContext _client;

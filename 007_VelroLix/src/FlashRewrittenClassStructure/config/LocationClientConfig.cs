@@ -114,8 +114,6 @@ namespace VelroLix.FlashRewrittenClassStructure.config {
 			setUrlVariable("locationDataPath",Parameters["LocationDataPath"], "files/locations/", false);
 			setUrlVariable("flAssets1Url",Parameters["flAssetsUrl"], FilesFolderUrl + "flash/fl_assets_p1.swf", true);
 			setUrlVariable("flAssetsGfxUrl",Parameters["flAssetsGfxUrl"], FilesFolderUrl + "flash/fl_location_client_gfx.swf", true);
-			// A null default here would make setUrlVariable call ToString on null when the
-			// parameter is absent.
 			setUrlVariable("actionScriptUrl",Parameters["actionUrl"], null, false);
 			setUrlVariable("locationInfoXmlUrl",Parameters["locationInfoXmlUrl"], null, false);
 			setUrlVariable("connectXmlUrl",Parameters["connectXmlUrl"], null, false);
@@ -144,9 +142,9 @@ namespace VelroLix.FlashRewrittenClassStructure.config {
 			// noop_delay is given in seconds; "20" becomes 20000 ms.
 			NoopDelay = FlashSubstitutes.FlashSubstitutes.parseInt((string)Parameters["noop_delay"]) * 1000;
 			
-			if (Host == null) Host = "192.168.1.61";
+			if (Host == null) Host = new Uri(OuterPlaceForLocal).Host;
 			
-			if (HostPolicy == null) HostPolicy = "http://192.168.1.61";
+			if (HostPolicy == null) HostPolicy = OuterPlaceForLocal.TrimEnd('/');
 
 			// Fallbacks apply only when a value is missing or zero.
 			if (Port == 0) Port = 8799;
@@ -188,7 +186,7 @@ namespace VelroLix.FlashRewrittenClassStructure.config {
 		/// An absent value takes defaultValue; the local full-url step is skipped when asked.
 		/// </summary>
 		public void setUrlVariable(string variableName, object variableValue, object defaultValue = null, bool dontCreateFullUrlForLocal = false) {
-			this[variableName] = (FlashSubstitutes.FlashSubstitutes.unescape(variableValue) ?? defaultValue.ToString());
+			this[variableName] = (FlashSubstitutes.FlashSubstitutes.unescape(variableValue) ?? defaultValue?.ToString());
 			if (IsLocal && !dontCreateFullUrlForLocal) this[variableName] = createFullUrlForLocal((string) this[variableName]);
 		}
 		

@@ -22,7 +22,7 @@ namespace VelroLix.FlashRewrittenClassStructure.options {
 		
 		public T value {
 			get {
-				T result = (T)_so.getData<T>()[CookieName];
+				object result = _so.getData<T>()[CookieName];
 				// A missing key reads as null; the default is written back (and flushed) so later
 				// reads find a stored value.
 				if (result == null)
@@ -30,7 +30,7 @@ namespace VelroLix.FlashRewrittenClassStructure.options {
 					value = DefaultValue;
 					return DefaultValue;
 				}
-				return result;
+				return (T)result;
 			}
 			// Every assignment flushes the store immediately, so setting many options in a row
 			// costs one flush each.
