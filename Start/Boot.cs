@@ -58,6 +58,7 @@ namespace Start
             SceneManager.RegisterScene("Main", BuildMain);
             SceneManager.RegisterScene("StandaloneTargetAdditions", LoginScene.Build);
             SceneManager.RegisterScene("EffectsEditor", EffectsEditorScene.Build);
+            SceneManager.RegisterScene("LocationsEditor", LocationsEditorScene.Build);
             Mandatory("Helpers", HelpersScene.Build);
             Mandatory("UiHelpers", UiHelpersScene.Build);
             Mandatory("ZenbeRix", ZenbeRixScene.Build);

@@ -63,6 +63,11 @@ namespace Prividex.Code.Modules.LocationsEditor
         private LocationsEditorNeighbours neighboursUIPrefab;
         [SerializeField]
         private int debugLocationId;
+        // The hosts are settings: the game's (the map files, the statics and the save script) and the admin's.
+        [SerializeField]
+        private string mainHost = "http://test.game.example/";
+        [SerializeField]
+        private string adminkaHost = "http://test.game.example:476/";
 
         private int locationId;
         private string mainHostUrl;
@@ -109,7 +114,7 @@ namespace Prividex.Code.Modules.LocationsEditor
         /// The statics host and the main host are the same address, so background and object assets
         /// load from the same server as the map file.
         /// </summary>
-        public string GetMainHostUrl() => "http://test.game.example/";
+        public string GetMainHostUrl() => mainHost;
 
         public string GetHardcodedMainHostUrl() => GetMainHostUrl();
 
@@ -184,7 +189,7 @@ namespace Prividex.Code.Modules.LocationsEditor
             connector.EditorInstance = this;
 
             mainHostUrl = GetMainHostUrl();
-            adminkaHostUrl = "http://test.game.example:476/";
+            adminkaHostUrl = adminkaHost;
             messages = mainConvergence.Ask<IMessageDisplay>();
             yesNo = mainConvergence.Ask<IYesNoWindow>();
             blocker = mainConvergence.Ask<IGlobalPreloader>();
@@ -351,10 +356,10 @@ namespace Prividex.Code.Modules.LocationsEditor
                         {
                             var cellInLocation = LocationsUtils.CellNumberToCellInLocation(i);
                             locationData.CellInLocationToAllowedRaces[cellInLocation].Add(
-                                Races.Monsters
+                                Races.Human
                             );
                             locationData.CellInLocationToAllowedRaces[cellInLocation].Add(
-                                Races.Cats
+                                Races.Dwarf
                             );
                         }
                         yesNoIsSelectionMade = true;
@@ -578,10 +583,10 @@ namespace Prividex.Code.Modules.LocationsEditor
                                                 .CellNumberToCellInLocation(i);
                                             locationData.CellInLocationToAllowedRaces[
                                                 cellInLocation
-                                            ].Add(Races.Monsters);
+                                            ].Add(Races.Human);
                                             locationData.CellInLocationToAllowedRaces[
                                                 cellInLocation
-                                            ].Add(Races.Cats);
+                                            ].Add(Races.Dwarf);
                                         }
                                     }
                                     else
@@ -605,20 +610,20 @@ namespace Prividex.Code.Modules.LocationsEditor
                                                 case 0:
                                                     locationData.CellInLocationToAllowedRaces[
                                                         cellInLocation
-                                                    ].Add(Races.Monsters);
+                                                    ].Add(Races.Human);
                                                     locationData.CellInLocationToAllowedRaces[
                                                         cellInLocation
-                                                    ].Add(Races.Cats);
+                                                    ].Add(Races.Dwarf);
                                                     break;
                                                 case 2:
                                                     locationData.CellInLocationToAllowedRaces[
                                                         cellInLocation
-                                                    ].Add(Races.Monsters);
+                                                    ].Add(Races.Human);
                                                     break;
                                                 case 3:
                                                     locationData.CellInLocationToAllowedRaces[
                                                         cellInLocation
-                                                    ].Add(Races.Cats);
+                                                    ].Add(Races.Dwarf);
                                                     break;
                                                 default:
                                                     disallowedCells.Add(
@@ -626,10 +631,10 @@ namespace Prividex.Code.Modules.LocationsEditor
                                                     );
                                                     locationData.CellInLocationToAllowedRaces[
                                                         cellInLocation
-                                                    ].Add(Races.Monsters);
+                                                    ].Add(Races.Human);
                                                     locationData.CellInLocationToAllowedRaces[
                                                         cellInLocation
-                                                    ].Add(Races.Cats);
+                                                    ].Add(Races.Dwarf);
                                                     break;
                                             }
 
@@ -1053,16 +1058,16 @@ namespace Prividex.Code.Modules.LocationsEditor
                 var allowedRaces = locationData.CellInLocationToAllowedRaces[cellInLocation];
                 // A cell with neither race writes no byte, which makes the block shorter than the
                 // length written above it.
-                if (allowedRaces.Contains(Races.Monsters)
-                    && allowedRaces.Contains(Races.Cats))
+                if (allowedRaces.Contains(Races.Human)
+                    && allowedRaces.Contains(Races.Dwarf))
                 {
                     blocksBytesList.Add(0);
                 }
-                else if (allowedRaces.Contains(Races.Monsters))
+                else if (allowedRaces.Contains(Races.Human))
                 {
                     blocksBytesList.Add(2);
                 }
-                else if (allowedRaces.Contains(Races.Cats))
+                else if (allowedRaces.Contains(Races.Dwarf))
                 {
                     blocksBytesList.Add(3);
                 }
@@ -1106,7 +1111,7 @@ namespace Prividex.Code.Modules.LocationsEditor
             deflaterOutputStream.Write(bytesArray);
             deflaterOutputStream.Finish();
 
-            var uriString = $"http://test.game.example/locsave.php?t={locationId}";
+            var uriString = $"{mainHostUrl}locsave.php?t={locationId}";
             var request = new UnityWebRequest(new Uri(uriString), "POST")
             {
                 uploadHandler = new UploadHandlerRaw(memoryStream.ToArray()),
@@ -1149,7 +1154,7 @@ namespace Prividex.Code.Modules.LocationsEditor
             {
                 Id = GetNewObjectId(),
                 TypeId = typeId,
-                Layer = LocationsProtocol.RenderingLayers.LocationsObject,
+                Layer = LocationsProtocol.RenderingLayers.Actors,
                 AccessCells = new List<Vector2Int>(),
                 WorldRelativePosition = Vector2Int.zero
             };

@@ -89,7 +89,7 @@ namespace Prividex.Code.Modules.LocationsEditor
                 var worldPoint = cameraa.ScreenToWorldPoint(newMouseWindowsPosition);
                 // With bounds on, hits are tested against the bounding box, otherwise against the
                 // full shape. An empty spot clears the selection.
-                var objectUnderPointer = LocationsObjectUnderWorldPointStaticResolver.GetTopLocationsObjectUnderWorldPoint2D(runningLocationsObjects, worldPoint, isAabbOn ? ResolverModes.Aabb : ResolverModes.Full);
+                var objectUnderPointer = LocationsObjectUnderWorldPointStaticResolver.GetTopLocationsObjectUnderWorldPoint2D(runningLocationsObjects, worldPoint, isAabbOn ? ResolverModes.AABB : ResolverModes.Geometry);
 
                 if (objectUnderPointer != null)
                 {
@@ -135,7 +135,7 @@ namespace Prividex.Code.Modules.LocationsEditor
                                     // Without an axis lock, a drag moves the object only while the
                                     // pointer's previous position is over the object.
                                     var lastMouseWorldPosition = cameraa.ScreenToWorldPoint(lastMouseScreenPosition);
-                                    if (LocationsObjectUnderWorldPointStaticResolver.IsLocationsObjectUnderWorldPoint(selectedObject, lastMouseWorldPosition, isAabbOn ? ResolverModes.Aabb : ResolverModes.Full))
+                                    if (LocationsObjectUnderWorldPointStaticResolver.IsLocationsObjectUnderWorldPoint(selectedObject, lastMouseWorldPosition, isAabbOn ? ResolverModes.AABB : ResolverModes.Geometry))
                                     {
                                         switch (currentEditMode)
                                         {

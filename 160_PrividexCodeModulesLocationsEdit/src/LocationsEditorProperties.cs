@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using com.rensavik.Unity.Convergence.Abstractions;
 using Prividex.Code.Common.EnumsAndConstants;
-using Prividex.Code.Common.Extensions;
 using Prividex.Code.Common.Interfaces.UI.Hints;
 using Prividex.Code.Common.Interfaces.UI.YesNoWindow;
 using Prividex.Code.Modules.Locations.Commons;
@@ -145,11 +144,11 @@ namespace Prividex.Code.Modules.LocationsEditor
       // both arrays must keep the same order and length.
       layersEnums = new LocationsProtocol.RenderingLayers[]
       {
-        LocationsProtocol.RenderingLayers.Below,
+        LocationsProtocol.RenderingLayers.Bottom,
         LocationsProtocol.RenderingLayers.BelowActors,
         LocationsProtocol.RenderingLayers.Actors,
         LocationsProtocol.RenderingLayers.AboveActors,
-        LocationsProtocol.RenderingLayers.Above
+        LocationsProtocol.RenderingLayers.Top
       };
 
       layersTitles = new string[]
@@ -339,7 +338,7 @@ namespace Prividex.Code.Modules.LocationsEditor
 
       OnAlwaysShowAnimation.Invoke(locationsObjectData.AlwaysShowAnimation);
       OnIsAnimation.Invoke(locationsObjectData.IsConsideredAnimation);
-      OnIsNewRazmap.Invoke(locationsObjectData.RazmapType == LocationsObjectData.RazmapTypes.NewRazmaps);
+      OnIsNewRazmap.Invoke(locationsObjectData.RazmapType == LocationsObjectData.RazmapTypes.NewRazmap);
 
       // These read locationsObjectData, which must be assigned first, and the action and icon
       // lists, which must already have been received.
@@ -556,7 +555,7 @@ namespace Prividex.Code.Modules.LocationsEditor
     public void SetIsNewRazmap(bool value)
     {
       locationsObjectData.RazmapType =
-        value ? LocationsObjectData.RazmapTypes.NewRazmaps : LocationsObjectData.RazmapTypes.OldRazmaps;
+        value ? LocationsObjectData.RazmapTypes.NewRazmap : LocationsObjectData.RazmapTypes.LegacyRazmap;
       OnIsNewRazmap.Invoke(value);
     }
 

@@ -26,7 +26,7 @@ namespace Prividex.Code.Common.Utils
             monoBehaviour = go.AddComponent<ShmonoBehaviour>();
         }
         
-        public static T Deserialize<T>( XElement xElement )
+        public static T Deserialize<T>( this XElement xElement )
         {            
             return (T)new XmlSerializer( typeof(T) ).Deserialize( xElement.CreateReader() );
         }

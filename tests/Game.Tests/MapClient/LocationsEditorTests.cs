@@ -1,0 +1,40 @@
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using Game.Tests.Login;
+using Start;
+using Start.Scenes;
+using UnityEngine.Engine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests.MapClient
+{
+    /// <summary>160's staff editor, run instead of the game against the stand-in.</summary>
+    public class LocationsEditorTests : LoginTest
+    {
+        private static byte[] Inflated(byte[] packed)
+        {
+            using var output = new MemoryStream();
+            using (var zlib = new ZLibStream(new MemoryStream(packed), CompressionMode.Decompress)) zlib.CopyTo(output);
+            return output.ToArray();
+        }
+
+        [Fact]
+        public void TheEditorLoadsTheLocationsMapAndSavesItBackToTheHost()
+        {
+            EngineLoop.Reset();
+            Boot.ServerUrl = Server.Url;
+            Boot.RegisterScenes();
+            SceneManager.LoadScene("LocationsEditor");
+            var file = Path.Combine(DataDir, "www", "files", "locations", $"{LocationsEditorScene.LocationId:D8}.map");
+            var original = File.ReadAllBytes(file);
+            RunUntil(() => EngineLoop.FindPath("LocationsEditor/Entries/Entry(Clone)") != null);
+
+            Command("click LocationsEditor/Save");
+            RunUntil(() => Requested($"locsave.php?t={LocationsEditorScene.LocationId}"));
+            RunUntil(() => Message("Сохранено."));
+            Assert.Equal(Inflated(original), Inflated(File.ReadAllBytes(file)));
+        }
+    }
+}
