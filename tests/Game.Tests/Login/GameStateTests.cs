@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.GameModel;
@@ -62,8 +63,11 @@ namespace Game.Tests.Login
             File.WriteAllText(PlayerFile, "<player agreed=\"1\"/>");
             StartProgram();
             SignIn("hero", "hero123");
-            RunUntil(() => Shown("MessageDisplay")?.StartsWith("Could not reach the server: ") == true);
+            // The map client's load of the same data fails too, and its error is reported as a bug: both messages show.
+            RunUntil(() => EngineLoop.Dump().Contains("messageTextField  \"Could not reach the server: ") && Message("common.BugHappened"));
             File.WriteAllText(PlayerFile, player.Replace("MainObject", "bankBuildingObject"));
+            Command("click UI/overlayContainer/MessageDisplay(Clone)/buttonLabel");
+            RunUntil(() => EngineLoop.Dump().Split('\n').Count(line => line.EndsWith("MessageDisplay(Clone)")) == 1);
             Command("click UI/overlayContainer/MessageDisplay(Clone)/buttonLabel");
             RunUntil(() => Model.GameState == GameStates.Bank);
         }
