@@ -38,6 +38,9 @@ namespace VelroLix
         private StringValue _httpHost;
         [SerializeField]
         private HttpServer _httpServer;
+        // The upload script's port on the host: a setting.
+        [SerializeField]
+        private int _uploadPort = 579;
 
         private bool _isUploading;
         private string _uploadResult;
@@ -192,8 +195,8 @@ namespace VelroLix
                         };
 
                         var pathval = "/mods/scripts/unity_editors_upload.php";
-                        // The host value is joined to the fixed port 579 and the script path.
-                        var path = UnityWebRequest.UnEscapeURL($"{_httpHost.Value}:579{pathval}");
+                        // The host value is joined to the upload port and the script path.
+                        var path = UnityWebRequest.UnEscapeURL($"{_httpHost.Value}:{_uploadPort}{pathval}");
                         _httpServer.PostRequestBytesObservable(path, parameters, null)
                             .Subscribe(
                                 _ =>

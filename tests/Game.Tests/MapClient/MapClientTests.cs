@@ -139,6 +139,7 @@ namespace Game.Tests.MapClient
         [Fact]
         public void TheFlashServerHandsAnAnswerOnBeforeTheEventsBehindItAndDropsAPacketOutOfSequence()
         {
+            ConfigBase.OuterPlaceForLocal = "http://127.0.0.1/";
             var initializer = SceneBuilder.Add<FlashLocationServerInitializer>("FlashLocationServerInitializer",
                 ("_stageHolder", SceneBuilder.Add<StageHolder>("StageHolder")), ("_locationSetting", SceneBuilder.Asset<LocationSettings>()),
                 ("_objecttypesXmlUrl", SceneBuilder.Asset<StringValue>()), ("_locationDataPath", SceneBuilder.Asset<StringValue>()),
