@@ -74,6 +74,8 @@ namespace Start
             Mandatory("Auction", AuctionScene.Build);
             Mandatory("Bank", BankScene.Build);
             Mandatory("ZenbeRixWindows", ZenbeRixWindowsScene.Build);
+            Mandatory("ZenbeRixBuildings", ZenbeRixBuildingsScene.Build);
+            Mandatory("Economy", EconomyScene.Build);
         }
 
         /// <summary>Registers a scene that SystemController loads with the mandatory ones.</summary>

@@ -147,7 +147,7 @@ namespace Start.Scenes
         /// An item's info: its rows (title, rarity colour, level, durability, price, type, cooldown, slot, set and bonuses,
         /// expiry, sockets, rune, stats, description, recipes), texts authored as the localization's keys.
         /// </summary>
-        private static ItemInfoInner ItemInfoInner(Transform parent)
+        internal static ItemInfoInner ItemInfoInner(Transform parent)
         {
             var clickable = ViewBuilder.Prefab<Prividex.Code.Modules.UI.ItemWorks.ItemInfo.ClickableItemName>("ClickableItemName");
             var bindings = ViewBuilder.Build<ItemInfoInnerBindings>("bindings", parent,
@@ -220,7 +220,7 @@ namespace Start.Scenes
             return view;
         }
 
-        private static T Child<T>(Transform parent, string name) where T : Component
+        internal static T Child<T>(Transform parent, string name) where T : Component
         {
             var child = new GameObject(name);
             child.transform.SetParent(parent, false);
@@ -228,7 +228,7 @@ namespace Start.Scenes
         }
 
         /// <summary>Gives a UI object its rect transform, as the prefabs' objects have.</summary>
-        private static RectTransform Ui(GameObject go) => go.GetComponent<RectTransform>() ?? go.AddComponent<RectTransform>();
+        internal static RectTransform Ui(GameObject go) => go.GetComponent<RectTransform>() ?? go.AddComponent<RectTransform>();
 
         /// <summary>
         /// The inventory: its controller, view and a light skin (tabs by tab tag, rarity and whole-inventory filters,
@@ -370,7 +370,7 @@ namespace Start.Scenes
         }
 
         /// <summary>Puts a field's own child in place of the plain one built for it.</summary>
-        private static T Replace<T>(T bindings, string field, Component value) where T : Component
+        internal static T Replace<T>(T bindings, string field, Component value) where T : Component
         {
             var placeholder = bindings.transform.Find(field);
             if (placeholder != null && placeholder != value.transform) Object.DestroyImmediate(placeholder.gameObject);
@@ -388,7 +388,7 @@ namespace Start.Scenes
         }
 
         /// <summary>Puts the pooled item's component on the object a form's field names, so the form can show a model in it.</summary>
-        private static T WithItem<T>(T bindings, string field) where T : Component
+        internal static T WithItem<T>(T bindings, string field) where T : Component
         {
             var item = ViewBuilder.Build<Item>(field + "Item", bindings.transform);
             Ui(item.gameObject);
