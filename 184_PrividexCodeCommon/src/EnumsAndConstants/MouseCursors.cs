@@ -26,5 +26,6 @@ namespace Prividex.Code.Common.EnumsAndConstants
         Link = Pointer,
         Heal,
         HELP,
+        Grab = Pointer,
     }
 }
