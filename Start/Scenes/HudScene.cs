@@ -22,7 +22,7 @@ namespace Start.Scenes
     /// </summary>
     internal static class HudScene
     {
-        /// <summary>The value asset the current location's title is published to; the location nameplate shows it.</summary>
+        /// <summary>The value asset the map's nameplate (153) publishes the current location's title to; the location nameplate shows it.</summary>
         public static StringReactiveStatefulValue LocationName { get; private set; }
 
         public static void Build()

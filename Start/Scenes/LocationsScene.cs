@@ -88,6 +88,7 @@ namespace Start.Scenes
             var title = Text<TextMeshProUGUI>("LocationTitle", root);
             var onTitle = new UnityEvent<string>();
             onTitle.AddListener(text => title.SetText(text ?? ""));
+            onTitle.AddListener(HudScene.LocationName.PublishMethod);
             SceneBuilder.Add<LocationNameplateKostylchik>("Nameplate", root, ("onLocationTitleChange", onTitle));
             var arrow = SceneBuilder.Add<SpriteRenderer>("QuestArrow", root);
             arrow.enabled = false;

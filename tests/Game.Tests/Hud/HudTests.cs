@@ -5,7 +5,6 @@ using Prividex.Code.Common.Interfaces.GameModel;
 using Prividex.Code.Common.Interfaces.Settings;
 using Prividex.Code.Modules.UI.LocationLoadHint;
 using Start;
-using Start.Scenes;
 using UnityEngine;
 using UnityEngine.Engine;
 using Xunit;
@@ -56,8 +55,7 @@ namespace Game.Tests.Hud
         public void TheLocationNameplateShowsTheLocationsTitleAndTheLoadHintTheMainDatasHint()
         {
             SignInAsHero();
-            HudScene.LocationName.Publish("Old Mill");
-            Assert.Equal("Old Mill", Text("HUD/LocationNameplate/locationNameTextField"));
+            RunUntil(() => Text("HUD/LocationNameplate/locationNameTextField") == "Main square", 20);
             EngineLoop.FindPath("HUD/LocationLoadHint").GetComponent<LocationLoadHint>().Show();
             Assert.Equal("Welcome back to the main square.", Text("HUD/LocationLoadHint/root/textField"));
         }

@@ -42,6 +42,7 @@ namespace Game.Tests.Locations
             ClickCell(14, 5);
             RunUntil(() => HeroCell == new Vector2Int(14, 5), 20);
             RunUntil(() => Find("LocationTitle").GetComponent<TMPro.TMP_Text>().text == "East road");
+            Assert.Equal("East road", EngineLoop.FindPath("HUD/LocationNameplate/locationNameTextField").GetComponent<TMPro.TMP_Text>().text);
             // Far field (location 5) is beside East road only.
             RunUntil(() => EngineLoop.Dump().Contains("00000005 x1"));
             Assert.Contains("location=\"2\" cell=\"1,5\"", File.ReadAllText(Path.Combine(DataDir, "locations", "hero.xml")));
