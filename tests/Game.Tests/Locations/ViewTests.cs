@@ -2,10 +2,10 @@ using System.Collections.Generic;
 using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.Settings;
-using Prividex.Code.Modules.ChatCommands.Abstractions;
 using Prividex.Code.Modules.Locations.Client.Abstractions;
 using Start;
 using UnityEngine;
+using VelroLix.Markup;
 using Xunit;
 
 namespace Game.Tests.Locations
@@ -38,8 +38,7 @@ namespace Game.Tests.Locations
             RunUntil(() => Find("Actors/hero") != null);
             Assert.Equal(new object[] { ClientConnectionState.Connecting, ClientConnectionState.Connected }, states);
 
-            // As the chat commands' dispatcher (025) calls its responders.
-            Boot.Registry.AskAll<IReloadLocationsModuleChatCommandResponder>().ForEach(r => r.RespondToReloadLocationModuleChatCommand());
+            Boot.ChatValues.JsActions.Publish(new JsActionMarkupEvent(new List<string> { "reloadlocationmodule" }));
             RunUntil(() => states.Count == 5 && Find("Actors/hero") != null);
             Assert.Equal(new object[] { ClientConnectionState.NotConnected, ClientConnectionState.Connecting, ClientConnectionState.Connected }, states.GetRange(2, 3));
         }
