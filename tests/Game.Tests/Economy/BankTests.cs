@@ -68,7 +68,7 @@ namespace Game.Tests.Economy
             Command($"click {Bank}Services/services/purchaseExtendedAccessButton");
             RunUntil(() => Text("UI/overlayContainer/BuyBankExtendedAccess(Clone)/termField") == "Extended access for 30 days?");
             Command("click UI/overlayContainer/BuyBankExtendedAccess(Clone)/yesButton");
-            RunUntil(() => EngineLoop.FindPath(Bank + "Services/services/extendedAccessProlongationRoot") != null);
+            RunUntil(() => EngineLoop.FindPath(Bank + "Services/services/extendedAccessProlongationRoot").activeInHierarchy);
             Assert.Equal(7.5m, (decimal)Player().Element("user_money_real"));
             Assert.Equal("2592000", (string)BankFile().Attribute("access_left"));
 
