@@ -90,7 +90,8 @@ namespace UnityEngine
                 if (b) Engine.Lifecycle.Call(b, "OnApplicationQuit");
         }
 
-        internal static void Reset() { wantsToQuit = null; quitting = null; focused = true; }
+        /// <summary>As a process exit: the handlers the program added go with it.</summary>
+        internal static void Reset() { wantsToQuit = null; quitting = null; logMessageReceived = null; logMessageReceivedThreaded = null; focused = true; }
 
         /// <summary>Whether Quit has been called (the stand-in's own member, read by the start and tests).</summary>
         public static bool IsQuitting => quitRequested;

@@ -197,8 +197,8 @@ namespace Game.Tests.ZenbeRix
         {
             var logs = new List<string>();
             Application.LogCallback log = (text, _, _) => logs.Add(text);
-            Application.logMessageReceived += log;
-            try { StartProgram(); }
+            // Subscribed once the engine is reset (a reset drops the log handlers, as a process exit does), before any scene.
+            try { StartProgram(() => Application.logMessageReceived += log); }
             finally { Application.logMessageReceived -= log; }
             var snapshot = logs.Single(l => l.StartsWith("JSON: "));
             Assert.Contains($"\"system_processor_count\": {SystemInfo.processorCount}", snapshot);
