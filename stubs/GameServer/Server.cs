@@ -295,7 +295,15 @@ namespace GameServer
 
         private string PlayerPath(string login) => Path.Combine(DataDir, "players", login + ".xml");
 
-        private XDocument LoadPlayer(string login) => XDocument.Load(PlayerPath(login), LoadOptions.PreserveWhitespace);
+        /// <summary>The player's file; read again while the locations or battle server (another thread) is still writing it.</summary>
+        private XDocument LoadPlayer(string login)
+        {
+            for (var attempt = 0; ; attempt++)
+            {
+                try { return XDocument.Load(PlayerPath(login), LoadOptions.PreserveWhitespace); }
+                catch (Exception e) when (attempt < 50 && (e is IOException || e is System.Xml.XmlException)) { Thread.Sleep(10); }
+            }
+        }
 
         private static Dictionary<string, string> ReadForm(HttpListenerRequest request)
         {
