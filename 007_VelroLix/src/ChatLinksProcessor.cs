@@ -10,10 +10,11 @@ using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.GameState;
 using Prividex.Code.Common.Interfaces.UI;
-using Prividex.Code.Common.Interfaces.UI.Hints;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.Hints;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.Interfaces.UI.YesNoWindow;
+using Prividex.Code.Modules.UI.Management.Abstractions;
 using Prividex.Code.Common.Utils;
 using Prividex.Code.Common.Xml;
 using Prividex.Code.Modules.UI.ItemWorks.ItemInfo.Abstractions;
@@ -277,7 +278,7 @@ namespace VelroLix {
 						null);
 				} else if (url.Contains("tradeact")) {
 					var uiManager = Convergence.Ask<IUiManager>();
-					var dialog = uiManager.OpenArbitraryUi(Uis.ExecuteTradeDialog);
+					var dialog = uiManager.OpenArbitraryUi(Uis.PreloaderTradeInvite);
 					Action onClose = () => { if (dialog != null) uiManager.CloseUiInstance(dialog); };
 					Action onAccept = () => {
 						Debug.Log("trade accept url = " + url);

@@ -2,8 +2,8 @@ using System.Collections;
 using System.Collections.Generic;
 using com.rensavik.Unity.Converged;
 using Prividex.Code.Common.Interfaces.UI;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.Xml;
 using VelroLix.Common.UI.OptimizedList;
 using UnityEngine;
@@ -49,7 +49,7 @@ namespace VelroLix
             _itemModels = itemModels;
             _preloaderGO.SetActive(false);
             _mainGO.SetActive(true);
-            _optimizedList.Initialize(count: itemModels.Count, expand: true);
+            _optimizedList.Initialize(elementsCount: itemModels.Count, andSetContentHeight: true);
         }
 
         /// <summary>

@@ -5,8 +5,8 @@ using Prividex.Code.Common.Data.Item;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.UI;
 using Prividex.Code.Common.Interfaces.UI.CharacterInfo;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using Prividex.Code.Common.Interfaces.UI.MessageDisplay;
 using Prividex.Code.Common.Xml;
 using UnityEngine;
@@ -58,9 +58,9 @@ namespace VelroLix
                 var itemModelsFactory = _convergence.Ask<IItemModelsFactory>();
 
                 var xml = rootXml.ToString();
-                var queryResult = itemModelsFactory.ProduceModelsByXmlDataRoot<ItemsDatasWithRootRootTag>(rootXml.Root);
+                itemModelsFactory.ProduceModelsByXmlDataRoot<ItemsDatasWithRootRootTag>(rootXml.Root, queryResult =>
 
-                callback?.Invoke(queryResult);
+                callback?.Invoke(queryResult));
             }, onError);
             
             _subscribed = true;

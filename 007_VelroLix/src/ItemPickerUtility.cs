@@ -1,5 +1,5 @@
 using System;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using UnityEngine;
 
 namespace VelroLix

@@ -1,7 +1,7 @@
 using com.rensavik.Unity.Convergence.Abstractions;
 using Prividex.Code.Common.Data.Item;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
-using Prividex.Code.Common.Interfaces.UI.Inventory;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks;
+using Prividex.Code.Modules.UI.Inventory.Abstractions;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,7 +10,7 @@ using Prividex.Scripts.Extensions;
 using com.rensavik.Unity.Convergence.Abstractions;
 using TMPro;
 using Prividex.Code.Common.Data.Item;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using System.Xml.Serialization;
 using System.Xml.Linq;
 

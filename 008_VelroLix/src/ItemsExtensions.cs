@@ -1,4 +1,4 @@
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 
 namespace VelroLix
 {

@@ -10,8 +10,8 @@ namespace VelroLix.Drill
     using com.rensavik.Unity.Convergence.Abstractions;
     using Prividex.Code.Common.EnumsAndConstants.Inventory;
     using Prividex.Code.Common.Data.Item;
-    using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
-    using Prividex.Code.Common.Interfaces.UI.Inventory;
+    using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
+    using Prividex.Code.Modules.UI.Inventory.Abstractions;
     
     /// <summary>
     /// Reads a drill trade status from the server, works out readiness and fees, and keeps the

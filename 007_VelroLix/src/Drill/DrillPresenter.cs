@@ -4,13 +4,12 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks;
-using Prividex.Code.Common.Interfaces.UI.ItemWorks.Item;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks;
+using Prividex.Code.Common.Abstractions.UI.ItemWorks.Item;
 using UniRx;
 using UnityEngine.Events;
-using Prividex.Code.Common.EnumsAndConstants.Inventory;
 using com.rensavik.Unity.Convergence.Abstractions;
-using Prividex.Code.Common.Interfaces.UI.Inventory;
+using Prividex.Code.Modules.UI.Inventory.Abstractions;
 using TMPro;
 using Object = UnityEngine.Object;
 

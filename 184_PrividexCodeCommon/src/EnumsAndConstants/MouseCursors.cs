@@ -25,5 +25,6 @@ namespace Prividex.Code.Common.EnumsAndConstants
         GunGreenQuarter,
         Link = Pointer,
         Heal,
+        Grab,
     }
 }
