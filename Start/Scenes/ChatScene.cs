@@ -28,7 +28,8 @@ namespace Start.Scenes
 
             SceneBuilder.Add<XmlDataProvider>("XmlDataProvider", ("convergence", registry));
             SceneBuilder.Add<HttpServerInitializer>("HttpServerInitializer", ("_connector", registry),
-                ("_convergenceConnector", values.Convergence), ("_httpHost", values.HttpHost), ("_httpServer", values.HttpServer));
+                ("_convergenceConnector", values.Convergence), ("_httpHost", values.HttpHost), ("_httpServer", values.HttpServer),
+                ("_heroId", values.HeroId), ("_heroNick", values.HeroNick));
             SceneBuilder.Add<PoolsInitializer>("Pools", ("_pools", new[] { Container<PoolBaseContainer>(values.Pool) }));
 
             // The chat panel, as ChatOpener's prefab: created under the UI manager's chat container once the chat's
@@ -47,7 +48,7 @@ namespace Start.Scenes
                 ("_listOfPlayersIsMinimizedValue", values.ListOfPlayersIsMinimized)));
             // The chat's model: it polls the chat line's script (ChatProcUrl) into the channels' message lists and sends
             // the player's messages; the map's location graph is not created here, so no neighbouring locations are sent.
-            SceneBuilder.Add<ChatModel>("ChatModel", panel.transform, Join(server,
+            var model = SceneBuilder.Add<ChatModel>("ChatModel", panel.transform, Join(server,
                 ("_gamePhpChatValue", values.GamePhpChat), ("_heroLocation", SceneBuilder.Asset<IntValue>()),
                 ("_locationGraph", SceneBuilder.Asset<NewLocationGraphValue>()), ("_convergence", values.Convergence),
                 ("_nothingMessages", values.Messages(ChatChannel.Nothing)), ("_commonMessages", values.Messages(ChatChannel.Common)),
@@ -57,17 +58,18 @@ namespace Start.Scenes
                 ("_commonTimer", values.Timer(ChatChannel.Common)), ("_tradeTimer", values.Timer(ChatChannel.Trade)),
                 ("_clanTimer", values.Timer(ChatChannel.Clan)), ("_privateTimer", values.Timer(ChatChannel.Private)),
                 ("_raceTimer", values.Timer(ChatChannel.Race)), ("_systemTimer", values.Timer(ChatChannel.System)),
-                ("_logsTimer", values.Timer(ChatChannel.Logs)), ("_chatChannel", SceneBuilder.Asset<ChatChannelReactiveStatefulValue>()),
-                ("_canWriteInClanChat", SceneBuilder.Asset<BoolReactiveStatefulValue>()), ("_canWriteInRaceChat", SceneBuilder.Asset<BoolReactiveStatefulValue>()),
-                ("_canWriteInCommonChat", SceneBuilder.Asset<BoolReactiveStatefulValue>()), ("_canWriteInTradeChat", SceneBuilder.Asset<BoolReactiveStatefulValue>()),
-                ("_canWriteInPrivateChat", SceneBuilder.Asset<BoolReactiveStatefulValue>()), ("_canWriteInSystemChat", SceneBuilder.Asset<BoolReactiveStatefulValue>()),
-                ("_canWriteInLogsChat", SceneBuilder.Asset<BoolReactiveStatefulValue>()), ("_jsActionReactiveStatelessValue", values.JsActions),
-                ("_chatIsMinimized", SceneBuilder.Asset<BoolReactiveStatefulValue>()), ("_requestTriesCount", SceneBuilder.Asset<IntValue>(("_value", 3)))));
+                ("_logsTimer", values.Timer(ChatChannel.Logs)), ("_chatChannel", values.CurrentChannel),
+                ("_canWriteInClanChat", values.CanWrite(ChatChannel.Clan)), ("_canWriteInRaceChat", values.CanWrite(ChatChannel.Race)),
+                ("_canWriteInCommonChat", values.CanWrite(ChatChannel.Common)), ("_canWriteInTradeChat", values.CanWrite(ChatChannel.Trade)),
+                ("_canWriteInPrivateChat", values.CanWrite(ChatChannel.Private)), ("_canWriteInSystemChat", values.CanWrite(ChatChannel.System)),
+                ("_canWriteInLogsChat", values.CanWrite(ChatChannel.Logs)), ("_jsActionReactiveStatelessValue", values.JsActions),
+                ("_chatIsMinimized", values.ChatIsMinimized), ("_requestTriesCount", SceneBuilder.Asset<IntValue>(("_value", 3)))));
             SceneBuilder.Add<ChatMenuActionProcessors>("ChatMenuActionProcessors", panel.transform, Join(Converged,
                 ("_chatActions", values.MenuActions), ("_systemMessages", values.SystemMessages)));
             SceneBuilder.Add<ChatContextMenuActionsHandler>("ChatContextMenuActionsHandler", panel.transform, Join(Converged,
                 ("_menuActions", values.MenuActions), ("_actionUrl", values.ActionUrl)));
             SceneBuilder.Add<ContextMenuActionsProcessor>("ContextMenuActionsProcessor", panel.transform, ("_chatContextMenuActions", values.MenuActions));
+            ChatViewsScene.Build(panel.transform, model, values, registry);
             SceneBuilder.Add<ChatOpener>("ChatOpener", Join(Converged, ("_chatAndListOfPlayersDesktopPrefab", panel),
                 ("_chatAndListOfPlayersMobilePrefab", panel), ("_httpServer", values.HttpServer), ("_gamePhpChatValue", values.GamePhpChat)));
 
@@ -105,12 +107,24 @@ namespace Start.Scenes
             public readonly HttpServer HttpServer = SceneBuilder.Asset<HttpServer>();
             public readonly StringValue HttpHost = SceneBuilder.Asset<StringValue>();
             public readonly StringValue ActionUrl = SceneBuilder.Asset<StringValue>(("_defaultState", "action.php"));
-            public readonly GameObjectPool Pool = SceneBuilder.Asset<GameObjectPool>(("_assetsInPool", new GameObjectPoolStruct[0]));
+            /// <summary>The chat's pool: it makes an instance of a prototype (a players list's row, a menu item) as one is asked for.</summary>
+            public readonly GameObjectPool Pool = SceneBuilder.Asset<GameObjectPool>(("_assetsInPool", new GameObjectPoolStruct[0]), ("Type", PoolType.Lamb));
             public readonly GamePhpChatValue GamePhpChat = SceneBuilder.Asset<GamePhpChatValue>();
             public readonly JsActionReactiveStatelessValue JsActions = SceneBuilder.Asset<JsActionReactiveStatelessValue>();
             public readonly ChatActsReactiveStatefuleValue ChatActs = SceneBuilder.Asset<ChatActsReactiveStatefuleValue>();
             public readonly ChatContextMenuActionReactiveStatelessValue MenuActions = SceneBuilder.Asset<ChatContextMenuActionReactiveStatelessValue>();
             public readonly ChatMessageListReactiveCollectionValue SystemMessages = Collection<ChatMessageListReactiveCollectionValue>();
+            public readonly IntValue HeroId = SceneBuilder.Asset<IntValue>();
+            public readonly StringValue HeroNick = SceneBuilder.Asset<StringValue>();
+            public readonly ChatChannelReactiveStatefulValue CurrentChannel = SceneBuilder.Asset<ChatChannelReactiveStatefulValue>();
+            public readonly ChatChannelReactiveStatelessValue ChannelWanted = SceneBuilder.Asset<ChatChannelReactiveStatelessValue>();
+            public readonly BoolReactiveStatefulValue ChatIsMinimized = SceneBuilder.Asset<BoolReactiveStatefulValue>();
+            public readonly ChatChannelSettingsBundleValue SettingsBundle = SceneBuilder.Asset<ChatChannelSettingsBundleValue>();
+            public readonly StringValue SettingsKey = SceneBuilder.Asset<StringValue>(("_defaultState", "chat-channelsSettings"));
+            public readonly ChatChannelSettingsEditingSessionReactiveStatelessValue SettingsSession = SceneBuilder.Asset<ChatChannelSettingsEditingSessionReactiveStatelessValue>();
+            public readonly ChatMessageLinkReactiveStatefulValue LinkOver = SceneBuilder.Asset<ChatMessageLinkReactiveStatefulValue>();
+            public readonly ChatMessageLinkReactiveStatelessValue LinkClick = SceneBuilder.Asset<ChatMessageLinkReactiveStatelessValue>();
+            public readonly ObjectsViewsCursorManager CursorManager;
             public readonly IntStringDictionaryValue Clans = SceneBuilder.Asset<IntStringDictionaryValue>();
             public readonly IntStringDictionaryValue HumanRanks = SceneBuilder.Asset<IntStringDictionaryValue>();
             public readonly IntStringDictionaryValue GnomeRanks = SceneBuilder.Asset<IntStringDictionaryValue>();
@@ -125,6 +139,29 @@ namespace Start.Scenes
 
             private readonly Dictionary<ChatChannel, ChatMessageListReactiveCollectionValue> _messages = new Dictionary<ChatChannel, ChatMessageListReactiveCollectionValue>();
             private readonly Dictionary<ChatChannel, FloatReactiveStatefulValue> _timers = new Dictionary<ChatChannel, FloatReactiveStatefulValue>();
+            private readonly Dictionary<(string, ChatChannel), ScriptableObject> _perChannel = new Dictionary<(string, ChatChannel), ScriptableObject>();
+
+            public Values() => CursorManager = SceneBuilder.Asset<ObjectsViewsCursorManager>(("_convergence", Convergence));
+
+            /// <summary>Whether the player may write in the channel (the chat's settings say).</summary>
+            public BoolReactiveStatefulValue CanWrite(ChatChannel channel) => PerChannel<BoolReactiveStatefulValue>("write", channel);
+
+            /// <summary>A channel's list settings (filter, font size, info messages).</summary>
+            public ChatChannelSettingsReactiveStatefulValue Settings(ChatChannel channel) => PerChannel<ChatChannelSettingsReactiveStatefulValue>("settings", channel);
+
+            /// <summary>The time of a channel's last message read (shown) and got.</summary>
+            public IntReactiveStatefulValue LastRead(ChatChannel channel) => PerChannel<IntReactiveStatefulValue>("read", channel);
+            public IntReactiveStatefulValue LastGot(ChatChannel channel) => PerChannel<IntReactiveStatefulValue>("got", channel);
+
+            /// <summary>A players list by its tab.</summary>
+            public ChatUserListReactiveCollectionValue Users(ListOfPlayerTab tab) => tab switch
+            {
+                ListOfPlayerTab.Advisors => AdvisersUsers, ListOfPlayerTab.Moderators => ModeratorsUsers, ListOfPlayerTab.Dealers => DealersUsers,
+                ListOfPlayerTab.Clan => ClanUsers, ListOfPlayerTab.Friends => FriendsUsers, ListOfPlayerTab.Ignore => BlackListUsers, _ => CommonUsers
+            };
+
+            private T PerChannel<T>(string kind, ChatChannel channel) where T : ScriptableObject =>
+                (T)(_perChannel.TryGetValue((kind, channel), out var value) ? value : _perChannel[(kind, channel)] = SceneBuilder.Asset<T>());
 
             /// <summary>A channel's message list (Logs: all messages).</summary>
             public ChatMessageListReactiveCollectionValue Messages(ChatChannel channel) =>

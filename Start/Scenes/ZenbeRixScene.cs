@@ -28,6 +28,9 @@ namespace Start.Scenes
     /// </summary>
     internal static class ZenbeRixScene
     {
+        /// <summary>The smile prefab (the chat's smiles window clones it too).</summary>
+        public static SmileItemCompound Smile { get; private set; }
+
         public static void Universal()
         {
             SceneBuilder.Add<Shortcuts>("Shortcuts", ("_convergence", Boot.Registry));
@@ -47,7 +50,7 @@ namespace Start.Scenes
             SceneBuilder.Add<MailUnreadCountChecker>("MailUnreadCountChecker", Converged, Registered);
             SceneBuilder.Add<NewsChecker>("NewsChecker", Converged, Registered);
             SceneBuilder.Add<TempShopAvailabilityChecker>("TempShopAvailabilityChecker", Converged, Registered);
-            var smile = Ui<SmileItemCompound>("SmileItem");
+            var smile = Smile = Ui<SmileItemCompound>("SmileItem");
             var sequence = smile.gameObject.AddComponent<Prividex.Code.Modules.PvrSequence.PvrImageSequence>();
             SceneBuilder.Set(sequence, "image", smile.Raw);
             SceneBuilder.Set(sequence, "containerTransform", smile.GetComponent<RectTransform>());

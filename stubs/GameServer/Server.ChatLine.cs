@@ -27,7 +27,7 @@ namespace GameServer
                     new XAttribute("to_me", 0), new XAttribute("from_me", 0),
                     new XElement("from", new XAttribute("id", 0), new XAttribute("nick", call.Login), new XAttribute("race_id", 1),
                         new XAttribute("rank", 0), new XAttribute("cln", 0), new XAttribute("avatar", ""), new XAttribute("short_action_list", "")),
-                    new XElement("text", System.Net.WebUtility.HtmlEncode(text))));
+                    new XElement("to"), new XElement("text", System.Net.WebUtility.HtmlEncode(text))));
                 document.Save(ChatPath("messages.xml"));
             }
             int.TryParse(call["msgID"], out var seen);

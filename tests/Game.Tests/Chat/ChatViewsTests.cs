@@ -1,0 +1,133 @@
+using System.IO;
+using System.Linq;
+using Game.Tests.Items;
+using Start;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Engine;
+using VelroLix;
+using VelroLix.Chat;
+using Xunit;
+
+namespace Game.Tests.Chat
+{
+    /// <summary>
+    /// The chat panel's views (007) from the start, signed in as hero: the input line, the channels' tabs and lists,
+    /// their settings, the links in the messages, the players lists and the context menu, driven by the console's
+    /// commands.
+    /// </summary>
+    public class ChatViewsTests : ItemsTest
+    {
+        private const string Panel = "UI/chatContainer/ChatAndListOfPlayers(Clone)/";
+
+        private void SignedIn()
+        {
+            StartProgram();
+            SignIn("hero", "hero123");
+            RunUntil(() => Boot.ChatValues.ChatActs.Value != null && Boot.ChatValues.HeroId.Value == 1001 && Shows("Chat/CommonMessages", "Hail, travellers!"));
+        }
+
+        /// <summary>Whether a text under the path shows the words.</summary>
+        private static bool Shows(string path, string words) =>
+            EngineLoop.FindPath(Panel + path)?.GetComponentsInChildren<TextMeshProUGUI>().Any(text => text.text.Contains(words)) == true;
+
+        /// <summary>The path of the shown message with the words (the message views all bear the template's name, so it is named after its id first).</summary>
+        private static string MessagePath(string words)
+        {
+            var view = Object.FindObjectsOfType<ChatMessageView>().Single(v => v.gameObject.activeInHierarchy && v.Text.text.Contains(words));
+            view.name = "Message" + view.GetInstanceID();
+            return EngineLoop.PathOf(view.Text.transform);
+        }
+
+        /// <summary>The path of the button of the context menu's item with the title.</summary>
+        private static string MenuItem(string title)
+        {
+            var item = Object.FindObjectsOfType<ChatContextMenuItem>().Single(i => i.gameObject.activeInHierarchy
+                && i.GetComponentInChildren<TextMeshProUGUI>().text == title);
+            item.name = title;
+            return EngineLoop.PathOf(item.transform) + "/_button";
+        }
+
+        /// <summary>The path of the players list's row of the nick.</summary>
+        private static string RowPath(string list, string nick)
+        {
+            var row = EngineLoop.FindPath(Panel + "Players/" + list).GetComponentsInChildren<ListOfPlayersRow>().Single(r => r.User.Nick == nick);
+            row.name = nick;
+            return EngineLoop.PathOf(row.transform);
+        }
+
+        private static string[] Rows(string list) =>
+            EngineLoop.FindPath(Panel + "Players/" + list).GetComponentsInChildren<ListOfPlayersRow>(true).Where(r => r.User != null).Select(r => r.User.Nick).ToArray();
+
+        [Fact]
+        public void MessagesArriveAndTheInputLineSendsTheHerosOneButNotAnEmptyOne()
+        {
+            SignedIn();
+            Command($"type {Panel}Chat/_inputField Well met, all");
+            RunUntil(() => Shows("Chat/CommonMessages", "Well met, all") && Shows("Chat/CommonMessages", ">hero<"));
+            Assert.Equal("", EngineLoop.FindPath(Panel + "Chat/_inputField").GetComponent<TMP_InputField>().text);
+            Assert.Contains("Well met, all", File.ReadAllText(Path.Combine(DataDir, "chat", "messages.xml")));
+
+            // The cooldown past, an empty line is not sent: the input stays open, as it does not while a line is sent.
+            RunUntil(() => Boot.ChatValues.Timer(ChatChannel.Common).Value == 0f, 30);
+            Command($"click {Panel}Chat/_enterButton");
+            Assert.True(EngineLoop.FindPath(Panel + "Chat/_inputField").GetComponent<TMP_InputField>().interactable);
+        }
+
+        [Fact]
+        public void ATabShowsItsChannelAndItsSettingsWindowChangesWhatItShows()
+        {
+            SignedIn();
+            Command($"click {Panel}Chat/TradeTab");
+            Assert.Equal(ChatChannel.Trade, Boot.ChatValues.CurrentChannel.Value);
+            Assert.False(EngineLoop.FindPath(Panel + "Chat/CommonMessages").activeSelf);
+            Assert.False(Shows("Chat/TradeMessages", "Hail, travellers!"));
+
+            Command($"click {Panel}Chat/SettingsButton");
+            Assert.Equal("Settings of the channel \"Trade\"", EngineLoop.FindPath(Panel + "ChannelSettings/_captionText").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal("Common", EngineLoop.FindPath(Panel + "ChannelSettings/Toggle0/label").GetComponent<TextMeshProUGUI>().text);
+            Command($"click {Panel}ChannelSettings/Toggle0");
+            Assert.True(Shows("Chat/TradeMessages", "Hail, travellers!"));
+            Command($"click {Panel}ChannelSettings/_applyButton");
+            Assert.False(EngineLoop.FindPath(Panel + "ChannelSettings/_view").activeSelf);
+            Assert.Contains("\"Filter\":3", PlayerPrefs.GetString("chat-channelsSettings"));
+        }
+
+        [Fact]
+        public void APlayersLinkOpensTheMenuWhoseItemsChangeTheFriendsAndIgnoreListsTheListsShow()
+        {
+            SignedIn();
+            Command($"click {Panel}Chat/SystemTab");
+            RunUntil(() => Shows("Chat/SystemMessages", "waves to you"));
+            Command($"click {MessagePath("waves to you")} user|1003|15");
+            RunUntil(() => Object.FindObjectsOfType<ChatContextMenuItem>().Any(i => i.gameObject.activeInHierarchy));
+            Command($"click {MenuItem("Add to friends")}");
+            Command($"click {Panel}Players/Tabs/FriendsTab");
+            RunUntil(() => Rows("Friends").SequenceEqual(new[] { "Gorm" }));
+
+            // From the friends list's row: remove the friend, then ignore him and stop ignoring him.
+            void Menu(string list, string item)
+            {
+                System.Threading.Thread.Sleep(60); // the menu takes no click within 50 ms of its closing
+                Command($"click {RowPath(list, "Gorm")}/_name");
+                RunUntil(() => Object.FindObjectsOfType<ChatContextMenuItem>().Any(i => i.gameObject.activeInHierarchy));
+                Command($"click {MenuItem(item)}");
+            }
+            Menu("Friends", "Remove from friends");
+            RunUntil(() => Rows("Friends").Length == 0);
+            Command($"click {Panel}Players/Tabs/UsersTab");
+            Menu("Users", "Ignore");
+            RunUntil(() => Rows("Ignore").SequenceEqual(new[] { "Gorm" }));
+            Menu("Users", "Stop ignoring");
+            RunUntil(() => Rows("Ignore").Length == 0);
+
+            // The server's actions: the profile, and the drilling invitation after the yes/no window's yes.
+            Menu("Users", "Info");
+            Assert.Contains(Application.ExternalCalls, call => call.Contains("/userinfo.php?nick=Gorm"));
+            Menu("Users", "Invite to drilling");
+            RunUntil(() => EngineLoop.FindPath("UI/overlayContainer/YesNoWindow(Clone)") != null);
+            Command("click UI/overlayContainer/YesNoWindow(Clone)/yesButton");
+            RunUntil(() => Shown("MessageDisplay") == "Gorm is invited to a drilling deal.");
+        }
+    }
+}
