@@ -157,8 +157,12 @@ namespace Start.Scenes
                 ("_listOfPlayersCaptionValue", SceneBuilder.Asset<StringReactiveStatefulValue>()));
             var scroll = Get<MyScrollRect>(players, "_scrollRect");
             scrollRect.transform.SetParent(players.transform, false);
+            // The tabs' column fills the list's height (nothing to scroll), its origin at the top, each tab 20 high.
+            players.GetComponent<RectTransform>().sizeDelta = new Vector2(200, 20 * Lists.Length);
             var tabsContent = Rect(new GameObject("Tabs"));
             tabsContent.transform.SetParent(players.transform, false);
+            var column = tabsContent.GetComponent<RectTransform>();
+            (column.anchorMin, column.anchorMax, column.pivot, column.sizeDelta) = (Vector2.zero, Vector2.one, new Vector2(0.5f, 1), Vector2.zero);
             var heroRace = SceneBuilder.Asset<ActorRaceReactiveStatefulValue>();
             var infoClicks = SceneBuilder.Asset<IntReactiveStatelessValue>();
             var lists = new List<ListOfPlayersBase>();
@@ -178,6 +182,7 @@ namespace Start.Scenes
 
                 var tab = Rect(new GameObject(Lists[i] + "Tab"));
                 tab.transform.SetParent(tabsContent.transform, false);
+                tab.GetComponent<RectTransform>().sizeDelta = new Vector2(100, 20);
                 tab.AddComponent<CanvasGroup>();
                 backgrounds.Add(tab.AddComponent<Image>());
                 var real = tab.AddComponent<ListsOfPlayersTabRealButton>();

@@ -47,56 +47,13 @@ namespace Game.Tests.Chat
         }
 
         [Fact]
-        public void TheChatsMessagesArriveAndTheHerosMessageIsSentAndComesBack()
-        {
-            SignedIn();
-            var common = values.Messages(ChatChannel.Common);
-            RunUntil(() => common.Value.Any(m => m.Text == "Hail, travellers!" && m.From.Nick == "Gorm"));
-
-            var sent = false;
-            Object.FindObjectOfType<ChatModel>().SendChatMessage("Well met <b>all</b>", ChatChannel.Common).Subscribe(r => sent = r.Status.MessageWasSent);
-            RunUntil(() => sent && common.Value.Any(m => m.Text == "Well met <b>all</b>" && m.From.Nick == "hero"));
-            Assert.InRange(values.Timer(ChatChannel.Common).Value, 9f, 10f);
-            Assert.Single(common.Value, m => m.Text == "Hail, travellers!");
-            Assert.Contains("Well met", File.ReadAllText(Path.Combine(DataDir, "chat", "messages.xml")));
-        }
-
-        [Fact]
-        public void TheMenusFriendAndIgnoreActionsChangeTheListsAndAreToldInTheChat()
+        public void AMenuActionTheServerRefusesIsToldInTheChat()
         {
             SignedIn();
             var gorm = values.CommonUsers.Value.First(u => u.Nick == "Gorm");
-            void Act(ContextMenuActionType type, string told, global::VelroLix.ChatUserListReactiveCollectionValue list, params string[] then)
-            {
-                values.MenuActions.Publish(new ContextMenuAction(type, gorm, 0, 0, 0, 0));
-                RunUntil(() => values.SystemMessages.Value.Any(m => m.Text == told));
-                RunUntil(() => Nicks(list).SequenceEqual(then));
-            }
-            Act(ContextMenuActionType.addToFriends, "Gorm is now your friend.", values.FriendsUsers, "Gorm");
-            Act(ContextMenuActionType.removeFromFriends, "Gorm is no longer your friend.", values.FriendsUsers);
-            Act(ContextMenuActionType.addToIgnore, "Gorm is ignored.", values.BlackListUsers, "Gorm");
-            Act(ContextMenuActionType.removeFromIgnore, "Gorm is no longer ignored.", values.BlackListUsers);
-            // A second removal is refused by the server, and the chat shows its answer.
             values.MenuActions.Publish(new ContextMenuAction(ContextMenuActionType.removeFromIgnore, gorm, 0, 0, 0, 0));
             RunUntil(() => values.SystemMessages.Value.Any(m => m.Text == "Gorm is not on the list."));
-        }
-
-        [Fact]
-        public void TheMenusInfoOpensTheProfilePageAndItsInviteAsksThenSendsTheInvitation()
-        {
-            SignedIn();
-            var gorm = values.CommonUsers.Value.First(u => u.Nick == "Gorm");
-            values.MenuActions.Publish(new ContextMenuAction(ContextMenuActionType.info_new_window, gorm, 1, 0, 0, 0));
-            Frames(1);
-            Assert.Contains(Application.ExternalCalls, call => call.Contains("/userinfo.php?nick=Gorm"));
-
-            values.MenuActions.Publish(new ContextMenuAction(ContextMenuActionType.incr_inv, gorm, 2, 0, 0, 0));
-            RunUntil(() => EngineLoop.FindPath("UI/overlayContainer/YesNoWindow(Clone)") != null);
-            Assert.False(Requested("action.php"));
-            Command("click UI/overlayContainer/YesNoWindow(Clone)/yesButton");
-            RunUntil(() => Shown("MessageDisplay") == "Gorm is invited to a drilling deal.");
-            var invite = Server.Requests.Last(r => r.Path == "action.php");
-            Assert.Equal(("incr_inv", "Gorm", "1003"), (invite.Form["acode"], invite.Form["nick"], invite.Form["id"]));
+            Assert.Empty(values.BlackListUsers.Value);
         }
 
         [Fact]

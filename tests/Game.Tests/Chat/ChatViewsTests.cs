@@ -1,5 +1,8 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
 using Game.Tests.Items;
 using Start;
 using TMPro;
@@ -19,6 +22,7 @@ namespace Game.Tests.Chat
     public class ChatViewsTests : ItemsTest
     {
         private const string Panel = "UI/chatContainer/ChatAndListOfPlayers(Clone)/";
+        private const string Info = "UI/regularContainer/ItemInfo(Clone)/bindings/titleTextField";
 
         private void SignedIn()
         {
@@ -37,6 +41,14 @@ namespace Game.Tests.Chat
             var view = Object.FindObjectsOfType<ChatMessageView>().Single(v => v.gameObject.activeInHierarchy && v.Text.text.Contains(words));
             view.name = "Message" + view.GetInstanceID();
             return EngineLoop.PathOf(view.Text.transform);
+        }
+
+        /// <summary>The pointer resting on the link of the text at the path (for this frame and the next), as the console's click leaves it.</summary>
+        private static bool Hover(string path, string link)
+        {
+            typeof(Input).Assembly.GetType("UnityEngine.EventSystems.Pointer").GetMethod("Set", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { EngineLoop.FindPath(path), link });
+            return true;
         }
 
         /// <summary>The path of the button of the context menu's item with the title.</summary>
@@ -128,6 +140,75 @@ namespace Game.Tests.Chat
             RunUntil(() => EngineLoop.FindPath("UI/overlayContainer/YesNoWindow(Clone)") != null);
             Command("click UI/overlayContainer/YesNoWindow(Clone)/yesButton");
             RunUntil(() => Shown("MessageDisplay") == "Gorm is invited to a drilling deal.");
+        }
+
+        [Fact]
+        public void EachKindOfLinkInAMessageDoesItsJob()
+        {
+            SignedIn();
+            Command($"click {Panel}Chat/SystemTab");
+            RunUntil(() => Shows("Chat/SystemMessages", "first."));
+            Application.OpenedUrls.Clear();
+
+            // An item of a player's (its id and owner) and one by its articule open the item's info.
+            // (The item is shown if the pointer still rests on the link when it comes.)
+            var message = MessagePath("Gorm shows");
+            Command($"click {message} 0");
+            RunUntil(() => Hover(message, "0") && EngineLoop.FindPath(Info)?.GetComponent<TextMeshProUGUI>().text == "Iron sword");
+            Assert.Contains(Server.Requests, r => r.Path == "xml/itemxml.php" && (r.Query.GetValueOrDefault("item") ?? r.Form.GetValueOrDefault("item")) == "101");
+            Command($"click {message} 1");
+            RunUntil(() => Hover(message, "1") && EngineLoop.FindPath(Info)?.GetComponent<TextMeshProUGUI>().text == "Ruby");
+
+            // A clan's page and an outer link open in the browser.
+            Command($"click {MessagePath("invites you")} clan|7");
+            RunUntil(() => Application.OpenedUrls.Count == 1);
+            Assert.EndsWith("/claninfo.php?id=7", Application.OpenedUrls.Last());
+            Command($"click {MessagePath("the rules")} 0");
+            RunUntil(() => Application.OpenedUrls.Count == 2);
+            Assert.Equal(Server.Url + "rules.html", Application.OpenedUrls.Last());
+
+            // An invitation's action asks first, then accepts it.
+            foreach (var (words, accepted) in new[] { ("invites you", "hero clnact 7"), ("offers a seal", "hero pechatact 1003") })
+            {
+                Command($"click {MessagePath(words)} {(words == "invites you" ? 1 : 0)}");
+                RunUntil(() => EngineLoop.FindPath("UI/overlayContainer/YesNoWindow(Clone)") != null);
+                Command("click UI/overlayContainer/YesNoWindow(Clone)/yesButton");
+                RunUntil(() => File.Exists(Path.Combine(DataDir, "chat", "accepted.txt")) && File.ReadAllText(Path.Combine(DataDir, "chat", "accepted.txt")).Contains(accepted));
+            }
+        }
+
+        [Fact]
+        public void AChatMessageWithAJsActionReachesTheCommandsDispatcher()
+        {
+            SignedIn();
+            var loads = Server.Requests.Count(r => r.Path == "xml/chatacts.php");
+            var messages = XDocument.Load(Path.Combine(DataDir, "chat", "messages.xml"));
+            messages.Root.Add(XElement.Parse("<message id=\"50\" type=\"3\" channel=\"S\" time=\"1700000100\" to_me=\"0\" from_me=\"0\"><to/>"
+                + "<text>&lt;jsaction|reloadChatActions&gt;</text></message>"));
+            messages.Save(Path.Combine(DataDir, "chat", "messages.xml"));
+            RunUntil(() => Server.Requests.Count(r => r.Path == "xml/chatacts.php") > loads, 20);
+            Assert.False(Shows("Chat/SystemMessages", "jsaction"));
+        }
+
+        [Fact]
+        public void APlayersListTabHeldThenDraggedTakesItsNewPlace()
+        {
+            SignedIn();
+            var tabs = EngineLoop.FindPath(Panel + "Players/Tabs").transform;
+            string Order() => string.Join(",", Enumerable.Range(0, tabs.childCount).Select(i => tabs.GetChild(i).name));
+            Assert.Equal("UsersTab,AdvisorsTab,ModeratorsTab,DealersTab,ClanTab,FriendsTab,IgnoreTab", Order());
+
+            // Pressed on the friends' tab and held for 1.5 s, it follows the pointer; let go at the third tab's place, it takes it.
+            Command($"click {Panel}Players/Tabs/FriendsTab");
+            Pointer(0, 0, held: true);
+            Frames(80);
+            Assert.Equal("FriendsTab", tabs.GetChild(tabs.childCount - 1).name);
+            var third = Camera.main.WorldToScreenPoint(tabs.TransformPoint(new Vector3(0, -50)));
+            Pointer(third.x, third.y, held: true);
+            Frames(2);
+            Pointer(third.x, third.y, held: false);
+            Frames(2);
+            Assert.Equal("UsersTab,AdvisorsTab,FriendsTab,ModeratorsTab,DealersTab,ClanTab,IgnoreTab", Order());
         }
     }
 }
