@@ -72,6 +72,7 @@ namespace Start
             Mandatory("Items", ItemsScene.Build);
             Mandatory("Auction", AuctionScene.Build);
             Mandatory("Bank", BankScene.Build);
+            Mandatory("Trade", TradeScene.Build);
             Mandatory("ZenbeRixWindows", ZenbeRixWindowsScene.Build);
         }
 

@@ -31,6 +31,9 @@ namespace Start.Scenes
                 ("_convergenceConnector", values.Convergence), ("_httpHost", values.HttpHost), ("_httpServer", values.HttpServer),
                 ("_heroId", values.HeroId), ("_heroNick", values.HeroNick));
             SceneBuilder.Add<PoolsInitializer>("Pools", ("_pools", new[] { Container<PoolBaseContainer>(values.Pool) }));
+            // The assets code reaches statically: the main host (NetworkExtensions.FormatUrl) and the registry (XmlExtentions' error window).
+            values.HttpHost.name = "HttpHost";
+            SceneBuilder.Add<ScriptableObjectsStaticInterface>("ScriptableObjectsStaticInterface", ("_scriptableObjects", new ScriptableObject[] { values.HttpHost, registry }));
 
             // The chat panel, as ChatOpener's prefab: created under the UI manager's chat container once the chat's
             // settings (game.php flName=chat) are loaded.
