@@ -2,7 +2,8 @@
 // sides (what each offers in a trade and brings to a drilling, with their items' full data); trade/<login>.xml is the
 // account's deal in progress, kept as xml/tradexml.php answers its status (a trade's sender 1 user is the account's,
 // a drilling's driller="1" user drills). The invitations (action.php's tradeinv, tradeact, incr_act) start a deal and
-// put the account into its state (TradeObject, Incr_tradeObject); confirming or cancelling ends it.
+// put the account into its state (TradeObject, Incr_tradeObject); confirming or cancelling ends it. The spirit
+// collector (xml/autobuy.php) quotes and buys backpack items at their cost (ten copper an item without one).
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -168,6 +169,49 @@ namespace GameServer
             var player = LoadPlayer(login);
             player.Root.Element("user_info").SetElementValue("user_money", (Money(login) + money).ToString(CultureInfo.InvariantCulture));
             player.Save(PlayerPath(login), SaveOptions.DisableFormatting);
+        }
+
+        /// <summary>game.php?mode=xml&amp;flName=main: the main data with the building's params, as the spirit collector reads it.</summary>
+        [Script("game.php")]
+        private bool GamePhpMain(Call call)
+        {
+            if (call["flName"] != "main") return false;
+            var main = WithBuildingParams(LoadPlayer(call.Login).Root.Element("main"));
+            AnswerXml(call.Context, new XElement("root", main.Attributes(), main.Nodes()));
+            return true;
+        }
+
+        /// <summary>
+        /// xml/autobuy.php?mode=price (items, counts: the price, as a number) and mode=sell (param[items], param[count] at
+        /// param[price]: the items leave the backpack, the money comes in; a price that is no longer so is refused).
+        /// </summary>
+        [Script("xml/autobuy.php")]
+        private bool SpiritCollector(Call call)
+        {
+            var sell = call["mode"] == "sell";
+            var items = LoadItems(call.Login);
+            var ids = (call[sell ? "param[items]" : "items"] ?? "").Split(',', System.StringSplitOptions.RemoveEmptyEntries);
+            var counts = (call[sell ? "param[count]" : "counts"] ?? "").Split(',').Select(c => int.TryParse(c, out var n) ? n : 1).ToArray();
+            var sold = ids.Select((id, i) => (item: items.Root.Element("backpack").Elements("item").FirstOrDefault(it => (string)it.Attribute("id") == id),
+                count: i < counts.Length ? counts[i] : 1)).ToList();
+            var price = sold.Sum(s => ((int?)s.item?.Attribute("cost") ?? 10) * s.count);
+            if (!sell)
+            {
+                Answer(call.Context, 200, "text/plain", price.ToString(CultureInfo.InvariantCulture));
+                return true;
+            }
+            if (sold.Any(s => s.item == null || s.count > ((int?)s.item.Attribute("amount") ?? 1)) || call["param[price]"] != price.ToString(CultureInfo.InvariantCulture))
+            {
+                AnswerXml(call.Context, new XElement("root", new XAttribute("error", "The collector's price has changed.")));
+                return true;
+            }
+            sold.ForEach(s => UseUp(s.item, s.count));
+            items.Save(ItemsPath(call.Login), SaveOptions.DisableFormatting);
+            var player = LoadPlayer(call.Login);
+            player.Root.Element("user_info").SetElementValue("user_money", (Money(call.Login) + price).ToString(CultureInfo.InvariantCulture));
+            player.Save(PlayerPath(call.Login), SaveOptions.DisableFormatting);
+            AnswerXml(call.Context, new XElement("root", new XAttribute("error", "0")));
+            return true;
         }
     }
 }

@@ -61,6 +61,12 @@ namespace UnityEngine
                 old.destroyed = true;
                 return replacement;
             }
+            if (componentType.IsAbstract)
+            {
+                // As the engine does: an abstract component is not added, the error is logged and null returned.
+                Debug.LogError($"Cannot add component of type '{componentType.Name}' because it is abstract.");
+                return null;
+            }
             var component = (Component)Activator.CreateInstance(componentType, true);
             AttachComponent(component);
             if (activeInHierarchy) Engine.Lifecycle.Wake(component);

@@ -35,14 +35,15 @@ namespace Game.Tests.Chat
 
         private static bool Active(string path) => EngineLoop.FindPath(path)?.activeInHierarchy == true;
 
-        /// <summary>Accepts the invitation of the chat message with the words (its first link).</summary>
-        private void Accept(string words)
+        /// <summary>Clicks the invitation of the chat message with the words (its first link).</summary>
+        private void Accept(string words, string dialog = Dialog)
         {
             Command($"click {Panel}Chat/SystemTab");
             RunUntil(() => Object.FindObjectsOfType<ChatMessageView>().Any(v => v.gameObject.activeInHierarchy && v.Text.text.Contains(words)));
             var view = Object.FindObjectsOfType<ChatMessageView>().Single(v => v.gameObject.activeInHierarchy && v.Text.text.Contains(words));
             view.name = "Invitation";
             Command($"click {EngineLoop.PathOf(view.Text.transform)} 0");
+            if (dialog != Dialog) return;
             RunUntil(() => Active(Dialog + "_executeButton"));
             Assert.Equal("Accept the invitation?", Text(Dialog + "_text"));
             Command($"click {Dialog}_executeButton");
@@ -107,6 +108,52 @@ namespace Game.Tests.Chat
             Assert.Contains(items, item => (string)item.Element("title") == "Bronze shield");
             Assert.Equal("4", (string)items.Single(item => (string)item.Element("title") == "Healing potion").Attribute("amount"));
             Assert.Equal("1595", (string)XDocument.Load(Path.Combine(DataDir, "players", "hero.xml")).Root.Element("user_info").Element("user_money"));
+        }
+
+        [Fact]
+        public void AnAcceptedDrillingShowsThePartnersItemAndPaysTheDrillerOnConfirm()
+        {
+            const string Drilling = "UI/regularContainer/Drilling(Clone)/";
+            SignedIn();
+            Accept("asks you to drill", "yes/no");
+            RunUntil(() => Active("UI/overlayContainer/YesNoWindow(Clone)/yesButton"));
+            Command("click UI/overlayContainer/YesNoWindow(Clone)/yesButton");
+            RunUntil(() => Active(Drilling + "content") && Titles(Drilling + "presenter/_drilledItemRect").Contains("Steel helmet"));
+            Assert.Equal(("hero", "Gorm", "5"), (Text(Drilling + "presenter/_contractorNickText"), Text(Drilling + "presenter/_clientNickText"),
+                Text(Drilling + "Money/silver")));
+            // The client pays; the driller, once both are ready, confirms.
+            Assert.False(EngineLoop.FindPath(Drilling + "presenter/_moneyButton").GetComponent<Button>().interactable);
+            Assert.False(EngineLoop.FindPath(Drilling + "presenter/_confirmButton").GetComponent<Button>().interactable);
+            Command($"click {Drilling}presenter/_readyButton");
+            RunUntil(() => EngineLoop.FindPath(Drilling + "presenter/_confirmButton").GetComponent<Button>().interactable);
+            Command($"click {Drilling}presenter/_confirmButton");
+            RunUntil(() => EngineLoop.FindPath(Drilling.TrimEnd('/')) == null);
+            Assert.Equal("2000", (string)XDocument.Load(Path.Combine(DataDir, "players", "hero.xml")).Root.Element("user_info").Element("user_money"));
+        }
+
+        [Fact]
+        public void TheSpiritCollectorQuotesTheItemsLaidOutThenBuysThem()
+        {
+            const string Collector = "UI/regularContainer/SpiritCollector(Clone)/";
+            var player = Path.Combine(DataDir, "players", "hero.xml");
+            File.WriteAllText(player, File.ReadAllText(player).Replace("state=\"MainObject\"", "state=\"autobuyBuildingObject\""));
+            SignedIn();
+            var inventory = Collector + "Inventory/light/itemsContainer";
+            RunUntil(() => Titles(inventory).Contains("Iron sword") && Text(Collector + "presenter/_descriptionText") == "I pay for the spirits of your things.");
+
+            Command($"click {ItemPath(inventory, "Iron sword")}/contextButton");
+            RunUntil(() => Text(Collector + "price/silver") == "1" && Titles(Collector + "presenter/_itemsContainer").Contains("Iron sword"));
+            Assert.DoesNotContain("Iron sword", Titles(inventory));
+            Command($"click {Collector}presenter/_sellButton");
+            RunUntil(() => !Titles(Collector + "presenter/_itemsContainer").Contains("Iron sword") && Text(Collector + "price/copper") == "0");
+            Assert.Equal("1600", (string)XDocument.Load(player).Root.Element("user_info").Element("user_money"));
+            Assert.DoesNotContain(XDocument.Load(Path.Combine(DataDir, "items", "hero.xml")).Root.Descendants("title"), title => title.Value == "Iron sword");
+
+            // Once the collector's data are loaded again after the sale, the close button leaves.
+            RunUntil(() => Server.Requests.Count(r => r.Path == "game.php" && r.Query.ContainsKey("flName") && r.Query["flName"] == "main") == 2
+                && ((UniRx.ReactiveProperty<global::VelroLix.XmlModels.Starjevshik.Root>)Object.FindObjectOfType<StarjevshikModel>().ModelXml).Value != null);
+            Command($"click {Collector}presenter/closeButton");
+            RunUntil(() => EngineLoop.FindPath(Collector.TrimEnd('/')) == null);
         }
     }
 }
