@@ -81,11 +81,15 @@ namespace Start.Scenes
             SceneBuilder.Add<HotSwapController>("HotSwap", Join(Converged, ("ConnectedAsset", SceneBuilder.Asset<BoolValue>()),
                 ("NeedToConnect", SceneBuilder.Asset<BoolValue>()), ("chatJsActions", Container<JsActionReactiveValueSubscriberInterfaceInterfaceContainer>(values.JsActions))));
 
-            // The bug report: the log watcher with its view (the report's form), and the silent reports 120 publishes.
+            // The bug report: the log watcher with its view (the report's form, shown before a report; its submit button
+            // sends the report again with the player's words), and the silent reports 120 publishes.
             var view = ViewBuilder.Build<BugReportView>("BugReportView", null, Join(Converged, ("_sendingUrl", "bugreport.php")));
+            view.transform.Find("_submitButton").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(view.Submit);
+            var showing = new UnityEngine.Events.UnityEvent();
+            showing.AddListener(() => view.gameObject.SetActive(true));
             SceneBuilder.Add<BugReport>("BugReport", ("_triggeringMessageTypes", MaskableLogType.Exception), ("_view", view),
                 ("_cheatStrings", SceneBuilder.Asset<StringReactiveStatelessValue>()), ("_convergence", values.Convergence),
-                ("_silentBugs", Boot.SilentBugReports));
+                ("_silentBugs", Boot.SilentBugReports), ("_beforeBugReportShowed", showing));
         }
 
         /// <summary>An inspector container holding the object, as the scene file sets it.</summary>

@@ -81,5 +81,24 @@ namespace Game.Tests.Chat
             Assert.Contains("Parameter: OpenUrl:a:b", report.Form["message"]);
             Assert.Contains("Failed to parse", File.ReadAllText(Path.Combine(DataDir, "bugreports.txt")));
         }
+
+        [Fact]
+        public void AnErrorPostsTheReportWindowsReportWithScreenshotAndLogsAndThePlayerCanSendHisWords()
+        {
+            SignedIn();
+            Debug.LogException(new System.InvalidOperationException("The bridge fell"));
+            RunUntil(() => Server.Requests.Any(r => r.Path == "bugreport.php"));
+            var report = Server.Requests.Last(r => r.Path == "bugreport.php");
+            Assert.EndsWith("Exception: System.InvalidOperationException: The bridge fell", report.Form["subject"]);
+            Assert.Contains("<b>Error:</b><br/>System.InvalidOperationException: The bridge fell", report.Form["message"]);
+            Assert.Contains("Main data loaded for MainObject", report.Form["attachments[]"]);
+            var screenshot = EngineLoop.FindPath("BugReportView/_screenshoot").GetComponent<UnityEngine.UI.Image>().sprite.texture;
+            Assert.Equal((Screen.width, Screen.height), (screenshot.width, screenshot.height));
+
+            Command("type BugReportView/_messageInputField It broke when I crossed.");
+            Command("click BugReportView/_submitButton");
+            RunUntil(() => Server.Requests.Count(r => r.Path == "bugreport.php") == 2);
+            Assert.Contains("<b>User message:</b><br/>It broke when I crossed.", Server.Requests.Last(r => r.Path == "bugreport.php").Form["message"]);
+        }
     }
 }

@@ -160,7 +160,7 @@ namespace Game.Tests.Chat
             RunUntil(() => Hover(message, "1") && EngineLoop.FindPath(Info)?.GetComponent<TextMeshProUGUI>().text == "Ruby");
 
             // A clan's page and an outer link open in the browser.
-            Command($"click {MessagePath("invites you")} clan|7");
+            Command($"click {MessagePath("The clan")} clan|7");
             RunUntil(() => Application.OpenedUrls.Count == 1);
             Assert.EndsWith("/claninfo.php?id=7", Application.OpenedUrls.Last());
             Command($"click {MessagePath("the rules")} 0");
@@ -168,9 +168,9 @@ namespace Game.Tests.Chat
             Assert.Equal(Server.Url + "rules.html", Application.OpenedUrls.Last());
 
             // An invitation's action asks first, then accepts it.
-            foreach (var (words, accepted) in new[] { ("invites you", "hero clnact 7"), ("offers a seal", "hero pechatact 1003") })
+            foreach (var (words, accepted) in new[] { ("The clan", "hero clnact 7"), ("offers a seal", "hero pechatact 1003") })
             {
-                Command($"click {MessagePath(words)} {(words == "invites you" ? 1 : 0)}");
+                Command($"click {MessagePath(words)} {(words == "The clan" ? 1 : 0)}");
                 RunUntil(() => EngineLoop.FindPath("UI/overlayContainer/YesNoWindow(Clone)") != null);
                 Command("click UI/overlayContainer/YesNoWindow(Clone)/yesButton");
                 RunUntil(() => File.Exists(Path.Combine(DataDir, "chat", "accepted.txt")) && File.ReadAllText(Path.Combine(DataDir, "chat", "accepted.txt")).Contains(accepted));
