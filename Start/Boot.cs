@@ -74,6 +74,11 @@ namespace Start
             Mandatory("Bank", BankScene.Build);
             Mandatory("Trade", TradeScene.Build);
             Mandatory("ZenbeRixWindows", ZenbeRixWindowsScene.Build);
+            Mandatory("ZenbeRixBuildings", ZenbeRixBuildingsScene.Build);
+            Mandatory("Economy", EconomyScene.Build);
+            Mandatory("Promotions", PromotionsScene.Build);
+            Mandatory("SkillTree", SkillTreeScene.Build);
+            Mandatory("Rewards", RewardsScene.Build);
         }
 
         /// <summary>Registers a scene that SystemController loads with the mandatory ones.</summary>

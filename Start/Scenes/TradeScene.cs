@@ -16,7 +16,8 @@ namespace Start.Scenes
     /// <summary>
     /// The deals of 007 (the mandatory "Trade" scene): Tradehooks, which opens each deal's window on its game state and
     /// sends the chat menu's trade invitation, the invitation dialog, the trade window (the newer trade model with its
-    /// presenter, both sides' items, money rows and the inventory), the drilling window and the spirit collector's.
+    /// presenter, both sides' items, money rows and the inventory) and the drilling window. The spirit collector's
+    /// (Starjevshik, the junkman's older twin) is not made: 113's junkman is the autobuy building's screen.
     /// </summary>
     internal static class TradeScene
     {
@@ -33,7 +34,6 @@ namespace Start.Scenes
 
             Trade(values);
             Drilling(values);
-            SpiritCollector(values);
         }
 
         private static (string, object)[] Server(ChatScene.Values values) =>
@@ -68,20 +68,6 @@ namespace Start.Scenes
             foreach (var (money, name) in new[] { ("_moneyModel", "Money"), ("_taxModel", "Tax") })
                 MoneyRow(name, model.transform, Field<TradelikeUserMoneyModel>(model, money));
             Window(model, Uis.CustomDrillingWithInventory, InventoryRequestVariants.Default, new List<ServiceContainer> { Service(presenter) });
-        }
-
-        /// <summary>The spirit collector's window: the items laid out for sale with their price, sell and close; the inventory offers items.</summary>
-        private static void SpiritCollector(ChatScene.Values values)
-        {
-            var model = ViewBuilder.Prefab<StarjevshikModel>("SpiritCollector", Server(values));
-            var presenter = ViewBuilder.Build<StarjevshikPresenter>("presenter", model.transform, ("_itemBackgroundPrototype", Slot()),
-                ("_convergence", values.Convergence), ("_model", model), ("_itemPicker", Picker(model.transform, values)), ("_pool", values.Pool),
-                ("_heroRaceReactiveStateful", SceneBuilder.Asset<VelroLix.Values.Simple.Prividex.ActorRaceReactiveStatefulValue>()));
-            SceneBuilder.Set(presenter, "_closeWindowButtons", new[] { Child<Button>(presenter.transform, "closeButton") });
-            var row = Child<MoneyRowPresenter>(model.transform, "price");
-            SceneBuilder.Set(row, "_model", Container(model));
-            Bind(row);
-            Window(model, Uis.SPIRIT_COLLECTOR, InventoryRequestVariants.Default, new List<ServiceContainer> { Service(presenter) });
         }
 
         /// <summary>A deal's presenter: its buttons, views and texts, the money picker, the item picker, and the confirm button enabled as the model allows.</summary>

@@ -15,7 +15,7 @@ namespace Game.Tests.Chat
 {
     /// <summary>
     /// The deals of 007 from the start, signed in as hero: the trade invited from the chat's menu or accepted from a
-    /// chat message, its items, money, readiness, confirmation and cancellation, the drilling and the spirit collector.
+    /// chat message, its items, money, readiness, confirmation and cancellation, and the drilling.
     /// </summary>
     public class TradeTests : ItemsTest
     {
@@ -129,31 +129,6 @@ namespace Game.Tests.Chat
             Command($"click {Drilling}presenter/_confirmButton");
             RunUntil(() => EngineLoop.FindPath(Drilling.TrimEnd('/')) == null);
             Assert.Equal("2000", (string)XDocument.Load(Path.Combine(DataDir, "players", "hero.xml")).Root.Element("user_info").Element("user_money"));
-        }
-
-        [Fact]
-        public void TheSpiritCollectorQuotesTheItemsLaidOutThenBuysThem()
-        {
-            const string Collector = "UI/regularContainer/SpiritCollector(Clone)/";
-            var player = Path.Combine(DataDir, "players", "hero.xml");
-            File.WriteAllText(player, File.ReadAllText(player).Replace("state=\"MainObject\"", "state=\"autobuyBuildingObject\""));
-            SignedIn();
-            var inventory = Collector + "Inventory/light/itemsContainer";
-            RunUntil(() => Titles(inventory).Contains("Iron sword") && Text(Collector + "presenter/_descriptionText") == "I pay for the spirits of your things.");
-
-            Command($"click {ItemPath(inventory, "Iron sword")}/contextButton");
-            RunUntil(() => Text(Collector + "price/silver") == "1" && Titles(Collector + "presenter/_itemsContainer").Contains("Iron sword"));
-            Assert.DoesNotContain("Iron sword", Titles(inventory));
-            Command($"click {Collector}presenter/_sellButton");
-            RunUntil(() => !Titles(Collector + "presenter/_itemsContainer").Contains("Iron sword") && Text(Collector + "price/copper") == "0");
-            Assert.Equal("1600", (string)XDocument.Load(player).Root.Element("user_info").Element("user_money"));
-            Assert.DoesNotContain(XDocument.Load(Path.Combine(DataDir, "items", "hero.xml")).Root.Descendants("title"), title => title.Value == "Iron sword");
-
-            // Once the collector's data are loaded again after the sale, the close button leaves.
-            RunUntil(() => Server.Requests.Count(r => r.Path == "game.php" && r.Query.ContainsKey("flName") && r.Query["flName"] == "main") == 2
-                && ((UniRx.ReactiveProperty<global::VelroLix.XmlModels.Starjevshik.Root>)Object.FindObjectOfType<StarjevshikModel>().ModelXml).Value != null);
-            Command($"click {Collector}presenter/closeButton");
-            RunUntil(() => EngineLoop.FindPath(Collector.TrimEnd('/')) == null);
         }
     }
 }
