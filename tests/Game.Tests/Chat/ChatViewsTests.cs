@@ -148,6 +148,7 @@ namespace Game.Tests.Chat
             SignedIn();
             Command($"click {Panel}Chat/SystemTab");
             RunUntil(() => Shows("Chat/SystemMessages", "first."));
+            Assert.True(Shows("Chat/SystemMessages", "The clan <link=clan|7>Iron Beards</link> invites you: <link=action|"));
             Application.OpenedUrls.Clear();
 
             // An item of a player's (its id and owner) and one by its articule open the item's info.
