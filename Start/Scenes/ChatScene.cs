@@ -16,7 +16,8 @@ namespace Start.Scenes
     /// <summary>
     /// The chat's scene (007): its value assets, created once and handed to every component that reads them as
     /// the scene sets them; the XML provider; ChatOpener with the chat panel it creates once signed in (the
-    /// players lists model, the context menu's action processors); the chat commands' dispatcher (025), hot swap (134); the bug report watcher and view.
+    /// players lists model, the context menu's action processors and the panel's views, ChatViewsScene); the chat
+    /// commands' dispatcher (025), hot swap (134); the bug report watcher and view.
     /// </summary>
     internal static class ChatScene
     {
