@@ -73,6 +73,7 @@ namespace Start
             Mandatory("Items", ItemsScene.Build);
             Mandatory("Auction", AuctionScene.Build);
             Mandatory("Bank", BankScene.Build);
+            Mandatory("Trade", TradeScene.Build);
             Mandatory("ZenbeRixWindows", ZenbeRixWindowsScene.Build);
             Mandatory("ZenbeRixBuildings", ZenbeRixBuildingsScene.Build);
             Mandatory("Economy", EconomyScene.Build);
