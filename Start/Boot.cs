@@ -58,6 +58,7 @@ namespace Start
             SceneManager.RegisterScene("Main", BuildMain);
             SceneManager.RegisterScene("StandaloneTargetAdditions", LoginScene.Build);
             SceneManager.RegisterScene("EffectsEditor", EffectsEditorScene.Build);
+            SceneManager.RegisterScene("LocationsEditor", LocationsEditorScene.Build);
             Mandatory("Helpers", HelpersScene.Build);
             Mandatory("UiHelpers", UiHelpersScene.Build);
             Mandatory("ZenbeRix", ZenbeRixScene.Build);
@@ -72,6 +73,7 @@ namespace Start
             Mandatory("Items", ItemsScene.Build);
             Mandatory("Auction", AuctionScene.Build);
             Mandatory("Bank", BankScene.Build);
+            Mandatory("Trade", TradeScene.Build);
             Mandatory("ZenbeRixWindows", ZenbeRixWindowsScene.Build);
             Mandatory("ZenbeRixBuildings", ZenbeRixBuildingsScene.Build);
             Mandatory("Economy", EconomyScene.Build);
