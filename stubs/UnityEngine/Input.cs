@@ -64,6 +64,9 @@ namespace UnityEngine
             held.Add(key); down.Add(key); release.Add(key);
         }
 
+        /// <summary>The engine's reset: no key held and the pointer at the origin, as at a program's start.</summary>
+        internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); release.Clear(); touchList.Clear(); mousePosition = Vector3.zero; }
+
         /// <summary>Called by the loop at the end of each frame: a pressed key is let go.</summary>
         internal static void EndFrame()
         {

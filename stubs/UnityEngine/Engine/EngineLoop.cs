@@ -91,6 +91,7 @@ namespace UnityEngine.Engine
             while (commands.TryDequeue(out _)) { }
             Application.quitRequested = false;
             Application.Reset();
+            Input.Reset();
         }
 
         /// <summary>Runs frames at about 60 a second until Application.Quit() is called, reading commands from standard input.</summary>
