@@ -23,9 +23,9 @@ namespace Start.Scenes
     /// The character info (024 and 007's profile): the launcher (the HUD's player info button, a player's chat context
     /// menu, the info buttons of other windows), the provider of any player's data, and the window, in its plainest form:
     /// the player's side (its close button) and the profile (main, about and specs tabs, the paid-account offer within the
-    /// main tab, the medals' controller), with the account purchase dialog.
+    /// main tab, the medals tab), with the account purchase dialog.
     /// </summary>
-    internal static class CharacterInfoScene
+    internal static partial class CharacterInfoScene
     {
         private static (string, object) Convergence => ("convergenceScriptableObject", Boot.Registry);
 
@@ -74,8 +74,6 @@ namespace Start.Scenes
             var tabs = Child<RectTransform>(profile.transform, "tabs");
             var group = tabs.gameObject.AddComponent<TabGroup>();
             var specsTab = default(Tab);
-            // The medals (007's Rewards, whose controller the profile fills) are kept, asleep: their tab's lists are not laid out here.
-            medals.gameObject.SetActive(false);
             foreach (var (content, active) in new (Component, bool)[] { (main, true), (about, false), (specs, false) })
             {
                 var tab = ViewBuilder.Build<Tab>(content.name.Trim('_').Replace("Controller", "") + "Tab", tabs, ("tabGroup", group), ("isActive", active),
@@ -83,7 +81,7 @@ namespace Start.Scenes
                 content.gameObject.SetActive(active);
                 if (content == specs) specsTab = tab;
             }
-            foreach (var overlay in new[] { "shadeObject", "medalHint", "buyMedalWindow" }) ClansScene.Get<GameObject>(profile, overlay).SetActive(false);
+            Medals(profile, medals);
             Object.DestroyImmediate(profile.transform.Find("_view").gameObject);
             SceneBuilder.Set(profile, "_view", ViewBuilder.Build<CharacterInfoView>("_view", profile.transform, ("_specsButtonGO", specsTab.gameObject)));
 
@@ -255,7 +253,7 @@ namespace Start.Scenes
         }
 
         /// <summary>Puts the object in a view's field in place of the plain child built for it.</summary>
-        private static void Replace(Component view, string field, GameObject value)
+        private static void Replace(Component view, string field, object value)
         {
             Object.DestroyImmediate(view.transform.Find(field).gameObject);
             SceneBuilder.Set(view, field, value);

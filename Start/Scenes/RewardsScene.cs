@@ -14,9 +14,12 @@ namespace Start.Scenes
     /// </summary>
     internal static class RewardsScene
     {
+        /// <summary>The hint's object, the character info window's medal hint.</summary>
+        internal static GameObject Hint { get; private set; }
+
         public static void Build()
         {
-            var hint = new GameObject("MedalHint", typeof(RectTransform));
+            var hint = Hint = new GameObject("MedalHint", typeof(RectTransform));
             hint.SetActive(false);
             var view = ViewBuilder.Add<MedalHintView>(hint.transform);
             var content = view.transform.Find("_content");

@@ -22,7 +22,7 @@ namespace GameServer
 
         /// <summary>
         /// srv/user/awards: the permanent medals with the player's money, level, the hours and tabs (submode=buy_awards: those
-        /// bought by the hour; uid= another player's, mode=achieve their hourly ones); mode=buy&amp;id={id} buys one, by the
+        /// bought by the hour; uid= another player's, mode=achieve the hourly ones they hold); mode=buy&amp;id={id} buys one, by the
         /// hour with award_time={hours}, with its item with art_buy: the price comes off the crystals or the items, else the
         /// server's error.
         /// </summary>
@@ -70,6 +70,7 @@ namespace GameServer
                 item.SetAttributeValue("passed", (string)Mine((string)item.Attribute("id"))?.Attribute("passed") ?? "0");
                 item.SetAttributeValue("award_time", (string)Mine((string)item.Attribute("id"))?.Attribute("award_time") ?? "0");
             }
+            if (call["mode"] == "achieve") items.RemoveAll(i => (string)i.Attribute("award_time") == "0");
             AnswerXml(call.Context, new XElement("root", new XElement("money", new XAttribute("real", (string)info?.Element("user_money_real") ?? "0")),
                 new XElement("user", new XAttribute("level", (string)info?.Element("level") ?? "1")), shop.Element("time_limits"), shop.Element("tabs"), items));
             return true;

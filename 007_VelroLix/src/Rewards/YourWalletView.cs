@@ -58,6 +58,9 @@ namespace VelroLix.Rewards {
 		private void updateValues()
 		{
 			isTriedToSet = true;
+			// Hidden, the layout finds none of its parts: OnEnable lays them out once shown.
+			if (!gameObject.activeInHierarchy)
+				return;
 
 			_simpleHorizontalLayoutController.CheckInitialState();
 

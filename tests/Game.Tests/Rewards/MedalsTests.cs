@@ -4,96 +4,98 @@ using System.Xml.Linq;
 using Game.Tests.Login;
 using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces.GameModel;
-using Start;
-using TMPro;
-using UnityEngine;
+using Prividex.Code.Common.Interfaces.PlayerData;
 using UnityEngine.Engine;
-using UnityEngine.UI;
-using VelroLix.Rewards;
-using VelroLix.Rewards.BuyMedalWindow;
-using VelroLix.Rewards.MedalHint.Interfaces;
 using Xunit;
 
 namespace Game.Tests.Rewards
 {
-    /// <summary>
-    /// 007's medals: their model as the medals screen loads it, the program's medal hint, and the buy-medal window (its
-    /// host, the character info window, is not built yet: the test builds the window as that window's overlay).
-    /// </summary>
+    /// <summary>007's medals, the character info window's medals tab: the medals listed by tab with a medal's hint, and a
+    /// medal bought through the window's buy-medal overlay, or refused by the server.</summary>
     public class MedalsTests : LoginTest
     {
-        private RewardsModel StartAndLoad()
+        private const string Profile = "UI/regularContainer/CharacterInfoFromTopPanelButton(Clone)/rightGroup/profile/";
+        private const string Rewards = Profile + "medals/_rewardsController/";
+        private const string Medal = "/_scrollViewGo/_allParent/_allMedalsParent/medal(Clone)";
+        private const string Window = Profile + "buyMedalWindow/_view/";
+        private const string Permanent = Rewards + "_permanentMedalsTab";
+        private const string Hourly = Rewards + "_temporaryMedalsAndAchievementsTab";
+
+        private static bool Shows(string text) => EngineLoop.Dump().Contains(text);
+
+        private static int Count(string path) => EngineLoop.Dump().Split('\n').Count(line => line.TrimEnd() == path);
+
+        private string Player(string field) => (string)XDocument.Load(Path.Combine(DataDir, "players", "hero.xml")).Root.Element("user_info").Element(field);
+
+        /// <summary>Opens the player's own profile from the HUD, then its medals tab, filtered by a medal's name if given.</summary>
+        private void OpenMedals(string search = null)
         {
             StartProgram();
             SignIn("hero", "hero123");
-            RunUntil(() => Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare);
-            RewardsModel model = null;
-            new RewardsModelLoaderController(Boot.Registry, new GameObject("Medals"), false, 1001, 5).LoadModel(m => model = m);
-            RunUntil(() => model != null);
-            return model;
+            RunUntil(() => Ask<ICurrentPlayerModelProvider>().GetPlayerModel().IsPopulated
+                && Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare && Shows("HUD/Frame/playerInfoButton"));
+            Command("click HUD/Frame/playerInfoButton");
+            RunUntil(() => Shows("_viewController/_text  \"Hero of the Square\""));
+            Command($"click {Profile}tabs/medalsTab");
+            RunUntil(() => Shows(Permanent + Medal));
+            if (search == null) return;
+            Command($"type {Rewards}_headerController/_view/_searchInputField {search}");
+            RunUntil(() => Count(Permanent + Medal) == 1);
         }
 
-        private XElement Player() => XDocument.Load(Path.Combine(DataDir, "players", "hero.xml")).Root.Element("user_info");
-
-        [Fact]
-        public void TheMedalsLoadWithThePlayersMoneyAndTheHintShowsOne()
+        /// <summary>Clicks the medal shown in a tab, pays with the crystals or the item and buys.</summary>
+        private void Buy(string tab, string toggle)
         {
-            var model = StartAndLoad();
-            Assert.Equal((12f, 4), (model.Crystals, model.Arts));
-            Assert.Equal(new[] { "Brave", "Defender", "Hero of the realm", "Explorer" }, model.PermanentShop.Medals.Select(m => m.Title));
-            Assert.Equal(new[] { true, false, false, false }, model.PermanentShop.Medals.Select(m => m.HasPassed));
-            Assert.Equal(new[] { 3, 9 }, model.TemporaryShop.TimeLimits.Select(t => t.Limit));
-
-            Ask<IMedalHintController>().Show(model.PermanentShop.Medals[1], false);
-            Frames(1);
-            Assert.Equal("Defender", EngineLoop.FindPath("MedalHint/_titleText").GetComponent<TMP_Text>().text);
-            Assert.Equal("Stands for the town.", EngineLoop.FindPath("MedalHint/_viewGO/_content/description/_contentTransform/paragraph(Clone)/text").GetComponent<TMP_Text>().text);
-            Assert.True(EngineLoop.FindPath("MedalHint/_viewGO/_content/buyable").activeSelf);
+            Command($"click {tab}{Medal}");
+            RunUntil(() => Shows(Window + toggle));
+            if (!Shows(Window + toggle + "  isOn=true")) Command($"click {Window}{toggle}");
+            Command($"click {Window}_buyButton");
         }
 
         [Fact]
-        public void AMedalIsBoughtWithCrystalsAndWithItsItemPermanentlyAndByTheHour()
+        public void TheMedalsAreListedByTabAndAMedalsClickShowsItsHint()
         {
-            var model = StartAndLoad();
-            var hours = ViewBuilder.Prefab<RectTransform>("hours");
-            var toggle = ViewBuilder.Build<BuyMedalHoursToggleCompound>("toggle", hours, ("convergenceScriptableObject", Boot.Registry));
-            SceneBuilder.Set(toggle, "_toggle", toggle.gameObject.AddComponent<Toggle>());
-            var window = ViewBuilder.Build<BuyMedalWindowCompound>("BuyMedalWindow", null, ("convergenceScriptableObject", Boot.Registry),
-                ("_hoursTogglePrefab", hours.gameObject), ("_separatorPrefab", ViewBuilder.Prefab<RectTransform>("separator").gameObject),
-                ("_convergence", Boot.ChatValues.Convergence));
-            window.transform.Find("_view").gameObject.SetActive(false);
-            window.transform.Find("_closeButton").gameObject.AddComponent<RectTransform>();
+            OpenMedals();
+            // The permanent medals (by title: Brave, passed, Defender, Hero of the realm), the achievements (Explorer), those
+            // sold by the hour (Defender).
+            Assert.Equal(3, Count(Permanent + Medal));
+            Assert.Contains("_openedMedalsText  \"formManager.opened 1 formManager.from 3\"", EngineLoop.Dump());
+            Command($"click {Permanent}{Medal}");
+            RunUntil(() => Shows("MedalHint/_titleText  \"Brave\""));
+            Assert.False(Shows(Window));
+            Command($"click {Rewards}_permanentAchievementsTab/_view/_tabButton");
+            RunUntil(() => Shows("_openedMedalsText  \"formManager.opened 0 formManager.from 1\""));
+            Assert.Equal(1, Count(Rewards + "_permanentAchievementsTab" + Medal));
+            Assert.False(Shows(Permanent + "/_scrollViewGo"));
+            Command($"click {Hourly}/_view/_tabButton");
+            RunUntil(() => Count(Hourly + Medal) == 1);
+            Assert.Contains(Hourly + "/_view/_buttonImage  sprite=active", EngineLoop.Dump());
+        }
 
-            MedalPurchaseInfo Buy(Medal medal, string toggleName)
-            {
-                MedalPurchaseInfo? bought = null;
-                window.OnMedalPurchaseInfo += info => bought = info;
-                window.SetModel(medal, model.TemporaryShop.TimeLimits);
-                if (!EngineLoop.FindPath("BuyMedalWindow/" + toggleName).GetComponent<Toggle>().isOn) Command("click BuyMedalWindow/" + toggleName);
-                Command("click BuyMedalWindow/_buyButton");
-                RunUntil(() => bought != null);
-                window.Hide();
-                return bought.Value;
-            }
+        [Fact]
+        public void AMedalIsBoughtByTheHourWithItsItemAndPermanentlyWithCrystals()
+        {
+            OpenMedals("Defender");
+            // By the hour (the first, 3 hours): 1 of the player's 4 medal coins; its time then runs above the tab's medals.
+            Command($"click {Hourly}/_view/_tabButton");
+            RunUntil(() => Count(Hourly + Medal) == 1);
+            Buy(Hourly, "_coinsBuyToggle");
+            RunUntil(() => Player("art_coin_count") == "3");
+            RunUntil(() => Shows(Hourly + "/_scrollViewGo/_allParent/_topMedalsParent/medal(Clone)"));
+            Command($"click {Permanent}/_view/_tabButton");
+            Buy(Permanent, "_crystalsBuyToggle");
+            RunUntil(() => Player("user_money_real") == "2.5");
+            var defender = XDocument.Load(Path.Combine(DataDir, "medals", "hero.xml")).Root.Elements("medal").Single(m => (string)m.Attribute("id") == "2");
+            Assert.Equal(("1", "10800"), ((string)defender.Attribute("passed"), (string)defender.Attribute("award_time")));
+        }
 
-            var defender = model.PermanentShop.Medals[1];
-            var hourlyDefender = model.TemporaryShop.Medals[0];
-            var realm = model.PermanentShop.Medals[2];
-            // Permanently with crystals, by the hour (the first time, 3 hours) with its item and with crystals.
-            Assert.True(Buy(defender, "_crystalsBuyToggle").PurchasedSuccessfully);
-            Assert.Equal(("2.5", "4"), ((string)Player().Element("user_money_real"), (string)Player().Element("art_coin_count")));
-            var byItem = Buy(hourlyDefender, "_coinsBuyToggle");
-            Assert.Equal((true, PaymentOption.Coins, 3), (byItem.PurchasedSuccessfully, byItem.PaymentOption, byItem.TimeLimit.Limit));
-            Assert.True(Buy(hourlyDefender, "_crystalsBuyToggle").PurchasedSuccessfully);
-            Assert.Equal(("0.5", "3"), ((string)Player().Element("user_money_real"), (string)Player().Element("art_coin_count")));
-            // 50 crystals are more than the player has: the server's error; its 3 coins are enough.
-            var refused = Buy(realm, "_crystalsBuyToggle");
-            Assert.Equal((true, "You do not have enough crystals."), (refused.IsError, refused.ErrorMessage));
-            Assert.True(Buy(realm, "_coinsBuyToggle").PurchasedSuccessfully);
-
-            var medals = XDocument.Load(Path.Combine(DataDir, "medals", "hero.xml")).Root.Elements("medal").ToDictionary(m => (string)m.Attribute("id"));
-            Assert.Equal(("1", "21600", "1", "0"), ((string)medals["2"].Attribute("passed"), (string)medals["2"].Attribute("award_time"),
-                (string)medals["3"].Attribute("passed"), (string)Player().Element("art_coin_count")));
+        [Fact]
+        public void AMedalDearerThanThePlayersCrystalsIsRefusedByTheServer()
+        {
+            OpenMedals("Hero");
+            Buy(Permanent, "_crystalsBuyToggle");
+            RunUntil(() => Message("You do not have enough crystals."));
+            Assert.Equal("12.5", Player("user_money_real"));
         }
     }
 }
