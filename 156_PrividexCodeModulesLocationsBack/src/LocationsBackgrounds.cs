@@ -216,11 +216,14 @@ namespace Prividex.Code.Modules.Locations.Backgrounds {
 					locationsIdsWithRunningBackgrounds.Add(locationData.Id);
 				}
 			}
+
+			// The next update checks the new level's locations against the view, though the camera stands still.
+			lastCameraSize = Vector2.zero;
 		}
 
 		/// <summary>
-		/// Visibility is recalculated only when the camera moved or its orthographic size or aspect
-		/// changed.
+		/// Visibility is recalculated when the camera moved or its orthographic size or aspect
+		/// changed, and after new level data.
 		/// </summary>
 		void MyUpdate() {
 			Vector3 currentCameraPosition = cameraTransform.position;

@@ -68,7 +68,7 @@ namespace UnityEngine.Tilemaps
         public void SetTiles(Vector3Int[] positionArray, TileBase[] tileArray) { for (var i = 0; i < positionArray.Length; i++) SetTile(positionArray[i], tileArray[i]); }
         public TileBase GetTile(Vector3Int position) => tiles.TryGetValue(position, out var t) ? t : null;
         public void ClearAllTiles() => tiles.Clear();
-        string Engine.IShowable.Shows() => tiles.Count == 0 ? null : "tiles: " + string.Join(", ", tiles.Values.GroupBy(t => t.name).Select(g => $"{g.Key} x{g.Count()}"));
+        string Engine.IShowable.Shows() => tiles.Count == 0 ? null : "tiles: " + string.Join(", ", tiles.Values.GroupBy(t => t.name).OrderBy(g => g.Key, System.StringComparer.Ordinal).Select(g => $"{g.Key} x{g.Count()}"));
     }
 
     public sealed class TilemapRenderer : Renderer { }

@@ -31,13 +31,18 @@ namespace Game.Tests
             Frames(1);
         }
 
-        /// <summary>Runs frames until the condition holds, failing after the given number of seconds.</summary>
+        /// <summary>
+        /// Runs frames until the condition holds, failing after the given number of seconds. A condition that throws
+        /// has met a screen caught mid-update (a list refilled over several frames, as under load): not yet.
+        /// </summary>
         protected static void RunUntil(Func<bool> condition, double seconds = 10)
         {
             var end = DateTime.UtcNow.AddSeconds(seconds);
-            while (!condition())
+            Exception error = null;
+            bool Holds() { try { return condition(); } catch (Exception e) { error = e; return false; } }
+            while (!Holds())
             {
-                if (DateTime.UtcNow > end) throw new TimeoutException("condition not met; the screen:\n" + EngineLoop.Dump());
+                if (DateTime.UtcNow > end) throw new TimeoutException("condition not met; the screen:\n" + EngineLoop.Dump(), error);
                 EngineLoop.Frame(0.02f);
                 System.Threading.Thread.Sleep(1);
             }

@@ -73,7 +73,8 @@ namespace UnityEngine.Engine
 
         /// <summary>
         /// The stand-in's own member for tests: unloads every scene and object so that the next boot starts afresh.
-        /// Objects hidden from the hierarchy stay: the program's static classes hold them, as statics survive too.
+        /// Objects hidden from the hierarchy stay: the program's static classes hold them, as statics survive too; their
+        /// coroutines stop, so that no callback of one start runs in the next.
         /// </summary>
         public static void Reset()
         {
@@ -84,7 +85,8 @@ namespace UnityEngine.Engine
             foreach (var so in ScriptableObject.All.ToList()) so.DestroyNow();
             SceneData.Reset();
             pendingDestroys.Clear();
-            coroutines.RemoveAll(c => c.done || !c.owner);
+            coroutines.ForEach(c => c.Stop());
+            coroutines.Clear();
             behaviours.RemoveAll(b => !b);
             frameStartActions.Clear();
             Networking.UnityWebRequest.DropRunning();

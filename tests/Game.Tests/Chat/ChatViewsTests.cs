@@ -28,7 +28,9 @@ namespace Game.Tests.Chat
         {
             StartProgram();
             SignIn("hero", "hero123");
-            RunUntil(() => Boot.ChatValues.ChatActs.Value != null && Boot.ChatValues.HeroId.Value == 1001 && Shows("Chat/CommonMessages", "Hail, travellers!"));
+            // The clans' names too: a message naming a clan cannot be shown without them.
+            RunUntil(() => Boot.ChatValues.ChatActs.Value != null && Boot.ChatValues.HeroId.Value == 1001 && Boot.ChatValues.Clans.Value != null
+                && Shows("Chat/CommonMessages", "Hail, travellers!"));
         }
 
         /// <summary>Whether a text under the path shows the words.</summary>

@@ -134,6 +134,8 @@ namespace Game.Tests.Mail
         {
             OpenMail();
             WriteTo("smith");
+            // The postage counts the sword's cost, which comes with its full data.
+            RunUntil(() => ItemsIn(Mail + "Inventory/light/itemsContainer").Any(item => item.Model.Title == "Iron sword" && item.Model.IsFullDataSet));
             Command($"click {ItemPath(Mail + "Inventory/light/itemsContainer", "Iron sword")}/contextButton");
             RunUntil(() => Shows(Write + "ItemList/slot(Clone)/item/titleField  \"Iron sword\""));
             Command($"type {Write}Topic A sword");
