@@ -42,8 +42,11 @@ namespace Game.Tests.Economy
         public void TheJunkmanQuotesTheOfferedItemsAndBuysThemAtThatPrice()
         {
             Enter();
+            // Each offer asks a quote, shown as it comes: the next waits for it, lest an older one come last.
             Offer("Healing potion", 2);
+            RunUntil(() => Price == "6");
             Offer("Healing potion", 1);
+            RunUntil(() => Price == "9");
             Offer("Iron sword");
             RunUntil(() => Price == "49");
             // The picks of one stack make one entry on the tray; the rest of it stays in the inventory.
