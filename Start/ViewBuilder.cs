@@ -121,6 +121,17 @@ namespace Start
             (on.GetComponent<Button>() ?? on.gameObject.AddComponent<Button>()).onClick.AddListener(call.Call);
         }
 
+        /// <summary>A new child object under the parent, with the component (its own where the object has one).</summary>
+        public static T Child<T>(Component parent, string name) where T : Component
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(parent.transform, false);
+            return child.GetComponent<T>() ?? child.AddComponent<T>();
+        }
+
+        /// <summary>Gives a UI object its rect transform, as the prefabs' objects have.</summary>
+        public static RectTransform Ui(GameObject go) => go.GetComponent<RectTransform>() ?? go.AddComponent<RectTransform>();
+
         /// <summary>A button on the object that closes the window holding it, as the dialogs' prefabs wire theirs.</summary>
         public static void CloseButton(Component on)
         {

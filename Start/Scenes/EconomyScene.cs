@@ -94,17 +94,17 @@ namespace Start.Scenes
                 ("combinationResultSprites", outcomes.Select(o => Blank("result_" + o)).ToArray()),
                 ("combinationMessages", outcomes.Select(o => "graveyard." + o).ToArray()));
             Get<Image>(result, "resultImage").transform.SetParent(Get<GameObject>(result, "resultImageRoot").transform, false);
-            ViewBuilder.CloseButton(ItemsScene.Child<RectTransform>(result.transform, "closeButton"));
+            ViewBuilder.CloseButton(ViewBuilder.Child<RectTransform>(result.transform, "closeButton"));
 
             var symbol = ViewBuilder.Prefab<PlayWithDeathItemBindings>("PlayWithDeathItem");
-            ItemsScene.Ui(symbol.gameObject);
+            ViewBuilder.Ui(symbol.gameObject);
             var graveyard = ViewBuilder.Prefab<GraveyardInstance>("Graveyard", ("ui", Uis.Graveyard), ("layer", UiLayers.Regular),
                 ("prefab", result), ("itemSprites", outcomes.Select(o => Blank("symbol_" + o)).ToList()), ("itemPrefab", symbol.gameObject),
                 ("wheelsLayout", ViewBuilder.Prefab<MyHorizontalLayoutGroup>("wheelsLayout")), ("wheelSpinDuration", 1u), ("spinCycles", 1u),
                 ("minimumSecondsToPlayWithDeath", 60u), ("pouringSandFps", 15));
             var view = graveyard.transform;
             var wheels = Get<MyHorizontalLayoutGroup>(graveyard, "wheelsLayout");
-            ItemsScene.Ui(wheels.gameObject);
+            ViewBuilder.Ui(wheels.gameObject);
             var play = Get<CanvasGroup>(graveyard, "playContentRoot").transform;
             wheels.transform.SetParent(play, false);
             foreach (var wheel in new[] { "wheel1", "wheel2", "wheel3" }) Get<GameObject>(graveyard, wheel).transform.SetParent(wheels.transform, false);
@@ -119,7 +119,7 @@ namespace Start.Scenes
             var sand = Get<GameObject>(graveyard, "pouringSandSequenceGameObject");
             var sequence = sand.AddComponent<PvrImageSequence>();
             SceneBuilder.Set(sequence, "image", Get<RawImage>(graveyard, "pouringSandRawImage"));
-            SceneBuilder.Set(sequence, "containerTransform", ItemsScene.Ui(sand));
+            SceneBuilder.Set(sequence, "containerTransform", ViewBuilder.Ui(sand));
             return graveyard;
         }
 
@@ -141,7 +141,7 @@ namespace Start.Scenes
             ItemsScene.Replace(bindings, "_inventory", inventory);
             ClansScene.Window(window, Uis.Junkman, UiLayers.Regular);
             SceneBuilder.Set(window.GetComponent<ViewUiConfig>(), "customCloseLogic", true);
-            ViewBuilder.CloseButton(ItemsScene.Child<RectTransform>(window.transform, "closeButton"));
+            ViewBuilder.CloseButton(ViewBuilder.Child<RectTransform>(window.transform, "closeButton"));
         }
 
         /// <summary>
@@ -181,7 +181,7 @@ namespace Start.Scenes
             ShopScene.Under(bindings.CommonContainer.gameObject, bindings.SectorGroup, bindings.WinBorderUp, bindings.WinBorderDown);
             ClansScene.Window(window, Uis.LuckyWheel, UiLayers.Regular);
             SceneBuilder.Set(window.GetComponent<ViewUiConfig>(), "customCloseLogic", true);
-            ViewBuilder.CloseButton(ItemsScene.Child<RectTransform>(window.transform, "closeButton"));
+            ViewBuilder.CloseButton(ViewBuilder.Child<RectTransform>(window.transform, "closeButton"));
         }
 
         /// <summary>
@@ -209,7 +209,7 @@ namespace Start.Scenes
             var bonuses = Get<PayBonusesTabController>(window, "_bonusesTabController");
             var bonusesBindings = Get<PayBonusesTabBindings>(bonuses, "_bindings");
             SceneBuilder.Set(bonusesBindings, "_sliderHint", bonusesBindings.Slider.gameObject.AddComponent<SimpleHintInvoker>());
-            ItemsScene.Ui(bonusesBindings.ItemsRowContent.gameObject);
+            ViewBuilder.Ui(bonusesBindings.ItemsRowContent.gameObject);
             Prototypes(bonusesBindings, "_checkmarkItemPrototype", "_checkmarkSpacerPrototype", "_itemsRowPrototype");
             ShopScene.Under(bonusesBindings.ShowBonusesRealMoneyGroup, bonusesBindings.ShowBonusesRealMoneyLabel);
             ShopScene.Under(bonusesBindings.ShowBonusesCoinsGroup, bonusesBindings.ShowBonusesCoinsLabel);
@@ -237,7 +237,7 @@ namespace Start.Scenes
                 content.gameObject.SetActive(index == 0);
             }
             ClansScene.Window(window, Uis.Payments, UiLayers.Regular);
-            ViewBuilder.CloseButton(ItemsScene.Child<RectTransform>(main, "closeButton"));
+            ViewBuilder.CloseButton(ViewBuilder.Child<RectTransform>(main, "closeButton"));
         }
 
         /// <summary>
@@ -251,7 +251,7 @@ namespace Start.Scenes
             var bindings = Get<BonusSetsBindings>(view, "_bindings");
 
             var tabs = bindings.TabGroup;
-            ItemsScene.Ui(tabs.gameObject);
+            ViewBuilder.Ui(tabs.gameObject);
             SceneBuilder.Set(bindings, "_tabGroupRectTransform", tabs.GetComponent<RectTransform>());
             ItemsScene.Replace(bindings, "_tabPrototype", Tab("tab", tabs.transform, tabs, false)).TabPrototype.gameObject.SetActive(false);
 
@@ -264,12 +264,12 @@ namespace Start.Scenes
             var list = bindings.ListGroup;
             ItemsScene.Replace(list, "_setItem", set);
             foreach (var arrow in new[] { "_arrowUp", "_arrowDown" }) Imaged(Get<Button>(list, arrow));
-            foreach (var rect in new[] { "_content", "_viewport" }) ItemsScene.Ui(Get<RectTransform>(list, rect).gameObject);
+            foreach (var rect in new[] { "_content", "_viewport" }) ViewBuilder.Ui(Get<RectTransform>(list, rect).gameObject);
 
             var items = bindings.ItemsGroup;
             foreach (var arrow in new[] { "_toLeftButton", "_toRightButton", "_toUpButton", "_toDownButton" }) Imaged(Get<Button>(items, arrow));
             var slots = Get<RectTransform>(items, "_slotsContent");
-            Get<List<Image>>(items, "_slotsIcons").AddRange(Enumerable.Range(0, 8).Select(i => ItemsScene.Child<Image>(slots, "slot" + i)));
+            Get<List<Image>>(items, "_slotsIcons").AddRange(Enumerable.Range(0, 8).Select(i => ViewBuilder.Child<Image>(slots, "slot" + i)));
             var row = ViewBuilder.Prefab<BonusSetsItemsRow>("ItemsRow");
             ItemsScene.Replace(items, "_itemRowPrototype", row);
             ItemsScene.Replace(items, "_falseItemPrototype", ViewBuilder.Prefab<RectTransform>("FalseItem"));
@@ -280,7 +280,7 @@ namespace Start.Scenes
             ItemsScene.Replace(bindings, "_itemHint", ItemsScene.ItemInfoInner(bindings.ItemHintContainer.transform));
             SceneBuilder.Set(bindings, "_itemHintContainerCanvasGroup", bindings.ItemHintContainer.AddComponent<CanvasGroup>());
             ClansScene.Window(window, Uis.BonusSets, UiLayers.Regular);
-            ViewBuilder.CloseButton(ItemsScene.Child<RectTransform>(window.transform, "closeButton"));
+            ViewBuilder.CloseButton(ViewBuilder.Child<RectTransform>(window.transform, "closeButton"));
         }
 
         /// <summary>
@@ -291,31 +291,31 @@ namespace Start.Scenes
         private static void IslandBuilder()
         {
             var root = ViewBuilder.Prefab<RectTransform>("IslandBuilder");
-            var window = ItemsScene.Child<RectTransform>(root, "tabs");
+            var window = ViewBuilder.Child<RectTransform>(root, "tabs");
             var group = window.gameObject.AddComponent<TabGroup>();
 
             var info = ViewBuilder.Build<IslandBuilderInfoTab>("info", root);
             var infoBindings = Get<IslandBuilderInfoTabBindings>(info, "_bindings");
-            ItemsScene.Ui(infoBindings.gameObject);
+            ViewBuilder.Ui(infoBindings.gameObject);
             SceneBuilder.Set(infoBindings, "_selfRectTransform", infoBindings.GetComponent<RectTransform>());
-            ItemsScene.Ui(infoBindings.TabGroupRectTransform.gameObject).gameObject.AddComponent<TabGroup>();
+            ViewBuilder.Ui(infoBindings.TabGroupRectTransform.gameObject).gameObject.AddComponent<TabGroup>();
             var buildingTab = ItemsScene.Replace(infoBindings, "_tabItem", Tab("building", infoBindings.TabGroupRectTransform, infoBindings.TabGroupRectTransform.GetComponent<TabGroup>(), false)).TabItem;
             buildingTab.gameObject.SetActive(false);
             var page = infoBindings.TabContentItem;
-            SceneBuilder.Set(page, "m_Content", ItemsScene.Child<RectTransform>(page.transform, "content"));
+            SceneBuilder.Set(page, "m_Content", ViewBuilder.Child<RectTransform>(page.transform, "content"));
             page.gameObject.SetActive(false);
             Prototypes(infoBindings, "_levelItem");
 
             var rating = ViewBuilder.Build<IslandBuilderRatingTab>("rating", root);
             var ratingBindings = Get<IslandBuilderRatingTabBindings>(rating, "_bindings");
-            ItemsScene.Ui(ratingBindings.gameObject);
+            ViewBuilder.Ui(ratingBindings.gameObject);
             SceneBuilder.Set(ratingBindings, "_selfRectTransform", ratingBindings.GetComponent<RectTransform>());
             SceneBuilder.Set(ratingBindings, "_userMaxVisibleCount", 10);
             foreach (var user in new[] { "_userItem", "_totalRatingItem", "_selfRatingItem" })
             {
                 var item = Get<IslandBuilderUserItem>(ratingBindings, user);
                 var userBindings = Get<IslandBuilderUserItemBindings>(item, "_bindings");
-                ItemsScene.Ui(userBindings.gameObject);
+                ViewBuilder.Ui(userBindings.gameObject);
                 SceneBuilder.Set(userBindings, "_selfRectTransform", userBindings.GetComponent<RectTransform>());
                 SceneBuilder.Set(userBindings, "_infoButtonHint", userBindings.InfoButton.gameObject.AddComponent<SimpleHintInvoker>());
             }
@@ -323,7 +323,7 @@ namespace Start.Scenes
 
             var resources = ViewBuilder.Build<IslandBuilderResourcesTab>("resources", root);
             var resourcesBindings = Get<IslandBuilderResourcesTabBindings>(resources, "_bindings");
-            ItemsScene.Ui(resourcesBindings.gameObject);
+            ViewBuilder.Ui(resourcesBindings.gameObject);
             SceneBuilder.Set(resourcesBindings, "_selfRectTransform", resourcesBindings.GetComponent<RectTransform>());
             Prototypes(resourcesBindings, "_resourcesItem");
 
@@ -334,7 +334,7 @@ namespace Start.Scenes
                 content.gameObject.SetActive(index == 0);
             }
             ClansScene.Window(root, Uis.IslandBuilder, UiLayers.Regular);
-            ViewBuilder.CloseButton(ItemsScene.Child<RectTransform>(root, "closeButton"));
+            ViewBuilder.CloseButton(ViewBuilder.Child<RectTransform>(root, "closeButton"));
         }
     }
 }

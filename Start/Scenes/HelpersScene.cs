@@ -37,20 +37,13 @@ namespace Start.Scenes
             var manual = SceneBuilder.Add<ManagedManualVideoPlayer>("ManagedManualVideoPlayer", prefabs.transform, ("convergenceScriptableObject", registry));
             manual.gameObject.AddComponent<VideoPlayer>();
             var autonomous = SceneBuilder.Add<ManagedAutonomousVideoPlayer>("ManagedAutonomousVideoPlayer", prefabs.transform, ("convergenceScriptableObject", registry));
-            SceneBuilder.Set(autonomous, "videoPlayer", Child<VideoPlayer>(autonomous, "VideoPlayer"));
-            SceneBuilder.Set(autonomous, "targetImage", Child<RawImage>(autonomous, "TargetImage"));
+            SceneBuilder.Set(autonomous, "videoPlayer", ViewBuilder.Child<VideoPlayer>(autonomous, "VideoPlayer"));
+            SceneBuilder.Set(autonomous, "targetImage", ViewBuilder.Child<RawImage>(autonomous, "TargetImage"));
             SceneBuilder.Add<ManagedVideoPlayerQueue>("VideoPlayerQueue", ("convergenceScriptableObject", registry), ("registerInConvergence", true));
             SceneBuilder.Add<ManagedVideoPlayerFactory>("VideoPlayerFactory", ("convergenceScriptableObject", registry), ("registerInConvergence", true),
                 ("managedManualVideoPlayerPrefab", manual), ("managedAutonomousVideoPlayerPrefab", autonomous));
         }
 
         private static Texture2D Cursor(string name) => new Texture2D(32, 32) { name = name };
-
-        private static T Child<T>(Component parent, string name) where T : Component
-        {
-            var child = new GameObject(name);
-            child.transform.SetParent(parent.transform, false);
-            return child.AddComponent<T>();
-        }
     }
 }

@@ -39,13 +39,13 @@ namespace Start.Scenes
             buttons.AddRange(new[] { frame.ShopButton.gameObject, frame.AuctionButton.gameObject, frame.SmithyButton.gameObject,
                 frame.ClansButton.gameObject, frame.PlayerInfoButton.gameObject, frame.SlotsAndDailyBonusesButton.gameObject });
             frame.FullScreenButton.gameObject.AddComponent<EventTrigger>();
-            Child<Button>(frame.ExitButtonRoot.transform, "exitButton").onClick
+            ViewBuilder.Child<Button>(frame.ExitButtonRoot.transform, "exitButton").onClick
                 .AddListener(() => registry.Ask<ILogoutPerformer>().LogoutByInGameCrossButton());
             var controller = AddTo<FrameController>(frame, converged);
             // The mail button, read or unread, opens the letters.
             foreach (var mail in new[] { frame.MailButtonReadState, frame.MailButtonUnreadState })
                 mail.AddComponent<Button>().onClick.AddListener(() => registry.Ask<ZenbeRix.Mail.Scripts.MailLettersListStarter>().Show(true));
-            Child<Button>(frame.transform.Find("refreshButtonRoot"), "refreshButton").onClick.AddListener(controller.HandleRefreshButtonTrigger);
+            ViewBuilder.Child<Button>(frame.transform.Find("refreshButtonRoot"), "refreshButton").onClick.AddListener(controller.HandleRefreshButtonTrigger);
             ViewBuilder.Build<GoFlash>("GoFlash", frame.transform);
 
             // The player's nameplate: its root shown by game state, the rank picture in its panel, the hints (clan, rank,
@@ -96,13 +96,6 @@ namespace Start.Scenes
             foreach (var (field, value) in fields) SceneBuilder.Set(component, field, value);
             view.gameObject.SetActive(true);
             return component;
-        }
-
-        private static T Child<T>(Transform parent, string name) where T : Component
-        {
-            var child = new GameObject(name);
-            child.transform.SetParent(parent, false);
-            return child.AddComponent<T>();
         }
     }
 }

@@ -97,7 +97,7 @@ namespace Start.Scenes
             ((UnityEvent<AmmunitionGroupInfoContext, List<IAbstractUiContext>>)typeof(UiContextLauncher)
                 .GetField("onLaunchAmmunitionGroupInfo", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(contexts)).AddListener(ammunition.Launch);
             var image = ViewBuilder.Prefab<ExternalImageDisplay>("ExternalImageDisplay", ("ui", Uis.ExternalImageDisplay), ("layer", UiLayers.Overlay));
-            ViewBuilder.CloseButton(Child<RectTransform>(image.transform, "close"));
+            ViewBuilder.CloseButton(ViewBuilder.Child<RectTransform>(image.transform, "close"));
             SceneBuilder.Add<ExternalImageDisplayLauncher>("ExternalImageDisplay", ("prefab", image));
         }
 
@@ -108,7 +108,7 @@ namespace Start.Scenes
         private static Item ItemPrefab()
         {
             var item = ViewBuilder.Prefab<Item>("Item");
-            Ui(item.gameObject);
+            ViewBuilder.Ui(item.gameObject);
             var pointer = item.gameObject.AddComponent<PointerEventsDispatcher>();
             var hint = item.gameObject.AddComponent<ItemInfoHintInvoker>();
             SceneBuilder.Set(hint, "pointerEventsDispatcher", pointer);
@@ -124,7 +124,7 @@ namespace Start.Scenes
         {
             var window = Window<ItemInfoUIBindings>("ItemInfo", Uis.ItemInfo);
             Replace(window, "inner", ItemInfoInner(window.transform));
-            Ui(window.transform.Find("positionCorrectionSlave").gameObject);
+            ViewBuilder.Ui(window.transform.Find("positionCorrectionSlave").gameObject);
             SceneBuilder.Set(window.gameObject.AddComponent<ItemInfoUIPositioning>(), "bindings", window);
             return window;
         }
@@ -134,7 +134,7 @@ namespace Start.Scenes
         {
             var holder = new GameObject("ItemInfoHint");
             holder.SetActive(false);
-            var root = Child<RectTransform>(holder.transform, "itemInfoRoot");
+            var root = ViewBuilder.Child<RectTransform>(holder.transform, "itemInfoRoot");
             SceneBuilder.Set(holder.AddComponent<ItemInfoHint>(), "itemInfo", ItemInfoInner(root));
             var hint = holder.GetComponent<ItemInfoHint>();
             SceneBuilder.Set(hint, "itemInfoRoot", root.gameObject);
@@ -167,7 +167,7 @@ namespace Start.Scenes
             foreach (var html in new[] { "giftBodyHtmlBuilder", "bodyHtmlBuilder" })
             {
                 var builder = ViewBuilder.Build<HTMLBuilder>(html + "View", rows);
-                Ui(builder.gameObject);
+                ViewBuilder.Ui(builder.gameObject);
                 Replace(bindings, html, builder);
             }
             Replace(bindings, "rune", ViewBuilder.Build<ItemInfoRuneView>("runeView", rows));
@@ -188,11 +188,11 @@ namespace Start.Scenes
             var window = ViewBuilder.Prefab<AmmunitionGroupInfoInstance>("AmmunitionGroupInfo", ("ui", Uis.AmmunitionGroupInfo),
                 ("layer", UiLayers.Regular), ("articulePrefab", ViewBuilder.Prefab<Prividex.Code.Modules.UI.ItemWorks.Common.ClickableItemName>("ClickableItemName")),
                 ("onRun", new UnityEvent()), ("onDone", new UnityEvent()), ("onSetTitle", new UnityEvent<string>()));
-            var title = Child<TextMeshProUGUI>(window.transform, "title");
+            var title = ViewBuilder.Child<TextMeshProUGUI>(window.transform, "title");
             ((UnityEvent<string>)typeof(AmmunitionGroupInfoInstance).GetField("onSetTitle", BindingFlags.Instance | BindingFlags.NonPublic)
                 .GetValue(window)).AddListener(title.SetText);
-            Child<Button>(window.transform, "backButton").onClick.AddListener(window.Back);
-            ViewBuilder.CloseButton(Child<RectTransform>(window.transform, "close"));
+            ViewBuilder.Child<Button>(window.transform, "backButton").onClick.AddListener(window.Back);
+            ViewBuilder.CloseButton(ViewBuilder.Child<RectTransform>(window.transform, "close"));
             return window;
         }
 
@@ -214,21 +214,11 @@ namespace Start.Scenes
             var config = view.GetComponent<ViewUiConfig>() ?? view.gameObject.AddComponent<ViewUiConfig>();
             SceneBuilder.Set(config, "ui", ui);
             SceneBuilder.Set(config, "layer", UiLayers.Regular);
-            Ui(view.gameObject);
-            var close = Child<RectTransform>(view.transform, "close");
+            ViewBuilder.Ui(view.gameObject);
+            var close = ViewBuilder.Child<RectTransform>(view.transform, "close");
             ViewBuilder.CloseButton(close);
             return view;
         }
-
-        internal static T Child<T>(Transform parent, string name) where T : Component
-        {
-            var child = new GameObject(name);
-            child.transform.SetParent(parent, false);
-            return child.GetComponent<T>() ?? child.AddComponent<T>();
-        }
-
-        /// <summary>Gives a UI object its rect transform, as the prefabs' objects have.</summary>
-        internal static RectTransform Ui(GameObject go) => go.GetComponent<RectTransform>() ?? go.AddComponent<RectTransform>();
 
         /// <summary>
         /// The inventory: its controller, view and a light skin (tabs by tab tag, rarity and whole-inventory filters,
@@ -244,7 +234,7 @@ namespace Start.Scenes
             var viewport = light.Viewport;
             viewport.pivot = new Vector2(0, 1);
             viewport.sizeDelta = new Vector2(500, 1000);
-            Ui(light.ItemsContainer).pivot = new Vector2(0, 1);
+            ViewBuilder.Ui(light.ItemsContainer).pivot = new Vector2(0, 1);
             light.ItemsContainer.AddComponent<GridLayoutGroup>().constraintCount = 5;
             light.ScrollRect.viewport = viewport;
             light.ScrollRect.content = light.ItemsContainer.GetComponent<RectTransform>();
@@ -259,17 +249,17 @@ namespace Start.Scenes
                 var marks = tab.gameObject.AddComponent<InventoryTabBindings>();
                 SceneBuilder.Set(marks, "tab", tab);
                 SceneBuilder.Set(marks, "tagImplementationGameObject", tab.gameObject);
-                SceneBuilder.Set(marks, "newItemMark", Child<RectTransform>(tab.transform, "newItemMark").gameObject);
+                SceneBuilder.Set(marks, "newItemMark", ViewBuilder.Child<RectTransform>(tab.transform, "newItemMark").gameObject);
                 first = false;
             }
             var rarities = (List<Toggle>)light.RarityFilterToggles;
             foreach (var tag in new[] { ItemTags.Rarity1, ItemTags.Rarity2, ItemTags.Rarity3, ItemTags.Rarity4, ItemTags.Rarity5, ItemTags.Rarity6 })
-                rarities.Add(Tagged(Child<Toggle>(light.transform, tag.ToString()).gameObject, tag).GetComponent<Toggle>());
+                rarities.Add(Tagged(ViewBuilder.Child<Toggle>(light.transform, tag.ToString()).gameObject, tag).GetComponent<Toggle>());
             holder.AddComponent<QueueProcessor>();
             var view = holder.AddComponent<InventoryView>();
             foreach (var (field, value) in Converged.Take(1)) SceneBuilder.Set(view, field, value);
             SceneBuilder.Set(view, "lightInventory", light.gameObject);
-            SceneBuilder.Set(view, "darkInventory", Child<RectTransform>(holder.transform, "dark").gameObject);
+            SceneBuilder.Set(view, "darkInventory", ViewBuilder.Child<RectTransform>(holder.transform, "dark").gameObject);
             var inventory = holder.AddComponent<Prividex.Code.Modules.UI.Inventory.Inventory>();
             SceneBuilder.Set(inventory, "lightInventory", light.gameObject);
             SceneBuilder.Set(inventory, "requestItemsFor", InventoryRequestVariants.WholeInventory);
@@ -301,7 +291,7 @@ namespace Start.Scenes
             var bindings = ViewBuilder.Build<PaperdollBindings>("Paperdoll", window, ("slots", slots));
             for (var slot = 1; slot < slots.Length; slot++)
             {
-                slots[slot] = Child<RectTransform>(bindings.transform, ((SlotTypes)slot).ToString()).gameObject;
+                slots[slot] = ViewBuilder.Child<RectTransform>(bindings.transform, ((SlotTypes)slot).ToString()).gameObject;
                 slots[slot].transform.localPosition = new Vector3(100 * slot, 0);
             }
             foreach (var tab in new[] { "characterTab", "petTab" })
@@ -383,7 +373,7 @@ namespace Start.Scenes
         private static T WithLayout<T>(T bindings) where T : Component
         {
             var layout = ViewBuilder.Build<MyVerticalLayoutGroup>("controlsLayoutGroup", bindings.transform);
-            Ui(layout.gameObject);
+            ViewBuilder.Ui(layout.gameObject);
             return Replace(bindings, "controlsLayout", layout);
         }
 
@@ -391,7 +381,7 @@ namespace Start.Scenes
         internal static T WithItem<T>(T bindings, string field) where T : Component
         {
             var item = ViewBuilder.Build<Item>(field + "Item", bindings.transform);
-            Ui(item.gameObject);
+            ViewBuilder.Ui(item.gameObject);
             return Replace(bindings, field, item);
         }
 
@@ -399,7 +389,7 @@ namespace Start.Scenes
         private static T WithDropdown<T>(T bindings, string field) where T : Component
         {
             var entry = ViewBuilder.Prefab<ItemAndTextDropdownItem>("DropdownEntry");
-            var holder = Child<RectTransform>(bindings.transform, field + "Parts");
+            var holder = ViewBuilder.Child<RectTransform>(bindings.transform, field + "Parts");
             var factory = ViewBuilder.Build<ItemAndTextDropdownItemFactory>("factory", holder, ("convergenceObject", Boot.Registry), ("itemPrefab", entry));
             var data = ViewBuilder.Build<ItemAndTextDropdownDataProvider>("data", holder, ("data", new List<ItemAndTextDropdownItemData>()));
             return Replace(bindings, field, ViewBuilder.Build<ItemAndTextDropdown>(field + "Dropdown", bindings.transform, ("itemFactory", factory), ("dataProvider", data)));

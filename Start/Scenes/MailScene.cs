@@ -45,7 +45,7 @@ namespace Start.Scenes
             ViewBuilder.Build<MailCloseInventoryButton>("closeInventory", inventory.transform, ("closeObject", inventory.gameObject)).gameObject.AddComponent<Button>();
             Object.DestroyImmediate(window.transform.Find("inventory").gameObject);
             SceneBuilder.Set(window, "inventory", inventory.gameObject);
-            ViewBuilder.CloseButton(Child<RectTransform>(window, "close"));
+            ViewBuilder.CloseButton(ViewBuilder.Child<RectTransform>(window, "close"));
             ClansScene.Window(window, Uis.MailMainWindow, UiLayers.Regular);
 
             NameBook();
@@ -135,15 +135,8 @@ namespace Start.Scenes
             var book = ViewBuilder.Prefab<MailNameBookBindings>("MailNameBook", ("ContactPrefabDesktop", contact.gameObject), ("ContactPrefabMobile", contact.gameObject));
             ViewBuilder.Add<MailNameBookDataProvider>(book, Convergence);
             ViewBuilder.Add<MailNameBookCompound>(book, Convergence);
-            ViewBuilder.CloseButton(Child<RectTransform>(Rects(book), "close"));
+            ViewBuilder.CloseButton(ViewBuilder.Child<RectTransform>(Rects(book), "close"));
             ClansScene.Window(book, Uis.MailNameBook, UiLayers.Overlay);
-        }
-
-        private static T Child<T>(Component parent, string name) where T : Component
-        {
-            var child = new GameObject(name);
-            child.transform.SetParent(parent.transform, false);
-            return child.GetComponent<T>() ?? child.AddComponent<T>();
         }
     }
 }

@@ -31,13 +31,13 @@ namespace Start.Scenes
         /// </summary>
         private static void TempEffects()
         {
-            var root = Ui(new GameObject("TempEffects")).transform;
-            var templates = Child(root, "Templates");
+            var root = ViewBuilder.Ui(new GameObject("TempEffects")).transform;
+            var templates = ViewBuilder.Child<RectTransform>(root, "Templates");
             templates.gameObject.SetActive(false);
             var effect = ViewBuilder.Build<TempEffectItemController>("effect", templates);
-            Ui(effect.gameObject);
+            ViewBuilder.Ui(effect.gameObject);
             var item = ViewBuilder.Build<Prividex.Code.Modules.UI.ItemWorks.Item.Item>("_item", effect.transform);
-            Ui(item.gameObject);
+            ViewBuilder.Ui(item.gameObject);
             SceneBuilder.Set(effect, "_item", item);
             var invoker = item.gameObject.AddComponent<TempEffectItemInfoInvoker>();
             SceneBuilder.Set(invoker, "_pointerEventsDispatcher", item.gameObject.AddComponent<PointerEventsDispatcher>());
@@ -46,7 +46,7 @@ namespace Start.Scenes
 
             var bindings = ViewBuilder.Build<TempEffectsWindowBindings>("bindings", root, ("_itemPrototype", effect));
             foreach (var field in new Component[] { bindings.EffectsCounterLabel, bindings.OpenListButton, bindings.CloseListButton, bindings.ListGroupTransform })
-                Ui(field.gameObject).SetParent(bindings.ViewTransform, false);
+                ViewBuilder.Ui(field.gameObject).SetParent(bindings.ViewTransform, false);
             bindings.ListContent.SetParent(bindings.ListGroupTransform, false);
             var window = SceneBuilder.Add<TempEffectsWindowController>("TempEffectsWindow", root, ("_bindings", bindings));
             SceneBuilder.Add<TempEffectsLoaderController>("TempEffectsLoader", root, ("_windowController", window));
@@ -54,7 +54,7 @@ namespace Start.Scenes
             // The hint: an effect's info under a root shown while it is on, faded through its canvas group.
             var holder = new GameObject("TempEffectItemInfoHint");
             holder.SetActive(false);
-            var hintRoot = Child(holder.transform, "itemInfoRoot");
+            var hintRoot = ViewBuilder.Child<RectTransform>(holder.transform, "itemInfoRoot");
             var manager = holder.AddComponent<TempEffectItemInfoManager>();
             SceneBuilder.Set(manager, "itemInfo", Inner(hintRoot));
             SceneBuilder.Set(manager, "itemInfoRoot", hintRoot.gameObject);
@@ -65,19 +65,19 @@ namespace Start.Scenes
             // The info window: the effect's info in a scroll area, kept on screen; closing it tells the manager.
             var inner = Inner(null);
             var slave = ViewBuilder.Prefab<PositionCorrectionSlave>("positionCorrectionSlave");
-            var info = Window<TemEffectItemInfoUIBindings>("TempEffectItemInfo", Uis.TempItemInfoUi, ("_inner", inner), ("_positionCorrectionSlave", slave));
+            var info = ServicesScene.Window<TemEffectItemInfoUIBindings>("TempEffectItemInfo", Uis.TempItemInfoUi, ("_inner", inner), ("_positionCorrectionSlave", slave));
             inner.transform.SetParent(info.transform, false);
-            Ui(slave.gameObject).SetParent(info.transform, false);
+            ViewBuilder.Ui(slave.gameObject).SetParent(info.transform, false);
             SceneBuilder.Set(info.gameObject.AddComponent<TempEffectItemInfoUIPositioning>(), "_bindings", info);
             info.gameObject.AddComponent<TempEffectItemInfoUICloseCallResponder>();
-            ViewBuilder.CloseButton(Child(info.transform, "close"));
+            ViewBuilder.CloseButton(ViewBuilder.Child<RectTransform>(info.transform, "close"));
         }
 
         /// <summary>An effect's info: its title, time left and description (rendered from its HTML).</summary>
         private static TempEffectItemInfoInner Inner(Transform parent)
         {
             var html = ViewBuilder.Prefab<HTMLBuilder>("_bodyHtmlBuilder");
-            Ui(html.gameObject);
+            ViewBuilder.Ui(html.gameObject);
             var bindings = parent ? ViewBuilder.Build<TempEffectItemInfoInnerBindings>("bindings", parent, ("_bodyHtmlBuilder", html))
                 : ViewBuilder.Prefab<TempEffectItemInfoInnerBindings>("bindings", ("_bodyHtmlBuilder", html));
             html.transform.SetParent(bindings.BodyTextGroupRoot.transform, false);
@@ -98,45 +98,24 @@ namespace Start.Scenes
         /// </summary>
         private static void PromoIcons()
         {
-            var root = Ui(new GameObject("PromoIcons")).transform;
-            var templates = Child(root, "Templates");
+            var root = ViewBuilder.Ui(new GameObject("PromoIcons")).transform;
+            var templates = ViewBuilder.Child<RectTransform>(root, "Templates");
             templates.gameObject.SetActive(false);
             var icon = ViewBuilder.Build<PromoIconsItemController>("icon", templates);
-            Ui(icon.gameObject);
+            ViewBuilder.Ui(icon.gameObject);
             SceneBuilder.Set(icon, "_hint", ViewBuilder.Add<SimpleHintInvoker>(icon.transform.Find("_icon")));
 
             var bindings = ViewBuilder.Build<PromoIconsWindowBindings>("bindings", root, ("_itemPrototype", icon));
             foreach (var field in new Component[] { bindings.MainContent, bindings.CommonRow })
-                Ui(field.gameObject).SetParent(bindings.ViewTransform, false);
+                ViewBuilder.Ui(field.gameObject).SetParent(bindings.ViewTransform, false);
             var window = SceneBuilder.Add<PromoIconsWindowController>("PromoIconsWindow", root, ("_bindings", bindings));
             var loader = ViewBuilder.Build<PromotionalIconsCompound>("PromotionalIcons", root, ("convergenceScriptableObject", Boot.Registry),
                 ("registerInConvergence", true), ("_window", window),
                 ("_locationPreloaderIsShowing", SceneBuilder.Asset<VelroLix.Values.Simple.BoolReactiveStatefulValue>()),
                 ("_gameStates", SceneBuilder.Asset<VelroLix.GameStateReactiveStatefulValue>()));
-            Ui(loader.gameObject);
-            Ui(loader.transform.Find("_view").gameObject);
-            Ui(loader.transform.Find("_topRightPanel").gameObject);
-        }
-
-        /// <summary>A window prefab in the UI manager's list, opened on the regular layer.</summary>
-        private static T Window<T>(string name, Uis ui, params (string field, object value)[] fields) where T : Component
-        {
-            var window = ViewBuilder.Prefab<T>(name, fields);
-            Ui(window.gameObject);
-            var config = window.gameObject.AddComponent<ViewUiConfig>();
-            SceneBuilder.Set(config, "ui", ui);
-            SceneBuilder.Set(config, "layer", UiLayers.Regular);
-            ServicesScene.UiPrefabs.Add(window.gameObject);
-            return window;
-        }
-
-        private static RectTransform Ui(GameObject go) => go.GetComponent<RectTransform>() ?? go.AddComponent<RectTransform>();
-
-        private static Transform Child(Transform parent, string name)
-        {
-            var child = new GameObject(name, typeof(RectTransform));
-            child.transform.SetParent(parent, false);
-            return child.transform;
+            ViewBuilder.Ui(loader.gameObject);
+            ViewBuilder.Ui(loader.transform.Find("_view").gameObject);
+            ViewBuilder.Ui(loader.transform.Find("_topRightPanel").gameObject);
         }
     }
 }

@@ -24,19 +24,17 @@ namespace Start.Scenes
             var view = ViewBuilder.Add<MedalHintView>(hint.transform);
             var content = view.transform.Find("_content");
             content.SetParent(view.transform.Find("_viewGO"), false);
-            Ui(content.gameObject);
+            ViewBuilder.Ui(content.gameObject);
             var paragraph = ViewBuilder.Prefab<RectTransform>("paragraph");
-            Ui(new GameObject("text")).SetParent(paragraph, false);
+            ViewBuilder.Ui(new GameObject("text")).SetParent(paragraph, false);
             paragraph.Find("text").gameObject.AddComponent<TextMeshProUGUI>();
-            Ui(ViewBuilder.Build<DescriptionAreaView>("description", content, ("_descriptionPrefab", paragraph.gameObject),
+            ViewBuilder.Ui(ViewBuilder.Build<DescriptionAreaView>("description", content, ("_descriptionPrefab", paragraph.gameObject),
                 ("_listItemPrefab", paragraph.gameObject)).gameObject);
-            Ui(ViewBuilder.Build<BuyableCaptionView>("buyable", content).gameObject);
-            Ui(ViewBuilder.Build<LifetimeView>("lifetime", content, ("convergenceScriptableObject", Boot.Registry)).gameObject);
+            ViewBuilder.Ui(ViewBuilder.Build<BuyableCaptionView>("buyable", content).gameObject);
+            ViewBuilder.Ui(ViewBuilder.Build<LifetimeView>("lifetime", content, ("convergenceScriptableObject", Boot.Registry)).gameObject);
             ViewBuilder.Add<MedalHintController>(hint.transform, ("convergenceScriptableObject", Boot.Registry), ("registerInConvergence", true), ("_view", view));
             hint.SetActive(true);
             view.transform.Find("_viewGO").gameObject.SetActive(false);
         }
-
-        private static RectTransform Ui(GameObject go) => go.GetComponent<RectTransform>() ?? go.AddComponent<RectTransform>();
     }
 }

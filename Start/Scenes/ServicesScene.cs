@@ -34,6 +34,18 @@ namespace Start.Scenes
         /// <summary>The UI manager's window prefabs (its UiPrefabsList); the scenes built after this one add theirs.</summary>
         public static List<GameObject> UiPrefabs { get; private set; }
 
+        /// <summary>A window prefab in the UI manager's list, opened on the regular layer.</summary>
+        public static T Window<T>(string name, Uis ui, params (string field, object value)[] fields) where T : Component
+        {
+            var window = ViewBuilder.Prefab<T>(name, fields);
+            ViewBuilder.Ui(window.gameObject);
+            var config = window.gameObject.AddComponent<ViewUiConfig>();
+            SceneBuilder.Set(config, "ui", ui);
+            SceneBuilder.Set(config, "layer", UiLayers.Regular);
+            UiPrefabs.Add(window.gameObject);
+            return window;
+        }
+
         public static void Build()
         {
             var registry = Boot.Registry;

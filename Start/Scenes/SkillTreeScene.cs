@@ -28,18 +28,18 @@ namespace Start.Scenes
             var model = SceneBuilder.Add<SkillsTreeModel>("Model", root.transform, Converged, ("_server", Boot.ChatValues.HttpServer));
             var trees = SceneBuilder.Add<TreeModel>("Trees", root.transform, ("_model", model));
             var dragging = ViewBuilder.Build<DragNDropManager>("DragNDrop", root.transform);
-            Ui(dragging.gameObject);
-            Ui(dragging.transform.Find("_draggedGraphicLayer").gameObject);
+            ViewBuilder.Ui(dragging.gameObject);
+            ViewBuilder.Ui(dragging.transform.Find("_draggedGraphicLayer").gameObject);
 
             // A spell's node: its picture, frame and level digits; a click offers its next level.
             var node = ViewBuilder.Prefab<SkillNodeModel>("node");
-            Ui(node.gameObject);
+            ViewBuilder.Ui(node.gameObject);
             ViewBuilder.Add<SkillNodePresenter>(node, Converged, ("_model", node), ("_dragNDropManager", dragging), ("_skillHintInfos", hintInfos),
                 ("_frameNormal", Blank("full")), ("_frameActive", Blank("active")), ("_frameDisabled", Blank("disabled")));
             GameObject Line(string name)
             {
                 var line = ViewBuilder.Prefab<Image>(name);
-                Ui(line.gameObject);
+                ViewBuilder.Ui(line.gameObject);
                 return line.gameObject;
             }
             var lines = new (string, object)[] { ("_nodePrefab", node.gameObject), ("_leftLineCornerPrefab", Line("leftCorner")),
@@ -48,21 +48,21 @@ namespace Start.Scenes
             {
                 var tree = ViewBuilder.Build<TreePresenter>(position.ToString().ToLower(), root.transform,
                     lines.Concat(new (string, object)[] { ("_model", trees), ("_position", position) }).ToArray());
-                Ui(tree.gameObject);
+                ViewBuilder.Ui(tree.gameObject);
             }
             ViewBuilder.Build<SkillsTreePresenter>("Points", root.transform, Converged, ("_model", model));
 
             // The hint and its model on one object: the dialog's buttons find the model above them once it is moved into the modal.
             var hint = ViewBuilder.Build<SkillHintModel>("SkillHint", root.transform, ("_skillHintInfos", hintInfos));
-            Ui(hint.gameObject);
-            var view = Child(hint.transform, "_view");
-            var content = Child(view, "_content");
-            var contentPrefab = Child(content, "_contentPrefab");
+            ViewBuilder.Ui(hint.gameObject);
+            var view = ViewBuilder.Child<RectTransform>(hint.transform, "_view");
+            var content = ViewBuilder.Child<RectTransform>(view, "_content");
+            var contentPrefab = ViewBuilder.Child<RectTransform>(content, "_contentPrefab");
             contentPrefab.gameObject.SetActive(false);
             ViewBuilder.Add<SkillHintPresenter>(hint, ("_model", hint), ("_convergence", convergence), ("_view", view.gameObject), ("_content", content),
                 ("_contentPrefab", contentPrefab), ("_captionPrefab", Texts("caption")), ("_paragraphPrefab", Texts("paragraph")),
                 ("_nextLevelPrefab", Texts("nextLevel")), ("_requirementsPrefab", Texts("requirements", 2)),
-                ("_gemsPrefab", Gems()), ("_dialogButtonsPrefab", Ui(ViewBuilder.Prefab<SkillHintDialogButtons>("dialogButtons").gameObject).gameObject));
+                ("_gemsPrefab", Gems()), ("_dialogButtonsPrefab", ViewBuilder.Ui(ViewBuilder.Prefab<SkillHintDialogButtons>("dialogButtons").gameObject).gameObject));
 
             // The slots of the spells chosen for battle: the chosen ones, the next free one, the closed rest.
             var slotsModel = SceneBuilder.Add<SkillSlotsModel>("SlotsModel", root.transform, ("_model", model));
@@ -74,7 +74,7 @@ namespace Start.Scenes
                 slots[i] = ViewBuilder.Build<SkillSlot>("slot" + i, slotsView.transform, new[] { Converged, ("_dragNDropManager", dragging), ("_skillNodePrefab", node) }
                     .Concat(new[] { "Red", "Blue" }.SelectMany(side => new (string, object)[] { ("_blank" + side, Blank("occupied")), ("_ready" + side, Blank("ready")),
                         ("_closed" + side, Blank("closed")), ("_disabled" + side, Blank("disabled")) })).ToArray());
-                Ui(slots[i].gameObject);
+                ViewBuilder.Ui(slots[i].gameObject);
                 var slot = slots[i];
                 slot.transform.Find("_deleteButton").gameObject.AddComponent<Button>().onClick.AddListener(slot.Delete);
                 Object.DestroyImmediate(slot.transform.Find("_deleteCtrlr").gameObject);
@@ -84,11 +84,11 @@ namespace Start.Scenes
 
             // The windows: a spell for a slot (each entry its picture, a click chooses it), the reset's confirmation, the fading modal.
             var entry = ViewBuilder.Prefab<SkillSelectionPrefab>("skill", ("_skillInfos", hintInfos));
-            Ui(entry.gameObject);
+            ViewBuilder.Ui(entry.gameObject);
             ViewBuilder.Add<Skill>(entry, Converged);
-            Window<SkillSelectionWindow>("SkillSelectionWindow", Uis.SkillSelectionWindow, ("_convergence", convergence), ("_skillPrefab", entry.gameObject));
-            Window<ResetSkillPointsWindow>("ResetSkillPointsWindow", Uis.ResetSkillPointsWindow, ("_convergence", convergence));
-            Window<FadingModalView>("FadingModalView", Uis.FadingModalView, ("_convergence", convergence), ("_fadingTime", 0.1f));
+            ServicesScene.Window<SkillSelectionWindow>("SkillSelectionWindow", Uis.SkillSelectionWindow, ("_convergence", convergence), ("_skillPrefab", entry.gameObject));
+            ServicesScene.Window<ResetSkillPointsWindow>("ResetSkillPointsWindow", Uis.ResetSkillPointsWindow, ("_convergence", convergence));
+            ServicesScene.Window<FadingModalView>("FadingModalView", Uis.FadingModalView, ("_convergence", convergence), ("_fadingTime", 0.1f));
         }
 
         /// <summary>A blank sprite named after what it shows.</summary>
@@ -103,7 +103,7 @@ namespace Start.Scenes
         private static GameObject Gems()
         {
             var gems = ViewBuilder.Prefab<SkillHintGems>("gems");
-            Ui(gems.gameObject);
+            ViewBuilder.Ui(gems.gameObject);
             foreach (var count in new[] { "_redCount", "_greenCount", "_blueCount" }) gems.transform.Find(count).gameObject.AddComponent<TextMeshProUGUI>();
             return gems.gameObject;
         }
@@ -112,30 +112,9 @@ namespace Start.Scenes
         private static GameObject Texts(string name, int textAt = 1)
         {
             var block = ViewBuilder.Prefab<RectTransform>(name);
-            for (var i = 0; i < textAt; i++) Child(block, "text" + i);
+            for (var i = 0; i < textAt; i++) ViewBuilder.Child<RectTransform>(block, "text" + i);
             block.GetChild(textAt - 1).gameObject.AddComponent<TextMeshProUGUI>();
             return block.gameObject;
-        }
-
-        /// <summary>A window prefab in the UI manager's list, opened on the regular layer.</summary>
-        private static T Window<T>(string name, Uis ui, params (string field, object value)[] fields) where T : Component
-        {
-            var window = ViewBuilder.Prefab<T>(name, fields);
-            Ui(window.gameObject);
-            var config = window.gameObject.AddComponent<ViewUiConfig>();
-            SceneBuilder.Set(config, "ui", ui);
-            SceneBuilder.Set(config, "layer", UiLayers.Regular);
-            ServicesScene.UiPrefabs.Add(window.gameObject);
-            return window;
-        }
-
-        private static RectTransform Ui(GameObject go) => go.GetComponent<RectTransform>() ?? go.AddComponent<RectTransform>();
-
-        private static RectTransform Child(Transform parent, string name)
-        {
-            var child = new GameObject(name, typeof(RectTransform));
-            child.transform.SetParent(parent, false);
-            return (RectTransform)child.transform;
         }
     }
 }

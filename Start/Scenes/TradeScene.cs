@@ -77,7 +77,7 @@ namespace Start.Scenes
                 ("_model", model), ("_moneyPickerWindowPrefab", MoneyPicker()), ("_itemPicker", Picker(model.transform, values)),
                 ("_readyColor", Color.green), ("_notReadyColor", Color.red) }).ToArray());
             SceneBuilder.Set(presenter, "_cancelTradelikingButtons", new[] { "cancelWaiting", "cancelCanceled", "cancelButton" }
-                .Select(name => Child<Button>(presenter.transform, name)).ToArray());
+                .Select(name => ViewBuilder.Child<Button>(presenter.transform, name)).ToArray());
             SceneBuilder.Set(presenter, "_confirmEnabled", Enabling(Field<Button>(presenter, "_confirmButton")));
             return presenter;
         }
@@ -110,7 +110,7 @@ namespace Start.Scenes
         /// <summary>A money row showing a side's sum as gold, silver and copper.</summary>
         private static void MoneyRow(string name, Transform parent, IMoneyRowModel model)
         {
-            var row = Child<MoneyRowPresenter>(parent, name);
+            var row = ViewBuilder.Child<MoneyRowPresenter>(parent, name);
             SceneBuilder.Set(row, "_model", Container((Object)model));
             Bind(row);
         }
@@ -119,7 +119,7 @@ namespace Start.Scenes
         {
             foreach (var coin in new[] { "Gold", "Silver", "Copper" })
             {
-                var text = Child<TextMeshProUGUI>(row.transform, coin.ToLower());
+                var text = ViewBuilder.Child<TextMeshProUGUI>(row.transform, coin.ToLower());
                 SceneBuilder.Set(row, $"_{coin.ToLower()}Coins", text);
                 SceneBuilder.Set(row, $"_{coin.ToLower()}CoinsGroup", new[] { text.gameObject });
             }
@@ -148,13 +148,6 @@ namespace Start.Scenes
             var container = new ServiceContainer();
             SceneBuilder.Set(container, "_object", service);
             return container;
-        }
-
-        private static T Child<T>(Transform parent, string name) where T : Component
-        {
-            var child = new GameObject(name);
-            child.transform.SetParent(parent, false);
-            return child.GetComponent<T>() ?? child.AddComponent<T>();
         }
 
         private static T Field<T>(object owner, string field)

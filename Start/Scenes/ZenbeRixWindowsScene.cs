@@ -45,8 +45,8 @@ namespace Start.Scenes
         /// </summary>
         private static void Skills()
         {
-            var window = Window<SkillsTreeMainCompound>("SkillTree", Uis.SpellTree, Converged);
-            var templates = Child(window.transform, "Templates");
+            var window = ServicesScene.Window<SkillsTreeMainCompound>("SkillTree", Uis.SpellTree, Converged);
+            var templates = ViewBuilder.Child<RectTransform>(window.transform, "Templates");
             templates.gameObject.SetActive(false);
             Sprite Named(string name) => Sprite.Create(new Texture2D(1, 1) { name = name }, new Rect(0, 0, 1, 1), Vector2.zero);
             TransitionSpritesPack Pack(string name) => new TransitionSpritesPack { DownLeft = Named(name + "DownLeft"), DownRight = Named(name + "DownRight"), Down = Named(name + "Down") };
@@ -55,21 +55,21 @@ namespace Start.Scenes
             {
                 var spell = ViewBuilder.Build<SkillsTreeAvailableSpellItem>(name, parent, Converged, ("_levelActiveSprite", Named("levelActive")),
                     ("_levelInactiveSprite", Named("levelInactive")), ("_activeUpperSprite", Named("active")), ("_inactiveUpperSprite", Named("inactive")));
-                Ui(spell.gameObject);
+                ViewBuilder.Ui(spell.gameObject);
                 var icon = spell.transform.Find("_icon").gameObject;
                 icon.AddComponent<LayoutElement>();
                 icon.AddComponent<CanvasGroup>();
-                SceneBuilder.Set(spell, "_levels", Enumerable.Range(1, 3).Select(i => Child(spell.transform, "level" + i).gameObject.AddComponent<Image>()).ToList());
+                SceneBuilder.Set(spell, "_levels", Enumerable.Range(1, 3).Select(i => ViewBuilder.Child<RectTransform>(spell.transform, "level" + i).gameObject.AddComponent<Image>()).ToList());
                 return spell;
             }
             var available = window.transform.Find("availableSpells").GetComponent<SkillsTreeAvailableSpellsCompound>();
-            Ui(available.gameObject);
+            ViewBuilder.Ui(available.gameObject);
             SceneBuilder.Set(available, "convergenceScriptableObject", Boot.Registry);
             var tree = available.transform.Find("_treeGroup");
             SceneBuilder.Set(available, "_spellBranchs", Enumerable.Range(1, 2).Select(branch => new Branch
                 { Spells = Enumerable.Range(1, 2).Select(row => Spell($"spell{branch}_{row}", tree)).ToList() }).ToList());
             SceneBuilder.Set(available, "_spellTransitions", Enumerable.Range(1, 2).Select(branch => new Transition
-                { Transitions = new List<Image> { Child(Child(tree, $"link{branch}"), "image").gameObject.AddComponent<Image>() } }).ToList());
+                { Transitions = new List<Image> { ViewBuilder.Child<RectTransform>(ViewBuilder.Child<RectTransform>(tree, $"link{branch}"), "image").gameObject.AddComponent<Image>() } }).ToList());
             SceneBuilder.Set(available, "_activatedCommonTreeTransition", Pack("active"));
             SceneBuilder.Set(available, "_activatedElementTreeTransition", Pack("element"));
             SceneBuilder.Set(available, "_deactivatedTransition", Pack("inactive"));
@@ -83,18 +83,18 @@ namespace Start.Scenes
             SceneBuilder.Set(available, "_windowRect", window.GetComponent<RectTransform>());
 
             var selected = window.transform.Find("selectedSpells").GetComponent<SkillTreeSelectedSpellsCompound>();
-            var content = Ui(selected.transform.Find("_content").gameObject);
+            var content = ViewBuilder.Ui(selected.transform.Find("_content").gameObject);
             Object.DestroyImmediate(selected.transform.Find("_grid").gameObject);
             SceneBuilder.Set(selected, "_grid", content.gameObject.AddComponent<GridLayoutGroup>());
             SceneBuilder.Set(selected, "_content", content);
             Object.DestroyImmediate(selected.transform.Find("_item").gameObject);
             var cell = ViewBuilder.Build<SkillTreeSelectedSpellItem>("cell", templates, Converged, ("_mainSprite", Named("main")),
                 ("_lockedSprite", Named("locked")), ("_addNewSprite", Named("addNew")));
-            Ui(cell.gameObject);
+            ViewBuilder.Ui(cell.gameObject);
             cell.transform.Find("_icon").gameObject.AddComponent<LayoutElement>();
             SceneBuilder.Set(selected, "_item", cell);
             SceneBuilder.Set(selected, "_windowRect", window.GetComponent<RectTransform>());
-            ViewBuilder.CloseButton(Child(window.transform, "close"));
+            ViewBuilder.CloseButton(ViewBuilder.Child<RectTransform>(window.transform, "close"));
         }
 
         /// <summary>
@@ -111,17 +111,17 @@ namespace Start.Scenes
             paperdoll.PetPartRoot.SetActive(false);
 
             var pet = ViewBuilder.Build<PetPaperdollBindings>("PetPaperdoll", paperdoll.PetPartRoot.transform);
-            Ui(pet.gameObject);
-            Ui(pet.Content);
+            ViewBuilder.Ui(pet.gameObject);
+            ViewBuilder.Ui(pet.Content);
             foreach (var hinted in new[] { pet.HelmetSlot, pet.LeashSlot, pet.ArmorSlot, pet.TailSlot, pet.PawsSlot, pet.ClawsSlot,
                          pet.FoodProgressGroup, pet.EnergyPogressGroup, pet.FoodIcon.gameObject, pet.EnergyIcon.gameObject })
             {
-                Ui(hinted);
+                ViewBuilder.Ui(hinted);
                 hinted.AddComponent<SimpleHintInvoker>();
             }
-            Ui(pet.FoodProgressBar.gameObject);
-            Ui(pet.EnergyPogressBar.gameObject);
-            var templates = Child(pet.transform, "Templates");
+            ViewBuilder.Ui(pet.FoodProgressBar.gameObject);
+            ViewBuilder.Ui(pet.EnergyPogressBar.gameObject);
+            var templates = ViewBuilder.Child<RectTransform>(pet.transform, "Templates");
             templates.gameObject.SetActive(false);
             var info = ViewBuilder.Build<PetInfoItemCompound>("infoListItem", templates);
             info.gameObject.AddComponent<Image>();
@@ -145,13 +145,13 @@ namespace Start.Scenes
         {
             SceneBuilder.Add<HTMLPopupStarter>("HTMLPopupStarter", Converged, ("registerInConvergence", true), ("messages", Boot.ChatValues.Messages(VelroLix.Chat.ChatChannel.Logs)));
             var button = ViewBuilder.Prefab<HTMLPopupButtonCompound>("PopupButton");
-            Ui(button.gameObject);
+            ViewBuilder.Ui(button.gameObject);
 
             var html = Popup<HTMLPopupCompound>("HTMLPopup", Uis.HTMLPopup, ("buttonItem", button.gameObject));
-            Ui(html.transform.Find("htmlGameObject").gameObject);
+            ViewBuilder.Ui(html.transform.Find("htmlGameObject").gameObject);
 
             var lottery = Popup<LotteryPopupCompound>("LotteryPopup", Uis.LotteryPopup);
-            Ui(lottery.transform.Find("commonContainer").gameObject);
+            ViewBuilder.Ui(lottery.transform.Find("commonContainer").gameObject);
             Object.DestroyImmediate(lottery.transform.Find("GettedItem").gameObject);
             SceneBuilder.Set(lottery, "GettedItem", Item("GettedItem", lottery.transform).gameObject);
             SceneBuilder.Set(lottery, "Items", Enumerable.Range(1, 3).Select(i =>
@@ -170,11 +170,11 @@ namespace Start.Scenes
 
         private static T Popup<T>(string name, Uis ui, params (string field, object value)[] fields) where T : Component
         {
-            var popup = Window<T>(name, ui, fields.Append(Converged).ToArray());
+            var popup = ServicesScene.Window<T>(name, ui, fields.Append(Converged).ToArray());
             var config = popup.GetComponent<ViewUiConfig>();
             SceneBuilder.Set(config, "layer", UiLayers.Overlay);
             SceneBuilder.Set(config, "customCloseLogic", true);
-            ViewBuilder.CloseButton(Child(popup.transform, "close"));
+            ViewBuilder.CloseButton(ViewBuilder.Child<RectTransform>(popup.transform, "close"));
             return popup;
         }
 
@@ -182,7 +182,7 @@ namespace Start.Scenes
         private static Item Item(string name, Transform parent)
         {
             var item = ViewBuilder.Build<Item>(name, parent);
-            Ui(item.gameObject);
+            ViewBuilder.Ui(item.gameObject);
             return item;
         }
 
@@ -192,24 +192,24 @@ namespace Start.Scenes
         /// </summary>
         private static void Rating()
         {
-            var window = Window<RatingBindings>("Rating", Uis.Rating);
-            var templates = Child(window.transform, "Templates");
+            var window = ServicesScene.Window<RatingBindings>("Rating", Uis.Rating);
+            var templates = ViewBuilder.Child<RectTransform>(window.transform, "Templates");
             templates.gameObject.SetActive(false);
             foreach (var name in new[] { "commonContainer", "categoryTabGroup", "typeTabGroup", "ratingDescriptionGroup", "ratingContent", "ratingScrollView" })
-                Ui(window.transform.Find(name).gameObject);
+                ViewBuilder.Ui(window.transform.Find(name).gameObject);
             window.CategoryTabGroup.gameObject.AddComponent<MyHorizontalLayoutGroup>();
             window.TypeTabGroup.gameObject.AddComponent<MyVerticalLayoutGroup>();
             window.TypeTabGroup.gameObject.AddComponent<ContentSizeFitter>();
             window.RatingDescriptionGroup.AddComponent<MyVerticalLayoutGroup>();
             window.RatingDescriptionGroup.AddComponent<LayoutElement>();
-            window.RatingScrollView.verticalScrollbar = Child(window.RatingScrollView.transform, "scrollbar").gameObject.AddComponent<Scrollbar>();
+            window.RatingScrollView.verticalScrollbar = ViewBuilder.Child<RectTransform>(window.RatingScrollView.transform, "scrollbar").gameObject.AddComponent<Scrollbar>();
 
             window.CategoryTab.transform.SetParent(templates, false);
             window.CategoryTab.gameObject.AddComponent<RatingCategoryTabCompound>();
-            SceneBuilder.Set(window.CategoryTab.GetComponent<RatingCategoryTabCompound>(), "label", Child(window.CategoryTab.transform, "label").gameObject.AddComponent<TMPro.TextMeshProUGUI>());
+            SceneBuilder.Set(window.CategoryTab.GetComponent<RatingCategoryTabCompound>(), "label", ViewBuilder.Child<RectTransform>(window.CategoryTab.transform, "label").gameObject.AddComponent<TMPro.TextMeshProUGUI>());
             window.TypeTab.transform.SetParent(templates, false);
             window.TypeTab.gameObject.AddComponent<RatingTypeTabCompound>();
-            SceneBuilder.Set(window.TypeTab.GetComponent<RatingTypeTabCompound>(), "label", Child(window.TypeTab.transform, "label").gameObject.AddComponent<TMPro.TextMeshProUGUI>());
+            SceneBuilder.Set(window.TypeTab.GetComponent<RatingTypeTabCompound>(), "label", ViewBuilder.Child<RectTransform>(window.TypeTab.transform, "label").gameObject.AddComponent<TMPro.TextMeshProUGUI>());
             foreach (var (tab, active) in new[] { (window.CurrentPeriodTab, true), (window.LastPeriodTab, false) })
             {
                 SceneBuilder.Set(tab, "tabGroup", window.PeriodTabGroup);
@@ -220,7 +220,7 @@ namespace Start.Scenes
             RatingItemCompound Row(string name, Transform parent)
             {
                 var row = ViewBuilder.Build<RatingItemCompound>(name, parent, Converged, ("raceIcons", sprites));
-                Ui(row.gameObject);
+                ViewBuilder.Ui(row.gameObject);
                 row.gameObject.AddComponent<Image>();
                 return row;
             }
@@ -233,28 +233,7 @@ namespace Start.Scenes
 
             SceneBuilder.Set(window.gameObject.AddComponent<RatingMainDataProvider>(), "convergenceScriptableObject", Boot.Registry);
             SceneBuilder.Set(window.gameObject.AddComponent<RatingMainCompound>(), "convergenceScriptableObject", Boot.Registry);
-            ViewBuilder.CloseButton(Child(window.transform, "close"));
-        }
-
-        /// <summary>A window prefab in the UI manager's list, opened on the regular layer.</summary>
-        private static T Window<T>(string name, Uis ui, params (string field, object value)[] fields) where T : Component
-        {
-            var window = ViewBuilder.Prefab<T>(name, fields);
-            Ui(window.gameObject);
-            var config = window.gameObject.AddComponent<ViewUiConfig>();
-            SceneBuilder.Set(config, "ui", ui);
-            SceneBuilder.Set(config, "layer", UiLayers.Regular);
-            ServicesScene.UiPrefabs.Add(window.gameObject);
-            return window;
-        }
-
-        private static RectTransform Ui(GameObject go) => go.GetComponent<RectTransform>() ?? go.AddComponent<RectTransform>();
-
-        private static Transform Child(Transform parent, string name)
-        {
-            var child = new GameObject(name, typeof(RectTransform));
-            child.transform.SetParent(parent, false);
-            return child.transform;
+            ViewBuilder.CloseButton(ViewBuilder.Child<RectTransform>(window.transform, "close"));
         }
     }
 }
