@@ -40,13 +40,13 @@ namespace Start.Scenes
                 ("activeIfBuyoutMode", new List<GameObject>()), ("activeIfBidMode", new List<GameObject>()),
                 ("activeIfCoinsMode", new List<GameObject>()), ("activeIfCrystalsMode", new List<GameObject>()));
             Own(bid, "item", "currentBidCoinsDisplay", "taxCoinsDisplay", "currentBidCrystalsDisplay", "taxCrystalsDisplay");
-            ClansScene.Get<TextMeshProUGUI>(bid, "sellerNicknameField").text = "%name [%level]";
+            SceneBuilder.Get<TextMeshProUGUI>(bid, "sellerNicknameField").text = "%name [%level]";
             Closable(Own(ViewBuilder.Prefab<AuctionMakeBid>("AuctionMakeBid", ("bindings", bid)), "bindings"), Uis.AuctionMakeBid, UiLayers.Overlay);
 
             var sell = ViewBuilder.Prefab<BirjaSellBindings>("bindings", ("item", ItemView()), ("moneyCoinsDisplay", Money("moneyCoins")),
                 ("taxCoinsDisplay", Money("taxCoins")));
             Own(sell, "item", "moneyCoinsDisplay", "taxCoinsDisplay");
-            ClansScene.Get<TextMeshProUGUI>(sell, "buyerNicknameField").text = "%name% [%level%]";
+            SceneBuilder.Get<TextMeshProUGUI>(sell, "buyerNicknameField").text = "%name% [%level%]";
             Closable(Own(ViewBuilder.Prefab<BirjaSell>("BirjaSell", ("bindings", sell)), "bindings"), Uis.BirjaSell, UiLayers.Overlay);
         }
 
@@ -144,7 +144,7 @@ namespace Start.Scenes
             var form = ViewBuilder.Build<BirjaNewEntryContent>("form", search.transform, ("totalPriceMoneyView", Money("totalPrice")),
                 ("highlightMoneyView", Money("highlight")), ("taxCoinsMoneyDisplay", Money("taxCoins")));
             Own(form, "totalPriceMoneyView", "highlightMoneyView", "taxCoinsMoneyDisplay");
-            ClansScene.Get<TextMeshProUGUI>(form, "entriesLimitField").text = "%current% / %maximum%";
+            SceneBuilder.Get<TextMeshProUGUI>(form, "entriesLimitField").text = "%current% / %maximum%";
             return search;
         }
 
@@ -164,7 +164,7 @@ namespace Start.Scenes
         /// <summary>Puts the parts the view's fields name (built asleep beside it) under the view, as the prefab holds them.</summary>
         private static T Own<T>(T view, params string[] fields) where T : Component
         {
-            foreach (var field in fields) ClansScene.Get<Component>(view, field).transform.SetParent(view.transform, false);
+            foreach (var field in fields) SceneBuilder.Get<Component>(view, field).transform.SetParent(view.transform, false);
             return view;
         }
 

@@ -39,15 +39,15 @@ namespace Start.Scenes
             var cell = ViewBuilder.Prefab<BuyBankChestCellWindowCompound>("BuyBankChestCell", Convergence, ("moneyView", Money("moneyView")));
             AuctionScene.Closable(Own(cell, "moneyView"), Uis.BuyBankChestCell, UiLayers.Overlay);
             var cells = ViewBuilder.Prefab<BuyBankChestCellsBulkWindowCompound>("BuyBankChestCellsBulk", Convergence, ("moneyView", Money("moneyView")));
-            ClansScene.Get<TextMeshProUGUI>(cells, "termField").text = "Buy %1 cells?";
+            SceneBuilder.Get<TextMeshProUGUI>(cells, "termField").text = "Buy %1 cells?";
             AuctionScene.Closable(Own(cells, "moneyView"), Uis.BuyBankChestCellsBulk, UiLayers.Overlay);
             var safeCell = ViewBuilder.Prefab<BuyBankSafeCellWindowCompound>("BuyBankSafeCell", Convergence,
                 ("premiumMoneyView", Money("premiumMoneyView")), ("articuleMoneyView", Money("articuleMoneyView")));
             var currencies = safeCell.gameObject.AddComponent<ToggleGroup>();
-            foreach (var toggle in new[] { "premiumMoneyToggle", "articuleMoneyToggle" }) ClansScene.Get<Toggle>(safeCell, toggle).group = currencies;
+            foreach (var toggle in new[] { "premiumMoneyToggle", "articuleMoneyToggle" }) SceneBuilder.Get<Toggle>(safeCell, toggle).group = currencies;
             AuctionScene.Closable(Own(safeCell, "premiumMoneyView", "articuleMoneyView"), Uis.BuyBankSafeCell, UiLayers.Overlay);
             var access = ViewBuilder.Prefab<BuyBankExtendedAccessWindowCompound>("BuyBankExtendedAccess", Convergence, ("moneyView", Money("moneyView")));
-            ClansScene.Get<TextMeshProUGUI>(access, "termField").text = "Extended access for %1 days?";
+            SceneBuilder.Get<TextMeshProUGUI>(access, "termField").text = "Extended access for %1 days?";
             AuctionScene.Closable(Own(access, "moneyView"), Uis.BuyBankExtendedAccess, UiLayers.Overlay);
             var exchange = ViewBuilder.Prefab<BankExchangeWindowCompound>("BankExchange", Convergence,
                 ("premiumMoneyView", Money("premiumMoneyView")), ("coinsMoneyView", Money("coinsMoneyView")));
@@ -115,9 +115,9 @@ namespace Start.Scenes
             var services = ViewBuilder.Build<BankServicesContentCompound>("services", Content("Services", window), Convergence,
                 ("exchangeQuoteMoneyBar", Money("exchangeQuoteMoneyBar")), ("extendedAccessPurchasePriceMoneyBar", Money("extendedAccessPurchasePriceMoneyBar")));
             Own(services, "exchangeQuoteMoneyBar", "extendedAccessPurchasePriceMoneyBar");
-            ClansScene.Get<TextMeshProUGUI>(services, "extendedAccessPurchaseTermText").text = "For %1 days";
-            ClansScene.Get<TextMeshProUGUI>(services, "extendedAccessExpiryText").text = "%d d %h h %m m left";
-            ClansScene.Get<TextMeshProUGUI>(services, "extendedAccessProlongationTermText").text = "Prolong by %1 days";
+            SceneBuilder.Get<TextMeshProUGUI>(services, "extendedAccessPurchaseTermText").text = "For %1 days";
+            SceneBuilder.Get<TextMeshProUGUI>(services, "extendedAccessExpiryText").text = "%d d %h h %m m left";
+            SceneBuilder.Get<TextMeshProUGUI>(services, "extendedAccessProlongationTermText").text = "Prolong by %1 days";
             return services;
         }
 
@@ -148,7 +148,7 @@ namespace Start.Scenes
         /// <summary>The capacity line is a simple hint on its object.</summary>
         private static T Hinted<T>(T content) where T : Component
         {
-            ClansScene.Get<GameObject>(content, "capacityHinter").AddComponent<SimpleHintInvoker>();
+            SceneBuilder.Get<GameObject>(content, "capacityHinter").AddComponent<SimpleHintInvoker>();
             return content;
         }
 
@@ -170,7 +170,7 @@ namespace Start.Scenes
             scroll.viewport = Rect(scroll.gameObject);
             scroll.viewport.pivot = new Vector2(0, 1);
             scroll.viewport.sizeDelta = new Vector2(500, 1000);
-            scroll.content = Rect(ClansScene.Get<GameObject>(content, "cellsContainer"));
+            scroll.content = Rect(SceneBuilder.Get<GameObject>(content, "cellsContainer"));
             scroll.content.pivot = new Vector2(0, 1);
             scroll.content.gameObject.AddComponent<GridLayoutGroup>().constraintCount = 5;
             ViewBuilder.Build<ItemsContainerSorting>("sorting", content.transform, ("convergenceScriptableObject", Boot.Registry),
@@ -185,7 +185,7 @@ namespace Start.Scenes
         /// <summary>Puts the money bars the view's fields name (built asleep beside it) under the view.</summary>
         private static T Own<T>(T view, params string[] fields) where T : Component
         {
-            foreach (var field in fields) ClansScene.Get<GameObject>(view, field).transform.SetParent(view.transform, false);
+            foreach (var field in fields) SceneBuilder.Get<GameObject>(view, field).transform.SetParent(view.transform, false);
             return view;
         }
     }

@@ -128,20 +128,8 @@ namespace Start.Scenes
             var tutorial = ViewBuilder.Prefab<BattleTutorialWindowCompound>("BattleTutorial", Convergence,
                 ("humanThings", new List<GameObject> { humanArt }), ("dwarfThings", new List<GameObject> { dwarfArt }),
                 ("smallHumanBattlefieldPrefab", human.gameObject), ("smallDwarfBattlefieldPrefab", dwarf.gameObject));
-            foreach (var art in new[] { humanArt, dwarfArt }) art.transform.SetParent(Get<GameObject>(tutorial, "uiRoot").transform, false);
+            foreach (var art in new[] { humanArt, dwarfArt }) art.transform.SetParent(SceneBuilder.Get<GameObject>(tutorial, "uiRoot").transform, false);
             ClansScene.Window(tutorial, Uis.BattleTutorial, UiLayers.Regular);
-        }
-
-        /// <summary>A serialized field's value, one of a base class's too.</summary>
-        private static T Get<T>(Component view, string field)
-        {
-            for (var type = view.GetType(); type != null; type = type.BaseType)
-            {
-                var info = type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic |
-                                                System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
-                if (info != null) return (T)info.GetValue(view);
-            }
-            throw new System.MissingFieldException(view.GetType().Name, field);
         }
 
         private static AssetReferenceAtlasedSprite Sprite(string atlas, string name)
@@ -172,16 +160,16 @@ namespace Start.Scenes
             notification.gameObject.AddComponent<CanvasGroup>();
             var capsule = ViewBuilder.Prefab<BattleAbilityEffectCapsule>("Effect", ("nominalFps", 30), ("oneFrameModeDurationSeconds", 1f),
                 ("oneFrameModeFadeInDurationPart", 0.25f), ("oneFrameModeFadeOutDurationPart", 0.25f));
-            var sequence = Get<GameObject>(capsule, "pvrSequenceGameObject");
+            var sequence = SceneBuilder.Get<GameObject>(capsule, "pvrSequenceGameObject");
             var player = sequence.AddComponent<PvrImageSequence>();
-            var image = Get<RawImage>(capsule, "image");
+            var image = SceneBuilder.Get<RawImage>(capsule, "image");
             SceneBuilder.Set(player, "image", image);
             SceneBuilder.Set(player, "containerTransform", image.GetComponent<RectTransform>() ?? image.gameObject.AddComponent<RectTransform>());
 
             var view = ViewBuilder.Prefab<BattlefieldView>(name, ("convergence", registry));
             var participants = ViewBuilder.Add<AllBattleParticipantsView>(view, ("participantBarPrefab", bar.gameObject));
             foreach (var fore in new[] { "leftForeView", "rightForeView" })
-                Participant(Get<ExtendedOneBattleParticipantView>(participants, fore), healthChange);
+                Participant(SceneBuilder.Get<ExtendedOneBattleParticipantView>(participants, fore), healthChange);
             ViewBuilder.Add<AbilitiesView>(view, ("abilityPrefab", ability.gameObject), ("consumablePrefab", consumable.gameObject));
             ViewBuilder.Add<AllBuffsView>(view, ("buffPrefab", buff.gameObject));
             ViewBuilder.Add<BattleNotificationsView>(view, ("notificationPrefab", notification.gameObject));
@@ -194,17 +182,17 @@ namespace Start.Scenes
         private static T Participant<T>(T view, FloatingHealthChangeText healthChange) where T : BasicOneBattleParticipantView
         {
             SceneBuilder.Set(view, "convergenceScriptableObject", Boot.Registry);
-            Get<TextMeshProUGUI>(view, "nicknameField").text = "%nick%";
-            Get<TextMeshProUGUI>(view, "levelField").text = "%level%";
-            Object.DestroyImmediate(Get<FloatingHealthChangeText>(view, "floatingHealthChangeText").gameObject);
+            SceneBuilder.Get<TextMeshProUGUI>(view, "nicknameField").text = "%nick%";
+            SceneBuilder.Get<TextMeshProUGUI>(view, "levelField").text = "%level%";
+            Object.DestroyImmediate(SceneBuilder.Get<FloatingHealthChangeText>(view, "floatingHealthChangeText").gameObject);
             SceneBuilder.Set(view, "floatingHealthChangeText", healthChange);
-            Get<GameObject>(view, "floatingTextRestrain").AddComponent<RectTransform>();
-            var botInfo = Get<GameObject>(view, "botInfoButtonGameObject");
+            SceneBuilder.Get<GameObject>(view, "floatingTextRestrain").AddComponent<RectTransform>();
+            var botInfo = SceneBuilder.Get<GameObject>(view, "botInfoButtonGameObject");
             botInfo.AddComponent<Button>();
             botInfo.AddComponent<OpenUrlButtonWorkaround>();
             if (view is ExtendedOneBattleParticipantView)
                 foreach (var hinter in new[] { "healthOrbHinterGameObject", "redManaHinterGameObject", "blueManaHinterGameObject", "greenManaHinterGameObject" })
-                    Get<GameObject>(view, hinter).AddComponent<SimpleHintInvoker>();
+                    SceneBuilder.Get<GameObject>(view, hinter).AddComponent<SimpleHintInvoker>();
             return view;
         }
     }

@@ -26,38 +26,38 @@ namespace Start.Scenes
             ViewBuilder.Build<Tab>("medalsTab", tabs, ("tabGroup", tabs.GetComponent<TabGroup>()), ("isActive", false),
                 ("linkActivityWithThese", new List<GameObject> { holder.gameObject }));
             holder.gameObject.SetActive(false);
-            ClansScene.Get<GameObject>(rewards, "_preloaderView").SetActive(false);
+            SceneBuilder.Get<GameObject>(rewards, "_preloaderView").SetActive(false);
 
-            var header = ClansScene.Get<HeaderView>(ClansScene.Get<HeaderController>(rewards, "_headerController"), "_view");
-            var wallet = ClansScene.Get<YourWalletView>(header, "_yourWalletView");
-            var layout = ClansScene.Get<VelroLix.SimpleHorizontalLayoutView>(wallet, "_simpleHorizontalLayoutController");
+            var header = SceneBuilder.Get<HeaderView>(SceneBuilder.Get<HeaderController>(rewards, "_headerController"), "_view");
+            var wallet = SceneBuilder.Get<YourWalletView>(header, "_yourWalletView");
+            var layout = SceneBuilder.Get<VelroLix.SimpleHorizontalLayoutView>(wallet, "_simpleHorizontalLayoutController");
             Replace(layout, "_selfRectTransform", Rects(layout).GetComponent<RectTransform>());
             foreach (var money in new[] { "crystals", "coins" })
             {
-                var text = ClansScene.Get<TMPro.TextMeshProUGUI>(wallet, $"_{money}Text");
+                var text = SceneBuilder.Get<TMPro.TextMeshProUGUI>(wallet, $"_{money}Text");
                 text.transform.SetParent(layout.transform, false);
                 Replace(wallet, $"_{money}RectTransform", Rects(text).GetComponent<RectTransform>());
             }
-            ClansScene.Get<GameObject>(ViewBuilder.Build<MedalInfoButtonHintController>("infoButton", header.transform), "infoView").SetActive(false);
+            SceneBuilder.Get<GameObject>(ViewBuilder.Build<MedalInfoButtonHintController>("infoButton", header.transform), "infoView").SetActive(false);
 
             var medal = Rects(ViewBuilder.Prefab<MedalController>("medal", Convergence));
-            var view = ClansScene.Get<MedalView>(medal, "_view");
+            var view = SceneBuilder.Get<MedalView>(medal, "_view");
             SceneBuilder.Set(view, "convergenceScriptableObject", Boot.Registry);
             foreach (var material in new[] { "colored", "grayscaled" })
                 SceneBuilder.Set(view, $"_{material}Material", new Material((Shader)null) { name = material });
             ViewBuilder.Add<MedalPointerInteractionController>(medal, Convergence, ("_button", medal.gameObject.AddComponent<Button>()));
             foreach (var (field, tab) in new[] { ("_permanentMedalsTab", RewardTab.PermanentMedals), ("_permanentAchievementsTab", RewardTab.PermanentAchievements),
                          ("_temporaryMedalsAndAchievementsTab", RewardTab.TemporaryMedalsAndAchievements) })
-                MedalsTab(ClansScene.Get<RewardsTabController>(rewards, field), tab, medal.gameObject);
+                MedalsTab(SceneBuilder.Get<RewardsTabController>(rewards, field), tab, medal.gameObject);
 
-            ClansScene.Get<GameObject>(profile, "shadeObject").AddComponent<Button>().gameObject.SetActive(false);
+            SceneBuilder.Get<GameObject>(profile, "shadeObject").AddComponent<Button>().gameObject.SetActive(false);
             Replace(profile, "medalHint", RewardsScene.Hint);
             var hours = ViewBuilder.Prefab<BuyMedalHoursToggleCompound>("hours", Convergence);
             Replace(hours, "_toggle", hours.gameObject.AddComponent<Toggle>());
-            var window = ViewBuilder.Add<BuyMedalWindowCompound>(ClansScene.Get<GameObject>(profile, "buyMedalWindow").transform, Convergence,
+            var window = ViewBuilder.Add<BuyMedalWindowCompound>(SceneBuilder.Get<GameObject>(profile, "buyMedalWindow").transform, Convergence,
                 ("_hoursTogglePrefab", Rects(hours).gameObject), ("_separatorPrefab", ViewBuilder.Prefab<RectTransform>("separator").gameObject));
             // The window's parts lie in its view, shown while a medal is bought.
-            var shown = ClansScene.Get<GameObject>(window, "_view").transform;
+            var shown = SceneBuilder.Get<GameObject>(window, "_view").transform;
             foreach (var part in window.transform.Cast<Transform>().ToList())
                 if (part != shown) part.SetParent(shown, false);
             shown.gameObject.SetActive(false);
@@ -67,14 +67,14 @@ namespace Start.Scenes
         /// medals bought by the hour and still running above a line, then all the tab's medals, each a grid of 55 in 400.</summary>
         private static void MedalsTab(RewardsTabController controller, RewardTab tab, GameObject medal)
         {
-            var view = ClansScene.Get<RewardsTabView>(controller, "_view");
+            var view = SceneBuilder.Get<RewardsTabView>(controller, "_view");
             foreach (var part in new Component[] { controller, view }) SceneBuilder.Set(part, "_tab", tab);
             foreach (var (field, state) in new[] { ("_activeImage", "active"), ("_passiveImage", "passive") })
                 SceneBuilder.Set(view, field, Sprite.Create(new Texture2D(1, 1) { name = state }, new Rect(0, 0, 1, 1), Vector2.zero));
-            var scroll = ClansScene.Get<GameObject>(controller, "_scrollViewGo");
-            var content = ClansScene.Get<RectTransform>(view, "_allParent");
+            var scroll = SceneBuilder.Get<GameObject>(controller, "_scrollViewGo");
+            var content = SceneBuilder.Get<RectTransform>(view, "_allParent");
             content.SetParent(scroll.transform, false);
-            ClansScene.Get<RectTransform>(view, "_separatorLine").SetParent(content, false);
+            SceneBuilder.Get<RectTransform>(view, "_separatorLine").SetParent(content, false);
             var viewport = Child<RectTransform>(scroll.transform, "viewport");
             viewport.sizeDelta = new Vector2(400, 400);
             var scrollRect = scroll.AddComponent<ScrollRect>();
@@ -82,7 +82,7 @@ namespace Start.Scenes
                          ("_topMedalsParent", "_topOptimizedList", "_topList", "_topMedalPrefab", controller.OnTopMedalStateChange),
                          ("_allMedalsParent", "_bottomOptimizedList", "_bottomList", "_allMedalPrefab", controller.OnBottomMedalStateChange) })
             {
-                var medals = ClansScene.Get<RectTransform>(view, parent);
+                var medals = SceneBuilder.Get<RectTransform>(view, parent);
                 medals.SetParent(content, false);
                 medals.sizeDelta = new Vector2(400, 0);
                 var changes = new OptimizedListElementStateUnityEvent();

@@ -49,8 +49,8 @@ namespace Start.Scenes
         private static CharacterInfoInstanceCompound Window(string name)
         {
             var window = ViewBuilder.Prefab<CharacterInfoInstanceCompound>(name, Converged);
-            ViewBuilder.CloseButton(ClansScene.Get<GameObject>(window, "leftCloseButton").transform);
-            var right = ClansScene.Get<GameObject>(window, "rightGroup").transform;
+            ViewBuilder.CloseButton(SceneBuilder.Get<GameObject>(window, "leftCloseButton").transform);
+            var right = SceneBuilder.Get<GameObject>(window, "rightGroup").transform;
             ViewBuilder.CloseButton(Child<RectTransform>(right, "close"));
             Profile(right);
             // The registry for every part: the converged ones' asset, the others' connector value (the chat's).
@@ -66,9 +66,9 @@ namespace Start.Scenes
         private static void Profile(Transform parent)
         {
             var profile = ViewBuilder.Build<CharacterInfoController>("profile", parent, Converged);
-            var main = ClansScene.Get<MainController>(profile, "_mainController");
-            var about = ClansScene.Get<AboutController>(profile, "_aboutController");
-            var medals = ClansScene.Get<VelroLix.Rewards.RewardsController>(profile, "_rewardsController");
+            var main = SceneBuilder.Get<MainController>(profile, "_mainController");
+            var about = SceneBuilder.Get<AboutController>(profile, "_aboutController");
+            var medals = SceneBuilder.Get<VelroLix.Rewards.RewardsController>(profile, "_rewardsController");
             var specs = ViewBuilder.Build<SpecsController>("_specsController", profile.transform, Convergence);
             Specs(specs);
             var tabs = Child<RectTransform>(profile.transform, "tabs");
@@ -87,8 +87,8 @@ namespace Start.Scenes
 
             Main(main);
             About(about);
-            var buy = ClansScene.Get<AccountBuyController>(profile, "_accountBuyController");
-            buy.transform.SetParent(ClansScene.Get<GameObject>(main, "_buyAccountGO").transform, false);
+            var buy = SceneBuilder.Get<AccountBuyController>(profile, "_accountBuyController");
+            buy.transform.SetParent(SceneBuilder.Get<GameObject>(main, "_buyAccountGO").transform, false);
             AccountBuy(buy, main);
         }
 
@@ -96,45 +96,45 @@ namespace Start.Scenes
         /// player's rows (clan, location, region, status) and the account with its buy button, which shows the offer.</summary>
         private static void Main(MainController main)
         {
-            var personal = ClansScene.Get<CharacterInfoPersonalDataController>(main, "_personalDataController");
-            var name = ClansScene.Get<NameController>(personal, "_nameController");
-            Editable(name, ClansScene.Get<NameViewController>(name, "_viewController"), ClansScene.Get<NameEditController>(name, "_editController"),
+            var personal = SceneBuilder.Get<CharacterInfoPersonalDataController>(main, "_personalDataController");
+            var name = SceneBuilder.Get<NameController>(personal, "_nameController");
+            Editable(name, SceneBuilder.Get<NameViewController>(name, "_viewController"), SceneBuilder.Get<NameEditController>(name, "_editController"),
                 "_viewViewGo", "_editViewGo");
-            var nameEdit = ClansScene.Get<NameEditController>(name, "_editController");
+            var nameEdit = SceneBuilder.Get<NameEditController>(name, "_editController");
             Buttons(nameEdit, ("ok", nameEdit.OnOkClicked), ("cancel", nameEdit.OnCancelClicked));
-            var birthday = ClansScene.Get<BirthdayController>(personal, "_birthdayController");
-            var birthdayEdit = ClansScene.Get<BirthdayEditController>(birthday, "_editController");
-            Editable(birthday, ClansScene.Get<BirthdayViewController>(birthday, "_viewController"), birthdayEdit, "_viewGo", "_editGo");
+            var birthday = SceneBuilder.Get<BirthdayController>(personal, "_birthdayController");
+            var birthdayEdit = SceneBuilder.Get<BirthdayEditController>(birthday, "_editController");
+            Editable(birthday, SceneBuilder.Get<BirthdayViewController>(birthday, "_viewController"), birthdayEdit, "_viewGo", "_editGo");
             Buttons(birthdayEdit, ("ok", birthdayEdit.OnOkClicked), ("cancel", birthdayEdit.OnCancelClicked));
             foreach (var (dropdown, changed) in new (string, UnityEngine.Events.UnityAction<int>)[] { ("_dayDropdown", birthdayEdit.OnDayChanged),
                          ("_monthDropdown", birthdayEdit.OnMonthChanged), ("_yearDropdown", birthdayEdit.OnYearChanged) })
-                ClansScene.Get<TMP_Dropdown>(birthdayEdit, dropdown).onValueChanged.AddListener(changed);
+                SceneBuilder.Get<TMP_Dropdown>(birthdayEdit, dropdown).onValueChanged.AddListener(changed);
 
-            var professions = ClansScene.Get<CharacterInfoProfessionsCompound>(main, "_professionsController");
+            var professions = SceneBuilder.Get<CharacterInfoProfessionsCompound>(main, "_professionsController");
             SceneBuilder.Set(professions, "_allTexts", new[] { "alchemy", "smith", "sacredSpeller", "jewellery", "weaver", "constructor" }
-                .SelectMany(p => new[] { ClansScene.Get<TextMeshProUGUI>(professions, $"_{p}Text"), ClansScene.Get<TextMeshProUGUI>(professions, $"_{p}LevelText") }).ToArray());
-            SceneBuilder.Set(professions, "_allGos", Enumerable.Range(1, 3).Select(row => ClansScene.Get<RectTransform>(professions, $"_row{row}Rect").gameObject).ToArray());
-            foreach (var (text, i) in ClansScene.Get<TextMeshProUGUI[]>(professions, "_allTexts").Select((t, i) => (t, i)))
-                text.transform.SetParent(ClansScene.Get<GameObject[]>(professions, "_allGos")[i / 4].transform, false);
-            foreach (var row in ClansScene.Get<GameObject[]>(professions, "_allGos")) row.SetActive(false);
+                .SelectMany(p => new[] { SceneBuilder.Get<TextMeshProUGUI>(professions, $"_{p}Text"), SceneBuilder.Get<TextMeshProUGUI>(professions, $"_{p}LevelText") }).ToArray());
+            SceneBuilder.Set(professions, "_allGos", Enumerable.Range(1, 3).Select(row => SceneBuilder.Get<RectTransform>(professions, $"_row{row}Rect").gameObject).ToArray());
+            foreach (var (text, i) in SceneBuilder.Get<TextMeshProUGUI[]>(professions, "_allTexts").Select((t, i) => (t, i)))
+                text.transform.SetParent(SceneBuilder.Get<GameObject[]>(professions, "_allGos")[i / 4].transform, false);
+            foreach (var row in SceneBuilder.Get<GameObject[]>(professions, "_allGos")) row.SetActive(false);
 
-            var statistics = ClansScene.Get<CharacterInfoStatisticsCompound>(main, "_statisticsController");
+            var statistics = SceneBuilder.Get<CharacterInfoStatisticsCompound>(main, "_statisticsController");
             var stat = ViewBuilder.Prefab<StatisticsRowCompound>("stat", Convergence);
             stat.gameObject.AddComponent<Image>();
             Object.DestroyImmediate(statistics.transform.Find("_statisticsRowPrefab").gameObject);
             SceneBuilder.Set(statistics, "_statisticsRowPrefab", Rects(stat).gameObject);
 
-            var rows = ClansScene.Get<CharacterInfoPlayerInfoController>(main, "_playerInfoController");
-            var clan = ClansScene.Get<InfoRowCompound>(rows, "_clanRow");
+            var rows = SceneBuilder.Get<CharacterInfoPlayerInfoController>(main, "_playerInfoController");
+            var clan = SceneBuilder.Get<InfoRowCompound>(rows, "_clanRow");
             clan.gameObject.AddComponent<Button>().gameObject.AddComponent<Prividex.Code.Modules.OpenUrlWorkaround.OpenUrlButtonWorkaround>();
             SceneBuilder.Set(clan.gameObject.AddComponent<VelroLix.Common.ArmPointerMouseCursorBehaviour>(), "_convergence", Boot.ChatValues.Convergence);
             foreach (var (row, caption) in new[] { ("_clanRow", "Clan:"), ("_locationRow", "Location:"), ("_regionRow", "Region:"), ("_statusRow", "Status:"),
                          ("_invisibilityRow", "Invisibility:"), ("_sentenceRow", "Sentence:") })
-                ClansScene.Get<TextMeshProUGUI>(ClansScene.Get<InfoRowCompound>(rows, row), "_captionText").text = caption;
+                SceneBuilder.Get<TextMeshProUGUI>(SceneBuilder.Get<InfoRowCompound>(rows, row), "_captionText").text = caption;
 
-            var account = ClansScene.Get<CharacterInfoAccountController>(main, "_accountController");
-            ClansScene.Get<GameObject>(account, "_buyAccountGo").AddComponent<Button>().onClick.AddListener(main.GoToBuyAccountView);
-            ClansScene.Get<GameObject>(main, "_buyAccountGO").SetActive(false);
+            var account = SceneBuilder.Get<CharacterInfoAccountController>(main, "_accountController");
+            SceneBuilder.Get<GameObject>(account, "_buyAccountGo").AddComponent<Button>().onClick.AddListener(main.GoToBuyAccountView);
+            SceneBuilder.Get<GameObject>(main, "_buyAccountGO").SetActive(false);
         }
 
         /// <summary>The about tab: the spouse, and the motto and the text, each shown or edited (OK saves the profile).</summary>
@@ -142,16 +142,16 @@ namespace Start.Scenes
         {
             foreach (var field in new[] { "_mottoCompound", "_aboutCompound" })
             {
-                var part = ClansScene.Get<PersonalDataControllerBase>(about, field);
-                var view = ClansScene.Get<GameObject>(part, "_viewGo");
-                var edit = ClansScene.Get<GameObject>(part, "_editGo");
-                foreach (var shown in new[] { "_text", "_textRect" }) ClansScene.Get<Component>(part, shown).transform.SetParent(view.transform, false);
-                foreach (var edited in new[] { "_inputField", "_inputFieldRect" }) ClansScene.Get<Component>(part, edited).transform.SetParent(edit.transform, false);
+                var part = SceneBuilder.Get<PersonalDataControllerBase>(about, field);
+                var view = SceneBuilder.Get<GameObject>(part, "_viewGo");
+                var edit = SceneBuilder.Get<GameObject>(part, "_editGo");
+                foreach (var shown in new[] { "_text", "_textRect" }) SceneBuilder.Get<Component>(part, shown).transform.SetParent(view.transform, false);
+                foreach (var edited in new[] { "_inputField", "_inputFieldRect" }) SceneBuilder.Get<Component>(part, edited).transform.SetParent(edit.transform, false);
                 EditButton(part);
                 ViewBuilder.Call(Child<RectTransform>(edit.transform, "ok"), part, "OnOkClicked");
             }
             foreach (var part in new[] { "_marriedCompound", "_mottoCompound", "_aboutCompound" })
-                ClansScene.Get<Component>(about, part).transform.SetParent(ClansScene.Get<GameObject>(about, "_mainGO").transform, false);
+                SceneBuilder.Get<Component>(about, part).transform.SetParent(SceneBuilder.Get<GameObject>(about, "_mainGO").transform, false);
         }
 
         /// <summary>The specs tab: the battle characteristics and the reputations, each a list showing the rows in view.</summary>
@@ -159,7 +159,7 @@ namespace Start.Scenes
         {
             var battleRow = ViewBuilder.Prefab<BattleSpecRowCompound>("characteristic", Convergence);
             battleRow.gameObject.AddComponent<Image>();
-            var battle = ClansScene.Get<BattleSpecsCompound>(specs, "_battleSpecsController");
+            var battle = SceneBuilder.Get<BattleSpecsCompound>(specs, "_battleSpecsController");
             SceneBuilder.Set(battle, "convergenceScriptableObject", Boot.Registry);
             List(battle, battle.OnOptimizedListElementStateChange, Rects(battleRow).gameObject);
             foreach (var column in System.Enum.GetValues(typeof(BattleSpecColumn)).Cast<BattleSpecColumn>())
@@ -169,17 +169,17 @@ namespace Start.Scenes
             }
             var reputationRow = ViewBuilder.Prefab<ReputationSpecRowController>("reputation", Convergence);
             reputationRow.gameObject.AddComponent<Image>();
-            var reputation = ClansScene.Get<ReputationSpecsCompound>(specs, "_reputationSpecsController");
+            var reputation = SceneBuilder.Get<ReputationSpecsCompound>(specs, "_reputationSpecsController");
             SceneBuilder.Set(reputation, "convergenceScriptableObject", Boot.Registry);
             List(reputation, reputation.OnOptimizedListElementStateChange, Rects(reputationRow).gameObject);
-            ClansScene.Get<GameObject>(specs, "_mainGO").SetActive(false);
-            foreach (var part in new Component[] { battle, reputation }) part.transform.SetParent(ClansScene.Get<GameObject>(specs, "_mainGO").transform, false);
+            SceneBuilder.Get<GameObject>(specs, "_mainGO").SetActive(false);
+            foreach (var part in new Component[] { battle, reputation }) part.transform.SetParent(SceneBuilder.Get<GameObject>(specs, "_mainGO").transform, false);
         }
 
         /// <summary>A specs list: rows of 20 in a viewport of 400, reported to the compound as they come into view.</summary>
         private static void List(Component compound, UnityEngine.Events.UnityAction<OptimizedListElementState> onChange, GameObject row)
         {
-            var content = Rects(ClansScene.Get<RectTransform>(compound, "_elementsParent"));
+            var content = Rects(SceneBuilder.Get<RectTransform>(compound, "_elementsParent"));
             var viewport = Child<RectTransform>(compound.transform, "viewport");
             viewport.sizeDelta = new Vector2(400, 400);
             var changes = new OptimizedListElementStateUnityEvent();
@@ -197,15 +197,15 @@ namespace Start.Scenes
         /// chosen, then bought) and its reset, and the way back to the main tab.</summary>
         private static void AccountBuy(AccountBuyController buy, MainController main)
         {
-            var compound = ClansScene.Get<AccountBuyCompound>(buy, "_compound");
+            var compound = SceneBuilder.Get<AccountBuyCompound>(buy, "_compound");
             Child<Button>(buy.transform, "back").onClick.AddListener(main.GoBack);
-            var card = ClansScene.Get<AccountCompound>(compound, "_accountPrefab");
-            foreach (var account in new[] { card, ClansScene.Get<AccountCompound>(compound, "_currentAccount") })
+            var card = SceneBuilder.Get<AccountCompound>(compound, "_accountPrefab");
+            foreach (var account in new[] { card, SceneBuilder.Get<AccountCompound>(compound, "_currentAccount") })
             {
                 SceneBuilder.Set(account, "convergenceScriptableObject", Boot.Registry);
                 Card(account);
             }
-            card.transform.SetParent(ClansScene.Get<RectTransform>(compound, "_accountsRoot"), false);
+            card.transform.SetParent(SceneBuilder.Get<RectTransform>(compound, "_accountsRoot"), false);
             card.gameObject.SetActive(false);
             Rects(buy);
         }
@@ -214,24 +214,24 @@ namespace Start.Scenes
         private static void Card(AccountCompound card)
         {
             card.gameObject.AddComponent<Image>();
-            var spec = ViewBuilder.Build<AccountSpecRowCompound>("spec", ClansScene.Get<RectTransform>(card, "_specsRoot"), Convergence);
+            var spec = ViewBuilder.Build<AccountSpecRowCompound>("spec", SceneBuilder.Get<RectTransform>(card, "_specsRoot"), Convergence);
             spec.gameObject.SetActive(false);
             Replace(card, "_specPrefab", spec.gameObject);
-            var cost = ViewBuilder.Build<AccountCostRowCompound>("cost", ClansScene.Get<RectTransform>(card, "_costsRoot"), Convergence, ("_account", card));
+            var cost = ViewBuilder.Build<AccountCostRowCompound>("cost", SceneBuilder.Get<RectTransform>(card, "_costsRoot"), Convergence, ("_account", card));
             cost.gameObject.SetActive(false);
             Replace(card, "_costPrefab", cost.gameObject);
-            var buyButton = ClansScene.Get<GameObject>(card, "_buyButtonGo");
-            buyButton.transform.SetParent(ClansScene.Get<RectTransform>(card, "_costsRoot"), false);
+            var buyButton = SceneBuilder.Get<GameObject>(card, "_buyButtonGo");
+            buyButton.transform.SetParent(SceneBuilder.Get<RectTransform>(card, "_costsRoot"), false);
             buyButton.AddComponent<CanvasGroup>().interactable = false;
             buyButton.AddComponent<Button>().onClick.AddListener(card.OnBuyButtonClicked);
-            ClansScene.Get<GameObject>(card, "_resetButtonGo").AddComponent<Button>().onClick.AddListener(card.OnResetButtonClicked);
+            SceneBuilder.Get<GameObject>(card, "_resetButtonGo").AddComponent<Button>().onClick.AddListener(card.OnResetButtonClicked);
         }
 
         /// <summary>The purchase dialog: the account, term and price, crystals or articules, buy and close.</summary>
         private static BuyAccountDialogWindowCompound BuyAccountDialog()
         {
             var dialog = ViewBuilder.Prefab<BuyAccountDialogWindowCompound>("BuyAccountDialog", Converged);
-            ClansScene.Get<Toggle>(dialog, "_crysToggle").onValueChanged.AddListener(dialog.OnCrystalsToggle);
+            SceneBuilder.Get<Toggle>(dialog, "_crysToggle").onValueChanged.AddListener(dialog.OnCrystalsToggle);
             Buttons(dialog, ("buy", dialog.OnBuyClicked), ("close", dialog.Close));
             return Rects(dialog);
         }
@@ -239,13 +239,13 @@ namespace Start.Scenes
         /// <summary>A shown-or-edited field: the view and edit controllers under their objects, the edit button.</summary>
         private static void Editable(Component field, Component view, Component edit, string viewGo, string editGo)
         {
-            view.transform.SetParent(ClansScene.Get<GameObject>(field, viewGo).transform, false);
-            edit.transform.SetParent(ClansScene.Get<GameObject>(field, editGo).transform, false);
+            view.transform.SetParent(SceneBuilder.Get<GameObject>(field, viewGo).transform, false);
+            edit.transform.SetParent(SceneBuilder.Get<GameObject>(field, editGo).transform, false);
             EditButton(field);
         }
 
         /// <summary>The field's edit button: it shows the field edited.</summary>
-        private static void EditButton(Component field) => ViewBuilder.Call(ClansScene.Get<GameObject>(field, "_editButton").transform, field, "SetEdited", true);
+        private static void EditButton(Component field) => ViewBuilder.Call(SceneBuilder.Get<GameObject>(field, "_editButton").transform, field, "SetEdited", true);
 
         private static void Buttons(Component on, params (string name, UnityEngine.Events.UnityAction click)[] buttons)
         {

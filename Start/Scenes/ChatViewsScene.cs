@@ -39,8 +39,8 @@ namespace Start.Scenes
                 ("_actionsEmitter", values.MenuActions), ("_convergence", values.Convergence), ("_chatActsValue", values.ChatActs),
                 ("_heroId", values.HeroId), ("_commonUsers", values.CommonUsers), ("_friendsUsers", values.FriendsUsers),
                 ("_blockedUsers", values.BlackListUsers), ("_isOpenedValue", SceneBuilder.Asset<BoolValue>()));
-            Rect(Get<RectTransform>(menu, "_viewRectTransform").gameObject);
-            var menuWindow = Focusable(menu, Get<RectTransform>(menu, "_viewRectTransform"));
+            Rect(SceneBuilder.Get<RectTransform>(menu, "_viewRectTransform").gameObject);
+            var menuWindow = Focusable(menu, SceneBuilder.Get<RectTransform>(menu, "_viewRectTransform"));
             // The touch form of the menu, which the lists and links keep beside the desktop one (unused off touch devices).
             var touchMenu = View<ChatContextMenuForPlayers>("TouchContextMenu", panel);
             touchMenu.gameObject.SetActive(false);
@@ -57,8 +57,8 @@ namespace Start.Scenes
                 SceneBuilder.Set(chat, $"_{channel.ToString().ToLower()}Timer", values.Timer(channel));
                 SceneBuilder.Set(chat, $"_{channel.ToString().ToLower()}ChannelSetting", values.Settings(channel));
             }
-            Get<SmilesSelectionWindowCompound>(chat, "_smilesWindow").transform.SetParent(chat.transform, false);
-            var input = Get<TMP_InputField>(chat, "_inputField");
+            SceneBuilder.Get<SmilesSelectionWindowCompound>(chat, "_smilesWindow").transform.SetParent(chat.transform, false);
+            var input = SceneBuilder.Get<TMP_InputField>(chat, "_inputField");
             input.textComponent = Text("text", input.transform);
             var inputController = View<ChatInputFieldController>("InputController", chat.transform, Converged, ("registerInConvergence", true),
                 ("_inputField", input), ("_contextMenuActions", values.MenuActions), ("_chatChannelWanted", values.ChannelWanted),
@@ -68,7 +68,7 @@ namespace Start.Scenes
 
             var message = View<ChatMessageView>("Message", chat.transform, Converged, ("_clans", values.Clans), ("_humanRanks", values.HumanRanks),
                 ("_gnomeRanks", values.GnomeRanks), ("_mainText", Text("_mainText", null)));
-            Get<TextMeshProUGUI>(message, "_mainText").transform.SetParent(message.transform, false);
+            SceneBuilder.Get<TextMeshProUGUI>(message, "_mainText").transform.SetParent(message.transform, false);
             foreach (var color in new[] { "_defaultColor", "_commonMessagesColor", "_tradeMessagesColor", "_clanMessagesColor",
                          "_privateMessagesColor", "_raceMessagesColor", "_systemMessagesColor", "_adminMessagesColor" })
                 SceneBuilder.Set(message, color, SceneBuilder.Asset<ColorValue>(("_defaultState", Color.white)));
@@ -91,8 +91,8 @@ namespace Start.Scenes
                     ("_clearedMessagesTime", SceneBuilder.Asset<IntReactiveStatefulValue>()), ("_ignoredTexts", SceneBuilder.Asset<StringArrayValue>()),
                     ("_convergence", values.Convergence), ("_blackListUsers", values.BlackListUsers));
                 // The pointer is over the messages (their viewport is the screen), not over the smiles.
-                Get<RectTransform>(list, "_viewport").sizeDelta = new Vector2(Screen.width, Screen.height);
-                Get<RectTransform>(list, "smilesRect").sizeDelta = Vector2.zero;
+                SceneBuilder.Get<RectTransform>(list, "_viewport").sizeDelta = new Vector2(Screen.width, Screen.height);
+                SceneBuilder.Get<RectTransform>(list, "smilesRect").sizeDelta = Vector2.zero;
                 views.Add(list.gameObject);
                 services.Add(Service(list));
 
@@ -121,7 +121,7 @@ namespace Start.Scenes
                 SceneBuilder.Set(tabsController, $"_last{channel}MessageRead", values.LastRead(channel));
                 SceneBuilder.Set(tabsController, $"_last{channel}MessageGot", values.LastGot(channel));
             }
-            Rect(Get<RectTransform>(tabsController, "_view").gameObject).GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, 20);
+            Rect(SceneBuilder.Get<RectTransform>(tabsController, "_view").gameObject).GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, 20);
 
             // The settings button opens the current channel's settings window (none for the battle log).
             var settingsButton = Rect(new GameObject("SettingsButton"));
@@ -144,10 +144,10 @@ namespace Start.Scenes
                 toggle.transform.SetParent(settings.transform, false);
                 toggle.gameObject.SetActive(false);
             }
-            SceneBuilder.Set(Get<IntegerWheel>(settings, "_fontSizeWheel"), "_value", new UniRx.IntReactiveProperty(ChatChannelSettings.DefaultFontSize));
-            Get<GameObject>(settings, "_view").SetActive(false);
+            SceneBuilder.Set(SceneBuilder.Get<IntegerWheel>(settings, "_fontSizeWheel"), "_value", new UniRx.IntReactiveProperty(ChatChannelSettings.DefaultFontSize));
+            SceneBuilder.Get<GameObject>(settings, "_view").SetActive(false);
             var settingsWindow = ViewBuilder.Add<FocusableWindowBehaviour>(settings, ("_windowTransform", settings.GetComponent<RectTransform>()),
-                ("_view", Get<GameObject>(settings, "_view")));
+                ("_view", SceneBuilder.Get<GameObject>(settings, "_view")));
             SceneBuilder.Set(juggler, "_windows", new List<FocusableWindowInterfaceContainer> { Container(settingsWindow), Container(menuWindow) });
 
             // The players lists: a tab per list (a long press then a drag reorders them), each list's rows pooled
@@ -155,7 +155,7 @@ namespace Start.Scenes
             var scrollRect = Rect(new GameObject("_scrollRect")).AddComponent<MyScrollRect>();
             var players = View<ListsOfPlayersFullView>("Players", panel, ("_scrollRect", scrollRect), ("_listOfPlayersIsMinimizedValue", values.ListOfPlayersIsMinimized),
                 ("_listOfPlayersCaptionValue", SceneBuilder.Asset<StringReactiveStatefulValue>()));
-            var scroll = Get<MyScrollRect>(players, "_scrollRect");
+            var scroll = SceneBuilder.Get<MyScrollRect>(players, "_scrollRect");
             scrollRect.transform.SetParent(players.transform, false);
             // The tabs' column fills the list's height (nothing to scroll), its origin at the top, each tab 20 high.
             players.GetComponent<RectTransform>().sizeDelta = new Vector2(200, 20 * Lists.Length);
@@ -171,12 +171,12 @@ namespace Start.Scenes
             {
                 var row = View<ListOfPlayersRow>("Row", players.transform, Converged, ("_heroNick", values.HeroNick), ("_heroRace", heroRace),
                     ("_infoButtonsClicks", infoClicks));
-                Rect(Get<Component>(row, "_name").gameObject).AddComponent<Button>();
+                Rect(SceneBuilder.Get<Component>(row, "_name").gameObject).AddComponent<Button>();
                 row.gameObject.SetActive(false);
                 var list = View<ListOfPlayersBase>(Lists[i], players.transform, ("ListCaption", Lists[i]), ("_users", values.Users((ListOfPlayerTab)i)),
                     ("_pool", values.Pool), ("_rowPrefab", row.gameObject), ("_contextMenuDesktop", menu), ("_contextMenuMobile", touchMenu), ("_windowsJuggler", juggler));
                 row.transform.SetParent(list.transform, false);
-                Get<Component>(row, "_name").gameObject.AddComponent<RowMenuButton>();
+                SceneBuilder.Get<Component>(row, "_name").gameObject.AddComponent<RowMenuButton>();
                 list.gameObject.SetActive(i == 0);
                 lists.Add(list);
 
@@ -234,7 +234,7 @@ namespace Start.Scenes
             var window = ViewBuilder.Build<SmilesSelectionWindowCompound>("SmilesWindow", null, ("convergenceScriptableObject", registry),
                 ("smileItem", ZenbeRixScene.Smile.gameObject));
             window.gameObject.AddComponent<RectTransform>();
-            Get<GameObject>(window, "smileContent").AddComponent<ToggleGroup>();
+            SceneBuilder.Get<GameObject>(window, "smileContent").AddComponent<ToggleGroup>();
             window.gameObject.SetActive(false);
             return window;
         }
@@ -254,17 +254,6 @@ namespace Start.Scenes
             var container = new ServiceContainer();
             SceneBuilder.Set(container, "_object", service);
             return container;
-        }
-
-        private static T Get<T>(object owner, string field)
-        {
-            for (var type = owner.GetType(); type != null; type = type.BaseType)
-            {
-                var info = type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic
-                    | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
-                if (info != null) return (T)info.GetValue(owner);
-            }
-            throw new System.MissingFieldException(owner.GetType().Name, field);
         }
     }
 

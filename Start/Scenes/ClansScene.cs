@@ -32,9 +32,9 @@ namespace Start.Scenes
             var info = ViewBuilder.Prefab<ClanInfoContent>("info", Convergence);
             var gradeBar = ViewBuilder.Prefab<ClanRosterMemberGradeBar>("grade");
             var member = ViewBuilder.Prefab<ClanRosterMemberRenderer>("member", Convergence);
-            Get<TextMeshProUGUI>(member, "nicknameField").text = "Clan.MemberNickname";
+            SceneBuilder.Get<TextMeshProUGUI>(member, "nicknameField").text = "Clan.MemberNickname";
             foreach (var action in new[] { "changeGrade", "kick", "quit" })
-                Get<Button>(member, action + "Button").transform.SetParent(Get<GameObject>(member, action + "ButtonRoot").transform, false);
+                SceneBuilder.Get<Button>(member, action + "Button").transform.SetParent(SceneBuilder.Get<GameObject>(member, action + "ButtonRoot").transform, false);
             var roster = ViewBuilder.Prefab<ClanRosterSubContent>("roster", Convergence, ("clanInfo", info),
                 ("memberGradeBarPrefab", gradeBar), ("memberBarPrefab", member));
 
@@ -51,12 +51,12 @@ namespace Start.Scenes
 
             // The clans list: a bar per clan (its leader, whom its mail button writes to, and its info button), search and race filters.
             var bar = ViewBuilder.Prefab<ClansListItemRenderer>("clan", ("convergence", registry));
-            Get<TextMeshProUGUI>(bar, "membersCountField").text = "Clan.ClansListItem_members";
-            Get<TextMeshProUGUI>(bar, "clanLeaderField").text = "Clan.ClansListItem_leader";
-            Get<GameObject>(bar, "urlButtonWorkaroundGameObject").AddComponent<Button>().gameObject.AddComponent<Prividex.Code.Modules.OpenUrlWorkaround.OpenUrlButtonWorkaround>();
-            Get<RawImage>(bar, "clanImage").gameObject.AddComponent<RectTransform>();
+            SceneBuilder.Get<TextMeshProUGUI>(bar, "membersCountField").text = "Clan.ClansListItem_members";
+            SceneBuilder.Get<TextMeshProUGUI>(bar, "clanLeaderField").text = "Clan.ClansListItem_leader";
+            SceneBuilder.Get<GameObject>(bar, "urlButtonWorkaroundGameObject").AddComponent<Button>().gameObject.AddComponent<Prividex.Code.Modules.OpenUrlWorkaround.OpenUrlButtonWorkaround>();
+            SceneBuilder.Get<RawImage>(bar, "clanImage").gameObject.AddComponent<RectTransform>();
             var list = ViewBuilder.Prefab<ClansListContent>("list", ("convergence", registry), ("clansListItemPrefab", bar));
-            Get<TextMeshProUGUI>(list, "foundCountField").text = "Found: %VALUE%";
+            SceneBuilder.Get<TextMeshProUGUI>(list, "foundCountField").text = "Found: %VALUE%";
 
             // The tabs: each shows its content, one at a time.
             var tabs = ViewBuilder.Prefab<MyHorizontalLayoutGroup>("tabs");
@@ -78,9 +78,9 @@ namespace Start.Scenes
 
             var gradeToggle = ViewBuilder.Prefab<ClanToggle>("grade");
             var gradeChange = ViewBuilder.Prefab<ClanMemberGradeChange>("ClanMemberGradeChange", Convergence, ("togglePrefab", gradeToggle));
-            Get<TextMeshProUGUI>(gradeChange, "messageField").text = "The new grade of %NICK%:";
+            SceneBuilder.Get<TextMeshProUGUI>(gradeChange, "messageField").text = "The new grade of %NICK%:";
             // None is chosen until the player picks one.
-            Get<ToggleGroup>(gradeChange, "toggleGroup").allowSwitchOff = true;
+            SceneBuilder.Get<ToggleGroup>(gradeChange, "toggleGroup").allowSwitchOff = true;
             Window(gradeChange, Uis.ClanMemberGradeChange, UiLayers.Overlay);
             // The chat context menu's clan and marriage actions open their windows.
             (string, object)[] Converged = { ("convergenceScriptableObject", registry), ("registerInConvergence", true) };
@@ -94,7 +94,7 @@ namespace Start.Scenes
         private static ClanActionsInstance ClanActions()
         {
             var actions = ViewBuilder.Prefab<ClanActionsInstance>("ClanActions", ("convergenceScriptableObject", Boot.Registry));
-            var bindings = Get<ClanActionsInstanceBindings>(actions, "bindings");
+            var bindings = SceneBuilder.Get<ClanActionsInstanceBindings>(actions, "bindings");
             foreach (var (mode, title) in new[] { ("Invite", "Invite to the clan:"), ("InviteConfirm", "Join the clan of"), ("Dismiss", "Dismiss from the clan:") })
             {
                 var label = new GameObject(mode.ToLowerInvariant() + "Title").AddComponent<TextMeshProUGUI>();
@@ -113,14 +113,14 @@ namespace Start.Scenes
             var dropdown = ViewBuilder.Prefab<ItemAndTextDropdown>("itemAndTextDropdown",
                 ("dataProvider", ViewBuilder.Prefab<ItemAndTextDropdownDataProvider>("rings", ("data", new List<ItemAndTextDropdownItemData>()))),
                 ("itemFactory", ViewBuilder.Prefab<ItemAndTextDropdownItemFactory>("ringsFactory", ("convergenceObject", Boot.Registry), ("itemPrefab", ring))));
-            Get<GameObject>(dropdown, "itemsContainer").transform.SetParent(Get<GameObject>(dropdown, "listRoot").transform, false);
-            foreach (var part in new Component[] { Get<Component>(dropdown, "dataProvider"), Get<Component>(dropdown, "itemFactory") })
+            SceneBuilder.Get<GameObject>(dropdown, "itemsContainer").transform.SetParent(SceneBuilder.Get<GameObject>(dropdown, "listRoot").transform, false);
+            foreach (var part in new Component[] { SceneBuilder.Get<Component>(dropdown, "dataProvider"), SceneBuilder.Get<Component>(dropdown, "itemFactory") })
                 part.transform.SetParent(dropdown.transform, false);
             var bindings = ViewBuilder.Prefab<MarriageBindings>("bindings", ("itemAndTextDropdown", dropdown),
                 ("nickname1Field", new GameObject("nickname1Field").AddComponent<TextMeshProUGUI>()));
-            var visual = Get<GameObject>(bindings, "visualRoot").transform;
+            var visual = SceneBuilder.Get<GameObject>(bindings, "visualRoot").transform;
             foreach (var part in new[] { "commitButton", "nickname1Field", "nickname2InputField", "wishField", "itemAndTextDropdown" })
-                Get<Component>(bindings, part).transform.SetParent(visual, false);
+                SceneBuilder.Get<Component>(bindings, part).transform.SetParent(visual, false);
             var instance = ViewBuilder.Prefab<MarriageInstance>("instance", ("convergenceScriptableObject", Boot.Registry), ("bindings", bindings));
             bindings.transform.SetParent(instance.transform, false);
             var marriage = ViewBuilder.Prefab<MarriageUIMark>("Marriage", ("ui", Uis.Marriage), ("layer", UiLayers.Regular), ("instance", instance));
@@ -148,17 +148,6 @@ namespace Start.Scenes
             var shows = new UnityEvent<string>();
             shows.AddListener(label.SetText);
             return shows;
-        }
-
-        /// <summary>A serialized field's value (a part the view builder made), base classes' fields too.</summary>
-        internal static T Get<T>(Component view, string field)
-        {
-            for (var type = view.GetType(); ; type = type.BaseType)
-            {
-                var info = type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic
-                    | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
-                if (info != null) return (T)info.GetValue(view);
-            }
         }
     }
 }

@@ -42,7 +42,7 @@ namespace Start.Scenes
             SceneBuilder.Set(window.gameObject.AddComponent<ColosseumEtcInstanceExitController>(), "closeButton", close);
             window.gameObject.AddComponent<ViewLocalization>();
 
-            var modes = ClansScene.Get<List<ColosseumEtcModeImplementation>>(window, "modeDependentThings");
+            var modes = SceneBuilder.Get<List<ColosseumEtcModeImplementation>>(window, "modeDependentThings");
             modes.Add(Mode(Colosseum(window.transform), ColosseumEtcMode.Colosseum));
             modes.Add(Mode(DarkVaults(window.transform), ColosseumEtcMode.DarkVaults));
             modes.Add(Mode(Tower(window.transform), ColosseumEtcMode.TowerOfDespair));
@@ -70,7 +70,7 @@ namespace Start.Scenes
         {
             var buySlot = ViewBuilder.Prefab<BuyVaultSlot>("BuyVaultSlot", ("ui", Uis.BuyVaultSlot), ("layer", UiLayers.Overlay),
                 ("moneyView", ShopScene.Money("price", null)));
-            ClansScene.Get<GeneralMoneyView>(buySlot, "moneyView").transform.SetParent(buySlot.transform, false);
+            SceneBuilder.Get<GeneralMoneyView>(buySlot, "moneyView").transform.SetParent(buySlot.transform, false);
             var content = ShopScene.Child(window, "darkVaults");
             content.AddComponent<DarkVaultsEntryDataLoader>();
             var bindings = ViewBuilder.Build<DarkVaultsEntryContentBindings>("bindings", content.transform, ("BuySlotPrefab", buySlot));
@@ -102,18 +102,18 @@ namespace Start.Scenes
             }
 
             var coolDown = ViewBuilder.Build<TowerAndFortressCoolDownSubContent>("coolDown", Status(TowerAndFortressStatusCodes.CoolingDown));
-            var coolDownBindings = ClansScene.Get<TowerAndFortressCoolDownSubBindings>(coolDown, "bindings");
+            var coolDownBindings = SceneBuilder.Get<TowerAndFortressCoolDownSubBindings>(coolDown, "bindings");
             coolDownBindings.StartTime.text = "The next bidding at %start_time%";
             coolDownBindings.RemainingTime.text = "In %remaining_time%";
 
             var bidding = ViewBuilder.Build<TowerAndFortressBiddingSubContent>("bidding", Status(TowerAndFortressStatusCodes.Bidding));
-            var biddingBindings = ClansScene.Get<TowerAndFortressBiddingSubBindings>(bidding, "bindings");
+            var biddingBindings = SceneBuilder.Get<TowerAndFortressBiddingSubBindings>(bidding, "bindings");
             foreach (var money in new[] { "bonus", "bank", "minimumBid", "yourBid", "maximumBid" })
             {
-                UnityEngine.Object.DestroyImmediate(ClansScene.Get<GameObject>(biddingBindings, money));
+                UnityEngine.Object.DestroyImmediate(SceneBuilder.Get<GameObject>(biddingBindings, money));
                 SceneBuilder.Set(biddingBindings, money, ShopScene.Money(money, biddingBindings.transform).gameObject);
             }
-            ShopScene.Under(biddingBindings.maximumBidRoot, ClansScene.Get<GameObject>(biddingBindings, "maximumBid").transform);
+            ShopScene.Under(biddingBindings.maximumBidRoot, SceneBuilder.Get<GameObject>(biddingBindings, "maximumBid").transform);
             ShopScene.Under(biddingBindings.maximumBidButtonRoot, biddingBindings.MakeMaximumBidButton);
             biddingBindings.Timer.text = "Bidding ends in %time%";
             biddingBindings.StartTime.text = "The battle at %start_time%";
@@ -122,12 +122,12 @@ namespace Start.Scenes
 
             var participant = ViewBuilder.Prefab<TowerAndFortressCombatParticipant>("participant", ("darkBackgrounds", new List<GameObject>()));
             var combat = ViewBuilder.Build<TowerAndFortressCombatSubContent>("combat", Status(TowerAndFortressStatusCodes.Combat));
-            var combatBindings = ClansScene.Get<TowerAndFortressCombatSubBindings>(combat, "bindings");
+            var combatBindings = SceneBuilder.Get<TowerAndFortressCombatSubBindings>(combat, "bindings");
             UnityEngine.Object.DestroyImmediate(combatBindings.ParticipantPrefab.gameObject);
             combatBindings.ParticipantPrefab = participant;
             foreach (var money in new[] { "bonus", "bank" })
             {
-                UnityEngine.Object.DestroyImmediate(ClansScene.Get<GameObject>(combatBindings, money));
+                UnityEngine.Object.DestroyImmediate(SceneBuilder.Get<GameObject>(combatBindings, money));
                 SceneBuilder.Set(combatBindings, money, ShopScene.Money(money, combatBindings.transform).gameObject);
             }
             combatBindings.TimeOfFinish.text = "Ends at %time_of_finish%";

@@ -47,7 +47,7 @@ namespace Start.Scenes
 
         private static Sprite Blank(string name) => Sprite.Create(new Texture2D(1, 1) { name = name }, new Rect(0, 0, 1, 1), Vector2.zero);
 
-        private static T Get<T>(Component view, string field) => ClansScene.Get<T>(view, field);
+        private static T Get<T>(Component view, string field) => SceneBuilder.Get<T>(view, field);
 
         private static TextMeshProUGUI Text(Component view, string field) => Get<TextMeshProUGUI>(view, field);
 

@@ -56,7 +56,7 @@ namespace Start.Scenes
         private static void Cost(Component bindings)
         {
             Part<GeneralMoneyView>(bindings, "_costWallet");
-            Part<Item>(ClansScene.Get<CustomArticuleMoneyGroup>(bindings, "_costItem"), "_item");
+            Part<Item>(SceneBuilder.Get<CustomArticuleMoneyGroup>(bindings, "_costItem"), "_item");
         }
 
         /// <summary>A child of the view holding T, set in the view's field of that name when it is one (_name): for fields of abstract types.</summary>

@@ -98,15 +98,15 @@ namespace Start.Scenes
                 ("arrowRenderer", arrow), ("arrowTransform", arrow.transform), ("RotationStepsCount", 8), ("arrowSpritesByStep", arrowSprites));
 
             var actor = ViewBuilder.Prefab<LocationsActor>("Actor", ("preloaderRenderers", new Renderer[0]));
-            Get<TextMeshPro>(actor, "labelField").text = "%nickname% [%level%]";
-            SceneBuilder.Set(actor, "sequencePlayer", Sequence(Get<SpriteRenderer>(actor, "spriteRenderer")));
+            SceneBuilder.Get<TextMeshPro>(actor, "labelField").text = "%nickname% [%level%]";
+            SceneBuilder.Set(actor, "sequencePlayer", Sequence(SceneBuilder.Get<SpriteRenderer>(actor, "spriteRenderer")));
             var actors = new GameObject("Actors").transform;
             actors.SetParent(root, false);
             SceneBuilder.Add<LocationsActors>("LocationsActors", root, ("actorPrefab", actor), ("actorsContainer", actors), ("grid", grid),
                 ("sortingLayerName", "Actors"), ("movementTime", 0.25f));
 
             var locationsObject = ViewBuilder.Prefab<LocationsObject>("Object");
-            SceneBuilder.Set(locationsObject, "sequencePlayer", Sequence(Get<SpriteRenderer>(locationsObject, "spriteRenderer")));
+            SceneBuilder.Set(locationsObject, "sequencePlayer", Sequence(SceneBuilder.Get<SpriteRenderer>(locationsObject, "spriteRenderer")));
             var objects = new GameObject("Objects").transform;
             objects.SetParent(root, false);
             SceneBuilder.Add<LocationsObjectsFactory>("ObjectsFactory", root, ("convergences", convergences), ("locationsObjectPrefab", locationsObject),
@@ -120,8 +120,8 @@ namespace Start.Scenes
                 ("hexagonTile", Tile("hexagon")), ("cloudsTile", Tile("clouds")), ("noLocationMarkTile", Tile("noLocation")));
 
             var indicator = ViewBuilder.Prefab<LocationsBattleIndicator>("BattleIndicator");
-            Get<UnityEvent<string>>(indicator, "onUpdateAlliesCount").AddListener(Text<TextMeshPro>("allies", indicator.transform).SetText);
-            Get<UnityEvent<string>>(indicator, "onUpdateEnemiesCount").AddListener(Text<TextMeshPro>("enemies", indicator.transform).SetText);
+            SceneBuilder.Get<UnityEvent<string>>(indicator, "onUpdateAlliesCount").AddListener(Text<TextMeshPro>("allies", indicator.transform).SetText);
+            SceneBuilder.Get<UnityEvent<string>>(indicator, "onUpdateEnemiesCount").AddListener(Text<TextMeshPro>("enemies", indicator.transform).SetText);
             var indicators = new GameObject("BattleIndicators").transform;
             indicators.SetParent(root, false);
             SceneBuilder.Add<LocationsBattleIndications>("LocationsBattleIndications", root, ("mainConvergence", main), ("locationsConvergence", locations),
@@ -129,12 +129,12 @@ namespace Start.Scenes
 
             var gridCursor = ViewBuilder.Build<LocationsGridCellIndicator>("GridCursor", root);
             var cursorHint = Text<TextMeshPro>("hint", gridCursor.transform);
-            Get<UnityEvent<string>>(gridCursor, "onLocationHintShowText").AddListener(cursorHint.SetText);
-            Get<UnityEvent>(gridCursor, "onLocationHintHide").AddListener(() => cursorHint.SetText(""));
+            SceneBuilder.Get<UnityEvent<string>>(gridCursor, "onLocationHintShowText").AddListener(cursorHint.SetText);
+            SceneBuilder.Get<UnityEvent>(gridCursor, "onLocationHintHide").AddListener(() => cursorHint.SetText(""));
             var hint = ViewBuilder.Build<LocationsOverObjectHint>("ObjectHint", root, ("mainConvergence", main));
             var hintText = Text<TextMeshPro>("text", hint.transform);
-            Get<UnityEvent<string>>(hint, "onShowText").AddListener(hintText.SetText);
-            Get<UnityEvent>(hint, "onHide").AddListener(() => hintText.SetText(""));
+            SceneBuilder.Get<UnityEvent<string>>(hint, "onShowText").AddListener(hintText.SetText);
+            SceneBuilder.Get<UnityEvent>(hint, "onHide").AddListener(() => hintText.SetText(""));
             SceneBuilder.Add<LocationsInteractions>("LocationsInteractions", root, ("locationsConvergence", locations), ("mainConvergence", main),
                 ("grid", grid), ("gridCursor", gridCursor), ("destinationIndicator", ViewBuilder.Build<LocationsGridCellIndicator>("Destination", root)),
                 ("footstepsTilemap", footsteps), ("footstepsTile", Tile("footsteps")), ("hint", hint),
@@ -159,16 +159,6 @@ namespace Start.Scenes
             var text = new GameObject(name).AddComponent<T>();
             text.transform.SetParent(parent, false);
             return text;
-        }
-
-        private static T Get<T>(object view, string field)
-        {
-            for (var type = view.GetType(); type != null; type = type.BaseType)
-            {
-                var info = type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
-                if (info != null) return (T)info.GetValue(view);
-            }
-            throw new MissingFieldException(view.GetType().Name, field);
         }
 
         private static Tile Tile(string name)

@@ -94,7 +94,7 @@ namespace Start.Scenes
                 hinted.gameObject.AddComponent<SimpleHintInvoker>();
             bindings.SenderInfo.AddComponent<Button>();
             foreach (var bar in new[] { "AttachedMoneyBar", "TaxMoneyBar", "PlayerMoneyBar" })
-                ViewBuilder.Add<GeneralMoneyView>(ClansScene.Get<GameObject>(bindings, bar).transform);
+                ViewBuilder.Add<GeneralMoneyView>(SceneBuilder.Get<GameObject>(bindings, bar).transform);
             ViewBuilder.Add<MailReadLetterDataProvider>(bindings, Convergence);
             ViewBuilder.Add<MailReadLetterCompound>(bindings, Convergence);
             return Rects(bindings).gameObject;

@@ -34,7 +34,7 @@ namespace Start.Scenes
 
             var bindings = ViewBuilder.Prefab<ShopInstanceBindings>("Shop", ("rarityFilterToggles", new List<Toggle>()));
             var tab = ViewBuilder.Prefab<Tab>("tab", ("linkActivityWithThese", new List<GameObject>()));
-            Object.DestroyImmediate(ClansScene.Get<TabGroup>(tab, "tabGroup").gameObject);
+            Object.DestroyImmediate(SceneBuilder.Get<TabGroup>(tab, "tabGroup").gameObject);
             SceneBuilder.Set(tab, "tabGroup", null);
             tab.gameObject.AddComponent<ShopTabBindings>();
             SceneBuilder.Set(tab.GetComponent<ShopTabBindings>(), "nameField", Text(tab.transform, "name", ""));
@@ -42,7 +42,7 @@ namespace Start.Scenes
             foreach (var money in new[] { "playerCoinsRoot", "playerPremiumsRoot", "playerTeethRoot", "clanMoneyViewGameObject" })
                 Replace(bindings, money, Money(money, bindings.transform).gameObject);
             Under(bindings.PlayerMoneyRoot, bindings.PlayerCoinsRoot.transform, bindings.PlayerPremiumsRoot.transform, bindings.PlayerTeethRoot.transform);
-            Under(bindings.ClanMoneyRoot, ClansScene.Get<GameObject>(bindings, "clanMoneyViewGameObject").transform);
+            Under(bindings.ClanMoneyRoot, SceneBuilder.Get<GameObject>(bindings, "clanMoneyViewGameObject").transform);
             Under(bindings.ClanMoneyToggleRoot, bindings.UseClanMoneyFilter);
             Under(bindings.ItemsContainer, bindings.NoItemsIndicator.transform);
             foreach (var rarity in new[] { ItemTags.Rarity1, ItemTags.Rarity2, ItemTags.Rarity3, ItemTags.Rarity4, ItemTags.Rarity5, ItemTags.Rarity6 })
@@ -68,15 +68,15 @@ namespace Start.Scenes
 
             var buy = ViewBuilder.Prefab<BuyShopItemWindowCompound>("BuyShopItem",
                 ("itemGameObject", ViewBuilder.Prefab<Item>("item").gameObject), ("moneyViewGameObject", Money("price", null).gameObject));
-            Under(buy.gameObject, ClansScene.Get<GameObject>(buy, "itemGameObject").transform, ClansScene.Get<GameObject>(buy, "moneyViewGameObject").transform);
-            ViewBuilder.CloseButton(ClansScene.Get<Button>(buy, "commitButton"));
+            Under(buy.gameObject, SceneBuilder.Get<GameObject>(buy, "itemGameObject").transform, SceneBuilder.Get<GameObject>(buy, "moneyViewGameObject").transform);
+            ViewBuilder.CloseButton(SceneBuilder.Get<Button>(buy, "commitButton"));
             ViewBuilder.CloseButton(Child(buy.transform, "closeButton").transform);
             Window(buy, Uis.BuyShopItem, UiLayers.Overlay);
 
             var entry = ViewBuilder.Prefab<ShopDiscountEntryCompound>("discount", Convergence);
-            ClansScene.Get<TextMeshProUGUI>(entry, "descriptionField").text = "%1 off";
+            SceneBuilder.Get<TextMeshProUGUI>(entry, "descriptionField").text = "%1 off";
             var discounts = ViewBuilder.Prefab<ShopDiscountChoiceWindowCompound>("ShopDiscountChoice", ("entryPrefab", entry.gameObject));
-            ViewBuilder.CloseButton(ClansScene.Get<Button>(discounts, "okButton"));
+            ViewBuilder.CloseButton(SceneBuilder.Get<Button>(discounts, "okButton"));
             Window(discounts, Uis.ShopDiscountChoice, UiLayers.Overlay);
         }
 
@@ -85,11 +85,11 @@ namespace Start.Scenes
         {
             var card = ViewBuilder.Prefab<ShopItemExtensionBindings>("ShopItem", ("itemItself", ViewBuilder.Prefab<Item>("item").gameObject),
                 ("availableElements", new List<GameObject>()), ("unavailableElements", new List<GameObject>()));
-            ClansScene.Get<GameObject>(card, "itemItself").transform.SetParent(card.transform, false);
+            SceneBuilder.Get<GameObject>(card, "itemItself").transform.SetParent(card.transform, false);
             foreach (var money in new[] { "simpleMoneyNominalRoot", "simpleMoneyWasRoot", "simpleMoneyNowRoot" })
             {
                 Replace(card, money, Money(money, card.transform).gameObject);
-                Under(card.SimpleMoneyRoot, ClansScene.Get<GameObject>(card, money).transform);
+                Under(card.SimpleMoneyRoot, SceneBuilder.Get<GameObject>(card, money).transform);
             }
             card.AvailableElements.Add(card.AvailableTitleField.gameObject);
             card.UnavailableElements.Add(card.UnavailableTitleField.gameObject);
@@ -116,10 +116,10 @@ namespace Start.Scenes
         internal static GeneralMoneyView Money(string name, Transform parent)
         {
             var view = parent == null ? ViewBuilder.Prefab<GeneralMoneyView>(name) : ViewBuilder.Build<GeneralMoneyView>(name, parent);
-            Under(ClansScene.Get<GameObject>(view, "coinGroup"), ClansScene.Get<TextMeshProUGUI>(view, "coinField"));
-            Under(ClansScene.Get<GameObject>(view, "premiumGroup"), ClansScene.Get<TextMeshProUGUI>(view, "premiumField"));
-            Under(ClansScene.Get<GameObject>(view, "teethGroup"), ClansScene.Get<TextMeshProUGUI>(view, "teethField"));
-            Under(ClansScene.Get<GameObject>(view, "articuleGroup"), ClansScene.Get<TextMeshProUGUI>(view, "articuleField"));
+            Under(SceneBuilder.Get<GameObject>(view, "coinGroup"), SceneBuilder.Get<TextMeshProUGUI>(view, "coinField"));
+            Under(SceneBuilder.Get<GameObject>(view, "premiumGroup"), SceneBuilder.Get<TextMeshProUGUI>(view, "premiumField"));
+            Under(SceneBuilder.Get<GameObject>(view, "teethGroup"), SceneBuilder.Get<TextMeshProUGUI>(view, "teethField"));
+            Under(SceneBuilder.Get<GameObject>(view, "articuleGroup"), SceneBuilder.Get<TextMeshProUGUI>(view, "articuleField"));
             return view;
         }
 
@@ -133,7 +133,7 @@ namespace Start.Scenes
         /// <summary>Puts another object in the place of the child the view builder made for a field.</summary>
         internal static void Replace(Component view, string field, GameObject value)
         {
-            Object.DestroyImmediate(ClansScene.Get<GameObject>(view, field));
+            Object.DestroyImmediate(SceneBuilder.Get<GameObject>(view, field));
             SceneBuilder.Set(view, field, value);
         }
 

@@ -44,7 +44,7 @@ namespace Start.Scenes
                 var tab = ViewBuilder.Build<Tab>(name + "Tab", tabs.transform, ("tabGroup", bindings.TabGroup), ("isActive", name == "craft"),
                     ("linkActivityWithThese", new List<GameObject> { content }));
                 SceneBuilder.Set(tab.gameObject.AddComponent<SmithyInstanceTabExtensions>(), "technicalName", name);
-                ClansScene.Get<List<Tab>>(bindings, "tabs").Add(tab);
+                SceneBuilder.Get<List<Tab>>(bindings, "tabs").Add(tab);
             }
             Converge<SmithyInstancePathsProvider>(bindings.gameObject);
             SceneBuilder.Set(Converge<SmithyInstanceCompound>(bindings.gameObject), "bindings", bindings);
@@ -53,7 +53,7 @@ namespace Start.Scenes
             SceneBuilder.Set(bindings.GetComponent<ViewUiConfig>(), "customCloseLogic", true);
 
             var instant = ViewBuilder.Prefab<InstantCraftCompound>("InstantCraft", Converged[0], Converged[1], ("itemGameObject", Item("item", null)));
-            ShopScene.Under(instant.gameObject, ClansScene.Get<GameObject>(instant, "itemGameObject").transform);
+            ShopScene.Under(instant.gameObject, SceneBuilder.Get<GameObject>(instant, "itemGameObject").transform);
             ViewBuilder.CloseButton(ShopScene.Child(instant.transform, "closeButton").transform);
             ClansScene.Window(instant, Uis.InstantCraft, UiLayers.Overlay);
         }
@@ -68,7 +68,7 @@ namespace Start.Scenes
             SceneBuilder.Set(content.GetComponent<CraftRecipesFactory>(), "compactRecipePrefab", Recipe("compactRecipe").gameObject);
 
             var tab = ViewBuilder.Prefab<Tab>("profession", ("linkActivityWithThese", new List<GameObject>()));
-            Object.DestroyImmediate(ClansScene.Get<TabGroup>(tab, "tabGroup").gameObject);
+            Object.DestroyImmediate(SceneBuilder.Get<TabGroup>(tab, "tabGroup").gameObject);
             SceneBuilder.Set(tab, "tabGroup", null);
             var professionTab = tab.gameObject.AddComponent<CraftTabExtensions>();
             SceneBuilder.Set(professionTab, "titleField", ShopScene.Text(tab.transform, "title", "[r1] ([r2])"));
@@ -86,19 +86,19 @@ namespace Start.Scenes
             ShopScene.Under(bindings.UseClanMoneyToggleRoot, bindings.UseClanMoneyToggle);
 
             var resource = ViewBuilder.Prefab<CraftResourceCompound>("resource", ("itemGameObject", Item("item", null)));
-            ShopScene.Under(resource.gameObject, ClansScene.Get<GameObject>(resource, "itemGameObject").transform);
-            ClansScene.Get<TextMeshProUGUI>(resource, "amountsTextField").text = "%need%/%have%";
+            ShopScene.Under(resource.gameObject, SceneBuilder.Get<GameObject>(resource, "itemGameObject").transform);
+            SceneBuilder.Get<TextMeshProUGUI>(resource, "amountsTextField").text = "%need%/%have%";
             var whileCrafting = ShopScene.Child(null, "whileCrafting");
             var whileNotCrafting = ShopScene.Child(null, "whileNotCrafting");
             var selection = ViewBuilder.Build<CraftSelectionSubContentCompound>("selection", content.transform, Converged[0]);
-            var selected = ClansScene.Get<CraftSelectionSubContentBindings>(selection, "bindings");
+            var selected = SceneBuilder.Get<CraftSelectionSubContentBindings>(selection, "bindings");
             ShopScene.Replace(selected, "resourceItemPrefab", resource.gameObject);
             ShopScene.Replace(selected, "resultItem", Item("resultItem", selected.transform));
             SceneBuilder.Set(selected, "controlsNotInteractableAlpha", 0.5f);
             SceneBuilder.Set(selected, "activeWhileCrafting", new List<GameObject> { whileCrafting });
             SceneBuilder.Set(selected, "activeWhileNotCrafting", new List<GameObject> { whileNotCrafting });
             foreach (var part in new Component[] { selected.RecipeTitleField, selected.RecipeMasteryField, selected.RecipeMyMasteryField, selected.RecipeClanMasteryField,
-                         selected.ResultTitleField, ClansScene.Get<GameObject>(selected, "resultItem").transform, selected.ResourcesContainer.transform,
+                         selected.ResultTitleField, SceneBuilder.Get<GameObject>(selected, "resultItem").transform, selected.ResourcesContainer.transform,
                          selected.InsufficientResourcesIndicator.transform, selected.InsufficientMasteryIndicator.transform, selected.PiecesLeftField,
                          selected.CurrentTimeField, selected.TotalTimeField, selected.ControlsInteractivityCanvasGroup, whileCrafting.transform, whileNotCrafting.transform })
                 part.transform.SetParent(selected.MainPart.transform, false);
@@ -127,12 +127,12 @@ namespace Start.Scenes
         {
             var recipe = ViewBuilder.Prefab<CraftRecipeCompound>(name, Converged[0], ("itemGameObject", Item("item", null)),
                 ("selectionButtons", new List<Button>()), ("colorIndicators", new List<CraftRecipeColor>()));
-            ShopScene.Under(recipe.gameObject, ClansScene.Get<GameObject>(recipe, "itemGameObject").transform);
-            ClansScene.Get<List<Button>>(recipe, "selectionButtons").Add(ShopScene.Child(recipe.transform, "selectButton").AddComponent<Button>());
+            ShopScene.Under(recipe.gameObject, SceneBuilder.Get<GameObject>(recipe, "itemGameObject").transform);
+            SceneBuilder.Get<List<Button>>(recipe, "selectionButtons").Add(ShopScene.Child(recipe.transform, "selectButton").AddComponent<Button>());
             foreach (var field in new[] { "titleFieldForSufficientMastery", "titleFieldForInsufficientMastery" })
-                ClansScene.Get<TextMeshProUGUI>(recipe, field).text = "craft.recipe";
-            ClansScene.Get<TextMeshProUGUI>(recipe, "inProgressField").text = "craft.in_progress";
-            ClansScene.Get<TextMeshProUGUI>(recipe, "inQueueField").text = "craft.in_queue";
+                SceneBuilder.Get<TextMeshProUGUI>(recipe, field).text = "craft.recipe";
+            SceneBuilder.Get<TextMeshProUGUI>(recipe, "inProgressField").text = "craft.in_progress";
+            SceneBuilder.Get<TextMeshProUGUI>(recipe, "inQueueField").text = "craft.in_queue";
             return recipe;
         }
 
@@ -143,14 +143,14 @@ namespace Start.Scenes
             Converge<DrillPathsProvider>(content);
             Converge<DrillDataProvider>(content);
             var item = ViewBuilder.Prefab<DrillItemCompound>("drillItem", Converged[0], ("itemGameObject", Item("item", null)), ("selectionButtons", new List<Button>()));
-            ShopScene.Under(item.gameObject, ClansScene.Get<GameObject>(item, "itemGameObject").transform);
-            ClansScene.Get<List<Button>>(item, "selectionButtons").Add(ShopScene.Child(item.transform, "selectButton").AddComponent<Button>());
-            ClansScene.Get<TextMeshProUGUI>(item, "titleField").text = "drill.item";
-            ClansScene.Get<TextMeshProUGUI>(item, "drillSlotsField").text = "drill.slots";
+            ShopScene.Under(item.gameObject, SceneBuilder.Get<GameObject>(item, "itemGameObject").transform);
+            SceneBuilder.Get<List<Button>>(item, "selectionButtons").Add(ShopScene.Child(item.transform, "selectButton").AddComponent<Button>());
+            SceneBuilder.Get<TextMeshProUGUI>(item, "titleField").text = "drill.item";
+            SceneBuilder.Get<TextMeshProUGUI>(item, "drillSlotsField").text = "drill.slots";
             SceneBuilder.Set(Converge<DrillItemsFactory>(content), "itemPrefab", item.gameObject);
 
             var tab = ViewBuilder.Prefab<Tab>("color", ("linkActivityWithThese", new List<GameObject>()));
-            Object.DestroyImmediate(ClansScene.Get<TabGroup>(tab, "tabGroup").gameObject);
+            Object.DestroyImmediate(SceneBuilder.Get<TabGroup>(tab, "tabGroup").gameObject);
             SceneBuilder.Set(tab, "tabGroup", null);
             SceneBuilder.Set(tab.gameObject.AddComponent<DrillTabExtension>(), "titleField", ShopScene.Text(tab.transform, "title", "%color%"));
             var bindings = ViewBuilder.Build<DrillBindings>("bindings", content.transform);
@@ -160,15 +160,15 @@ namespace Start.Scenes
             Grid(bindings.ItemsContainer, 3, bindings.ItemsViewport);
 
             var selection = ViewBuilder.Build<DrillSelectionSubContentCompound>("selection", content.transform, Converged[0]);
-            var selected = ClansScene.Get<DrillSelectionSubContentBindings>(selection, "bindings");
+            var selected = SceneBuilder.Get<DrillSelectionSubContentBindings>(selection, "bindings");
             ShopScene.Replace(selected, "itemToDrillGameObject", Item("itemToDrill", selected.transform));
             ShopScene.Replace(selected, "drillItemGameObject", Item("drill", selected.transform));
             SceneBuilder.Set(selected, "controlsNotInteractableAlpha", 0.5f);
             foreach (var part in new Component[] { selected.ItemTitleField, selected.ColorField, selected.SlotsField, selected.DrillTimeField, selected.RelaxTimeField,
-                         ClansScene.Get<GameObject>(selected, "itemToDrillGameObject").transform, selected.DrillItemGroup.transform, selected.NoDrillsIndicator.transform,
+                         SceneBuilder.Get<GameObject>(selected, "itemToDrillGameObject").transform, selected.DrillItemGroup.transform, selected.NoDrillsIndicator.transform,
                          selected.ControlsInteractivityCanvasGroup })
                 part.transform.SetParent(selected.MainPart.transform, false);
-            ShopScene.Under(selected.DrillItemGroup, ClansScene.Get<GameObject>(selected, "drillItemGameObject").transform);
+            ShopScene.Under(selected.DrillItemGroup, SceneBuilder.Get<GameObject>(selected, "drillItemGameObject").transform);
             ShopScene.Under(selected.ControlsInteractivityCanvasGroup.gameObject, selected.AmountStepper, selected.DrillButton);
             selected.InstructionsField.text = "Choose an item to drill.";
             selected.ItemTitleField.text = "drill.title";
@@ -195,7 +195,7 @@ namespace Start.Scenes
         {
             var layout = ViewBuilder.Build<MyHorizontalLayoutGroup>(field, bindings.transform);
             SceneBuilder.Set(bindings, field, layout);
-            ClansScene.Get<TabGroup>(bindings, "tabGroup").transform.SetParent(layout.transform, false);
+            SceneBuilder.Get<TabGroup>(bindings, "tabGroup").transform.SetParent(layout.transform, false);
             return layout;
         }
 

@@ -21,8 +21,8 @@ namespace Start.Scenes
             (string, object)[] Converged = { ("convergenceScriptableObject", Boot.Registry), ("registerInConvergence", true) };
             SceneBuilder.Add<MigrationLaunchController>("Migration", Converged);
             var migration = ViewBuilder.Prefab<MigrationInstance>("Migration", Converged[0]);
-            ClansScene.Get<TMP_InputField>(migration, "loginInput").contentType = TMP_InputField.ContentType.EmailAddress;
-            ClansScene.Get<TMP_InputField>(migration, "passwordInput").contentType = TMP_InputField.ContentType.Password;
+            SceneBuilder.Get<TMP_InputField>(migration, "loginInput").contentType = TMP_InputField.ContentType.EmailAddress;
+            SceneBuilder.Get<TMP_InputField>(migration, "passwordInput").contentType = TMP_InputField.ContentType.Password;
             // Opened once all is ready, before the first game state comes: it stays through it.
             ClansScene.Window(migration, Uis.Migration, UiLayers.Regular, false);
 

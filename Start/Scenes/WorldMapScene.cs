@@ -28,12 +28,12 @@ namespace Start.Scenes
             SceneBuilder.Set(location, "locationGrid", grid);
 
             var map = ViewBuilder.Prefab<WorldMap>("WorldMap", Converged[0], Converged[1], ("mapGridSize", new Vector2Int(300, 200)), ("locationPrefab", location));
-            ClansScene.Get<Component>(map, "scrollRect").gameObject.AddComponent<RectTransform>();
-            var viewPort = ClansScene.Get<RectTransform>(map, "viewPort");
+            SceneBuilder.Get<Component>(map, "scrollRect").gameObject.AddComponent<RectTransform>();
+            var viewPort = SceneBuilder.Get<RectTransform>(map, "viewPort");
             viewPort.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 1280);
             viewPort.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 720);
             SceneBuilder.Set(map.gameObject.AddComponent<WorldMapCheats>(), "convergence", registry);
-            var hints = ClansScene.Get<RectTransform>(map, "hintsContainer");
+            var hints = SceneBuilder.Get<RectTransform>(map, "hintsContainer");
             ViewBuilder.Build<WorldMapLocationHint>("locationHint", hints, Converged).gameObject.AddComponent<RectTransform>();
             ViewBuilder.Build<WorldMapLocationObjectIconHint>("objectHint", hints, Converged[0], Converged[1],
                 ("hintPartPrefab", ViewBuilder.Prefab<WorldMapLocationObjectIconHintPart>("part"))).gameObject.AddComponent<RectTransform>();

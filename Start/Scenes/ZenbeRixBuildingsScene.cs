@@ -67,7 +67,7 @@ namespace Start.Scenes
             var answer = Ui(ViewBuilder.Prefab<Button>("Answer"));
             ShopScene.Text(answer.transform, "text", "");
             var dialog = Ui(ViewBuilder.Prefab<TavernDialogCompound>("Dialog", Converged, ("answerItem", answer)));
-            ShopScene.Under(ClansScene.Get<Button>(dialog, "backButton").gameObject, ClansScene.Get<TextMeshProUGUI>(dialog, "backButtonText"));
+            ShopScene.Under(SceneBuilder.Get<Button>(dialog, "backButton").gameObject, SceneBuilder.Get<TextMeshProUGUI>(dialog, "backButtonText"));
 
             var window = Ui(ViewBuilder.Prefab<TavernMainWindowCompound>("Tavern", Converged,
                 ("npcListWindow", npcList.gameObject), ("dialogListWindow", dialogList.gameObject), ("dialogWindow", dialog.gameObject)));
@@ -89,20 +89,20 @@ namespace Start.Scenes
             var spinImage = Ui(ViewBuilder.Prefab<Image>("SpinImage"));
             var combo = Ui(ViewBuilder.Prefab<SlotCombinationItemCompound>("Combo", Converged,
                 ("chips", Enumerable.Range(1, 3).Select(i => Ui(new GameObject("chip" + i)).AddComponent<Image>()).ToList())));
-            foreach (var chip in ClansScene.Get<List<Image>>(combo, "chips")) chip.transform.SetParent(combo.transform, false);
-            var jackpot = ClansScene.Get<GameObject>(combo, "jackpotGroup");
+            foreach (var chip in SceneBuilder.Get<List<Image>>(combo, "chips")) chip.transform.SetParent(combo.transform, false);
+            var jackpot = SceneBuilder.Get<GameObject>(combo, "jackpotGroup");
             jackpot.AddComponent<SimpleHintInvoker>();
-            ShopScene.Under(jackpot, ClansScene.Get<TextMeshProUGUI>(combo, "jackpotLabel"));
+            ShopScene.Under(jackpot, SceneBuilder.Get<TextMeshProUGUI>(combo, "jackpotLabel"));
             jackpot.SetActive(false);
             ShopScene.Replace(combo, "moneyItem", Instance(money, combo.transform));
-            ClansScene.Get<GameObject>(combo, "moneyItem").SetActive(false);
+            SceneBuilder.Get<GameObject>(combo, "moneyItem").SetActive(false);
             var day = Ui(ViewBuilder.Prefab<SlotDailyBonusItemCompound>("Day", Converged, ("bgSprites", Sprites("day", 3)), ("prizeSprites", Sprites("prize", 5))));
             ShopScene.Replace(day, "moneyItem", Instance(money, day.transform));
-            Object.DestroyImmediate(ClansScene.Get<TextMeshProUGUI>(day, "moneyItemValueText").gameObject);
-            SceneBuilder.Set(day, "moneyItemValueText", ClansScene.Get<TextMeshProUGUI>(ClansScene.Get<GameObject>(day, "moneyItem").GetComponent<MoneyItemCompound>(), "valueLabel"));
+            Object.DestroyImmediate(SceneBuilder.Get<TextMeshProUGUI>(day, "moneyItemValueText").gameObject);
+            SceneBuilder.Set(day, "moneyItemValueText", SceneBuilder.Get<TextMeshProUGUI>(SceneBuilder.Get<GameObject>(day, "moneyItem").GetComponent<MoneyItemCompound>(), "valueLabel"));
             // A money prize shows its picture and amount together.
-            ShopScene.Under(ClansScene.Get<GameObject>(day, "noItemGroup"), ClansScene.Get<Image>(day, "prizeImg"), ClansScene.Get<GameObject>(day, "moneyItem").transform);
-            ClansScene.Get<GameObject>(day, "noItemGroup").SetActive(false);
+            ShopScene.Under(SceneBuilder.Get<GameObject>(day, "noItemGroup"), SceneBuilder.Get<Image>(day, "prizeImg"), SceneBuilder.Get<GameObject>(day, "moneyItem").transform);
+            SceneBuilder.Get<GameObject>(day, "noItemGroup").SetActive(false);
 
             var window = Ui(ViewBuilder.Prefab<SlotsAndBonusesCompound>("SlotsAndBonuses", Converged));
             ViewBuilder.Add<SlotsAndBonusesDataProvider>(window, Converged);
@@ -166,8 +166,8 @@ namespace Start.Scenes
             foreach (var (field, view, text) in new[] { ("gv", bindings.UserGoldMoneyContainer, "coinField"), ("sv", bindings.UserGoldMoneyContainer, "coinField"),
                          ("cv", bindings.UserGoldMoneyContainer, "coinField"), ("rv", bindings.UserCrystalMoneyContainer, "premiumField") })
             {
-                Object.DestroyImmediate(ClansScene.Get<TextMeshProUGUI>(bindings, field).gameObject);
-                SceneBuilder.Set(bindings, field, ClansScene.Get<TextMeshProUGUI>(view.GetComponent<GeneralMoneyView>(), text));
+                Object.DestroyImmediate(SceneBuilder.Get<TextMeshProUGUI>(bindings, field).gameObject);
+                SceneBuilder.Set(bindings, field, SceneBuilder.Get<TextMeshProUGUI>(view.GetComponent<GeneralMoneyView>(), text));
             }
             foreach (var label in new[] { bindings.EntryFeeLabel, bindings.MonthlyFeeLabel }) Ui(label.gameObject);
             Dropdown(bindings.AddToBalanceDropdown);
@@ -185,9 +185,9 @@ namespace Start.Scenes
         /// <summary>A dropdown (005) in its plainest form: the label (a button opening the list), the list with its row template.</summary>
         private static void Dropdown(DropDownCompound dropdown)
         {
-            Ui(ClansScene.Get<GameObject>(dropdown, "itemsGroup"));
-            ClansScene.Get<TextMeshProUGUI>(dropdown, "label").gameObject.AddComponent<Button>();
-            var item = Ui(ViewBuilder.Build<DropDownItemCompound>("item", ClansScene.Get<GameObject>(dropdown, "itemContent").transform));
+            Ui(SceneBuilder.Get<GameObject>(dropdown, "itemsGroup"));
+            SceneBuilder.Get<TextMeshProUGUI>(dropdown, "label").gameObject.AddComponent<Button>();
+            var item = Ui(ViewBuilder.Build<DropDownItemCompound>("item", SceneBuilder.Get<GameObject>(dropdown, "itemContent").transform));
             item.gameObject.AddComponent<Image>();
             item.gameObject.AddComponent<Button>();
             ShopScene.Replace(dropdown, "item", item.gameObject);
