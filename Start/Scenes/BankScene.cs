@@ -59,7 +59,7 @@ namespace Start.Scenes
         {
             var window = ViewBuilder.Prefab<BankDataTransceiver>("Bank", Convergence);
             var tabs = ViewBuilder.Build<MyHorizontalLayoutGroup>("tabs", window.transform);
-            Rect(tabs.gameObject);
+            ViewBuilder.Ui(tabs.gameObject);
             var group = tabs.gameObject.AddComponent<TabGroup>();
             var chest = Chest(window.transform);
             var safe = Safe(window.transform);
@@ -142,7 +142,7 @@ namespace Start.Scenes
         private static GameObject AddSlot()
         {
             var button = ViewBuilder.Prefab<Button>("AddSlot");
-            return Rect(button.gameObject).gameObject;
+            return ViewBuilder.Ui(button.gameObject).gameObject;
         }
 
         /// <summary>The capacity line is a simple hint on its object.</summary>
@@ -167,18 +167,16 @@ namespace Start.Scenes
             SceneBuilder.Set(wrapper, "controller", content);
             // The cells in a grid of five columns, in a viewport of ten rows.
             var scroll = ViewBuilder.Build<MyScrollRect>("scroll", content.transform);
-            scroll.viewport = Rect(scroll.gameObject);
+            scroll.viewport = ViewBuilder.Ui(scroll.gameObject);
             scroll.viewport.pivot = new Vector2(0, 1);
             scroll.viewport.sizeDelta = new Vector2(500, 1000);
-            scroll.content = Rect(SceneBuilder.Get<GameObject>(content, "cellsContainer"));
+            scroll.content = ViewBuilder.Ui(SceneBuilder.Get<GameObject>(content, "cellsContainer"));
             scroll.content.pivot = new Vector2(0, 1);
             scroll.content.gameObject.AddComponent<GridLayoutGroup>().constraintCount = 5;
             ViewBuilder.Build<ItemsContainerSorting>("sorting", content.transform, ("convergenceScriptableObject", Boot.Registry),
                 ("itemsContainer", wrapper), ("sortToggle", ViewBuilder.Build<Toggle>("sortToggle", content.transform)), ("scrollRect", scroll),
                 ("sortPlaceIndicatorPrefab", ViewBuilder.Prefab<RectTransform>("SortPlaceIndicator").gameObject));
         }
-
-        private static RectTransform Rect(GameObject go) => go.GetComponent<RectTransform>() ?? go.AddComponent<RectTransform>();
 
         private static GameObject Money(string name) => ViewBuilder.Prefab<GeneralMoneyView>(name).gameObject;
 

@@ -164,7 +164,7 @@ namespace Start.Scenes
             var player = sequence.AddComponent<PvrImageSequence>();
             var image = SceneBuilder.Get<RawImage>(capsule, "image");
             SceneBuilder.Set(player, "image", image);
-            SceneBuilder.Set(player, "containerTransform", image.GetComponent<RectTransform>() ?? image.gameObject.AddComponent<RectTransform>());
+            SceneBuilder.Set(player, "containerTransform", ViewBuilder.Ui(image.gameObject));
 
             var view = ViewBuilder.Prefab<BattlefieldView>(name, ("convergence", registry));
             var participants = ViewBuilder.Add<AllBattleParticipantsView>(view, ("participantBarPrefab", bar.gameObject));

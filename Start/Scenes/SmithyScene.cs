@@ -207,7 +207,7 @@ namespace Start.Scenes
             grid.cellSize = new Vector2(600 / columns, 100);
             viewport.pivot = new Vector2(0, 1);
             viewport.sizeDelta = new Vector2(600, 1000);
-            (container.GetComponent<RectTransform>() ?? container.AddComponent<RectTransform>()).pivot = new Vector2(0, 1);
+            ViewBuilder.Ui(container).pivot = new Vector2(0, 1);
             container.transform.SetParent(viewport, false);
         }
 
