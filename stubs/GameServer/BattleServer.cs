@@ -67,18 +67,7 @@ namespace GameServer
 
         private void StartBattle()
         {
-            battleListener = new TcpListener(IPAddress.Loopback, 0);
-            battleListener.Start();
-            new Thread(() =>
-            {
-                while (true)
-                {
-                    TcpClient tcp;
-                    try { tcp = battleListener.AcceptTcpClient(); }
-                    catch (Exception) { return; }
-                    new Thread(() => ServeBattle(tcp)) { IsBackground = true, Name = "Battle" }.Start();
-                }
-            }) { IsBackground = true, Name = "BattleListener" }.Start();
+            battleListener = Listen("Battle", ServeBattle);
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             BattleWebSocketPort = ((IPEndPoint)probe.LocalEndpoint).Port;

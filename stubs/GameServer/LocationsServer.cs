@@ -32,21 +32,25 @@ namespace GameServer
         /// <summary>The locations server's port, which the map's params give the client.</summary>
         public int LocationsPort => ((IPEndPoint)locationsListener.LocalEndpoint).Port;
 
-        private void StartLocations()
+        private void StartLocations() =>
+            locationsListener = Listen("Locations", tcp => ServeLocations(tcp, new LocationsClient { Stream = tcp.GetStream() }));
+
+        /// <summary>A socket server on a free local port: each client is served on its own thread.</summary>
+        private static TcpListener Listen(string name, Action<TcpClient> serve)
         {
-            locationsListener = new TcpListener(IPAddress.Loopback, 0);
-            locationsListener.Start();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
             new Thread(() =>
             {
                 while (true)
                 {
                     TcpClient tcp;
-                    try { tcp = locationsListener.AcceptTcpClient(); }
+                    try { tcp = listener.AcceptTcpClient(); }
                     catch (Exception) { return; }
-                    var client = new LocationsClient { Stream = tcp.GetStream() };
-                    new Thread(() => ServeLocations(tcp, client)) { IsBackground = true, Name = "Locations" }.Start();
+                    new Thread(() => serve(tcp)) { IsBackground = true, Name = name }.Start();
                 }
-            }) { IsBackground = true, Name = "LocationsListener" }.Start();
+            }) { IsBackground = true, Name = name + "Listener" }.Start();
+            return listener;
         }
 
         private void StopLocations()
