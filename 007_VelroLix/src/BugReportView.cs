@@ -315,7 +315,7 @@ namespace VelroLix
         /// Renders the main camera into a screen-sized texture and reads the pixels back into an
         /// RGB24 texture. It needs Camera.main to exist.
         /// </summary>
-        static Texture2D MakeScreenshoot()
+        internal static Texture2D MakeScreenshoot()
         {
             var camera = Camera.main;
 
