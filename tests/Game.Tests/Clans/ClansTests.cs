@@ -137,9 +137,7 @@ namespace Game.Tests.Clans
         /// <summary>Signs in as the head and picks a clan action from a player's chat context menu.</summary>
         private void ChooseFromTheMenu(ContextMenuActionType action, string nick, int id)
         {
-            StartProgram();
-            SignIn("hero", "hero123");
-            RunUntil(() => Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare);
+            StartAndSignIn();
             Boot.ChatValues.MenuActions.Publish(new ContextMenuAction(action, new User(nick, id), 0, 4, 17, 0));
             RunUntil(() => Shows("UI/overlayContainer/ClanActions(Clone)/bindings/nicknameTextField  \"" + nick + "\""));
             Command("click UI/overlayContainer/ClanActions(Clone)/bindings/commitButton");

@@ -38,9 +38,7 @@ namespace Game.Tests.GroupRaids
         [Fact]
         public void WithoutGroupInitTheWindowStaysClosed()
         {
-            StartProgram();
-            SignIn("hero", "hero123");
-            RunUntil(() => Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare);
+            StartAndSignIn();
             for (var frame = 0; frame < 50; frame++) EngineLoop.Frame(0.02f);
             Assert.False(Active(Window.TrimEnd('/')));
         }

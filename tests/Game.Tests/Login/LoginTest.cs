@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.Linq;
 using GameServer;
+using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces;
+using Prividex.Code.Common.Interfaces.GameModel;
 using Start;
 using UnityEngine;
 using UnityEngine.Engine;
@@ -65,6 +67,14 @@ namespace Game.Tests.Login
             Command($"type {Form}loginInput {login}");
             Command($"type {Form}passwordInput {password}");
             Command($"click {Form}signInButton");
+        }
+
+        /// <summary>A start of the program, signed in and run until the game model's state is the main square.</summary>
+        protected void StartAndSignIn(string login = "hero", string password = "hero123")
+        {
+            StartProgram();
+            SignIn(login, password);
+            RunUntil(() => Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare);
         }
 
         protected static string Shown(string window) =>

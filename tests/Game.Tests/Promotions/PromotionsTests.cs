@@ -21,13 +21,6 @@ namespace Game.Tests.Promotions
         private const string Effects = "TempEffects/bindings/_viewTransform/_listGroupTransform/_listContent/";
         private const string Icons = "PromoIcons/bindings/_viewTransform/";
 
-        private void StartSignedIn()
-        {
-            StartProgram();
-            SignIn("hero", "hero123");
-            RunUntil(() => Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare);
-        }
-
         private static List<string> Texts(string pathEnd) => EngineLoop.Dump().Split('\n')
             .Select(line => Regex.Match(line, "^ *" + Regex.Escape(pathEnd) + " +\"(.*)\"$")).Where(m => m.Success).Select(m => m.Groups[1].Value).ToList();
 
@@ -40,7 +33,7 @@ namespace Game.Tests.Promotions
         [Fact]
         public void TheEffectsListShortestFirstAndAClickShowsAnEffectsInfoWithItsTimeLeft()
         {
-            StartSignedIn();
+            StartAndSignIn();
             RunUntil(() => EffectTitles().Count == 2);
             Assert.Equal(new[] { "Haste", "Blessing of strength" }, EffectTitles());
             Assert.Equal("2", Text("TempEffects/bindings/_viewTransform/_effectsCounterLabel"));
@@ -56,7 +49,7 @@ namespace Game.Tests.Promotions
         {
             var file = Path.Combine(DataDir, "promotions", "hero.xml");
             File.WriteAllText(file, File.ReadAllText(file).Replace("expire=\"600\"", "expire=\"4\""));
-            StartSignedIn();
+            StartAndSignIn();
             RunUntil(() => EffectTitles().Contains("Haste"));
             var loads = EffectLoads();
             // Its time runs out on the client, which asks for the list again until the server no longer has it.
@@ -72,7 +65,7 @@ namespace Game.Tests.Promotions
         [Fact]
         public void ThePromoIconsShowAndOpenThePackWindowThePageAndTheirLink()
         {
-            StartSignedIn();
+            StartAndSignIn();
             RunUntil(() => Texts(Icons + "_commonRow/_content/icon(Clone)/_timeLabel").Count == 2);
             Assert.Equal(new[] { "2h 0m 0s", "10m 0s" }, Texts(Icons + "_commonRow/_content/icon(Clone)/_timeLabel"));
             Assert.Equal(new[] { "5" }, Texts(Icons + "_commonRow/_content/icon(Clone)/_levelLabel"));

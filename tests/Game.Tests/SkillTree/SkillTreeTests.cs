@@ -22,9 +22,7 @@ namespace Game.Tests.SkillTree
 
         private void StartSignedIn()
         {
-            StartProgram();
-            SignIn("hero", "hero123");
-            RunUntil(() => Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare);
+            StartAndSignIn();
             RunUntil(() => EngineLoop.FindPath(Fire + "node(Clone)") != null);
         }
 

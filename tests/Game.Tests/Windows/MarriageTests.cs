@@ -16,9 +16,7 @@ namespace Game.Tests.Windows
 
         private void ChooseMarriageFor(string login, string nick, int id)
         {
-            StartProgram();
-            SignIn(login, login + "123");
-            RunUntil(() => Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare);
+            StartAndSignIn(login, login + "123");
             Boot.ChatValues.MenuActions.Publish(new ContextMenuAction(ContextMenuActionType.Marriage, new User(nick, id), 0, 0, 0, 0));
         }
 

@@ -36,9 +36,7 @@ namespace Game.Tests.Windows
             Assert.Null(EngineLoop.FindPath(Window + "confirmButton"));
             Assert.Contains("social secret77 1015", File.ReadAllText(Path.Combine(DataDir, "accounts.txt")));
 
-            StartProgram();
-            SignIn("social", "secret77");
-            RunUntil(() => Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare);
+            StartAndSignIn("social", "secret77");
             Assert.Null(Ask<IGameModelProvider>().GetGameModel().MigrationLink);
             Assert.Null(EngineLoop.FindPath(Window + "confirmButton"));
         }

@@ -23,9 +23,7 @@ namespace Game.Tests.Windows
         [Fact]
         public void TheMapShowsThePlayersLevelAndAPortalLeadsToAnother()
         {
-            StartProgram();
-            SignIn("hero", "hero123");
-            RunUntil(() => Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare);
+            StartAndSignIn();
             Ask<IUiManager>().OpenArbitraryUi(Uis.WorldMap);
             RunUntil(() => Shown().Length == 5);
             Assert.Equal(new[] { "Portal", "Monster", "Building", "Character", "Player" }, Shown());

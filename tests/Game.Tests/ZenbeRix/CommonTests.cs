@@ -30,13 +30,6 @@ namespace Game.Tests.ZenbeRix
 {
     public class CommonTests : LoginTest
     {
-        private void StartSignedIn()
-        {
-            StartProgram();
-            SignIn("hero", "hero123");
-            RunUntil(() => Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare);
-        }
-
         private static AudioSource Sounds => EngineLoop.FindPath("SoundSource").GetComponent<AudioSource>();
 
         [Fact]
@@ -45,7 +38,7 @@ namespace Game.Tests.ZenbeRix
             var counts = new List<short>();
             // Registered through Shortcuts before the program starts: queued until Shortcuts wakes, so the checker finds it.
             Shortcuts.Register(Fake<IUnreadMailCountChangeResponder>.Of(("RespondToMailCountChange", a => { counts.Add((short)a[0]); return null; })));
-            StartSignedIn();
+            StartAndSignIn();
             RunUntil(() => counts.Count == 1);
             Assert.Equal("NewMails", Sounds.PlayedOneShots.Single().name);
 
@@ -66,7 +59,7 @@ namespace Game.Tests.ZenbeRix
             var shop = new List<bool>();
             Shortcuts.Register(Fake<INewsAvailabilityChangeResponder>.Of(("RespondToNewsAvailabilityChange", a => { news.Add((bool)a[0]); return null; })));
             Shortcuts.Register(Fake<ITempShopAvailabilityChangeResponder>.Of(("RespondToTempShopAvailabilityChange", a => { shop.Add((bool)a[0]); return null; })));
-            StartSignedIn();
+            StartAndSignIn();
             RunUntil(() => news.Count == 1);
             Assert.True(news[0]);
             Assert.Single(shop);
@@ -82,7 +75,7 @@ namespace Game.Tests.ZenbeRix
         [Fact]
         public void TheSmilesAreLoadedOnceAllIsReadyAndASmilePlaysFromTheStaticsHost()
         {
-            StartSignedIn();
+            StartAndSignIn();
             RunUntil(() => SmilesManager.Instance.SmilesList != null);
             Assert.Equal(new[] { "smile", "wink", "admin" }, SmilesManager.Instance.SmilesList.Select(s => s.Code));
             var smile = Object.Instantiate(SmilesManager.Instance.SmileOrigin).GetComponent<SmileItemCompound>();
@@ -98,7 +91,7 @@ namespace Game.Tests.ZenbeRix
             PlayerPrefs.SetInt("Settings.Music", 1);
             PlayerPrefs.SetFloat("Settings.MusicVolume", 1f);
             PlayerPrefs.Save();
-            StartSignedIn();
+            StartAndSignIn();
             var mixer = (AudioMixer)typeof(SoundController).GetField("_audioMixer", BindingFlags.Instance | BindingFlags.NonPublic)
                 .GetValue(Object.FindObjectOfType<SoundController>());
             float Volume(string name) => mixer.GetFloat(name, out var value) ? value : float.NaN;
@@ -139,7 +132,7 @@ namespace Game.Tests.ZenbeRix
         [Fact]
         public void TheDropAlertShowsItsTitleAndMoneyAndAcceptingAnswersItsCaller()
         {
-            StartSignedIn();
+            StartAndSignIn();
             var accepted = false;
             var window = Shortcuts.UIManager.OpenArbitraryUi(Prividex.Code.Modules.UI.Management.Abstractions.Uis.DropAlertWindow).GetComponent<IDropAlertWindow>();
             window.SetTitles("You won");

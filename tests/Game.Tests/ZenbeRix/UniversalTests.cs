@@ -42,9 +42,7 @@ namespace Game.Tests.ZenbeRix
         [Fact]
         public void LoadingUtilsGetsAndPostsTheMainHostsXmlWithTheSessionAndHandsOnErrors()
         {
-            StartProgram();
-            SignIn("hero", "hero123");
-            RunUntil(() => Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare);
+            StartAndSignIn();
             GameModelRoot got = null, posted = null;
             ErrorRoot exit = null;
             string error = null;

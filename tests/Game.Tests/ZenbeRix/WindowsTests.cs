@@ -22,14 +22,6 @@ namespace Game.Tests.ZenbeRix
 {
     public class WindowsTests : LoginTest
     {
-        /// <summary>The program started and signed in (the windows open in the game, with its localization).</summary>
-        private void StartSignedIn()
-        {
-            StartProgram();
-            SignIn("hero", "hero123");
-            RunUntil(() => Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare);
-        }
-
         private static T Open<T>(Uis ui) => Shortcuts.UIManager.OpenArbitraryUi(ui).GetComponent<T>();
 
         private static string Text(string path) => EngineLoop.FindPath(path).GetComponent<TMP_Text>().text;
@@ -44,7 +36,7 @@ namespace Game.Tests.ZenbeRix
         [Fact]
         public void TheCurrencyChoiceOffersOnlyThePricedCurrenciesAndAnswersTheTickedOne()
         {
-            StartSignedIn();
+            StartAndSignIn();
             var chosen = -2;
             var cancelled = false;
             Open<IChoiceCurrencyWindow>(Uis.SmithyRepairChoiceCurrencyWindow).Set(120, 0m, 3, c => chosen = c, () => cancelled = true);
@@ -61,7 +53,7 @@ namespace Game.Tests.ZenbeRix
         [Fact]
         public void TheItemCountKeepsTheCountWithinTheStackAndAnswersTheItemAndItsCountedCopy()
         {
-            StartSignedIn();
+            StartAndSignIn();
             var counts = new List<int>();
             var stack = Stack(42, 5, counts);
             (IItemModel original, IItemModel copy) answer = default;
@@ -81,7 +73,7 @@ namespace Game.Tests.ZenbeRix
         [Fact]
         public void TheStepperFormCommitsTheAmountWithinItsRange()
         {
-            StartSignedIn();
+            StartAndSignIn();
             var committed = 0;
             Open<IStepperForm>(Uis.StepperForm).Show("Top up", "crystals", amount => committed = amount);
             Frames(1);
@@ -96,7 +88,7 @@ namespace Game.Tests.ZenbeRix
         public void TheNewbiePackShowsItsItemsAndBuysThroughItsUrlWhichAnswersUnpaid()
         {
             var produced = new List<IItemModel>();
-            StartSignedIn();
+            StartAndSignIn();
             // Items by articule and the pooled items come from doubles here, in place of the program's own.
             Boot.Registry.Unregister(Boot.Registry.Ask<IItemsInfoProvider>());
             Boot.Registry.Unregister(Boot.Registry.Ask<IItemsFactory>());

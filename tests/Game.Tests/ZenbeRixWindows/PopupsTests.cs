@@ -24,13 +24,6 @@ namespace Game.Tests.ZenbeRixWindows
             "<buttons><button><lable>Roll</lable><action>xml/popups.php?mode=roll</action><cost count=\"5\"/></button>" +
             "<button><lable>Close</lable><action></action></button></buttons></message>";
 
-        private void SignedIn()
-        {
-            StartProgram();
-            SignIn("hero", "hero123");
-            RunUntil(() => Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare);
-        }
-
         /// <summary>A message the chat line's next poll brings (kept in the stand-in's chat line).</summary>
         private void Arrives(string xml)
         {
@@ -52,7 +45,7 @@ namespace Game.Tests.ZenbeRixWindows
         [Fact]
         public void ThePopupMessagesShowOneAtATimeWithTheirContentsAndButtons()
         {
-            SignedIn();
+            StartAndSignIn();
             Arrives("<message id=\"101\" type=\"6\" type_window=\"levelup\" time=\"1\"><title>Level up!</title><text>&lt;p&gt;You reached level 6.&lt;/p&gt;</text>" +
                     "<buttons><button><lable>Take the reward</lable><action>xml/popups.php?mode=reward&amp;coins=100</action></button></buttons></message>");
             Arrives(LotteryMessage);
@@ -87,7 +80,7 @@ namespace Game.Tests.ZenbeRixWindows
         [Fact]
         public void TheLotteryRollsForItsCostUntilTheCrystalsRunOutThenOffersADeposit()
         {
-            SignedIn();
+            StartAndSignIn();
             Arrives(LotteryMessage);
             RunUntil(() => Open("LotteryPopup") && Texts(Lottery + "GettedItem").Contains("Iron sword"));
 

@@ -35,9 +35,7 @@ namespace Game.Tests.ZenbeRixWindows
         [Fact]
         public void TheRatingsShowTheirRowsThePlayersOwnAndTheOtherPeriodAndCategory()
         {
-            StartProgram();
-            SignIn("hero", "hero123");
-            RunUntil(() => Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare);
+            StartAndSignIn();
             Ask<IUiManager>().OpenArbitraryUi(Uis.Rating);
             RunUntil(() => Rows().Length == 3);
 

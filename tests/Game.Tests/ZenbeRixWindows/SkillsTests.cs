@@ -28,9 +28,7 @@ namespace Game.Tests.ZenbeRixWindows
         {
             var file = Path.Combine(DataDir, "skills", "hero.xml");
             File.WriteAllText(file, File.ReadAllText(file).Replace("time_left=\"90\"", "time_left=\"2\""));
-            StartProgram();
-            SignIn("hero", "hero123");
-            RunUntil(() => Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.MainSquare);
+            StartAndSignIn();
             // 007's skill tree (the SkillTree scene) loads the same script once the HTTP server is up.
             RunUntil(() => EngineLoop.FindPath("SkillTree/left/_skillNodesParent/node(Clone)") != null);
             var loads = Server.Requests.Count(request => request.Path == "xml/spellxml.php");
