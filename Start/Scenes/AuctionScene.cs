@@ -78,7 +78,7 @@ namespace Start.Scenes
                 ("auctionModelReceivers", contents.SelectMany(content => content.GetComponentsInChildren<AuctionModelAbstractReceiver>(true)).ToList()));
             Add<AuctionTabsSorter>(window, ("bindings", bindings));
             window.gameObject.AddComponent<AuctionInstanceCloseHandler>();
-            return Closable(window, Uis.Auction, UiLayers.Regular);
+            return Closable(window, Uis.Auction, UiLayers.Regular, true);
         }
 
         /// <summary>
@@ -185,9 +185,9 @@ namespace Start.Scenes
         }
 
         /// <summary>A window: its config (the server has the last word on closing it) and close button, among the UI manager's prefabs.</summary>
-        internal static AbstractUiConfig Closable(Component window, Uis ui, UiLayers layer)
+        internal static AbstractUiConfig Closable(Component window, Uis ui, UiLayers layer, bool persistent = false)
         {
-            ClansScene.Window(window, ui, layer);
+            ClansScene.Window(window, ui, layer, persistent: persistent);
             var config = window.GetComponent<ViewUiConfig>();
             SceneBuilder.Set(config, "customCloseLogic", window.GetComponentInChildren<Prividex.Code.Common.Interfaces.UI.ICloseCallUiResponder>(true) != null);
             var close = new GameObject("closeButton");

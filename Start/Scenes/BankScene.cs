@@ -84,7 +84,7 @@ namespace Start.Scenes
             var transfer = window.gameObject.AddComponent<BankItemsTransferCompound>();
             foreach (var (field, value) in new[] { Convergence, ("inventory", inventory), ("chest", chest), ("safe", (object)safe) })
                 SceneBuilder.Set(transfer, field, value);
-            AuctionScene.Closable(window, Uis.BankWithInventory, UiLayers.Regular);
+            AuctionScene.Closable(window, Uis.BankWithInventory, UiLayers.Regular, true);
         }
 
         /// <summary>The chests: the chest picked in the dropdown (or all), its cells and items, the filters, a cell to buy, sorting.</summary>

@@ -116,7 +116,7 @@ namespace Start.Scenes
             SceneBuilder.Add<BattleChaosLaunchController>("BattleChaos", Convergence);
             var chaos = ViewBuilder.Prefab<BattleChaosInstance>("BattleChaos", Convergence, ("canvasGroupInteractableAlpha", 1f),
                 ("canvasGroupNonInteractableAlpha", 0.5f));
-            ClansScene.Window(chaos, Uis.BattleChaos, UiLayers.Regular);
+            ClansScene.Window(chaos, Uis.BattleChaos, UiLayers.Regular, persistent: true);
             // Its close button leaves the building (the window answers the close call).
             SceneBuilder.Set(chaos.GetComponent<AbstractUiConfig>(), "customCloseLogic", true);
             var close = new GameObject("closeButton");

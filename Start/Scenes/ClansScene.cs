@@ -129,13 +129,18 @@ namespace Start.Scenes
             return marriage;
         }
 
-        /// <summary>A window prefab: its config and localizer on the root, and a place in the UI manager's list.</summary>
-        internal static void Window(Component prefab, Uis ui, UiLayers layer, bool closeOnGameStateChange = true)
+        /// <summary>
+        /// A window prefab: its config and localizer on the root, and a place in the UI manager's list. A building's window,
+        /// which its launcher opens as the building's game state comes, is persistent: the other windows close after the
+        /// reload that brought the player in, and when other windows open; it closes as the state changes again.
+        /// </summary>
+        internal static void Window(Component prefab, Uis ui, UiLayers layer, bool closeOnGameStateChange = true, bool persistent = false)
         {
             var config = prefab.gameObject.AddComponent<ViewUiConfig>();
             SceneBuilder.Set(config, "ui", ui);
             SceneBuilder.Set(config, "layer", layer);
             SceneBuilder.Set(config, "closeOnGameStateChange", closeOnGameStateChange);
+            SceneBuilder.Set(config, "persistent", persistent);
             prefab.gameObject.AddComponent<ViewLocalization>();
             ServicesScene.UiPrefabs.Add(prefab.gameObject);
         }

@@ -29,7 +29,7 @@ namespace Start.Scenes
 
         private static ColosseumEtcInstance Window()
         {
-            var window = ViewBuilder.Prefab<ColosseumEtcInstance>("ColosseumEtc", ("ui", Uis.ColosseumEtc), ("layer", UiLayers.Regular),
+            var window = ViewBuilder.Prefab<ColosseumEtcInstance>("ColosseumEtc", ("ui", Uis.ColosseumEtc), ("layer", UiLayers.Regular), ("persistent", true),
                 ("customCloseLogic", true), ("modeDependentThings", new List<ColosseumEtcModeImplementation>()),
                 ("hideWhileCustomDescriptionIsPresent", new List<GameObject>()));
             var modeToTab = typeof(ColosseumEtcInstance).GetField("modeToTab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);

@@ -98,7 +98,7 @@ namespace Start.Scenes
 
             var symbol = ViewBuilder.Prefab<PlayWithDeathItemBindings>("PlayWithDeathItem");
             ViewBuilder.Ui(symbol.gameObject);
-            var graveyard = ViewBuilder.Prefab<GraveyardInstance>("Graveyard", ("ui", Uis.Graveyard), ("layer", UiLayers.Regular),
+            var graveyard = ViewBuilder.Prefab<GraveyardInstance>("Graveyard", ("ui", Uis.Graveyard), ("layer", UiLayers.Regular), ("persistent", true),
                 ("prefab", result), ("itemSprites", outcomes.Select(o => Blank("symbol_" + o)).ToList()), ("itemPrefab", symbol.gameObject),
                 ("wheelsLayout", ViewBuilder.Prefab<MyHorizontalLayoutGroup>("wheelsLayout")), ("wheelSpinDuration", 1u), ("spinCycles", 1u),
                 ("minimumSecondsToPlayWithDeath", 60u), ("pouringSandFps", 15));
@@ -139,7 +139,7 @@ namespace Start.Scenes
             SceneBuilder.Set(inventory, "requestItemsFor", InventoryRequestVariants.Junkman);
             SceneBuilder.Set(inventory, "tagsToAdd", new List<ItemTags> { ItemTags.ContextButton });
             ItemsScene.Replace(bindings, "_inventory", inventory);
-            ClansScene.Window(window, Uis.Junkman, UiLayers.Regular);
+            ClansScene.Window(window, Uis.Junkman, UiLayers.Regular, persistent: true);
             SceneBuilder.Set(window.GetComponent<ViewUiConfig>(), "customCloseLogic", true);
             ViewBuilder.CloseButton(ViewBuilder.Child<RectTransform>(window.transform, "closeButton"));
         }
@@ -179,7 +179,7 @@ namespace Start.Scenes
                 bindings.Buttons.Add(button);
             }
             ShopScene.Under(bindings.CommonContainer.gameObject, bindings.SectorGroup, bindings.WinBorderUp, bindings.WinBorderDown);
-            ClansScene.Window(window, Uis.LuckyWheel, UiLayers.Regular);
+            ClansScene.Window(window, Uis.LuckyWheel, UiLayers.Regular, persistent: true);
             SceneBuilder.Set(window.GetComponent<ViewUiConfig>(), "customCloseLogic", true);
             ViewBuilder.CloseButton(ViewBuilder.Child<RectTransform>(window.transform, "closeButton"));
         }

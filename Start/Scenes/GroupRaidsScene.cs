@@ -36,7 +36,8 @@ namespace Start.Scenes
             group.gameObject.SetActive(false);
             ViewBuilder.CloseButton(main.CloseButton.transform);
             ViewBuilder.Add<GroupRaidMainWindowCompound>(main, convergence, ("_bindings", main));
-            Window(main, Uis.GroupRaidMainWindow);
+            // Opened on a game state change (the starter's open check): it stays through the next ones.
+            Window(main, Uis.GroupRaidMainWindow, false);
 
             var extra = ViewBuilder.Prefab<GroupRaidExtraWindowBindings>("GroupRaidExtraWindow");
             Cost(extra);
@@ -46,9 +47,9 @@ namespace Start.Scenes
         }
 
         /// <summary>A window of custom close logic (the compound decides whether it closes).</summary>
-        private static void Window(Component prefab, Uis ui)
+        private static void Window(Component prefab, Uis ui, bool closeOnGameStateChange = true)
         {
-            ClansScene.Window(prefab, ui, UiLayers.Regular);
+            ClansScene.Window(prefab, ui, UiLayers.Regular, closeOnGameStateChange);
             SceneBuilder.Set(prefab.GetComponent<ViewUiConfig>(), "customCloseLogic", true);
         }
 

@@ -64,7 +64,7 @@ namespace Start.Scenes
             SceneBuilder.Set(controller, "convergence", Boot.Registry);
             SceneBuilder.Set(controller, "bindings", bindings);
             ViewBuilder.CloseButton(Child(bindings.transform, "closeButton").transform);
-            Window(bindings, Uis.Shop, UiLayers.Regular, true);
+            Window(bindings, Uis.Shop, UiLayers.Regular, true, true);
 
             var buy = ViewBuilder.Prefab<BuyShopItemWindowCompound>("BuyShopItem",
                 ("itemGameObject", ViewBuilder.Prefab<Item>("item").gameObject), ("moneyViewGameObject", Money("price", null).gameObject));
@@ -124,9 +124,9 @@ namespace Start.Scenes
         }
 
         /// <summary>A window prefab (ClansScene.Window) whose closing goes through its close-call responders.</summary>
-        private static void Window(Component prefab, Uis ui, UiLayers layer, bool customCloseLogic = false)
+        private static void Window(Component prefab, Uis ui, UiLayers layer, bool customCloseLogic = false, bool persistent = false)
         {
-            ClansScene.Window(prefab, ui, layer);
+            ClansScene.Window(prefab, ui, layer, persistent: persistent);
             SceneBuilder.Set(prefab.GetComponent<ViewUiConfig>(), "customCloseLogic", customCloseLogic);
         }
 

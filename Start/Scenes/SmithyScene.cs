@@ -49,7 +49,7 @@ namespace Start.Scenes
             Converge<SmithyInstancePathsProvider>(bindings.gameObject);
             SceneBuilder.Set(Converge<SmithyInstanceCompound>(bindings.gameObject), "bindings", bindings);
             ViewBuilder.CloseButton(ShopScene.Child(bindings.transform, "closeButton").transform);
-            ClansScene.Window(bindings, Uis.Smithy, UiLayers.Regular);
+            ClansScene.Window(bindings, Uis.Smithy, UiLayers.Regular, persistent: true);
             SceneBuilder.Set(bindings.GetComponent<ViewUiConfig>(), "customCloseLogic", true);
 
             var instant = ViewBuilder.Prefab<InstantCraftCompound>("InstantCraft", Converged[0], Converged[1], ("itemGameObject", Item("item", null)));

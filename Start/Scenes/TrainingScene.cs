@@ -32,7 +32,7 @@ namespace Start.Scenes
             var training = ViewBuilder.Prefab<TrainingWindowCompound>("Training", Converged[0], ("player", video),
                 ("humanThings", new List<GameObject> { human }), ("dwarfThings", new List<GameObject> { dwarf }));
             foreach (var part in new[] { video.gameObject, human, dwarf }) part.transform.SetParent(training.transform, false);
-            ClansScene.Window(training, Uis.TrainingWindow, UiLayers.Regular);
+            ClansScene.Window(training, Uis.TrainingWindow, UiLayers.Regular, persistent: true);
             var jsActions = new JsActionReactiveValueSubscriberInterfaceInterfaceContainer();
             SceneBuilder.Set(jsActions, "_object", Boot.ChatValues.JsActions);
             SceneBuilder.Add<TrainingLaunchController>("Training", Converged[0], ("chatJsActions", jsActions));

@@ -72,7 +72,7 @@ namespace Start.Scenes
             var window = Ui(ViewBuilder.Prefab<TavernMainWindowCompound>("Tavern", Converged,
                 ("npcListWindow", npcList.gameObject), ("dialogListWindow", dialogList.gameObject), ("dialogWindow", dialog.gameObject)));
             ViewBuilder.CloseButton(ShopScene.Child(window.transform, "close").transform);
-            ClansScene.Window(window, Uis.TavernMainWindow, UiLayers.Regular);
+            ClansScene.Window(window, Uis.TavernMainWindow, UiLayers.Regular, persistent: true);
             SceneBuilder.Set(window.GetComponent<ViewUiConfig>(), "customCloseLogic", true);
         }
 
@@ -132,7 +132,7 @@ namespace Start.Scenes
             ShopScene.Under(bindings.ComboTab.gameObject, bindings.ComboTabLabel);
             ShopScene.Under(bindings.DailyBonusTab.gameObject, bindings.DailyBonusTabLabel);
             ViewBuilder.CloseButton(ShopScene.Child(window.transform, "close").transform);
-            ClansScene.Window(window, Uis.SlotsAndDailyBonuses, UiLayers.Regular);
+            ClansScene.Window(window, Uis.SlotsAndDailyBonuses, UiLayers.Regular, persistent: true);
             SceneBuilder.Set(window.GetComponent<ViewUiConfig>(), "customCloseLogic", true);
         }
 
@@ -179,7 +179,7 @@ namespace Start.Scenes
                 button.gameObject.AddComponent<SimpleHintInvoker>();
             }
             ViewBuilder.CloseButton(ShopScene.Child(window.transform, "close").transform);
-            ClansScene.Window(window, Uis.TownHallCommon, UiLayers.Regular);
+            ClansScene.Window(window, Uis.TownHallCommon, UiLayers.Regular, persistent: true);
         }
 
         /// <summary>A dropdown (005) in its plainest form: the label (a button opening the list), the list with its row template.</summary>
