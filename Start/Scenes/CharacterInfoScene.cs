@@ -34,10 +34,6 @@ namespace Start.Scenes
         public static void Build()
         {
             SceneBuilder.Add<ArbitraryPlayerInfoProvider>("ArbitraryPlayerInfoProvider", ("convergence", Boot.Registry));
-            // 008's NetworkExtensions.FormatUrl (the profile's clan link) reads the chat's "HttpHost" setting through the static interface.
-            Boot.ChatValues.HttpHost.name = "HttpHost";
-            SceneBuilder.Add<VelroLix.ScriptableObjectsStaticInterface>("ScriptableObjectsStaticInterface",
-                ("_scriptableObjects", new ScriptableObject[] { Boot.ChatValues.HttpHost }));
             SceneBuilder.Add<CharacterInfoLaunchController>("CharacterInfo", Converged.Concat(new (string, object)[] {
                 ("chatContextMenuActions", Boot.ChatValues.MenuActions), ("chatPlayerInfoButtonClicks", SceneBuilder.Asset<IntReactiveStatelessValue>()) }).ToArray());
             foreach (var ui in new[] { Uis.CharacterInfoFromTopPanelButton, Uis.CharacterInfoFromIButton })

@@ -115,5 +115,21 @@ namespace Game.Tests.CharacterInfo
             Assert.Contains("<user_money_real>2.5</user_money_real>", HeroFile);
             RunUntil(() => Shows(offer + "_currentAccount/_descriptionText  \"Gold\""));
         }
+
+        [Fact]
+        public void AnAccountBeyondThePlayersCrystalsIsRefusedWithTheServersMessage()
+        {
+            File.WriteAllText(Path.Combine(DataDir, "players", "hero.xml"), HeroFile.Replace("<user_money_real>12.5<", "<user_money_real>5<"));
+            Open();
+            Command($"click {Main}_accountController/_buyAccountGo");
+            const string gold = Profile + "_mainController/_buyAccountGO/_accountBuyController/_compound/_accountsRoot/Gold/_costsRoot/";
+            RunUntil(() => Active(gold + "cost(Clone)/_toggle"));
+            Command($"click {gold}cost(Clone)/_toggle");
+            Command($"click {gold}_buyButtonGo");
+            RunUntil(() => Active("UI/overlayContainer/BuyAccountDialog(Clone)/buy"));
+            Command("click UI/overlayContainer/BuyAccountDialog(Clone)/buy");
+            RunUntil(() => Message("You do not have enough money."));
+            Assert.Contains("<account>Silver</account>", HeroFile);
+        }
     }
 }

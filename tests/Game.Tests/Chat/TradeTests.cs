@@ -111,6 +111,20 @@ namespace Game.Tests.Chat
         }
 
         [Fact]
+        public void MoneyBeyondThePlayersPurseIsRefusedWithTheServersMessage()
+        {
+            SignedIn();
+            Accept("invites you to trade");
+            RunUntil(() => Active(Trade + "presenter/_tradelikingView"));
+            Command($"click {Trade}presenter/_moneyButton");
+            RunUntil(() => Active(Trade + "MoneyPicker(Clone)/_okButton"));
+            Command($"type {Trade}MoneyPicker(Clone)/_silver/_inputField 20");
+            Command($"click {Trade}MoneyPicker(Clone)/_okButton");
+            RunUntil(() => Message("You do not have enough money."));
+            Assert.DoesNotContain("money=\"2000\"", File.ReadAllText(Path.Combine(DataDir, "trade", "hero.xml")));
+        }
+
+        [Fact]
         public void AnAcceptedDrillingShowsThePartnersItemAndPaysTheDrillerOnConfirm()
         {
             const string Drilling = "UI/regularContainer/Drilling(Clone)/";
