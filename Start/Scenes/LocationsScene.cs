@@ -138,13 +138,19 @@ namespace Start.Scenes
             SceneBuilder.Add<LocationsInteractions>("LocationsInteractions", root, ("locationsConvergence", locations), ("mainConvergence", main),
                 ("grid", grid), ("gridCursor", gridCursor), ("destinationIndicator", ViewBuilder.Build<LocationsGridCellIndicator>("Destination", root)),
                 ("footstepsTilemap", footsteps), ("footstepsTile", Tile("footsteps")), ("hint", hint),
-                ("actionIndicator", ViewBuilder.Build<LocationsActionIndicator>("ActionIndicator", root)),
+                ("actionIndicator", ViewBuilder.Build<LocationsActionIndicator>("ActionIndicator", root, ("animatorControllersByIndex", ActionIcons()))),
                 ("onCellInfoTriggered", new UnityEvent<LocationsCellInfoContext>()), ("movementSendingInterval", 0.1f), ("cameraa", camera));
 
             SceneBuilder.Add<LocationsViewport>("Viewport", root, ("locationsGrid", grid), ("cameraa", camera), ("panoramicRangeFactor", 0.5f),
                 ("panoramicSmoothFactor", 10f));
             SceneBuilder.Add<LocationsPinchZoom>("PinchZoom", root, ("mainConvergence", main), ("zoomSpeed", 0.001f));
         }
+
+        /// <summary>
+        /// The action indicator's animation per action icon id (a map object's ActionIconId, one of the admin's
+        /// actionicons.xml, which the editor offers): a blank one named after the icon's label; 0 is no icon.
+        /// </summary>
+        private static RuntimeAnimatorController[] ActionIcons() => new[] { null, new RuntimeAnimatorController { name = "Enter" } };
 
         /// <summary>The sprite sequence that plays a view's PVR art, on the object of its sprite renderer.</summary>
         private static PvrSpriteSequence Sequence(SpriteRenderer renderer)

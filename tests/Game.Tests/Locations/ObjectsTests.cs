@@ -28,6 +28,9 @@ namespace Game.Tests.Locations
             EnterMap();
             ClickObject("Tavern 12");
             RunUntil(() => Find("ObjectHint/text").GetComponent<TMPro.TMP_Text>().text == "Tavern");
+            // The action's icon shows over the tavern on the way.
+            RunUntil(() => Find("ActionIndicator/animator").GetComponent<Animator>().runtimeAnimatorController?.name == "Enter");
+            Assert.True(Find("ActionIndicator/renderer").GetComponent<Renderer>().enabled);
             RunUntil(() => Ask<IGameModelProvider>().GetGameModel().GameState == GameStates.Tavern, 20);
             RunUntil(() => HeroCell == new Vector2Int(4, 3));
             Assert.True(Requested("action.php?xml=1&obj_type=7&obj_id=12"));
