@@ -77,6 +77,9 @@ namespace Start.Scenes
                 link.gameObject.AddComponent<OpenUrlButtonWorkaround>();
             AddTo<BottomRightButtonsPanelView>(bottomRight);
             AddTo<BottomRightButtonsPanelController>(bottomRight, converged);
+            // Its controller's Start reads the map and bug report paths, under the main host the sign-in gives: shown once signed in.
+            bottomRight.gameObject.SetActive(false);
+            registry.Ask<IAuthentication>().OnAuthenticated += () => bottomRight.gameObject.SetActive(true);
 
             LocationName = SceneBuilder.Asset<StringReactiveStatefulValue>();
             AddTo<LocationNameplateView>(ViewBuilder.Build<LocationNameplateBindings>("LocationNameplate", hud), ("nameReactiveValue", LocationName));

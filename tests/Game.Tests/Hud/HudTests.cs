@@ -78,6 +78,16 @@ namespace Game.Tests.Hud
         }
 
         [Fact]
+        public void TheMapAndBugReportLinksOpenTheMainHostsPages()
+        {
+            SignInAsHero();
+            Command("click HUD/BottomRightButtonsPanel/mapButton");
+            Command("click HUD/BottomRightButtonsPanel/bugReportButton");
+            Assert.Contains(Boot.ServerUrl + "map.php", Application.OpenedUrls);
+            Assert.Contains(Boot.ServerUrl + "bug_report.php", Application.OpenedUrls);
+        }
+
+        [Fact]
         public void TheCrossLogsOutAndQuitsAndTheExitButtonAsksFirst()
         {
             SignInAsHero();
