@@ -73,6 +73,8 @@ namespace Start.Scenes
                 ("_menuActions", values.MenuActions), ("_actionUrl", values.ActionUrl)));
             SceneBuilder.Add<ContextMenuActionsProcessor>("ContextMenuActionsProcessor", panel.transform, ("_chatContextMenuActions", values.MenuActions));
             ChatViewsScene.Build(panel.transform, model, values, registry);
+            // The panel shrinks to nothing in the training (SolroNex' hider, on the game state the map client's listener publishes).
+            SceneBuilder.Set(panel.AddComponent<SolroNex.SomewhatHackyButFastWayToHideChatWhenTraining>(), "_gameStates", values.GameState);
             SceneBuilder.Add<ChatOpener>("ChatOpener", Join(Converged, ("_chatAndListOfPlayersDesktopPrefab", panel),
                 ("_chatAndListOfPlayersMobilePrefab", panel), ("_httpServer", values.HttpServer), ("_gamePhpChatValue", values.GamePhpChat)));
 
@@ -118,6 +120,7 @@ namespace Start.Scenes
             public readonly GameObjectPool Pool = SceneBuilder.Asset<GameObjectPool>(("_assetsInPool", new GameObjectPoolStruct[0]), ("Type", PoolType.Lamb));
             public readonly GamePhpChatValue GamePhpChat = SceneBuilder.Asset<GamePhpChatValue>();
             public readonly JsActionReactiveStatelessValue JsActions = SceneBuilder.Asset<JsActionReactiveStatelessValue>();
+            public readonly GameStateReactiveStatefulValue GameState = SceneBuilder.Asset<GameStateReactiveStatefulValue>();
             public readonly ChatActsReactiveStatefuleValue ChatActs = SceneBuilder.Asset<ChatActsReactiveStatefuleValue>();
             public readonly ChatContextMenuActionReactiveStatelessValue MenuActions = SceneBuilder.Asset<ChatContextMenuActionReactiveStatelessValue>();
             public readonly ChatMessageListReactiveCollectionValue SystemMessages = Collection<ChatMessageListReactiveCollectionValue>();

@@ -26,6 +26,13 @@ namespace Start.Scenes
             SceneBuilder.Add<ServerInitializer>("ServerInitializer", ("_connector", registry), ("_convergenceConnector", values.Convergence),
                 ("_flashServerInitializer", flash), ("_server", SceneBuilder.Asset<LocationSocketServer>()), ("_httpHost", values.HttpHost),
                 ("_httpServer", values.HttpServer), ("_onlyLoc", SceneBuilder.Asset<XmlNodeValue>()), ("_onlyLocValue", SceneBuilder.Asset<OnlyLocValue>()));
+            // Its game state listener publishes the state into the chat's value (after ServerInitializer, whose Start publishes
+            // the registry it asks), beside the map's flags, which nothing here reads.
+            SceneBuilder.Add<GlobalGameStateListener>("GlobalGameStateListener", ("_convergenceConnector", values.Convergence),
+                ("_gameStates", values.GameState), ("_needToConnect", SceneBuilder.Asset<BoolValue>()), ("_isInteractable", SceneBuilder.Asset<BoolValue>()),
+                ("_thereIsBattleInCurrentCell", SceneBuilder.Asset<BoolValue>()), ("_connected", SceneBuilder.Asset<BoolValue>()),
+                ("_heroView", SceneBuilder.Asset<IActorViewReactiveStatefulValue>()), ("_mapGraph", SceneBuilder.Asset<NewLocationGraphValue>()),
+                ("_gridIsOn", SceneBuilder.Asset<BoolReactiveStatefulValue>()), ("_unloadLocationsWhileInBattleUserSetting", SceneBuilder.Asset<BoolValue>()));
         }
     }
 }

@@ -19,7 +19,7 @@ namespace SolroNex
             {
                 switch (state)
                 {
-                    case GameStates.Training:
+                    case GameStates.EvolutionTrainingBattle:
                         transform.localScale = Vector3.zero;
                         break;
                     default:

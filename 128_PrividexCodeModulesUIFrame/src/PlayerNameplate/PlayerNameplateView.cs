@@ -43,7 +43,7 @@ public class PlayerNameplateView : ConvergedMonoBehaviour
             GameStates.Loader,
             GameStates.Battle,
             GameStates.Undefined,
-            GameStates.Auctions
+            GameStates.Auction
         };
 
         healthHintFormat = bindings.HealthHinter.GetModel().Text;

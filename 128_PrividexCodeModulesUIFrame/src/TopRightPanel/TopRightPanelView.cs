@@ -42,7 +42,7 @@ namespace Prividex.Code.Modules.UI.Frame.TopRightPanel
 				{
 					GameStates.BootLoaderScreen, 
 					GameStates.LoginScreen, 
-					GameStates.BattleInterface,
+					GameStates.Battle,
 					GameStates.BattleVisual,
 					GameStates.TutorialBattle
 				};

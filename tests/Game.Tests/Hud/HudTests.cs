@@ -2,6 +2,7 @@ using System.IO;
 using Game.Tests.Login;
 using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces.GameModel;
+using Prividex.Code.Common.Interfaces.GameState;
 using Prividex.Code.Common.Interfaces.Settings;
 using Prividex.Code.Modules.UI.LocationLoadHint;
 using Start;
@@ -85,6 +86,25 @@ namespace Game.Tests.Hud
             Command("click HUD/BottomRightButtonsPanel/bugReportButton");
             Assert.Contains(Boot.ServerUrl + "map.php", Application.OpenedUrls);
             Assert.Contains(Boot.ServerUrl + "bug_report.php", Application.OpenedUrls);
+        }
+
+        [Fact]
+        public void TheNameplateHidesInTheAuctionAndTheTopRightPanelInTheBattle()
+        {
+            SignInAsHero();
+            static bool Active(string path) => EngineLoop.FindPath(path).activeInHierarchy;
+            const string plate = "HUD/PlayerNameplate/NameplateRoot", panel = "HUD/TopRightPanel/panelRoot";
+            RunUntil(() => Active(plate) && Active(panel));
+            Command("click HUD/Frame/auctionButton");
+            RunUntil(() => State == GameStates.Auction);
+            Assert.False(Active(plate));
+            Assert.True(Active(panel));
+
+            var file = Path.Combine(DataDir, "players", "hero.xml");
+            File.WriteAllText(file, File.ReadAllText(file).Replace("auctionBuildingObject", "CombatObject"));
+            Ask<IGameStateChangeChecker>().CheckGameStateChange();
+            RunUntil(() => State == GameStates.Battle, 20);
+            Assert.False(Active(panel));
         }
 
         [Fact]

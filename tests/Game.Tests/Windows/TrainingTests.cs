@@ -3,6 +3,7 @@ using System.Linq;
 using Game.Tests.Login;
 using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces.GameModel;
+using UnityEngine;
 using UnityEngine.Engine;
 using Xunit;
 
@@ -12,6 +13,7 @@ namespace Game.Tests.Windows
     public class TrainingTests : LoginTest
     {
         private const string Window = "UI/regularContainer/Training(Clone)/";
+        private const string Chat = "UI/chatContainer/ChatAndListOfPlayers(Clone)";
 
         private static GameStates State => Ask<IGameModelProvider>().GetGameModel().GameState;
 
@@ -25,13 +27,15 @@ namespace Game.Tests.Windows
         }
 
         [Fact]
-        public void TheTrainingShowsTheRacesArtAndItsEndLeadsBackToTheMainSquare()
+        public void TheTrainingShowsTheRacesArtHidesTheChatAndItsEndLeadsBackToTheMainSquare()
         {
             SignInInTraining();
             Assert.NotNull(EngineLoop.FindPath(Window + "humanArt"));
             Assert.False(EngineLoop.FindPath(Window + "dwarfArt").activeSelf);
+            RunUntil(() => EngineLoop.FindPath(Chat)?.transform.localScale == Vector3.zero);
             Command($"click {Window}finishButton");
             RunUntil(() => State == GameStates.MainSquare);
+            RunUntil(() => EngineLoop.FindPath(Chat).transform.localScale == Vector3.one);
             Assert.Contains(Server.Requests, r => r.Path == "xml/tryxml.php" && r.Form["training"] == "end");
             RunUntil(() => EngineLoop.FindPath(Window + "finishButton") == null);
         }
