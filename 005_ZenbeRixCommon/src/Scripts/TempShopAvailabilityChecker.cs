@@ -16,7 +16,14 @@ namespace ZenbeRix.Common.Scripts
 
         public void RespondAfterLogIn()
         {
-            _gameModel = Convergence.Ask<IGameModelProvider>().GetGameModel();
+            var gameModelProvider = Convergence.Ask<IGameModelProvider>();
+            // The flag is of the top data, which the game model holds once ready: after the first log in.
+            if (!gameModelProvider.IsReady)
+            {
+                gameModelProvider.OnReady += RespondAfterLogIn;
+                return;
+            }
+            _gameModel = gameModelProvider.GetGameModel();
             _tempShopAvailabilityChangeResponders = Convergence.AskAll<ITempShopAvailabilityChangeResponder>();
             // Any value other than exactly "1", including null, counts as unavailable.
             _tempShopAvailabilityChangeResponders.ForEach((responder) => responder.RespondToTempShopAvailabilityChange(_gameModel.ShopIconTimeShop == "1"));

@@ -79,9 +79,10 @@ namespace Game.Tests.Hud
         }
 
         [Fact]
-        public void TheMapAndBugReportLinksOpenTheMainHostsPages()
+        public void TheMapAndBugReportLinksOpenTheMainHostsPagesAndTheTemporaryShopMarkShowsAsTheTopDataSay()
         {
             SignInAsHero();
+            RunUntil(() => EngineLoop.Dump().Contains("HUD/Frame/haveTempShopIndicator"));
             Command("click HUD/BottomRightButtonsPanel/mapButton");
             Command("click HUD/BottomRightButtonsPanel/bugReportButton");
             Assert.Contains(Boot.ServerUrl + "map.php", Application.OpenedUrls);
