@@ -36,6 +36,7 @@ namespace Prividex.Code.Modules.LocationsEditor
     internal class LocationsEditor
         : MonoBehaviour,
             IMainHostNameProvider,
+            Prividex.Code.Common.Abstractions.IMainHostNameProvider,
             IStaticsHostUrlProvider,
             IMustReadyOnApplicationStart
     {

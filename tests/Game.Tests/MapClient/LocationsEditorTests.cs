@@ -4,6 +4,7 @@ using System.Linq;
 using Game.Tests.Login;
 using Start;
 using Start.Scenes;
+using UnityEngine;
 using UnityEngine.Engine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -21,7 +22,7 @@ namespace Game.Tests.MapClient
         }
 
         [Fact]
-        public void TheEditorLoadsTheLocationsMapAndSavesItBackToTheHost()
+        public void TheEditorLoadsTheLocationsMapSavesItBackToTheHostAndQuits()
         {
             EngineLoop.Reset();
             Boot.ServerUrl = Server.Url;
@@ -35,6 +36,11 @@ namespace Game.Tests.MapClient
             RunUntil(() => Requested($"locsave.php?t={LocationsEditorScene.LocationId}"));
             RunUntil(() => Message("Сохранено."));
             Assert.Equal(Inflated(original), Inflated(File.ReadAllBytes(file)));
+
+            // Its quit logs out first, as the game's does: the editor is the host's provider.
+            Command("quit");
+            RunUntil(() => Application.IsQuitting);
+            Assert.True(Requested("logout.php"));
         }
     }
 }
