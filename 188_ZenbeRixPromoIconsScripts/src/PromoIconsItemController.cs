@@ -32,20 +32,18 @@ namespace ZenbeRix.PromoIcons.Scripts {
       _button.onClick.AddListener(OnClick);
     }
 
+    // The window sets its icons while it is hidden, then shows them: the time counts down while the icon shows.
+    private void OnEnable() {
+      StartTimer();
+    }
+
     public void SetModel(PromoItem model) {
       _model = model;
       _hint.Text = model.Description;
       _levelLabel.text = model.Level == 0 ? string.Empty : model.Level.ToString();
       _timeLeft = model.Time;
       ShowTimeLeft();
-      if (_timer != null) {
-        StopCoroutine(_timer);
-        _timer = null;
-      }
-      // An icon without time (the newbie pack's) stays until the server drops it.
-      if (_timeLeft > 0) {
-        _timer = StartCoroutine(CoroutineUtils.CreateTimer(DecreaseTime));
-      }
+      StartTimer();
       Shortcuts.TexturesFactory.GetRemoteTextureAsync(new Prividex.Code.Abstractions.TexturesFactory.RunData {
         Url = model.ImageUrl,
         TextureHandler = texture => {
@@ -53,6 +51,17 @@ namespace ZenbeRix.PromoIcons.Scripts {
           _icon.sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f), 1);
         }
       });
+    }
+
+    private void StartTimer() {
+      if (_timer != null) {
+        StopCoroutine(_timer);
+        _timer = null;
+      }
+      // An icon without time (the newbie pack's) stays until the server drops it.
+      if (_timeLeft > 0 && isActiveAndEnabled) {
+        _timer = StartCoroutine(CoroutineUtils.CreateTimer(DecreaseTime));
+      }
     }
 
     private void DecreaseTime() {

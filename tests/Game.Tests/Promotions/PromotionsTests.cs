@@ -65,10 +65,15 @@ namespace Game.Tests.Promotions
         [Fact]
         public void ThePromoIconsShowAndOpenThePackWindowThePageAndTheirLink()
         {
-            StartAndSignIn();
+            var logs = new List<string>();
+            StartProgram(() => Application.logMessageReceived += (text, _, _) => logs.Add(text));
+            SignIn("hero", "hero123");
             RunUntil(() => Texts(Icons + "_commonRow/_content/icon(Clone)/_timeLabel").Count == 2);
             Assert.Equal(new[] { "2h 0m 0s", "10m 0s" }, Texts(Icons + "_commonRow/_content/icon(Clone)/_timeLabel"));
             Assert.Equal(new[] { "5" }, Texts(Icons + "_commonRow/_content/icon(Clone)/_levelLabel"));
+            // Their time counts down once shown: each timer started on its shown icon.
+            RunUntil(() => Texts(Icons + "_commonRow/_content/icon(Clone)/_timeLabel").Contains("9m 59s"));
+            Assert.DoesNotContain(logs, log => log.StartsWith("Coroutine couldn't be started"));
 
             // The newbie pack, on top, opens its window; its reload waits while the window is open.
             Command($"click {Icons}_mainContent/icon(Clone)/_button");
