@@ -194,6 +194,10 @@ namespace VelroLix.SkillTree
         /// </summary>
         IEnumerator fillDataCoroutine((Cont cont, Cont parentCont) data)
         {
+            // The content is built in the view, which a request finds hidden: a hint's shows on the next update, a
+            // dialog's once its modal has faded in (which fills it anew).
+            while (!_view.activeInHierarchy)
+                yield return null;
             RectTransform newContent = _contentPrefab.InstantiateUnder<RectTransform>(_content);
             newContent.anchoredPosition = Vector2.zero;
             float currentY = 0;

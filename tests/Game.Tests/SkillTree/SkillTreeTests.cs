@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -49,10 +50,14 @@ namespace Game.Tests.SkillTree
             Assert.Equal(new[] { "2/2 full", "0/1 active", "1/2 active" }, Nodes(Fire));
             Assert.Equal(new[] { "1/1 full", "0/2 active" }, Nodes("SkillTree/right/_skillNodesParent/"));
 
+            // The click's dialog is filled once its modal shows, with no error on the way.
+            var errors = new List<string>();
+            Application.logMessageReceived += (text, _, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text); };
             Command($"click {Fire}node1");
             const string dialog = "UI/regularContainer/FadingModalView(Clone)/_contentRoot/SkillHint/_view/_content/_contentPrefab(Clone)/";
             RunUntil(() => EngineLoop.FindPath(dialog + "dialogButtons(Clone)/_ok") != null);
             Assert.Equal("Flame", Text(dialog + "caption(Clone)/text0"));
+            Assert.Empty(errors);
             Command($"click {dialog}dialogButtons(Clone)/_ok");
             RunUntil(() => Text("SkillTree/Points/_freePointsText") == "2");
             Assert.Equal(new[] { "2/2 full", "1/1 full", "1/2 active" }, Nodes(Fire));
