@@ -65,6 +65,24 @@ namespace Game.Tests.SkillTree
         }
 
         [Fact]
+        public void EveryAccountHasItsTree()
+        {
+            // The newbie has agreed to the documents already.
+            var newbie = Path.Combine(DataDir, "players", "newbie.xml");
+            File.WriteAllText(newbie, File.ReadAllText(newbie).Replace("agreed=\"0\"", "agreed=\"1\""));
+            foreach (var (login, points, nodes) in new[] {
+                ("smith", "1", new[] { "1/2 active", "0/1 disabled", "0/2 disabled", "1/1 full", "0/2 active" }),
+                ("newbie", "1", new[] { "0/2 active", "0/1 disabled", "0/2 disabled", "0/1 active", "0/2 disabled" }),
+                ("social", "2", new[] { "0/2 active", "0/1 disabled", "0/2 disabled", "1/1 full", "0/2 active" }) })
+            {
+                StartAndSignIn(login, login + "123");
+                RunUntil(() => EngineLoop.FindPath("SkillTree/right/_skillNodesParent/node(Clone)") != null);
+                Assert.Equal(points, Text("SkillTree/Points/_freePointsText"));
+                Assert.Equal(nodes, Nodes(Fire).Concat(Nodes("SkillTree/right/_skillNodesParent/")));
+            }
+        }
+
+        [Fact]
         public void AFreeSlotTakesTheChosenSpellAndItsDeleteButtonClearsIt()
         {
             StartSignedIn();
