@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -49,14 +50,36 @@ namespace Game.Tests.SkillTree
             Assert.Equal(new[] { "2/2 full", "0/1 active", "1/2 active" }, Nodes(Fire));
             Assert.Equal(new[] { "1/1 full", "0/2 active" }, Nodes("SkillTree/right/_skillNodesParent/"));
 
+            // The click's dialog is filled once its modal shows, with no error on the way.
+            var errors = new List<string>();
+            Application.logMessageReceived += (text, _, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text); };
             Command($"click {Fire}node1");
             const string dialog = "UI/regularContainer/FadingModalView(Clone)/_contentRoot/SkillHint/_view/_content/_contentPrefab(Clone)/";
             RunUntil(() => EngineLoop.FindPath(dialog + "dialogButtons(Clone)/_ok") != null);
             Assert.Equal("Flame", Text(dialog + "caption(Clone)/text0"));
+            Assert.Empty(errors);
             Command($"click {dialog}dialogButtons(Clone)/_ok");
             RunUntil(() => Text("SkillTree/Points/_freePointsText") == "2");
             Assert.Equal(new[] { "2/2 full", "1/1 full", "1/2 active" }, Nodes(Fire));
             Assert.Equal(("1", "2"), ((string)Tree().Descendants("cont").Single(c => (string)c.Attribute("id") == "12").Attribute("cur_level"), (string)Tree().Attribute("points")));
+        }
+
+        [Fact]
+        public void EveryAccountHasItsTree()
+        {
+            // The newbie has agreed to the documents already.
+            var newbie = Path.Combine(DataDir, "players", "newbie.xml");
+            File.WriteAllText(newbie, File.ReadAllText(newbie).Replace("agreed=\"0\"", "agreed=\"1\""));
+            foreach (var (login, points, nodes) in new[] {
+                ("smith", "1", new[] { "1/2 active", "0/1 disabled", "0/2 disabled", "1/1 full", "0/2 active" }),
+                ("newbie", "1", new[] { "0/2 active", "0/1 disabled", "0/2 disabled", "0/1 active", "0/2 disabled" }),
+                ("social", "2", new[] { "0/2 active", "0/1 disabled", "0/2 disabled", "1/1 full", "0/2 active" }) })
+            {
+                StartAndSignIn(login, login + "123");
+                RunUntil(() => EngineLoop.FindPath("SkillTree/right/_skillNodesParent/node(Clone)") != null);
+                Assert.Equal(points, Text("SkillTree/Points/_freePointsText"));
+                Assert.Equal(nodes, Nodes(Fire).Concat(Nodes("SkillTree/right/_skillNodesParent/")));
+            }
         }
 
         [Fact]
