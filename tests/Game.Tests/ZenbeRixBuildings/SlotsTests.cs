@@ -41,7 +41,7 @@ namespace Game.Tests.ZenbeRixBuildings
             Assert.Equal("smith", Text(Machine + "lastJackpotGroup/lastJackpotWinnerNick"));
 
             Command($"click {Spin}");
-            RunUntil(() => Text(Machine + "descriptionTextLabel") == "Slots.slots_description2", 20);
+            RunUntil(() => Text(Machine + "descriptionTextLabel") == "A winning spin!", 20);
             RunUntil(() => Text("UI/regularContainer/DropAlertWindow(Clone)/_bindings/title") == "You won!");
             Assert.Equal("1", Text("UI/regularContainer/DropAlertWindow(Clone)/_bindings/moneyContent/MoneyItem(Clone)/valueLabel"));
             Assert.Equal(11500, Coins());
@@ -52,7 +52,7 @@ namespace Game.Tests.ZenbeRixBuildings
             RunUntil(() => EngineLoop.FindPath(Spin).GetComponent<Button>().interactable);
             EngineLoop.FindPath(Machine + "buttonsGroup").transform.GetChild(1).name = "paid";
             Command($"click {Machine}buttonsGroup/paid");
-            RunUntil(() => Text(Machine + "descriptionTextLabel") == "Slots.slots_description3", 20);
+            RunUntil(() => Text(Machine + "descriptionTextLabel") == "No luck this time.", 20);
             Assert.Equal(10.5m, Crystals());
             RunUntil(() => Text(Machine + "jackpotValue") == "1234.7");
         }
@@ -70,7 +70,7 @@ namespace Game.Tests.ZenbeRixBuildings
 
             Command($"click {Slots}comboTab");
             RunUntil(() => Rows("combo/comboContent").Length == 3);
-            Assert.Equal(new[] { "SLOTS.JACKPOT", "5", "1" }, Rows("combo/comboContent"));
+            Assert.Equal(new[] { "JACKPOT", "5", "1" }, Rows("combo/comboContent"));
         }
     }
 }
