@@ -178,6 +178,18 @@ namespace Start.Scenes
                          ("durabilityTextField", "itemInfo.durability"), ("buyLimitText", "itemInfo.buy_limit"),
                          ("boughtOfLimitText", "itemInfo.bought_of_limit"), ("productField", "itemInfo.product") })
                 rows.Find(field).GetComponent<TextMeshProUGUI>().text = key;
+            // Each templated row's text (and button) inside the group the view shows only when the item has that row,
+            // hidden until an item shows it.
+            ShopScene.Under(bindings.DurabilityGroup, bindings.DurabilityTextField);
+            ShopScene.Under(bindings.KitTextGroup, bindings.KitTextField, bindings.KitButton);
+            ShopScene.Under(bindings.BnschrsTextGroup, bindings.BnschrsTextField, bindings.BnschrsButton);
+            ShopScene.Under(bindings.ArmbnschrsTextGroup, bindings.ArmbnschrsTextField);
+            ShopScene.Under(bindings.BuyLimitGroup, bindings.BuyLimitText);
+            ShopScene.Under(bindings.BoughtOfLimitGroup, bindings.BoughtOfLimitText);
+            ShopScene.Under(bindings.RecipeInfoRoot, bindings.ProductField, bindings.ProductButton);
+            foreach (var group in new[] { bindings.DurabilityGroup, bindings.KitTextGroup, bindings.BnschrsTextGroup, bindings.ArmbnschrsTextGroup,
+                         bindings.BuyLimitGroup, bindings.BoughtOfLimitGroup, bindings.RecipeInfoRoot })
+                group.SetActive(false);
             return ViewBuilder.Build<ItemInfoInner>("inner", parent, ("bindings", bindings),
                 ("onCooldownButtonTrigger", new UnityEvent<AmmunitionGroupInfoContext>()));
         }

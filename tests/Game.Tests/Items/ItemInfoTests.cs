@@ -28,9 +28,10 @@ namespace Game.Tests.Items
             Command($"click {ItemPath(Inventory + "itemsContainer", "Iron sword")}/button");
             RunUntil(() => Text(Info + "titleTextField") == "Iron sword");
             Assert.Equal(("Set: Iron set", "Bonus: Might", "Durability 40/50", "Sword"),
-                (Text(Info + "kitTextField"), Text(Info + "bnschrsTextField"), Text(Info + "durabilityTextField"), Text(Info + "itemTypeTextField")));
+                (Text(Info + "kitTextGroup/kitTextField"), Text(Info + "bnschrsTextGroup/bnschrsTextField"),
+                    Text(Info + "durabilityGroup/durabilityTextField"), Text(Info + "itemTypeTextField")));
             Assert.False(EngineLoop.FindPath(Info + "backButtonRoot").activeSelf);
-            Command($"click {Info}kitButton");
+            Command($"click {Info}kitTextGroup/kitButton");
             Assert.EndsWith("info/bsinfo.php?id=5", Application.OpenedUrls.Last());
             Assert.Contains("Iron set: two of its items", new HttpClient().GetStringAsync(Application.OpenedUrls.Last()).Result);
 
