@@ -24,23 +24,37 @@ namespace Start.Scenes
             foreach (var hint in new[] { "_privateMsgButtonHint", "_onlineStatusIconHint", "_offlineStatusIconHint", "_infoButtonHint" })
                 Part<SimpleHintInvoker>(player, hint);
             ViewBuilder.Add<GroupRaidPlayerItemCompound>(player, ("_bindings", player));
+            ShopScene.Under(player.Button.gameObject, player.ButtonLabel);
 
             var group = ViewBuilder.Prefab<GroupRaidGroupItemBindings>("group", ("_playerItem", player.GetComponent<GroupRaidPlayerItemCompound>()));
             player.transform.SetParent(group.transform, false);
             player.gameObject.SetActive(false);
             Cost(group);
             ViewBuilder.Add<GroupRaidGroupItemCompound>(group, ("_bindings", group));
+            ShopScene.Under(group.CostGroup, group.CostLabel, group.CostWallet, group.CostItem);
+            foreach (var (button, label) in new[] { (group.JoinButton, group.JoinButtonLabel), (group.StartReadyCheckButton, group.StartReadyCheckButtonLabel),
+                         (group.CancelButton, group.CancelButtonLabel), (group.ExitButton, group.ExitButtonLabel),
+                         (group.StartRaidButton, group.StartRaidButtonLabel), (group.ConfirmButton, group.ConfirmButtonLabel) })
+                ShopScene.Under(button.gameObject, label);
 
             var main = ViewBuilder.Prefab<GroupRaidMainWindowBindings>("GroupRaidMainWindow", ("_groupItem", group.GetComponent<GroupRaidGroupItemCompound>()));
             group.transform.SetParent(main.transform, false);
             group.gameObject.SetActive(false);
             ViewBuilder.CloseButton(main.CloseButton.transform);
             ViewBuilder.Add<GroupRaidMainWindowCompound>(main, convergence, ("_bindings", main));
+            ShopScene.Under(main.NoGroupsGameObject, main.NoGroupsLabel);
             Window(main, Uis.GroupRaidMainWindow);
 
             var extra = ViewBuilder.Prefab<GroupRaidExtraWindowBindings>("GroupRaidExtraWindow");
             Cost(extra);
             ViewBuilder.Add<GroupRaidExtraWindowCompound>(extra, convergence, ("_bindings", extra));
+            // Each mode's parts inside the view the window shows for that mode.
+            ShopScene.Under(extra.CreateGroupView, extra.RaidName, extra.CreateGroupLabel, extra.StartedGroupsLabel, extra.StartedGroupsCount,
+                extra.CostLabel, extra.CostWallet, extra.CostItem, extra.CreateOpenGroupButton, extra.CreateOpenGroupButtonLabel,
+                extra.CreateCloseGroupButton, extra.CreateCloseGroupButtonLabel);
+            ShopScene.Under(extra.CheckReadyView, extra.CheckReadyTitle, extra.CheckReadyDescription, extra.CheckReadyCloseButton, extra.CheckReadyCloseButtonLabel);
+            ShopScene.Under(extra.LookingForPlayersView, extra.LookingForPlayersTitle, extra.LookingForPlayersDescription, extra.LookingForPlayersExitButton,
+                extra.LookingForPlayersExitButtonLabel, extra.LookingForPlayersCancelButton, extra.LookingForPlayersCancelButtonLabel);
             ViewBuilder.CloseButton(Part<RectTransform>(extra, "close"));
             Window(extra, Uis.GroupRaidExtraWindow);
         }

@@ -63,8 +63,8 @@ namespace Game.Tests.GroupRaids
             Open("hero");
             Command($"click {Window}_createRaidButton");
             const string extra = "UI/regularContainer/GroupRaidExtraWindow(Clone)/";
-            RunUntil(() => Shows(extra + "_startedGroupsCount  \"0/2\""));
-            Command($"click {extra}_createCloseGroupButton");
+            RunUntil(() => Shows(extra + "_createGroupView/_startedGroupsCount  \"0/2\""));
+            Command($"click {extra}_createGroupView/_createCloseGroupButton");
             RunUntil(() => !Active(extra.TrimEnd('/')) && Shows("_groupName  \"hero's group\""));
             Assert.Contains("creator=\"1001\" invisible=\"1\"", File.ReadAllText(GroupsFile));
             // Of the two groups, only the player's own offers its leader the check and the start.
