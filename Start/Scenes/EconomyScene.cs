@@ -220,6 +220,9 @@ namespace Start.Scenes
             var promoParts = Get<PayBonusesPromoItemBindings>(promo, "_bindings");
             ShopScene.Under(promoParts.TimeGroup, promoParts.TimeLabel);
             ShopScene.Under(promoParts.MoneyGroup.gameObject, promoParts.MoneyAmountLabel);
+            ShopScene.Under(promoParts.GuaranteedItemsGroup.gameObject, promoParts.GuaranteedItemsLabel);
+            ShopScene.Under(promoParts.OneOfItemsGroup.gameObject, promoParts.OneOfItemsLabel);
+            ShopScene.Under(promoParts.ChanceItemsGroup.gameObject, promoParts.ChanceItemsLabel);
             ItemsScene.Replace(promoBindings, "_promoItem", promo);
             Prototypes(promoBindings, "_promoSeparatorItem");
 
