@@ -73,6 +73,12 @@ namespace Start.Scenes
                 ("tabsLayoutsRectTransforms", new List<RectTransform> { tabs.GetComponent<RectTransform>() }),
                 ("addLotTab", tabsInOrder[4].gameObject), ("clanCoinsMoneyDisplay", Money("clanCoins")), ("clanCrystalsMoneyDisplay", Money("clanCrystals")));
             Own(bindings, "clanCoinsMoneyDisplay", "clanCrystalsMoneyDisplay");
+            // The player's money in the layout the view shows while no clan money is used, in the auction's currency.
+            var playerMoney = ShopScene.Money("playerMoney", bindings.PlayerMoneyLayout.transform);
+            Add<CurrentPlayerMoney>(playerMoney, ("view", playerMoney));
+            bindings.CoinRootObjects.Add(SceneBuilder.Get<GameObject>(playerMoney, "coinGroup"));
+            bindings.PremiumRootObjects.Add(SceneBuilder.Get<GameObject>(playerMoney, "premiumGroup"));
+            playerMoney.ShowTeethGroup = playerMoney.ShowArticuleGroup = false;
             var view = Add<AuctionInstanceView>(window, ("bindings", bindings));
             Add<AuctionInstanceController>(window, ("bindings", bindings), ("view", view),
                 ("auctionModelReceivers", contents.SelectMany(content => content.GetComponentsInChildren<AuctionModelAbstractReceiver>(true)).ToList()));

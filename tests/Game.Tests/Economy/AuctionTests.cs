@@ -57,15 +57,18 @@ namespace Game.Tests.Economy
         }
 
         [Fact]
-        public void ABidPaysTheLowestNextBidWithItsTax()
+        public void ABidPaysTheLowestNextBidWithItsTaxAndTheWindowShowsTheMoneyLeft()
         {
+            const string money = Auction + "bindings/playerMoneyLayout/playerMoney/coinGroup/coinField";
             OpenAuction();
+            RunUntil(() => Text(money) == "1500");
             Command($"click {Lot("AllLots", "Steel dagger")}bidButton");
             Command("click UI/overlayContainer/AuctionMakeBid(Clone)/bindings/commitButton");
             RunUntil(() => EngineLoop.FindPath("UI/overlayContainer/AuctionMakeBid(Clone)") == null);
             Assert.Equal("hero", (string)LotsFile().Elements("lot").First(l => (string)l.Attribute("id") == "1").Attribute("bidder"));
             Assert.Equal("320", (string)LotsFile().Elements("lot").First(l => (string)l.Attribute("id") == "1").Attribute("bid_price"));
             Assert.Equal(1500 - 320 - 18, Coins());
+            RunUntil(() => Text(money) == "1162");
         }
 
         [Fact]
