@@ -12,7 +12,7 @@ using UnityEngine.Engine;
 
 namespace Game.Tests.Items
 {
-    /// <summary>The program signed in as hero, its inventory window opened as the HUD's inventory button opens it.</summary>
+    /// <summary>The program signed in as hero, its inventory window opened by its id (nothing in the code opens it).</summary>
     public abstract class ItemsTest : LoginTest
     {
         protected const string Window = "UI/regularContainer/InventoryAndPaperdoll(Clone)/";
