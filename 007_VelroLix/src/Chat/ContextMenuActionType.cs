@@ -2,7 +2,8 @@ namespace VelroLix.Chat
 {
     /// <summary>
     /// What a context-menu item does: the menu's own items, the server's action codes (parsed by name from
-    /// the chat's action list) and the actions other windows publish on the same channel.
+    /// the chat's action list) and the actions other windows publish on the same channel. The names the
+    /// windows wait for stand for the menu's members of the same meaning.
     /// </summary>
     public enum ContextMenuActionType
     {
@@ -24,14 +25,14 @@ namespace VelroLix.Chat
         clndism,
         relationshipinv,
         complain,
-        CharacterInfo,
-        Mail,
-        Marriage,
         GiftAnItem,
-        StampApply,
-        ToPrivateMsg,
-        ClanPlayerInvite,
         ClanPlayerInviteConfirm,
-        ClanPlayerDismiss,
+        CharacterInfo = info,
+        Mail = sendMail,
+        Marriage = relationshipinv,
+        StampApply = imposeStamp,
+        ToPrivateMsg = sendPrivateMessage,
+        ClanPlayerInvite = clninv,
+        ClanPlayerDismiss = clndism,
     }
 }

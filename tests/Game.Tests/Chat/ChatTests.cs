@@ -42,7 +42,7 @@ namespace Game.Tests.Chat
             Assert.Equal("Iron Beards", values.Clans.Value[7]);
             Assert.Equal("Knight", values.HumanRanks.Value[2]);
             Assert.Equal("Master", values.GnomeRanks.Value[2]);
-            Assert.Equal(new[] { "info_new_window", "incr_inv", "tradeinv" }, values.ChatActs.Value.Action.Select(a => a.Code));
+            Assert.Equal(new[] { "info_new_window", "incr_inv", "tradeinv", "clninv", "clndism", "relationshipinv" }, values.ChatActs.Value.Action.Select(a => a.Code));
             Assert.True(Requested("xml/chatlist.php?list=3"));
         }
 

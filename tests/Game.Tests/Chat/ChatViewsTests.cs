@@ -70,6 +70,15 @@ namespace Game.Tests.Chat
             return EngineLoop.PathOf(row.transform);
         }
 
+        /// <summary>Clicks at the path (a players list's row, a name link) and, once the context menu opens, its item with the title.</summary>
+        private void Pick(string click, string item)
+        {
+            System.Threading.Thread.Sleep(60); // the menu takes no click within 50 ms of its closing
+            Command($"click {click}");
+            RunUntil(() => Object.FindObjectsOfType<ChatContextMenuItem>().Any(i => i.gameObject.activeInHierarchy));
+            Command($"click {MenuItem(item)}");
+        }
+
         private static string[] Rows(string list) =>
             EngineLoop.FindPath(Panel + "Players/" + list).GetComponentsInChildren<ListOfPlayersRow>(true).Where(r => r.User != null).Select(r => r.User.Nick).ToArray();
 
@@ -120,13 +129,7 @@ namespace Game.Tests.Chat
             RunUntil(() => Rows("Friends").SequenceEqual(new[] { "Gorm" }));
 
             // From the friends list's row: remove the friend, then ignore him and stop ignoring him.
-            void Menu(string list, string item)
-            {
-                System.Threading.Thread.Sleep(60); // the menu takes no click within 50 ms of its closing
-                Command($"click {RowPath(list, "Gorm")}/_name");
-                RunUntil(() => Object.FindObjectsOfType<ChatContextMenuItem>().Any(i => i.gameObject.activeInHierarchy));
-                Command($"click {MenuItem(item)}");
-            }
+            void Menu(string list, string item) => Pick($"{RowPath(list, "Gorm")}/_name", item);
             Menu("Friends", "Remove from friends");
             RunUntil(() => Rows("Friends").Length == 0);
             Command($"click {Panel}Players/Tabs/UsersTab");
@@ -142,6 +145,45 @@ namespace Game.Tests.Chat
             RunUntil(() => EngineLoop.FindPath("UI/overlayContainer/YesNoWindow(Clone)") != null);
             Command("click UI/overlayContainer/YesNoWindow(Clone)/yesButton");
             RunUntil(() => Shown("MessageDisplay") == "Gorm is invited to a drilling deal.");
+        }
+
+        [Fact]
+        public void APlayersNameLinkOpensTheMenuWhoseProfileItemShowsHisProfile()
+        {
+            SignedIn();
+            Pick($"{MessagePath("Hail, travellers!")} user|Gorm", "Profile");
+            const string profile = "UI/regularContainer/CharacterInfoFromIButton(Clone)/";
+            RunUntil(() => EngineLoop.FindPath(profile + "activateRightButton")?.activeInHierarchy == true);
+            Command($"click {profile}activateRightButton");
+            RunUntil(() => EngineLoop.Dump().Contains(profile + "rightGroup/profile/_mainController/_personalDataController/_nameController/_viewViewGo/_viewController/_text  \"Gorm the Wanderer\""));
+        }
+
+        [Fact]
+        public void TheMenusClanItemsOpenTheClanWindowWhoseOkPostsTheInviteOrTheDismissal()
+        {
+            SignedIn();
+            const string window = "UI/overlayContainer/ClanActions(Clone)/bindings/";
+            Pick($"{RowPath("Users", "Gorm")}/_name", "Invite to the clan");
+            RunUntil(() => EngineLoop.Dump().Contains(window + "inviteTitle  \"Invite to the clan:\"") && EngineLoop.Dump().Contains(window + "nicknameTextField  \"Gorm\""));
+            Command($"click {window}commitButton");
+            RunUntil(() => Message("Gorm is invited to the clan."));
+            Assert.Contains("<invite nick=\"Gorm\" />", File.ReadAllText(Path.Combine(DataDir, "clans", "7.xml")));
+
+            // Gorm is no member of the hero's clan: the dismissal answers the server's error.
+            Pick($"{RowPath("Users", "Gorm")}/_name", "Dismiss from the clan");
+            RunUntil(() => EngineLoop.Dump().Contains(window + "dismissTitle  \"Dismiss from the clan:\""));
+            Command($"click {window}commitButton");
+            RunUntil(() => Message("There is no such member."));
+        }
+
+        [Fact]
+        public void TheMenusProposalAndSealItemsOpenTheirWindowsForThePlayer()
+        {
+            SignedIn();
+            Pick($"{RowPath("Users", "Gorm")}/_name", "Propose");
+            RunUntil(() => EngineLoop.Dump().Contains("UI/regularContainer/Marriage(Clone)/instance/bindings/visualRoot/nickname1Field  \"Gorm\""));
+            Pick($"{RowPath("Users", "Gorm")}/_name", "Impose a seal");
+            RunUntil(() => EngineLoop.Dump().Contains("targetPlayerNameInput  input=\"Gorm\""));
         }
 
         [Fact]
