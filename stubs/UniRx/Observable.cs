@@ -20,14 +20,15 @@ namespace UniRx
         public static IObservable<long> Timer(TimeSpan dueTime) => Rx.Timer(dueTime, MainThreadScheduler.Instance);
         public static IObservable<long> Interval(TimeSpan period) => Rx.Interval(period, MainThreadScheduler.Instance);
 
-        /// <summary>The frame count since subscribing, sent from the dispatcher's Update each frame.</summary>
+        /// <summary>The frame count since subscribing, sent from the dispatcher's Update each frame; as UniRx's frame
+        /// routine, whose first step only yields, the first Update after subscribing sends nothing.</summary>
         public static IObservable<long> EveryUpdate() => EveryFrame(false);
         public static IObservable<long> EveryLateUpdate() => EveryFrame(true);
 
         private static IObservable<long> EveryFrame(bool late) => Rx.Create<long>(observer =>
         {
-            long count = 0;
-            return MainThreadDispatcher.OnUpdate(() => observer.OnNext(count++), late);
+            long count = -1;
+            return MainThreadDispatcher.OnUpdate(() => { if (count++ >= 0) observer.OnNext(count - 1); }, late);
         });
 
         // Coroutines

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Input, KeyCode, Touch and Cursor: the player's devices are the console's `key` command
-// (a key held down for one frame) and what the UI stand-in sets; the values are kept.
+// (a key held down for one frame), its pointer's button (held from a click's press to its release) and what the UI stand-in sets; the values are kept.
 using System;
 using System.Collections.Generic;
 
@@ -39,6 +39,7 @@ namespace UnityEngine
     public static class Input
     {
         private static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>(), release = new HashSet<KeyCode>();
+        private static KeyCode pointer;
 
         /// <summary>The pointer's place (origin bottom left), kept as the stand-in sets it.</summary>
         public static Vector3 mousePosition { get; internal set; }
@@ -57,20 +58,26 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => up.Contains(KeyCode.Mouse0 + button);
 
-        /// <summary>The stand-in's `key` and `click` commands: the key (or mouse button, Mouse0...) is down for this frame and up the next.</summary>
+        /// <summary>The stand-in's `key` command: the key (or mouse button, Mouse0...) is down for this frame and up the next.</summary>
         internal static void PressKey(string name)
         {
             var key = (KeyCode)Enum.Parse(typeof(KeyCode), name.Trim(), true);
             held.Add(key); down.Add(key); release.Add(key);
         }
 
-        /// <summary>The engine's reset: no key held and the pointer at the origin, as at a program's start.</summary>
-        internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); release.Clear(); touchList.Clear(); mousePosition = Vector3.zero; }
+        /// <summary>The console's pointer: its button held down from this frame until Release, in the frame it is let go.</summary>
+        internal static void Press(KeyCode key) { held.Add(key); down.Add(key); pointer = key; }
+        internal static void Release(KeyCode key) { held.Remove(key); up.Add(key); pointer = KeyCode.None; }
 
-        /// <summary>Called by the loop at the end of each frame: a pressed key is let go.</summary>
+        /// <summary>The engine's reset: no key held and the pointer at the origin, as at a program's start.</summary>
+        internal static void Reset() { pointer = KeyCode.None; held.Clear(); down.Clear(); up.Clear(); release.Clear(); touchList.Clear(); mousePosition = Vector3.zero; }
+
+        /// <summary>Called by the loop at the end of each frame: a pressed key is let go, unless the pointer's button is
+        /// held (a key pressed with a click, as Ctrl, is held until the click's release).</summary>
         internal static void EndFrame()
         {
             down.Clear(); up.Clear();
+            if (pointer != KeyCode.None) return;
             foreach (var key in release) { held.Remove(key); up.Add(key); }
             release.Clear();
         }

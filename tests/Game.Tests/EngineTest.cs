@@ -24,11 +24,11 @@ namespace Game.Tests
             for (var i = 0; i < count; i++) EngineLoop.Frame(deltaTime);
         }
 
-        /// <summary>A console command (click, type, key...) and the frame that applies it.</summary>
+        /// <summary>A console command (click, type, key...) and the frames that apply it (a click's press and release).</summary>
         protected static void Command(string line)
         {
             EngineLoop.Command(line);
-            Frames(1);
+            do Frames(1); while (EngineLoop.Pending);
         }
 
         /// <summary>

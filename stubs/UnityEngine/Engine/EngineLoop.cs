@@ -33,6 +33,9 @@ namespace UnityEngine.Engine
         /// <summary>Queues a console command; it is applied at the start of the next frame.</summary>
         public static void Command(string line) => commands.Enqueue(line);
 
+        /// <summary>True while a command waits for its frame or a click's press for its release (for tests, which run frames until then).</summary>
+        public static bool Pending => !commands.IsEmpty || EventSystems.Pointer.Busy;
+
         /// <summary>Runs one frame. <paramref name="deltaTime"/> sets the frame's length; by default it is the real time since the last frame.</summary>
         public static void Frame(float? deltaTime = null)
         {
@@ -46,7 +49,9 @@ namespace UnityEngine.Engine
             Time.deltaTime = dt * Time.timeScale;
             Time.time += Time.deltaTime;
 
-            while (commands.TryDequeue(out var line)) Run(line);
+            // A click's press is let go first; the commands after it wait for that frame.
+            EventSystems.Pointer.Release();
+            while (!EventSystems.Pointer.Busy && commands.TryDequeue(out var line)) Run(line);
             foreach (var action in frameStartActions.ToList()) action();
             SceneData.ProcessPending();
             context.RunPending();
@@ -94,6 +99,7 @@ namespace UnityEngine.Engine
             Application.quitRequested = false;
             Application.Reset();
             Input.Reset();
+            EventSystems.Pointer.Reset();
         }
 
         /// <summary>Runs frames at about 60 a second until Application.Quit() is called, reading commands from standard input.</summary>

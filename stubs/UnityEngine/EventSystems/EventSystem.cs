@@ -130,20 +130,33 @@ namespace UnityEngine.EventSystems
         }
     }
 
-    /// <summary>The console's pointer: what it last acted on, for the frame of the click and the next (where the button is
+    /// <summary>The console's pointer: what it last acted on, for the frame of the press and the next (where the button is
     /// let go), and the text link named with it.</summary>
     internal static class Pointer
     {
         private static GameObject over;
         private static int frame = -1;
+        private static Action release;
         internal static string Link { get; private set; }
         internal static GameObject Over => Time.frameCount - frame <= 1 && over ? over : null;
+        /// <summary>True while a press waits for its release; the console's next commands wait with it.</summary>
+        internal static bool Busy => release != null;
 
         internal static void Set(GameObject target, string link) { over = target; Link = link; frame = Time.frameCount; }
+        internal static void Reset() { over = null; Link = null; release = null; }
+
+        /// <summary>At a frame's start: the button pressed in the frame before is let go (up, and the click).</summary>
+        internal static void Release()
+        {
+            var up = release;
+            release = null;
+            up?.Invoke();
+        }
 
         /// <summary>
-        /// `click <path>` (or `click <path> <link id>` to point at a link of the text there): pointer down, up and click;
-        /// on a world object, the mouse there and its button pressed (`click <tilemap> x,y` for a cell).
+        /// `click <path>` (or `click <path> <link id>` to point at a link of the text there): pointer down in this frame,
+        /// up and click in the next, as a player's press and release; on a world object, the mouse there and its button
+        /// pressed (`click <tilemap> x,y` for a cell).
         /// </summary>
         internal static void Click(string argument)
         {
@@ -157,6 +170,8 @@ namespace UnityEngine.EventSystems
             }
             if (target == null) { Console.WriteLine($"click: no object at {argument}"); return; }
             if (!target.activeInHierarchy) { Console.WriteLine($"click: {argument} is not active"); return; }
+            Input.Press(KeyCode.Mouse0);
+            release = () => Input.Release(KeyCode.Mouse0);
             if (Camera.main && (target.GetComponent<GridLayout>() || target.GetComponentInChildren<Renderer>())
                 && ExecuteEvents.GetEventHandler<IPointerClickHandler>(target) == null && ExecuteEvents.GetEventHandler<IPointerDownHandler>(target) == null)
             {
@@ -167,11 +182,9 @@ namespace UnityEngine.EventSystems
                 var point = cell?.Length == 2 && grid ? grid.GetCellCenterWorld(new Vector3Int(int.Parse(cell[0]), int.Parse(cell[1]), 0)) : target.transform.position;
                 var screen = Camera.main.WorldToScreenPoint(point);
                 Input.mousePosition = new Vector3(screen.x, screen.y, 0);
-                Input.PressKey("Mouse0");
                 return;
             }
             Set(target, link);
-            Input.PressKey("Mouse0");
             var system = EventSystem.current;
             var data = new PointerEventData(system)
             {
@@ -183,9 +196,12 @@ namespace UnityEngine.EventSystems
             var press = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler)
                         ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
             data.pointerPress = press;
-            ExecuteEvents.Execute(press, data, ExecuteEvents.pointerUpHandler);
-            if (press != null && press == ExecuteEvents.GetEventHandler<IPointerClickHandler>(target))
-                ExecuteEvents.Execute(press, data, ExecuteEvents.pointerClickHandler);
+            release += () =>
+            {
+                ExecuteEvents.Execute(press, data, ExecuteEvents.pointerUpHandler);
+                if (press != null && press == ExecuteEvents.GetEventHandler<IPointerClickHandler>(target))
+                    ExecuteEvents.Execute(press, data, ExecuteEvents.pointerClickHandler);
+            };
         }
     }
 

@@ -145,6 +145,26 @@ namespace Game.Tests.Chat
         }
 
         [Fact]
+        public void GormsMenuFromHisRowAndFromHisNameLinkStaysOpenUntilTheNextClick()
+        {
+            SignedIn();
+            static bool Open() => Object.FindObjectsOfType<ChatContextMenuItem>().Any(i => i.gameObject.activeInHierarchy);
+            Command($"click {RowPath("Users", "Gorm")}/_name");
+            RunUntil(Open);
+            Frames(30);
+            Assert.True(Open());
+            Command($"click {Panel}Chat/SystemTab");
+            RunUntil(() => !Open());
+
+            System.Threading.Thread.Sleep(60); // the menu takes no click within 50 ms of its closing
+            RunUntil(() => Shows("Chat/SystemMessages", "waves to you"));
+            Command($"click {MessagePath("waves to you")} user|1003|15");
+            RunUntil(Open);
+            Frames(30);
+            Assert.True(Open());
+        }
+
+        [Fact]
         public void EachKindOfLinkInAMessageDoesItsJob()
         {
             SignedIn();
@@ -202,7 +222,8 @@ namespace Game.Tests.Chat
             Assert.Equal("UsersTab,AdvisorsTab,ModeratorsTab,DealersTab,ClanTab,FriendsTab,IgnoreTab", Order());
 
             // Pressed on the friends' tab and held for 1.5 s, it follows the pointer; let go at the third tab's place, it takes it.
-            Command($"click {Panel}Players/Tabs/FriendsTab");
+            UnityEngine.EventSystems.ExecuteEvents.Execute(EngineLoop.FindPath(Panel + "Players/Tabs/FriendsTab"),
+                new UnityEngine.EventSystems.PointerEventData(null), UnityEngine.EventSystems.ExecuteEvents.pointerDownHandler);
             Pointer(0, 0, held: true);
             Frames(80);
             Assert.Equal("FriendsTab", tabs.GetChild(tabs.childCount - 1).name);

@@ -64,11 +64,9 @@ namespace Game.Tests.Helpers
             var link = button.gameObject.AddComponent<OpenUrlButtonWorkaround>();
             link.SetUrl("http://127.0.0.1/forum", "_blank");
             Frames(1);
-            EngineLoop.Command("click Link");
-            Frames(1);
+            Command("click Link");
             link.Clear();
-            EngineLoop.Command("click Link");
-            Frames(1);
+            Command("click Link");
             Assert.Equal(new[] { "http://127.0.0.1/forum" }, Application.OpenedUrls);
         }
 

@@ -30,11 +30,14 @@ namespace Game.Tests.Items
         {
             RunUntil(() => EngineLoop.FindPath(Control(form, "commitButton"))?.activeInHierarchy == true);
             var count = Server.Requests.Count(r => r.Path == "action.php");
+            var kit = ItemsIn(Inventory + "itemsContainer").Single(item => item.Model.Title == "Artisan's kit").Model;
             Command($"click {Control(form, "commitButton")}");
             RunUntil(() => Server.Requests.Count(r => r.Path == "action.php") > count);
             var request = Server.Requests.Last(r => r.Path == "action.php");
             Assert.Equal(link, string.Join("&", request.Query.Concat(request.Form).Select(q => q.Key + "=" + q.Value)));
             RunUntil(() => EngineLoop.FindPath(Forms + form + "(Clone)") == null);
+            // The inventory reloads after the action: its items are new ones, their data coming in.
+            RunUntil(() => ItemsIn(Inventory + "itemsContainer").All(item => item.Model != kit));
         }
 
         [Fact]
