@@ -1,8 +1,10 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Game.Tests.Login;
 using Start;
 using TMPro;
+using UnityEngine;
 using UnityEngine.Engine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -13,14 +15,21 @@ namespace Game.Tests.Battle
     {
         private const string Editor = "EffectsEditor/";
 
-        [Fact]
-        public void TheEditorListsTheDescriptorsCollectionsPreviewsAnEffectAndSavesItsJsonToTheHost()
+        /// <summary>Starts the editor as the program does with the scene as its argument, run until it lists the collections.</summary>
+        private void StartEditor(System.Action beforeScene = null)
         {
             EngineLoop.Reset();
             Boot.ServerUrl = Server.Url;
             Boot.RegisterScenes();
+            beforeScene?.Invoke();
             SceneManager.LoadScene("EffectsEditor");
             RunUntil(() => EngineLoop.FindPath(Editor + "collectionEntriesContainer/Entry(Clone)") != null);
+        }
+
+        [Fact]
+        public void TheEditorListsTheDescriptorsCollectionsPreviewsAnEffectAndSavesItsJsonToTheHost()
+        {
+            StartEditor();
             Assert.Equal("Fireball", EngineLoop.FindPath(Editor + "collectionEntriesContainer/Entry(Clone)/textField").GetComponent<TMP_Text>().text);
 
             // The collection's effect plays on a field for the preview.
@@ -34,6 +43,20 @@ namespace Game.Tests.Battle
             RunUntil(() => File.ReadAllText(descriptor).Contains("\"New Collection\""));
             Assert.Contains("\"Fireball\"", File.ReadAllText(descriptor));
             Assert.Equal(2, EngineLoop.FindPath(Editor + "collectionEntriesContainer").transform.Cast<UnityEngine.Transform>().Count());
+        }
+
+        [Fact]
+        public void TheEditorStartsWithNoExceptionThoughItsWarmUpFieldsAreDestroyedBeforeTheyRun()
+        {
+            var exceptions = new List<string>();
+            Application.LogCallback log = (text, _, type) => { if (type == LogType.Exception) exceptions.Add(text); };
+            try
+            {
+                StartEditor(() => Application.logMessageReceived += log);
+                Frames(10);
+            }
+            finally { Application.logMessageReceived -= log; }
+            Assert.Empty(exceptions);
         }
     }
 }

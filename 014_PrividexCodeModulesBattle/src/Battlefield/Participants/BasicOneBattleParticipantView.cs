@@ -253,8 +253,10 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Participants
             base.OnDestroy();
             UnsubscribeFromEvents();
             // Setting Model to null runs Clear, which asserts that a tweener and health image are
-            // still present.
-            Model = null;
+            // still present: the tweener comes when the field is run, so a view that never showed a
+            // model (a field destroyed unrun, as the effects editor's warm-up) has nothing to clear.
+            if (ModelBackingField != null)
+                Model = null;
         }
 
         /// <summary>
