@@ -72,6 +72,9 @@ namespace Start.Scenes
             SceneBuilder.Add<ChatContextMenuActionsHandler>("ChatContextMenuActionsHandler", panel.transform, Join(Converged,
                 ("_menuActions", values.MenuActions), ("_actionUrl", values.ActionUrl)));
             SceneBuilder.Add<ContextMenuActionsProcessor>("ContextMenuActionsProcessor", panel.transform, ("_chatContextMenuActions", values.MenuActions));
+            // The battle log's lines into the list of all messages, which the Logs tab shows.
+            SceneBuilder.Add<ChatLogMessagerListener>("ChatLogMessagerListener", panel.transform, ("_convergence", values.Convergence),
+                ("_messagesModel", values.Messages(ChatChannel.Logs)), ("_chatChannel", values.CurrentChannel));
             ChatViewsScene.Build(panel.transform, model, values, registry);
             SceneBuilder.Add<ChatOpener>("ChatOpener", Join(Converged, ("_chatAndListOfPlayersDesktopPrefab", panel),
                 ("_chatAndListOfPlayersMobilePrefab", panel), ("_httpServer", values.HttpServer), ("_gamePhpChatValue", values.GamePhpChat)));

@@ -95,6 +95,23 @@ namespace Game.Tests.Battle
         }
 
         [Fact]
+        public void TheChatsLogsTabShowsTheBattleLogsLines()
+        {
+            EnterBattle();
+            Swap("Cell_2_1", "Cell_2_2");
+            RunUntilLogged("Rat hits hero for 10.");
+            Command($"click {Chat}LogsTab");
+            RunUntil(() => Logs().Contains("Battle 501 begins.") && Logs().Contains("Rat hits hero for 10."));
+            Assert.DoesNotContain("Hail, travellers!", Logs());
+        }
+
+        private const string Chat = "UI/chatContainer/ChatAndListOfPlayers(Clone)/Chat/";
+
+        /// <summary>The texts the chat's Logs tab shows.</summary>
+        private static List<string> Logs() =>
+            EngineLoop.FindPath(Chat + "LogsMessages")?.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(t => t.text).ToList() ?? new List<string>();
+
+        [Fact]
         public void AfterFiveFailedConnectsTheErrorShowsAndASilentReportIsSent()
         {
             var closed = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
