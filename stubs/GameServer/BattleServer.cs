@@ -2,7 +2,7 @@
 // the battle protocol (each message a 2-byte little-endian length, then a 4-byte sequence id, a 2-byte command id and
 // its data). The battle of an account comes from data/battle/<login>.xml: the two sides, the field, the spells and
 // the damage a move or a cast deals; the opponent answers each turn with its own blow. When a side's health reaches 0
-// the battle ends and the account's state goes back to the map.
+// the battle ends, the account's state goes back to the map and the chat tells the client (its "battle_ended" command).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -297,7 +297,7 @@ namespace GameServer
             SendStatusEvent(connection, battle);
         }
 
-        /// <summary>The dead side's event, the end of the game; the account is back on the map.</summary>
+        /// <summary>The dead side's event, the end of the game; the account is back on the map, and the chat tells its client so.</summary>
         private void EndBattle(BattleConnection connection, Battle battle, int dead)
         {
             battle.Over = true;
@@ -307,6 +307,7 @@ namespace GameServer
             var player = LoadPlayer(battle.Login);
             player.Root.Element("main").SetAttributeValue("state", "MainObject");
             player.Save(PlayerPath(battle.Login), SaveOptions.DisableFormatting);
+            Tell(battle.Login, "<jsaction|battle_ended>");
         }
 
         /// <summary>The account's battle going on, else a new one from its data file (null without one).</summary>

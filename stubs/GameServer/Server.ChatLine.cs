@@ -1,5 +1,7 @@
 // The game server stand-in's chat line (see Server.cs): the chat's poll and send script, ChatProcUrl in chat.xml,
-// answered from the messages kept in data/chat/messages.xml.
+// answered from the messages kept in data/chat/messages.xml, and an account's own messages (the private line, its ids
+// apart: msgPrvID, last_prv_id), which the stand-in keeps in memory: the battle server's word that a battle has ended.
+using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -9,7 +11,8 @@ namespace GameServer
     {
         /// <summary>
         /// xml/chatproc.php: the messages after msgID, and the status (last message id, the cooldown); a textMsg is
-        /// kept as the player's message on the channel wChannel names (1 common, 2 trade, 4 clan, 8 private, 16 race).
+        /// kept as the player's message on the channel wChannel names (1 common, 2 trade, 4 clan, 8 private, 16 race); the
+        /// account's own messages after msgPrvID.
         /// </summary>
         [Script("xml/chatproc.php")]
         private bool ChatLine(Call call)
@@ -31,12 +34,30 @@ namespace GameServer
                 document.Save(ChatPath("messages.xml"));
             }
             int.TryParse(call["msgID"], out var seen);
+            int.TryParse(call["msgPrvID"], out var seenOwn);
+            List<XElement> own;
+            lock (ownMessages) own = ownMessages.TryGetValue(call.Login, out var list) ? list.ToList() : new List<XElement>();
             AnswerXml(call.Context, new XElement("root", new XAttribute("error", "0"),
-                new XElement("mesages", document.Root.Elements("message").Where(m => (int)m.Attribute("id") > seen)),
-                new XElement("status", new XAttribute("last_grp_id", lastId), new XAttribute("last_prv_id", 0), new XAttribute("loc_id", 0),
+                new XElement("mesages", document.Root.Elements("message").Where(m => (int)m.Attribute("id") > seen),
+                    own.Where(m => (int)m.Attribute("id") > seenOwn)),
+                new XElement("status", new XAttribute("last_grp_id", lastId), new XAttribute("last_prv_id", own.Count), new XAttribute("loc_id", 0),
                     new XAttribute("reload_in", 5), new XAttribute("message_sent", sent ? 1 : 0), new XAttribute("timer", sent ? 10 : 0),
                     new XAttribute("RaceChat", 0))));
             return true;
+        }
+
+        private readonly Dictionary<string, List<XElement>> ownMessages = new Dictionary<string, List<XElement>>();
+
+        /// <summary>A system message to the account alone, on its private line: a chat command its client reads.</summary>
+        private void Tell(string login, string text)
+        {
+            lock (ownMessages)
+            {
+                if (!ownMessages.TryGetValue(login, out var own)) ownMessages[login] = own = new List<XElement>();
+                own.Add(new XElement("message", new XAttribute("id", own.Count + 1), new XAttribute("type", 3), new XAttribute("channel", "S"),
+                    new XAttribute("time", System.DateTimeOffset.UtcNow.ToUnixTimeSeconds()), new XAttribute("to_me", 1), new XAttribute("from_me", 0),
+                    new XElement("to"), new XElement("text", text)));
+            }
         }
     }
 }

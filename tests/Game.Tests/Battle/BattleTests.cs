@@ -2,11 +2,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Prividex.Code.Common.EnumsAndConstants;
-using Start;
 using UnityEngine;
 using UnityEngine.Engine;
 using UnityEngine.EventSystems;
-using VelroLix.Markup;
 using Xunit;
 
 namespace Game.Tests.Battle
@@ -76,20 +74,17 @@ namespace Game.Tests.Battle
         }
 
         [Fact]
-        public void TheBattleEndsWhenTheRatsHealthIsGoneAndTheMapComesBackOnTheChatsBattleEnded()
+        public void TheBattleEndsWhenTheRatsHealthIsGoneAndTheChatsBattleEndedBringsTheMapBack()
         {
             EditBattle(data => data.Replace("nick=\"Rat\" level=\"3\" hp=\"100\"", "nick=\"Rat\" level=\"3\" hp=\"25\""));
             EnterBattle();
             Swap("Cell_2_1", "Cell_2_2");
             RunUntil(() => Text("rightForeView/healthPointsField") == "0");
-            RunUntil(() => File.ReadAllText(Path.Combine(DataDir, "players", "hero.xml")).Contains("\"MainObject\""));
-            Frames(100);
-            Assert.Equal(GameStates.Battle, State);
-
-            // As the chat brings it when the battle is over.
-            Boot.ChatValues.JsActions.Publish(new JsActionMarkupEvent(new List<string> { "battle_ended" }));
-            RunUntil(() => State == GameStates.MainSquare);
-            RunUntil(() => EngineLoop.FindPath("SmallHumanBattlefield(Clone)") == null && EngineLoop.FindPath(Map + "Actors/hero") != null, 20);
+            // The server's chat tells the client the battle is over ("battle_ended"), as the game's server does.
+            RunUntil(() => State == GameStates.MainSquare, 20);
+            RunUntil(() => EngineLoop.FindPath("SmallHumanBattlefield(Clone)") == null
+                && EngineLoop.Dump().Contains(Map + "Grid/Cells  tiles: hexagon") && EngineLoop.FindPath(Map + "Actors/hero") != null, 20);
+            Assert.Contains("\"MainObject\"", File.ReadAllText(Path.Combine(DataDir, "players", "hero.xml")));
             // The log shows a turn's lines once it is over; the last ones at the shutdown.
             RunUntilLogged("Rat (3) falls.");
         }
