@@ -9,11 +9,15 @@ namespace GameServer
 {
     public sealed partial class Server
     {
-        /// <summary>The answer of flName=top: top.xml, with the player's own top params added.</summary>
+        /// <summary>The answer of flName=top: top.xml, with the player's own top params added; InCombat is 1 while the player is in a battle (CombatObject).</summary>
         private XElement Top(string login)
         {
             var top = XDocument.Load(Path.Combine(DataDir, "top.xml")).Root;
-            top.Element("top").Element("fv").Add(LoadPlayer(login).Root.Element("top")?.Elements("param"));
+            var player = LoadPlayer(login).Root;
+            var fv = top.Element("top").Element("fv");
+            fv.Add(player.Element("top")?.Elements("param"));
+            fv.Elements("param").First(p => (string)p.Element("name") == "InCombat")
+                .SetElementValue("value", (string)player.Element("main").Attribute("state") == "CombatObject" ? 1 : 0);
             return top;
         }
 

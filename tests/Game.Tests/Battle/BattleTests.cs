@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.Engine;
 using UnityEngine.EventSystems;
 using Xunit;
+using ZenbeRix.Common.SoundSystem.SoundController;
 
 namespace Game.Tests.Battle
 {
@@ -98,6 +99,15 @@ namespace Game.Tests.Battle
             Command($"click {Chat}LogsTab");
             RunUntil(() => Logs().Contains("Battle 501 begins.") && Logs().Contains("Rat hits hero for 10."));
             Assert.DoesNotContain("Hail, travellers!", Logs());
+        }
+
+        [Fact]
+        public void SignedInDuringABattleTheBattlesMusicPlays()
+        {
+            EnterBattle();
+            var music = Object.FindObjectOfType<ThemePlayer>().GetComponent<AudioSource>();
+            RunUntil(() => music.clip != null, 20);
+            Assert.Equal("battle", music.clip.name);
         }
 
         private const string Chat = "UI/chatContainer/ChatAndListOfPlayers(Clone)/Chat/";
