@@ -17,7 +17,7 @@ namespace GameServer
             var fv = top.Element("top").Element("fv");
             fv.Add(player.Element("top")?.Elements("param"));
             fv.Elements("param").First(p => (string)p.Element("name") == "InCombat")
-                .SetElementValue("value", (string)player.Element("main").Attribute("state") == "CombatObject" ? 1 : 0);
+                .SetElementValue("value", (string)player.Element("main")?.Attribute("state") == "CombatObject" ? 1 : 0);
             return top;
         }
 
