@@ -2,12 +2,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Prividex.Code.Common.EnumsAndConstants;
-using Start;
 using UnityEngine;
 using UnityEngine.Engine;
 using UnityEngine.EventSystems;
-using VelroLix.Markup;
 using Xunit;
+using ZenbeRix.Common.SoundSystem.SoundController;
 
 namespace Game.Tests.Battle
 {
@@ -76,23 +75,46 @@ namespace Game.Tests.Battle
         }
 
         [Fact]
-        public void TheBattleEndsWhenTheRatsHealthIsGoneAndTheMapComesBackOnTheChatsBattleEnded()
+        public void TheBattleEndsWhenTheRatsHealthIsGoneAndTheChatsBattleEndedBringsTheMapBack()
         {
             EditBattle(data => data.Replace("nick=\"Rat\" level=\"3\" hp=\"100\"", "nick=\"Rat\" level=\"3\" hp=\"25\""));
             EnterBattle();
             Swap("Cell_2_1", "Cell_2_2");
             RunUntil(() => Text("rightForeView/healthPointsField") == "0");
-            RunUntil(() => File.ReadAllText(Path.Combine(DataDir, "players", "hero.xml")).Contains("\"MainObject\""));
-            Frames(100);
-            Assert.Equal(GameStates.Battle, State);
-
-            // As the chat brings it when the battle is over.
-            Boot.ChatValues.JsActions.Publish(new JsActionMarkupEvent(new List<string> { "battle_ended" }));
-            RunUntil(() => State == GameStates.MainSquare);
-            RunUntil(() => EngineLoop.FindPath("SmallHumanBattlefield(Clone)") == null && EngineLoop.FindPath(Map + "Actors/hero") != null, 20);
+            // The server's chat tells the client the battle is over ("battle_ended"), as the game's server does.
+            RunUntil(() => State == GameStates.MainSquare, 20);
+            RunUntil(() => EngineLoop.FindPath("SmallHumanBattlefield(Clone)") == null
+                && EngineLoop.Dump().Contains(Map + "Grid/Cells  tiles: hexagon") && EngineLoop.FindPath(Map + "Actors/hero") != null, 20);
+            Assert.Contains("\"MainObject\"", File.ReadAllText(Path.Combine(DataDir, "players", "hero.xml")));
             // The log shows a turn's lines once it is over; the last ones at the shutdown.
             RunUntilLogged("Rat (3) falls.");
         }
+
+        [Fact]
+        public void TheChatsLogsTabShowsTheBattleLogsLines()
+        {
+            EnterBattle();
+            Swap("Cell_2_1", "Cell_2_2");
+            RunUntilLogged("Rat hits hero for 10.");
+            Command($"click {Chat}LogsTab");
+            RunUntil(() => Logs().Contains("Battle 501 begins.") && Logs().Contains("Rat hits hero for 10."));
+            Assert.DoesNotContain("Hail, travellers!", Logs());
+        }
+
+        [Fact]
+        public void SignedInDuringABattleTheBattlesMusicPlays()
+        {
+            EnterBattle();
+            var music = Object.FindObjectOfType<ThemePlayer>().GetComponent<AudioSource>();
+            RunUntil(() => music.clip != null, 20);
+            Assert.Equal("battle", music.clip.name);
+        }
+
+        private const string Chat = "UI/chatContainer/ChatAndListOfPlayers(Clone)/Chat/";
+
+        /// <summary>The texts the chat's Logs tab shows.</summary>
+        private static List<string> Logs() =>
+            EngineLoop.FindPath(Chat + "LogsMessages")?.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(t => t.text).ToList() ?? new List<string>();
 
         [Fact]
         public void AfterFiveFailedConnectsTheErrorShowsAndASilentReportIsSent()
