@@ -108,7 +108,7 @@ namespace Start.Scenes
         private static Item ItemPrefab()
         {
             var item = ViewBuilder.Prefab<Item>("Item");
-            ViewBuilder.Ui(item.gameObject);
+            ViewBuilder.Ui(item.gameObject).pivot = new Vector2(0, 1); // the containers lay their items out by the top left corner
             var pointer = item.gameObject.AddComponent<PointerEventsDispatcher>();
             var hint = item.gameObject.AddComponent<ItemInfoHintInvoker>();
             SceneBuilder.Set(hint, "pointerEventsDispatcher", pointer);

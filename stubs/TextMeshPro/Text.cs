@@ -144,8 +144,8 @@ namespace TMPro
 
     public static class TMP_TextUtilities
     {
-        /// <summary>The stand-in's pointer is the console's: `click <path> <link id or index>` points, for that frame, at that
-        /// link of the texts at or under the path; otherwise no link is under the pointer (-1).</summary>
+        /// <summary>The stand-in's pointer is the console's: `click` or `hover <path> <link id or index>` points at that link of
+        /// the texts at or under the path, until the pointer moves elsewhere; otherwise no link is under the pointer (-1).</summary>
         public static int FindIntersectingLink(TMP_Text text, Vector3 position, Camera camera)
         {
             var over = Pointer.Over;

@@ -18,12 +18,14 @@ namespace UnityEngine.Engine
         private static readonly MainThreadContext context = new MainThreadContext();
         private static DateTime lastFrame = DateTime.UtcNow;
 
-        /// <summary>Console commands (dump, click, type, key, quit) handled by the UI stand-ins.</summary>
+        /// <summary>Console commands (dump, click, hover, drag, type, key, quit) handled by the UI stand-ins.</summary>
         public static readonly Dictionary<string, Action<string>> Commands = new Dictionary<string, Action<string>>
         {
             ["quit"] = _ => Application.Quit(),
             ["dump"] = _ => Console.WriteLine(Dump()),
             ["click"] = EventSystems.Pointer.Click,
+            ["hover"] = EventSystems.Pointer.Hover,
+            ["drag"] = EventSystems.Pointer.Drag,
             ["type"] = UI.TypeCommand.Run,
             ["key"] = key => Input.PressKey(key),
         };
@@ -33,7 +35,7 @@ namespace UnityEngine.Engine
         /// <summary>Queues a console command; it is applied at the start of the next frame.</summary>
         public static void Command(string line) => commands.Enqueue(line);
 
-        /// <summary>True while a command waits for its frame or a click's press for its release (for tests, which run frames until then).</summary>
+        /// <summary>True while a command waits for its frame or a click or drag is under way (for tests, which run frames until then).</summary>
         public static bool Pending => !commands.IsEmpty || EventSystems.Pointer.Busy;
 
         /// <summary>Runs one frame. <paramref name="deltaTime"/> sets the frame's length; by default it is the real time since the last frame.</summary>
@@ -49,8 +51,8 @@ namespace UnityEngine.Engine
             Time.deltaTime = dt * Time.timeScale;
             Time.time += Time.deltaTime;
 
-            // A click's press is let go first; the commands after it wait for that frame.
-            EventSystems.Pointer.Release();
+            // A click or drag under way takes its next step first; the commands after it wait for its end.
+            EventSystems.Pointer.Step();
             while (!EventSystems.Pointer.Busy && commands.TryDequeue(out var line)) Run(line);
             foreach (var action in frameStartActions.ToList()) action();
             SceneData.ProcessPending();

@@ -1,7 +1,8 @@
 // Stand-in for Unity's event system (UnityEngine.EventSystems): handler interfaces, event data, ExecuteEvents
 // (handlers on the object, or bubbling to the first parent that has one) and EventSystem (selection, pointer state).
-// The pointer is the console's: `click <path>` tells the stand-in that the pointer acted on an object.
+// The pointer is the console's: `click`, `hover` and `drag` move it onto an object, where it stays.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Events;
@@ -113,7 +114,7 @@ namespace UnityEngine.EventSystems
             selecting = false;
         }
 
-        /// <summary>True while the console's pointer is on an object (the frame of a click).</summary>
+        /// <summary>True while the console's pointer is on an active object (where a click, hover or drag left it).</summary>
         public bool IsPointerOverGameObject() => IsPointerOverGameObject(-1);
         public bool IsPointerOverGameObject(int pointerId) => Pointer.Over != null;
 
@@ -130,37 +131,31 @@ namespace UnityEngine.EventSystems
         }
     }
 
-    /// <summary>The console's pointer: what it last acted on, for the frame of the press and the next (where the button is
-    /// let go), and the text link named with it.</summary>
+    /// <summary>The console's pointer: it stays over what it was last moved to (by a click, hover or drag), and the text
+    /// link named with it; a press or drag under way takes a step at each frame's start, the console's next commands
+    /// waiting for its end.</summary>
     internal static class Pointer
     {
+        /// <summary>How long `drag` holds the button down before it moves, as long as the long presses the game waits for.</summary>
+        private const float Hold = 2f;
         private static GameObject over;
-        private static int frame = -1;
-        private static Action release;
+        private static IEnumerator gesture;
         internal static string Link { get; private set; }
-        internal static GameObject Over => Time.frameCount - frame <= 1 && over ? over : null;
-        /// <summary>True while a press waits for its release; the console's next commands wait with it.</summary>
-        internal static bool Busy => release != null;
+        internal static GameObject Over => over && over.activeInHierarchy ? over : null;
+        internal static bool Busy => gesture != null;
 
-        internal static void Set(GameObject target, string link) { over = target; Link = link; frame = Time.frameCount; }
-        internal static void Reset() { over = null; Link = null; release = null; }
+        internal static void Reset() { over = null; Link = null; gesture = null; }
 
-        /// <summary>At a frame's start: the button pressed in the frame before is let go (up, and the click).</summary>
-        internal static void Release()
+        /// <summary>At a frame's start: the gesture under way takes its next step (a click's release, a drag's move or release).</summary>
+        internal static void Step()
         {
-            var up = release;
-            release = null;
-            up?.Invoke();
+            if (gesture != null && !gesture.MoveNext()) gesture = null;
         }
 
-        /// <summary>
-        /// `click <path>` (or `click <path> <link id>` to point at a link of the text there): pointer down in this frame,
-        /// up and click in the next, as a player's press and release; on a world object, the mouse there and its button
-        /// pressed (`click <tilemap> x,y` for a cell).
-        /// </summary>
-        internal static void Click(string argument)
+        /// <summary>The object at the command's path, or, where the last word is no part of it, at the rest (the word a text's link).</summary>
+        private static GameObject Find(string command, string argument, out string link)
         {
-            string link = null;
+            link = null;
             var target = Engine.EngineLoop.FindPath(argument);
             var space = argument.LastIndexOf(' ');
             if (target == null && space > 0)
@@ -168,40 +163,133 @@ namespace UnityEngine.EventSystems
                 target = Engine.EngineLoop.FindPath(argument.Substring(0, space));
                 link = argument.Substring(space + 1);
             }
-            if (target == null) { Console.WriteLine($"click: no object at {argument}"); return; }
-            if (!target.activeInHierarchy) { Console.WriteLine($"click: {argument} is not active"); return; }
-            Input.Press(KeyCode.Mouse0);
-            release = () => Input.Release(KeyCode.Mouse0);
-            if (Camera.main && (target.GetComponent<GridLayout>() || target.GetComponentInChildren<Renderer>())
-                && ExecuteEvents.GetEventHandler<IPointerClickHandler>(target) == null && ExecuteEvents.GetEventHandler<IPointerDownHandler>(target) == null)
-            {
-                // A thing in the world (or, with "x,y", that cell of a grid or tilemap): the mouse goes where the main
-                // camera shows it and its left button is pressed, as the game reads the mouse there.
-                var cell = link?.Split(',');
-                var grid = target.GetComponent<GridLayout>();
-                var point = cell?.Length == 2 && grid ? grid.GetCellCenterWorld(new Vector3Int(int.Parse(cell[0]), int.Parse(cell[1]), 0)) : target.transform.position;
-                var screen = Camera.main.WorldToScreenPoint(point);
-                Input.mousePosition = new Vector3(screen.x, screen.y, 0);
-                return;
-            }
-            Set(target, link);
+            if (target == null) Console.WriteLine($"{command}: no object at {argument}");
+            else if (!target.activeInHierarchy) Console.WriteLine($"{command}: {argument} is not active");
+            return target && target.activeInHierarchy ? target : null;
+        }
+
+        /// <summary>The pointer moves onto the target (null: off the UI): pointer exit on the objects it leaves, enter on those it
+        /// comes to, up to their common parent. (Input.mousePosition stays, unless a drag or world click moves it.)</summary>
+        private static void MoveTo(GameObject target, string link, PointerEventData data)
+        {
+            Link = link;
+            var old = over ? over.transform : null;
+            over = target;
+            data.pointerEnter = target;
+            if (old == (target ? target.transform : null)) return;
+            Transform common = null;
+            for (var t = old; t != null && common == null; t = t.parent)
+                if (target && target.transform.IsChildOf(t)) common = t;
+            for (var t = old; t != null && t != common; t = t.parent) ExecuteEvents.Execute(t.gameObject, data, ExecuteEvents.pointerExitHandler);
+            for (var t = target ? target.transform : null; t != null && t != common; t = t.parent) ExecuteEvents.Execute(t.gameObject, data, ExecuteEvents.pointerEnterHandler);
+        }
+
+        /// <summary>Where the pointer is on the object: the middle of its rectangle (its place, for one that has none).</summary>
+        private static Vector3 Point(GameObject target) => target.transform is RectTransform rect ? rect.TransformPoint(rect.rect.center) : target.transform.position;
+
+        /// <summary>The left button pressed on the target: the pointer there, the selection left if it is elsewhere, pointer down.</summary>
+        private static PointerEventData Press(GameObject target, string link)
+        {
             var system = EventSystem.current;
-            var data = new PointerEventData(system)
-            {
-                position = target.transform.position, button = PointerEventData.InputButton.Left, pointerEnter = target, rawPointerPress = target,
-                clickCount = 1
-            };
+            var data = new PointerEventData(system) { position = Point(target), button = PointerEventData.InputButton.Left, rawPointerPress = target, clickCount = 1 };
+            MoveTo(target, link, data);
+            Input.Press(KeyCode.Mouse0);
             if (system && ExecuteEvents.GetEventHandler<ISelectHandler>(target) != system.currentSelectedGameObject)
                 system.SetSelectedGameObject(null, data);
-            var press = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler)
-                        ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
-            data.pointerPress = press;
-            release += () =>
+            data.pointerPress = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler)
+                                ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
+            return data;
+        }
+
+        /// <summary>
+        /// `click <path>` (or `click <path> <link id>` to point at a link of the text there): pointer down in this frame,
+        /// up and click in the next, as a player's press and release; on a world object, the mouse there (off the UI) and
+        /// its button pressed (`click <tilemap> x,y` for a cell).
+        /// </summary>
+        internal static void Click(string argument)
+        {
+            var target = Find("click", argument, out var link);
+            if (target == null) return;
+            gesture = Camera.main && (target.GetComponent<GridLayout>() || target.GetComponentInChildren<Renderer>())
+                && ExecuteEvents.GetEventHandler<IPointerClickHandler>(target) == null && ExecuteEvents.GetEventHandler<IPointerDownHandler>(target) == null
+                ? WorldClick(target, link) : Click(target, link);
+            Step();
+        }
+
+        private static IEnumerator Click(GameObject target, string link)
+        {
+            var data = Press(target, link);
+            yield return null;
+            Input.Release(KeyCode.Mouse0);
+            ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
+            if (data.pointerPress != null && data.pointerPress == ExecuteEvents.GetEventHandler<IPointerClickHandler>(target))
+                ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerClickHandler);
+        }
+
+        /// <summary>A thing in the world (or, with "x,y", that cell of a grid or tilemap): the mouse goes where the main camera
+        /// shows it and its left button is pressed, as the game reads the mouse there.</summary>
+        private static IEnumerator WorldClick(GameObject target, string link)
+        {
+            var cell = link?.Split(',');
+            var grid = target.GetComponent<GridLayout>();
+            var point = cell?.Length == 2 && grid ? grid.GetCellCenterWorld(new Vector3Int(int.Parse(cell[0]), int.Parse(cell[1]), 0)) : target.transform.position;
+            MoveTo(null, null, new PointerEventData(EventSystem.current));
+            var screen = Camera.main.WorldToScreenPoint(point);
+            Input.mousePosition = new Vector3(screen.x, screen.y, 0);
+            Input.Press(KeyCode.Mouse0);
+            yield return null;
+            Input.Release(KeyCode.Mouse0);
+        }
+
+        /// <summary>`hover <path>` (or `hover <path> <link id>`): the pointer moves onto the object and stays (enter; exit once it
+        /// goes elsewhere).</summary>
+        internal static void Hover(string argument)
+        {
+            var target = Find("hover", argument, out var link);
+            if (target != null) MoveTo(target, link, new PointerEventData(EventSystem.current) { position = Point(target) });
+        }
+
+        /// <summary>`drag <from> <to>`: the button pressed on one (down, initialize-potential-drag), held, then the pointer and the
+        /// mouse moved onto the other (begin drag, drag, exit and enter), and let go there in the next frame (up, drop, end drag).</summary>
+        internal static void Drag(string argument)
+        {
+            for (var space = argument.IndexOf(' '); space > 0; space = argument.IndexOf(' ', space + 1))
             {
-                ExecuteEvents.Execute(press, data, ExecuteEvents.pointerUpHandler);
-                if (press != null && press == ExecuteEvents.GetEventHandler<IPointerClickHandler>(target))
-                    ExecuteEvents.Execute(press, data, ExecuteEvents.pointerClickHandler);
-            };
+                var from = Engine.EngineLoop.FindPath(argument.Substring(0, space));
+                var to = Engine.EngineLoop.FindPath(argument.Substring(space + 1));
+                if (from == null || to == null) continue;
+                if (!from.activeInHierarchy || !to.activeInHierarchy) break;
+                gesture = Drag(from, to);
+                Step();
+                return;
+            }
+            Console.WriteLine($"drag: no two active objects at {argument}");
+        }
+
+        private static IEnumerator Drag(GameObject from, GameObject to)
+        {
+            Input.mousePosition = Point(from);
+            var data = Press(from, null);
+            var drag = ExecuteEvents.GetEventHandler<IDragHandler>(from);
+            ExecuteEvents.Execute(drag, data, ExecuteEvents.initializePotentialDrag);
+            for (var end = Time.time + Hold; Time.time < end;) yield return null;
+            if (drag != null)
+            {
+                ExecuteEvents.Execute(drag, data, ExecuteEvents.beginDragHandler);
+                if (data.pointerPress != drag)
+                {
+                    ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
+                    data.pointerPress = null;
+                }
+            }
+            Input.mousePosition = data.position = Point(to);
+            MoveTo(to, null, data);
+            ExecuteEvents.Execute(drag, data, ExecuteEvents.dragHandler);
+            yield return null;
+            Input.Release(KeyCode.Mouse0);
+            ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
+            if (drag != null) ExecuteEvents.ExecuteHierarchy(to, data, ExecuteEvents.dropHandler);
+            ExecuteEvents.Execute(drag, data, ExecuteEvents.endDragHandler);
         }
     }
 

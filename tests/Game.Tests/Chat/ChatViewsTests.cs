@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Xml.Linq;
 using Game.Tests.Items;
 using Start;
@@ -43,14 +42,6 @@ namespace Game.Tests.Chat
             var view = Object.FindObjectsOfType<ChatMessageView>().Single(v => v.gameObject.activeInHierarchy && v.Text.text.Contains(words));
             view.name = "Message" + view.GetInstanceID();
             return EngineLoop.PathOf(view.Text.transform);
-        }
-
-        /// <summary>The pointer resting on the link of the text at the path (for this frame and the next), as the console's click leaves it.</summary>
-        private static bool Hover(string path, string link)
-        {
-            typeof(Input).Assembly.GetType("UnityEngine.EventSystems.Pointer").GetMethod("Set", BindingFlags.Static | BindingFlags.NonPublic)
-                .Invoke(null, new object[] { EngineLoop.FindPath(path), link });
-            return true;
         }
 
         /// <summary>The path of the button of the context menu's item with the title.</summary>
@@ -173,14 +164,13 @@ namespace Game.Tests.Chat
             Assert.True(Shows("Chat/SystemMessages", "The clan <link=clan|7>Iron Beards</link> invites you: <link=action|"));
             Application.OpenedUrls.Clear();
 
-            // An item of a player's (its id and owner) and one by its articule open the item's info.
-            // (The item is shown if the pointer still rests on the link when it comes.)
+            // An item of a player's (its id and owner) and one by its articule open the item's info (while the pointer rests on the link).
             var message = MessagePath("Gorm shows");
             Command($"click {message} 0");
-            RunUntil(() => Hover(message, "0") && EngineLoop.FindPath(Info)?.GetComponent<TextMeshProUGUI>().text == "Iron sword");
+            RunUntil(() => EngineLoop.FindPath(Info)?.GetComponent<TextMeshProUGUI>().text == "Iron sword");
             Assert.Contains(Server.Requests, r => r.Path == "xml/itemxml.php" && (r.Query.GetValueOrDefault("item") ?? r.Form.GetValueOrDefault("item")) == "101");
             Command($"click {message} 1");
-            RunUntil(() => Hover(message, "1") && EngineLoop.FindPath(Info)?.GetComponent<TextMeshProUGUI>().text == "Ruby");
+            RunUntil(() => EngineLoop.FindPath(Info)?.GetComponent<TextMeshProUGUI>().text == "Ruby");
 
             // A clan's page and an outer link open in the browser.
             Command($"click {MessagePath("The clan")} clan|7");
@@ -222,6 +212,7 @@ namespace Game.Tests.Chat
             Assert.Equal("UsersTab,AdvisorsTab,ModeratorsTab,DealersTab,ClanTab,FriendsTab,IgnoreTab", Order());
 
             // Pressed on the friends' tab and held for 1.5 s, it follows the pointer; let go at the third tab's place, it takes it.
+            // (The stand-in lays no list out, the tabs share a place: the pointer's press and places are the test's.)
             UnityEngine.EventSystems.ExecuteEvents.Execute(EngineLoop.FindPath(Panel + "Players/Tabs/FriendsTab"),
                 new UnityEngine.EventSystems.PointerEventData(null), UnityEngine.EventSystems.ExecuteEvents.pointerDownHandler);
             Pointer(0, 0, held: true);

@@ -45,7 +45,7 @@ namespace Game.Tests.CommonUi
             Command("click Text item:7");
             Command("click Text https://127.0.0.1/rules");
             Assert.Equal(new[] { "https://127.0.0.1/rules" }, Application.OpenedUrls);
-            Frames(2);
+            Command("hover Text");
             Assert.Equal(new[] { MouseCursors.Pointer, MouseCursors.Unset }, cursors);
         }
     }

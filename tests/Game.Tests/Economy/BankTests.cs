@@ -100,12 +100,12 @@ namespace Game.Tests.Economy
             var potion = ItemPath(Cells, "Healing potion");
             Command($"click {Bank}Chest/chest/sortToggle");
 
+            // The stand-in lays no grid out (the chest's items share a place): the mouse's places are the test's.
             Pointer(10, -10, held: true);
-            Frames(1);
-            EngineLoop.Command($"click {ruby}/titleField");
+            Command($"hover {ruby}/titleField");
             Frames(1, 0.5f);
             Pointer(155, -10);
-            Command($"click {potion}/titleField");
+            Command($"hover {potion}/titleField");
             Pointer(155, -10, held: false);
             Frames(1);
 

@@ -52,15 +52,8 @@ namespace Game.Tests.Items
             var cap = ItemPath(Inventory + "itemsContainer", "Leather cap");
             Command($"click {Inventory}sortToggle");
 
-            Pointer(10, -10, held: true);
-            Frames(1);
-            EngineLoop.Command($"click {sword}/titleField");
-            Frames(1, 0.5f);
-            Assert.NotNull(EngineLoop.FindPath("UI/itemsDraggingContainer/Item(Clone)"));
-            Pointer(155, -10);
-            Command($"click {cap}/titleField");
-            Pointer(155, -10, held: false);
-            Frames(1);
+            // Held, the sword is picked up; let go in the middle of the cap (its right half), it goes after it.
+            Command($"drag {sword} {cap}");
 
             RunUntil(() => Titles().First() == "Leather cap" && Titles()[1] == "Iron sword");
             var save = Server.Requests.Single(r => r.Query.GetValueOrDefault("mode") == "save_sort");

@@ -3,7 +3,6 @@ using System.Net.Http;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Engine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -20,8 +19,7 @@ namespace Game.Tests.Items
         public void HoverShowsTheHintAClickTheInfoWhoseLinksLeadToOtherItemsAndBack()
         {
             OpenInventory();
-            var sword = ItemsIn(Inventory + "itemsContainer").Single(item => item.Model.Title == "Iron sword");
-            ExecuteEvents.Execute(sword.GameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerEnterHandler);
+            Command($"hover {ItemPath(Inventory + "itemsContainer", "Iron sword")}");
             RunUntil(() => EngineLoop.FindPath("ItemInfoHint/itemInfoRoot")?.activeSelf == true);
             Assert.Equal("Iron sword", Text("ItemInfoHint/itemInfoRoot/bindings/titleTextField"));
 
