@@ -234,7 +234,8 @@ namespace Start.Scenes
             var window = ViewBuilder.Build<SmilesSelectionWindowCompound>("SmilesWindow", null, ("convergenceScriptableObject", registry),
                 ("smileItem", ZenbeRixScene.Smile.gameObject));
             window.gameObject.AddComponent<RectTransform>();
-            SceneBuilder.Get<GameObject>(window, "smileContent").AddComponent<ToggleGroup>();
+            // All smiles may be off (the picker turns them all off after each pick): no smile is picked until the player picks one.
+            SceneBuilder.Get<GameObject>(window, "smileContent").AddComponent<ToggleGroup>().allowSwitchOff = true;
             window.gameObject.SetActive(false);
             return window;
         }

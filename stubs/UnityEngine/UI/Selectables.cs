@@ -221,8 +221,10 @@ namespace UnityEngine.UI
         {
             if (!allowSwitchOff && !AnyTogglesOn() && m_Toggles.Count != 0)
             {
-                m_Toggles[0].isOn = true;
-                NotifyToggleOn(m_Toggles[0]);
+                // Its listeners may take it out of the group (a pick that closes the toggles' window).
+                var first = m_Toggles[0];
+                first.isOn = true;
+                if (m_Toggles.Contains(first)) NotifyToggleOn(first);
             }
             var on = ActiveToggles().ToList();
             foreach (var t in on.Skip(1)) t.isOn = false;

@@ -156,6 +156,23 @@ namespace Game.Tests.Chat
         }
 
         [Fact]
+        public void TheSmilesButtonOpensThePickerWhichWaitsAndTheSmilePickedGoesIntoTheInput()
+        {
+            SignedIn();
+            const string smiles = Panel + "Chat/SmilesWindow";
+            var input = EngineLoop.FindPath(Panel + "Chat/_inputField").GetComponent<TMP_InputField>();
+            Command($"click {Panel}Chat/_smilesButton");
+            RunUntil(() => EngineLoop.FindPath(smiles + "/smileContent/SmileItem(Clone)")?.activeInHierarchy == true);
+            Frames(5);
+            Assert.True(EngineLoop.FindPath(smiles).activeInHierarchy);
+            Assert.Equal("", input.text);
+
+            Command($"click {smiles}/smileContent/SmileItem(Clone)/toggle");
+            Assert.Equal(":smile:", input.text);
+            Assert.False(EngineLoop.FindPath(smiles).activeInHierarchy);
+        }
+
+        [Fact]
         public void EachKindOfLinkInAMessageDoesItsJob()
         {
             SignedIn();
