@@ -73,6 +73,8 @@ namespace VelroLix.SkillTree
                     if (_view.activeSelf)
                     {
                         _view.SetActive(false);
+                        // A fill still running would build into the hidden view.
+                        _coroutineCt?.Dispose();
                     }
                     if (_modal != null)
                     {
@@ -94,6 +96,8 @@ namespace VelroLix.SkillTree
                     if (_modal == null)
                     {
                         _view.SetActive(false);
+                        // The modal's fade-in fills the view anew.
+                        _coroutineCt?.Dispose();
 
                         var ui = _convergence.Value.Ask<IUiManager>();
                         // This runs only while _modal is null, so the modal opens once per dialog.

@@ -155,14 +155,18 @@ namespace UnityEngine.Engine
         public static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 
         /// <summary>The object at a path printed by dump; inactive ones too. Where siblings share a name (a list's rows),
-        /// the first object at the path that is active.</summary>
+        /// the first object at the path that is active; `name#N` names the N-th active one of them, as dump lists them.</summary>
         public static GameObject FindPath(string path)
         {
             IEnumerable<Transform> At(IEnumerable<Transform> level, string rest)
             {
                 var slash = rest.IndexOf('/');
                 var name = slash < 0 ? rest : rest.Substring(0, slash);
-                foreach (var t in level.Where(t => t.name == name))
+                var hash = name.LastIndexOf('#');
+                var named = level.Where(t => t.name == name).ToList();
+                if (named.Count == 0 && hash > 0 && int.TryParse(name.Substring(hash + 1), out var n))
+                    named = level.Where(t => t.name == name.Substring(0, hash) && t.gameObject.activeInHierarchy).Skip(n - 1).Take(1).ToList();
+                foreach (var t in named)
                     foreach (var hit in slash < 0 ? new[] { t } : At(t.children.ToList(), rest.Substring(slash + 1))) yield return hit;
             }
             var roots = GameObject.All.Where(g => g && g.transform.parent == null).Select(g => g.transform).ToList();
