@@ -64,7 +64,7 @@ namespace Game.Tests.Login
             StartProgram();
             SignIn("hero", "hero123");
             // The map client's load of the same data fails too, and its error is reported as a bug: both messages show.
-            RunUntil(() => EngineLoop.Dump().Contains("messageTextField  \"Could not reach the server: ") && Message("common.BugHappened"));
+            RunUntil(() => EngineLoop.Dump().Contains("messageTextField  \"Could not reach the server: ") && Message("An error happened. Restart the application, please."));
             File.WriteAllText(PlayerFile, player.Replace("MainObject", "bankBuildingObject"));
             Command("click UI/overlayContainer/MessageDisplay(Clone)/buttonLabel");
             RunUntil(() => EngineLoop.Dump().Split('\n').Count(line => line.EndsWith("MessageDisplay(Clone)")) == 1);

@@ -59,12 +59,12 @@ namespace Game.Tests.Rewards
             // The permanent medals (by title: Brave, passed, Defender, Hero of the realm), the achievements (Explorer), those
             // sold by the hour (Defender).
             Assert.Equal(3, Count(Permanent + Medal));
-            Assert.Contains("_openedMedalsText  \"formManager.opened 1 formManager.from 3\"", EngineLoop.Dump());
+            Assert.Contains("_openedMedalsText  \"Opened 1 of 3\"", EngineLoop.Dump());
             Command($"click {Permanent}{Medal}");
             RunUntil(() => Shows("MedalHint/_titleText  \"Brave\""));
             Assert.False(Shows(Window));
             Command($"click {Rewards}_permanentAchievementsTab/_view/_tabButton");
-            RunUntil(() => Shows("_openedMedalsText  \"formManager.opened 0 formManager.from 1\""));
+            RunUntil(() => Shows("_openedMedalsText  \"Opened 0 of 1\""));
             Assert.Equal(1, Count(Rewards + "_permanentAchievementsTab" + Medal));
             Assert.False(Shows(Permanent + "/_scrollViewGo"));
             Command($"click {Hourly}/_view/_tabButton");
