@@ -118,6 +118,12 @@ namespace Start.Scenes
             SceneBuilder.Get<TextMeshProUGUI>(services, "extendedAccessPurchaseTermText").text = "For %1 days";
             SceneBuilder.Get<TextMeshProUGUI>(services, "extendedAccessExpiryText").text = "%d d %h h %m m left";
             SceneBuilder.Get<TextMeshProUGUI>(services, "extendedAccessProlongationTermText").text = "Prolong by %1 days";
+            // The purchase's and the prolongation's parts inside the root the view shows for each, so the other's templates stay hidden.
+            T Field<T>(string field) => SceneBuilder.Get<T>(services, field);
+            ShopScene.Under(Field<GameObject>("extendedAccessPurchaseRoot"), Field<TextMeshProUGUI>("extendedAccessPurchaseTermText"),
+                Field<GameObject>("extendedAccessPurchasePriceMoneyBar").transform, Field<Button>("purchaseExtendedAccessButton"));
+            ShopScene.Under(Field<GameObject>("extendedAccessProlongationRoot"), Field<TextMeshProUGUI>("extendedAccessExpiryText"),
+                Field<TextMeshProUGUI>("extendedAccessProlongationTermText"), Field<Button>("purchaseExtendedAccessProlongationButton"));
             return services;
         }
 

@@ -64,8 +64,8 @@ namespace Game.Tests.Economy
             Command("click UI/overlayContainer/MessageDisplay(Clone)/buttonLabel");
 
             Command($"click {Bank}tabs/ServicesTab");
-            RunUntil(() => Text(Bank + "Services/services/extendedAccessPurchaseTermText") == "For 30 days");
-            Command($"click {Bank}Services/services/purchaseExtendedAccessButton");
+            RunUntil(() => Text(Bank + "Services/services/extendedAccessPurchaseRoot/extendedAccessPurchaseTermText") == "For 30 days");
+            Command($"click {Bank}Services/services/extendedAccessPurchaseRoot/purchaseExtendedAccessButton");
             RunUntil(() => Text("UI/overlayContainer/BuyBankExtendedAccess(Clone)/termField") == "Extended access for 30 days?");
             Command("click UI/overlayContainer/BuyBankExtendedAccess(Clone)/yesButton");
             RunUntil(() => EngineLoop.FindPath(Bank + "Services/services/extendedAccessProlongationRoot").activeInHierarchy);
@@ -76,6 +76,15 @@ namespace Game.Tests.Economy
             Command($"click {ItemPath(Cells, "Rune of fire")}/contextButton");
             RunUntil(() => !Titles(Cells).Any());
             Assert.False(EngineLoop.FindPath(Bank + "Chest/chest/noExtendedAccessHinter").activeSelf);
+        }
+
+        [Fact]
+        public void WithoutTheExtendedAccessTheServicesTabShowsItsPurchaseAndNoTemplate()
+        {
+            OpenBank();
+            Command($"click {Bank}tabs/ServicesTab");
+            RunUntil(() => EngineLoop.Dump().Contains("/extendedAccessPurchaseTermText  \"For 30 days\""));
+            Assert.DoesNotContain(EngineLoop.Dump().Split('\n'), line => line.StartsWith(Bank + "Services/") && line.Contains('%'));
         }
 
         [Fact]
