@@ -95,6 +95,12 @@ namespace Start.Scenes
             bindings.SenderInfo.AddComponent<Button>();
             foreach (var bar in new[] { "AttachedMoneyBar", "TaxMoneyBar", "PlayerMoneyBar" })
                 ViewBuilder.Add<GeneralMoneyView>(SceneBuilder.Get<GameObject>(bindings, bar).transform);
+            // The labels of the buttons and groups the view shows per letter inside them, so a hidden one's label stays hidden.
+            ShopScene.Under(bindings.AnswerButton.gameObject, bindings.AnswerButtonText);
+            ShopScene.Under(bindings.GetButton.gameObject, bindings.GetButtonText);
+            ShopScene.Under(bindings.BackLetterButton.gameObject, bindings.BackLetterButtonText);
+            ShopScene.Under(bindings.AttachedMoneyGroup, bindings.AttachedMoneyTitle, bindings.AttachedMoneyBar.transform);
+            ShopScene.Under(bindings.TaxMoneyGroup, bindings.TaxMoneyTitle, bindings.TaxMoneyBar.transform);
             ViewBuilder.Add<MailReadLetterDataProvider>(bindings, Convergence);
             ViewBuilder.Add<MailReadLetterCompound>(bindings, Convergence);
             return Rects(bindings).gameObject;
@@ -109,6 +115,7 @@ namespace Start.Scenes
             bindings.SendButton.gameObject.AddComponent<CanvasGroup>();
             foreach (var bar in new[] { bindings.PlayerMoneyBar, bindings.PlayerNoMoneyBar, bindings.TaxMoneyBar })
                 ViewBuilder.Add<GeneralMoneyView>(bar.transform);
+            ShopScene.Under(bindings.PlayerNoMoneyGroup, bindings.PlayerNoMoneyTitle, bindings.PlayerNoMoneyBar.transform);
             ViewBuilder.Add<MailWriteLetterDataProvider>(bindings, Convergence);
             ViewBuilder.Add<MailWriteLetterCompound>(bindings, Convergence);
             return Rects(bindings).gameObject;
