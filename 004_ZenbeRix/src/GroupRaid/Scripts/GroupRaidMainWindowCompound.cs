@@ -59,6 +59,11 @@ namespace ZenbeRix.GroupRaid.Scripts
                 return;
             }
 
+            if (_uiManager == null)
+            {
+                _uiManager = _convergence.Ask<IUiManager>();
+            }
+
             _uiManager.CloseUiInstance(gameObject);
         }
 
@@ -68,7 +73,12 @@ namespace ZenbeRix.GroupRaid.Scripts
         /// </summary>
         public void RespondToReloadRaidGroupsCommand()
         {
-            if (!_uiManager.IsUiTypeOpen(Uis.GroupRaidsWindow))
+            if (_uiManager == null)
+            {
+                _uiManager = _convergence.Ask<IUiManager>();
+            }
+
+            if (_raidsModel == null || !_uiManager.IsUiTypeOpen(Uis.GroupRaidsWindow))
             {
                 return;
             }
@@ -78,6 +88,12 @@ namespace ZenbeRix.GroupRaid.Scripts
 
         private void OnLoadRaidsData(RaidsRoot data)
         {
+            if (this == null)
+            {
+                _convergence.AskAll<IUIBlocker>().ForEach(responder => responder.UnblockUI());
+                return;
+            }
+
             _raidsModel = data;
             _bindings.RaidName.text = data.Title;
             _convergence.AskAll<IUIBlocker>().ForEach(responder => responder.UnblockUI());
