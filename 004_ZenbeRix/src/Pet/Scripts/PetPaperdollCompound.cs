@@ -48,6 +48,7 @@ namespace ZenbeRix.Pet.Scripts
         private const string infoGoPrefab = "infoGoPrefab";
         private const string spellGoPrefab = "spellGoPrefab";
         private bool wasStarted = false;
+        private EventTrigger infoTrigger;
 
         #region Unity callbacks
 
@@ -118,8 +119,8 @@ namespace ZenbeRix.Pet.Scripts
         }
 
         /// <summary>
-        /// Builds the whole view from petData. Each call adds another EventTrigger to the info
-        /// button, and its listeners open the info for the current petData.
+        /// Builds the whole view from petData. The first call adds an EventTrigger to the info
+        /// button, and its listener opens the info for the current petData.
         /// </summary>
         private void UpdateView()
         {
@@ -127,10 +128,14 @@ namespace ZenbeRix.Pet.Scripts
             bindings.NameLabel.text = petData.Name;
 
             // Info button press
-            var trigger = bindings.InfoButton.gameObject.AddComponent<EventTrigger>();
-            var entry = new EventTrigger.Entry { eventID = EventTriggerType.PointerDown };
-            entry.callback.AddListener(e => dataProvider.OpenPetInfo(petData.Id));
-            trigger.triggers.Add(entry);
+            if (infoTrigger == null)
+            {
+                var trigger = bindings.InfoButton.gameObject.AddComponent<EventTrigger>();
+                var entry = new EventTrigger.Entry { eventID = EventTriggerType.PointerDown };
+                entry.callback.AddListener(e => dataProvider.OpenPetInfo(petData.Id));
+                trigger.triggers.Add(entry);
+                infoTrigger = trigger;
+            }
 
             // Avatar
             dataProvider.LoadTextureData(bindings.AvatarImg, petData.Avatar);
@@ -233,6 +238,7 @@ namespace ZenbeRix.Pet.Scripts
             if (hintController != null && hintController.GetModel() != null)
                 hintController.GetModel().Text = currentValue + "/" + maxValue;
             var progress = Math.Min((float)currentValue / maxValue, 1f);
+            if (float.IsNaN(progress)) progress = 0f;
             barImg.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, progress * progressBarMaxWidth);
             // Convert.ToInt32 rounds to even, so 0.125 gives 12.5, which rounds to 12%.
             barLabel.text = Convert.ToInt32(progress * 100).ToString() + "%";
