@@ -199,7 +199,7 @@ namespace ZenbeRix.Popups.Drop
                 if (Data.ArtsItems is { Length: > 0 })
                 {
                     var art = Data.ArtsItems.ToList().Find(art => art.ItemId == items[i].Id);
-                    if (art.Id != 0)
+                    if (art.ItemId != 0)
                     {
                         addItemsData.Add(item);
                         continue;
