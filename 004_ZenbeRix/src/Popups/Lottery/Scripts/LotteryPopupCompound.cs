@@ -289,7 +289,8 @@ namespace ZenbeRix.Popups.Lottery.Scripts
         }
 
         /// <summary>
-        /// Rebuilds the caches from a draw reply. A missing section sets its cache to null.
+        /// Rebuilds the caches from a draw reply. A missing arts or arts_get section sets its cache
+        /// to null, and a missing buttons section keeps the current buttons.
         /// </summary>
         private void UpdateData(Message message)
         {
@@ -317,8 +318,6 @@ namespace ZenbeRix.Popups.Lottery.Scripts
                 for (int i = 0; i < message.Buttons.Button.Count; i++)
                     _buttons[i] = new VelroLix.Chat.Button(message.Buttons.Button[i]);
             }
-            else
-                _buttons = null;
         }
     }
 
