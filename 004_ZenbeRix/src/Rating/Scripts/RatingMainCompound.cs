@@ -202,13 +202,13 @@ namespace ZenbeRix.Rating.Scripts
         {
             // ratingItems stays sorted by Index with no gaps. That lets rows outside the window be
             // trimmed from both ends and new rows be added only at the ends.
-            while (ratingItems.Count > 0 && ratingItems[0].GetComponent<RatingItemCompound>().Index < startRange)
+            while (ratingItems.Count > 0 && ratingItems[0].GetComponent<RatingItemCompound>().Index - 1 < startRange)
             {
                 pool.CollectGameObjectToPool(ratingItems[0]);
                 ratingItems.RemoveAt(0);
             }
 
-            while (ratingItems.Count > 0 && ratingItems[ratingItems.Count - 1].GetComponent<RatingItemCompound>().Index > endRange)
+            while (ratingItems.Count > 0 && ratingItems[ratingItems.Count - 1].GetComponent<RatingItemCompound>().Index - 1 > endRange)
             {
                 pool.CollectGameObjectToPool(ratingItems[ratingItems.Count - 1]);
                 ratingItems.RemoveAt(ratingItems.Count - 1);
@@ -225,11 +225,11 @@ namespace ZenbeRix.Rating.Scripts
             }
 
             //First condition: to insert items item to start of collection
-            for (int i = ratingItems[0].GetComponent<RatingItemCompound>().Index - 1; i >= startRange; --i)
+            for (int i = ratingItems[0].GetComponent<RatingItemCompound>().Index - 2; i >= startRange; --i)
                 AddRatingItemToList(currentRatingItems.Items[i], false);
 
             //Second condition: to insert items item to end of collection
-            for (int i = ratingItems[ratingItems.Count - 1].GetComponent<RatingItemCompound>().Index + 1; i <= endRange; ++i)
+            for (int i = ratingItems[ratingItems.Count - 1].GetComponent<RatingItemCompound>().Index; i <= endRange; ++i)
                 AddRatingItemToList(currentRatingItems.Items[i]);
         }
 
@@ -271,7 +271,7 @@ namespace ZenbeRix.Rating.Scripts
                 // which categories first appear in the data. If the data lists clan ratings first,
                 // the filter and the labels are swapped.
                 if (ReferenceEquals(categoryTab, categoryTabs[0]) && rating.Type != "user") continue;
-                if (ReferenceEquals(categoryTab, categoryTabs[1]) && rating.Type != "clan") continue;
+                if (categoryTabs.Count > 1 && ReferenceEquals(categoryTab, categoryTabs[1]) && rating.Type != "clan") continue;
 
                 if (!pool.IsPrefabTypeRegistered(ratingTypeTabId))
                     pool.RegisterPrefabType(ratingTypeTabId, bindings.TypeTab.gameObject);
