@@ -37,15 +37,15 @@ namespace ZenbeRix.Scripts.BonusSets
             _localization       = Convergence.Ask<IRawLocalizationDataProvider>();
 
             _bindings = GetComponent<BonusSetsBindings>();
-            // The current event delegates are copied here once, so handlers subscribed to this
-            // view after Start never reach the list group.
-            _bindings.ListGroup.OnSetClicked            = OnSetClicked;
-            _bindings.ListGroup.OnSubLevelClicked       = OnSubLevelClicked;
-            _bindings.ListGroup.OnSubSetClicked         = OnSubSetClicked;
-            // Filter and item events are chained with += to the delegates as they stand in Start;
-            // later subscribers to this view are not included either.
-            _bindings.FiltersGroup.OnTogglesSelected    += OnTogglesSelected;
-            _bindings.ItemsGroup.OnItemInfoButtonClicked+= OnItemInfoButtonClicked;
+            // The list group forwards to this view's events as they stand when raised, so handlers
+            // subscribed after Start are reached too.
+            _bindings.ListGroup.OnSetClicked            = set => OnSetClicked?.Invoke(set);
+            _bindings.ListGroup.OnSubLevelClicked       = subLevel => OnSubLevelClicked?.Invoke(subLevel);
+            _bindings.ListGroup.OnSubSetClicked         = subSet => OnSubSetClicked?.Invoke(subSet);
+            // Filter and item events are chained with += to handlers that forward to this view's
+            // events as they stand when raised.
+            _bindings.FiltersGroup.OnTogglesSelected    += toggles => OnTogglesSelected?.Invoke(toggles);
+            _bindings.ItemsGroup.OnItemInfoButtonClicked+= item => OnItemInfoButtonClicked?.Invoke(item);
             
             _bindings.TitleLabel.text                   = _localization.GetLocalizedString("bonusset.title");
             _bindings.HasItemFromSetToggleLabel.text    = _localization.GetLocalizedString("bonusset.toggle_hasItem");
