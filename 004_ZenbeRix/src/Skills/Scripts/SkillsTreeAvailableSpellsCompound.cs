@@ -155,9 +155,9 @@ namespace ZenbeRix.Skills.Scripts
 
 			for (var i = 0; i < currentLevelSlots.Count; i++)
 			{
-				// Only the first _spellBranchs.Count siblings at each row are drawn; the rest are
+				// Only siblings whose branch index falls within _spellBranchs are drawn; the rest are
 				// skipped.
-				if (_spellBranchs.Count <= i)
+				if (_spellBranchs.Count <= i + currentBranch)
 					continue;
 
 				var spell = _model.School.Spells.Spells.Find(spell => spell.Id == currentLevelSlots[i].Id);
