@@ -111,6 +111,8 @@ public class SlotCombinationItemCompound : ConvergedMonoBehaviour
         {
             // Only the first item of the list is shown; it comes from a pool and is kept so it can
             // be handed back.
+            if(item != null)
+                itemsFactory.ReturnItemToPool(item);
             item = itemsFactory.ProduceRegularItemFromPool(data.Prize.Art.Item[0], prizeGroup.transform);
         }
     }
