@@ -86,8 +86,10 @@ namespace ZenbeRix.SlotAndBonuses.Scripts
 			// upward.
 			if (string.IsNullOrEmpty(data.MoneyType))
 			{
-				// Each call takes a new item from the pool; the one taken earlier is not returned
-				// here, only in OnDestroy.
+				// Each call takes a new item from the pool; the one taken earlier is returned
+				// first, and the last one in OnDestroy.
+				if (item != null)
+					itemsFactory.ReturnItemToPool(item);
 				item = itemsFactory.ProduceRegularItemFromPool(data.Item, prizeGroup.transform);
 				item.Model.Amount = System.Convert.ToInt32(data.Amount);
 			}
