@@ -379,8 +379,8 @@ namespace ZenbeRix.SlotAndBonuses.Scripts
         private void OnRollButtonClicked(SlotsAndBonusesXmlStructures.Button btn) 
         {
             // Buttons are disabled at once, before the server answers, so only one spin request is
-            // pending at a time. They are re-enabled only after a successful spin animation
-            // finishes.
+            // pending at a time. They are re-enabled after a successful spin animation
+            // finishes, or when the server answers with an error.
             dataProvider.RollSpin(btn.Mult, OnRollResultsGet);
             rollButtons.ForEach(b => b.GetComponent<Button>().interactable = false);
             rollButtons.ForEach(b => b.GetComponent<CanvasGroup>().alpha = 0.5f);
@@ -428,7 +428,12 @@ namespace ZenbeRix.SlotAndBonuses.Scripts
 
         private void OnRollResultsGet(SlotsAndBonusesXmlStructures.SpinResultData data) 
         {
-            if (data.Error != "0") messageDisplay.ShowMessage(data.Error);
+            if (data.Error != "0") 
+            {
+                messageDisplay.ShowMessage(data.Error);
+                rollButtons.ForEach(b => b.GetComponent<Button>().interactable = true);
+                rollButtons.ForEach(b => b.GetComponent<CanvasGroup>().alpha = 1);
+            }
             else {
                 RollSpins(data, () => 
                 {
