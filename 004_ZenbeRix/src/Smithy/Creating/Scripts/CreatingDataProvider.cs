@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 using ZenbeRix.Smithy.Exchange.Scripts;
@@ -100,11 +101,11 @@ namespace ZenbeRix.Smithy.Creating.Scripts
 
         public void CheckItemTitle(string title, string description, Action<XElement> handler)
         {
-            // Title and description go into the query string unescaped. An '&' or '#' in either
-            // would split or cut off the parameters.
+            // Title and description are escaped before going into the query string, so an '&' or
+            // '#' in either stays part of its value.
             basicProvider.FetchAsync(
-                mainProvider.GetMainHostUrl() + "xml/create_item.php?mode=check_title&title=" + title + "&description=" +
-                description, xDocument => { handler(xDocument.Root); }, HandleError, false);
+                mainProvider.GetMainHostUrl() + "xml/create_item.php?mode=check_title&title=" + Uri.EscapeDataString(title) + "&description=" +
+                Uri.EscapeDataString(description), xDocument => { handler(xDocument.Root); }, HandleError, false);
         }
 
         public void CheckAura(int slot, Action<XElement> handler)
@@ -160,10 +161,10 @@ namespace ZenbeRix.Smithy.Creating.Scripts
 
         public void GetPriceWithRunes(float price, Action<int> handler)
         {
-            // The float is formatted with the current culture, so a comma decimal separator could
-            // reach the server, e.g. "12,5". The response must hold a "price" element with an
+            // The float is formatted with the invariant culture, so the server always gets a dot
+            // as decimal separator, e.g. "12.5". The response must hold a "price" element with an
             // integer, or Convert throws inside the callback.
-            basicProvider.FetchAsync(mainProvider.GetMainHostUrl() + "xml/create_item.php?mode=rune&fprice=" + price,
+            basicProvider.FetchAsync(mainProvider.GetMainHostUrl() + "xml/create_item.php?mode=rune&fprice=" + price.ToString(CultureInfo.InvariantCulture),
                 xDocument => { handler(Convert.ToInt32(xDocument.Root.Element("price").Value)); }, HandleError, false);
         }
 
@@ -181,10 +182,10 @@ namespace ZenbeRix.Smithy.Creating.Scripts
             // newStats and newIcon are put into the query unescaped.
             string url = "xml/create_item.php?mode=save&mode_type=" + modType + "&slot=" + slot + "&level=" + level + "&price_cry=" + crystalPrice + "&price_art=" + artPrice + "&discount=" + discountId + "&new_chrs=" + newStats + "&pic=" + newIcon;
             if (!string.IsNullOrEmpty(title))
-                url = url + "&title=" + title;
+                url = url + "&title=" + Uri.EscapeDataString(title);
 
             if (!string.IsNullOrEmpty(desc))
-                url = url + "&description=" + desc;
+                url = url + "&description=" + Uri.EscapeDataString(desc);
 
             if(item != "-1")
                 url = url + "&uitem=" + item;
