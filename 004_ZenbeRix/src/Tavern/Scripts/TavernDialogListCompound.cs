@@ -74,9 +74,12 @@ namespace ZenbeRix.Tavern.Scripts
             }
             else
             {
-                // Clear also destroys Npc, so UpdateView below reads a destroyed model; any change
-                // to Clear has to keep this order in mind.
-                Clear();
+                // Only the previous dialog models and buttons are removed here; Npc stays alive for
+                // UpdateView and the windows it is passed to.
+                dialogsList.ForEach(Destroy);
+                dialogsList.Clear();
+                dialogsGOList.ForEach(Destroy);
+                dialogsGOList.Clear();
 
                 foreach (DialogData dialogItem in data.DialogCollection)
                 {
