@@ -100,7 +100,8 @@ namespace ZenbeRix.Tavern.Scripts
 
         private void UpdateView()
         {
-            Convergence.Ask<TavernStarter>().MainTitle.text = Convergence.Ask<TavernStarter>().Vars["Title"];
+            if (Convergence.Ask<TavernStarter>().Vars.TryGetValue("Title", out var mainTitle))
+                Convergence.Ask<TavernStarter>().MainTitle.text = mainTitle;
 
             bindings.MainDescription.text = title;
 
