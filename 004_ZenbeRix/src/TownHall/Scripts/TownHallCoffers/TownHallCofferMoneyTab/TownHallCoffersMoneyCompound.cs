@@ -31,6 +31,7 @@ namespace ZenbeRix.TownHall.Scripts.TownHallCoffers.TownHallCofferMoneyTab
         private IMessageDisplay messageDisplay;
         private TownHallCoffersExtraWindowsStarter coffersWindowsStarter;
         private long timeLeft;
+        private Coroutine feeTimerRoutine;
         
         /// <summary>
         /// Model must already be assigned before Start runs, because UpdateView reads it straight
@@ -134,6 +135,10 @@ namespace ZenbeRix.TownHall.Scripts.TownHallCoffers.TownHallCofferMoneyTab
             bindings.EntryFeeLabel.text = localizations.GetLocalizedString("herald.coffers_entrance_fee");
             bindings.MonthlyFeeLabel.text = localizations.GetLocalizedString("herald.coffers_monthly_fee") + " ";
             // A fee view is shown only when its fee is positive.
+            bindings.EntryFeeCrystalMoneyContainer.gameObject.SetActive(false);
+            bindings.EntryFeeGoldMoneyContainer.gameObject.SetActive(false);
+            bindings.MonthlyFeeCrystalMoneyContainer.gameObject.SetActive(false);
+            bindings.MonthlyFeeGoldMoneyContainer.gameObject.SetActive(false);
             if (Model.ClanEntranceMoneyRealFee > 0)
             {
                 bindings.EntryFeeCrystalMoneyContainer.gameObject.SetActive(true);
@@ -225,7 +230,9 @@ namespace ZenbeRix.TownHall.Scripts.TownHallCoffers.TownHallCofferMoneyTab
                     bindings.SetFeeButton.GetComponent<CanvasGroup>().interactable = false;
                     // The countdown keeps the fee button disabled, and the coroutine turns it back
                     // on when the time reaches zero.
-                    StartCoroutine(SetFeeButtonTimer());
+                    if (feeTimerRoutine != null)
+                        StopCoroutine(feeTimerRoutine);
+                    feeTimerRoutine = StartCoroutine(SetFeeButtonTimer());
                 }
             }
         }
