@@ -93,8 +93,8 @@ public class DropDownLongListCompound : ConvergedMonoBehaviour {
     public void AddItem(String label, object data) {
         // Both indices equal the running count, so before any filtering Item1 and Item2 match the
         // position.
-        _originalList.Add((_currentList.Count, _currentList.Count, label, data));
-        _currentList.Add((_currentList.Count, _currentList.Count, label, data));
+        _originalList.Add((_originalList.Count, _originalList.Count, label, data));
+        _currentList.Add((_originalList.Count - 1, _currentList.Count, label, data));
 
         if (!isInputMode && selectedItemIndex == -1 && !isEmptyByDefault) {
             selectedItemIndex = 0;
@@ -118,8 +118,8 @@ public class DropDownLongListCompound : ConvergedMonoBehaviour {
         if (isEmptyByDefault) 
             label.text = "";
         
-        // Rows taken from the pool are destroyed here rather than returned to it.
-        itemGoList.ForEach (GameObject.Destroy);
+        // Rows taken from the pool are returned to it.
+        itemGoList.ForEach (row => _pool.CollectGameObjectToPool(row.gameObject));
         itemGoList.Clear ();
         _currentList.Clear();
         _originalList.Clear();
