@@ -106,7 +106,7 @@ namespace ZenbeRix.Common.Scripts.HTMLGameObjectBuilder
                 // Image and item blocks are deserialized as a single <p> element, so any text
                 // before the first "<p" or after the first "</p>" is moved out into its own block
                 // first. After each move, index-- makes the loop revisit the same position.
-                if (htmlBlock.IndexOf("img") >= 0)
+                if (htmlBlock.IndexOf("<img") >= 0)
                 {
                     int p_1stTag = htmlBlock.IndexOf("<p");
                     // Text before "<p" is inserted at the current index, so the revisit handles
