@@ -16,19 +16,25 @@ namespace ZenbeRix.Common.Scripts
         [SerializeField] private TMPro.TextMeshProUGUI currency;
         [SerializeField] private NumericStepper numericStepper;
         [SerializeField] private Button commitButton;
+        private EventTrigger.Entry commitEntry;
 
         public void Show(string title, string currency, Action<int> OnCommit)
         {
             this.title.text = title;
             this.currency.text = currency;
             numericStepper.SetValues(decimal.One, 10000, decimal.One, decimal.One);
-            // Each Show call adds a new EventTrigger, so earlier commit callbacks keep firing too.
-            EventTrigger trigger = commitButton.gameObject.AddComponent<EventTrigger>();
+            // Each Show call reuses the EventTrigger and replaces the earlier commit callback.
+            EventTrigger trigger = commitButton.gameObject.GetComponent<EventTrigger>();
+            if (trigger == null)
+                trigger = commitButton.gameObject.AddComponent<EventTrigger>();
+            if (commitEntry != null)
+                trigger.triggers.Remove(commitEntry);
             EventTrigger.Entry pointerDown = new EventTrigger.Entry();
             pointerDown.eventID = EventTriggerType.PointerDown;
             // Commits on pointer down, not on click.
             pointerDown.callback.AddListener((e) => OnCommit?.Invoke(numericStepper.GetCurrentValue()));
             trigger.triggers.Add(pointerDown);
+            commitEntry = pointerDown;
         }
     }
 }
