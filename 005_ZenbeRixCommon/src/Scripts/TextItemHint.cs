@@ -17,12 +17,11 @@ namespace ZenbeRix.Common.Scripts
             // enter for the new link.
             if (lastIndex != index)
             {
-                // A value of -1 means no link. The events have no null check, so a change throws
-                // if no handler is subscribed.
+                // A value of -1 means no link. An event with no handler subscribed is skipped.
                 if (index > -1)
-                    OnMouseEnter(index);
+                    OnMouseEnter?.Invoke(index);
                 else
-                    OnMouseOut(index);
+                    OnMouseOut?.Invoke(index);
             }
             lastIndex = index;
         }
