@@ -29,14 +29,19 @@ namespace ZenbeRix.Common.Smiles.Scripts
 
         private SmilesDataProvider dataProvider;
 
-        private void Start()
+        protected override void Awake()
         {
-            // The static instance is only set in Start, so earlier access sees null or an older
+            base.Awake();
+            // The static instance is only set in Awake, so earlier access sees null or an older
             // instance.
             Instance = this;
-            // Clears any subscribers left over, so listeners must subscribe after this Start has
+            // Clears any subscribers left over, so listeners must subscribe after this Awake has
             // run.
             OnSmilesListLoaded = null;
+        }
+
+        private void Start()
+        {
             dataProvider = GetComponent<SmilesDataProvider>();
         }
 
