@@ -32,6 +32,8 @@ namespace ZenbeRix.Common.SoundSystem.SoundController
 
         private Action _coroutineCallback;
 
+        private Coroutine _fadeCoroutine;
+
         private bool _isPlayingNow;
 
         private int _currentTrackNumber;
@@ -81,7 +83,7 @@ namespace ZenbeRix.Common.SoundSystem.SoundController
             {
                 // Fades out from the current volume over 3 seconds; the clip is cleared only when
                 // the fade finishes.
-                StartCoroutine(StartFade(_musicSource, 3.0f, _musicSource.volume, 0.0f, () =>
+                _fadeCoroutine = StartCoroutine(StartFade(_musicSource, 3.0f, _musicSource.volume, 0.0f, () =>
                 {
                     _isPlayingNow = false;
                     _musicSource.Stop();
@@ -118,10 +120,9 @@ namespace ZenbeRix.Common.SoundSystem.SoundController
                     return;
                 }
                 var track = _tracksCache[_currentTheme.Music.Source[_currentTrackNumber].Url];
-                _coroutineCallback?.Invoke();
-                StopAllCoroutines();
                 if (track != _musicSource.clip)
                 {
+                    StopFade();
                     SetNewTrack(track);
                 }
             }
@@ -151,22 +152,29 @@ namespace ZenbeRix.Common.SoundSystem.SoundController
                     if(clipsList.Count == 0) return;
                     curTrack = clipsList[UnityEngine.Random.Range(0, clipsList.Count)];
                 }
-                _coroutineCallback?.Invoke();
-                StopAllCoroutines();
                 if (curTrack != _musicSource.clip)
                 {
+                    StopFade();
                     SetNewTrack(curTrack);
                 }
             }
         }
 
+        private void StopFade()
+        {
+            var fade = _fadeCoroutine;
+            _coroutineCallback?.Invoke();
+            if (fade != null) StopCoroutine(fade);
+            if (_fadeCoroutine != null) StopCoroutine(_fadeCoroutine);
+        }
+
         private void SetNewTrack(AudioClip newTrack)
         {
             // Fades the old clip out over 3 seconds and then fades the new one in over 3 seconds;
-            // the new clip is not started with Play here.
+            // the new clip is started with Play once the fade-out finishes.
             if(_isPlayingNow)
             {
-                StartCoroutine(StartFade(_musicSource, 3.0f, 1.0f, 0.0f, () =>
+                _fadeCoroutine = StartCoroutine(StartFade(_musicSource, 3.0f, 1.0f, 0.0f, () =>
                 {
                     if (_isDebug)
                     {
@@ -174,7 +182,8 @@ namespace ZenbeRix.Common.SoundSystem.SoundController
                     }
                     _musicSource.volume = 0.0f;
                     _musicSource.clip = newTrack;
-                    StartCoroutine(StartFade(_musicSource, 3.0f, 0.0f, 1.0f));
+                    _musicSource.Play();
+                    _fadeCoroutine = StartCoroutine(StartFade(_musicSource, 3.0f, 0.0f, 1.0f));
                 }));
             }
             else
@@ -186,7 +195,7 @@ namespace ZenbeRix.Common.SoundSystem.SoundController
                 _musicSource.volume = 0.0f;
                 _musicSource.clip = newTrack;
                 _musicSource.Play();
-                StartCoroutine(StartFade(_musicSource, 3.0f, 0.0f, 1.0f));
+                _fadeCoroutine = StartCoroutine(StartFade(_musicSource, 3.0f, 0.0f, 1.0f));
                 // Marks playback as started so Update can notice when the clip ends.
                 _isPlayingNow = true;
             }
