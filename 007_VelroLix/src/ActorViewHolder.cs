@@ -39,6 +39,7 @@ namespace VelroLix {
             returnViewIfNeeded();
             View.Value = _actorsViewService.GetActor(clientInfo, _3DActorGrid, GetComponent<ActorMoveController>().LastMovingPoint, _actorHeight.Value);
             _clientInfo = clientInfo;
+            _currentPrototype = null;
             GetComponent<ActorsVisibilityController>().ApplyAlphaBasedOnProximityToHero();
         }
 
