@@ -8,8 +8,9 @@ namespace VelroLix
 
         public void Suspend()
         {
-            // Calling Suspend twice saves 0, and Unsuspended then leaves time stopped.
-            _originalScale = Time.timeScale;
+            // Calling Suspend twice keeps the scale saved by the first call.
+            if (Time.timeScale != 0)
+                _originalScale = Time.timeScale;
             Time.timeScale = 0;
             Debug.Log("Suspended");
         }
