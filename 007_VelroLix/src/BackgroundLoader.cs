@@ -46,6 +46,11 @@ namespace VelroLix {
 				this.WhatWeAreRequestingFor = url;
 				// Each started request raises the started counter; it is lowered on finish or
 				// cancel, keeping started and finished in balance.
+				if (this._bytesLoadingCT != null) {
+					this._bytesLoadingCT.Dispose();
+					this._bytesLoadingCT = null;
+					this._numberOfGraphicsLoadingsStarted.Publish(this._numberOfGraphicsLoadingsStarted.Value - 1);
+				}
 				this._numberOfGraphicsLoadingsStarted.Publish(this._numberOfGraphicsLoadingsStarted.Value + 1);
 				// Empty or null replies are ignored, so the loader waits for a usable one.
 				this._bytesLoadingCT = this._server.Interface.GetRequestBytesObservable(url).Where((bin) => bin != null && bin.Length != 0).Subscribe((bin) => {
@@ -63,7 +68,9 @@ namespace VelroLix {
 					this._loadingTimeDiagnosticsStopwatch.Value.Stop("Location backgrounds instantiating");
 					// Point filtering keeps pixel edges sharp when the image is scaled.
 					texture.filterMode = FilterMode.Point;
+					var previousTexture = this.Background.Value;
 					this.Background.Value = texture;
+					if (previousTexture != null && previousTexture != texture) UnityEngine.Object.Destroy(previousTexture);
 					this.State = LoaderState.Loaded;
 					this._numberOfGraphicsLoadingsFinished.Publish(this._numberOfGraphicsLoadingsFinished.Value + 1);
 					this.FogMayBeReleased.Value = true;
