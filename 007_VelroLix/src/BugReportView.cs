@@ -240,7 +240,7 @@ namespace VelroLix
             NetworkExtensions.PostRequest(bugSendingUrl, debugFormData).Subscribe(answer =>
             {
                 Debug.Log("Bugreport send confirmed.");
-            });
+            }, error => Debug.Log($"Bugreport send failed: {error.Message}"));
         }
 
         /// <summary>
@@ -252,8 +252,8 @@ namespace VelroLix
         }
 
         /// <summary>
-        /// Disables the button until the server answers. It is enabled again only in the success
-        /// callback.
+        /// Disables the button until the server answers. It is enabled again when the request
+        /// succeeds or fails.
         /// </summary>
         public void Submit()
         {
@@ -308,6 +308,10 @@ namespace VelroLix
                 Debug.Log("Bugreport send confirmed.");
                 _submitButton.interactable = true;
                 IsShowing = false;
+            }, error =>
+            {
+                Debug.Log($"Bugreport send failed: {error.Message}");
+                _submitButton.interactable = true;
             });
         }
 
