@@ -1,4 +1,5 @@
-// Stand-in for UniRx: ObserveEveryValueChanged (a value polled each frame), UnityEvent.AsObservable and AddTo.
+// Stand-in for UniRx: ObserveEveryValueChanged (a value polled each frame), UnityEvent.AsObservable and AddTo
+// (to a collection, or to a component: disposed when its game object is destroyed).
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -48,5 +49,22 @@ namespace UniRx
             container.Add(disposable);
             return disposable;
         }
+
+        public static T AddTo<T>(this T disposable, UnityEngine.Component component) where T : IDisposable
+        {
+            if (component == null) { disposable.Dispose(); return disposable; }
+            var trigger = component.GetComponent<ObservableDestroyTrigger>();
+            if (trigger == null) trigger = component.gameObject.AddComponent<ObservableDestroyTrigger>();
+            trigger.Disposables.Add(disposable);
+            return disposable;
+        }
+    }
+
+    /// <summary>Disposes what AddTo gave it when its game object is destroyed.</summary>
+    public class ObservableDestroyTrigger : UnityEngine.MonoBehaviour
+    {
+        internal readonly List<IDisposable> Disposables = new List<IDisposable>();
+
+        private void OnDestroy() => Disposables.ForEach(d => d.Dispose());
     }
 }

@@ -53,14 +53,15 @@ namespace VelroLix.BugReports
 
             // Pairs each trigger with the buffer that its own emission closed.
             var reportObservable = messagesBeforeThat
-                .CombineLatest(triggeringMessagesForAllExceptViewer, (messagesBeforeThat, reportedMessage) => (reportedMessage, messagesBeforeThat));
+                .Zip(triggeringMessagesForAllExceptViewer, (messagesBeforeThat, reportedMessage) => (reportedMessage, messagesBeforeThat));
 
             reportObservable
                 .Do(_ =>
                 {
                     _beforeBugReportShowed?.Invoke();
                 })
-                .Subscribe(args => _view.Show(args.reportedMessage, args.messagesBeforeThat));
+                .Subscribe(args => _view.Show(args.reportedMessage, args.messagesBeforeThat))
+                .AddTo(this);
 
             var viewStateObserver = _view.ObserveEveryValueChanged(view => view.IsShowing);
 
@@ -72,18 +73,19 @@ namespace VelroLix.BugReports
                 .Subscribe(_ =>
                 {
                     _afterBugReportClosed?.Invoke();
-                });
+                })
+                .AddTo(this);
 
             // Holds every log line for the whole session without limit; silent reports send all of
             // it.
             var listOfLogs = new List<LogCallbackEventArgs>();
             
-            messagesObservable.Subscribe(a => listOfLogs.Add(a));
+            messagesObservable.Subscribe(a => listOfLogs.Add(a)).AddTo(this);
 
             _silentBugs.ReactiveValue.Subscribe(silentBug =>
             {
                 _view.SendSilentBug(silentBug, listOfLogs);
-            });
+            }).AddTo(this);
 
             _cheatStrings.ReactiveValue.Subscribe(possibleCheat =>
             {
@@ -92,7 +94,7 @@ namespace VelroLix.BugReports
                 {
                     Throw();
                 }
-            });
+            }).AddTo(this);
 
             #endregion
         }
