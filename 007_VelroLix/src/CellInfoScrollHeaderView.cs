@@ -31,10 +31,10 @@ namespace VelroLix
 		public void Initialize(bool isBattle, bool[] groups, int[] partiesCounts)
 		{
             _alliesText.text = _convergence.GetLocalizedString("LocationClient.GameGridCellDetailsFormHeader_ally");
-			_rivalsNumberText.text = _convergence.GetLocalizedString("LocationClient.GameGridCellDetailsFormHeader_enemy");
+			_rivalsText.text = _convergence.GetLocalizedString("LocationClient.GameGridCellDetailsFormHeader_enemy");
 			(groups[0] ? _alliesNumberText : _rivalsNumberText).text = $"({partiesCounts[0]})";
 			if (isBattle)
-				_rivalsText.text = $"({partiesCounts[1]})";
+				_rivalsNumberText.text = $"({partiesCounts[1]})";
 			else
 			{
 				(!groups[0] ? _allies : _opponents).gameObject.SetActive(false);
