@@ -34,6 +34,7 @@ namespace VelroLix.CharacterInfo.Main
         [SerializeField] private Color _grayColor; 
         [SerializeField] private CharacterInfoLayoutElement _element;
         [SerializeField] private RowsBackgroundManager _bgManager;
+        private bool _started;
 
         internal override void SetModel(UserInfo userInfo)
         {
@@ -47,6 +48,7 @@ namespace VelroLix.CharacterInfo.Main
             _regionRow.SetData(userInfo.Region, _standardColor, string.IsNullOrEmpty(userInfo.Region), null);
             _sentenceRow.SetData(userInfo.Sentence, _standardColor, string.IsNullOrEmpty(userInfo.Sentence), null);
             _invisibilityRow.gameObject.SetActive(userInfo.Invisibility);
+            if (_started) Start();
             
             // The sentence row is hidden entirely when there is no sentence, not just shown as
             // "-".
@@ -60,11 +62,12 @@ namespace VelroLix.CharacterInfo.Main
         }
 
         /// <summary>
-        /// Status and invisibility text are set here and not in SetModel, so they are filled only
-        /// if a model was given before Start runs.
+        /// Status and invisibility text are set here; SetModel calls this again once Start has run,
+        /// so a later model also fills them.
         /// </summary>
         void Start()
         {
+            _started = true;
             if (_userInfo == null) return;
             _statusRow.SetData(
                 Convergence.Ask<IRawLocalizationDataProvider>().GetLocalizedString(_userInfo.Status ? "Clan.ClanMembersView_online" : "Clan.ClanMembersView_offline"),
