@@ -12,12 +12,15 @@ namespace VelroLix.CharacterInfo.Main
         [SerializeField] private TMP_InputField _inputField;
 
         [SerializeField] private NameController _parentController;
+
+        private string _savedName;
         
         internal override void SetModel(UserInfo userInfo)
         {
             base.SetModel(userInfo);
             
             _inputField.text = userInfo.PersonalName;
+            _savedName = userInfo.PersonalName;
             
             // Listeners are reset on every SetModel so repeated calls do not stack handlers.
             _inputField.onValueChanged.RemoveAllListeners();
@@ -25,12 +28,15 @@ namespace VelroLix.CharacterInfo.Main
         }
 
         /// <summary>
-        /// Because of this, Cancel does not restore the name already held in the model; it is only
-        /// left unsaved.
+        /// Because of this, Cancel puts back the name the model held when editing began.
         /// </summary>
         public void OnNameChanged(string value) => _userInfo.PersonalName = value;
 
-        public void OnCancelClicked() => _parentController.SetEdited(false);
+        public void OnCancelClicked()
+        {
+            _userInfo.PersonalName = _savedName;
+            _parentController.SetEdited(false);
+        }
 
         public void OnOkClicked()
         {
