@@ -18,7 +18,14 @@ namespace VelroLix.CharacterInfo.Specs
 
         private SpecsModelLoaderController _loader;
 
-        private void OnEnable() => _preloaderGO.SetActive(true);
+        private void OnEnable()
+        {
+            // A loaded tab keeps its content; a load whose answers were dropped while the tab was
+            // hidden runs again, so the preloader is hidden when it completes.
+            if (_mainGO.activeSelf) return;
+            _preloaderGO.SetActive(true);
+            _loader?.LoadModel(onLoad);
+        }
 
         private IEnumerator Start()
         {
@@ -35,6 +42,8 @@ namespace VelroLix.CharacterInfo.Specs
 
         private void onLoad(SpecsModel battleSpecsModel, SpecsModel reputationSpecsModel)
         {
+            // A load left running while the tab was hidden may end after the one its return started.
+            if (_mainGO.activeSelf) return;
             _preloaderGO.SetActive(false);
             _mainGO.SetActive(true);
 
