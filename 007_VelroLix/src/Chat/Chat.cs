@@ -97,6 +97,7 @@ namespace VelroLix.Chat
             _settingsCT?.Dispose(); _settingsCT = null;
             _minimizedCT?.Dispose(); _minimizedCT = null;
             _channelCT?.Dispose(); _channelCT = null;
+            _clearedMessagesTimeCT?.Dispose(); _clearedMessagesTimeCT = null;
         }
 
         private void applySettings(ChatChannelSettings settings)
