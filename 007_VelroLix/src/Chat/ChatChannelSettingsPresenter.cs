@@ -171,10 +171,6 @@ namespace VelroLix.Chat {
 
             _view.SetActive(true);
             _windowsJuggler.SetFocused(this.GetComponent<IFocusableWindow>());
-
-            // OnApply is invoked here as soon as the window opens for a session, as well as from
-            // the apply button.
-            newSession.OnApply?.Invoke();
         }
 
         private void subscribe(ChatChannelSettingsEditingSession session) {
