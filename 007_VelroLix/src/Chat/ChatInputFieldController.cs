@@ -64,7 +64,7 @@ namespace VelroLix.Chat
 				// written in.
 				if (!canWriteIn(_currentChatChannel.Value))
 					_chatChannelWanted.Publish(ChatChannel.Common);
-			});
+			}).AddTo(this);
 
 			_contextMenuActions.ReactiveValue.Where(a => a.Type == ContextMenuActionType.sendPrivateMessage).Subscribe(
 				action => {
@@ -74,7 +74,7 @@ namespace VelroLix.Chat
 					// Private prefixes fall back to the Private channel instead.
 					if (!canWriteIn(_currentChatChannel.Value))
 						_chatChannelWanted.Publish(ChatChannel.Private);
-				});
+				}).AddTo(this);
 
 			_contextMenuActions.ReactiveValue.Where(a => a.Type == ContextMenuActionType.sendMessage).Subscribe(
 				action => {
@@ -83,7 +83,7 @@ namespace VelroLix.Chat
 
 					if (!canWriteIn(_currentChatChannel.Value))
 						_chatChannelWanted.Publish(ChatChannel.Common);
-				});
+				}).AddTo(this);
 
 			// Both link handlers watch the same stream; the type filter decides which prefix a
 			// click produces.
@@ -93,7 +93,7 @@ namespace VelroLix.Chat
 
 					if (!canWriteIn(_currentChatChannel.Value))
 						_chatChannelWanted.Publish(ChatChannel.Private);
-				});
+				}).AddTo(this);
 
 			_chatMessageLinkOnMouseClick.ReactiveValue.Where(l => l != null && l is MarkupAddressedMessageLink).Subscribe(
 				link => {
@@ -102,7 +102,7 @@ namespace VelroLix.Chat
 
 					if (!canWriteIn(_currentChatChannel.Value))
 						_chatChannelWanted.Publish(ChatChannel.Common);
-				});
+				}).AddTo(this);
 		}
 
 		/// <summary>
