@@ -19,10 +19,13 @@ namespace VelroLix.Chat
 		[SerializeField]
 		private ChatChannelReactiveStatefulValue _chatChannel;
 
+		private IBattleLogModel _model;
+
 		private void Start()
 		{
 			IBattleLogModelProvider provider = _convergence.Value.Ask<IBattleLogModelProvider>();
 			IBattleLogModel model = provider.GetBattleLogModel();
+			_model = model;
 			// Existing messages are replayed before subscribing so the chat also holds lines
 			// logged before this component started.
 			IEnumerable<IBattleLogTextMessageModel> existingTextMessages = model.GetAllTextMessages();
@@ -33,6 +36,15 @@ namespace VelroLix.Chat
 			model.OnClear += onClear;
 			model.OnTextMessageAdded += onMessageAdd;
 
+		}
+
+		private void OnDestroy()
+		{
+			if (_model == null) return;
+
+			_model.OnClear -= onClear;
+			_model.OnTextMessageAdded -= onMessageAdd;
+			_model = null;
 		}
 
 		private void onMessageAdd(IBattleLogTextMessageModel message)
