@@ -247,7 +247,7 @@ namespace VelroLix.Chat
 
 			// Icon folder is the image URL up to its last slash, for example "a/b/c.png" gives
 			// "a/b"; a null UrlImg gives null.
-			IconsPath = UrlImg?.Substring(0, UrlImg.LastIndexOf('/'));
+			IconsPath = UrlImg?.Substring(0, Math.Max(0, UrlImg.LastIndexOf('/')));
 
 			if (message.Item == null)
 			{
