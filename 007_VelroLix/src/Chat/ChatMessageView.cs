@@ -118,6 +118,11 @@ namespace VelroLix.Chat
             System.DateTime dtDateTime = new System.DateTime(1970, 1, 1, 0, 0, 0, 0, System.DateTimeKind.Utc);
             dtDateTime = dtDateTime.AddSeconds(message.Time).ToLocalTime();
 
+            LeftIndent = 0;
+            _clanIconObject.SetActive(false);
+            _rankIconObject.SetActive(false);
+            _mainText.rectTransform.offsetMin = new Vector2(0, _mainText.rectTransform.offsetMin.y);
+
             if (message.From != null)
             {
                 _raceId = message.From.RaceId;
@@ -125,7 +130,7 @@ namespace VelroLix.Chat
                 _rankId = message.From.Rank;
 
                 // A zero clan or rank id means there is no icon. When both are zero, LeftIndent
-                // stays at its previous value.
+                // stays at zero.
                 if (_clanId != 0)
                     LoadTextureData(_clanIconObject, _clanIconImage, _mainProvider.GetMainHostUrl() + "files/clans/" + StringExtensions.Zerofy(_clanId, 8) + ".png");
 
@@ -184,7 +189,7 @@ namespace VelroLix.Chat
                     for (int i = mcol.Count - 1; i >= 0; i--)
                     {
                         Match match = mcol[i];
-                        s = s.Replace(match.Value, "</noparse><link=a|_blank||" + match.Value + ">" + match.Value + "</link><noparse>");
+                        s = s.Substring(0, match.Index) + "</noparse><link=a|_blank||" + match.Value + ">" + match.Value + "</link><noparse>" + s.Substring(match.Index + match.Length);
                         _links.Insert(0, new MarkupALink("_blank", match.Value));
                     }
                     messageText = "<noparse>" + s + "</noparse>";
@@ -450,6 +455,13 @@ namespace VelroLix.Chat
         public void Deinitialize()
         {
             _links.Clear();
+            foreach (var go in smileGOList)
+                if (go != null)
+                    Destroy(go);
+            smileGOList.Clear();
+            smileList.Clear();
+            hasSmiles = false;
+            wasShowed = false;
             gameObject.SetActive(false);
         }
 
@@ -484,6 +496,7 @@ namespace VelroLix.Chat
         /// </summary>
         private static Dictionary<string, Sprite> _loadedImagesDict = new Dictionary<string, Sprite>();
         private static Dictionary<string, List<UnityEngine.UI.Image>> _loadingImagesDict = new Dictionary<string, List<UnityEngine.UI.Image>>();
+        private static Dictionary<string, List<GameObject>> _loadingContainersDict = new Dictionary<string, List<GameObject>>();
 
         private void LoadTextureData(GameObject container, UnityEngine.UI.Image img, string path)
         {
@@ -498,11 +511,13 @@ namespace VelroLix.Chat
                 // A load for this path is already in flight, so the image is queued and no second
                 // request is made.
                 _loadingImagesDict[path].Add(img);
+                _loadingContainersDict[path].Add(container);
                 return;
             }
             else
             {
                 _loadingImagesDict[path] = new List<UnityEngine.UI.Image>() { img };
+                _loadingContainersDict[path] = new List<GameObject>() { container };
             }
 
             container.SetActive(false);
@@ -515,11 +530,13 @@ namespace VelroLix.Chat
                     if (im != null)
                     {
                         im.sprite = s;
-                        // Only the container of the view that made the request is activated.
-                        // Images queued from other views get the sprite but keep their container
-                        // state.
-                        container.SetActive(true);
                     }
+                // The containers of the requesting view and of every queued view are activated.
+                List<GameObject> containers = _loadingContainersDict[path];
+                foreach (var c in containers)
+                    if (c != null)
+                        c.SetActive(true);
+                containers.Clear();
                 imgs.Clear();
                 imgs = null;
             }, false);
