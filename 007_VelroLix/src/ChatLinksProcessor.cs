@@ -211,9 +211,7 @@ namespace VelroLix {
 					param.Add("art_arr", markupArtLink.Id.ToString());
 				}
 
-				isArtModeLoading = true;
 				xmlProvider.FetchAsync(url, param, delegate (XDocument xDocument) {
-					if (!isArtModeLoading) return;
 					var itemModelsFactory = Convergence.Ask<IItemModelsFactory>();
 					var itemModel = itemModelsFactory.ProduceEmptyModel();
 
