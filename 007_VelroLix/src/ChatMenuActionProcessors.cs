@@ -39,7 +39,7 @@ namespace VelroLix
         {
             // Subscribed in Start so that the providers fetched in Awake are already set when the
             // first action comes in.
-            _chatActions.ReactiveValue.Subscribe(onChatActs);
+            _chatActions.ReactiveValue.Subscribe(onChatActs).AddTo(this);
         }
 
         private void onChatActs(ContextMenuAction action)
