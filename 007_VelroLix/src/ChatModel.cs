@@ -228,8 +228,8 @@ namespace VelroLix {
         }
 
         /// <summary>
-        /// The flag is cleared only in the success callback. A failed fetch leaves it set, so
-        /// polling stops until serverInteractionIsForbidden resets it.
+        /// The flag is cleared in the success callback, and a failed fetch clears it as well so
+        /// polling is retried after a short wait.
         /// </summary>
         public void UpdateChat() {
             if(!isChatUpdating) {
@@ -343,7 +343,7 @@ namespace VelroLix {
                 .Do(response => {
                     // A parse error makes onChatMessageCome return default, and here the callback
                     // simply exits, so no timer is changed.
-                    if (response.Equals(null))
+                    if (EqualityComparer<ChatResponse>.Default.Equals(response, default(ChatResponse)))
                         return;
 
                     switch (channel) {
@@ -412,9 +412,11 @@ namespace VelroLix {
                 sucessCallback?.Invoke();
             },
             (error) => {
-                // A failure only logs the error. The callback does not run, so the updating flag
-                // stays set.
+                // A failure logs the error, clears the updating flag and waits before the next
+                // poll, as after a server error.
                 Debug.LogError("ChatModel: XML document  failed to load, sorry. " + error);
+                _timeBeforeNextServerRequest = 5f;
+                isChatUpdating = false;
             });
         }
 
