@@ -21,9 +21,9 @@ namespace VelroLix
 			// With _random set, the delay is drawn between _randomMin and _randomMax; otherwise
 			// _delay is used.
 			var delay = _random ? UnityEngine.Random.Range(_randomMin, _randomMax) : _delay;
-			// Interval fires repeatedly, so done() runs once per period until the state exits and
-			// disposes it.
-			_ct = Observable.Interval(TimeSpan.FromSeconds(delay)).Subscribe(_ => done());
+			// Timer fires once, so done() runs a single time after the delay unless the state exits
+			// and disposes it first.
+			_ct = Observable.Timer(TimeSpan.FromSeconds(delay)).Subscribe(_ => done());
 		}
 
 		public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
