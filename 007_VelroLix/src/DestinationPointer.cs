@@ -119,9 +119,8 @@ namespace VelroLix
                 else
                 {
                     _lastMouseOverCellGlobalPosition = mouseOverCell.GlobalCoordinates;
-                    // A cell with no entry in the actor dictionary skips this whole block, so the
-                    // cursor view and the cached flag keep their values from the previous cell.
-                    if (_gridActors.Value.ContainsKey(mouseOverCell.GlobalCoordinates))
+                    // Every newly hovered cell runs this block, whether or not it has an entry in
+                    // the actor dictionary.
                     {
                         var someoneInCell = false;
                         if (_gridActors.Value.ContainsKey(mouseOverCell.GlobalCoordinates))
@@ -177,10 +176,11 @@ namespace VelroLix
                                     {
                                         _findPathCT?.Dispose();
                                         _findPathCT = null;
-                                        // This assigns the captured local after the frame has used
-                                        // it, so the path result does not reach the color or the
-                                        // cache of this frame.
+                                        // The path result is stored in the cache while the pointer
+                                        // stays on this cell, so the following frames show it.
                                         mouseOverCellIsTraversable = path != null && path.Count > 0;
+                                        if (_lastMouseOverCellGlobalPosition == mouseOverCell.GlobalCoordinates)
+                                            _mouseOverCellIsTraversableCache = mouseOverCellIsTraversable;
                                     });
                             }
                         }
@@ -208,10 +208,9 @@ namespace VelroLix
                 if (_mapGraph.Value.ContainsLocation(_mouseDownLocationId))
                 {
                     var mouseDownCell = _mapGraph.Value.GetCellByCellLocalCoordinates(_mouseDownLocationId, _mouseDownLocalPosition);
-                    if (_gridActors.Value.ContainsKey(mouseDownCell.GlobalCoordinates))
                     {
                         var someoneInCell = false;
-                        var actors = _gridActors.Value[mouseDownCell.GlobalCoordinates];
+                        var actors = _gridActors.Value.ContainsKey(mouseDownCell.GlobalCoordinates) ? _gridActors.Value[mouseDownCell.GlobalCoordinates] : null;
                         if (_gridActors.Value.ContainsKey(mouseDownCell.GlobalCoordinates))
                         {
                             actors = _gridActors.Value[mouseDownCell.GlobalCoordinates];
