@@ -154,6 +154,7 @@ namespace VelroLix
 		private void removeFromObjectsCache()
 		{
 			if (_gridActors == null) return;
+			if (_grid.Value == null) return;
 			// The cell is read from the grid, not from the cached coordinates, so this must run
 			// before the transform moves.
 			if (_grid.Value.ContainsChild(transform))
