@@ -178,8 +178,9 @@ namespace VelroLix.FlashRewrittenClassStructure.config {
 			// Without gfxPacksSizes both packs are assumed to be 100000 in size.
 			if (FlashSubstitutes.FlashSubstitutes.IsTrue(vars["gfxPacksSizes"])) {
 				var sizes = ((string)vars["gfxPacksSizes"]).Split(new Char[]{','});
+				GfxPacksSizes = new FlashArray();
 				foreach (var size in sizes)
-					GfxPacksSizes[size] = Convert.ToInt32(size);
+					GfxPacksSizes.Add(Convert.ToInt32(size));
 			} else GfxPacksSizes = new FlashArray{100000, 100000};
 						
 			// A missing W or H falls back to the current stage size.
@@ -191,7 +192,7 @@ namespace VelroLix.FlashRewrittenClassStructure.config {
 		/// <summary>
 		/// Hook for subclasses, called last in parseFlashVars; it does nothing here.
 		/// </summary>
-		protected void parseAdditionalFlashVars() {
+		protected virtual void parseAdditionalFlashVars() {
 			
 		}
 	}
