@@ -19,8 +19,8 @@ namespace VelroLix.FlashRewrittenClassStructure.locations
         {
             // Odd rows shift by half a width: (2,1) gives x = 2*60+30 = 150.
             int x = px * Width + (py % 2 == 1 ? W2 : 0);
-            // Rows overlap by half a height, so each row adds 22 pixels: row 3 gives y = 66.
-            int y = py * Height - py * H2;
+            // Rows overlap by a quarter of a height, so each row adds 33 pixels: row 3 gives y = 99.
+            int y = py * Height - py * H3;
 
             return new Vector2Int(x, y);
         }
