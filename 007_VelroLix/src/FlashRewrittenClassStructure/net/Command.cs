@@ -35,11 +35,11 @@ namespace VelroLix.FlashRewrittenClassStructure.net
         private void writeToByteArray(FlashByteArray byteArray, FlashArray args, FlashArray argsTypes) {
             for (var i = 0; i < argsTypes.Length; i++)
             {
-                if (argsTypes[i] is FlashArray)
+                if (argsTypes[i] is object[])
                 {
                     // An array argument is written as a short element count followed by each
                     // element. For example, {5,6} of bytes gives 00 02 05 06.
-                    int arrayDataLength = (args[i] as object[]).Length;
+                    int arrayDataLength = (int)(args[i] as FlashArray).Length;
                     writeToByteArray(byteArray, new FlashArray { arrayDataLength }, new FlashArray { CommandDataType.Short });
                     int dimensions = (argsTypes[i] as object[]).Length;
                     // Only one-dimensional arrays are encoded. Otherwise an error is logged and no
