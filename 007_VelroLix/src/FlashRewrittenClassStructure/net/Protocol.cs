@@ -131,8 +131,8 @@ namespace VelroLix.FlashRewrittenClassStructure.net
 			Events[6] = new EventsStruct{ name = "CE_RELOAD", args = new FlashArray(null) };
 			Events[7] = new EventsStruct{ name = "CE_RECONNECT", args = new FlashArray(null) };
 			Events[8] = new EventsStruct{ name = "CE_ON_MOVE", args = new FlashArray(null) { CommandDataType.Byte, CommandDataType.Byte, CommandDataType.Byte, CommandDataType.Short } };
-			// Must run after Commands is filled; only command names are cached, and EventIds is
-			// never filled.
+			// Must run after Commands and Events are filled; both command and event names are
+			// cached.
 			createIdsCache();
 		}
 
@@ -146,6 +146,12 @@ namespace VelroLix.FlashRewrittenClassStructure.net
 				// type becomes unusable.
 				short value = Convert.ToInt16(item.Key);
 				CommandIds[name] = value;
+			}
+			foreach (KeyValuePair<object, object> eventItem in Events.ToList())
+			{
+				string eventName = ((EventsStruct)eventItem.Value).name;
+				short eventValue = Convert.ToInt16(eventItem.Key);
+				EventIds[eventName] = eventValue;
 			}
 		}
 
@@ -164,8 +170,7 @@ namespace VelroLix.FlashRewrittenClassStructure.net
 
 		public static object GetEventId(string name)
 		{
-			// Events are never added to EventIds, so this lookup gets nothing from the shown
-			// tables.
+			// The reverse map holds only names from Events.
 			return EventIds[name];
 		}
 
