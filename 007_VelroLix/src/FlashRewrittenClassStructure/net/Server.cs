@@ -195,7 +195,10 @@ namespace VelroLix.FlashRewrittenClassStructure.net
                     // If neither connect nor an error arrives within 7000 ms, the socket is closed
                     // and connect() runs again. Each try raises _socketConnectTries until the
                     // limit of 4.
-                    _socketConnectTimeoutTId = FlashSubstitutes.flash.utils.FlashUtils.setTimeout(new FlashSubstitutes.FlashFunction(new Action(onSocketConnectTimeout)), 7000, new object[] { });
+                    if (!_socket.connected)
+                    {
+                        _socketConnectTimeoutTId = FlashSubstitutes.flash.utils.FlashUtils.setTimeout(new FlashSubstitutes.FlashFunction(new Action(onSocketConnectTimeout)), 7000, new object[] { });
+                    }
                 }
             }
         }
@@ -375,7 +378,7 @@ namespace VelroLix.FlashRewrittenClassStructure.net
         {
             if (_proxyOutCache.Length != 0)
             {
-                _bufferOut = new FlashByteArray((byte[])_proxyOutCache.Shift());
+                _bufferOut = (FlashByteArray)_proxyOutCache.Shift();
                 flush();
             }
         }
@@ -427,7 +430,10 @@ namespace VelroLix.FlashRewrittenClassStructure.net
             FlashByteArray tmp = new FlashByteArray();
             _proxy.ReadBytes(tmp);
             logProtocol("\t\t\t\t\t\t#-RAW-DATA-IN-# " + Hex.fromArray(tmp, true));
-            getProxyData(tmp);
+            if (tmp.Length != 0)
+            {
+                getProxyData(tmp);
+            }
         }
 
         private void onProxyIoError(FlashEvent e)
@@ -1044,6 +1050,7 @@ namespace VelroLix.FlashRewrittenClassStructure.net
                 TMLogger.instance.error("no actionScriptUrl");
             }
             ScriptLauncher.instance.launch(actionScriptUrl, null, new FlashFunction(new Action<string>(_ => {
+                _actionRequestProcess = false;
                 XmlDocument xml = new XmlDocument();
                 xml.LoadXml(_);
                 XmlAttribute reload = xml.DocumentElement?.Attributes["reload"];
@@ -1053,7 +1060,6 @@ namespace VelroLix.FlashRewrittenClassStructure.net
                 {
                     JavaScriptManager.call("js_locFrame", "fl_location_client", "main", "reload");
                 }
-                _actionRequestProcess = false;
             })), new FlashFunction(new Action(() => {
                 _actionRequestProcess = false;
                 onScriptIOError(actionScriptUrl);
