@@ -99,9 +99,9 @@ namespace VelroLix.FlashRewrittenClassStructure.net
             output.AppendLine("status = " + this.Status + "; ");
             output.AppendLine("delay = " + this.Delay + "; ");
             output.AppendLine("[");
-            // Args is null for most failed commands and for null data, so this loop throws in
+            // Args is null for most failed commands and for null data, so this loop is skipped in
             // those cases.
-            for (int i = 0; i < this.Args.Length; i++)
+            for (int i = 0; this.Args != null && i < this.Args.Length; i++)
             {
                 output.Append(this.Args[i]);
                 if (i < this.Args.Length - 1)
