@@ -95,8 +95,7 @@ namespace VelroLix.FlashRewrittenClassStructure.net
         {
             object[] keys;
             FlashSubstitutes.FlashSubstitutes.trace("emulateScriptLaunch " + url);
-            // The URL must contain '?'; without it strArray has one element and reading index 1
-            // throws.
+            // Without '?' strArray has one element and the query string is treated as empty.
             string[] strArray = url.Split(new char[] { '?' });
             string str = strArray[0];
             if (FlashSubstitutes.FlashSubstitutes.IsTrue(GlobalSettings.OuterPlaceForLocal))
@@ -105,7 +104,7 @@ namespace VelroLix.FlashRewrittenClassStructure.net
                 // function name.
                 str = string.Join("", str.Split(new string[] { GlobalSettings.OuterPlaceForLocal }, StringSplitOptions.None));
             }
-            FlashURLVariables functionParams = new FlashURLVariables(strArray[1]);
+            FlashURLVariables functionParams = new FlashURLVariables(strArray.Length > 1 ? strArray[1] : "");
             if (FlashSubstitutes.FlashSubstitutes.IsTrue(@params))
             {
                 keys = @params.Keys;
