@@ -54,8 +54,8 @@ namespace VelroLix.FlashRewrittenClassStructure.net
             output.AppendLine("name = " + this.Name + "; ");
             output.AppendLine("delay = " + this.Delay + "; ");
             output.AppendLine("args = [");
-            // Args is null when the event was unknown or data was empty, so this loop throws then.
-            for (int i = 0; i < this.Args.Length; i++)
+            // Args is null when the event was unknown or data was empty, so this loop is skipped then.
+            for (int i = 0; this.Args != null && i < this.Args.Length; i++)
             {
                 output.Append(this.Args[i]);
                 if (i < this.Args.Length - 1)
