@@ -39,9 +39,9 @@ namespace VelroLix.FlashRewrittenClassStructure.ui {
 
 		public override void dispose() {
 			base.dispose();
-			// Closes whichever alert is currently the last one, which may be a different alert
-			// from this one.
-			closeLast();
+			// Closes the last alert only when it is this one.
+			if (_lastAlert == this)
+				closeLast();
 		}
 
 		private void closeLast() {
