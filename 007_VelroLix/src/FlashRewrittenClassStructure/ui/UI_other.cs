@@ -67,6 +67,11 @@ namespace VelroLix.FlashRewrittenClassStructure.ui
 
         public void rem_anim()
         {
+            if (cur_img != null)
+            {
+                removeChild(cur_img);
+                cur_img = null;
+            }
             if (cur_anim == null) return;
             
             cur_anim.stop();
