@@ -11,6 +11,7 @@ namespace FlashSubstitutes.flash.events
         public readonly string Text;
 
         public FlashTextEvent(string type, bool bubbles = true, bool cancelable = false, string text = "")
+            : base(type, bubbles, cancelable)
         {
             Text = text;
         }
