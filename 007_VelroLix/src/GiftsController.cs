@@ -27,7 +27,12 @@ namespace VelroLix
 
         private GiftsModelLoaderController _loader;
 
-        private void OnEnable() => _preloaderGO.SetActive(true);
+        private void OnEnable()
+        {
+            _preloaderGO.SetActive(true);
+            if (_loader != null && _itemModels == null)
+                _loader.LoadModel(onLoad);
+        }
         
         /// <summary>
         /// Waits one frame before asking for services and starting the load.
