@@ -73,15 +73,16 @@ namespace VelroLix
             var go = _pool.GetNewInstanceOf(_rowPrefab);
             var rt = go.GetComponent<RectTransform>();
             
-            // Only the new row is placed, at its index. Rows already at or after that index are
-            // not shifted, so an insert in the middle overlaps them until a later remove or move
-            // repositions them.
+            // The new row is placed at its index; rows already at or after that index are
+            // shifted down one slot once it is inserted.
             rt.SetParent(_rowsParent);
             rt.SetLocalDefaults();
             rt.offsetMax = new Vector2(0, -RowHeight * i);
             rt.sizeDelta = new Vector2(rt.sizeDelta.x, RowHeight);
             
             _rowsGos.Insert(i, go);
+            for (int j = i + 1; j < _rowsGos.Count; j++)
+                _rowsGos[j].GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -RowHeight * j);
             var ctrlr = go.GetComponent<ListOfPlayersRow>();
             ctrlr.Initialize(elem);
             go.SetActive(true);
