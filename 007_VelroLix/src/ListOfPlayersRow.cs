@@ -291,6 +291,14 @@ namespace VelroLix
             _clan.sprite = null;
             _rank.sprite = null;
 
+            foreach (var loadingImages in _loadingImagesDict.Values)
+            {
+                loadingImages.Remove(_clan);
+                loadingImages.Remove(_rank);
+            }
+            _clan.enabled = true;
+            _rank.enabled = true;
+
             User = null;
         }
 
