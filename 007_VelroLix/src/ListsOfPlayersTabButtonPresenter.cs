@@ -97,7 +97,7 @@ namespace VelroLix
 					// fight the drag; it is switched back on at drop.
 					_scrollRect.vertical = false;
 					float contentY = _scrollContent.localPosition.y;
-					float bottomOffset = _scrollContent.rect.height - scrollableHeight - contentY;
+					float bottomOffset = _scrollContent.rect.height - scrollableHeight + contentY;
 
 					// Near the top edge the content scrolls one unit per frame toward 0, then is
 					// clamped so it never goes negative.
