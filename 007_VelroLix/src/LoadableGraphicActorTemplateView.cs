@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using UnityEngine;
@@ -96,7 +97,7 @@ namespace VelroLix
 
                 // Once parsed graphics exist for every text, the middle slot shows the current
                 // index instead of the parse button.
-                if (_texts.Count == _graphics.Value.Length && _graphic != null && _graphic.Scenes != null && _graphic.Scenes.Length > 0)
+                if (_graphics.Value != null && _texts.Count == _graphics.Value.Length && _graphic != null && _graphic.Scenes != null && _graphic.Scenes.Length > 0)
                 {
                     _graphicIndex.Publish(_currentIndex);
                     GUILayout.Space(24f);
@@ -191,20 +192,20 @@ namespace VelroLix
                 if (line.Contains("name: "))
                     name = line.Split(new string[] { "name: " }, StringSplitOptions.None)[1];
                 else if (line.Contains(" x: "))
-                    x = float.Parse(line.Split(new string[] { "x: " }, StringSplitOptions.None)[1]);
+                    x = float.Parse(line.Split(new string[] { "x: " }, StringSplitOptions.None)[1], CultureInfo.InvariantCulture);
                 else if (line.Contains("  y: "))
-                    y = float.Parse(line.Split(new string[] { "y: " }, StringSplitOptions.None)[1]);
+                    y = float.Parse(line.Split(new string[] { "y: " }, StringSplitOptions.None)[1], CultureInfo.InvariantCulture);
                 else if (line.Contains("width: "))
-                    width = float.Parse(line.Split(new string[] { "width: " }, StringSplitOptions.None)[1]);
+                    width = float.Parse(line.Split(new string[] { "width: " }, StringSplitOptions.None)[1], CultureInfo.InvariantCulture);
                 else if (line.Contains("height: "))
-                    height = float.Parse(line.Split(new string[] { "height: " }, StringSplitOptions.None)[1]);
+                    height = float.Parse(line.Split(new string[] { "height: " }, StringSplitOptions.None)[1], CultureInfo.InvariantCulture);
                 else if (line.Contains("pivot: "))
                 {
                     var split = line.Split(new string[] {"pivot: {x: "}, StringSplitOptions.None);
                     split = split[1].Split(new string[] { "}" }, StringSplitOptions.None);
                     split = split[0].Split(new string[] { ", y: " }, StringSplitOptions.None);
-                    pivotX = float.Parse(split[0]);
-                    pivotY = float.Parse(split[1]);
+                    pivotX = float.Parse(split[0], CultureInfo.InvariantCulture);
+                    pivotY = float.Parse(split[1], CultureInfo.InvariantCulture);
                 }
                 else if (line.Contains("weights"))
                 {
