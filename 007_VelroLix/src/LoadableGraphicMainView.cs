@@ -368,6 +368,7 @@ namespace VelroLix
             _uploadResult = string.Empty;
             _uploadResultColor = default(Color);
             _template = GraphicTemplate.None;
+            _frameDuration = null;
         }
 	}
 }
