@@ -57,7 +57,7 @@ namespace VelroLix
 					_currentIndex = (_currentIndex - 1 + _texts.Count) % _texts.Count;
 				// Frame stepping is shown only once "Распарсить" has produced one graphic per text
 				// and the current graphic has scenes; otherwise the parse button is offered again.
-				if (_texts.Count == _graphics.Value.Length && _graphic != null && _graphic.Scenes != null && _graphic.Scenes.Length > 0) {
+				if (_graphics.Value != null && _texts.Count == _graphics.Value.Length && _graphic != null && _graphic.Scenes != null && _graphic.Scenes.Length > 0) {
 					_graphicIndex.Publish (_currentIndex);
 					GUILayout.Space (24);
 					GUILayout.Label ($"Графика №{_currentIndex}");
@@ -76,8 +76,10 @@ namespace VelroLix
 							var text = _texts[_graphicIndex.Value];
 							var name = _textFileNames[_graphicIndex.Value];
 							// Pairs text and image by identical file name; a text with no
-							// same-named image gives IndexOf -1 and the indexer throws.
+							// same-named image gives IndexOf -1 and is skipped.
 							var textureIndex = _textureFileNames.IndexOf (name);
+							if (textureIndex < 0)
+								continue;
 							var texture = _textures[textureIndex];
 							if (template.Textures == null || !template.Textures.Contains (texture)) {
 								Texture2D[] textures = null;
