@@ -181,11 +181,13 @@ namespace VelroLix
                 return;
             // Only the first non-null graphic is taken; Take(1) completes the subscription, so
             // clearing the handle here lets a later call subscribe again.
-            _bytesCt = lgObservable
+            var loaded = false;
+            var ct = lgObservable
                 .Where(lg => lg != null)
                 .Take(1)
                 .Subscribe(lg =>
                 {
+                    loaded = true;
                     _bytesCt = null;
                     
                     InitializeGraphic(lg);
@@ -196,6 +198,8 @@ namespace VelroLix
                     // read the player's renderers.
                     OnGraphicLoadCallback?.Invoke(lg);
                 });
+            if (!loaded)
+                _bytesCt = ct;
         }
 
         internal void InitializeBehaviour(ObjectsService objectsService, MapObjectsStruct mapObjectsStruct, int swfId, VelroLix.XmlModels.Location.Objects.Type objectXml, List<Action> actions)
@@ -530,8 +534,8 @@ namespace VelroLix
             if (_isEditor.Value)
                 return;
             
-            // isActionProcess blocks repeat requests until the server responds; it is reset only
-            // in the success handler and in DeinitializeGraphic, not in the error handler.
+            // isActionProcess blocks repeat requests until the server responds; it is reset
+            // in the success and error handlers and in DeinitializeGraphic.
             if (!isActionProcess)
             {
                 if (string.IsNullOrEmpty(_action?.Obj_type))
@@ -567,6 +571,7 @@ namespace VelroLix
                     }
                     , error =>
                     {
+                        isActionProcess = false;
                         Debug.LogError($"LoadableGraphicObject: XML document  failed to load, sorry. {error}");
                     }
                     , false);
