@@ -5,6 +5,7 @@ using System.Text;
 using System;
 using Vis.SpriteEditorPro;
 using System.Text.RegularExpressions;
+using System.Globalization;
 
 namespace VelroLix
 {
@@ -84,7 +85,7 @@ namespace VelroLix
 				// When one graphic already exists per group and the selection has scenes, the row
 				// only shows the index; otherwise it offers to build graphics from the pictures
 				// alone.
-				if(_groupedTextures.Count == _graphics.Value.Length
+				if(_graphics.Value != null && _groupedTextures.Count == _graphics.Value.Length
 					&& _graphic != null
 					&& _graphic.Scenes != null
 					&& _graphic.Scenes.Length > 0)
@@ -98,12 +99,12 @@ namespace VelroLix
 				{
 					if(GUILayout.Button("Только картинки"))
 					{
-						var pivot = _graphic.Pivot;
-						var offset = _graphic.Offset;
-						var randomizeStart = _graphic.RandomizeStart;
-						var frameDuration = _graphic.FrameDuration;
-						var frameSize = _graphic.FrameSize;
-						var offset2 = _graphic.Offset2;
+						var pivot = _graphic?.Pivot ?? default;
+						var offset = _graphic?.Offset ?? default;
+						var randomizeStart = _graphic?.RandomizeStart ?? default;
+						var frameDuration = _graphic?.FrameDuration ?? default;
+						var frameSize = _graphic?.FrameSize ?? default;
+						var offset2 = _graphic?.Offset2 ?? default;
 
 						// The array is published empty and filled slot by slot as each group is
 						// processed.
@@ -178,7 +179,7 @@ namespace VelroLix
 			{
 				GUILayout.BeginHorizontal();
 
-				if(GUILayout.Button("<<"))
+				if(GUILayout.Button("<<") && _graphics.Value != null && _graphics.Value.Length > 0)
 				{
 					_currentIndex = (_currentIndex - 1 + _graphics.Value.Length) % _graphics.Value.Length;
 					_graphicIndex.Publish(_currentIndex);
@@ -242,8 +243,8 @@ namespace VelroLix
 
 							var arr = text.Split(',');
 							// X is negated and Y kept: "12,5" gives an offset of (-12, 5).
-							var x = -float.Parse(arr[0]);
-							var y = float.Parse(arr[1]);
+							var x = -float.Parse(arr[0], CultureInfo.InvariantCulture);
+							var y = float.Parse(arr[1], CultureInfo.InvariantCulture);
 							offset2 = new Vector2(x, y);
 						}
 						else
@@ -308,7 +309,7 @@ namespace VelroLix
 					}
 				}
 
-				if(GUILayout.Button(">>"))
+				if(GUILayout.Button(">>") && _graphics.Value != null && _graphics.Value.Length > 0)
 				{
 					_currentIndex = (_currentIndex + 1) % _graphics.Value.Length;
 					_graphicIndex.Publish(_currentIndex);
@@ -532,20 +533,20 @@ namespace VelroLix
 				if(line.Contains("name: "))
 					name = line.Split(new string[]{"name: "}, StringSplitOptions.None)[1];
 				else if(line.Contains(" x: "))
-					x = float.Parse(line.Split(new string[]{"x: "}, StringSplitOptions.None)[1]);
+					x = float.Parse(line.Split(new string[]{"x: "}, StringSplitOptions.None)[1], CultureInfo.InvariantCulture);
 				else if(line.Contains("  y: "))
-					y = float.Parse(line.Split(new string[]{"y: "}, StringSplitOptions.None)[1]);
+					y = float.Parse(line.Split(new string[]{"y: "}, StringSplitOptions.None)[1], CultureInfo.InvariantCulture);
 				else if(line.Contains("width: "))
-					width = float.Parse(line.Split(new string[]{"width: "}, StringSplitOptions.None)[1]);
+					width = float.Parse(line.Split(new string[]{"width: "}, StringSplitOptions.None)[1], CultureInfo.InvariantCulture);
 				else if(line.Contains("height: "))
-					height = float.Parse(line.Split(new string[]{"height: "}, StringSplitOptions.None)[1]);
+					height = float.Parse(line.Split(new string[]{"height: "}, StringSplitOptions.None)[1], CultureInfo.InvariantCulture);
 				else if(line.Contains("pivot: "))
 				{
 					var tmp = line.Split(new string[]{"pivot: {x: "}, StringSplitOptions.None);
 					tmp = tmp[1].Split(new string[]{"}"}, StringSplitOptions.None);
 					tmp = tmp[0].Split(new string[]{", y: "}, StringSplitOptions.None);
-					pivotX = float.Parse(tmp[0]);
-					pivotY = float.Parse(tmp[1]);
+					pivotX = float.Parse(tmp[0], CultureInfo.InvariantCulture);
+					pivotY = float.Parse(tmp[1], CultureInfo.InvariantCulture);
 				}
 				else if(line.Contains("weights"))
 				{
