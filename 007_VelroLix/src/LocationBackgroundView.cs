@@ -61,6 +61,8 @@ namespace VelroLix
         private IDisposable _ct2;
         private IDisposable _editingStateCt;
         private IDisposable _cellMouseOverLocationIdValueCt;
+        private IDisposable _isEditingCt;
+        private IDisposable _selectedLocIdCt;
         private List<int> _neighbours;
 
         public void Initialize(Action onFinishCallback = null, params object[] arguments)
@@ -84,9 +86,9 @@ namespace VelroLix
                     applyTexture();
                 });           
             var idHolder = GetComponent<LocationController>();
-            // This subscription and the one on _selectedLocIdInEditor are kept in no field, so
-            // Deinitialize does not dispose them.
-            _isEditing.ReactiveValue.Subscribe(isEditing =>
+            // This subscription and the one on _selectedLocIdInEditor are kept in fields, so
+            // Deinitialize disposes them.
+            _isEditingCt = _isEditing.ReactiveValue.Subscribe(isEditing =>
             {
                 if (isEditing)
                 {
@@ -127,7 +129,7 @@ namespace VelroLix
                     _editingStateCt?.Dispose(); _editingStateCt = null;
                 }
             });
-            _selectedLocIdInEditor.ReactiveValue.Subscribe(selectedLocId=>
+            _selectedLocIdCt = _selectedLocIdInEditor.ReactiveValue.Subscribe(selectedLocId=>
             {
                 if (_backgroundInstance != null && selectedLocId == idHolder.Id.Value)
                     _backgroundInstance.material.SetColor("_BaseColor", _editorSelectedColor.Value);
@@ -204,6 +206,8 @@ namespace VelroLix
             _ct?.Dispose();
             _ct1?.Dispose();
             _ct2?.Dispose();
+            _isEditingCt?.Dispose(); _isEditingCt = null;
+            _selectedLocIdCt?.Dispose(); _selectedLocIdCt = null;
             returnTexture();
             State = LocationViewState.Disabled;
             IsDebug = false;
