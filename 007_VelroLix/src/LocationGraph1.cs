@@ -595,10 +595,9 @@ namespace VelroLix
                 var cellsByCoords = _cellsByLocationId[locIds[i]];
                 foreach (var cent in cellsByCoords)
                 {
-                    // The inner dictionary is keyed by local coordinates. Removing that key from
-                    // the global-coordinate index does not remove these cells' global entries, so
-                    // those global entries stay.
-                    _cellsByGlobalCoordinate.Remove(cent.Key);
+                    // The inner dictionary is keyed by local coordinates, so the global-coordinate
+                    // index is cleared by each cell's own global coordinates.
+                    _cellsByGlobalCoordinate.Remove(cent.Value.GlobalCoordinates);
                     _globalCoordinatesByCells.Remove(cent.Value);
                 }
                 _cellsByLocationId.Remove(locIds[i]);
