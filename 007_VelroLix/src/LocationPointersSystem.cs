@@ -78,10 +78,10 @@ namespace VelroLix
                     .Where(c => c != null)
                     .Select(cell => (cell, determineCellType(cell, heroRace)));
                 cellsOverCt?.Dispose();
-                cellsOverCt = cellOverObservable.Subscribe(onCellOver);
+                cellsOverCt = cellOverObservable.Subscribe(onCellOver).AddTo(this);
                 cellsDownCt?.Dispose();
-                cellsDownCt = cellDownObservable.Subscribe(onCellDown);
-            });
+                cellsDownCt = cellDownObservable.Subscribe(onCellDown).AddTo(this);
+            }).AddTo(this);
 
             heroRemovedObservable.Subscribe(_ =>
             {
@@ -95,7 +95,7 @@ namespace VelroLix
                 }
                 cellsOverCt?.Dispose();
                 cellsDownCt?.Dispose();
-            });
+            }).AddTo(this);
         }
 
         private CellType determineCellType(NewLocationGraph.Cell mouseOverCell, ActorRace heroRace)
@@ -146,7 +146,7 @@ namespace VelroLix
                         _gridActors.Value,
                         true);
 
-                    _currentDown = placeOnGrid(path == null || path.Count == 0 ? _moveNonTraversableViewPrefab : _moveTraversableViewPrefab, info.cell.GlobalCoordinates);
+                    _currentDown = placeOnGrid(path == null || path.Count == 0 ? _moveNonTraversableTargetViewPrefab : _moveTraversableTargetViewPrefab, info.cell.GlobalCoordinates);
                     break;
                 case CellType.NonTraversable:
                     if (_currentDown != null)
@@ -169,7 +169,8 @@ namespace VelroLix
                 .ObserveEveryValueChanged(a=>a.Value)
                 .Skip(1)
                 .Where(a=>a==_pointB.Value)
-                .Subscribe(_=> onPathEnded());
+                .Subscribe(_=> onPathEnded())
+                .AddTo(this);
         }
 
         /// <summary>
