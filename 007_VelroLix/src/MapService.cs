@@ -163,7 +163,7 @@ namespace VelroLix
 					return false;
 
 				// Holds while a connection is pending and not yet made.
-				if(!_needToConnect.Value && !_connected.Value)
+				if(_needToConnect.Value && !_connected.Value)
 					return false;
 
 				var locId = _locationId.Value;
