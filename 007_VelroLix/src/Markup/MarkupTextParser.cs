@@ -39,6 +39,8 @@ namespace VelroLix.Markup
         
         private static IntStringDictionaryValue _clans;
 
+        private static int _userTextStart;
+
         /// <summary>
         /// Allocates one set of tag, attribute, parameter, prefix and suffix builders per nesting
         /// depth, so a nested tag never clobbers the buffer of the tag that contains it.
@@ -82,13 +84,23 @@ namespace VelroLix.Markup
             // null will fail.
             _clans = clans;
             
-            if (isUserMsg)
+            try
             {
-                parseMessageRecursivelyForUsers(0, text, 0, linksList);
+                if (isUserMsg)
+                {
+                    _userTextStart = _messageStringBuilder.Length;
+                    parseMessageRecursivelyForUsers(0, text, 0, linksList);
+                    escapeUserText();
+                }
+                else
+                {
+                    parseMessageRecursively(0, text, 0, linksList);
+                }
             }
-            else
+            catch
             {
-                parseMessageRecursively(0, text, 0, linksList);
+                resetBuffers();
+                throw;
             }
 
             // Entities are decoded once over the whole output, after all tags are handled, so that
@@ -220,6 +232,7 @@ namespace VelroLix.Markup
                         // append to false.
                         if (i < text.Length - 5 && (text.Substring(i + 1, 3) == "art" || text.Substring(i + 1, 4) == "user"))
                         {
+                            escapeUserText();
                             append = false;
                             currentStringBuilder.Clear();
                         }
@@ -253,14 +266,17 @@ namespace VelroLix.Markup
                             {
                                 case "user":
                                     (i, var link) = parseUserTag(currentDepth, text, ++i, _messageStringBuilder, true);
+                                    _userTextStart = _messageStringBuilder.Length;
                                     linksList?.Add(link);
                                     break;
                                 case "clan":
                                     (i, link) = parseClanTag(currentDepth, text, ++i, _messageStringBuilder);
+                                    _userTextStart = _messageStringBuilder.Length;
                                     linksList?.Add(link);
                                     break;
                                 case "art":
                                     (i, link) = parseArt(currentDepth, text, ++i, _messageStringBuilder, true);
+                                    _userTextStart = _messageStringBuilder.Length;
                                     linksList?.Add(link);
                                     break;
                                 default:
@@ -350,6 +366,7 @@ namespace VelroLix.Markup
                                     (i, link) = parseArt(currentDepth, text, ++i, _messageStringBuilder, false);
                                     linksList?.Add(link);                                    
                                     break;                                
+                                case "br/":
                                 case "br":
                                     // Line breaks are written as "\n\r". The loop then skips the
                                     // rest of the tag, such as "<br/>" or "<br />", up to its '>'.
@@ -617,6 +634,11 @@ namespace VelroLix.Markup
                                         attributeDSB.Clear();
                                     }
                                 }
+                                else if (paramContent.Count(c => c == '"') % 2 != 0)
+                                {
+                                    // A quoted value containing spaces stays in one parameter.
+                                    attributeDSB.Append(symbol);
+                                }
                                 else
                                 {
                                     currentParams.Add(attributeDSB.ToString());
@@ -795,10 +817,6 @@ namespace VelroLix.Markup
             throw new ApplicationException("MarkupTextParser: b tag hasn't been closed. Full text: " + text);
         }
 
-        /// <summary>
-        /// A while loop is used instead of for, so the id-only case can advance the index itself
-        /// and keep scanning.
-        /// </summary>
         private static int parseSpan(int currentDepth, string text, int i, StringBuilder resultSB, List<MarkupLinkBase> linksList)
         {
             using (var attributeDSB = _attributeStringBuilders[currentDepth])    
@@ -829,13 +847,12 @@ namespace VelroLix.Markup
                             }
                             else
                             {
-                                // An id attribute without a style is skipped. The index moves past
-                                // the '>', so the following text is read as attribute characters
-                                // up to the next '>'.
+                                // An id attribute without a style is skipped, and the content is
+                                // parsed as for a span without attributes.
                                 if (attributeContent.Contains("id=\""))
                                 {
-                                    i++;
-                                    continue;
+                                    i = parseMessageRecursively(currentDepth + 1, text, ++i, linksList);
+                                    return i;
                                 }
 
                                 throw new ApplicationException("MarkupTextParser: unknown span-tag content \"" + attributeContent + "\". Full text: " + text);
@@ -1057,7 +1074,7 @@ namespace VelroLix.Markup
                     suffixBuilder.Insert(0, "</b></color>");
                     return;
                 case "color":
-                    var color = parseColor(currentValue);
+                    var color = parseColor(currentValue.Trim().TrimStart('#'));
                     // These two deep blues are replaced with the same light blue as the default
                     // link style, presumably for readability on the game's background.
                     if (color.ToLower() == "0c00c4" || color.ToLower() == "0000ff") color = "22c3ff";
@@ -1165,9 +1182,9 @@ namespace VelroLix.Markup
             if (color.Contains("rgb("))
             {
                 var matches = _rgbRegex.Match(color);
-                // The Color constructor takes 0–1 floats, so raw 0–255 channels clamp to full
-                // intensity. For example, rgb(0,128,255) becomes 00FFFFFF.
-                result = ColorUtility.ToHtmlStringRGBA(new Color(matches.Groups["R"].Value.ToInt32(), matches.Groups["G"].Value.ToInt32(), matches.Groups["B"].Value.ToInt32(), 1));
+                // Channels are read as 0–255 values. For example, rgb(0,128,255) becomes
+                // 0080FFFF.
+                result = ColorUtility.ToHtmlStringRGBA(new Color32((byte)matches.Groups["R"].Value.ToInt32(), (byte)matches.Groups["G"].Value.ToInt32(), (byte)matches.Groups["B"].Value.ToInt32(), 255));
                 
                 return result;
             }
@@ -1649,7 +1666,7 @@ namespace VelroLix.Markup
                             {
                                 if (failedParse)
                                 {
-                                    resultSB.Append(initialMarkup);
+                                    resultSB.Append(escapeRichText(initialMarkup));
                                 }
                                 else
                                 {
@@ -1694,6 +1711,33 @@ namespace VelroLix.Markup
                 return value;
 
             return HttpUtility.HtmlEncode(HttpUtility.HtmlDecode(value).Replace("<", "<\u200B"));
+        }
+
+        // Escapes the player text written since _userTextStart, so it stays plain after the final decode.
+        private static void escapeUserText()
+        {
+            var length = _messageStringBuilder.Length - _userTextStart;
+            if (length <= 0)
+                return;
+
+            var plainText = _messageStringBuilder.ToString(_userTextStart, length);
+            _messageStringBuilder.Length = _userTextStart;
+            _messageStringBuilder.Append(escapeRichText(plainText));
+            _userTextStart = _messageStringBuilder.Length;
+        }
+
+        // Empties every shared buffer so the next call starts from a clean state.
+        private static void resetBuffers()
+        {
+            _messageStringBuilder.Clear();
+            for (int i = 0; i < _maxDepth; i++)
+            {
+                _tagStringBuilders[i].Clear();
+                _attributeStringBuilders[i].Clear();
+                _parameters[i].Clear();
+                _prefixStringBuilders[i].Clear();
+                _suffixStringBuilders[i].Clear();
+            }
         }
     }
 }
