@@ -24,8 +24,8 @@ namespace VelroLix
 
         private void Start()
         {
-            _supressNamesValue.ReactiveValue.Subscribe(updateVisibility);
-            _cellOverMobIdValue.ReactiveValue.Subscribe(onCellOverMobIdValue);
+            _supressNamesValue.ReactiveValue.Subscribe(updateVisibility).AddTo(this);
+            _cellOverMobIdValue.ReactiveValue.Subscribe(onCellOverMobIdValue).AddTo(this);
         }
 
         /// <summary>
@@ -38,6 +38,7 @@ namespace VelroLix
             {
                 _wasOnMe = true;
                 _meSelected = true;
+                _timeOfOverrideVisibilityLeft = 0;
                 updateVisibility(_supressNamesValue.Value);
             }
             else
@@ -70,7 +71,7 @@ namespace VelroLix
 
         private void updateVisibility(bool supressAllNames)
         {
-            // Subscriptions are never disposed, so callbacks can still arrive after Destroy;
+            // A callback may still arrive while this object is being destroyed;
             // Unity's overloaded == catches a destroyed object here.
             if (this == null || _text == null)
                 return;
