@@ -46,6 +46,7 @@ namespace VelroLix
         private IDisposable _bgBinCt;
         private IDisposable _editingStateCt;
         private IDisposable _cellMouseOverLocationIdValueCt;
+        private IDisposable _isEditingCt;
         /// <summary>
         /// Becomes true only once a non-null image has been loaded and the tile switched on.
         /// </summary>
@@ -112,7 +113,7 @@ namespace VelroLix
                     _backgroundInstance.enabled = true;
                 });
 
-            _isEditing.ReactiveValue.Subscribe(isEditing =>
+            _isEditingCt = _isEditing.ReactiveValue.Subscribe(isEditing =>
             {
                 if (isEditing)
                 {
@@ -184,6 +185,9 @@ namespace VelroLix
             // they are destroyed below.
             _bgBinCt?.Dispose();
             _bgBinCt = null;
+            
+            _isEditingCt?.Dispose();
+            _isEditingCt = null;
             
             _editingStateCt?.Dispose();
             _editingStateCt = null;
