@@ -600,6 +600,10 @@ namespace VelroLix
                     {
                         locationInfo.Load();
                     }
+                }, e =>
+                {
+                    locationInfo.IsUploading = false;
+                    _httpExceptions.Publish(e);
                 });
             }
         }
