@@ -715,6 +715,7 @@ namespace VelroLix
 
 													// Runs the load that was asked for during this one.
 													if (_loadAnotherTimeOnLoadComplete) {
+														_loadAnotherTimeOnLoadComplete = false;
 														Load ();
 													}
 												}
