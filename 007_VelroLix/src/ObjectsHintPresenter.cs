@@ -46,10 +46,19 @@ namespace VelroLix
 			// Three subscriptions on one stream: icon and title update at once, the fade runs only
 			// after the model stays unchanged for the show delay, and the immediate path covers
 			// quick switches while the hint is visible.
-			_model.ReactiveValue.Subscribe(onModelChange);
+			_model.ReactiveValue.Subscribe(onModelChange).AddTo(this);
 			_model.ReactiveValue.Throttle(TimeSpan.FromSeconds(_delayBeforeHintShows))
-				.Subscribe(onShowHide);
-			_model.ReactiveValue.Subscribe(onShowHideImmediate);
+				.Subscribe(onShowHide).AddTo(this);
+			_model.ReactiveValue.Subscribe(onShowHideImmediate).AddTo(this);
+		}
+
+		private void OnDestroy()
+		{
+			killTweenCt();
+			_spriteCt?.Dispose();
+			_spriteCt = null;
+			_mouseFollowCt?.Dispose();
+			_mouseFollowCt = null;
 		}
 
 		private void onModelChange(Type type)
