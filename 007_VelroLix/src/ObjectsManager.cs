@@ -122,6 +122,24 @@ namespace VelroLix
                         showed.Remove(r.First());
                     }
                 }
+                else
+                {
+                    var s = showed.Where(o => o.Object.Id == objectId).ToList();
+                    var recyvedOne = recieved.First(o => o.Object.Id == objectId);
+                    if (s.Any())
+                    {
+                        if (s.First().Equals(recyvedOne))
+                            recieved.Remove(recyvedOne);
+                        else
+                        {
+                            if (!_objectsService.RemoveAnimation(s.First()))
+                                if (!_objectsService.RemoveObject(s.First()))
+                                    if (!_isEditor.Value)
+                                        throw new ApplicationException("Can't find object");
+                            showed.Remove(s.First());
+                        }
+                    }
+                }
             }
             else
             {
