@@ -228,9 +228,8 @@ namespace VelroLix
 		{
 			foreach (var o in objects)
 			{
-				// Non-animated objects are keyed by their type id, so two of the same type in one
-				// location share an entry and only the first is created.
-				string id = $"{o.Object.LocationId}_{(o.Object.IsAnimation ? o.Object.Id : o.Object.Type.Id)}";
+				// Objects are keyed by location id and object id, the same key used on removal.
+				string id = $"{o.Object.LocationId}_{(int)o.Object.Id}";
 				if(_objects.ContainsKey(id))
 				{
 					continue;
