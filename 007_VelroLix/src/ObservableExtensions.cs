@@ -66,9 +66,9 @@ namespace VelroLix
                 }
             }, error =>
             {
-                // Source errors are only logged and never passed on, so the subject does not end
-                // on them.
+                // Source errors are logged and passed on, so the subject ends on them.
                 Debug.Log("ExponentialBackoffRetry ONERROR!!!!! " + error.Message);
+                subj.OnError(error);
             }, () =>
             {
                 Debug.Log("ExponentialBackoffRetry ONCOMPLETE");
@@ -97,16 +97,17 @@ namespace VelroLix
         {
             return Observable.Create<IEnumerable<object>>(observer =>
             {
-                original.Subscribe(o =>
+                var subscriptions = new CompositeDisposable();
+                subscriptions.Add(original.Subscribe(o =>
                 {
-                    joined.Subscribe((s) =>
+                    subscriptions.Add(joined.Subscribe((s) =>
                     {
                         observer.OnNext(new[] { o, s });
-                    }, e => observer.OnError(e), () => observer.OnCompleted());
-                }, e => observer.OnError(e), () => observer.OnCompleted());
+                    }, e => observer.OnError(e), () => observer.OnCompleted()));
+                }, e => observer.OnError(e), () => observer.OnCompleted()));
 
-                // Inner subscriptions are never disposed; unsubscribing does not stop them.
-                return Disposable.Empty;
+                // Inner subscriptions are disposed together when the result is unsubscribed.
+                return subscriptions;
             });
         }
 
@@ -118,18 +119,19 @@ namespace VelroLix
         {
             return Observable.Create<IEnumerable<object>>(observer =>
             {
-                original.Subscribe(o =>
+                var subscriptions = new CompositeDisposable();
+                subscriptions.Add(original.Subscribe(o =>
                 {
-                    joined.Subscribe((s) =>
+                    subscriptions.Add(joined.Subscribe((s) =>
                     {
                         List<object> newList = new List<object>();
                         newList.AddRange(o);
                         newList.AddRange(s);
                         observer.OnNext(newList.ToArray());
-                    }, e => observer.OnError(e), () => observer.OnCompleted());
-                }, e => observer.OnError(e), () => observer.OnCompleted());
+                    }, e => observer.OnError(e), () => observer.OnCompleted()));
+                }, e => observer.OnError(e), () => observer.OnCompleted()));
 
-                return Disposable.Empty;
+                return subscriptions;
             });
         }
 
@@ -194,13 +196,13 @@ namespace VelroLix
         public static IObservable<IEnumerable<object>> Join(Logic logic, params IObservable<IEnumerable<object>>[] observables)
         {
             if (observables.Length == 0) return Observable.Empty<IEnumerable<object>>();
-            if (observables.Length == 1) return observables[0].ToEnumerableObservable();
+            if (observables.Length == 1) return observables[0];
 
             Func<IObservable<IEnumerable<object>>, IObservable<IEnumerable<object>>, IObservable<IEnumerable<object>>>
                 joiningMethod = logic == Logic.And ? new Func<IObservable<IEnumerable<object>>, IObservable<IEnumerable<object>>, IObservable<IEnumerable<object>>>(And) : Or;
 
             IObservable<IEnumerable<object>> result = (logic == Logic.And ? new Func<IObservable<IEnumerable<object>>, IObservable<IEnumerable<object>>, IObservable<IEnumerable<object>>>(And) : Or).Invoke(observables[0], observables[1]);
-            for (int a = 2; a < observables.Length; a++) result = joiningMethod.Invoke(result, observables[a].ToEnumerableObservable());
+            for (int a = 2; a < observables.Length; a++) result = joiningMethod.Invoke(result, observables[a]);
             return result;
         }
 
