@@ -16,7 +16,7 @@ namespace VelroLix
 
 		private void Start()
 		{
-			_pixelSize.ReactiveValue.Subscribe(onPixelSizeChange);
+			_pixelSize.ReactiveValue.Subscribe(onPixelSizeChange).AddTo(this);
 		}
 
 		private void onPixelSizeChange(float size)
