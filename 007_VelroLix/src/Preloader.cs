@@ -272,6 +272,8 @@ namespace VelroLix
             Debug.Log("HideImmediately 2");
             setAlphas(_everythingElseSetters, Color.clear);
             setAlphas(_blackScreenSetter, Color.clear);
+            _tweenCT?.Kill(false);
+            _tweenCT = null;
             _progressBarHead.enabled = false;
 
             _view.SetActive(false);
