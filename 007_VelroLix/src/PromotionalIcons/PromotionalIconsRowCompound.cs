@@ -42,6 +42,13 @@ namespace VelroLix.PromotionalIcons
 
         internal void SetModel(List<Item> items)
         {
+            foreach (RectTransform oldItem in _items)
+            {
+                if (oldItem != null)
+                {
+                    Destroy(oldItem.gameObject);
+                }
+            }
             _items.Clear();
             for (int i = 0; i < items.Count; i++)
             {
