@@ -20,7 +20,7 @@ namespace VelroLix
 
             // Also repositions immediately whenever the arrow is shown, without waiting for the
             // next fast update.
-            _arrowIsShoving.ReactiveValue.Where(b => b).Subscribe(_ => FastUpdate());
+            _arrowIsShoving.ReactiveValue.Where(b => b).Subscribe(_ => FastUpdate()).AddTo(this);
         }
 
         protected override void FastUpdate()
