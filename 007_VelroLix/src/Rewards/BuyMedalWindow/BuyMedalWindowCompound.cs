@@ -51,9 +51,11 @@ namespace VelroLix.Rewards.BuyMedalWindow
         private Medal _model;
         private TimeLimit _selectedTimeLimit;
         private List<BuyMedalHoursToggleCompound> _hoursControllers = new List<BuyMedalHoursToggleCompound>();
+        private List<GameObject> _separators = new List<GameObject>();
+        private Vector3? _closeButtonBaseScale;
         /// <summary>
         /// Static, so the chosen hours row is remembered across openings. It is indexed into the
-        /// new row list on the next opening, so it must stay below that list's count.
+        /// new row list on the next opening; an index past that list falls back to the first row.
         /// </summary>
         private static int DefaultToggle = 0;
         /// <summary>
@@ -117,6 +119,7 @@ namespace VelroLix.Rewards.BuyMedalWindow
                     separator.offsetMin = new Vector2(separatorLeftOffsetMin, startingPointY);
 
                     separator.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, separatorHeightRef);
+                    _separators.Add(separator.gameObject);
 
                     startingPointY -= separatorHeightRef;
                     startingPointY -= _magringBetweenHoursToggleAndSeparator;
@@ -176,11 +179,15 @@ namespace VelroLix.Rewards.BuyMedalWindow
             var closeButtonRectTransfrom = _closeButton.gameObject.GetComponent<RectTransform>();
             // Divides by the window's x scale so the close button keeps its on-screen size when
             // the window is scaled.
-            var localClosedButtonScale = closeButtonRectTransfrom.localScale / _windowTransform.localScale.x;
+            if (_closeButtonBaseScale == null)
+                _closeButtonBaseScale = closeButtonRectTransfrom.localScale;
+            var localClosedButtonScale = _closeButtonBaseScale.Value / _windowTransform.localScale.x;
             closeButtonRectTransfrom.localScale = localClosedButtonScale;
 
-            // Throws if timeLimits is empty or DefaultToggle is out of range. Turning the row on
+            // Throws if timeLimits is empty; an out-of-range DefaultToggle falls back to the first row. Turning the row on
             // fires its callback, which sets _selectedTimeLimit before the prices are read.
+            if (DefaultToggle >= _hoursControllers.Count)
+                DefaultToggle = 0;
             _hoursControllers[DefaultToggle].SetToggleTo(true);
             setPricesMethod();
 
@@ -213,10 +220,10 @@ namespace VelroLix.Rewards.BuyMedalWindow
                         if (_model == null)
                             return;
 
-                        _model.IconUnderway = false;
+                        medal.IconUnderway = false;
                         // Setting Icon is expected to raise OnIconLoad, which reaches onIconLoad
                         // through the subscription above.
-                        _model.Icon = Sprite.Create(texture, new Rect(Vector2.zero, new Vector2(texture.width, texture.height)), Vector2.one * 0.5f, 1f);
+                        medal.Icon = Sprite.Create(texture, new Rect(Vector2.zero, new Vector2(texture.width, texture.height)), Vector2.one * 0.5f, 1f);
                     });
                 }
             }
@@ -316,6 +323,10 @@ namespace VelroLix.Rewards.BuyMedalWindow
             for (int i = 0; i < _hoursControllers.Count; i++)
                 Destroy(_hoursControllers[i].gameObject);
 
+            for (int i = 0; i < _separators.Count; i++)
+                Destroy(_separators[i]);
+            _separators.Clear();
+
             _crystalsBuyToggle.onValueChanged.RemoveAllListeners();
             _coinsBuyToggle.onValueChanged.RemoveAllListeners();
             // Resets the visible toggles only. The static _selectedPaymentOption keeps the last
@@ -328,6 +339,9 @@ namespace VelroLix.Rewards.BuyMedalWindow
 
             if (_model != null)
                 _model.OnIconLoad -= onIconLoad;
+
+            if (_model != null && _model.ArtData == null)
+                _buyAreaTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, _buyAreaTransform.sizeDelta.y + _artCostGroupHeight);
 
             _model = null;
 
