@@ -142,7 +142,7 @@ namespace VelroLix.Rewards {
 				if (_tab == RewardTab.TemporaryMedalsAndAchievements)
 				{
 					//есть награда которую можно купить и достаточный лвл
-					return (!m.permanent.HasPassed || m.permanent.AwardTime > 0) && m.temporary.CanBeBought && m.permanent.BuyLevel <= _model.UserLevel &&
+					return (!m.permanent.HasPassed || m.permanent.AwardTime > 0) && m.temporary != null && m.temporary.CanBeBought && m.permanent.BuyLevel <= _model.UserLevel &&
 						   //и у награды нет требования по уровню или требуемый уровень не больше уровня игрока
 						   (m.permanent.Requirements == null || m.permanent.Requirements.Count(m2 => m2.Text == levelWord) == 0 || !(m.permanent.Requirements.Where(m2 => m2.Text == levelWord).First().Need > _model.UserLevel));
 				}
@@ -158,8 +158,10 @@ namespace VelroLix.Rewards {
 			// list indexes below change with the new filter.
 			if (_allMedals != null)
 			{
-				foreach (var (_, go) in _allMedals)
+				foreach (var (id, go) in _allMedals)
 				{
+					if (_filteredMedals != null && _filteredMedals.TryGetValue(id, out var shownPair) && shownPair.temporary != null)
+						shownPair.temporary.OnHasPassedChanged -= onHasPassedChanged;
 					deinitializeMedal(go);
 				}
 
@@ -172,8 +174,10 @@ namespace VelroLix.Rewards {
 
 			if (_topMedals != null)
 			{
-				foreach (var (_, go) in _topMedals)
+				foreach (var (id, go) in _topMedals)
 				{
+					if (_filteredMedals != null && _filteredMedals.TryGetValue(id, out var shownPair) && shownPair.temporary != null)
+						shownPair.temporary.OnHasPassedChanged -= onHasPassedChanged;
 					deinitializeMedal(go);
 				}
 
@@ -269,7 +273,8 @@ namespace VelroLix.Rewards {
 			{
 				// Changes in earned state rebuild the whole tab, since filters and counts may
 				// change with it.
-				pair.temporary.OnHasPassedChanged += onHasPassedChanged;
+				if (pair.temporary != null)
+					pair.temporary.OnHasPassedChanged += onHasPassedChanged;
 
 				var go = instantiateMedalPrefab(MedalPrefabEnum.All, _allMedalPrefab, _allMedalsParent, pair, _tab);
 				RectTransform rect = go.GetComponent<RectTransform>();
@@ -283,7 +288,8 @@ namespace VelroLix.Rewards {
 			}
 			else
 			{
-				pair.temporary.OnHasPassedChanged -= onHasPassedChanged;
+				if (pair.temporary != null)
+					pair.temporary.OnHasPassedChanged -= onHasPassedChanged;
 
 				deinitializeMedal(_allMedals[pair.permanent.Id]);
 				_allMedals.Remove(pair.permanent.Id);
