@@ -40,10 +40,10 @@ namespace VelroLix.Rewards {
 
 		internal void SetModel(int allMedalsCount, int topMedalsCount, RewardsShopModel rewardsShopModel, RewardsModel model)
 		{
-			// The handler is removed from the incoming model, not from the one stored earlier.
+			// The handler is removed from the model stored earlier before the incoming one is used.
 			if (_model != null)
 			{
-				model.OnTabChanged -= onTabChanged;
+				_model.OnTabChanged -= onTabChanged;
 			}
 
 			_allMedalsCount = allMedalsCount;
@@ -139,8 +139,9 @@ namespace VelroLix.Rewards {
 			int n = Mathf.FloorToInt(width / 57f);
 			var delta = width % 57f;
 			if (delta >= 55f) n++;
-			// A width under 55 gives zero columns, and the division then leaves no valid row
+			// A width under 55 is treated as one column so the division gives a valid row
 			// count.
+			n = Mathf.Max(n, 1);
 			var k = Mathf.CeilToInt((float)medalsCount / n);
 			var height = k * 55 + (k - 1) * 2;
 			return height;
