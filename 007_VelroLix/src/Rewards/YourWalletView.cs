@@ -21,8 +21,8 @@ namespace VelroLix.Rewards {
 		{
 			if (_model != null)
 			{
-				model.OnCystalsChanged -= onCystalsChanged;
-				model.OnArtsChanged -= onArtsChanged;
+				_model.OnCystalsChanged -= onCystalsChanged;
+				_model.OnArtsChanged -= onArtsChanged;
 			}
 
 			_model = model;
