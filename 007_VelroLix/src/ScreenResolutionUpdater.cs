@@ -28,7 +28,7 @@ namespace VelroLix
 
 		IEnumerator updateResolution()
 		{
-			while (true)
+			while (this != null)
 			{
 				var currentResolution = _resolution.Value;
 				// Publishes only when the size differs from the stored value, so subscribers do
@@ -42,7 +42,7 @@ namespace VelroLix
 
 		IEnumerator updateResolutionMicro()
 		{
-			while (true)
+			while (this != null)
 			{
 				var currentResolution = _resolution.Value;
 				if (currentResolution.x != Screen.width || currentResolution.y != Screen.height)
