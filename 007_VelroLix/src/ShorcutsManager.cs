@@ -8,21 +8,24 @@ namespace VelroLix
         [SerializeField]
         private Shortcut[] _shortcuts;
 
-        private int _lastFrameShortcutInvoked = -1;
+        private bool[] _invokedShortcuts;
         /// <summary>
         /// Fires a shortcut once when all of its keys are held. It will not fire again until one of
         /// its keys is released or every key goes up.
         /// </summary>
         protected override void FastUpdate()
         {
+            if(_invokedShortcuts == null || _invokedShortcuts.Length != _shortcuts.Length)
+                _invokedShortcuts = new bool[_shortcuts.Length];
+
             if(!Input.anyKey)
             {
-                _lastFrameShortcutInvoked = -1;
+                Array.Clear(_invokedShortcuts, 0, _invokedShortcuts.Length);
                 return;
             }
 
-            // Each shortcut is checked in array order. Only the index of the most recently fired
-            // one is remembered, so firing another one re-arms the first.
+            // Each shortcut is checked in array order. Each shortcut remembers whether it has
+            // fired, so firing another one does not re-arm it.
             for(int s = 0; s < _shortcuts.Length; s++)
             {
                 Shortcut shortcut = _shortcuts[s];
@@ -33,17 +36,16 @@ namespace VelroLix
 
                     if(!Input.GetKey(key))
                     {
-                        if(_lastFrameShortcutInvoked == s)
-                            _lastFrameShortcutInvoked = -1;
+                        _invokedShortcuts[s] = false;
                         
                         break;
                     }
 
                     // The action runs only after the last key in the list has also been found
                     // held.
-                    if(_lastFrameShortcutInvoked != s && k == shortcut.Keys.Length - 1)
+                    if(!_invokedShortcuts[s] && k == shortcut.Keys.Length - 1)
                     {
-                        _lastFrameShortcutInvoked = s;
+                        _invokedShortcuts[s] = true;
                         shortcut.Action.Invoke();
                     }
                 }
