@@ -240,9 +240,8 @@ namespace VelroLix
         }
 
         /// <summary>
-        /// Blocks a second save while one is in flight. It is cleared only in the success callback
-        /// of FetchAsync. After a network error it stays set, and every later set or delete on this
-        /// slot is ignored.
+        /// Blocks a second save while one is in flight. It is cleared in both the success and the
+        /// error callback of FetchAsync.
         /// </summary>
         private bool alreadySetting = false;
 
@@ -308,7 +307,7 @@ namespace VelroLix
                 alreadySetting = false;
             }, (error) =>
             {
-                Debug.LogError("SkillSlot: XML document  failed to load, sorry. " + error); });
+                Debug.LogError("SkillSlot: XML document  failed to load, sorry. " + error); alreadySetting = false; });
         }
 
         /// <summary>
@@ -367,7 +366,7 @@ namespace VelroLix
                 alreadySetting = false;
             }, (error) =>
             {
-                Debug.LogError("SkillSlot: XML document  failed to load, sorry. " + error); });
+                Debug.LogError("SkillSlot: XML document  failed to load, sorry. " + error); alreadySetting = false; });
         }
 
         /// <summary>
@@ -396,7 +395,7 @@ namespace VelroLix
             model.Initialize(options, _root, null, null);
             // The copy is placed on the ignored layer, presumably so it does not block raycasts to
             // the slots under it.
-            newObject.layer = _uiIgnoredLayer;
+            newObject.layer = Mathf.RoundToInt(Mathf.Log(Mathf.Max(_uiIgnoredLayer.value, 1), 2));
 
             //Make clone transparent
             Image[] images = newObject.GetComponentsInChildren<Image>();
