@@ -121,7 +121,7 @@ namespace VelroLix.SkillTree
             CurrentState = State.Hint;
             CurrentMode = mode;
 
-            (Data as ReactiveProperty<(Cont, Cont)>).Value = (cont, parentCont);
+            (Data as ReactiveProperty<(Cont, Cont)>).SetValueAndForceNotify((cont, parentCont));
         }
 
         private void showAsDialog(Cont cont, Action okCallback, Action cancelCallback)
@@ -132,7 +132,7 @@ namespace VelroLix.SkillTree
             OnOk = okCallback;
             OnCancel = cancelCallback;
 
-            (Data as ReactiveProperty<(Cont, Cont)>).Value = (cont, null);
+            (Data as ReactiveProperty<(Cont, Cont)>).SetValueAndForceNotify((cont, null));
         }
 
         private void hide()
