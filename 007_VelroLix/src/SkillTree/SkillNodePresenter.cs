@@ -269,7 +269,7 @@ namespace VelroLix.SkillTree
 
                 // The clone goes on the ignored layer so it does not catch UI raycasts meant for
                 // drop targets.
-                clone.layer = (int)_uiIgnoredLayer;
+                clone.layer = Mathf.RoundToInt(Mathf.Log(Mathf.Max(_uiIgnoredLayer.value, 1), 2));
 
                 var images = clone.GetComponentsInChildren<Image>();
                 for (int i = 0; i < images.Length; i++)
