@@ -29,7 +29,7 @@ namespace SolroNex
                             transform.localScale = Vector3.one;  
                         break;
                 }
-            });
+            }).AddTo(this);
         }
     }
 }
