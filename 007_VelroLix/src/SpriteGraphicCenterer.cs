@@ -40,7 +40,7 @@ namespace VelroLix
 				// A slider value of 0 is treated as scale 1 here and below, to avoid a zero scale.
 				if (_lgCache != null)
 					recalculateBounds(_lgCache, _scaleSliderValue.Value == 0f ? 1 : _scaleSliderValue.Value);
-			});
+			}).AddTo(this);
 			this.ObserveEveryValueChanged(_ => Screen.width).Subscribe((_) =>
 			{
 				if (_lgCache != null)
@@ -50,7 +50,12 @@ namespace VelroLix
 			{
 				if (_lgCache != null)
 					recalculateBounds(_lgCache, value);
-			});
+			}).AddTo(this);
+		}
+
+		void OnDestroy()
+		{
+			_lgPlayer.OnGraphicInitialized -= onGraphicInitialized;
 		}
 
 		void onGraphicInitialized(LoadableGraphic lg)
