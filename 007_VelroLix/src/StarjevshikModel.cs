@@ -285,9 +285,8 @@ namespace VelroLix {
             xmlProvider.FetchAsync(mainProvider.GetMainHostUrl() + url, xDocument =>
             {
                 if (!queueless) {
-                    // The flag is cleared only in the success branch, so a failed fetch leaves
-                    // _queryIsOut set and every later AddItem, RemoveItem and query is ignored
-                    // until the model is initialized again.
+                    // The flag is cleared here and in the error handler below, so a later query
+                    // can be sent once this one has finished.
                     _queryIsOut = false;
                 }
 
@@ -309,6 +308,9 @@ namespace VelroLix {
 
             }, error =>
             {
+                if (!queueless) {
+                    _queryIsOut = false;
+                }
                 Debug.LogError("StarjevshikModel: XML document  failed to load, sorry. " + error);
             }, false);
 
@@ -338,7 +340,7 @@ namespace VelroLix {
             _httpServer.PostRequestStringObservable(absoluteUrl, @params, null).Subscribe(answer =>
             {
                 if (!queueless) {
-                    // Same rule as the other overload: the error handler below does not clear the
+                    // Same rule as the other overload: the error handler below also clears the
                     // flag.
                     _queryIsOut = false;
                 }
@@ -371,6 +373,9 @@ namespace VelroLix {
 
             }, ex =>
             {
+                if (!queueless) {
+                    _queryIsOut = false;
+                }
                 Debug.LogError("StarjevshikModel: XML document  failed to load, sorry. " + ex.Message);
             });
 
