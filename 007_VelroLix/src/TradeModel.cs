@@ -166,8 +166,8 @@ namespace VelroLix
 
         /// <summary>
         /// Turns the items answer into item models. Every child of root must deserialize as
-        /// FullItemData. Each model's Amount is replaced by the amount offered in the trade, and
-        /// First() throws if an item id is missing from the last status.
+        /// FullItemData. Each model's Amount is replaced by the amount offered in the trade; an
+        /// answer holding an item id missing from the last status is outdated and dropped.
         /// </summary>
         private void onItemsCame(XmlNode root, TradeUserType userType)
         {
@@ -186,14 +186,16 @@ namespace VelroLix
             }
 
             var trid = userType == TradeUserType.We ? _lastStatus.We : _lastStatus.NotWe;
-            var tradeUserItems = trid.Items;
+            var tradeUserItems = trid.Items ?? new TradeUserItem[0];
             for (int iId = 0; iId < itemModels.Length; iId++)
             {
                 var itemModel = itemModels[iId];
-                itemModel.Amount = tradeUserItems
+                var tradeUserItem = tradeUserItems
                     .Where(tui => tui.Id == itemModel.Id)
-                    .First()
-                    .Amount;
+                    .ToArray();
+                if (tradeUserItem.Length == 0)
+                    return;
+                itemModel.Amount = tradeUserItem[0].Amount;
             }
 
            // For our own side this runs only once per model lifetime: the inventory is subscribed
@@ -235,7 +237,14 @@ namespace VelroLix
                         if (im.FullDataSet) // because `GetAllItems()` just might stuck
                             remover(im);
                         else
-                            im.OnFullDataChange += () => remover(im);
+                        {
+                            void onFullData()
+                            {
+                                im.OnFullDataChange -= onFullData;
+                                remover(im);
+                            }
+                            im.OnFullDataChange += onFullData;
+                        }
 
                         _inventoryModelCT?.Dispose();
                         _inventoryModelCT = null;
