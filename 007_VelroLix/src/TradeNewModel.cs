@@ -117,13 +117,16 @@ namespace VelroLix
             // This reads the latest status, not the one that triggered the query. A newer status
             // that arrives in between supplies the amounts.
             TradeUser tu = whos == TradeUserType.We ? _we.Value : _notWe.Value;
-            var tradeItems = tu.Items;
+            var tradeItems = tu.Items ?? new TradeUserItem[0];
             for (int i = 0; i < itemModels.Length; i++)
             {
                 var itemModel = itemModels[i];
-                // First() throws if the answer holds an item id that is missing from the side's
-                // Items. The same happens when Items is null because the user sent no items.
-                itemModel.Amount = tradeItems.Where(tui => tui.Id == itemModel.Id).First().Amount;
+                // An answer holding an item id that is missing from the side's current Items is
+                // outdated; it is dropped and the answer to the newer status publishes this side.
+                var tradeItem = tradeItems.Where(tui => tui.Id == itemModel.Id).ToArray();
+                if (tradeItem.Length == 0)
+                    return;
+                itemModel.Amount = tradeItem[0].Amount;
             }
 
             // The inventory is trimmed only once, on the first answer for our side. After that,
@@ -160,11 +163,18 @@ namespace VelroLix
                             }
                         };
                         // If the inventory is not fully loaded yet, subtraction waits for
-                        // OnFullDataChange. Each call here adds another handler.
+                        // OnFullDataChange, whose handler removes itself on its first call.
                         if(im.FullDataSet)
                             remover(im);
                         else
-                            im.OnFullDataChange += () => remover(im);
+                        {
+                            void onFullData()
+                            {
+                                im.OnFullDataChange -= onFullData;
+                                remover(im);
+                            }
+                            im.OnFullDataChange += onFullData;
+                        }
                         // Unsubscribes after the first non-null inventory model, so later changes
                         // to that model are not trimmed again.
                         _inventoryModelCT?.Dispose();
