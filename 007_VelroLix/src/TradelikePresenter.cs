@@ -147,6 +147,8 @@ namespace VelroLix
             // Every inventory item becomes eligible for the context action while trading.
             itemsContextActionSlaveController.SetItemsContextActionCheckFunction(_ => true);
 
+            if (_inventoryItemClickNotifier != null)
+                _inventoryItemClickNotifier.OnItemContextButtonClick -= onInventoryItemClick;
             _inventoryItemClickNotifier = _convergence.Value.Ask<IItemContextButtonClickNotifier>();
             _inventoryItemClickNotifier.OnItemContextButtonClick += onInventoryItemClick;
         }
