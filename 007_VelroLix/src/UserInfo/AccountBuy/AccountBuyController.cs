@@ -53,9 +53,9 @@ namespace VelroLix.UserInfo.AccountBuy
         internal void SetModel(VelroLix.CharacterInfo.UserInfo userInfo) {
             _userInfo = userInfo;
 
-            // If the view is already active, this reloads at once. Otherwise the next OnEnable
+            // If the controller is already enabled, this reloads at once. Otherwise the next OnEnable
             // loads.
-            if (_mainViewGo.activeInHierarchy) {
+            if (isActiveAndEnabled) {
                 // The case when this controller updates while being switched on
                 load();
             }
