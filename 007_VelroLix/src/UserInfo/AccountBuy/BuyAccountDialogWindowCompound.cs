@@ -80,8 +80,8 @@ namespace VelroLix.UserInfo.AccountBuy
         }
 
         public void OnBuyClicked() {
-            // The dialog closes before the request, so the error handler below finds the view
-            // inactive and returns without a message.
+            // The dialog closes before the request; the error handler below shows its message
+            // all the same.
             Close();
 
             IMainHostNameProvider mainHostNameProvider = Convergence.Ask<IMainHostNameProvider>();
@@ -113,11 +113,6 @@ namespace VelroLix.UserInfo.AccountBuy
                     }
                 }, errorMessage =>
                 {
-                    // Can close when receive network answer
-                    if (!_view.activeSelf) {
-                        return;
-                    }
-                    
                     IMessageDisplay messageDisplay = Convergence.Ask<IMessageDisplay>();
                     messageDisplay.ShowMessage(errorMessage);
                 });
