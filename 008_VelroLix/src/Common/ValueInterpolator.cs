@@ -127,7 +127,9 @@ namespace VelroLix.Common
 				}
 
 				float nextValue = NonLinearInterpolateTo(Value, target, deltaTime, UnitsPerSecond);
-				if (Mathf.Abs(targetValue - nextValue) <= smallNumber)
+				// A step that no longer moves the value (float rounding, a few steps short of the
+				// target) also counts as reaching it.
+				if (Mathf.Abs(targetValue - nextValue) <= smallNumber || (nextValue == Value && deltaTime > 0))
 				{
 					nextValue = targetValue;
 					AnimatingValue = false;
