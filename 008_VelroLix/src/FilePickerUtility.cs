@@ -90,18 +90,18 @@ namespace VelroLix
     }
     fileuploader" + gameObject.name + @".setAttribute('class', '');
 
-    function showMessage() {
+    function showMessage" + gameObject.name + @"() {
         if (fileuploader" + gameObject.name + @".getAttribute('class') == 'focused') {
             fileuploader" + gameObject.name + @".setAttribute('class', '');
             fileuploader" + gameObject.name + @".click();
         }
     }
 
-    function showDelayedMessage() {
-        setTimeout(showMessage, " + _delayMilliseconds + @");
+    function showDelayedMessage" + gameObject.name + @"() {
+        setTimeout(showMessage" + gameObject.name + @", " + _delayMilliseconds + @");
     }
 
-document.addEventListener('click', showDelayedMessage);
+document.addEventListener('click', showDelayedMessage" + gameObject.name + @");
             ");
         }
 
