@@ -23,8 +23,8 @@ namespace VelroLix
             if (_registry.ContainsKey(path))
                 return _registry[path];
             var result = new ReactiveProperty<GifInfo>();
-            Observable.FromCoroutine(() => loadGif(path, (GifInfo gifInfo) => result.Value = gifInfo, filterMode, wrapMode, debugLog, grayScale)).Subscribe();
             _registry.Add(path, result);
+            Observable.FromCoroutine(() => loadGif(path, (GifInfo gifInfo) => { if (gifInfo == null) _registry.Remove(path); result.Value = gifInfo; }, filterMode, wrapMode, debugLog, grayScale)).Subscribe();
             return result;
         }
 
