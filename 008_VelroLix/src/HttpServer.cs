@@ -28,12 +28,12 @@ namespace VelroLix
             // request.
             var observable = Observable.Create<byte[]>((observer) =>
             {
-                // Completion of the inner request is dropped, so subscribers receive the bytes and
-                // errors but never OnCompleted from this stream.
+                // Bytes, errors and completion of the inner request are forwarded to subscribers
+                // of this stream.
                 var disposable = NetworkExtensions.GetRequest(url, cookies)
                                                   .Subscribe(bytesWebRexponse => observer.OnNext(bytesWebRexponse.Data),
                                                              ex => observer.OnError(ex),
-                                                             () => { });
+                                                             () => observer.OnCompleted());
 
                 // Disposing the outer subscription disposes the inner request subscription.
                 return disposable;
@@ -61,12 +61,12 @@ namespace VelroLix
         {
             var observable = Observable.Create<byte[]>((observer) =>
             {
-                // As with GET, inner completion is dropped, so this stream never signals
+                // As with GET, inner completion is forwarded, so this stream signals
                 // OnCompleted.
                 var disposable = NetworkExtensions.PostRequest(url, formValues, cookies)
                                                   .Subscribe(bytesWebRexponse => observer.OnNext(bytesWebRexponse.Data),
                                                              ex => observer.OnError(ex),
-                                                             () => { });
+                                                             () => observer.OnCompleted());
 
                 return disposable;
             });
@@ -90,8 +90,8 @@ namespace VelroLix
         /// </summary>
         public IObservable<byte[]> PutRequestBytesObservable(string url, byte[] bytes, string cookies = null)
         {
-            // Unlike GET and POST, this is not wrapped, so completion from the request passes
-            // through to subscribers.
+            // Not wrapped; completion from the request passes through to subscribers, as with
+            // GET and POST.
             return NetworkExtensions.PutRequest(url, bytes, cookies)
                                     .Select(bytesWebRexponse => bytesWebRexponse.Data);
         }
