@@ -35,6 +35,8 @@ namespace VelroLix
         private List<LayoutElement> _dynamicObjects;
         private List<LayoutElement> _frameRects;
         private IDisposable _updateCT;
+        private CompositeDisposable _frameRectsCT = new CompositeDisposable();
+        private List<GameObject> _frameRectDebugObjects = new List<GameObject>();
 
         private RectTransform _debugTestHolder;
 
@@ -68,6 +70,7 @@ namespace VelroLix
                 _frameRects = null;
                 _updateCT?.Dispose();
                 _updateCT = null;
+                clearFrameRectDebug();
             }
         }
 
@@ -75,6 +78,7 @@ namespace VelroLix
         {
             if (frameRect != _frameRect)
             {
+                clearFrameRectDebug();
                 for (int i = 0; i < _frameRects.Count; i++)
                 {
                     RemoveObject(_frameRects[i]);
@@ -88,17 +92,18 @@ namespace VelroLix
                 
                 for (int i = 0; i < _frameRects.Count; i++)
                 {
+                    var col = new Color(Random.Range(0f, 1f), Random.Range(0f, 1f), Random.Range(0f, 1f));
+                    var go = new GameObject("frame");
+                    var rt = go.AddComponent<RectTransform>();
+                    rt.SetParent(_debugTestHolder);
+                    var img = go.AddComponent<Image>();
+                    img.color = col;
+                    _frameRectDebugObjects.Add(go);
                     _frameRects[i].Rects.Subscribe(rect =>
                     {
-                        var col = new Color(Random.Range(0f, 1f), Random.Range(0f, 1f), Random.Range(0f, 1f));
-                        var go = new GameObject("frame");
-                        var rt = go.AddComponent<RectTransform>();
-                        rt.SetParent(_debugTestHolder);
                         rt.anchoredPosition = rect.position;
                         rt.sizeDelta = rect.size;
-                        var img = go.AddComponent<Image>();
-                        img.color = col;
-                    });
+                    }).AddTo(_frameRectsCT);
                 }
             }
             
@@ -136,6 +141,16 @@ namespace VelroLix
         #endregion
 
         #region Private Behaviour
+
+        private void clearFrameRectDebug()
+        {
+            _frameRectsCT.Clear();
+            for (int i = 0; i < _frameRectDebugObjects.Count; i++)
+            {
+                Destroy(_frameRectDebugObjects[i]);
+            }
+            _frameRectDebugObjects.Clear();
+        }
         
         private void update()
         {
