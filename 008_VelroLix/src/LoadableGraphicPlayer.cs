@@ -210,6 +210,8 @@ namespace VelroLix
                 return;
             }
 
+            var alphaApplied = _alphaWasSetOnThisFrame;
+
             // The alpha multiplied up during the previous frame becomes visible here, and the
             // product resets to 1 for the next frame.
             if (_alphaWasSetOnThisFrame)
@@ -234,8 +236,11 @@ namespace VelroLix
                 var hash = gr.GetHashCode();
                 if (hash != _initializedGraphicHash)
                 {
+                    var appliedAlpha = _alpha;
                     deinitialize();
                     initialize(gr);
+                    if (alphaApplied)
+                        _alpha = appliedAlpha;
                     _initializedGraphicHash = gr.GetHashCode();
                 }
             }
