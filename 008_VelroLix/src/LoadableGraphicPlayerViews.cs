@@ -269,7 +269,10 @@ namespace VelroLix
 
             var renderingSequences = scene.Sequences;
             if (renderingSequences == null)
+            {
+                _sequenceViews = new LoadableGraphicPlayerRenderingSequenceView[0];
                 return;
+            }
 
             _sequenceViews = new LoadableGraphicPlayerRenderingSequenceView[renderingSequences.Length];
             for (int i = 0; i < renderingSequences.Length; i++)
@@ -399,7 +402,10 @@ namespace VelroLix
             var bits = graphic.Scenes[sceneIndex].Sequences[renderingSequenceIndex].Bits;
 
             if (bits == null)
+            {
+                _sprites = new Sprite[0];
                 return;
+            }
 
             _pivots = graphic.Scenes[sceneIndex].Sequences[renderingSequenceIndex].Pivots;
 
@@ -468,7 +474,7 @@ namespace VelroLix
                 var sprite = _sprites[frame];
                 // Pivots are in pixels and are divided by pixels per unit. For example, (50, 20)
                 // at 100 gives (0.5, 0.2).
-                var pivotOffset = _pivots[frame] / sprite.pixelsPerUnit;
+                var pivotOffset = sprite != null ? _pivots[frame] / sprite.pixelsPerUnit : Vector2.zero;
 
                 _renderer.transform.localPosition = pivotOffset;
                 _renderer.sprite = sprite;
