@@ -82,19 +82,42 @@ namespace VelroLix
                     continue;
                 }
 
-                var result = task();
-
-                while (result.MoveNext())
+                IEnumerator result;
+                try
                 {
-                    // WaitTill values only wait. Null and every other value go to the typed
-                    // callback, and a mismatched type throws InvalidCastException.
-                    if (result.Current == null || !(result.Current is WaitTill))
-                        callback?.Invoke(result.Current);
+                    result = task();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                    continue;
+                }
+
+                var failed = false;
+                while (true)
+                {
+                    try
+                    {
+                        if (!result.MoveNext())
+                            break;
+
+                        // WaitTill values only wait. Null and every other value go to the typed
+                        // callback, and a mismatched type throws InvalidCastException.
+                        if (result.Current == null || !(result.Current is WaitTill))
+                            callback?.Invoke(result.Current);
+                    }
+                    catch (Exception e)
+                    {
+                        Debug.LogException(e);
+                        failed = true;
+                        break;
+                    }
 
                     // Each step of a task takes at least one frame.
                     yield return null;
                 }
-                voidCallback?.Invoke();
+                if (!failed)
+                    voidCallback?.Invoke();
             }
         }
     }
