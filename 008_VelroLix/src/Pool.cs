@@ -63,8 +63,8 @@ namespace VelroLix
 
             foreach (var thing in allThings)
             {
-                // Entries flagged IsDebug are never instantiated here.
-                if(thing.IsDebug)
+                // Entries flagged IsDebug are not instantiated outside debug builds.
+                if(thing.IsDebug && !Debug.isDebugBuild)
                     continue;
 
                 // A prototype listed twice makes Dictionary.Add throw and stops the remaining
