@@ -40,7 +40,7 @@ namespace VelroLix {
         /// </summary>
         public static Rect ToEditorRect(this Rect rect) {
             var h = rect.height;
-            rect.yMin = Screen.height - rect.yMin;
+            rect.yMin = Screen.height - rect.yMax;
             rect.height = h;
             return rect;
         }
