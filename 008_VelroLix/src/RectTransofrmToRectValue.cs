@@ -29,7 +29,7 @@ namespace VelroLix
 
         private IEnumerator microRoutine()
         {
-            while (true)
+            while (this != null)
             {
                 process();
                 yield return null;
@@ -38,7 +38,7 @@ namespace VelroLix
         
         private IEnumerator routine()
         {
-            while (true)
+            while (this != null)
             {
                 process();
                 yield return new WaitForSeconds(_updateInterval);
