@@ -112,7 +112,7 @@ namespace VelroLix
                         }
 
                         obj = _children[ind];
-                        offset = _initialOffsets[ind];
+                        offset = _initialOffsets[j];
                         customComponent = obj.GetComponent<SimpleHorizontalLayoutViewCustomLayoutElement>();
 
                         if (customComponent == null)
