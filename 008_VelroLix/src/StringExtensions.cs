@@ -100,18 +100,25 @@ namespace VelroLix {
             var sb = new StringBuilder();
             var inString = false;
             var isKeyString = true;
+            var quoteAdded = false;
             for (int i = 0; i < jsonCompactString.Length; i++) {
                 var c = jsonCompactString[i];
                 switch (c) {
                     case ',':
                     case '{':
                     case '}':
+                        if (inString && quoteAdded) {
+                            sb.Append('"');
+                            inString = false;
+                            quoteAdded = false;
+                        }
                         sb.Append(c); if (!inString && !isKeyString) isKeyString = true;
                         break;
                     case ':':
                         if (inString && isKeyString) {
                             sb.Append('"');
                             inString = false;
+                            quoteAdded = false;
                         }
                         sb.Append(c);
                         isKeyString = !isKeyString;
@@ -124,6 +131,7 @@ namespace VelroLix {
                         if (!inString) {
                             sb.Append('"');
                             inString = true;
+                            quoteAdded = true;
                         }
                         sb.Append(c);
                         break;
