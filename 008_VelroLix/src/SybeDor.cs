@@ -26,9 +26,15 @@ namespace VelroLix
 	{
 		private byte[] _result;
 
+		private Exception _error;
+
 		public BytesUrlLoader(string url) =>
 			url.GetRequest().Subscribe(wr => { _result = wr.Data; },
-				e => Debug.LogError($"network error: {e}"));
+				e =>
+				{
+					Debug.LogError($"network error: {e}");
+					_error = e;
+				});
 
 		public IAwaiter<byte[]> GetAwaiter() => new Awaiter(this);
 
@@ -43,11 +49,16 @@ namespace VelroLix
 			/// <summary>
 			/// An empty array is non-null, so an empty response still counts as complete.
 			/// </summary>
-			public bool IsCompleted => _parent._result != null;
+			public bool IsCompleted => _parent._result != null || _parent._error != null;
 
 			public Awaiter(BytesUrlLoader parent) => _parent = parent;
 
-			public byte[] GetResult() => _parent._result;
+			public byte[] GetResult()
+			{
+				if (_parent._error != null)
+					throw _parent._error;
+				return _parent._result;
+			}
 
 			public void OnCompleted(Action continuation)
 			{
@@ -81,12 +92,18 @@ namespace VelroLix
 	{
 		private byte[] _result;
 
+		private Exception _error;
+
 		/// <summary>
 		/// The file is read on a pool thread. _result is set only after the whole file has been
 		/// read.
 		/// </summary>
 		public BytesFileLoader(string path) =>
-			Task.Run(() => _result = File.ReadAllBytes(path));
+			Task.Run(() =>
+			{
+				try { _result = File.ReadAllBytes(path); }
+				catch (Exception e) { _error = e; }
+			});
 
 		public IAwaiter<byte[]> GetAwaiter() => new Awaiter(this);
 
@@ -98,11 +115,16 @@ namespace VelroLix
 
 			private IDisposable _ct;
 
-			public bool IsCompleted => _parent._result != null;
+			public bool IsCompleted => _parent._result != null || _parent._error != null;
 
 			public Awaiter(BytesFileLoader parent) => _parent = parent;
 
-			public byte[] GetResult() => _parent._result;
+			public byte[] GetResult()
+			{
+				if (_parent._error != null)
+					throw _parent._error;
+				return _parent._result;
+			}
 
 			public void OnCompleted(Action continuation)
 			{
@@ -122,10 +144,10 @@ namespace VelroLix
 			}
 
 			/// <summary>
-			/// This awaiter starts the continuation as a new task, so it is not called inline from
-			/// the per-frame poll the way the URL loader's is.
+			/// This awaiter runs the continuation inline, from OnCompleted or from the per-frame
+			/// poll, the way the URL loader's is.
 			/// </summary>
-			private void onComplete() => new Task(_continuation).Start();
+			private void onComplete() => _continuation?.Invoke();
 		}
 	}
 
