@@ -106,7 +106,7 @@ namespace VelroLix
 				// The hit component must be a Component, since it is cast to one to reach its
 				// Image.
 				var image = ( comp as Component ).GetComponent<Image>();
-				if (image == null) continue;
+				if (image == null || image.sprite == null) continue;
 
 				Transform imageTransform = image.transform;
 				Sprite sprite = image.sprite;
