@@ -41,8 +41,9 @@ namespace Prividex.Code.Modules.UI.Auction.Instance.MakeBid
             this.auctionModel = auctionModel;
             this.lotModel     = lotModel;
 
-            // Each Setup call adds another listener, so calling it twice on one instance would
-            // send the bid twice per click.
+            // The listener from a previous Setup call is removed first, so calling it twice on one
+            // instance still sends the bid once per click.
+            bindings.CommitButton.onClick.RemoveListener(HandleCommitButtonClick);
             bindings.CommitButton.onClick.AddListener(HandleCommitButtonClick);
 
             // Everything is switched on first so that each group is then hidden only by its
