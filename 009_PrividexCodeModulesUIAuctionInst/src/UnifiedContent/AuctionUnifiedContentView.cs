@@ -108,9 +108,9 @@ namespace Prividex.Code.Modules.UI.Auction.Instance.UnifiedContent {
         /// state.
         /// </summary>
         void UpdateFromModel() {
-            // The list is not cleared after destroying, so a second call keeps destroyed views in
-            // it.
+            // The list is cleared after destroying, so a second call starts from an empty list.
             runningCategories.ForEach(categoryView => Destroy(categoryView.gameObject));
+            runningCategories.Clear();
             MakeCategories(model.Categories, bindings.CategoriesContainer.transform);
             RebuildLots();
             UpdateClearFiltersAvailability();
