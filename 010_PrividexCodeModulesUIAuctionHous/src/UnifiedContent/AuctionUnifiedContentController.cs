@@ -169,6 +169,7 @@ namespace Prividex.Code.Modules.UI.AuctionHouse.UnifiedContent
                 contentModel.ItemNameFilterText = itemModel.Title;
                 contentView.UpdateFilterVisuals();
                 UpdateFiltersActivity();
+                contentModel.SetPageData(contentModel.NumberOfPages, 1);
                 RefreshPage();
             };
             contentView.OnCategoryClick += HandleCategoryClick;
@@ -486,14 +487,14 @@ namespace Prividex.Code.Modules.UI.AuctionHouse.UnifiedContent
 
         private void HandleList(XDocument xDocument)
         {
-            // The fetch can complete after the object has been destroyed. Returning here skips the
-            // view work on a destroyed object, and it also skips NotifyAsyncEnd.
-            if (isDestroyed)
+            // The fetch can complete after the object has been destroyed or disabled. Returning here
+            // skips the view work on a destroyed or hidden object. NotifyAsyncEnd still runs first.
+            NotifyAsyncEnd();
+
+            if (isDestroyed || !isActiveAndEnabled)
             {
                 return;
             }
-
-            NotifyAsyncEnd();
 
             Clear();
 
