@@ -122,9 +122,10 @@ namespace Prividex.Code.Modules.UI.AuctionHouse.UnifiedContent {
         }
         
         private void UpdateFromModel() {
-            // Old category views are destroyed but runningCategories is not cleared here, so it
-            // keeps growing by one reference per destroyed view.
+            // Old category views are destroyed and runningCategories is cleared before the
+            // categories are rebuilt.
             runningCategories.ForEach(categoryView => Destroy(categoryView.gameObject));
+            runningCategories.Clear();
             MakeCategories(model.Categories, bindings.CategoriesContainer.transform);
             RebuildLots();
             UpdateClearFiltersAvailability();
