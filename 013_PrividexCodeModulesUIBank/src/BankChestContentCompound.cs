@@ -305,7 +305,11 @@ namespace Prividex.Code.Modules.UI.Bank
                 FullItemData itemData = (FullItemData)new XmlSerializer(typeof(FullItemData)).Deserialize(xElement.CreateReader());
                 // Each returned id is looked up among the items currently held in the panel, and
                 // that item's model is filled with the full data.
-                var itemModel = this.items.Find(item => item.Model.Id == itemData.Id).Model;
+                var itemModel = this.items.Find(item => item.Model.Id == itemData.Id)?.Model;
+                if (itemModel == null)
+                {
+                    continue;
+                }
                 itemModel.PopulateFromFullData(itemData);
             }
         }
