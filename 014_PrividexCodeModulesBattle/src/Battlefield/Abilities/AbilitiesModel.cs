@@ -165,10 +165,11 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Abilities {
                     // abilities can be used any number of times here.
                     if (abilityModel.Amount > 0) {
                         abilityModel.Amount--;
-                        // The ability is removed only from the per-participant list. The
-                        // per-effect grouping still holds it.
+                        // The ability is removed from the per-participant list and from the
+                        // per-effect grouping.
                         if (abilityModel.Amount <= 0) {
                             abilitiesModels.Remove(abilityModel);
+                            participantToArticuleToAbilities[participantId][abilityModel.EffectId].Remove(abilityModel);
 
                             OnAbilityRemoved?.Invoke(participantId, abilityModel);
                         }
