@@ -153,8 +153,11 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Abilities.Hint {
                 // under the same parent.
                 bindings.HintGameObject.transform.SetAsLastSibling();
 
-                // A follow coroutine is started on every non-null model, and only the most recent
-                // one is kept for stopping in Clear.
+                // A follow coroutine is started on every non-null model; the previous one is stopped
+                // first, so only one runs.
+                if (followMouseCoroutine != null) {
+                    StopCoroutine(followMouseCoroutine);
+                }
                 followMouseCoroutine = FollowMouse();
                 StartCoroutine(followMouseCoroutine);
             }
@@ -223,8 +226,11 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Abilities.Hint {
             bindings.DescriptionTextField.text = currentModel.Description?.Replace("\\n", "\n") ?? "";
 
             var anySet = false;
-            // Only kinds listed in ManaPointsByKind are updated; groups for kinds left out keep
-            // the state they had from the previous model.
+            // Only kinds listed in ManaPointsByKind with a positive count are shown; groups for
+            // kinds left out are hidden.
+            foreach (var groupData in requirementsBindingDataMap.Values) {
+                groupData.RequirementGroup.SetActive(false);
+            }
             if (currentModel.ManaPointsByKind != null) {
                 foreach ((ManaKinds kind, int count) in currentModel.ManaPointsByKind) {
                     requirementsBindingDataMap.TryGetValue(kind, out var data);
@@ -333,9 +339,9 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Abilities.Hint {
                     if (pendingModel) {
                         BuildFromModel();
                     }
-                    // The follow coroutine is also stopped when a pending model was built, so the
-                    // rebuilt hint does not follow the mouse until SetModel is called again.
-                    if (followMouseCoroutine != null) {
+                    // The follow coroutine is stopped only when no pending model was built, so the
+                    // rebuilt hint keeps following the mouse.
+                    else if (followMouseCoroutine != null) {
                         StopCoroutine(followMouseCoroutine);
                         followMouseCoroutine = null;
                     }
