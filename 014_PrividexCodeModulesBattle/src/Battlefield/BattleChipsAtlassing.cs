@@ -88,7 +88,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield
                 // as each one finishes.
                 chipElementsCount = elements?.Count ?? 0;
                 chipDatas = new List<ChipData>(new ChipData[chipElementsCount]);
-                if (elements != null)
+                if (elements != null && elements.Count > 0)
                 {
                     textures = new List<Texture2D>(new Texture2D[chipElementsCount]);
                     for (var i = 0; i < chipElementsCount; i++)
@@ -122,7 +122,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield
                 }
                 else
                 {
-                    // With no chips element the component is ready right away, with no sprites.
+                    // With no chip elements the component is ready right away, with no sprites.
                     IsReady = true;
                     OnReady?.Invoke();
                 }
