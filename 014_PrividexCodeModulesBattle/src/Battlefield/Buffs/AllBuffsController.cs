@@ -265,11 +265,9 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Buffs
 								spellsDatasCache.Add(spellData);
 
 								MyAssert.IsNotNull(buffsModelsToSupplement, "AllBuffsController, HandleSpellsInfo, buffsModelsToSupplement");
-								// Find returns the first match only; if several incomplete models
-								// share an EffectId, the others stay incomplete until a later
-								// SupplementModels call fills them from the cache.
-								OneBuffModel buffModel = buffsModelsToSupplement.Find(model => model != null && model.EffectId == spellData.ArticuleId);
-								if (buffModel != null)
+								// Every incomplete model sharing this EffectId is filled, so stacked
+								// models are completed together.
+								foreach (OneBuffModel buffModel in buffsModelsToSupplement.FindAll(model => model != null && model.EffectId == spellData.ArticuleId))
 								{
 									buffModel.ImageName = spellData.ImageName;
 									buffModel.Title = spellData.Title;
