@@ -212,6 +212,8 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Buffs
             {
                 AddAllParticipantBuffsToContainer(participantsModel.RightForeParticipantId);
             }
+
+            UpdateCounters();
         }
 
         private void AddAllParticipantBuffsToContainer(int participantId)
@@ -303,9 +305,9 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Buffs
                 MyAssert.IsNotNull(buffModelToContainer, "AllBuffsView, RemoveBuff, buffModelToContainer");
 
                 buffModelToContainer.Remove(buffModel);
-
-                UpdateCounters();
             }
+
+            UpdateCounters();
         }
 
         /// <summary>
