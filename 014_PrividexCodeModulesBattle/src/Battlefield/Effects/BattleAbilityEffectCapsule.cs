@@ -143,7 +143,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Effects
 
                 this.intermissionTween = null;
 
-                this.fadeOutTween = this.tweener.TweenGraphicColorTo(image, Color.clear, this.oneFrameModeDurationSeconds * oneFrameModeFadeInDurationPart);
+                this.fadeOutTween = this.tweener.TweenGraphicColorTo(image, Color.clear, this.oneFrameModeDurationSeconds * this.oneFrameModeFadeOutDurationPart);
 
                 if (this.loopAfterFinish)
                 {
