@@ -85,9 +85,17 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Effects
 				{
 					var buffer = request.downloadHandler.data;
 					var jsonData = Encoding.UTF8.GetString(buffer);
-					var serializer = JsonUtility.FromJson<BattleAbilitiesEffectsSerializer>(jsonData);
-				    MyAssert.IsNotNull(serializer, "BattleAbilityEffectsDataProvider, Go, serializer");
-					list = serializer.Collections;
+					try
+					{
+						var serializer = JsonUtility.FromJson<BattleAbilitiesEffectsSerializer>(jsonData);
+					    MyAssert.IsNotNull(serializer, "BattleAbilityEffectsDataProvider, Go, serializer");
+						list = serializer.Collections;
+					}
+					catch (Exception e)
+					{
+						list = new List<AbilityEffectsCollection>();
+						Debug.LogError(e);
+					}
 				}
 
 				// Ready is reported on success and on failure alike.
