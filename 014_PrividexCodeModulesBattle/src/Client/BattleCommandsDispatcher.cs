@@ -182,9 +182,8 @@ namespace Prividex.Code.Modules.Battle.Client
             AbstractCommand abstractCommand = (AbstractCommand) Activator.CreateInstance(commandClassInfo);
             abstractCommand.ProcessBytes(message.ToArray());
             List<Delegate> handlersList = this.handlersByCommandType[commandClassInfo];
-            this.temporaryHandlersList.Clear();
-            this.temporaryHandlersList.AddRange(handlersList);
-            foreach (var singleHandler in this.temporaryHandlersList)
+            List<Delegate> temporaryHandlersList = new List<Delegate>(handlersList);
+            foreach (var singleHandler in temporaryHandlersList)
             {
                 // These checks only report; a null handler is then skipped by the ?. below, while
                 // a null Target is still invoked, which works for static methods.
