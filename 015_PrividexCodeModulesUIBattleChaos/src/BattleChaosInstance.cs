@@ -136,7 +136,11 @@ namespace Prividex.Code.Modules.UI.BattleChaos
                     mainTextField!.text = root.Element("description")?.Value;
                     rulesTextField!.text = root.Element("description_second_page")?.Value;
                 },
-                error => messageDisplay.ShowConnectionErrorMessage(),
+                error =>
+                {
+                    messageDisplay.ShowConnectionErrorMessage();
+                    convergence.Ask<IUiManager>().CloseUiInstancesByType(Uis.BattleChaos);
+                },
                 false
             );
         }
