@@ -116,14 +116,14 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Effects.EffectsEditor {
             // to fire decides the stored value.
             bindings.overLayerToggle.onValueChanged.AddListener(value => selectedEffectCompound.EffectData.Layer = value ? AbilityEffectData.Layers.OverChips : AbilityEffectData.Layers.UnderChips);
             bindings.underLayerToggle.onValueChanged.AddListener(value => selectedEffectCompound.EffectData.Layer = value ? AbilityEffectData.Layers.UnderChips : AbilityEffectData.Layers.OverChips);
-            // Convert.ToInt32 and Convert.ToSingle use the current culture and throw on empty or
-            // partial text, for example a lone "-" while typing.
-            bindings.xInput.onValueChanged.AddListener(value => selectedEffectCompound.EffectData.Position.x = Convert.ToInt32(value));
-            bindings.yInput.onValueChanged.AddListener(value => selectedEffectCompound.EffectData.Position.y = Convert.ToInt32(value));
-            bindings.sxInput.onValueChanged.AddListener(value => selectedEffectCompound.EffectData.Scale.x = Convert.ToSingle(value));
-            bindings.syInput.onValueChanged.AddListener(value => selectedEffectCompound.EffectData.Scale.y = Convert.ToSingle(value));
-            bindings.rInput.onValueChanged.AddListener(value => selectedEffectCompound.EffectData.EulerAngles.z = Convert.ToSingle(value));
-            bindings.speedInput.onValueChanged.AddListener(value => selectedEffectCompound.EffectData.Speed = Convert.ToSingle(value));
+            // Parsing uses the current culture. Empty or partial text, for example a lone "-" while
+            // typing, is skipped and the stored value is kept.
+            bindings.xInput.onValueChanged.AddListener(value => { if (int.TryParse(value, out var v)) selectedEffectCompound.EffectData.Position.x = v; });
+            bindings.yInput.onValueChanged.AddListener(value => { if (int.TryParse(value, out var v)) selectedEffectCompound.EffectData.Position.y = v; });
+            bindings.sxInput.onValueChanged.AddListener(value => { if (float.TryParse(value, out var v)) selectedEffectCompound.EffectData.Scale.x = v; });
+            bindings.syInput.onValueChanged.AddListener(value => { if (float.TryParse(value, out var v)) selectedEffectCompound.EffectData.Scale.y = v; });
+            bindings.rInput.onValueChanged.AddListener(value => { if (float.TryParse(value, out var v)) selectedEffectCompound.EffectData.EulerAngles.z = v; });
+            bindings.speedInput.onValueChanged.AddListener(value => { if (float.TryParse(value, out var v)) selectedEffectCompound.EffectData.Speed = v; });
             // These are added after the data setters, so the preview reads values that were just
             // stored.
             bindings.xInput.onValueChanged.AddListener(UpdateWhatsPlaying);
@@ -435,8 +435,8 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Effects.EffectsEditor {
                         draggingFrom = draggingTo;
                         
                         // Setting text fires the x and y listeners. With invariant culture,
-                        // fractional positions such as "12.5" can make Convert.ToInt32 throw in
-                        // cultures that use a comma as the decimal mark.
+                        // fractional positions such as "12.5" fail to parse as integers and are
+                        // skipped by those listeners.
                         bindings.xInput.text = effectData.Position.x.ToString(CultureInfo.InvariantCulture);
                         bindings.yInput.text = effectData.Position.y.ToString(CultureInfo.InvariantCulture);
                     }
