@@ -253,8 +253,8 @@ namespace Prividex.Code.Modules.Battle.BattleLog
                     {
                         AbilityType = data.Type,
                         UserId = userId,
-                        Nickname = participant.Nickname,
-                        Level = participant.Level,
+                        Nickname = participant?.Nickname,
+                        Level = participant?.Level ?? 0,
                         IsMe = isMe,
                         AbilityTitle = protoAbility.Title
                     };
@@ -369,8 +369,8 @@ namespace Prividex.Code.Modules.Battle.BattleLog
                         UserId = userId,
                         AbilityType = (AbilityTypes)data.Type,
                         OvertimeEffectId = data.OvertimeEffectId,
-                        Nickname = participant.Nickname,
-                        Level = participant.Level,
+                        Nickname = participant?.Nickname,
+                        Level = participant?.Level ?? 0,
                         IsMe = isMe,
                         AbilityTitle = protoEffect.Title
                     };
