@@ -43,11 +43,10 @@ namespace Prividex.Code.Modules.UI.BattleTutorial {
 
             XDocument gameModel = convergence.Ask<IGameModelProvider>().GetGameModel().RawData;
 
-            // First throws InvalidOperationException when the fv block exists but has no race_id
-            // param; the null-conditionals only cover missing left_frame, fv or value.
+            // A missing left_frame, fv block, race_id param or value leaves raceValue null.
             string raceValue = gameModel.Root?.Element("left_frame")?.Element("fv")?.Elements("param")
-                .First(element => element.Element("name")?.Value == "race_id")
-                .Element("value")
+                .FirstOrDefault(element => element.Element("name")?.Value == "race_id")
+                ?.Element("value")
                 ?.Value;
             
             // A missing race defaults to "1"; the cast below maps it through the Races enum.
