@@ -64,7 +64,7 @@ namespace ZenbeRix.Scripts.BonusSets {
         
         public void OnGameToggleValueChanged(bool value) {
             // Game and MyClan exclude each other; turning this on locks MyClan.
-            _myClanToggle.interactable = !value;
+            _myClanToggle.interactable = !value && !_clanToggle.isOn && !_artefactToggle.isOn && !_individualToggle.isOn;
 
             if (value) {
                 _activeToggles.TryAdd(ToggleType.Game);
