@@ -206,7 +206,7 @@ namespace ZenbeRix.Scripts.BonusSets
         private void OnTogglesSelected(List<ToggleType> activeToggles)
         {
             // Does nothing until a sub-set has been loaded.
-            if (_allItems.Count == 0) return;
+            if (_allItems.Count == 0 || _currentSubSet == null) return;
             FilterItems(activeToggles);
             _view.SetItems(_filteredItems);
             IItemModel info = _itemsCache.Find((item) => item.ArticuleId == _currentSubSet.Model.ArtId);
