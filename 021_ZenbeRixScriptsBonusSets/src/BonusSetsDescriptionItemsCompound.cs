@@ -76,6 +76,7 @@ namespace ZenbeRix.Scripts.BonusSets
             _slotsIcons.ForEach((slot) => slot.gameObject.SetActive(false));
 
             int rowIndex = 0;
+            int shownSlots = 0;
             // Slot i fills column i: the n-th item with Slots == i goes into row n, and rows are
             // taken from the pool only when a slot has more items than rows exist. Items whose
             // slot is outside the icon count are never shown.
@@ -88,6 +89,11 @@ namespace ZenbeRix.Scripts.BonusSets
                     if (rowIndex >= _itemRows.Count)
                     {
                         _itemRows.Add(Shortcuts.Pool.TakeFromPool(_itemRowPrototype, _itemRowParent));
+                    }
+
+                    while (_itemRows[rowIndex].Content.childCount < shownSlots)
+                    {
+                        _falseItems.Add(Shortcuts.Pool.TakeFromPool(_falseItemPrototype, _itemRows[rowIndex].Content));
                     }
 
                     var item = ItemsFactory.ProduceRegularItemFromPool(_itemRows[rowIndex].Content);
@@ -109,6 +115,7 @@ namespace ZenbeRix.Scripts.BonusSets
                 if (rowIndex > 0)
                 {
                     _slotsIcons[i].gameObject.SetActive(true);
+                    shownSlots++;
                 }
             }
 
@@ -124,13 +131,13 @@ namespace ZenbeRix.Scripts.BonusSets
                 }
             }
 
-            // More than 8 columns do not fit, so the grid is reset to its start and only the right
+            // The grid is reset to its start; more than 8 columns do not fit, so then only the right
             // arrow shows.
+            _itemRows.ForEach((row) => row.Content.localPosition = Vector3.zero);
+            _slotsContent.localPosition = Vector3.zero;
+            _itemRowParent.localPosition = Vector3.zero;
             if (rows > 0 && _itemRows[0].Content.childCount > 8)
             {
-                _itemRows.ForEach((row) => row.Content.localPosition = Vector3.zero);
-                _slotsContent.localPosition = Vector3.zero;
-
                 _toRightButton.image.enabled = true;
             }
 
