@@ -88,12 +88,16 @@ namespace ZenbeRix.Scripts.BonusSets
 				_tabs.Add(Instantiate(_bindings.TabPrototype, _bindings.TabGroup.transform));
 			}
 
-			// Tabs beyond the title count keep their old text and active state; only the first
+			// Tabs beyond the title count are hidden; only the first
 			// targetAmount are refreshed.
 			for (int i = 0; i < targetAmount; i++)
 			{
 				_tabs[i].SetText(_tabTitles[i]);
 				_tabs[i].gameObject.SetActive(true);
+			}
+			for (int i = targetAmount; i < _tabs.Count; i++)
+			{
+				_tabs[i].gameObject.SetActive(false);
 			}
 
 			// A new handler is added on every call, so calling SetTabs twice fires
