@@ -67,9 +67,9 @@ namespace ZenbeRix.Scripts.BonusSets
 			// Passing the same model again keeps the open state; a new model resets it to closed.
 			if (Model == model) return;
 
+			CloseAllItems();
 			Model = model;
-			// Only the flag is reset here; rows already shown by the pool for an earlier model
-			// stay until the next toggle.
+			// An open list is collapsed first, so no rows shown for an earlier model stay visible.
 			_isOpened = false;
 
 			_label.text = $"Level {model.Id}";
