@@ -80,8 +80,8 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.Colosseum
                             : $"{nameof(ColosseumEntryDataLoader)} got error in 'team_info' response, sorry. Error: {error}");
                     }
 
-                    // The flag is cleared only on a successful fetch. After the failure callback
-                    // the channel stays busy and later team_info calls are dropped.
+                    // The flag is cleared on a successful fetch and also in the failure callback,
+                    // so later team_info calls still get through.
                     isTeamInfoChannelBusy = false;
 
                     handler(xDocument);
@@ -89,6 +89,8 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.Colosseum
                 (errorMessage) =>
                 {
                     if (isDestroyed) return;
+
+                    isTeamInfoChannelBusy = false;
 
                     throw new Exception(
                         $"{nameof(ColosseumEntryDataLoader)} could not make a 'team_info' request, sorry. URL: '{teamInfoUrl}'. Error: {errorMessage}");
@@ -133,8 +135,10 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.Colosseum
                 {
                     if (isDestroyed) return;
 
-                    // The status busy flag is not cleared here, so after one connection error
-                    // later polls and joins no longer get through.
+                    // The status busy flag is cleared here, so after a connection error
+                    // later polls and joins still get through.
+                    isStatusChannelBusy = false;
+
                     MainConvergence.Ask<IMessageDisplay>().ShowMessage(MainConvergence.Ask<IRawLocalizationDataProvider>().GetLocalizedString("common.ConnectionError"));
                 },
                 true);
@@ -185,6 +189,9 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.Colosseum
               (errorMessage) =>
                 {
                     if (isDestroyed) return;
+
+                    isStatusChannelBusy = false;
+                    callback(false);
 
                     throw new Exception(
                         $"{nameof(ColosseumEntryDataLoader)} could not make a 'join' request, sorry. URL: '{enterUrl}'. Error: {errorMessage}");
