@@ -33,6 +33,7 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.DarkVaults
         private string availableSlotsFormat = default!;
         private long slotPrice;
         private IGlobalPreloader blocker = default!;
+        private bool awaitsSlotRefresh;
         private int ruleId;
 
         private void Start()
@@ -91,12 +92,13 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.DarkVaults
                 {
                     // The global blocker covers the refresh after a purchase so the slot count is
                     // not seen out of date.
-                    blocker.LoadBegin();
-                    dataLoader.AskStatusNowIfNotBusy(xDocument =>
+                    // The next status response, whichever request it answers, lifts the blocker.
+                    if (!awaitsSlotRefresh)
                     {
-                        HandleStatus(xDocument);
-                        blocker.LoadEnd();
-                    });
+                        awaitsSlotRefresh = true;
+                        blocker.LoadBegin();
+                    }
+                    dataLoader.AskStatusNowIfNotBusy(HandleStatus);
                 });
             });
         }
@@ -111,6 +113,12 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.DarkVaults
 
         private void HandleStatus(XDocument xDocument)
         {
+            if (awaitsSlotRefresh)
+            {
+                awaitsSlotRefresh = false;
+                blocker.LoadEnd();
+            }
+
             if (isDestroyed)
             {
                 return;
