@@ -79,8 +79,9 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.DarkVaults
                         return;
                     }
 
-                    // On a connection error the busy flag is never cleared, so later status and
-                    // enter calls are dropped or keep retrying.
+                    // On a connection error the busy flag is cleared so later status and enter
+                    // calls can proceed.
+                    isStatusChannelBusy = false;
                     MainConvergence
                         .Ask<IMessageDisplay>()
                         .ShowMessage(MainConvergence.Ask<IRawLocalizationDataProvider>().GetLocalizedString("common.ConnectionError"));
@@ -127,6 +128,9 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.DarkVaults
                     {
                         return;
                     }
+
+                    isStatusChannelBusy = false;
+                    callback(false);
 
                     throw new Exception($"{nameof(DarkVaultsEntryDataLoader)} could not make an enter request, sorry. URL: '{enterUrl}'. Error: {errorMessage}");
                 },
