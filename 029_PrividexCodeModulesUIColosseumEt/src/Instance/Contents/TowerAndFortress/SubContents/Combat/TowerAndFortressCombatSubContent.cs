@@ -132,9 +132,11 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.TowerAndFortre
 			var shouldRebuildHumansContentRectTransform = humanParticipants.Count != xHumanParticipants.Count;
 
 			// Destroy is deferred to frame end, so old rows coexist briefly with new ones. The
-			// lists keep references and are not cleared.
+			// lists are cleared at once, so they hold only the new rows.
 			this.dwarfParticipants.ForEach(Destroy);
 			this.humanParticipants.ForEach(Destroy);
+			this.dwarfParticipants.Clear();
+			this.humanParticipants.Clear();
 
 			for (var index = 0; index < xDwarfParticipants.Count; index++)
 			{
