@@ -59,6 +59,7 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.TowerAndFortre
       {
         if (this.isDestroyed)
           return;
+        this.isStatusChannelBusy = false;
         throw new Exception("TowerAndFortressDataLoader could not make a 'status' request, sorry. Error: " + errorMessage);
       }));
     }
@@ -81,8 +82,6 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.TowerAndFortre
         {
           if (this.isDestroyed)
             return;
-          // A failed request throws without resetting the busy flag, so later polls and bids stay
-          // blocked.
           this.isStatusChannelBusy = false;
           string messageSourceXml = xDocument.Root?.Attribute((XName) "error")?.Value;
           if (messageSourceXml != "0")
@@ -97,6 +96,7 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.TowerAndFortre
         {
           if (this.isDestroyed)
             return;
+          this.isStatusChannelBusy = false;
           throw new Exception("TowerAndFortressDataLoader could not make a bid request, sorry. URL: '" + bidUrl + "'. Error: " + errorMessage);
         }));
       }
