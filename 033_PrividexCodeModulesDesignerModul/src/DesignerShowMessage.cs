@@ -22,12 +22,12 @@ namespace Prividex.Code.Modules.DesignerModules.DesignerConfirmations
             // Services are looked up on every call rather than cached.
             var localizationDataProvider = mainConvergence.Ask<IRawLocalizationDataProvider>();
             var messageText = localizationDataProvider.GetLocalizedString(messageLocalizationKey);
-            // Only the message text is resolved here; the button label is passed on as its key.
+            // Both the message text and the button label are resolved here.
             mainConvergence
                 .Ask<IMessageDisplay>()
                 .ShowMessage(
                     messageText,
-                    buttonLabelLocalizationKey,
+                    localizationDataProvider.GetLocalizedString(buttonLabelLocalizationKey),
                     () => { okEvent?.Invoke(); });
         }
     }
