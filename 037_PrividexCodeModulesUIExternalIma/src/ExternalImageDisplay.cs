@@ -24,6 +24,7 @@ namespace Prividex.Code.Modules.UI.ExternalImageDisplay
 		private string url;
 		private IGlobalPreloader globalPreloader;
 		private Boolean isDestroyed;
+		private Texture shownTexture;
 
 		internal void Show(string url)
 		{
@@ -54,7 +55,11 @@ namespace Prividex.Code.Modules.UI.ExternalImageDisplay
 					// LoadEnd runs before the destroyed check so the preloader is released even
 					// when the popup closed mid-download.
 					globalPreloader.LoadEnd();
-					if (isDestroyed) return;
+					if (isDestroyed)
+					{
+						Destroy(texture);
+						return;
+					}
 					SetTexture(texture);
 				},
 				ErrorHandler = () => {
@@ -95,6 +100,7 @@ namespace Prividex.Code.Modules.UI.ExternalImageDisplay
 
 		private void SetTexture(Texture texture)
 		{
+			shownTexture = texture;
 			image.texture = texture;
 			image.enabled = true;
 			image.SetNativeSize();
@@ -103,6 +109,7 @@ namespace Prividex.Code.Modules.UI.ExternalImageDisplay
 		private void OnDestroy()
 		{
 			isDestroyed = true;
+			if (shownTexture != null) Destroy(shownTexture);
 		}
 	}
 }
