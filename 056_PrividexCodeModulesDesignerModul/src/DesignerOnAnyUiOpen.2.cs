@@ -10,12 +10,23 @@ namespace Prividex.Code.Modules.DesignerModules.DesignerLogicBranchers
         [SerializeField]
         private UnityEvent onAnyUiOpen;
 
+        private IUiManager uiManager;
+
         void Start()
         {
-            // The screen argument is ignored; this subscription is never removed, so it lasts as
-            // long as the UI manager.
-            MainConvergence.Ask<IUiManager>().OnUiOpen += _ => onAnyUiOpen?.Invoke();
+            // The screen argument is ignored; this subscription is removed when this component
+            // is destroyed.
+            uiManager = MainConvergence.Ask<IUiManager>();
+            uiManager.OnUiOpen += HandleUiOpen;
 
         }
+
+        void OnDestroy()
+        {
+            if (uiManager != null)
+                uiManager.OnUiOpen -= HandleUiOpen;
+        }
+
+        private void HandleUiOpen(Uis _) => onAnyUiOpen?.Invoke();
     }
 }
