@@ -85,8 +85,8 @@ namespace ZenbeRix.PaymentBonuses.Scripts
         private void UpdateView()
         {
             // The progress compared with each threshold is the count of MoneyReal entries.
-            int moneyReal = Model.MoneyReal.Count;
-            int length = Model.Bonuses.List.Count;
+            int moneyReal = Model.MoneyReal?.Count ?? 0;
+            int length = Model.Bonuses?.List?.Count ?? 0;
             // With 5 thresholds each one fills 1/4 of the slider; a single threshold gives 1/0,
             // which is infinity in float.
             float itemLength = 1f / (length - 1);
@@ -227,6 +227,7 @@ namespace ZenbeRix.PaymentBonuses.Scripts
 
                                 _virtualItems.ForEach(i => ItemsFactory.ReturnItemToPool(i));
                                 _virtualItems.Clear();
+                                _bindings.ShowBonusesCoinsGroup.SetActive(true);
                                 
                                 // Six or nine items are laid out in rows of three; otherwise there
                                 // are up to four columns.
