@@ -90,6 +90,9 @@ namespace ZenbeRix.ItemCount.Scripts
             {
                 _bindings.NumericStepper.SetValuesWithoutNotify(min, max, current);
                 _bindings.NumericStepper.gameObject.SetActive(true);
+
+                if (_originalModel.Amount != 0)
+                    _copyModel.Amount = current;
                 
                 return;
             }
