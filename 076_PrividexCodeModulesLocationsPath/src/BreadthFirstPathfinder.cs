@@ -62,7 +62,7 @@ namespace Prividex.Code.Modules.Locations.Pathfinding
                 : passabilityGetter(to[0]) ? IterationsLimitFull
                 : IterationsLimitShort;
 
-            this.task = Task.Run(() => Resolve(from, to, cancellationToken), cancellationToken);
+            this.task = Task.Run(() => Resolve(from, to, cancellationToken));
         }
 
         private void Resolve(Vector2Int from, Vector2Int[] to, CancellationToken cancellationToken)
