@@ -64,11 +64,11 @@ namespace com.rensavik.Unity.UI.Toggle
         /// </summary>
         private void HandleToggleValueChangeInternal(Toggle toggle, bool value)
         {
-            // With allowNoChoice off, turning a toggle off is reverted at once, so clicking an on
-            // toggle keeps it on.
+            // With allowNoChoice off, turning off the only toggle that is on is reverted at once, so
+            // clicking the only on toggle keeps it on.
             if (toggle.IsOn == false)
             {
-                if (allowNoChoice)
+                if (allowNoChoice || (allowMultipleChoice && Toggles.Exists(toggle1 => toggle1 != toggle && toggle1.IsOn)))
                 {
                     return;
                 }
