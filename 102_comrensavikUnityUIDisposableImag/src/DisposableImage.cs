@@ -107,11 +107,16 @@ namespace com.rensavik.Unity.UI.DisposableImage
             }
             activateBlocker?.Invoke();
             // The callback runs SetTexture, which hands the texture straight to disposeTexture if
-            // the object was destroyed during the fetch; the image.color writes below would then
-            // touch a destroyed Image.
+            // the object was destroyed during the fetch; the image.color writes below are then
+            // skipped.
             fetchTexture.Invoke(url, texture2D =>
             {
                 SetTexture(texture2D, disposeTexture);
+                if (isDestroyed)
+                {
+                    deactivateBlocker?.Invoke();
+                    return;
+                }
                 switch (colorBehaviourWhileLoading)
                 {
                     case ColorBehaviour.NoChange:
