@@ -58,6 +58,17 @@ namespace Game.Tests.ZenbeRixBuildings
         }
 
         [Fact]
+        public void APaidSpinThePlayerCannotPayForIsRefusedAndTheSpinButtonsWorkAgain()
+        {
+            File.WriteAllText(PlayerFile, File.ReadAllText(PlayerFile).Replace("<user_money_real>12.5", "<user_money_real>1"));
+            EnterTheSlots();
+            EngineLoop.FindPath(Machine + "buttonsGroup").transform.GetChild(1).name = "paid";
+            Command($"click {Machine}buttonsGroup/paid");
+            RunUntil(() => Said("You do not have enough money."));
+            Assert.True(EngineLoop.FindPath(Spin).GetComponent<Button>().interactable);
+        }
+
+        [Fact]
         public void TheCombinationsAndTheDailyBonusLoadWhenTheirTabsShow()
         {
             EnterTheSlots();
