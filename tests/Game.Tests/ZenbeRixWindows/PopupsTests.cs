@@ -101,5 +101,21 @@ namespace Game.Tests.ZenbeRixWindows
             Assert.Contains(logs, log => log.Contains("Payments"));
             Assert.Equal(2, Server.Requests.Count(request => request.Path == "xml/popups.php"));
         }
+
+        [Fact]
+        public void ALotteryRoundWithoutButtonsKeepsTheButtonsItHad()
+        {
+            var round = Path.Combine(DataDir, "popups", "lottery.xml");
+            var answer = XDocument.Load(round);
+            answer.Root.Element("buttons").Remove();
+            answer.Save(round);
+            StartAndSignIn();
+            Arrives(LotteryMessage);
+            RunUntil(() => Open("LotteryPopup") && Texts(Lottery + "GettedItem").Contains("Iron sword"));
+
+            Command($"click {Lottery}ButtonBuy");
+            RunUntil(() => Texts(Lottery + "GettedItem").Contains("Steel dagger") && !Blocked());
+            Assert.Equal("Roll", Texts(Lottery + "ButtonBuyLabel").Single());
+        }
     }
 }
