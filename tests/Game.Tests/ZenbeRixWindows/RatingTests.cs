@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Game.Tests.Login;
 using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces.GameModel;
@@ -60,6 +62,20 @@ namespace Game.Tests.ZenbeRixWindows
             Assert.Equal(new[] { "Clan glory" }, EngineLoop.FindPath(Window + "typeTabGroup").GetComponentsInChildren<TextMeshProUGUI>().Select(text => text.text));
             Assert.Equal(new[] { "1 Iron Hammers 900" }, Rows());
             Assert.Equal("1 Iron Hammers 900", PlayerRow());
+        }
+
+        [Fact]
+        public void RatingsOfPlayersAloneShowWithTheirOneCategory()
+        {
+            var file = Path.Combine(DataDir, "rating", "ratings.xml");
+            var ratings = XDocument.Load(file);
+            ratings.Root.Elements("rating").Where(rating => (string)rating.Attribute("type") == "clan").Remove();
+            ratings.Save(file);
+            StartAndSignIn();
+            Ask<IUiManager>().OpenArbitraryUi(Uis.Rating);
+            RunUntil(() => Rows().Length == 3);
+
+            Assert.Equal(new[] { "Experience", "Valor" }, EngineLoop.FindPath(Window + "typeTabGroup").GetComponentsInChildren<TextMeshProUGUI>().Select(text => text.text));
         }
     }
 }
