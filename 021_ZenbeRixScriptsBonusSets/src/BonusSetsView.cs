@@ -42,15 +42,13 @@ namespace ZenbeRix.Scripts.BonusSets
 		//*************************************************************************************************
 		private void Start()
 		{
-			// The list group gets the current delegate values, not a subscription, so handlers
-			// added to these events after Start never reach it.
-			_bindings.ListGroup.OnSetClicked = OnSetClicked;
-			_bindings.ListGroup.OnSubLevelClicked = OnSubLevelClicked;
-			_bindings.ListGroup.OnSubSetClicked = OnSubSetClicked;
-			// Unlike the lines above, these subscribe the events themselves, so handlers added
-			// later are still called.
-			_bindings.FiltersGroup.OnTogglesSelected += OnTogglesSelected;
-			_bindings.ItemsGroup.OnItemInfoButtonClicked += this.OnItemInfoButtonClicked;
+			// The groups forward to these events as they stand when raised, so handlers added
+			// after Start are reached too.
+			_bindings.ListGroup.OnSetClicked = set => OnSetClicked?.Invoke(set);
+			_bindings.ListGroup.OnSubLevelClicked = subLevel => OnSubLevelClicked?.Invoke(subLevel);
+			_bindings.ListGroup.OnSubSetClicked = subSet => OnSubSetClicked?.Invoke(subSet);
+			_bindings.FiltersGroup.OnTogglesSelected += toggles => OnTogglesSelected?.Invoke(toggles);
+			_bindings.ItemsGroup.OnItemInfoButtonClicked += item => this.OnItemInfoButtonClicked?.Invoke(item);
 			_bindings.TitleLabel.text = Shortcuts.Localization.GetLocalizedString("bonusset.title");
 			_bindings.HasItemFromSetToggleLabel.text = Shortcuts.Localization.GetLocalizedString("bonusset.toggle_hasItem");
 			
