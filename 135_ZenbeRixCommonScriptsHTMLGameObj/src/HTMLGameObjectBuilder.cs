@@ -93,9 +93,8 @@ namespace ZenbeRix.Common.Scripts.HTMLGameObjectBuilder
             for (int i = 0; i < htmlBlocks.Count; i++)
             {
                 var htmlBlock = htmlBlocks[i];
-                // The test matches "img" anywhere in the block, including inside plain text, and
-                // such a block is then parsed as XML.
-                if (htmlBlock.IndexOf("img") >= 0)
+                // Only a block holding an "<img" tag is parsed as XML.
+                if (htmlBlock.IndexOf("<img") >= 0)
                 {
                     int indexOfP = htmlBlock.IndexOf("<p");
                     // Text before "<p" is split off as its own block and inserted ahead; i-- makes
