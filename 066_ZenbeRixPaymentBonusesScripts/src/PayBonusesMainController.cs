@@ -72,7 +72,8 @@ namespace ZenbeRix.PaymentBonuses.Scripts
             if (this == null || gameObject == null) return;
             _paymentsData = data;
             // Bonus tiers are sorted ascending by Value before any tab sees them.
-            _paymentsData.Bonuses.List = _paymentsData.Bonuses.List.OrderBy(b => b.Value).ToList();
+            if (_paymentsData.Bonuses?.List != null)
+                _paymentsData.Bonuses.List = _paymentsData.Bonuses.List.OrderBy(b => b.Value).ToList();
             // Stopped before starting so a reload never leaves two timers decrementing the same
             // timeout.
             StopReloadCoroutine();
