@@ -82,6 +82,23 @@ namespace Game.Tests.Economy
         }
 
         [Fact]
+        public void WithoutBonusesOnOfferThePaymentsShowWithAnEmptyScale()
+        {
+            var file = System.IO.Path.Combine(DataDir, "payments", "payments.xml");
+            System.IO.File.WriteAllText(file, System.Text.RegularExpressions.Regex.Replace(System.IO.File.ReadAllText(file), "<bonuses>.*?</bonuses>", "",
+                System.Text.RegularExpressions.RegexOptions.Singleline));
+            StartProgram();
+            SignIn("hero", "hero123");
+            RunUntil(() => State == GameStates.MainSquare);
+            Ask<IPurchaseUIMediator>().GoToPayments();
+            RunUntil(() => Text(Common + "_moneyRealLabel") == "150");
+            Frames(1);
+            Assert.Equal(Vector3.one, EngineLoop.FindPath(Window + "_mainView").transform.localScale);
+            Tab("bonusesTab");
+            Assert.Empty(EngineLoop.FindPath(Scale + "_checkmarkContent").GetComponentsInChildren<PayBonusesTabCheckmark>());
+        }
+
+        [Fact]
         public void WithoutTheSocialShopThePayButtonOpensTheWebShopForThePlayer()
         {
             Open();
