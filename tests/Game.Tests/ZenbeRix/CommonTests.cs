@@ -186,6 +186,17 @@ namespace Game.Tests.ZenbeRix
         }
 
         [Fact]
+        public void AParagraphWhoseLinkLeadsUnderImgKeepsItsText()
+        {
+            StartProgram();
+            var news = new GameObject("News", typeof(RectTransform)).AddComponent<HTMLBuilder>();
+            RunUntil(() => Shortcuts.HTMLGameObjectBuilder != null);
+
+            news.Render("<p>The new screenshots are in <a href=\"img/screenshots.html\">the gallery</a>.</p>");
+            Assert.Contains("<u>the gallery</u>", news.GetComponentInChildren<TextMeshProUGUI>()?.text);
+        }
+
+        [Fact]
         public void AtTheStartTheDeviceSnapshotIsLoggedAsJson()
         {
             var logs = new List<string>();
