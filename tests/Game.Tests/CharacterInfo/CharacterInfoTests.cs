@@ -69,6 +69,17 @@ namespace Game.Tests.CharacterInfo
         }
 
         [Fact]
+        public void ANameEditCancelledLeavesTheNameAsItWas()
+        {
+            Open();
+            const string name = Main + "_personalDataController/_nameController/";
+            Command($"click {name}_editButton");
+            Command($"type {name}_editViewGo/_editController/_inputField Someone Else");
+            Command($"click {name}_editViewGo/_editController/cancel");
+            Assert.Contains(name + "_viewViewGo/_viewController/_text  \"Hero of the Square\"", EngineLoop.Dump());
+        }
+
+        [Fact]
         public void TheAboutTextIsEditedAndSaved()
         {
             Open();
