@@ -109,6 +109,19 @@ namespace Game.Tests.CharacterInfo
         }
 
         [Fact]
+        public void TheSpecsTabShownAgainShowsItsListsNotThePreloader()
+        {
+            Open();
+            Command($"click {Profile}tabs/specsTab");
+            RunUntil(() => Shows("_captionText  \"Strength\""));
+            Command($"click {Profile}tabs/mainTab");
+            Command($"click {Profile}tabs/specsTab");
+            Frames(10);
+            Assert.False(Active(Profile + "_specsController/_preloaderGO"));
+            Assert.Contains(Profile + "_specsController/_mainGO/_battleSpecsController/_elementsParent/characteristic(Clone)/_totalText  \"17\"", EngineLoop.Dump());
+        }
+
+        [Fact]
         public void TheAccountOfferIsShownAndAnAccountBoughtWithCrystals()
         {
             Open();
