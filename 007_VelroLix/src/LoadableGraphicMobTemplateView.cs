@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Vis.SpriteEditorPro;
@@ -122,19 +123,19 @@ namespace VelroLix
 				if (line.Contains ("name: "))
 					name = line.Split (new[] { "name: " }, StringSplitOptions.None) [1];
 				else if (line.Contains (" x: "))
-					x = float.Parse (line.Split (new[] { "x: " }, StringSplitOptions.None) [1]);
+					x = float.Parse (line.Split (new[] { "x: " }, StringSplitOptions.None) [1], CultureInfo.InvariantCulture);
 				else if (line.Contains ("  y: "))
-					y = float.Parse (line.Split (new[] { "y: " }, StringSplitOptions.None) [1]);
+					y = float.Parse (line.Split (new[] { "y: " }, StringSplitOptions.None) [1], CultureInfo.InvariantCulture);
 				else if (line.Contains ("width: "))
-					width = float.Parse (line.Split (new[] { "width: " }, StringSplitOptions.None) [1]);
+					width = float.Parse (line.Split (new[] { "width: " }, StringSplitOptions.None) [1], CultureInfo.InvariantCulture);
 				else if (line.Contains ("height: "))
-					height = float.Parse (line.Split (new[] { "height: " }, StringSplitOptions.None) [1]);
+					height = float.Parse (line.Split (new[] { "height: " }, StringSplitOptions.None) [1], CultureInfo.InvariantCulture);
 				else if (line.Contains ("pivot: ")) {
 					var pivots = line.Split (new[] { "pivot: {x: " }, StringSplitOptions.None);
 					pivots = pivots [1].Split (new[] { "}" }, StringSplitOptions.None);
 					pivots = pivots [0].Split (new[] { ", y: " }, StringSplitOptions.None);
-					pivotX = float.Parse (pivots [0]);
-					pivotY = float.Parse (pivots [1]);
+					pivotX = float.Parse (pivots [0], CultureInfo.InvariantCulture);
+					pivotY = float.Parse (pivots [1], CultureInfo.InvariantCulture);
 				} else if (line.Contains ("weights")) {
 					// Frames are grouped into scenes by the sprite-name prefix before the first
 					// '-', so "walk-0" and "walk-1" both land in scene "walk".
