@@ -125,6 +125,8 @@ namespace VelroLix
                         // Texture and text are paired by exact file name, so a text file must
                         // share its name with a picked image.
                         var i = _textureFileNames.IndexOf(textName);
+                        if (i < 0)
+                            continue;
                         var texture = _textures[i];
 
                         if (graphic.Textures == null || !graphic.Textures.Contains(texture))
