@@ -263,6 +263,28 @@ namespace Game.Tests.Chat
         }
 
         [Fact]
+        public void ALinkWhoseStyleHasSpacesShowsInItsColourOpensItsPageAndTheNextMessageShowsPlain()
+        {
+            SignedIn();
+            Command($"click {Panel}Chat/SystemTab");
+            RunUntil(() => Shows("Chat/SystemMessages", "first."));
+            var messages = XDocument.Load(Path.Combine(DataDir, "chat", "messages.xml"));
+            messages.Root.Add(XElement.Parse("<message id=\"50\" type=\"3\" channel=\"S\" time=\"1700000100\" to_me=\"0\" from_me=\"0\"><to/>"
+                + "<text>Visit &lt;a href=\"%HOST%shop.html\" style=\"color: #ff0000; font-weight: bold\"&gt;the shop&lt;/a&gt; today.</text></message>"));
+            messages.Root.Add(XElement.Parse("<message id=\"51\" type=\"3\" channel=\"S\" time=\"1700000101\" to_me=\"0\" from_me=\"0\"><to/>"
+                + "<text>The shop opens at noon.</text></message>"));
+            messages.Save(Path.Combine(DataDir, "chat", "messages.xml"));
+            RunUntil(() => Shows("Chat/SystemMessages", "The shop opens at noon."), 20);
+            Assert.True(Shows("Chat/SystemMessages", "<color=#ff0000><font-weight=bold>the shop</font-weight></color></link> today."));
+            Assert.DoesNotContain("Visit", Object.FindObjectsOfType<ChatMessageView>().Single(v => v.gameObject.activeInHierarchy && v.Text.text.Contains("The shop opens")).Text.text);
+
+            Application.OpenedUrls.Clear();
+            Command($"click {MessagePath("the shop")} 0");
+            RunUntil(() => Application.OpenedUrls.Count == 1);
+            Assert.Equal(Server.Url + "shop.html", Application.OpenedUrls.Last());
+        }
+
+        [Fact]
         public void APlayersListTabHeldThenDraggedTakesItsNewPlace()
         {
             SignedIn();
