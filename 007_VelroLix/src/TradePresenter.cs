@@ -71,8 +71,8 @@ namespace VelroLix
 
         /// <summary>
         /// Every subscription is guarded by a null check, so calling this again does not add
-        /// duplicate button or stream handlers. The item click handler, however, is added again on
-        /// every call.
+        /// duplicate button or stream handlers; the item click handler is removed before it is
+        /// added again.
         /// </summary>
         public void Initialize(Action onFinishCallback = null, params object[] arguments)
         {
@@ -124,6 +124,8 @@ namespace VelroLix
             var converted = _convergence.Value.Ask<IItemsContextActionSlaveController>();
             // Allows context actions on every inventory item while the trade window is active.
             converted.SetItemsContextActionCheckFunction(_ => true);
+            if (_inventoryItemClickNotifier != null)
+                _inventoryItemClickNotifier.OnItemContextButtonClick -= onInventoryItemClick;
             _inventoryItemClickNotifier = _convergence.Value.Ask<IItemContextButtonClickNotifier>();
             _inventoryItemClickNotifier.OnItemContextButtonClick += onInventoryItemClick;
         }
