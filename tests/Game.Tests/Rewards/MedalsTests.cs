@@ -97,5 +97,18 @@ namespace Game.Tests.Rewards
             RunUntil(() => Message("You do not have enough crystals."));
             Assert.Equal("12.5", Player("user_money_real"));
         }
+
+        [Fact]
+        public void APermanentMedalNotSoldByTheHourIsLeftOutOfTheHourlyTab()
+        {
+            // Hero of the realm has no hourly item: the shop sells it permanently only.
+            var awards = Path.Combine(DataDir, "medals", "awards.xml");
+            var shop = XDocument.Load(awards);
+            shop.Root.Element("temporary").Elements("item").Single(i => (string)i.Attribute("id") == "3").Remove();
+            shop.Save(awards);
+            OpenMedals();
+            Command($"click {Hourly}/_view/_tabButton");
+            RunUntil(() => Count(Hourly + Medal) == 1);
+        }
     }
 }
