@@ -128,6 +128,19 @@ namespace Game.Tests.VelroLix
         }
 
         [Fact]
+        public void ATaskThatThrowsLeavesTheQueueRunningTheTasksAfterIt()
+        {
+            var queuer = SceneBuilder.Asset<MainThreadTasksQueuer>();
+            var log = new List<string>();
+            IEnumerator Broken() { yield return WaitTill.NextFrame; throw new InvalidOperationException("a broken graphic"); }
+            IEnumerator Load() { log.Add("load"); yield return 2; }
+            queuer.ScheduleTask<int>(Broken).Subscribe(v => log.Add("got " + v));
+            queuer.ScheduleTask<int>(Load).Subscribe(v => log.Add("got " + v));
+            Frames(5);
+            Assert.Equal(new[] { "load", "got 2" }, log);
+        }
+
+        [Fact]
         public void BuildVersionIsShownAndTheModalFadesInHandsOverItsContentAndClosesThroughTheUiManager()
         {
             var version = SceneBuilder.Asset<ProjectVersion>(("_versionText", new TextAsset("1.4.2")));
