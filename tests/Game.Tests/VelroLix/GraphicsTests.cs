@@ -86,14 +86,7 @@ namespace Game.Tests.VelroLix
             Assert.True(graphic.IsValid);
             Assert.Throws<ArgumentException>(() => LoadableGraphic.Deserialize(bytes.Take(40).ToArray()));
 
-            var sequence = SceneBuilder.Add<LoadableGraphicPlayerRenderingSequenceView>("SequencePrefab",
-                ("_defaultMaterial", new Material((Shader)null)));
-            SceneBuilder.Set(sequence, "_renderer", sequence.gameObject.AddComponent<SpriteRenderer>());
-            var scene = SceneBuilder.Add<LoadableGraphicPlayerSceneView>("ScenePrefab", ("_sequencePrefab", sequence.gameObject));
-            var view = SceneBuilder.Add<LoadableGraphicPlayerMainView>("View", ("_scenePrefab", scene.gameObject));
-            var player = SceneBuilder.Add<LoadableGraphicPlayer>("Player", ("_view", view));
-            view.transform.SetParent(player.transform);
-            player.Graphic = graphic;
+            var player = PlayerOf(graphic);
             player.OnClick = () => { };
 
             var center = new Ray(new Vector3(0, 0, -10), Vector3.forward);
@@ -111,6 +104,37 @@ namespace Game.Tests.VelroLix
             player.SetAlpha(0);
             Frames(2);
             Assert.False(player.CheckMouseOver(center, hit));
+        }
+
+        [Fact]
+        public void AFrameThatNoBitCoversShowsNothingAndThePlayerGoesOnToTheNextFrame()
+        {
+            var graphic = TwoFrameGraphic();
+            graphic.Scenes[0].FramesCount = 3;
+            graphic.Scenes[0].Sequences[0].Bits[1].FrameStart = 2;
+            graphic.Scenes[0].Sequences[0].Bits[1].FrameFinish = 3;
+            var player = PlayerOf(graphic);
+
+            Frames(2, 0.05f);
+            var renderer = player.Renderers.Single();
+            Assert.Same(graphic.Scenes[0].Sequences[0].Sprites[0], renderer.sprite);
+            Frames(1, 0.1f);
+            Assert.Null(renderer.sprite);
+            Frames(1, 0.05f);
+            Assert.Same(graphic.Scenes[0].Sequences[0].Sprites[2], renderer.sprite);
+        }
+
+        private static LoadableGraphicPlayer PlayerOf(LoadableGraphic graphic)
+        {
+            var sequence = SceneBuilder.Add<LoadableGraphicPlayerRenderingSequenceView>("SequencePrefab",
+                ("_defaultMaterial", new Material((Shader)null)));
+            SceneBuilder.Set(sequence, "_renderer", sequence.gameObject.AddComponent<SpriteRenderer>());
+            var scene = SceneBuilder.Add<LoadableGraphicPlayerSceneView>("ScenePrefab", ("_sequencePrefab", sequence.gameObject));
+            var view = SceneBuilder.Add<LoadableGraphicPlayerMainView>("View", ("_scenePrefab", scene.gameObject));
+            var player = SceneBuilder.Add<LoadableGraphicPlayer>("Player", ("_view", view));
+            view.transform.SetParent(player.transform);
+            player.Graphic = graphic;
+            return player;
         }
     }
 }
