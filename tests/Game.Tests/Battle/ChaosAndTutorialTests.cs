@@ -6,6 +6,7 @@ using Prividex.Code.Common.Interfaces.PlayerData;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 using Start;
 using TMPro;
+using UnityEngine;
 using UnityEngine.Engine;
 using Xunit;
 
@@ -44,6 +45,17 @@ namespace Game.Tests.Battle
             Command($"click {Window}closeButton");
             RunUntil(() => State == GameStates.MainSquare);
             Assert.True(Requested("exit.php?mode=xml"));
+        }
+
+        [Fact]
+        public void BattleChaosWhoseInfoFailsShowsTheConnectionErrorClosesAndLetsGoOfThePreloader()
+        {
+            File.Delete(Path.Combine(DataDir, "www", "xml", "battlechaos.php"));
+            SignInAs("battlechaosBuildingObject");
+            RunUntil(() => Requests("xml/battlechaos.php", "info") == 1);
+            RunUntil(() => EngineLoop.FindPath("UI/regularContainer/BattleChaos(Clone)") == null
+                && !EngineLoop.FindPath("UiBlocker/blockerCanvasGroup").GetComponent<CanvasGroup>().blocksRaycasts);
+            Assert.NotNull(EngineLoop.FindPath("UI/overlayContainer/ErrorMessageDisplay(Clone)"));
         }
 
         [Fact]
