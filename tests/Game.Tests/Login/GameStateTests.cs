@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces;
 using Prividex.Code.Common.Interfaces.GameModel;
@@ -42,6 +43,15 @@ namespace Game.Tests.Login
             Assert.Equal("Continue", Ask<IRawLocalizationDataProvider>().GetLocalizedString("buttons.follow"));
             Assert.Equal(new[] { (GameStates.Unset, GameStates.MainSquare) }, responder.Changes);
             Assert.Equal(1, came);
+        }
+
+        [Fact]
+        public void AnEmptyChipsListInTheTopDataStillLetsTheGameStart()
+        {
+            var top = Path.Combine(DataDir, "top.xml");
+            File.WriteAllText(top, Regex.Replace(File.ReadAllText(top), "(<name>chipsUrl</name><value>)[^<]*", "$1&lt;chips/&gt;"));
+            StartProgram();
+            SignInAsHero(GameStates.MainSquare);
         }
 
         [Fact]
