@@ -210,10 +210,9 @@ namespace VelroLix
                     var mouseDownCell = _mapGraph.Value.GetCellByCellLocalCoordinates(_mouseDownLocationId, _mouseDownLocalPosition);
                     {
                         var someoneInCell = false;
-                        var actors = _gridActors.Value.ContainsKey(mouseDownCell.GlobalCoordinates) ? _gridActors.Value[mouseDownCell.GlobalCoordinates] : null;
                         if (_gridActors.Value.ContainsKey(mouseDownCell.GlobalCoordinates))
                         {
-                            actors = _gridActors.Value[mouseDownCell.GlobalCoordinates];
+                            var actors = _gridActors.Value[mouseDownCell.GlobalCoordinates];
                             for (int i = 0; i < actors.Count; i++)
                             {
                                 if (actors[i].Race.IsRivalTo(_hero.Race))
