@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 
 namespace Prividex.Code.Modules.UI.ComingSoon
 {
-    public class ComingSoonMessageInvoker : com.rensavik.Unity.Converged.ConvergedMonoBehaviour
+    public class ComingSoonMessageInvoker : com.rensavik.Unity.Converged.ConvergedMonoBehaviour, IPointerClickHandler
     {
         private void Start()
         {
