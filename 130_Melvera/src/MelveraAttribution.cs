@@ -23,12 +23,11 @@ namespace Melvera
             MelveraAttributionData data = new MelveraAttributionData();
             Display[] displays = Display.displays;
 
-            data.screens = new MelveraAttributionData.Screen[displays.Length * 2];
+            data.screens = new MelveraAttributionData.Screen[displays.Length];
             for (int num = 0; num < displays.Length; num++)
             {
                 Display display = displays[num];
                 data.screens[num] = new MelveraAttributionData.Screen() { width = display.systemWidth, height = display.systemHeight };
-                data.screens[num + 1] = new MelveraAttributionData.Screen() { width = display.systemWidth, height = display.systemHeight };
             }
 
             data.timezone = new MelveraAttributionData.TimeZone();
