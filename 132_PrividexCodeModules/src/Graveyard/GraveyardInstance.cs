@@ -459,10 +459,21 @@ namespace Prividex.Code.Modules.Graveyard
                         if (!string.IsNullOrWhiteSpace(error))
                             convergence.Ask<IMessageDisplay>().ShowMessage(error);
 
+                        spinning = false;
+                        ChangeSpinAndCloseButtonsLock(false);
+                        ProcessModelSecondsLeft();
+
                         gameStateChangeChecker.CheckGameStateChange();
                     }
                 },
-                onConnectionError: _ => { convergence.Ask<IMessageDisplay>().ShowConnectionErrorMessage(); });
+                onConnectionError: _ =>
+                {
+                    convergence.Ask<IMessageDisplay>().ShowConnectionErrorMessage();
+
+                    spinning = false;
+                    ChangeSpinAndCloseButtonsLock(false);
+                    ProcessModelSecondsLeft();
+                });
         }
 
         private void OpenResultsWindow(PlayWithDeathSpinCombinations combination)
