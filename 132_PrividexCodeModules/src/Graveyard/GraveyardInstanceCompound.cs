@@ -394,10 +394,17 @@ namespace Prividex.Code.Modules.Graveyard
 						// reaches the popup.
 						this.tweener.DelayedCall(waitForSpinEndSeconds, () => this.OpenResultsWindow((PlayWithDeathSpinCombinations)combinationId));
 					}
+					else
+					{
+						this.EndFailedSpin(string.IsNullOrWhiteSpace(errorString)
+							? this.localization.GetLocalizedString("common.UnexpectedServerResponse")
+							: errorString);
+					}
 				},
 				error =>
 				{
 					Debug.LogError("Failed loading PlayWithDeath results, sorry. Error: " + error);
+					this.EndFailedSpin(this.localization.GetLocalizedString("common.ConnectionError"));
 				});
 
 			void AttachItemsToWheel(GameObject wheel)
@@ -448,6 +455,20 @@ namespace Prividex.Code.Modules.Graveyard
 					new Vector3(wheelPosition.x, wheelPosition.y - differenceBetweenItemsY, wheelPosition.z),
 					this.wheelSpinDuration, delay);
 			}
+		}
+
+		private void EndFailedSpin(string message)
+		{
+			if (this.isDestroyed)
+			{
+				return;
+			}
+
+			this.spinning = false;
+			this.tweener.TweenCanvasGroupAlphaTo(this.bewareMessage, 1f, 0.25f);
+			this.ChangeSpinAndCloseButtonsLock(false);
+			this.Convergence.Ask<IMessageDisplay>().ShowMessage(message);
+			this.ProcessModelSecondsLeft();
 		}
 
 		private void OpenResultsWindow(PlayWithDeathSpinCombinations combination)
