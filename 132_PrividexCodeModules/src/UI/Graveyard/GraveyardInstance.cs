@@ -497,10 +497,15 @@ namespace Prividex.Code.Modules.UI.Graveyard
 
                                         // Any server error may mean the state changed, so the
                                         // state is rechecked.
+                                        EndFailedSpin();
                                         gameStateChangeChecker.CheckGameStateChange();
                                     }
                                 },
-                                error => MainConvergence.Ask<IMessageDisplay>().ShowConnectionErrorMessage());
+                                error =>
+                                {
+                                    EndFailedSpin();
+                                    MainConvergence.Ask<IMessageDisplay>().ShowConnectionErrorMessage();
+                                });
                 return;
 
                 void Insert3ItemsToWheelAtOnce(GameObject wheel)
@@ -572,6 +577,18 @@ namespace Prividex.Code.Modules.UI.Graveyard
         {
             closePlayButton.interactable = !locked;
             spinButton     .interactable = !locked;
+        }
+
+        private void EndFailedSpin()
+        {
+            if (isDestroyed)
+            {
+                return;
+            }
+
+            spinning = false;
+            ChangeSpinAndCloseButtonsLock(false);
+            ProcessModelSecondsLeft();
         }
 
         private void ProcessFee()
