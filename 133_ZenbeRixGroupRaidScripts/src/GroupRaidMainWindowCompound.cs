@@ -35,6 +35,7 @@ namespace ZenbeRix.GroupRaid.Scripts
         private void OnDestroy()
         {
             Shortcuts.UnRegister(this);
+            Shortcuts.UIManager.OnUiClose -= OnUiClose;
         }
 
         private void Start()
@@ -68,6 +69,12 @@ namespace ZenbeRix.GroupRaid.Scripts
 
         private void OnLoadRaidsData(RaidsRoot data)
         {
+            if (this == null || gameObject == null)
+            {
+                Shortcuts.GlobalPreloader.LoadEnd();
+                return;
+            }
+            
             _raidsModel = data;
             _bindings.RaidName.text = data.Title;
             
@@ -174,8 +181,9 @@ namespace ZenbeRix.GroupRaid.Scripts
             window.GroupsModel = _groupsModel;
             window.Mode = RaidExtraWindowMode.New;
             
-            // Subscribes again on every click and is never unsubscribed in this code, so several
-            // clicks make OnUiClose run several times.
+            // Any earlier subscription is removed first so OnUiClose runs once per close; OnDestroy
+            // unsubscribes.
+            Shortcuts.UIManager.OnUiClose -= OnUiClose;
             Shortcuts.UIManager.OnUiClose += OnUiClose;
         }
 
