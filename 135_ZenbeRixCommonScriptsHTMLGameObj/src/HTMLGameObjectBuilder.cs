@@ -77,7 +77,7 @@ namespace ZenbeRix.Common.Scripts.HTMLGameObjectBuilder
 
         /// <summary>
         /// Splits on "&lt;/p&gt;" and re-appends it so each block is one paragraph; text with no
-        /// "&lt;/p&gt;" at all becomes a single wrapped paragraph.
+        /// "&lt;p" at all becomes a single wrapped paragraph.
         /// </summary>
         private void RenderGameObject()
         {
@@ -87,8 +87,11 @@ namespace ZenbeRix.Common.Scripts.HTMLGameObjectBuilder
                 .Split(new string[] {"</p>"}, StringSplitOptions.RemoveEmptyEntries)
                 .ToList().ForEach(s => htmlBlocks.Add(s + "</p>"));
 
-            if (htmlBlocks.Count == 0)
-                htmlBlocks.Add("<p>" + HTMLString + "</p>");
+            if (HTMLString.IndexOf("<p") < 0)
+            {
+                htmlBlocks.Clear();
+                htmlBlocks.Add("<p>" + HTMLString.Replace("<div>", "").Replace("</div>", "") + "</p>");
+            }
 
             for (int i = 0; i < htmlBlocks.Count; i++)
             {
@@ -132,7 +135,7 @@ namespace ZenbeRix.Common.Scripts.HTMLGameObjectBuilder
                             block.GetComponent<MyHorizontalLayoutGroup>().childForceExpandWidth = false;
                             // The align attribute wins over style; a value missing from the table,
                             // including null, falls back to MiddleLeft.
-                            block.GetComponent<MyHorizontalLayoutGroup>().childAlignment = hGroupAligmentDictionary.ContainsKey(string.IsNullOrWhiteSpace(pTag.Align) ? pTag.Style : pTag.Align) ?
+                            block.GetComponent<MyHorizontalLayoutGroup>().childAlignment = hGroupAligmentDictionary.ContainsKey(string.IsNullOrWhiteSpace(pTag.Align) ? pTag.Style ?? "" : pTag.Align) ?
                             hGroupAligmentDictionary[string.IsNullOrWhiteSpace(pTag.Align) ? pTag.Style : pTag.Align] :
                             TextAnchor.MiddleLeft;
                             images.ForEach(go => go.transform.SetParent(block.transform, false));
@@ -170,6 +173,7 @@ namespace ZenbeRix.Common.Scripts.HTMLGameObjectBuilder
                         .Replace("&rdquo;", "”")
                         .Replace("<br />", "\n")
                         .Replace("<strong", "<b")
+                        .Replace("</strong>", "</b>")
                         .Replace('\uFEFF', '\u200B')
                         .Replace("\n\n\n\n", "\n\n")
                         .Replace("\n\n\n", "\n\n")
