@@ -370,6 +370,8 @@ namespace Prividex.Code.Modules.UI.Inventory {
 
 		public void HandleUiClose() {
 			StopAllCoroutines();
+			isFullDataLoading = false;
+			isPrimaryDataLoading = false;
 			view.PrepareToClose();
 		}
 
@@ -432,6 +434,10 @@ namespace Prividex.Code.Modules.UI.Inventory {
 			}
 
 			var existingItemModel = inventoryModel.GetItemWithId(itemModel.Id);
+			
+			if (existingItemModel == null) {
+				return;
+			}
 			
 			// amountChange is added, so a trash passes a negative value; reaching zero or below
 			// removes the item.
