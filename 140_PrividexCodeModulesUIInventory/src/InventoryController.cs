@@ -339,6 +339,7 @@ namespace Prividex.Code.Modules.UI.Inventory
         public void HandleItemUnequip(IItemModel itemModel, int amount)
         {
             if (isDestroyed) return;
+            if (!respondToEquipmentChanges) return;
 
             var inventoryItemModel = inventoryModel.GetItemWithId(itemModel.Id);
 
