@@ -47,6 +47,8 @@ namespace ZenbeRix.IslandBuilder.Scripts.ResourcesTab
         {
             // Each call produces another item under this row and puts it first, so repeated calls
             // add items.
+            if (_itemModel == null)
+                return;
             Item = Shortcuts.ItemsFactory.ProduceRegularItemFromPool(_itemModel, transform);
             Item.Transform.SetAsFirstSibling();
 
