@@ -34,6 +34,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
         {
             // Each Show opens a new form instance and replaces Instance.
             Instance = (GameObject)UiManager.OpenArbitraryUi(Uis.ApplyRuneToItem);
+            var form = Instance;
             var bindings = Instance.GetComponent<ApplyRuneToItemBindings>();
             // Hidden until the rune list arrives, so the player cannot commit with an empty
             // dropdown.
@@ -49,7 +50,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
                 {
                     // The load is asynchronous; if the form was closed or replaced meanwhile, the
                     // result is dropped.
-                    if (Instance == null || !UiManager.IsUiInstanceOpen(Instance))
+                    if (Instance == null || Instance != form || !UiManager.IsUiInstanceOpen(Instance))
                     {
                         return;
                     }
