@@ -345,7 +345,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
                         bindings.CopperStepper.GetCurrentValue());
                 }
 
-                Commit($"{Paths.GetMainHostUrl()}{customActionCode}&param[nick]={targetNickname}&param[i]={activeSeal.Model.Id.ToString()}&acnt={bindings.SealsStepper.GetCurrentValue().ToString()}&param[money]={money.ToString()}&param[tax]={afterTax.ToString()}");
+                Commit($"{Paths.GetMainHostUrl()}{customActionCode}&param[nick]={Uri.EscapeDataString(targetNickname)}&param[i]={activeSeal.Model.Id.ToString()}&acnt={bindings.SealsStepper.GetCurrentValue().ToString()}&param[money]={money.ToString()}&param[tax]={afterTax.ToString()}");
             }
 
             bindings.CommitButton.onClick.AddListener(() => CommitSeal());
