@@ -58,9 +58,11 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms {
                 UnityEngine.Debug.Assert(itemDatas != null, nameof(itemDatas) + " != null");
 
                 var selectedItemModel = bindings.ItemAndTextDropdown.GetSelected().ItemModel;
-                // Assumes one toggle is on; with none active First throws, which can happen when
-                // every slot has a non-zero IncArtId.
-                var selectedToggle    = toggleToData[bindings.ToggleGroup.ActiveToggles().First()];
+                // Nothing is committed until a toggle is on; none is active when every slot has
+                // a non-zero IncArtId.
+                var activeToggle      = bindings.ToggleGroup.ActiveToggles().FirstOrDefault();
+                if(activeToggle == null) { return; }
+                var selectedToggle    = toggleToData[activeToggle];
 
                 Commit($"{Paths.GetMainHostUrl()}{actionData.Link}&param[item_id]={selectedItemModel.Id}&param[slot_id]={selectedToggle.Slot}");
             });
