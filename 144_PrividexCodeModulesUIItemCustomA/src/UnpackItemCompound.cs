@@ -68,13 +68,24 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
 			{
 				invokingItemsDatas = data.GetItemDatas();
 				CheckAndContinue();
-			}, error => Debug.LogError(error));
+			}, error => OnLoadFailed(error));
 
 			InventoryDataTransceiver.LoadTargetItemsForItemUnpacking(unpackingItemModel.LinkTypeId, actionData.UnpackId, data =>
 			{
 				targetItemsDatas = data.GetItemDatas();
 				CheckAndContinue();
-			}, error => Debug.LogError(error));
+			}, error => OnLoadFailed(error));
+
+			void OnLoadFailed(object error)
+			{
+				Debug.LogError(error);
+
+				if (Instance == null || !UiManager.IsUiInstanceOpen(Instance))
+					return;
+
+				MessageDisplay.ShowMessage(Localizations.GetLocalizedString("formManager.not_item_for_action"));
+				UiManager.CloseUiInstance(Instance);
+			}
 
 			void CheckAndContinue()
 			{
