@@ -90,7 +90,9 @@ namespace Prividex.Code.Modules.UI.ItemWorks.ItemHints
 				bindings.HintGameObject.transform.SetAsLastSibling();
 
 				// A new follow coroutine is started on every non-null model; the previous one is
-				// stopped only when the fade-out completes.
+				// stopped before it is replaced.
+				if (followMouseCoroutine != null)
+					StopCoroutine(followMouseCoroutine);
 				followMouseCoroutine = FollowMouse();
 				StartCoroutine(followMouseCoroutine);
 			}
