@@ -231,9 +231,9 @@ namespace Prividex.Code.Modules.UI.ItemWorks.ItemInfo
 
             bool showActions = false;
 
-            // The actions button is considered only for inventory views of items carrying the
+            // The actions button is considered only for inventory views of items without the
             // Quest tag. Every other mode keeps it hidden.
-            if (mode == ItemInfoModes.FromInventory && itemModel.CheckTag(ItemTags.Quest))
+            if (mode == ItemInfoModes.FromInventory && !itemModel.CheckTag(ItemTags.Quest))
             {
                 showActions |=
                     (itemModel.CheckTag(ItemTags.OwnerInventory) || itemModel.CheckTag(ItemTags.PublicItem)) &&
