@@ -44,8 +44,9 @@ namespace Prividex.Code.Modules.UI.ItemWorks.ItemInfo {
         }
 
         public void Close() {
-            // Relies on uiManager set by an earlier Launch; calling Close before any Launch finds
-            // it null.
+            // Uses uiManager set by an earlier Launch, or asks for it when Close comes before any
+            // Launch.
+            if (uiManager == null) uiManager = MainConvergence.Ask<IUiManager>();
             uiManager.CloseUiInstancesByType(Uis.ItemInfo);
             uiManager.CloseUiInstancesByType(Uis.ItemInfoUiFactory);
         }
