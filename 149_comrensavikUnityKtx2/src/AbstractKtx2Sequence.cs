@@ -80,8 +80,6 @@ namespace com.rensavik.Unity.Ktx2
                 return;
             }
 
-            cache = false;
-
             Run();
 
             // Stop runs before the fields are overwritten, so the previous run's handlers and
