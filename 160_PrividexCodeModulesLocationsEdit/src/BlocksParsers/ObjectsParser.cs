@@ -246,9 +246,8 @@ namespace Prividex.Code.Modules.LocationsEditor.BlocksParsers
             bytesList.Add(objectData.ObsoleteLinkObjectAction);
 
             bytesList.Add(Convert.ToByte(objectData.ObsoleteAllowHide ? 1 : 0));
-            // Convert.ToByte throws on a negative race id, although ParseObject reads it as a
-            // signed byte.
-            bytesList.Add(Convert.ToByte(objectData.ObsoleteRaceId));
+            // The race id is written as the raw byte of the signed byte that ParseObject reads.
+            bytesList.Add(unchecked((byte)objectData.ObsoleteRaceId));
             bytesList.Add(Convert.ToByte(objectData.AlwaysShowAnimation ? 1 : 0));
             
             bytesList.AddRange(System.BitConverter.GetBytes(objectData.PivotOffset.x));
