@@ -770,8 +770,9 @@ namespace Prividex.Code.Modules.Locations.Interactions {
 				// object.
 				bool isNextCellOk = GetCellPassability(nextCell, nextCell == movingToBattleCell);
 				if(!isNextCellOk) {
+					ILocationsObject reroutedActionObject = pendingActionObject;
 					FinishPlayerPath();
-					DepartPlayerActorTo(targetMovementCells, pendingActionObject);
+					DepartPlayerActorTo(targetMovementCells, reroutedActionObject);
 					continue;
 				}
 
