@@ -34,7 +34,7 @@ namespace ZenbeRix.Mail.Scripts
         /// <param name="handler">Делегат метода, обрабатывающего полученный в результате запроса документ</param>
         public void LoadGettedLettersData(Action<MailGettedListDataRoot> handler)
         {
-            // Providers are fetched here on each load; the send, empty and delete requests below
+            // Providers are fetched here on each load; the empty and delete requests below
             // call no InitProviders of their own, so one of the load methods must have run first
             // or those calls meet null fields.
             InitProviders(); //--- инициализируем ссылки
@@ -58,6 +58,8 @@ namespace ZenbeRix.Mail.Scripts
         /// <param name="handler">Делегат метода, обрабатывающего полученный в результате запроса документ</param>
         public void LoadSendedLettersData(Action<MailSendedListDataRoot> handler)
         {
+            InitProviders(); //--- инициализируем ссылки
+            
             //Вызываем запрос данных, который вернет соответсвующий документ
             xmlProvider.FetchAsync(
                 url: mainProvider.GetMainHostUrl() + "srv/mail/sends_mail?mode=list",
