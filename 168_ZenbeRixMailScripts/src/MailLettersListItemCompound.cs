@@ -29,6 +29,7 @@ namespace ZenbeRix.Mail.Scripts
         private LetterModel model;
         private MailLettersListItemBindings Bindings;
         private IRawLocalizationDataProvider Localizations;        
+        private UnityAction clickAction;
 
         //--- чекбокс
         public bool Checked
@@ -46,7 +47,7 @@ namespace ZenbeRix.Mail.Scripts
             set
             {
                 model = value;
-                // Every assignment rebuilds the view and adds fresh checkbox and click listeners
+                // Every assignment rebuilds the view and adds fresh checkbox listeners
                 // to the same components.
                 UpdateView();
             }
@@ -129,7 +130,8 @@ namespace ZenbeRix.Mail.Scripts
             BoldOrNotToBold(Bindings.Topic);
             
             //--- регистрируем обработку клика по объекту письма
-            Bindings.bg.GetComponent<Button>().onClick.AddListener(()=>{OnLetterClick?.Invoke(model);});
+            if (clickAction == null)
+                Bindings.bg.GetComponent<Button>().onClick.AddListener(clickAction = ()=>{OnLetterClick?.Invoke(model);});
         }
         
         /// <summary>
