@@ -116,6 +116,10 @@ namespace ZenbeRix.Mail.Scripts
             IGeneralMoneyView moneyView = bindings.PlayerMoneyBar.GetComponent<IGeneralMoneyView>();
             if (moneyView != null) 
                 moneyView.UpdateFromValues(userMoney);
+
+            // When the letter was shown before this reply, its tax row is filled in now.
+            if (attachedItemsModels.Count > 0 && bindings.AttachedItemsGroup.activeSelf && GetTaxReceive() > 0)
+                ShowTaxRow();
         }
 
         private void OnLetterLoaded(LetterData data)
@@ -335,19 +339,11 @@ namespace ZenbeRix.Mail.Scripts
                 bindings.AttachedMoneyGroup.SetActive(true);
             }
 
-            // GetTaxReceive reads attachedItemsModels and attachTax. The tax row shows only when
+            // GetTaxReceive reads attachedItemsModels and attachTax. The tax row shows here when
             // UpdateAttachedItems has run above (items present, not a sent letter) and the config
-            // callback has already set attachTax.
+            // callback has already set attachTax; a later config reply shows it then.
             if ((model.Type == LetterModel.LetterType.COD || model.ClanId > 0) && GetTaxReceive() > 0)
-            {
-                bindings.TaxMoneyTitle.text =
-                    localizations.GetLocalizedString("Mail.MailReadViewRightPart_attachedTax");
-                bindings.TaxMoneyTitle.GetComponent<RectTransform>()
-                    .SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal,
-                        bindings.TaxMoneyTitle.preferredWidth + 5);
-                bindings.TaxMoneyBar.GetComponent<IGeneralMoneyView>().UpdateFromValues(GetTaxReceive());
-                bindings.TaxMoneyGroup.SetActive(true);
-            }
+                ShowTaxRow();
 
 
             bindings.PlayerMoneyTitle.text = localizations.GetLocalizedString("Mail.your_wallet");
@@ -515,6 +511,17 @@ namespace ZenbeRix.Mail.Scripts
                 gameObject.GetComponent<MailAttachedItemCompound>().SetEmpty();
                 attachedItemsGO.Add(gameObject);
             }
+        }
+
+        private void ShowTaxRow()
+        {
+            bindings.TaxMoneyTitle.text =
+                localizations.GetLocalizedString("Mail.MailReadViewRightPart_attachedTax");
+            bindings.TaxMoneyTitle.GetComponent<RectTransform>()
+                .SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal,
+                    bindings.TaxMoneyTitle.preferredWidth + 5);
+            bindings.TaxMoneyBar.GetComponent<IGeneralMoneyView>().UpdateFromValues(GetTaxReceive());
+            bindings.TaxMoneyGroup.SetActive(true);
         }
 
         private int GetTaxReceive()
