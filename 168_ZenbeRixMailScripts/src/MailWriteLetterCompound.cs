@@ -83,9 +83,8 @@ namespace ZenbeRix.Mail.Scripts
             // stops writes to dead components.
             if (this == null || gameObject == null) return;
 
-            // The wallet is parsed as Int32 and then stored as long, so a value beyond int range
-            // throws here.
-            userMoney = Convert.ToInt32(data.Root.Attribute("money").Value);
+            // The wallet is parsed as Int64 to match the long field.
+            userMoney = Convert.ToInt64(data.Root.Attribute("money").Value);
             sendLetterCost = Convert.ToInt32(data.Root.Element("config")?.Attribute("cost").Value);
             attachTax = Convert.ToInt32(data.Root.Element("config")?.Attribute("tax").Value);
             moneyCodTax = Convert.ToInt32(data.Root.Element("config")?.Attribute("cod_tax").Value);
@@ -122,6 +121,10 @@ namespace ZenbeRix.Mail.Scripts
 
         public void HandleUiClose()
         {
+            if (attachedItemsModels.Count > 0)
+                OnClearButtonClickHandler();
+            if (_inventoryClickNotifier != null)
+                _inventoryClickNotifier.OnItemContextButtonClick -= OnInventoryItemClick;
             foreach (var item in attachedItems)
                 Destroy(item);
             attachedItems.Clear();
@@ -293,11 +296,13 @@ namespace ZenbeRix.Mail.Scripts
                         PlayerPrefs.SetString(mailNick, bindings.ReceiverName.text);
                         PlayerPrefs.Save();
 
+                        var sentItems = attachedItemsModels.Count > 0;
+                        attachedItemsModels.Clear();
                         Convergence.Ask<MailLettersListStarter>().Show(false, LetterTabType.GETTED);
                         messageDisplay.ShowMessage(localizations.GetLocalizedString("Mail.Popup_letter_sended"));
 
                         Convergence.Ask<ICurrentPlayerModelUpdater>().UpdateCurrentPlayerModel();
-                        if (attachedItemsModels.Count > 0)
+                        if (sentItems)
                             Convergence.AskAll<IInventoryReloadResponder>()
                                 .ForEach(r => r.Reload());
 
