@@ -30,7 +30,8 @@ namespace ZenbeRix.Mail.Scripts
             // types are filtered out.
             chatMenuActionsController.ReactiveValue
                 .Where(a => a.Type == VelroLix.Chat.ContextMenuActionType.sendMail)
-                .Subscribe(onContextMenuAction);
+                .Subscribe(onContextMenuAction)
+                .AddTo(this);
         }
 
         /// <summary>
