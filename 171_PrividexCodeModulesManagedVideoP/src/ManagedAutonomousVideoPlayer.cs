@@ -121,6 +121,12 @@ namespace Prividex.Code.Modules.ManagedVideoPlayerSystem
                 VideoPlayerItself.frameReady += onFrameReady;
                 // The texture is sized from the prepared video, e.g. 1920 by 1080, which is known
                 // only after preparation; SetNativeSize then gives the image those dimensions.
+                if (renderTexture != null)
+                {
+                    renderTexture.Release();
+                    Destroy(renderTexture);
+                }
+
                 renderTexture =
                     new RenderTexture((int)VideoPlayerItself.width, (int)VideoPlayerItself.height, 0);
                 VideoPlayerItself.targetTexture = renderTexture;
