@@ -34,7 +34,10 @@ namespace Prividex.Code.Modules.MouseCursor
             base.OnPointerEnter(eventData);
             // Stores the position first so the colour check samples where the pointer entered.
             lastMousePosition = Input.mousePosition;
-            UpdateCursorValue();
+            if (IsPointerOver)
+            {
+                UpdateCursorValue();
+            }
         }
 
         private void Update()
