@@ -104,9 +104,9 @@ namespace Prividex.Code.Modules.MyInput
 
         void OnDestroy()
         {
-            // Requires Start to have run; if the object is destroyed before Start, myUpdate is
-            // still null.
-            myUpdate.UnregisterUpdateFunction(MyUpdate);
+            // If the object is destroyed before Start, myUpdate is still null and nothing was
+            // registered with it.
+            myUpdate?.UnregisterUpdateFunction(MyUpdate);
             myUpdate = null;
             convergence.Unregister(this);
         }
