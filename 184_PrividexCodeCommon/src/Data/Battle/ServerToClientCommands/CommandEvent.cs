@@ -445,12 +445,22 @@ namespace Prividex.Code.Common.Data.Battle.ServerToClientCommands
 
                                 break;
 
-                            // These message types have no payload read here, and nothing is added
+                            // The payload of these message types is skipped, and nothing is added
                             // to the changes list for them.
                             case BattleProtocol.CustomServerMessageTypes.BattleLogMessage:
+                                for (var j = 0; j < size - 1; j++)
+                                {
+                                    CommandReader.ReadInt32();
+                                }
+
                                 break;
 
                             case BattleProtocol.CustomServerMessageTypes.PlayAbilityAutoAnimation:
+                                for (var j = 0; j < size - 1; j++)
+                                {
+                                    CommandReader.ReadInt32();
+                                }
+
                                 break;
 
                             // This layout is read regardless of size, as five consecutive ints.
