@@ -138,6 +138,11 @@ namespace Prividex.Code.Common.UI
             StopAllCoroutines();
             if(player != null)
             {
+                if (player.targetTexture != null)
+                {
+                    player.targetTexture.Release();
+                    Destroy(player.targetTexture);
+                }
                 Destroy(player);
                 player = null;
             }
