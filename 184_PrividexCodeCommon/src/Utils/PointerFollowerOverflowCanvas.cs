@@ -40,6 +40,16 @@ namespace Prividex.Code.Common.Utils
                 StartFollowing();
             }
         }
+
+        private void OnEnable()
+        {
+            // Disabling the object stopped the follow loop; it starts again if the follower was following.
+            if (amFollowing)
+            {
+                amFollowing = false;
+                StartFollowing();
+            }
+        }
         
         #endregion
 
