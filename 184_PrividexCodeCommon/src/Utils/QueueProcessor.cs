@@ -72,9 +72,9 @@ namespace Prividex.Code.Common.Utils
             {
                 IsQueueInProcess = false;
                 OnQueueProcessEnd?.Invoke();
-                // StopAllCoroutines also ends any DontYield coroutines that are still running.
+                // DontYield coroutines that are still running are left to finish.
                 // Clearing queueProcessorCoroutine lets the next Enqueue start a new processor.
-                StopQueueProcessor();
+                queueProcessorCoroutine = null;
             }
         }
 
