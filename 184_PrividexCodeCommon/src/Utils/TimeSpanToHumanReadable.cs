@@ -53,7 +53,7 @@ namespace Prividex.Code.Common.Utils
 				sb.Add( $"{minutes:D2}" );
 			}
 			
-			if( seconds != 0 || alreadyAnyFilled )
+			if( seconds != 0 || alreadyAnyFilled || shortening >= ColonDelimitedShortening.ToSeconds )
 			{
 				sb.Add( $"{seconds:D2}" );
 			}
