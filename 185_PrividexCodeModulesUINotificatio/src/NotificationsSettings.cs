@@ -14,21 +14,47 @@ namespace Prividex.Code.Modules.UI.NotificationsSettings
 		[SerializeField]
 		private Transform groupsContainer;
 
+		private IGlobalPreloader heldBlocker;
+
+		private bool resumeWait;
+
+		private void OnEnable()
+		{
+			if (resumeWait)
+			{
+				resumeWait = false;
+				StartCoroutine(Start());
+			}
+		}
+
+		private void OnDisable()
+		{
+			if (heldBlocker != null)
+			{
+				StopAllCoroutines();
+				heldBlocker.LoadEnd();
+				heldBlocker = null;
+				resumeWait = true;
+			}
+		}
+
 
 
 		private IEnumerator Start()
 		{
-			// Both services are looked up once, on the first frame this object runs.
+			// Both services are looked up each time the wait for the provider begins.
 			INotificationsSettingsModelProvider modelProvider = MainConvergence.Ask<INotificationsSettingsModelProvider>();
 			IGlobalPreloader                    blocker       = MainConvergence.Ask<IGlobalPreloader>();
 
 			// The blocker stays up until the provider reports ready, one check per frame; if it
 			// never becomes ready, the blocker is never released.
 			blocker.LoadBegin();
+			heldBlocker = blocker;
 			while (!modelProvider.IsReady)
 			{
 				yield return null;
 			}
+			heldBlocker = null;
 			blocker.LoadEnd();
 			
 			
