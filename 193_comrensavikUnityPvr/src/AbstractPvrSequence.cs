@@ -42,6 +42,7 @@ namespace com.rensavik.Unity.Pvr {
         private IEnumerator playCoroutine;
 
         private int fps;
+        private int requestVersion;
         private List<Action<Texture2D>> loadHandlers;
         protected abstract IEnumerator Play();
 
@@ -64,12 +65,17 @@ namespace com.rensavik.Unity.Pvr {
             Cache = cache;
             Loop = loop;
 
-            // Every async callback checks IsRunning, so results arriving after Stop are dropped.
+            // Every async callback checks IsRunning, and the XML callbacks their request, so results
+            // arriving after Stop or for an earlier request are dropped.
             IsRunning = true;
             
             xmlProvider = Convergence.Ask<XmlDataProvider>();
             pvrProvider = Convergence.Ask<PvrTextureProvider>();
-            xmlProvider.FetchAsync(xmlUrl, HandleXml, HandleXmlLoadError, cache);
+            var request = ++requestVersion;
+            xmlProvider.FetchAsync(xmlUrl,
+                doc => { if( request == requestVersion ) HandleXml(doc); },
+                error => { if( request == requestVersion ) HandleXmlLoadError(error); },
+                cache);
         }
 
         public void PlayFromUrl(string xmlUrl, int fps, bool cache) {
@@ -122,12 +128,13 @@ namespace com.rensavik.Unity.Pvr {
 
         private void LoadAtlasTexture(int index, TextureAtlasXml xml, string atlasUrl) {
             // Atlases fill in any order; playback starts only when every slot is non-null, so one
-            // failed texture keeps the sequence from ever starting.
+            // failed texture keeps the sequence from ever starting and is reported as an error.
             Action<Texture2D> textureReadyHandler = (texture) => {
                 if(!IsRunning)
                     return;
                 if( texture == null ) {
                     Debug.LogError($"PvrImageSequence received an invalid texture from {atlasUrl}, sorry.");
+                    OnErrorReceived?.Invoke($"Invalid texture from {atlasUrl}");
                     return;
                 }
 
