@@ -81,6 +81,11 @@ namespace Prividex.Code.Modules.PvrSequence
                 return localBounds;
             }
 
+            if (Atlases == null || !Array.TrueForAll(Atlases, tuple => tuple != null))
+            {
+                return new Rect();
+            }
+
             // localBounds starts at zero, so the result always contains the origin even if every
             // sprite lies to one side.
             foreach (var (atlasDescriptor, _) in Atlases)
@@ -113,6 +118,11 @@ namespace Prividex.Code.Modules.PvrSequence
             if (localBoundsMedianAvailable)
             {
                 return localBoundsMedian;
+            }
+
+            if (Atlases == null || !Array.TrueForAll(Atlases, tuple => tuple != null))
+            {
+                return new Rect();
             }
 
             var allxMins = new List<float>();
@@ -386,14 +396,15 @@ namespace Prividex.Code.Modules.PvrSequence
 
             if (Array.TrueForAll(Atlases, tuple => tuple != null))
             {
-                // If inactive, playCoroutine stays unset and OnEnable will not start it.
+                playCoroutine = Play();
+                OnPlayStart?.Invoke();
+
+                // If inactive, OnEnable starts playCoroutine once the object is enabled.
                 if (!gameObject.activeInHierarchy)
                 {
                     return;
                 }
 
-                playCoroutine = Play();
-                OnPlayStart?.Invoke();
                 StartCoroutine(playCoroutine);
             }
         }
