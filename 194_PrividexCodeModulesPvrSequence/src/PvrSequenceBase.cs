@@ -54,8 +54,15 @@ namespace Prividex.Code.Modules.PvrSequence
 
                 IsRunning = true;
 
-                StartCoroutine(Play());
+                StartCoroutine(RunPlayback());
             }
+        }
+
+        private IEnumerator RunPlayback()
+        {
+            yield return Play();
+
+            IsRunning = false;
         }
 
         public virtual void Stop()
