@@ -19,6 +19,7 @@ namespace Prividex.Code.Modules.PvrSequence
 
         bool isOriginalPositionSet;
         Vector3 originalPosition;
+        Sprite lastGeneratedSprite;
 
         string filterNameContains;
         public override string FilterNameContains
@@ -108,11 +109,14 @@ namespace Prividex.Code.Modules.PvrSequence
                         // units.
                         var pixelsPerUnit = 1.0f;
 
-                        // A new Sprite is created on every frame shown; nothing here destroys the
-                        // previous ones.
+                        // A new Sprite is created on every frame shown; the previous one is
+                        // destroyed once replaced.
                         var generatedSprite = Sprite.Create(atlasTexture, spriteRect, spritePivot, pixelsPerUnit, 0, SpriteMeshType.FullRect);
 
                         spriteRenderer.sprite = generatedSprite;
+                        if (lastGeneratedSprite != null)
+                            UnityEngine.Object.Destroy(lastGeneratedSprite);
+                        lastGeneratedSprite = generatedSprite;
                         // Overwrites the saved original position each frame; Stop restores it.
                         spriteRenderer.transform.localPosition = Vector3.right * sprite.OCX + Vector3.up * sprite.OCY; // + because +Y is up instead of down
 
@@ -146,6 +150,11 @@ namespace Prividex.Code.Modules.PvrSequence
                 }
 
                 spriteRenderer.sprite = null;
+                if (lastGeneratedSprite != null)
+                {
+                    UnityEngine.Object.Destroy(lastGeneratedSprite);
+                    lastGeneratedSprite = null;
+                }
             }
 
             base.Stop();
