@@ -27,9 +27,12 @@ namespace Prividex.Code.Modules.UI.Settings
             // settings.
             toggle.SetIsOnWithoutNotify(settingsBackend.GetSetting(setting));
             settingsBackend.AddSettingChangeHandler(setting, SettingChangeHandler);
-            // Each enable adds one more listener and nothing here removes it, so repeated enables
-            // write each click several times.
-            toggle.onValueChanged.AddListener(value => settingsBackend.SetSetting(setting, value));
+            // Each enable adds one listener and Clear removes it, so each click writes once.
+            toggle.onValueChanged.AddListener(OnToggleValueChanged);
+        }
+        private void OnToggleValueChanged(bool value)
+        {
+            settingsBackend.SetSetting(setting, value);
         }
         private void SettingChangeHandler(bool value)
         {
@@ -54,6 +57,7 @@ namespace Prividex.Code.Modules.UI.Settings
         {
             // Null-safe because OnDestroy can run on an object that was never enabled.
             settingsBackend?.RemoveSettingChangeHandler(setting, SettingChangeHandler);
+            toggle.onValueChanged.RemoveListener(OnToggleValueChanged);
         }
     }
 }
