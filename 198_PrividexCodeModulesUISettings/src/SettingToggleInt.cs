@@ -28,7 +28,11 @@ namespace Prividex.Code.Modules.UI.Settings
             settingsBackend.AddSettingChangeHandler(setting.SettingItself, SettingChangeHandler);
             // Checking writes ValueForOn and unchecking writes ValueForOff, so with 2 and 0 a
             // stored 1 turns into 0 after the first uncheck.
-            toggle.onValueChanged.AddListener(isChecked => settingsBackend.SetSetting(setting.SettingItself, isChecked ? setting.ValueForOn : setting.ValueForOff));
+            toggle.onValueChanged.AddListener(OnToggleValueChanged);
+        }
+        private void OnToggleValueChanged(bool isChecked)
+        {
+            settingsBackend.SetSetting(setting.SettingItself, isChecked ? setting.ValueForOn : setting.ValueForOff);
         }
         private void SettingChangeHandler(int value)
         {
@@ -52,6 +56,7 @@ namespace Prividex.Code.Modules.UI.Settings
         private void Clear()
         {
             settingsBackend?.RemoveSettingChangeHandler(setting.SettingItself, SettingChangeHandler);
+            toggle.onValueChanged.RemoveListener(OnToggleValueChanged);
         }
 
         /// <summary>
