@@ -323,6 +323,8 @@ namespace Prividex.Code.Modules.UI.Shop.Instance
 
             preloader.LoadBegin();
 
+            ShopTabModel requestedTabModel = currentTabModel;
+
             Dictionary<string, string> shopGetParams = new()
             {
                 { "type", currentTabModel.Id },
@@ -337,6 +339,7 @@ namespace Prividex.Code.Modules.UI.Shop.Instance
                     preloader.LoadEnd();
                     
                     if (isDestroyed) return;
+                    if (requestedTabModel != currentTabModel) return;
                     // A null document, a failed deserialization or a null result leaves the tab's
                     // items and discounts exactly as they were.
                     if (xDocument is null) return;
