@@ -246,9 +246,9 @@ namespace Prividex.Code.Modules.UI.Shop.Instance
       foreach (var neededBadge in neededBadges)
       {
         // PayItems yields a fresh copy on every pass, and it is null until pay items are set.
-        var schummaryAmount = PayItems
+        var schummaryAmount = PayItems?
           .FindAll(model => model.ArticuleId == neededBadge.Articule)
-          .Sum(model => model.Amount);
+          .Sum(model => model.Amount) ?? 0;
         if(schummaryAmount < neededBadge.BadgePrice)
           return false;
       }
