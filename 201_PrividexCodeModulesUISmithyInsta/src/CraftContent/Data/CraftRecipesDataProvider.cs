@@ -42,7 +42,8 @@ namespace Prividex.Code.Modules.UI.Smithy.Instance.CraftContent.Data
                 handler.Invoke(dataRoot);
             }, error =>
             {
-                // On a failed request the UI is not unblocked and the handler is never called.
+                // On a failed request the handler is never called.
+                Convergence.AskAll<IUIBlocker>().ForEach(responder => responder.UnblockUI());
                 Convergence.Ask<IMessageDisplay>().ShowMessage(error);
                 Debug.LogError("Could not load " + (clanMode ? "clan" : "regular") + " craft recipes, sorry. Error: " + error);
             });
