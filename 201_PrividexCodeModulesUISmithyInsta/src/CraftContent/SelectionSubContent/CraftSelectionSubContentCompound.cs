@@ -46,6 +46,7 @@ namespace Prividex.Code.Modules.UI.Smithy.Instance.CraftContent.SelectionSubCont
         private CraftPathsProvider paths;
         private IXmlLoader xmlLoader;
         private List<GameObject> resourceItemGameObjects;
+        private List<CraftResourceCompound> resourceItemCompounds;
         private bool isDestroyed;
         private IItemModel instantCraftBuyItemModel;
         private IEnumerator inProgressTimesUpdateCoroutine;
@@ -69,10 +70,11 @@ namespace Prividex.Code.Modules.UI.Smithy.Instance.CraftContent.SelectionSubCont
             bindings.CraftButton.onClick.AddListener(HandleCraftButtonClick);
             bindings.CancelButton.onClick.AddListener(HandleCancelButtonClick);
             bindings.BoostButton.onClick.AddListener(HandleBoostButtonClick);
-            // These handlers are added once. ShowRecipe adds one more handler per resource row on
-            // every call and never removes it.
+            // These handlers are added once. The last one updates the resource rows that
+            // ShowRecipe keeps in resourceItemCompounds.
             bindings.AmountStepper.OnValueChange += _ => UpdateNotInProgressTimes();
             bindings.AmountStepper.OnValueChange += _ => UpdateResultAmount();
+            bindings.AmountStepper.OnValueChange += _ => resourceItemCompounds.ForEach(compound => compound.UpdateAmounts());
             recipeTitleFormat = localizationService.LocalizeText(bindings.RecipeTitleField.text);
             recipeMasteryFormat = localizationService.LocalizeText(bindings.RecipeMasteryField.text);
             recipeMyMasteryFormat = localizationService.LocalizeText(bindings.RecipeMyMasteryField.text);
@@ -86,6 +88,7 @@ namespace Prividex.Code.Modules.UI.Smithy.Instance.CraftContent.SelectionSubCont
             wait = new WaitForSeconds(0.25f);
             timeLeftForAllFormat = localizationService.LocalizeText(bindings.TotalTimeField.text);
             resourceItemGameObjects = new List<GameObject>();
+            resourceItemCompounds = new List<CraftResourceCompound>();
         }
 
         private void HandleBoostButtonClick()
@@ -132,6 +135,7 @@ namespace Prividex.Code.Modules.UI.Smithy.Instance.CraftContent.SelectionSubCont
                 }
             }, error =>
             {
+                Convergence.AskAll<IUIBlocker>().ForEach(responder => responder.UnblockUI());
                 throw new Exception("Could not send Stop crafting request for recipe id '" + recipeData.RcptId + "', sorry. Error: " + error);
             });
         }
@@ -164,6 +168,7 @@ namespace Prividex.Code.Modules.UI.Smithy.Instance.CraftContent.SelectionSubCont
                 }
             }, error =>
             {
+                Convergence.AskAll<IUIBlocker>().ForEach(responder => responder.UnblockUI());
                 throw new Exception("Could not send crafting request for recipe id '" + recipeData.RcptId + "', sorry. Error: " + error);
             });
         }
@@ -188,6 +193,7 @@ namespace Prividex.Code.Modules.UI.Smithy.Instance.CraftContent.SelectionSubCont
             this.isCraftByClan = isCraftByClan;
             // Stops the previous recipe's countdown so it cannot overwrite this recipe's times.
             StopAllCoroutines();
+            inProgressTimesUpdateCoroutine = null;
             requirements.Clear();
             List<long> itemArticuleIds = new List<long>();
             itemArticuleIds.Add(recipeData.ResultId);
@@ -287,6 +293,7 @@ namespace Prividex.Code.Modules.UI.Smithy.Instance.CraftContent.SelectionSubCont
                 // list only holds the current recipe's rows.
                 resourceItemGameObjects.ForEach(GameObject.Destroy);
                 resourceItemGameObjects.Clear();
+                resourceItemCompounds.Clear();
                 foreach (RequirementData requirement in requirements)
                 {
                     IItemModel resourceItemModel = itemModels.Find(model => model.ArticuleId == requirement.ArticuleId);
@@ -302,7 +309,7 @@ namespace Prividex.Code.Modules.UI.Smithy.Instance.CraftContent.SelectionSubCont
                     // Each row reads the stepper value through a delegate, so its needed totals
                     // follow the chosen amount.
                     resourceItemCompound.Setup(resourceItemModel, requirement, bindings.AmountStepper.GetCurrentValue);
-                    bindings.AmountStepper.OnValueChange += x => resourceItemCompound.UpdateAmounts();
+                    resourceItemCompounds.Add(resourceItemCompound);
                 }
 
                 if (recipeData.IsInProgress == true || recipeData.IsInQueue == true)
