@@ -25,8 +25,8 @@ namespace Prividex.Code.Modules.UI.Smithy.Instance.DrillContent.Data
             // Resolved per call rather than cached in Awake.
             var paths = Convergence.Ask<DrillPathsProvider>();
             Convergence.AskAll<IUIBlocker>().ForEach(responder => responder.BlockUI());
-            // UI stays blocked until the reply arrives; on the error path it throws without
-            // unblocking.
+            // UI stays blocked until the reply arrives; on the error path it unblocks and then
+            // throws.
             xmlLoader.FetchAsync(paths.DrillListUrl,
                 xDocument =>
                 {
@@ -35,7 +35,11 @@ namespace Prividex.Code.Modules.UI.Smithy.Instance.DrillContent.Data
                     var root = XmlSerialization.Deserialize<DrillDataRoot>(xDocument.Root);
                     handler.Invoke(root);
                 },
-                error => { throw new Exception($"Could not load drill data, sorry. Error: {error}"); },
+                error =>
+                {
+                    Convergence.AskAll<IUIBlocker>().ForEach(responder => responder.UnblockUI());
+                    throw new Exception($"Could not load drill data, sorry. Error: {error}");
+                },
                 false);
         }
     }
