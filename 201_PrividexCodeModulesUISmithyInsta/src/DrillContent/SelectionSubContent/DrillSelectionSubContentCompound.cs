@@ -181,8 +181,7 @@ namespace Prividex.Code.Modules.UI.Smithy.Instance.DrillContent.SelectionSubCont
 
         private void HandleDrillButtonClick()
         {
-            // Every blocker is blocked here and unblocked in the success callback; the error
-            // callback throws before unblocking.
+            // Every blocker is blocked here and unblocked in both the success and error callbacks.
             Convergence.AskAll<IUIBlocker>().ForEach(responder => responder.BlockUI());
 
             string url = paths.DrillActionUrl;
@@ -230,6 +229,7 @@ namespace Prividex.Code.Modules.UI.Smithy.Instance.DrillContent.SelectionSubCont
                 },
                 error =>
                 {
+                    Convergence.AskAll<IUIBlocker>().ForEach(responder => responder.UnblockUI());
                     throw new Exception($"Could not send drilling request for item id '{selectedItemData.Id.ToString()}', sorry. Error: {error}");
                 });
         }
