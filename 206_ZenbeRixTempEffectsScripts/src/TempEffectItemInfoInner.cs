@@ -74,6 +74,11 @@ namespace ZenbeRix.TempEffects.Scripts
             Shortcuts.AbilobuffInfo.ShowAbilityInfo(abilityId);
         }
 
+        private void HandleActionsButtonClick()
+        {
+            Shortcuts.ItemCustomActions.ShowCustomActionsForItem(itemModel);
+        }
+
         private void HandleAvatarLinkTrigger(string url)
         {
             Shortcuts.ExternalImageDisplay.ShowImage(url);
@@ -114,12 +119,10 @@ namespace ZenbeRix.TempEffects.Scripts
                 needActionsButton |= itemModel.CanBeUnequipped && itemModel.CheckTag(ItemTags.OwnerPaperdoll);
                 needActionsButton |= itemModel.CanBeTrashed && itemModel.CheckTag(ItemTags.IndefiniteItem);
 
-                // A listener is added on every setup in this mode and none are removed. Each one
-                // reads the itemModel field, so it acts on the current item when clicked.
-                bindings.ActionsButton.onClick.AddListener(() =>
-                {
-                    Shortcuts.ItemCustomActions.ShowCustomActionsForItem(itemModel);
-                });
+                // A single listener is kept across setups. It reads the itemModel field, so it
+                // acts on the current item when clicked.
+                bindings.ActionsButton.onClick.RemoveListener(HandleActionsButtonClick);
+                bindings.ActionsButton.onClick.AddListener(HandleActionsButtonClick);
             }
 
             bindings.ActionsButtonHolder.SetActive(needActionsButton);
