@@ -61,7 +61,8 @@ namespace Prividex.Code.Modules.TexturesFactory
             // Only a running worker that uses the cache is shared; uncached requests always get
             // their own worker, so their textures are never counted or reused.
             var worker = workers.Find(factoryWorker =>
-                    factoryWorker.IsRunning && factoryWorker.UseCache && factoryWorker.Url == runData.Url) ??
+                    !runData.DontManageTexture && factoryWorker.IsRunning && factoryWorker.UseCache &&
+                    factoryWorker.Url == runData.Url) ??
                          GetNewWorker();
             var id = worker.AddHandlers(GetNewId(), runData.TextureHandler, runData.ErrorHandler);
 
