@@ -143,6 +143,12 @@ namespace Prividex.Code.Modules.TexturesFactory
         /// <returns>Coroutine.</returns>
         private IEnumerator TryFromWebCache(int newId, string cacheBreaker, string urlWithoutCacheBreaker, string urlWithCacheBreaker, bool nonReadable)
         {
+            // Requests made before Start has run wait here until the web cache is assigned.
+            while (webCache == null)
+            {
+                yield return null;
+            }
+            
             var context = new FetchContext
             {
                 provider = this,
