@@ -171,7 +171,7 @@ namespace Prividex.Code.Modules.TimespanToHumanReadable
 
         public static string ToColonDelimited(TimeSpan timeSpan, ColonDelimitedShortening shortening)
         {
-            var hours = timeSpan.Hours;
+            var hours = timeSpan.Days * 24 + timeSpan.Hours;
             var minutes = timeSpan.Minutes;
             var seconds = timeSpan.Seconds;
 
@@ -179,8 +179,8 @@ namespace Prividex.Code.Modules.TimespanToHumanReadable
 
             bool run = false;
 
-            // Only Hours, Minutes and Seconds are read. Days are dropped, so 90000 seconds (25 h)
-            // gives "01:00:00".
+            // Whole days are folded into the hours field, so 90000 seconds (25 h)
+            // gives "25:00:00".
             if (hours != 0 || shortening >= ColonDelimitedShortening.ToHours)
             {
                 run = true;
@@ -211,7 +211,7 @@ namespace Prividex.Code.Modules.TimespanToHumanReadable
 
         public static string ToColonDelimitedHoursMinutes(TimeSpan timeSpan)
         {
-            // Days are dropped here too, so hours stay within 0–23.
+            // Days are dropped here, so hours stay within 0–23.
             return string.Format("{0:D2}:{1:D2}", timeSpan.Hours, timeSpan.Minutes);
         }
     }
