@@ -52,9 +52,7 @@
         }
         
         /// <summary>
-        /// Any value not listed throws ArgumentOutOfRangeException. This table accepts more values
-        /// than the one in TweenerProxy, so SetEase takes easings that the TweenerProxy methods
-        /// refuse.
+        /// Any value not listed throws ArgumentOutOfRangeException; TweenerProxy maps the same values.
         /// </summary>
         private static Ease ConvertEasingEnums( TweenerEasing easing ) {
             switch ( easing ) {

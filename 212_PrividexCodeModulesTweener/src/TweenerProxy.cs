@@ -96,8 +96,8 @@ namespace Prividex.Code.Modules.Tweener {
         }
 
         /// <summary>
-        /// Only eight easings are mapped here. Passing SineIn, SineOut, SineInOut, QuadInOut,
-        /// QuintInOut or CubicInOut to the methods above throws ArgumentOutOfRangeException.
+        /// Passing an easing that is not mapped here to the methods above throws
+        /// ArgumentOutOfRangeException.
         /// </summary>
         private static Ease ConvertEasingEnums( TweenerEasing easing ) {
             switch ( easing ) {
@@ -117,6 +117,18 @@ namespace Prividex.Code.Modules.Tweener {
                     return Ease.InElastic;
                 case TweenerEasing.ElasticOut:
                     return Ease.OutElastic;
+                case TweenerEasing.SineIn:
+                    return Ease.InSine;
+                case TweenerEasing.SineOut:
+                    return Ease.OutSine;
+                case TweenerEasing.SineInOut:
+                    return Ease.InOutSine;
+                case TweenerEasing.QuadInOut:
+                    return Ease.InOutQuad;
+                case TweenerEasing.QuintInOut:
+                    return Ease.InOutQuint;
+                case TweenerEasing.CubicInOut:
+                    return Ease.InOutCubic;
                 default:
                     throw new ArgumentOutOfRangeException( "easing", easing, null );
             }
