@@ -84,12 +84,15 @@ namespace Prividex.Code.Modules.WebSocket
         /// </summary>
         private byte[] Recv()
         {
-            if (this.messages.Count == 0)
+            lock (this.messages)
             {
-                return null;
-            }
+                if (this.messages.Count == 0)
+                {
+                    return null;
+                }
 
-            return this.messages.Dequeue();
+                return this.messages.Dequeue();
+            }
         }
 
         public void Close()
@@ -104,7 +107,10 @@ namespace Prividex.Code.Modules.WebSocket
         private void OnData(object sender, WebSocketSharp.MessageEventArgs e)
         {
             // Frames are only queued here, and the game thread dequeues them later through Recv.
-            messages.Enqueue(e.RawData);
+            lock (messages)
+            {
+                messages.Enqueue(e.RawData);
+            }
         }
 
         private void OnOpen(object sender, System.EventArgs e)
