@@ -53,11 +53,8 @@ namespace Prividex.Code.Modules.WebSocket
             {
                 if (this.socket.IsOpen)
                 {
-                    if (this.OnOpenEvent != null)
-                    {
-                        this.isOpen = true;
-                        this.OnOpenEvent.Invoke();
-                    }
+                    this.isOpen = true;
+                    this.OnOpenEvent?.Invoke();
                 }
             }
 
@@ -84,8 +81,8 @@ namespace Prividex.Code.Modules.WebSocket
         }
 
         /// <summary>
-        /// Runs once per frame. It reports errors, stops after raising the close event when the
-        /// socket is not open, and otherwise drains every queued frame.
+        /// Runs once per frame. It reports errors, drains every queued frame, and stops after raising
+        /// the close event when the socket is not open.
         /// </summary>
         private IEnumerator CheckWhileOpen()
         {
@@ -94,12 +91,6 @@ namespace Prividex.Code.Modules.WebSocket
                 if (this.socket.Error != null)
                 {
                     this.HandleError();
-                }
-
-                if (!this.socket.IsOpen)
-                {
-                    this.HandleClose();
-                    yield break;
                 }
 
                 byte[] bytes;
@@ -113,6 +104,12 @@ namespace Prividex.Code.Modules.WebSocket
                     {
                         this.DispatchMessage(bytes);
                     }
+                }
+
+                if (!this.socket.IsOpen)
+                {
+                    this.HandleClose();
+                    yield break;
                 }
 
                 yield return null;
