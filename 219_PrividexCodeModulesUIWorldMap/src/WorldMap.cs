@@ -392,7 +392,7 @@ namespace Prividex.Code.Modules.UI.WorldMap
             locationExtensionDatas.Clear();
 
             currentLevelData = levelDatas.Find(element => element.Attribute("id")?.Value == currentLevelId);
-            var range = currentLevelData.Element("range")?.Value;
+            var range = currentLevelData?.Element("range")?.Value;
             // Expects the range as "minX,minY-maxX,maxY". The leading minus signs allow negative
             // coordinates. A missing range becomes 0,0-0,0, which keeps only cell (0,0).
             var regex = new Regex(@"(-*\d+),(-*\d+)-(-*\d+),(-*\d+)");
@@ -422,7 +422,7 @@ namespace Prividex.Code.Modules.UI.WorldMap
             var loadedDatasCount = 0;
             // Distinct means each extension pack is fetched once even when many locations share
             // it. This also keeps the Add below from meeting a duplicate key.
-            var dataNames = relevantLocationPrimaryDatas.Select(element => element.Attribute("data")?.Value).Distinct().ToList();
+            var dataNames = relevantLocationPrimaryDatas.Select(element => element.Attribute("data")?.Value).Where(name => name != null).Distinct().ToList();
             foreach (var dataName in dataNames)
             {
                 // The pattern is URL-decoded when read, so the literal %ID% placeholder is present
