@@ -141,11 +141,10 @@ namespace Prividex.Code.Modules.UI.WorldMap
 
         internal Vector3 GetLocalPositionOfCell(int cellNumber)
         {
-            // Column wraps at 13 but the row divides by 10, so for example cell 27 maps to column
-            // 1, row 2.
+            // Rows are 13 cells wide, so for example cell 27 maps to column 1, row 2.
             Vector3Int vec = new Vector3Int(
                 cellNumber % 13,
-                Mathf.FloorToInt(cellNumber / 10.0f),
+                Mathf.FloorToInt(cellNumber / 13.0f),
                 0);
             Vector3 cellPosition = locationGrid.GetCellCenterLocal(vec);
             // Flipped so rows grow downward in UI space.
