@@ -91,10 +91,13 @@ namespace Prividex.Code.Modules.XmlLoader
 						{
 							validSuccessHandlers.Remove(successHandler);
 
-							// A parse failure only sends a bug report here, so neither the success
-							// handler nor the error handler is called for that request.
+							// A parse failure sends a bug report and passes the error to the error
+							// handler for that request.
 							if (xDocumentParsingTask.IsFaulted)
+							{
 								convergence.Ask<IBugReporter>().SendSilentBugReport("XmlLoader could not parse data as XML.", $"Exception message: {xDocumentParsingTask.Exception}\n\rURL: {url}\n\rData text:\n\r{response}", true);
+								errorHandler?.Invoke(xDocumentParsingTask.Exception.GetBaseException().Message);
+							}
 							else
 								successHandler(xDocumentParsingTask.Result);
 						}
@@ -189,11 +192,11 @@ namespace Prividex.Code.Modules.XmlLoader
 
 					if (xDocumentParsingTask.IsFaulted)
 					{
-						// On a parse failure no handler is called and the handler list is never
-						// cleared, so later requests for this URL keep queueing without starting a
-						// new download.
+						// On a parse failure the error handlers are called and the handler list is
+						// cleared, so later requests for this URL start a new download.
 						convergence.Ask<IBugReporter>().SendSilentBugReport("XmlLoader could not parse data as XML.", $"Exception message: {xDocumentParsingTask.Exception}\n\rURL: {url}\n\rData text:\n\r{httpResponse}", true);
 						convergence.Ask<IMessageDisplay>().ShowUnknownErrorMessage();
+						ProceedWithHandling(xDocumentParsingTask.Exception.GetBaseException().Message, cache, url, null, handlersList);
 						yield break;
 					}
 
@@ -217,10 +220,12 @@ namespace Prividex.Code.Modules.XmlLoader
 			// When error - just report the error...
 			if (error != null)
 			{
-				// Iterates a copy, so a handler that starts a new fetch for the same URL does not
-				// change the list being walked.
-				handlersList
-					.ToList()
+				// Iterates a copy taken before clearing, so a handler that starts a new fetch for
+				// the same URL does not change the list being walked. Clearing first also resets
+				// the count, so that new request starts a fresh download.
+				var errorHandlers = handlersList.ToList();
+				handlersList.Clear();
+				errorHandlers
 					.ForEach(tuple =>
 					{
 						var (successHandler, errorHandler) = tuple;
@@ -231,9 +236,6 @@ namespace Prividex.Code.Modules.XmlLoader
 						errorHandler?.Invoke(error);
 					});
 
-				// Clearing afterwards also resets the count, so the next request for this URL
-				// starts a fresh download instead of queueing behind one that is finished.
-				handlersList.Clear(); // This action must be after calling the handlers, because the handlers are using the list
 				return;
 			}
 
@@ -244,11 +246,12 @@ namespace Prividex.Code.Modules.XmlLoader
 
 			// Send the data to the requesting clients...
 
-			foreach (var (successHandler, _) in handlersList.ToList())
+			var successHandlers = handlersList.ToList();
+			handlersList.Clear(); // Cleared before the handlers run, so a fetch they start for this URL begins a new download
+			foreach (var (successHandler, _) in successHandlers)
 			{
 				// Only handlers still in validSuccessHandlers are called; RemoveSuccessHandler
-				// drops a caller who no longer wants the result, though the entry stays in the
-				// list until it is cleared.
+				// drops a caller who no longer wants the result.
 				if (successHandler != null && validSuccessHandlers.Contains(successHandler))
 				{
 					validSuccessHandlers.Remove(successHandler);
@@ -256,7 +259,6 @@ namespace Prividex.Code.Modules.XmlLoader
 				}
 			}
 
-			handlersList.Clear(); // This action must be after calling the handlers, because the handlers are using the list
 		}
 
 

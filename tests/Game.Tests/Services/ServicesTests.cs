@@ -57,10 +57,10 @@ namespace Game.Tests.Services
             var loader = Ask<IXmlLoader>();
             var heard = new List<string>();
             loader.FetchAsync(server.Url + "expired", d => heard.Add("success"), heard.Add, false);
-            loader.FetchAsync(server.Url + "broken", d => heard.Add("success"), heard.Add, false);
-            RunUntil(() => heard.Count == 1 && reports.Count == 1);
+            loader.FetchAsync(server.Url + "broken", d => heard.Add("success"), error => heard.Add("unparsed"), false);
+            RunUntil(() => heard.Count == 2 && reports.Count == 1);
 
-            Assert.Equal(new[] { "session_expired" }, heard);
+            Assert.Equal(new[] { "session_expired", "unparsed" }, heard.OrderBy(h => h));
             Assert.Equal(new[] { "LogoutBySessionExpire" }, logout.Calls);
             Assert.True(EngineLoop.FindPath("UI/overlayContainer/ErrorMessageDisplay(Clone)"));
             Assert.Equal("XmlLoader could not parse data as XML.", reports[0].MailSubject);
