@@ -64,8 +64,9 @@ namespace Prividex.Code.Modules.UI.YesNoWindow
             var isClosed = false;
 
             // A fresh instance per call; the field only tracks the newest dialog, and each
-            // callback clears it.
-            instance = uiManager.OpenUiByPrefab<YesNoWindowBindings>(prefab);
+            // callback clears it while it still refers to that callback's own dialog.
+            var window = uiManager.OpenUiByPrefab<YesNoWindowBindings>(prefab);
+            instance = window;
 
             // A close by any other route than the two buttons counts as declining. The isClosed
             // guard makes the no handler run at most once per dialog.
@@ -78,7 +79,10 @@ namespace Prividex.Code.Modules.UI.YesNoWindow
                 
                 isClosed = true;
                 
-                instance = null;
+                if (instance == window)
+                {
+                    instance = null;
+                }
                 
                 noHandler?.Invoke();
 			};
@@ -95,12 +99,15 @@ namespace Prividex.Code.Modules.UI.YesNoWindow
 
                 // The manager may already have closed or destroyed the instance, so it is closed
                 // only while still open.
-                if (instance != null && instance.gameObject != null && uiManager.IsUiInstanceOpen(instance.gameObject))
+                if (window != null && window.gameObject != null && uiManager.IsUiInstanceOpen(window.gameObject))
                 {
-                    uiManager.CloseUiInstance(instance.gameObject);
+                    uiManager.CloseUiInstance(window.gameObject);
                 }
 
-                instance = null;
+                if (instance == window)
+                {
+                    instance = null;
+                }
 
                 yesHandler?.Invoke();
             });
@@ -111,12 +118,15 @@ namespace Prividex.Code.Modules.UI.YesNoWindow
             {
                 isClosed = true;
 
-                if (instance != null && instance.gameObject != null && uiManager.IsUiInstanceOpen(instance.gameObject))
+                if (window != null && window.gameObject != null && uiManager.IsUiInstanceOpen(window.gameObject))
                 {
-                    uiManager.CloseUiInstance(instance.gameObject);
+                    uiManager.CloseUiInstance(window.gameObject);
                 }
 
-                instance = null;
+                if (instance == window)
+                {
+                    instance = null;
+                }
 
                 noHandler?.Invoke();
             });
