@@ -49,6 +49,20 @@ namespace Game.Tests.Economy
         }
 
         [Fact]
+        public void ASpinTheServerRefusesShowsItsErrorAndLetsThePlayerLeaveThePlay()
+        {
+            Die();
+            Command($"click {Window}regularContentRoot/playChoiceRoot/playWithDeathButton");
+            RunUntil(() => Alpha("playContentRoot") == 1f);
+            // Played meanwhile in another session.
+            File.WriteAllText(GraveyardFile, File.ReadAllText(Path.Combine(DataDir, "graveyard", "default.xml")).Replace("hold=\"0\"", "hold=\"1\""));
+            Command($"click {Window}playContentRoot/spinButton");
+            RunUntil(() => Said("You have played with death already."));
+            Command($"click {Window}playContentRoot/closePlayButton");
+            RunUntil(() => Alpha("regularContentRoot") == 1f && Alpha("playContentRoot") == 0f);
+        }
+
+        [Fact]
         public void TheBuyoutPaysTheFeeAndBringsThePlayerBackToTheSquare()
         {
             Die();
