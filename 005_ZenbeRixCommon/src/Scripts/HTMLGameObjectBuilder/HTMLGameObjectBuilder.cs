@@ -96,10 +96,13 @@ namespace ZenbeRix.Common.Scripts.HTMLGameObjectBuilder
             // stripped first so they never reach the XmlSerializer.
             HTMLString.Replace("<div>", "").Replace("</div>", "").Split(new[] {"</p>"}, StringSplitOptions.RemoveEmptyEntries).ToList()
                 .ForEach(s => htmlBlocks.Add(s + "</p>"));
-            // Input with no "</p>" at all still yields one split piece, so this branch only runs
-            // when every piece was empty, e.g. an input of only "</p>" or "<div></div>".
-            if (htmlBlocks.Count == 0)
-                htmlBlocks.Add("<p>" + HTMLString + "</p>");
+            // Input with no "<p" at all becomes one wrapped paragraph, so an image or item outside
+            // a paragraph still deserializes.
+            if (HTMLString.IndexOf("<p") < 0)
+            {
+                htmlBlocks.Clear();
+                htmlBlocks.Add("<p>" + HTMLString.Replace("<div>", "").Replace("</div>", "") + "</p>");
+            }
             for (var index = 0; index < htmlBlocks.Count; index++)
             {
                 var htmlBlock = htmlBlocks[index];
@@ -140,7 +143,7 @@ namespace ZenbeRix.Common.Scripts.HTMLGameObjectBuilder
                     // and "text-align: center;", are keys; any other value, including a style with
                     // extra declarations, falls back to MiddleLeft. Justify is treated as
                     // centered.
-                    block.GetComponent<MyHorizontalLayoutGroup>().childAlignment = hGroupAligmentDictionary.ContainsKey(String.IsNullOrWhiteSpace(p.Align) ? p.Style : p.Align) ? hGroupAligmentDictionary[String.IsNullOrWhiteSpace(p.Align) ? p.Style : p.Align] : TextAnchor.MiddleLeft;
+                    block.GetComponent<MyHorizontalLayoutGroup>().childAlignment = hGroupAligmentDictionary.ContainsKey(String.IsNullOrWhiteSpace(p.Align) ? p.Style ?? "" : p.Align) ? hGroupAligmentDictionary[String.IsNullOrWhiteSpace(p.Align) ? p.Style : p.Align] : TextAnchor.MiddleLeft;
                     gos.ForEach(go => go.transform.SetParent(block.transform, false));
                     continue;
                 }
@@ -161,8 +164,8 @@ namespace ZenbeRix.Common.Scripts.HTMLGameObjectBuilder
 
                 var textItems = new List<TextItem>();
                 // The replace order matters. The entities and <br> tags become plain characters
-                // before tag parsing. "<strong" becomes "<b", so "</strong>" also becomes "</b>"
-                // and the parser's "<b" branch closes on it. Newline runs are collapsed to at most
+                // before tag parsing. "<strong" becomes "<b" and "</strong>" becomes "</b>", so
+                // the parser's "<b" branch closes on it. Newline runs are collapsed to at most
                 // one, because "\n\n\n\n" goes to "\n\n" and then to "\n".
                 var htmlBlockToLoad = htmlBlock
                     .Replace("&nbsp;", " ")
@@ -175,6 +178,7 @@ namespace ZenbeRix.Common.Scripts.HTMLGameObjectBuilder
                     .Replace("&rdquo;", "”")
                     .Replace("<br />", "\n")
                     .Replace("<strong", "<b")
+                    .Replace("</strong>", "</b>")
                     .Replace('\uFEFF', '\u200B')
                     .Replace("\n\n\n\n", "\n\n")
                     .Replace("\n\n\n", "\n\n")
