@@ -403,6 +403,10 @@ namespace Prividex.Code.Modules.UI.Inventory {
 				return;
 			}
 
+			if (!respondToEquipmentChanges) {
+				return;
+			}
+
 			var existingItemModel = inventoryModel.GetItemWithId(itemModel.Id);
 			
 			// Unequipping into an existing stack adds to it; otherwise a clone of the equipped
