@@ -376,6 +376,8 @@ namespace Prividex.Code.Modules.UI.Inventory
 
             var inventoryItemModel = inventoryModel.GetItemWithId(itemModel.Id);
 
+            if (inventoryItemModel == null) return;
+
             // amountChange is expected negative: 4 + (-4) = 0 removes the item, 4 + (-1) leaves 3.
             if (inventoryItemModel.Amount + amountChange > 0)
             {
