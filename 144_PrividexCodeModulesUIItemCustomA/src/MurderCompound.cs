@@ -42,9 +42,9 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
                         return;
                     }
 
-                    // The nickname is concatenated into the query as typed; the link must already
-                    // contain a "?" for "&" to apply.
-                    Commit(Paths.GetMainHostUrl() + actionData.Link + "&param[nick]=" + recepientNickname, null);
+                    // The nickname is escaped into the query; the link must already contain a "?"
+                    // for "&" to apply.
+                    Commit(Paths.GetMainHostUrl() + actionData.Link + "&param[nick]=" + System.Uri.EscapeDataString(recepientNickname), null);
                 });
         }
     }
