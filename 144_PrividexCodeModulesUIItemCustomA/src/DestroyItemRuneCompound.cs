@@ -43,6 +43,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
         public void Show(IItemActionData actionData)
         {
             Instance = UiManager.OpenArbitraryUi(Uis.DestroyRune);
+            var form = Instance;
 
             DestroyItemRuneBindings bindings = Instance.GetComponent<DestroyItemRuneBindings>();
             
@@ -69,9 +70,9 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
 
             void Callback(IInventoryFullDataRoot supplementaryData)
             {
-                // The data load may finish after the form has already been closed, so a stale
-                // result is dropped here.
-                if (Instance == null)
+                // The data load may finish after the form has already been closed or replaced, so
+                // a stale result is dropped here.
+                if (Instance == null || Instance != form)
                 {
                     return;
                 }
