@@ -33,6 +33,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms {
             // The root is hidden until the item list arrives, so the player never sees or commits
             // an empty dropdown.
             Instance = UiManager.OpenArbitraryUi(Uis.DisenchantItem);
+            var form = Instance;
 
             var bindings = Instance.GetComponent<DisenchantItemBindings>();
             bindings.UiRoot.SetActive(false);
@@ -65,9 +66,9 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms {
 
 
             void OnCompleteInventoryDataRequest(IInventoryFullDataRoot fullData) {
-                // The reply can arrive after the form was closed; touching a closed instance's
-                // bindings is skipped.
-                if(Instance == null || !UiManager.IsUiInstanceOpen(Instance)) { return; }
+                // The reply can arrive after the form was closed or replaced; touching a closed
+                // instance's bindings is skipped.
+                if(Instance == null || Instance != form || !UiManager.IsUiInstanceOpen(Instance)) { return; }
 
                 var itemDatas = fullData.GetItemDatas();
                 // An empty list closes the form with a message instead of showing it, which also
