@@ -29,6 +29,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms {
         public void Show(IItemActionData actionData, int baseSlotId) {
             // Hidden until the load finishes so Commit is only reachable with a filled dropdown.
             Instance = UiManager.OpenArbitraryUi(Uis.EnchantItem);
+            var form = Instance;
             System.Collections.Generic.List<IFullItemData> itemDatas = null;
 
             var bindings = Instance.GetComponent<EnchantItemBindings>();
@@ -44,8 +45,8 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms {
 
 
             void OnCompleteInventoryDataRequest(IInventoryFullDataRoot fullData) {
-                // Ignores late replies for an instance that has since been closed.
-                if(Instance == null || !UiManager.IsUiInstanceOpen(Instance)) { return; }
+                // Ignores late replies for an instance that has since been closed or replaced.
+                if(Instance == null || Instance != form || !UiManager.IsUiInstanceOpen(Instance)) { return; }
 
                 itemDatas = fullData.GetItemDatas();
                 // No eligible items closes the form with a message; this also guards First on an
