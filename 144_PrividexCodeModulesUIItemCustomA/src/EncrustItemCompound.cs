@@ -43,6 +43,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms {
 
         public void Show(IItemActionData actionData, int baseSlotId, int stoneSlotId) {
             Instance = UiManager.OpenArbitraryUi(Uis.EncrustItem);
+            var form = Instance;
             List<IFullItemData> itemDatas = null;
 
             bindings = Instance.GetComponent<EncrustItemBindings>();
@@ -74,7 +75,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms {
 
 
             void OnCompleteSupplementaryDataRequest(IInventoryFullDataRoot supplementaryData) {
-                if(Instance == null || !UiManager.IsUiInstanceOpen(Instance)) { return; }
+                if(Instance == null || Instance != form || !UiManager.IsUiInstanceOpen(Instance)) { return; }
 
                 itemDatas = supplementaryData.GetItemDatas();
                 if(!itemDatas.Any()) {
