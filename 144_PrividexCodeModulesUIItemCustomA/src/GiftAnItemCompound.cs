@@ -59,6 +59,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
             // Instance is overwritten on each open, so the load callback below checks it again
             // before touching the bindings.
             Instance = UiManager.OpenArbitraryUi(Management.Abstractions.Uis.GiftAnItem);
+            var form = Instance;
 
             GiftAnItemBindings bindings = Instance.GetComponent<GiftAnItemBindings>();
             bindings.NicknameInput.text = recepientNickname;
@@ -104,7 +105,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
 
                         // The response can arrive after the user closed the dialog or another one
                         // replaced it; then the result is dropped.
-                        if (Instance == null || !UiManager.IsUiInstanceOpen(Instance))
+                        if (Instance == null || Instance != form || !UiManager.IsUiInstanceOpen(Instance))
                         {
                             return;
                         }
