@@ -32,6 +32,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
         public void Show(IItemActionData actionData, IItemModel itemModel)
         {
             Instance = UiManager.OpenArbitraryUi(Management.Abstractions.Uis.ImproveItem);
+            var form = Instance;
             ImproveItemBindings bindings = Instance.GetComponent<ImproveItemBindings>();
 
             // Hidden until the item list loads so commit cannot be pressed with an empty dropdown.
@@ -54,7 +55,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
                     {
                         // Drops a late response when the dialog has been closed or replaced in the
                         // meantime.
-                        if (Instance == null || !UiManager.IsUiInstanceOpen(Instance))
+                        if (Instance == null || Instance != form || !UiManager.IsUiInstanceOpen(Instance))
                         {
                             return;
                         }
