@@ -49,6 +49,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
             // The root is hidden until the item list arrives, so an empty or failed load never
             // flashes an empty form.
             Instance = UiManager.OpenArbitraryUi(Uis.PickGemOut);
+            var form = Instance;
             IItemModelsFactory itemModelsFactory = Convergence.Ask<IItemModelsFactory>();
             PickGemOutBindings bindings = Instance.GetComponent<PickGemOutBindings>();
             bindings.UiRoot.SetActive(false);
@@ -92,7 +93,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
             {
                 // The reply can arrive after the form was closed; drop it then instead of filling
                 // a dead instance.
-                if (Instance == null || !UiManager.IsUiInstanceOpen(Instance))
+                if (Instance == null || Instance != form || !UiManager.IsUiInstanceOpen(Instance))
                 {
                     return;
                 }
