@@ -42,6 +42,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
         public void Show([NotNull] IItemActionData actionData)
         {
             Instance = UiManager.OpenArbitraryUi(Uis.PickRuneOut);
+            var form = Instance;
             PickRuneOutBindings bindings = Instance.GetComponent<PickRuneOutBindings>();
             bindings.UiRoot.SetActive(false);
             bindings.ItemAndTextDropdown.OnValueChange += _ => DisplaySubRunes();
@@ -53,7 +54,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
             InventoryDataTransceiver.LoadItemsForPickingRuneOut(data =>
             {
                 // Ignore a late reply if the form was closed or replaced meanwhile.
-                if (Instance == null || !UiManager.IsUiInstanceOpen(Instance))
+                if (Instance == null || Instance != form || !UiManager.IsUiInstanceOpen(Instance))
                 {
                     return;
                 }
