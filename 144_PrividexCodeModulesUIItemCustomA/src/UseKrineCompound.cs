@@ -43,6 +43,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
         public void Show(IItemActionData actionData, IItemModel krineItemModel)
         {
             Instance = UiManager.OpenArbitraryUi(Uis.UseKrine);
+            var form = Instance;
             UseKrineBindings bindings = Instance.GetComponent<UseKrineBindings>();
             // The form stays hidden until the item list arrives, so an empty result closes it
             // without ever showing it.
@@ -63,7 +64,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
             {
                 // The load callback can arrive after the form was closed; populating a closed or
                 // destroyed instance must be skipped.
-                if (Instance == null || !UiManager.IsUiInstanceOpen(Instance))
+                if (Instance == null || Instance != form || !UiManager.IsUiInstanceOpen(Instance))
                 {
                     return;
                 }
