@@ -48,6 +48,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
 			// The root stays hidden until both the centre and the distributed item are ready, so
 			// the stepper is never shown with unset limits.
 			Instance = UiManager.OpenArbitraryUi(Uis.Transfor);
+			var form = Instance;
 			TransforBindings bindings = Instance.GetComponent<TransforBindings>();
 			bindings.UiRoot.SetActive(false);
 			bindings.NumericStepper.OnValueChange += (int newVal) => ShowItemsText();
@@ -96,7 +97,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
 			InventoryDataTransceiver.LoadTransforItems2(centreItemModel.Id, actionData.UnpackId, data =>
 			{
 				// The reply may come after the dialog was closed; nothing is touched then.
-				if(Instance == null || !UiManager.IsUiInstanceOpen(Instance))
+				if(Instance == null || Instance != form || !UiManager.IsUiInstanceOpen(Instance))
 					return;
 
 				List<IFullItemData> datas = data.GetItemDatas();
