@@ -46,6 +46,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
 			List<IFullItemData> targetItemsDatas = null;
 
 			Instance = UiManager.OpenArbitraryUi(Uis.UnpackItem);
+			var form = Instance;
 			UnpackItemBindings bindings = Instance.GetComponent<UnpackItemBindings>();
 			bindings.UiRoot.SetActive(false);
 			bindings.NumericStepper.OnValueChange += (int newVal) => RefreshNumericStepper();
@@ -80,7 +81,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
 			{
 				Debug.LogError(error);
 
-				if (Instance == null || !UiManager.IsUiInstanceOpen(Instance))
+				if (Instance == null || Instance != form || !UiManager.IsUiInstanceOpen(Instance))
 					return;
 
 				MessageDisplay.ShowMessage(Localizations.GetLocalizedString("formManager.not_item_for_action"));
@@ -91,7 +92,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
 			{
 				// Both loads call this; it continues only when the dialog is still open and both
 				// lists have arrived.
-				if (Instance == null || !UiManager.IsUiInstanceOpen(Instance))
+				if (Instance == null || Instance != form || !UiManager.IsUiInstanceOpen(Instance))
 					return;
 
 				if(invokingItemsDatas == null || targetItemsDatas == null)
