@@ -80,6 +80,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
             // Each call opens a fresh instance and attaches all listeners to its bindings; the
             // local functions below capture this call's state.
             Instance = UiManager.OpenArbitraryUi(Uis.ApplySeal);
+            var form = Instance;
 
             activeSeal = null;
             long maximumMoney = 0;
@@ -230,9 +231,9 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
 
            Action<IInventoryFullDataRoot> callback = (supplementaryData) =>
             {
-                // The load finishes asynchronously, so the form may have been closed in the
-                // meantime; in that case the result is ignored.
-                if (Instance == null)
+                // The load finishes asynchronously, so the form may have been closed or replaced
+                // in the meantime; in that case the result is ignored.
+                if (Instance == null || Instance != form)
                 {
                     return;
                 }
