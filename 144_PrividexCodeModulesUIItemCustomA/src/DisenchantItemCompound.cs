@@ -95,10 +95,11 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms {
                 bindings.ItemAndTextDropdown.SetSelected(dropdownItemsData.First());
                 bindings.UiRoot.SetActive(true);
             }
-            // On error the form stays hidden and open; only the message and log report it.
+            // On error the message and log report it, and the hidden form is closed.
             void OnInventoryDataTransceivingError(string error) {
                 Convergence.Ask<IMessageDisplay>().ShowMessage(error);
                 Debug.LogError(error);
+                if(Instance == form && UiManager.IsUiInstanceOpen(Instance)) { UiManager.CloseUiInstance(Instance); }
             }
         }
     }
