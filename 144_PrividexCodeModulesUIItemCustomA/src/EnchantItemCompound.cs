@@ -73,10 +73,11 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms {
                 bindings.ItemAndTextDropdown.SetSelected(dropdownItemsData.First());
                 bindings.UiRoot.SetActive(true);
             }
-            // The form stays hidden after an error and is not closed here.
+            // The hidden form is closed after an error.
             void OnInventoryDataTransceivingError(string error) {
                 Convergence.Ask<IMessageDisplay>().ShowMessage(error);
                 Debug.LogError(error);
+                if(Instance == form && UiManager.IsUiInstanceOpen(Instance)) { UiManager.CloseUiInstance(Instance); }
             }
         }
     }
