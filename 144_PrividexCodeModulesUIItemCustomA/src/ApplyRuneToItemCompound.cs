@@ -82,10 +82,13 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
                     bindings.UiRoot.SetActive(true);
                 }, (string error) =>
                 {
-                    // On a load error the form stays open but hidden, since UiRoot is never
-                    // activated.
+                    // On a load error the hidden form is closed, since UiRoot is never activated.
                     Convergence.Ask<Common.Interfaces.UI.MessageDisplay.IMessageDisplay>().ShowMessage(error);
                     Debug.LogError(error);
+                    if (Instance == form && UiManager.IsUiInstanceOpen(Instance))
+                    {
+                        UiManager.CloseUiInstance(Instance);
+                    }
                 });
         }
     }
