@@ -97,6 +97,11 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
             {
                 Convergence.Ask<IMessageDisplay>().ShowMessage(error);
                 Debug.LogError(error);
+
+                if (Instance == form && UiManager.IsUiInstanceOpen(Instance))
+                {
+                    UiManager.CloseUiInstance(Instance);
+                }
             });
 
             // Shows the rune of the selected item: its label comes from the item's model, and the
