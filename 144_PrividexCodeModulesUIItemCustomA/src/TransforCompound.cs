@@ -57,6 +57,9 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
 			{
 				Convergence.Ask<IMessageDisplay>().ShowMessage(error);
 				Debug.LogError(error);
+
+				if(Instance == form && UiManager.IsUiInstanceOpen(Instance))
+					UiManager.CloseUiInstance(Instance);
 			}
 
 			bindings.CommitButton.onClick.AddListener(() =>
