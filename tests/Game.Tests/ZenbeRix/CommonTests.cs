@@ -197,6 +197,18 @@ namespace Game.Tests.ZenbeRix
         }
 
         [Fact]
+        public void AnImageWithoutAParagraphShowsLeftAligned()
+        {
+            StartProgram();
+            var news = new GameObject("News", typeof(RectTransform)).AddComponent<HTMLBuilder>();
+            RunUntil(() => Shortcuts.HTMLGameObjectBuilder != null);
+
+            news.Render($"<img src=\"{Server.Url}img/new_main/desktop/registration_background.jpg\" width=\"20\" height=\"10\"/>");
+            Assert.Equal(TextAnchor.MiddleLeft, news.transform.GetChild(0).GetComponent<Prividex.Code.Common.UI.MyUnityUI.MyHorizontalLayoutGroup>().childAlignment);
+            RunUntil(() => news.GetComponentInChildren<Image>().sprite != null);
+        }
+
+        [Fact]
         public void AtTheStartTheDeviceSnapshotIsLoggedAsJson()
         {
             var logs = new List<string>();
