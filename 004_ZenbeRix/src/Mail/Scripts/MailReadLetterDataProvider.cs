@@ -67,8 +67,8 @@ namespace ZenbeRix.Mail.Scripts
         // -------------------------------------------------------
         public void AddContactRequest(string parametr, Action<XElement> handler)
         {
-            // The nick is appended as given, with no URL escaping.
-            xmlProvider.FetchAsync(mainProvider.GetMainHostUrl() + "srv/mail/notebook?mode=add_note&friend_nick=" + parametr,
+            // The nick is appended URL-escaped.
+            xmlProvider.FetchAsync(mainProvider.GetMainHostUrl() + "srv/mail/notebook?mode=add_note&friend_nick=" + Uri.EscapeDataString(parametr),
             delegate(XDocument xDocument)
             {
                 handler(xDocument.Root);
