@@ -47,8 +47,8 @@ namespace ZenbeRix.Mail.Scripts
 
         public void AddContactRequest(string parametr, Action<XElement> handler)
         {
-            // The nickname is appended without escaping.
-            string actionUrl = mainProvider.GetMainHostUrl() + "srv/mail/notebook?mode=add_note&friend_nick=" + parametr;
+            // The nickname is appended escaped.
+            string actionUrl = mainProvider.GetMainHostUrl() + "srv/mail/notebook?mode=add_note&friend_nick=" + Uri.EscapeDataString(parametr);
 
 			xmlProvider.FetchAsync(actionUrl, delegate (XDocument xDocument)
 			{
