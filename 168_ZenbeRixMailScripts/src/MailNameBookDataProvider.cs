@@ -59,7 +59,7 @@ namespace ZenbeRix.Mail.Scripts
         public void AddContactRequest(string parametr, Action<XElement> handler)
         {
             xmlProvider.FetchAsync(
-                url: mainProvider.GetMainHostUrl() + "srv/mail/notebook?mode=add_note&friend_nick=" + parametr,
+                url: mainProvider.GetMainHostUrl() + "srv/mail/notebook?mode=add_note&friend_nick=" + Uri.EscapeDataString(parametr),
                 handler: (xDocument) =>
                 {
                     handler.Invoke(xDocument.Root);
