@@ -42,5 +42,27 @@ namespace Game.Tests.MapClient
             RunUntil(() => Application.IsQuitting);
             Assert.True(Requested("logout.php"));
         }
+
+        [Fact]
+        public void AnObjectOfNoRaceIsSavedBackAsItWasRead()
+        {
+            EngineLoop.Reset();
+            Boot.ServerUrl = Server.Url;
+            Boot.RegisterScenes();
+            var file = Path.Combine(DataDir, "www", "files", "locations", $"{LocationsEditorScene.LocationId:D8}.map");
+            var original = Inflated(File.ReadAllBytes(file));
+            original[70] = 0xFF; // the tavern's race byte: -1, no race
+            using (var packed = new MemoryStream())
+            {
+                using (var zlib = new ZLibStream(packed, CompressionMode.Compress, true)) zlib.Write(original);
+                File.WriteAllBytes(file, packed.ToArray());
+            }
+            SceneManager.LoadScene("LocationsEditor");
+            RunUntil(() => EngineLoop.FindPath("LocationsEditor/Entries/Entry(Clone)") != null);
+
+            Command("click LocationsEditor/Save");
+            RunUntil(() => Message("Сохранено."));
+            Assert.Equal(original, Inflated(File.ReadAllBytes(file)));
+        }
     }
 }
