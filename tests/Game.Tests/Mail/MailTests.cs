@@ -122,6 +122,17 @@ namespace Game.Tests.Mail
             Assert.DoesNotContain("About the clan", MailOf("hero"));
         }
 
+        [Fact]
+        public void ASentLetterIsReadAndItsTabShownAgain()
+        {
+            OpenMail();
+            Command($"click {List}SendedTab");
+            RunUntil(() => Shows(List + "listContent/letter 4/Topic  \"About the clan\""));
+            OpenLetter(4, "About the clan");
+            Command($"click {Read}ReturnButton");
+            RunUntil(() => Shows(List + "listContent/letter 4/Topic  \"About the clan\""));
+        }
+
         private void WriteTo(string addressee)
         {
             Command($"click {List}NewLetterButton");
