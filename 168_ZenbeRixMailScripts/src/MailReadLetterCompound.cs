@@ -39,7 +39,7 @@ namespace ZenbeRix.Mail.Scripts
         private readonly int MAX_VISIBLE_ITEMS = 12;
         private readonly int MAX_COLUMN_ITEMS = 4;
 
-        private int userMoney;
+        private long userMoney;
         private int sendLetterCost;
         private int attachTax;
         private int moneyCodTax;
@@ -100,7 +100,7 @@ namespace ZenbeRix.Mail.Scripts
             if (this == null || gameObject == null) return;
 
             // "money" is read without a null check, so the root must always carry it.
-            userMoney = Convert.ToInt32(data.Root.Attribute("money").Value);
+            userMoney = Convert.ToInt64(data.Root.Attribute("money").Value);
             // The null-conditional stops the chain at a missing "config" element, and
             // Convert.ToInt32(null) then gives 0. A missing attribute on an element that does
             // exist still throws.
