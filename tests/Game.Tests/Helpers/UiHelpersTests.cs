@@ -189,5 +189,21 @@ namespace Game.Tests.Helpers
             drops.IsEnabled = false;
             Assert.False(groupStates.Last());
         }
+
+        [Fact]
+        public void NotificationSettingsHiddenWhileLoadingLiftTheBlockerAndWaitAgainWhenShown()
+        {
+            var ready = false;
+            var model = Fake<INotificationsSettingsModel>.Of(("GetAllGroupsModels", _ => new List<INotificationsSettingsGroupModel>()));
+            BootGame(Fake<INotificationsSettingsModelProvider>.Of(("IsReady", _ => ready), ("GetModel", _ => model)), Fake<IGlobalPreloader>.Of(out var blocker));
+            var screen = SceneBuilder.Add<NotificationsSettings>("Notifications", ("groupsContainer", new GameObject("Groups").transform));
+            Frames(2);
+            screen.gameObject.SetActive(false);
+            Assert.Equal(new[] { "LoadBegin", "LoadEnd" }, blocker.Calls);
+            ready = true;
+            screen.gameObject.SetActive(true);
+            Frames(1);
+            Assert.Equal(new[] { "LoadBegin", "LoadEnd", "LoadBegin", "LoadEnd" }, blocker.Calls);
+        }
     }
 }
