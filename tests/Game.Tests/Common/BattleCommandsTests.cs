@@ -227,6 +227,15 @@ namespace Game.Tests.Common
         }
 
         [Fact]
+        public void ASkippedServerMessageLeavesTheChangesAfterItInPlace()
+        {
+            var data = Event<FieldChangedEventData>(EventIds.FieldChanged, 1, 7, 2, 3, S(2),
+                FieldChangeTypes.CustomServerMessage, B(3), CustomServerMessageTypes.BattleLogMessage, 5, 6,
+                FieldChangeTypes.BuffEnded, 7, 14);
+            Assert.Equal(14, Assert.IsType<BuffEndedData>(Assert.Single(data.Changes)).UniqueId);
+        }
+
+        [Fact]
         public void ShortMessagesTakeTheirErrorPaths()
         {
             Assert.Null(Parse<CommandEvent>(4, EventIds.FieldChanged, 1, 7, 2, 3).Data);
