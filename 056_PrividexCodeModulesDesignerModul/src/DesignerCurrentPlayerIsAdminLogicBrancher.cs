@@ -13,6 +13,30 @@ namespace Prividex.Code.Modules.DesignerModules.DesignerLogicBranchers
 	{
 		[SerializeField] private List<UnityEvent> isAdminActions;
 		[SerializeField] private List<UnityEvent> isNotAdminActions;
+
+		private IGlobalPreloader heldBlocker;
+
+		private bool resumeWait;
+
+		private void OnEnable()
+		{
+			if (resumeWait)
+			{
+				resumeWait = false;
+				StartCoroutine(Start());
+			}
+		}
+
+		private void OnDisable()
+		{
+			if (heldBlocker != null)
+			{
+				StopAllCoroutines();
+				heldBlocker.LoadEnd();
+				heldBlocker = null;
+				resumeWait = true;
+			}
+		}
 		
 		IEnumerator Start()
 		{
@@ -21,12 +45,14 @@ namespace Prividex.Code.Modules.DesignerModules.DesignerLogicBranchers
 			
 			IGlobalPreloader blocker = MainConvergence.Ask<IGlobalPreloader>();
 			// The global preloader stays shown for as long as the player model is not yet
-			// populated.
+			// populated and this brancher is enabled.
 			blocker.LoadBegin();
+			heldBlocker = blocker;
 			while (model.IsPopulated == false)
 			{
 				yield return null;
 			}
+			heldBlocker = null;
 			blocker.LoadEnd();
 			
 			// Level 30 or higher counts as admin.
