@@ -78,5 +78,24 @@ namespace Game.Tests.Services
             Assert.Null(renderer.sprite);
             Assert.Equal(2, factory.Returned);
         }
+
+        [Fact]
+        public void ASequenceLoadedWhileHiddenStartsAndPlaysOnceShown()
+        {
+            var registry = SceneBuilder.Asset<Convergence>();
+            SceneBuilder.Asset<MainConvergence>(("convergence", registry));
+            registry.Register(new DescriptorLoader());
+            registry.Register(new AtlasFactory());
+            var renderer = SceneBuilder.Add<SpriteRenderer>("Effect");
+            AbstractPvrSequence sequence = SceneBuilder.Add<PvrSpriteSequence>("Sequence", ("spriteRenderer", renderer));
+            var starts = 0;
+            sequence.OnPlayStart += () => starts++;
+            sequence.gameObject.SetActive(false);
+
+            sequence.PlayFromUrl(new AbstractPvrSequence.Parameters { DescriptorUrl = "http://127.0.0.1/fx/hidden.json", Fps = 10 });
+            sequence.gameObject.SetActive(true);
+            RunUntil(() => renderer.sprite != null);
+            Assert.Equal(1, starts);
+        }
     }
 }
