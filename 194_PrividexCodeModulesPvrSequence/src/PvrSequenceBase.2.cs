@@ -377,7 +377,7 @@ namespace Prividex.Code.Modules.PvrSequence
 
         /// <summary>
         /// Stores the texture in its slot and starts playback only when every slot is filled. A
-        /// null texture leaves its slot empty, so playback never starts for that request.
+        /// null texture leaves its slot empty and is reported through OnErrorReceived.
         /// </summary>
         private void HandleAtlasTexture(Texture2D texture, int index, AtlasDescriptor descriptor, string atlasUrl, int requestId)
         {
@@ -389,6 +389,7 @@ namespace Prividex.Code.Modules.PvrSequence
             if (texture == null)
             {
                 Debug.LogWarning($"PvrImageSequence received an invalid texture from {atlasUrl}, sorry.");
+                OnErrorReceived?.Invoke($"Invalid texture from {atlasUrl}");
                 return;
             }
 
