@@ -24,9 +24,13 @@ namespace Prividex.Code.Modules.UI.Settings
 
             settingsBackend.AddSettingChangeHandler(setting, SettingChangeHandler);
 
-            // Each enable adds one more listener and nothing here removes it, so after two enables
-            // one drag writes the value twice.
-            slider.onValueChanged.AddListener(value => settingsBackend.SetSetting(setting, value)); 
+            // Each enable adds one listener and Clear removes it, so one drag writes the value once.
+            slider.onValueChanged.AddListener(OnSliderValueChanged);
+        }
+
+        private void OnSliderValueChanged(float value)
+        {
+            settingsBackend.SetSetting(setting, value);
         }
 
         /// <summary>
@@ -53,6 +57,7 @@ namespace Prividex.Code.Modules.UI.Settings
         {
             // Null-safe because OnDestroy can run on an object that was never enabled.
             settingsBackend?.RemoveSettingChangeHandler(setting, SettingChangeHandler);
+            slider.onValueChanged.RemoveListener(OnSliderValueChanged);
         }
     }
 }
