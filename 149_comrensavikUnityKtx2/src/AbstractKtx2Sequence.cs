@@ -46,7 +46,7 @@ namespace com.rensavik.Unity.Ktx2
         public event Action OnPlayStart;
 
         /// <summary>
-        /// This event indicates an error while fetching the XML.
+        /// This event indicates an error while fetching the XML or an atlas texture.
         /// The string parameter is the error message.
         /// </summary>
         public event Action<string> OnErrorReceived;
@@ -189,6 +189,7 @@ namespace com.rensavik.Unity.Ktx2
                         {
                             Debug.LogWarning(
                                 "Ktx2ImageSequence received an invalid texture from " + atlasUrl + ", sorry.");
+                            OnErrorReceived?.Invoke("Invalid texture from " + atlasUrl);
                             return;
                         }
 
