@@ -76,6 +76,20 @@ namespace Game.Tests.Economy
         }
 
         [Fact]
+        public void ARecipeChosenWhileAnotherIsMadeKeepsItsTimesWhenTheTabShowsAgain()
+        {
+            EnterTheSmithy();
+            Choose("Steel dagger");
+            Start(2);
+            Choose("Iron sword");
+            var times = new[] { Text(Selected + "currentTimeField"), Text(Selected + "totalTimeField") };
+            Command("click UI/regularContainer/Smithy(Clone)/tabsLayout/drillTab");
+            Command("click UI/regularContainer/Smithy(Clone)/tabsLayout/craftTab");
+            Frames(15);
+            Assert.Equal(times, new[] { Text(Selected + "currentTimeField"), Text(Selected + "totalTimeField") });
+        }
+
+        [Fact]
         public void TheInstantBuyMakesTheRestAtOnceForForgeTokens()
         {
             EnterTheSmithy();
