@@ -67,6 +67,7 @@ namespace Prividex.Code.Modules.UI.Smithy.Instance.CraftContent.InstantCraft
                     }
                 }, error =>
                 {
+                    Convergence.AskAll<IUIBlocker>().ForEach(responder => responder.UnblockUI());
                     throw new Exception("Could not send Instant Buy crafting request for recipe id '" + recipeData.RcptId + "', sorry. Error: " + error);
                 });
             });
