@@ -81,7 +81,7 @@ namespace Prividex.Code.Modules.TexturesFactory
             if (worker == null)
             {
                 worker = new FactoryWorker();
-                worker.Initialize(texturesProvider, urlToTexture, textureToUsagesCount);
+                worker.Initialize(texturesProvider ??= convergence.Ask<TexturesProvider>(), urlToTexture, textureToUsagesCount);
                 workers.Add(worker);
             }
 
