@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Game.Tests.Login;
 using Prividex.Code.Common.EnumsAndConstants;
@@ -33,6 +34,17 @@ namespace Game.Tests.Windows
             RunUntil(() => Shown().Length == 1);
             Assert.Equal(new[] { "Portal" }, Shown());
             Assert.Equal(new[] { "Deep caves" }, Locations());
+        }
+
+        [Fact]
+        public void ALocationWithoutADataPackIsLeftOutAndTheMapStillShows()
+        {
+            var locations = Path.Combine(DataDir, "www", "map", "locations.xml");
+            File.WriteAllText(locations, File.ReadAllText(locations).Replace("</locations>", "<loc id=\"4\" level=\"1\" posX=\"1\" posY=\"1\"/></locations>"));
+            StartAndSignIn();
+            Ask<IUiManager>().OpenArbitraryUi(Uis.WorldMap);
+            RunUntil(() => Shown().Length == 5);
+            Assert.Equal(new[] { "Portal", "Monster", "Building", "Character", "Player" }, Shown());
         }
     }
 }
