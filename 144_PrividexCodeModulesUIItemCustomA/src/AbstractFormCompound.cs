@@ -49,6 +49,17 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
             }
             XmlLoader.FetchAsync(path, HandleSuccess, HandleError, false);
         }
+        /// <summary>
+        /// Closes the given form only while it is still the current form and open, so a failed
+        /// load of a form that was replaced meanwhile leaves the newer one alone.
+        /// </summary>
+        protected void CloseFormIfCurrent(GameObject form)
+        {
+            if (Instance == form && UiManager.IsUiInstanceOpen(form))
+            {
+                UiManager.CloseUiInstance(form);
+            }
+        }
         private void HandleError(string error)
         {
             // On failure the form stays open and the inventory is not reloaded; the error only

@@ -85,10 +85,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
                     // On a load error the hidden form is closed, since UiRoot is never activated.
                     Convergence.Ask<Common.Interfaces.UI.MessageDisplay.IMessageDisplay>().ShowMessage(error);
                     Debug.LogError(error);
-                    if (Instance == form && UiManager.IsUiInstanceOpen(Instance))
-                    {
-                        UiManager.CloseUiInstance(Instance);
-                    }
+                    CloseFormIfCurrent(form);
                 });
         }
     }

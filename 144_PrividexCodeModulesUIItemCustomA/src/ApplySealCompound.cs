@@ -295,11 +295,11 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
             // other case the item model is used to ask for matching seals.
             if (targetPlayerNickname != null)
             {
-                InventoryDataTransceiver.LoadItemsForSealApplicationOnPresetPlayer(callback , (error) => { MessageDisplay.ShowMessage(error); Debug.LogError(error); if (Instance == form && UiManager.IsUiInstanceOpen(Instance)) UiManager.CloseUiInstance(Instance); });
+                InventoryDataTransceiver.LoadItemsForSealApplicationOnPresetPlayer(callback , (error) => { MessageDisplay.ShowMessage(error); Debug.LogError(error); CloseFormIfCurrent(form); });
             }
             else
             {
-                InventoryDataTransceiver.LoadItemsForSealApplication(itemModel.Id, callback , (error) => { MessageDisplay.ShowMessage(error); Debug.LogError(error); if (Instance == form && UiManager.IsUiInstanceOpen(Instance)) UiManager.CloseUiInstance(Instance); });
+                InventoryDataTransceiver.LoadItemsForSealApplication(itemModel.Id, callback , (error) => { MessageDisplay.ShowMessage(error); Debug.LogError(error); CloseFormIfCurrent(form); });
             }
 
             void UpdateSealName()

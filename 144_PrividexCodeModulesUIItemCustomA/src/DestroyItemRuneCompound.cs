@@ -123,10 +123,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
                 Convergence.Ask<IMessageDisplay>().ShowMessage(error);
                 Debug.LogError(error);
 
-                if (Instance == form && UiManager.IsUiInstanceOpen(Instance))
-                {
-                    UiManager.CloseUiInstance(Instance);
-                }
+                CloseFormIfCurrent(form);
             }
 
             InventoryDataTransceiver.LoadItemsForRuneDestruction(Callback , CallbackOnError);

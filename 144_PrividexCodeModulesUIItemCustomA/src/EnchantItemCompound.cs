@@ -77,7 +77,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms {
             void OnInventoryDataTransceivingError(string error) {
                 Convergence.Ask<IMessageDisplay>().ShowMessage(error);
                 Debug.LogError(error);
-                if(Instance == form && UiManager.IsUiInstanceOpen(Instance)) { UiManager.CloseUiInstance(Instance); }
+                CloseFormIfCurrent(form);
             }
         }
     }

@@ -108,7 +108,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms {
             void OnSupplementaryDataTransceivingError(string error) {
                 Convergence.Ask<IMessageDisplay>().ShowMessage(error);
                 Debug.LogError(error);
-                if(Instance == form && UiManager.IsUiInstanceOpen(Instance)) { UiManager.CloseUiInstance(Instance); }
+                CloseFormIfCurrent(form);
             }
         }
 

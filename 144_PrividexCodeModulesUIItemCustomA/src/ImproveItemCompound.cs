@@ -94,10 +94,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
                         Convergence.Ask<IMessageDisplay>().ShowMessage(error);
                         Debug.LogError(error);
 
-                        if (Instance == form && UiManager.IsUiInstanceOpen(Instance))
-                        {
-                            UiManager.CloseUiInstance(Instance);
-                        }
+                        CloseFormIfCurrent(form);
                     });
         }
     }

@@ -98,10 +98,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
                 Convergence.Ask<IMessageDisplay>().ShowMessage(error);
                 Debug.LogError(error);
 
-                if (Instance == form && UiManager.IsUiInstanceOpen(Instance))
-                {
-                    UiManager.CloseUiInstance(Instance);
-                }
+                CloseFormIfCurrent(form);
             });
 
             // Shows the rune of the selected item: its label comes from the item's model, and the
