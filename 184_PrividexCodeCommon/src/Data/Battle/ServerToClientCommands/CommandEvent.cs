@@ -448,13 +448,6 @@ namespace Prividex.Code.Common.Data.Battle.ServerToClientCommands
                             // The payload of these message types is skipped, and nothing is added
                             // to the changes list for them.
                             case BattleProtocol.CustomServerMessageTypes.BattleLogMessage:
-                                for (var j = 0; j < size - 1; j++)
-                                {
-                                    CommandReader.ReadInt32();
-                                }
-
-                                break;
-
                             case BattleProtocol.CustomServerMessageTypes.PlayAbilityAutoAnimation:
                                 for (var j = 0; j < size - 1; j++)
                                 {
