@@ -1,5 +1,4 @@
 // Stand-in for DOTween: shortcut tweens on UnityEngine.UI targets (CanvasGroup, Graphic, Image) and SpriteRenderer.
-// TODO merge: left out of the build (see DOTween.csproj) until UnityEngine.UI and SpriteRenderer exist.
 using DG.Tweening.Core;
 using DG.Tweening.Plugins.Options;
 using UnityEngine;
