@@ -34,7 +34,7 @@ namespace GameServer
         private XElement DealUser(string id, string nick, string sender, string status, XElement offer = null)
         {
             var user = new XElement("user", new XAttribute("id", id), new XAttribute("sender", sender), new XAttribute("status", status),
-                new XAttribute("money", (string)offer?.Attribute("money") ?? "0"), new XAttribute("tax", (int)((int?)offer?.Attribute("money") ?? 0) / 10),
+                new XAttribute("money", (string)offer?.Attribute("money") ?? "0"), new XAttribute("tax", ((int?)offer?.Attribute("money") ?? 0) / 10),
                 new XElement("nick", nick));
             if (offer != null) user.Add(offer.Attributes().Where(a => a.Name != "money"), offer.Elements());
             return user;
