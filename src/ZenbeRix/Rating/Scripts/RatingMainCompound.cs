@@ -347,7 +347,7 @@ namespace ZenbeRix.Rating.Scripts
                     currentRatingItems.Items.Count * bindings.RatingItem.GetComponent<RectTransform>().rect.height
                 );
 
-            int lastIndexToBeDisplayed = (int)Math.Min(20, currentRatingItems.Items.Count);
+            int lastIndexToBeDisplayed = Math.Min(20, currentRatingItems.Items.Count);
             for (int i = 0; i < lastIndexToBeDisplayed; ++i)
             {
                 AddRatingItemToList(currentRatingItems.Items[i]);
