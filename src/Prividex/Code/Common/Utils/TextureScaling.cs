@@ -27,7 +27,7 @@ namespace Prividex.Code.Common.Utils
             if (minRatio >= 1.0f)
             {
                 // Use standard bilinear scaling.
-                modifiedTexture = ScaleTexture( modifiedTexture, (int)targetSize.x, (int)targetSize.y, false , true);
+                modifiedTexture = ScaleTexture( modifiedTexture, targetSize.x, targetSize.y, false , true);
                 modifiedTexture.Apply( false , true );
                 return modifiedTexture;
             }
@@ -47,7 +47,7 @@ namespace Prividex.Code.Common.Utils
                 if( limit == 0 )
                 {
                     // Last bilinear scaling.
-                    modifiedTexture = ScaleTexture( modifiedTexture, (int)targetSize.x, (int)targetSize.y, false, true);
+                    modifiedTexture = ScaleTexture( modifiedTexture, targetSize.x, targetSize.y, false, true);
                     break;
                 }
             }
