@@ -316,10 +316,10 @@ namespace Prividex.Code.Common.Data.Battle.ServerToClientCommands
                         break;
 
                     case BattleProtocol.FieldChangeTypes.ChipsLevelUpByType:
-                        var chipFlag2 = new ChipsLevelUpByTypeData();
-                        chipFlag2.ChipType = (BattleProtocol.ChipTypes) CommandReader.ReadByte();
-                        chipFlag2.ChipLevel = CommandReader.ReadByte();
-                        fieldChanged.Changes.Add(chipFlag2);
+                        var levelUpByType = new ChipsLevelUpByTypeData();
+                        levelUpByType.ChipType = (BattleProtocol.ChipTypes) CommandReader.ReadByte();
+                        levelUpByType.ChipLevel = CommandReader.ReadByte();
+                        fieldChanged.Changes.Add(levelUpByType);
                         break;
 
                     case BattleProtocol.FieldChangeTypes.InstantNotification:
