@@ -239,12 +239,12 @@ namespace ZenbeRix.Popups.Drop
                 var gold = Data.Money / 10000;
                 if (gold > 0)
                     money.Add((MoneyType.GUILD, gold.ToString()));
-                var sellvery = (Data.Money - gold * 10000) / 100;
-                if (sellvery > 0)
-                    money.Add((MoneyType.SILVER, sellvery.ToString()));
-                var cuppers = Data.Money - gold * 10000 - sellvery * 100;
-                if (cuppers > 0)
-                    money.Add((MoneyType.COPPER, cuppers.ToString()));
+                var silver = (Data.Money - gold * 10000) / 100;
+                if (silver > 0)
+                    money.Add((MoneyType.SILVER, silver.ToString()));
+                var copper = Data.Money - gold * 10000 - silver * 100;
+                if (copper > 0)
+                    money.Add((MoneyType.COPPER, copper.ToString()));
             }
 
             if (Data.MoneyTeeth > 0)
@@ -252,12 +252,12 @@ namespace ZenbeRix.Popups.Drop
                 var gold = Data.MoneyTeeth / 10000;
                 if (gold > 0)
                     money.Add((MoneyType.STAMP_GUILD, gold.ToString()));
-                var sellvery = (Data.MoneyTeeth - gold * 10000) / 100;
-                if (sellvery > 0)
-                    money.Add((MoneyType.STAMP_SILVER, sellvery.ToString()));
-                var cuppers = Data.MoneyTeeth - gold * 10000 - sellvery * 100;
-                if (cuppers > 0)
-                    money.Add((MoneyType.STAMP_COPPER, cuppers.ToString()));
+                var silver = (Data.MoneyTeeth - gold * 10000) / 100;
+                if (silver > 0)
+                    money.Add((MoneyType.STAMP_SILVER, silver.ToString()));
+                var copper = Data.MoneyTeeth - gold * 10000 - silver * 100;
+                if (copper > 0)
+                    money.Add((MoneyType.STAMP_COPPER, copper.ToString()));
             }
 
             // Premium money is held in hundredths, so 250 is shown as 2.5.
