@@ -26,7 +26,7 @@ namespace ZenbeRix.PaymentBonuses.Scripts
         private PaymentsRoot _paymentsData;
         private PromoRoot _promoData;
         private Coroutine _reloadCoroutine;
-        private Coroutine _reloadCoroutine2;
+        private Coroutine _promoReloadCoroutine;
 
         private void Start()
         {
@@ -111,14 +111,14 @@ namespace ZenbeRix.PaymentBonuses.Scripts
             Shortcuts.GlobalPreloader.LoadEnd();
             if (this == null || gameObject == null) return;
             _promoData = data;
-            StopReload2Coroutine();
+            StopPromoReloadCoroutine();
             // One shared timer is started only if at least one promotion has time left; promotions
             // with Expire 0 never get a countdown.
             foreach (Timebonus promo in _promoData.TimeBonuses)
             {
                 if (promo.Expire > 0)
                 {
-                    _reloadCoroutine2 = StartCoroutine(CoroutineUtils.CreateTimer(DecreasePromoTimeout));
+                    _promoReloadCoroutine = StartCoroutine(CoroutineUtils.CreateTimer(DecreasePromoTimeout));
                     break;
                 }
             }
@@ -139,18 +139,18 @@ namespace ZenbeRix.PaymentBonuses.Scripts
                 if (promo.Expire <= 0)
                 {
                     LoadPromos();
-                    StopReload2Coroutine();
+                    StopPromoReloadCoroutine();
                     break;
                 }
             }
         }
 
-        private void StopReload2Coroutine()
+        private void StopPromoReloadCoroutine()
         {
-            if (_reloadCoroutine2 != null)
+            if (_promoReloadCoroutine != null)
             {
-                StopCoroutine(_reloadCoroutine2);
-                _reloadCoroutine2 = null;
+                StopCoroutine(_promoReloadCoroutine);
+                _promoReloadCoroutine = null;
             }
         }
 
