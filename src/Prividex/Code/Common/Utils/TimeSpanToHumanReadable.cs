@@ -32,35 +32,35 @@ namespace Prividex.Code.Common.Utils
 			var minutes = timeSpan.Minutes;
 			var seconds = timeSpan.Seconds;
 
-			var sb = new List< string >();
+			var parts = new List< string >();
 			var alreadyAnyFilled = false;
 			
 			if( days != 0 || shortening >= ColonDelimitedShortening.ToDays )
 			{
 				alreadyAnyFilled = true;
-				sb.Add( $"{days}" );
+				parts.Add( $"{days}" );
 			}
 			
 			if( hours != 0 || alreadyAnyFilled || shortening >= ColonDelimitedShortening.ToHours )
 			{
 				alreadyAnyFilled = true;
-				sb.Add( $"{hours:D2}" );
+				parts.Add( $"{hours:D2}" );
 			}
 			
 			if( minutes != 0 || alreadyAnyFilled || shortening >= ColonDelimitedShortening.ToMinutes )
 			{
 				alreadyAnyFilled = true;
-				sb.Add( $"{minutes:D2}" );
+				parts.Add( $"{minutes:D2}" );
 			}
 			
 			if( seconds != 0 || alreadyAnyFilled || shortening >= ColonDelimitedShortening.ToSeconds )
 			{
-				sb.Add( $"{seconds:D2}" );
+				parts.Add( $"{seconds:D2}" );
 			}
 
-			if( trimLeadingZeros && sb.Count > 0 ) sb[0] = sb[0].TrimStart( '0' ).PadLeft( 1, '0' );
+			if( trimLeadingZeros && parts.Count > 0 ) parts[0] = parts[0].TrimStart( '0' ).PadLeft( 1, '0' );
 
-			return string.Join( ':', sb );
+			return string.Join( ':', parts );
 		}
 		
 		public static string ToColonDelimited( long seconds, ColonDelimitedShortening shortening = ColonDelimitedShortening.NoShortening ) => ToColonDelimited( TimeSpan.FromSeconds( seconds ), shortening );
