@@ -424,8 +424,7 @@ namespace Prividex.Code.Common.Data.Battle.ServerToClientCommands
                                     var someSecretValues = new int[size - 1];
                                     for (var j = 0; j < size - 1; j++)
                                     {
-                                        var val = CommandReader.ReadInt32();
-                                        someSecretValues[j] = val;
+                                        someSecretValues[j] = CommandReader.ReadInt32();
                                     }
 
                                     customServerMessage = new TestMessageData(someSecretValues);
