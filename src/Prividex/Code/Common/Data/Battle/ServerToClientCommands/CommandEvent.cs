@@ -88,9 +88,9 @@ namespace Prividex.Code.Common.Data.Battle.ServerToClientCommands
                     break;
 
                 case BattleProtocol.EventIds.ClientList:
-                    var data2 = new ClientListEventData();
+                    var clientListData = new ClientListEventData();
                     var clientData = new MainClientData();
-                    data2.MainClientData = clientData;
+                    clientListData.MainClientData = clientData;
 
                     // This leading int is consumed only to advance the reader; its value is not
                     // stored.
@@ -146,7 +146,7 @@ namespace Prividex.Code.Common.Data.Battle.ServerToClientCommands
                         }
                     }
 
-                    Data = data2;
+                    Data = clientListData;
                     break;
 
                 case BattleProtocol.EventIds.ClientDead:
