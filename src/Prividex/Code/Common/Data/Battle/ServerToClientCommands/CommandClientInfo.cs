@@ -80,14 +80,14 @@ namespace Prividex.Code.Common.Data.Battle.ServerToClientCommands
 				// the data runs out here, parsing stops and the buffs read so far are kept.
 				try
 				{
-					var paramsIdByte1 = CommandReader.ReadInt16(); // int16
-					var paramsIdByte2 = CommandReader.ReadBytes(paramsIdByte1);
+					var paramsIdLength = CommandReader.ReadInt16(); // int16
+					var paramsIdBytes = CommandReader.ReadBytes(paramsIdLength);
 
-					var paramsScaleByte1 = CommandReader.ReadInt16(); // int16
-					var paramsScaleByte2 = CommandReader.ReadBytes(paramsScaleByte1);
+					var paramsScaleLength = CommandReader.ReadInt16(); // int16
+					var paramsScaleBytes = CommandReader.ReadBytes(paramsScaleLength);
 
-					var paramsValueByte1 = CommandReader.ReadInt16(); // int16
-					var paramsValueByte2 = CommandReader.ReadBytes(paramsValueByte1);
+					var paramsValueLength = CommandReader.ReadInt16(); // int16
+					var paramsValueBytes = CommandReader.ReadBytes(paramsValueLength);
 				}
 				catch (System.Exception)
 				{
