@@ -380,7 +380,7 @@ namespace Prividex.Code.Modules.TexturesFactory
                     // On 200 the downloaded body replaces bytes. On any other success code, such
                     // as a 304 after If-None-Match, bytes keeps the cached copy loaded above, and
                     // that copy is decoded instead.
-                    if (request.responseCode == (long) 200) bytes = request.downloadHandler.data;
+                    if (request.responseCode == 200) bytes = request.downloadHandler.data;
 
                     Texture2D texture;
                     try
@@ -397,7 +397,7 @@ namespace Prividex.Code.Modules.TexturesFactory
                         continue;
                     }
                     
-                    if (request.responseCode == (long) 200)
+                    if (request.responseCode == 200)
                     {
                         if (cacheBreaker != null)
                         {
@@ -528,13 +528,12 @@ namespace Prividex.Code.Modules.TexturesFactory
                 }
 
                 header.Metadata = reader.ReadBytes(header.MetadataSize);
-                var td = new Texture2D(header.Width, header.Height, header.TextureFormat, header.MipMapCount, header.IsColourSpaceLinear)
+                var texture2D = new Texture2D(header.Width, header.Height, header.TextureFormat, header.MipMapCount, header.IsColourSpaceLinear)
                 {
                     filterMode = FilterMode.Bilinear,
                     wrapMode = TextureWrapMode.Clamp,
                     name = "Loaded PVR texture. URL: " + urlWithoutCacheBreaker
                 };
-                var texture2D = td;
                 // Everything after the metadata is taken as pixel data for all mip levels.
                 // LoadRawTextureData throws if the length does not match the format and size.
                 texture2D.LoadRawTextureData(reader.ReadBytes((int)(reader.BaseStream.Length - reader.BaseStream.Position)));
