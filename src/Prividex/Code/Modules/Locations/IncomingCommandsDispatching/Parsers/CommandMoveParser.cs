@@ -11,7 +11,7 @@ namespace Prividex.Code.Modules.Locations.IncomingCommandsDispatching.Parsers {
 
         private static CommandMove ProcessBytes(BinaryReader reader, MemoryStream stream) {
             var result = new CommandMove {
-                Status = (CommandStatuses) (int) reader.ReadInt16()
+                Status = (CommandStatuses) reader.ReadInt16()
             };
 
             // The two cell bytes are read only for Success; other statuses carry just the 2-byte
