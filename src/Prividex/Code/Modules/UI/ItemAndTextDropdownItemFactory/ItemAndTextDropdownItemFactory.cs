@@ -15,7 +15,7 @@ namespace Prividex.Code.Modules.UI.ItemAndTextDropdownItemFactory
 
 		private void Awake()
 		{
-			IConvergence convergence = (IConvergence)(object)convergenceObject;
+			IConvergence convergence = (IConvergence)convergenceObject;
 			pool = convergence.Ask<IPool>();
 
 			// The pool is shared, so another factory may have registered this prefab already;
