@@ -33,7 +33,7 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
         public void Show(IItemActionData actionData, int baseSlotId)
         {
             // Each Show opens a new form instance and replaces Instance.
-            Instance = (GameObject)UiManager.OpenArbitraryUi(Uis.ApplyRuneToItem);
+            Instance = UiManager.OpenArbitraryUi(Uis.ApplyRuneToItem);
             var form = Instance;
             var bindings = Instance.GetComponent<ApplyRuneToItemBindings>();
             // Hidden until the rune list arrives, so the player cannot commit with an empty
