@@ -256,7 +256,7 @@ namespace Prividex.Code.Modules.Locations.Viewport
             // Rounding to whole units and then adding the half-unit offset keeps the camera
             // aligned to the pixel grid. The offset is non-zero only on axes with an odd pixel
             // count.
-            cameraTransform.position = (Vector3Int)(Vector3Int.RoundToInt(modelPositionWorld + panoramicOffsetReal)) + offset;
+            cameraTransform.position = Vector3Int.RoundToInt(modelPositionWorld + panoramicOffsetReal) + offset;
         }
 
         public void RespondToLocationsCurrentPlayerActorRun(ILocationsActor actor)
