@@ -54,7 +54,7 @@ namespace Prividex.Code.Modules.Locations.DataExtensionProvider
       if (!this.locationIdToHandlersList.TryGetValue(locationId, out List<Action<LocationDataExtensionRoot>> actionList))
         return;
       // Removes every registration of this delegate, so a pending result will not reach it.
-      actionList?.RemoveAll((Predicate<Action<LocationDataExtensionRoot>>) (handler => handler == successHandler));
+      actionList?.RemoveAll(handler => handler == successHandler);
     }
 
     public void FetchDataExtensionForLocation(
