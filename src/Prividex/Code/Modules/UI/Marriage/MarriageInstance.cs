@@ -94,7 +94,7 @@ namespace Prividex.Code.Modules.UI.Marriage
                         
                         var dropDownItemData = new ItemAndTextDropdownItemData
                         {
-                            ItemModel = (Prividex.Code.Common.Abstractions.UI.ItemWorks.Item.IItemModel)model,
+                            ItemModel = model,
                             Text = HtmlToTextMeshProTagsConverter.Convert(model.Title)
                         };
 
