@@ -16,8 +16,7 @@ namespace com.rensavik.Unity.Ktx2
 
         public int GetRemoteTextureAsync(string url, Action<Texture2D> textureHandler)
         {
-            int newId = GetNewId();
-            return newId;
+            return GetNewId();
         }
 
         public void RemoveTextureReadyHandler(int id)
