@@ -54,9 +54,7 @@ namespace Prividex.Code.Modules.LocationsEditor.BlocksParsers
                 bytesList.AddRange(dataBytes);
             }
 
-            var bytes = bytesList.ToArray();
-
-            return bytes;
+            return bytesList.ToArray();
         }
 
         /// <summary>
