@@ -18,8 +18,7 @@ namespace Prividex.Code.Modules.UI.Paperdoll {
 		public IPlayerModel GetPlayerModel() {
 			// The cast assumes the registered current player provider also implements
 			// IUncertainPlayerModelProvider; otherwise it throws.
-			IPlayerModel playerModel = ((IUncertainPlayerModelProvider)MainConvergence.Ask<ICurrentPlayerModelProvider>()).GetPlayerModel();
-			return playerModel;
+			return ((IUncertainPlayerModelProvider)MainConvergence.Ask<ICurrentPlayerModelProvider>()).GetPlayerModel();
 		}
 	}
 }
