@@ -184,8 +184,7 @@ namespace Prividex.Code.Modules.UI.Smithy.Instance.CraftContent
 					// The drop button is shown only for a real profession that is not a clan
 					// profession; empty, blank or "0" ClanProf counts as not a clan profession.
 					var clanProfession = string.IsNullOrWhiteSpace(professionData.ClanProf) || professionData.ClanProf == "0";
-					var a = clanProfession && professionData.IsReal != 0;
-					showDropButton = a;
+					showDropButton = clanProfession && professionData.IsReal != 0;
 				}
 			}
 
