@@ -48,16 +48,16 @@ namespace Prividex.Code.Modules.TexturesFactory
                 // The first four bytes give the channel names as ASCII, and the remaining bytes
                 // are joined as decimal numbers, so the string takes a form like "rgba" followed
                 // by four numbers.
-                var a = bytes[..4];
-                var b = Encoding.ASCII.GetString(a) + string.Join("", variableChars);
+                var channelNames = bytes[..4];
+                var formatName = Encoding.ASCII.GetString(channelNames) + string.Join("", variableChars);
 
                 // Any format not listed throws, so callers must be ready for an exception on
                 // unknown headers.
-                return b switch
+                return formatName switch
                 {
                     "rgba4444" => TextureFormat.RGBA4444,
                     "rgba8888" => TextureFormat.RGBA32,
-                    _ => throw new Exception("Unsupported PVR Pixel Format " + b + ", sorry."),
+                    _ => throw new Exception("Unsupported PVR Pixel Format " + formatName + ", sorry."),
                 };
             }
         }
