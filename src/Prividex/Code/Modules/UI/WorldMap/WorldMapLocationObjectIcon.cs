@@ -94,8 +94,8 @@ namespace Prividex.Code.Modules.UI.WorldMap
             {
                 // Data y grows downward, so it is negated for UI space; a non-integer value makes
                 // int.Parse throw.
-                Vector3 replete = originPosition + new Vector3(int.Parse(vecCoords[0]), -1 * int.Parse(vecCoords[1]));
-                transform.localPosition = replete;
+                Vector3 iconPosition = originPosition + new Vector3(int.Parse(vecCoords[0]), -1 * int.Parse(vecCoords[1]));
+                transform.localPosition = iconPosition;
             }
 
             WhatsHereDatas = whatsHereDatas;
