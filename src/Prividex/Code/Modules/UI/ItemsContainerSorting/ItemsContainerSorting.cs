@@ -96,8 +96,7 @@ namespace Prividex.Code.Modules.UI.ItemsContainerSorting
             {
                 sortToggle.SetIsOnWithoutNotify(false);
                 itemsContainer.IsSortModeOn = false;
-                var models1 = itemsContainer.GetAllItems();
-                UpdateSortTags(models1);
+                UpdateSortTags(itemsContainer.GetAllItems());
             }
         }
 
