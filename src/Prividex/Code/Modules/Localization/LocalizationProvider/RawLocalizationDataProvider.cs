@@ -96,14 +96,14 @@ namespace Prividex.Code.Modules.Localization.LocalizationProvider
                 throw new Exception(
                     "Unsupported localized string format '" + key + "', sorry. Format should be: 'branch.key'.");
             var branch = parts[0];
-            var key1 = parts[1];
+            var keyInBranch = parts[1];
             // Reads the first child of the branch element whose id attribute equals the part after
             // the dot, and gives null if the data, branch or child is absent.
             retVal = RawLocalizationData?
                 .Root?
                 .Element(branch)?
                 .Elements()
-                .FirstOrDefault(element => element.Attribute("id")?.Value == key1)?
+                .FirstOrDefault(element => element.Attribute("id")?.Value == keyInBranch)?
                 .Value;
 
             dictionary.Add(key, retVal);
