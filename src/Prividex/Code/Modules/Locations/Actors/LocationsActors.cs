@@ -118,11 +118,11 @@ namespace Prividex.Code.Modules.Locations.Actors
 		{
 			var foundSortingLayer = false;
 
-			foreach (var sortingLayer1 in SortingLayer.layers)
+			foreach (var layer in SortingLayer.layers)
 			{
-				if (sortingLayer1.name == sortingLayerName)
+				if (layer.name == sortingLayerName)
 				{
-					sortingLayer = sortingLayer1;
+					sortingLayer = layer;
 					foundSortingLayer = true;
 
 					break;
@@ -568,7 +568,7 @@ namespace Prividex.Code.Modules.Locations.Actors
 							var actorGlobalCell = LocationsUtils.LocationCoordinatesToCellOfLocation(newLocationData.LocationCoordinates) + cellData.CellInLocation;
 							// The bot's figure is shut down only if it is still recorded at this
 							// cell. A figure already relocated by another cell's data is kept.
-							if (actorIdToGlobalCell.TryGetValue(clientData.Id, out var globalCell2) && actorGlobalCell == globalCell2)
+							if (actorIdToGlobalCell.TryGetValue(clientData.Id, out var recordedGlobalCell) && actorGlobalCell == recordedGlobalCell)
 							{
 								locationIdToActors[actorIdToLocationId[locationsActor.Id]].Remove(locationsActor);
 								actorIdToLocationId.Remove(locationsActor.Id);
