@@ -75,11 +75,11 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
             
                         List<ItemAndTextDropdownItemData> data = new();
             
-                        foreach (IFullItemData fullItemData1 in itemDatas)
+                        foreach (IFullItemData itemData in itemDatas)
                         {
-                            IItemModel itemModel1 = Convergence.Ask<IItemModelsFactory>().ProduceEmptyModel()
-                                .PopulateFromFullData(fullItemData1);
-                            data.Add(new ItemAndTextDropdownItemData { ItemModel = itemModel1, Text = HtmlToTextMeshProTagsConverter.Convert(itemModel1.Title) });
+                            IItemModel candidateModel = Convergence.Ask<IItemModelsFactory>().ProduceEmptyModel()
+                                .PopulateFromFullData(itemData);
+                            data.Add(new ItemAndTextDropdownItemData { ItemModel = candidateModel, Text = HtmlToTextMeshProTagsConverter.Convert(candidateModel.Title) });
                         }
             
                         bindings.ItemAndTextDropdown.DataProvider.SetItemsData(data);
