@@ -516,7 +516,7 @@ namespace Prividex.Code.Modules.UI.Graveyard
                     itemsSequence.Sort((x, y) => UnityEngine.Random.Range(-1, 1));
                     var numberToItem = new Dictionary<int, GameObject>();
                     wheelToNumberToItem.Add(wheel, numberToItem);
-                    var itemFound1A = false;
+                    var isFirstItemRecorded = false;
                     // spinCycles + 1 copies of the set; only the last copy is indexed, so every
                     // wheel scrolls through at least spinCycles full sets.
                     for (var cycle = 0; cycle < spinCycles + 1; cycle++)
@@ -527,10 +527,10 @@ namespace Prividex.Code.Modules.UI.Graveyard
                             var bindings = newItemGameObject.GetComponent<PlayWithDeathItemBindings>();
                             bindings.Image.sprite = itemSprite;
                             bindings.Image.SetNativeSize();
-                            if (!itemFound1A)
+                            if (!isFirstItemRecorded)
                             {
                                 wheelToFirstItem.Add(wheel, newItemGameObject);
-                                itemFound1A = true;
+                                isFirstItemRecorded = true;
                             }
                             if (cycle == spinCycles)
                             {
