@@ -114,9 +114,7 @@ namespace Prividex.Code.Modules.Authentication.StandaloneTarget
 
             state = States.Registration;
 
-            var areRegistrationImagesAlreadyLoaded = registrationImagesAlreadyLoaded;
-
-            if (areRegistrationImagesAlreadyLoaded)
+            if (registrationImagesAlreadyLoaded)
             {
                 return;
             }
