@@ -1,6 +1,7 @@
 using Prividex.Code.Common.Utils;
 using Prividex.Code.Modules.Locations.Actors.Abstractions;
 using Prividex.Code.Modules.Locations.ActorsMetadataProvider.Abstractions;
+using Prividex.Code.Modules.Locations.Commons;
 using Prividex.Code.Modules.Locations.Commons.IncomingCommandsTyped.InnerData;
 using Prividex.Code.Modules.Prototypes.Abstractions;
 using Prividex.Code.Modules.PvrSequence.Abstractions;
@@ -487,7 +488,7 @@ namespace Prividex.Code.Modules.Locations.Actors
             // Depth follows screen height: every unit of y pushes z back by 2e-7. For example, y =
             // 100 adds 0.00002. The current player's extra -1e-6 keeps it in front of a figure at
             // the same spot.
-            value.z += value.y * 0.0000002f + zOffset;
+            value.z += value.y * LocationsConstants.PositionYZTranslationFactor + zOffset;
             thisTransform.position = value;
         }
 
