@@ -183,8 +183,8 @@ namespace Prividex.Code.Modules.UI.Smithy.Instance.CraftContent
 				{
 					// The drop button is shown only for a real profession that is not a clan
 					// profession; empty, blank or "0" ClanProf counts as not a clan profession.
-					var clanProfession = string.IsNullOrWhiteSpace(professionData.ClanProf) || professionData.ClanProf == "0";
-					showDropButton = clanProfession && professionData.IsReal != 0;
+					var isNotClanProfession = string.IsNullOrWhiteSpace(professionData.ClanProf) || professionData.ClanProf == "0";
+					showDropButton = isNotClanProfession && professionData.IsReal != 0;
 				}
 			}
 
