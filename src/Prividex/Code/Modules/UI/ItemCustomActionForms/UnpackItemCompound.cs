@@ -153,11 +153,11 @@ namespace Prividex.Code.Modules.UI.ItemCustomActionForms
 
 				foreach (IFullItemData itemData in itemsDatas)
 				{
-					IItemModel itmodel = itemModelsFactory.ProduceEmptyModel();
-					itmodel.PopulateFromFullData(itemData);
+					IItemModel itemModel = itemModelsFactory.ProduceEmptyModel();
+					itemModel.PopulateFromFullData(itemData);
 
 					IItem regularItem = itemsFactory.ProduceRegularItemFromPool(container.transform);
-					regularItem.Model = itmodel;
+					regularItem.Model = itemModel;
 					regularItem.Toggling.ToggleGroup = toggleGroup;
 					regularItem.Toggling.OnValueChange += ToggleValueChanges;
 					
