@@ -20,9 +20,9 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance
     private ColosseumEtcInstancePathsProvider paths;
     private bool isExitAllowed;
 
-    private void Awake() => MainConvergence.Register((object) this);
+    private void Awake() => MainConvergence.Register(this);
 
-    private void OnDestroy() => MainConvergence.Unregister((object) this);
+    private void OnDestroy() => MainConvergence.Unregister(this);
 
     private void Start()
     {
@@ -53,7 +53,7 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance
           
           messageDisplay.ShowMessage(messageSourceXml);
         }
-      }), (Action<string>) (error => Debug.LogError((object) ("Could not exit ColosseumEtc, sorry. Error: " + error))));
+      }), (Action<string>) (error => Debug.LogError("Could not exit ColosseumEtc, sorry. Error: " + error)));
     }
 
     /// <summary>

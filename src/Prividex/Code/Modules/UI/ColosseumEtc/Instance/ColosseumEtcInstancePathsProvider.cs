@@ -37,7 +37,7 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance
     /// </summary>
     private void Awake()
     {
-      MainConvergence.Register((object) this);
+      MainConvergence.Register(this);
       IGameModel gameModel = MainConvergence.Ask<IGameModelProvider>().GetGameModel();
       // Only the three arena states have these params; any other state throws, so the prefab must
       // only be opened in one of them.
@@ -68,6 +68,6 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance
       }
     }
 
-    private void OnDestroy() => MainConvergence.Unregister((object) this);
+    private void OnDestroy() => MainConvergence.Unregister(this);
   }
 }

@@ -44,7 +44,7 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance
         if (this.articuleIdToItemModel.ContainsKey(itemModel.ArticuleId))
           this.articuleIdToItemModel[itemModel.ArticuleId] = itemModel;
         else
-          Debug.LogError((object) string.Format("{0} received item model with articule id '{1}', but didn't request it. This is not fatal but is strange. The item won't be displayed as it is irrelevant.", (object) nameof (ColosseumEtcLootItems), (object) itemModel.ArticuleId));
+          Debug.LogError(string.Format("{0} received item model with articule id '{1}', but didn't request it. This is not fatal but is strange. The item won't be displayed as it is irrelevant.", nameof (ColosseumEtcLootItems), itemModel.ArticuleId));
       }
       IItemsFactory itemsFactory = MainConvergence.Ask<IItemsFactory>();
       
@@ -57,7 +57,7 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance
         if (itemModel != null)
           itemsFactory.ProduceRegularItemFromPool(itemModel, this.container.transform);
         else
-          Debug.LogError((object) string.Format("{0} didn't receive requested item model with articule id '{1}'. This is not fatal, but the item won't be displayed, sorry.", (object) nameof (ColosseumEtcLootItems), (object) key));
+          Debug.LogError(string.Format("{0} didn't receive requested item model with articule id '{1}'. This is not fatal, but the item won't be displayed, sorry.", nameof (ColosseumEtcLootItems), key));
       }
     }
   }

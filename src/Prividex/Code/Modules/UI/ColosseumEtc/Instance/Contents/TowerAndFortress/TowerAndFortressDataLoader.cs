@@ -23,7 +23,7 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.TowerAndFortre
 
     private void Awake()
     {
-      MainConvergence.Register((object) this);
+      MainConvergence.Register(this);
       this.xmlLoader = MainConvergence.Ask<IXmlLoader>();
       this.paths = MainConvergence.Ask<ColosseumEtcInstancePathsProvider>();
       this.messageDisplay = MainConvergence.Ask<IMessageDisplay>();
@@ -104,7 +104,7 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.TowerAndFortre
 
     private void OnDestroy()
     {
-      MainConvergence.Unregister((object) this);
+      MainConvergence.Unregister(this);
       // Set here so pending request callbacks know to return early.
       this.isDestroyed = true;
     }
