@@ -29,7 +29,7 @@ namespace Prividex.Code.Modules.ChatCommands
 		/// </summary>
 		private void Start()
 		{
-			((IUnifiedContainer<IReactiveValueSubscriberInterface<JsActionMarkupEvent>>)(object)chatJsActions).Interface.ReactiveValue.Subscribe((Action<JsActionMarkupEvent>)OnJsAction);
+			chatJsActions.Interface.ReactiveValue.Subscribe(OnJsAction);
 		}
 
 		/// <summary>
@@ -41,7 +41,7 @@ namespace Prividex.Code.Modules.ChatCommands
 			for (int i = 0; i < eventData.Parameters.Count; i++)
 			{
 				string text = eventData.Parameters[i];
-				Debug.Log((object)("Chat Action: " + text));
+				Debug.Log("Chat Action: " + text);
 				if (text.StartsWith("OpenUrl:"))
 				{
 					string[] array = text.Split(':');
@@ -56,7 +56,7 @@ namespace Prividex.Code.Modules.ChatCommands
 					}
 
 					string urlSuffix = array[1];
-					MainConvergence.AskAll<IOpenUrlChatCommandResponder>().ForEach((Action<IOpenUrlChatCommandResponder>)delegate(IOpenUrlChatCommandResponder responder)
+					MainConvergence.AskAll<IOpenUrlChatCommandResponder>().ForEach(delegate(IOpenUrlChatCommandResponder responder)
 					{
 						responder.RespondToOpenUrlChatCommand(urlSuffix);
 					});
@@ -70,85 +70,85 @@ namespace Prividex.Code.Modules.ChatCommands
 				switch (text2)
 				{
 				case "update_current_player":
-					MainConvergence.AskAll<IUpdateCurrentPlayerChatCommandResponder>().ForEach((Action<IUpdateCurrentPlayerChatCommandResponder>)delegate(IUpdateCurrentPlayerChatCommandResponder responder)
+					MainConvergence.AskAll<IUpdateCurrentPlayerChatCommandResponder>().ForEach(delegate(IUpdateCurrentPlayerChatCommandResponder responder)
 					{
 						responder.RespondToUpdateCurrentPlayerChatCommand();
 					});
 					break;
 				case "show_rate_application":
-					MainConvergence.AskAll<IShowApplicationRatingChatCommandResponder>().ForEach((Action<IShowApplicationRatingChatCommandResponder>)delegate(IShowApplicationRatingChatCommandResponder responder)
+					MainConvergence.AskAll<IShowApplicationRatingChatCommandResponder>().ForEach(delegate(IShowApplicationRatingChatCommandResponder responder)
 					{
 						responder.RespondToShowApplicationRatingChatCommand();
 					});
 					break;
 				case "battle_ended":
-					MainConvergence.AskAll<IBattleEndedChatCommandResponder>().ForEach((Action<IBattleEndedChatCommandResponder>)delegate(IBattleEndedChatCommandResponder responder)
+					MainConvergence.AskAll<IBattleEndedChatCommandResponder>().ForEach(delegate(IBattleEndedChatCommandResponder responder)
 					{
 						responder.RespondToBattleEndedChatCommand();
 					});
 					break;
 				case "reloadFrame":
-					MainConvergence.AskAll<IReloadFrameChatCommandResponder>().ForEach((Action<IReloadFrameChatCommandResponder>)delegate(IReloadFrameChatCommandResponder responder)
+					MainConvergence.AskAll<IReloadFrameChatCommandResponder>().ForEach(delegate(IReloadFrameChatCommandResponder responder)
 					{
 						responder.RespondToReloadFrameChatCommand();
 					});
 					break;
 				case "refreshPaperdoll":
-					MainConvergence.AskAll<IRefreshPaperdollChatCommandResponder>().ForEach((Action<IRefreshPaperdollChatCommandResponder>)delegate(IRefreshPaperdollChatCommandResponder responder)
+					MainConvergence.AskAll<IRefreshPaperdollChatCommandResponder>().ForEach(delegate(IRefreshPaperdollChatCommandResponder responder)
 					{
 						responder.RespondToRefreshPaperdollChatCommand();
 					});
 					break;
 				case "js_locFrame()":
-					MainConvergence.AskAll<IJsLocFrameChatCommandResponder>().ForEach((Action<IJsLocFrameChatCommandResponder>)delegate(IJsLocFrameChatCommandResponder responder)
+					MainConvergence.AskAll<IJsLocFrameChatCommandResponder>().ForEach(delegate(IJsLocFrameChatCommandResponder responder)
 					{
 						responder.RespondToJsLocFrameChatCommand();
 					});
 					break;
 				case "reloadlocationmodule":
-					MainConvergence.AskAll<IReloadLocationsModuleChatCommandResponder>().ForEach((Action<IReloadLocationsModuleChatCommandResponder>)delegate(IReloadLocationsModuleChatCommandResponder responder)
+					MainConvergence.AskAll<IReloadLocationsModuleChatCommandResponder>().ForEach(delegate(IReloadLocationsModuleChatCommandResponder responder)
 					{
 						responder.RespondToReloadLocationModuleChatCommand();
 					});
 					break;
 				case "reloadobjects":
-					MainConvergence.AskAll<IReloadLocationsObjectsChatCommandResponder>().ForEach((Action<IReloadLocationsObjectsChatCommandResponder>)delegate(IReloadLocationsObjectsChatCommandResponder responder)
+					MainConvergence.AskAll<IReloadLocationsObjectsChatCommandResponder>().ForEach(delegate(IReloadLocationsObjectsChatCommandResponder responder)
 					{
 						responder.RespondToReloadLocationsObjectChatCommand();
 					});
 					break;
 				case "reload_quest_waypoints":
-					MainConvergence.AskAll<IReloadQuestWaypointsChatCommandResponder>().ForEach((Action<IReloadQuestWaypointsChatCommandResponder>)delegate(IReloadQuestWaypointsChatCommandResponder responder)
+					MainConvergence.AskAll<IReloadQuestWaypointsChatCommandResponder>().ForEach(delegate(IReloadQuestWaypointsChatCommandResponder responder)
 					{
 						responder.RespondToReloadQuestWaypointsChatCommand();
 					});
 					break;
 				case "reloadTemporaryEffects":
-					MainConvergence.AskAll<IReloadTempEffectsCommandResponder>().ForEach((Action<IReloadTempEffectsCommandResponder>)delegate(IReloadTempEffectsCommandResponder responder)
+					MainConvergence.AskAll<IReloadTempEffectsCommandResponder>().ForEach(delegate(IReloadTempEffectsCommandResponder responder)
 					{
 						responder.RespondToReloadTempEffectsChatCommand();
 					});
 					break;
 				case "reloadPromotional":
-					MainConvergence.AskAll<IReloadPromotionalCommandResponder>().ForEach((Action<IReloadPromotionalCommandResponder>)delegate(IReloadPromotionalCommandResponder responder)
+					MainConvergence.AskAll<IReloadPromotionalCommandResponder>().ForEach(delegate(IReloadPromotionalCommandResponder responder)
 					{
 						responder.RespondToReloadPromotionalChatCommand();
 					});
 					break;
 				case "backpack.reload":
-					MainConvergence.AskAll<IInventoryReloadResponder>().ForEach((Action<IInventoryReloadResponder>)delegate(IInventoryReloadResponder responder)
+					MainConvergence.AskAll<IInventoryReloadResponder>().ForEach(delegate(IInventoryReloadResponder responder)
 					{
 						responder.Reload();
 					});
 					break;
 				case "reloadChatActions":
-					MainConvergence.AskAll<IReloadListsOfPlayersModelResponder>().ForEach((Action<IReloadListsOfPlayersModelResponder>)delegate(IReloadListsOfPlayersModelResponder responder)
+					MainConvergence.AskAll<IReloadListsOfPlayersModelResponder>().ForEach(delegate(IReloadListsOfPlayersModelResponder responder)
 					{
 						responder.RespondToReloadChatActionsCommand();
 					});
 					break;
 				case "update_group_list":
-					MainConvergence.AskAll<IReloadRaidGroupsResponder>().ForEach((Action<IReloadRaidGroupsResponder>)delegate(IReloadRaidGroupsResponder responder)
+					MainConvergence.AskAll<IReloadRaidGroupsResponder>().ForEach(delegate(IReloadRaidGroupsResponder responder)
 					{
 						responder.RespondToReloadRaidGroupsCommand();
 					});
@@ -168,7 +168,7 @@ namespace Prividex.Code.Modules.ChatCommands
 							break;
 						}
 
-						((IUiManager)(object)MainConvergence.Ask<IUiManager>()).OpenArbitraryUi(Uis.BonusSets);
+						MainConvergence.Ask<IUiManager>().OpenArbitraryUi(Uis.BonusSets);
 					}
 					break;
 				}
