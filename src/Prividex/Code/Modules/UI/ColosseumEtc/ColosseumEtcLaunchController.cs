@@ -45,12 +45,12 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc
       XDocument rawData2 = gameModel.RawData;
       // The params live under left_frame/fv in the raw game data; any missing link in that chain
       // yields a null list, and title and description then stay null.
-      List<XElement> list = (rawData2 != null ? rawData2.Root?.Element("left_frame")?.Element("fv")?.Elements("param").ToList<XElement>() : (List<XElement>) null);
+      List<XElement> list = (rawData2 != null ? rawData2.Root?.Element("left_frame")?.Element("fv")?.Elements("param").ToList<XElement>() : null);
       List<XElement> xelementList = list;
       // A null title or description is passed through as is; Setup then keeps whatever text the
       // prefab already shows.
-      title = xelementList != null ? xelementList.Find((Predicate<XElement>) (element => element?.Element("name")?.Value == "title"))?.Element("value")?.Value : (string) null;
-      description = xelementList != null ? xelementList.Find((Predicate<XElement>) (element => element?.Element("name")?.Value == "description"))?.Element("value")?.Value : (string) null;
+      title = xelementList != null ? xelementList.Find(element => element?.Element("name")?.Value == "title")?.Element("value")?.Value : null;
+      description = xelementList != null ? xelementList.Find(element => element?.Element("name")?.Value == "description")?.Element("value")?.Value : null;
       switch (gameState)
       {
         case GameStates.DoubleBattle:
@@ -61,13 +61,13 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc
           IXmlLoader xmlLoader = MainConvergence.Ask<IXmlLoader>();
           // For this mode the window opens only after the status request succeeds; the loaded
           // document itself is ignored here.
-          string urlPath = xelementList?.Find((Predicate<XElement>) (element => element?.Element("name")?.Value == "DespairStatusUrl"))?.Element("value")?.Value;
+          string urlPath = xelementList?.Find(element => element?.Element("name")?.Value == "DespairStatusUrl")?.Element("value")?.Value;
           string url = string.Concat(this.hostsProvider.GetMainHostUrl(), urlPath);
-          xmlLoader.FetchAsync(url, (Action<XDocument>) (xDocument =>
+          xmlLoader.FetchAsync(url, xDocument =>
           {
             mode = ColosseumEtcMode.TowerOfDespair;
             OpenOrRefresh();
-          }), (Action<string>) (error => throw new Exception("ColosseumEtcLaunchController could not load tower status, sorry. Error: " + error)));
+          }, error => throw new Exception("ColosseumEtcLaunchController could not load tower status, sorry. Error: " + error));
           break;
         case GameStates.WorldArena:
           mode = ColosseumEtcMode.DarkVaults;

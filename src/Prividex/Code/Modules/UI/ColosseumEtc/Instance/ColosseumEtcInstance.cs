@@ -34,20 +34,20 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance
       foreach (ColosseumEtcModeImplementation thing in this.modeDependentThings)
         thing.gameObject.SetActive(thing.Mode == mode);
       // Several tabs may map to the same mode; all of them are activated.
-      foreach (ColosseumEtcInstance.ModeToTabHelper modeToTabHelper in this.modeToTab.Where<ColosseumEtcInstance.ModeToTabHelper>((Func<ColosseumEtcInstance.ModeToTabHelper, bool>) (helper => helper.mode == mode)))
+      foreach (ColosseumEtcInstance.ModeToTabHelper modeToTabHelper in this.modeToTab.Where<ColosseumEtcInstance.ModeToTabHelper>(helper => helper.mode == mode))
         modeToTabHelper.tab.Activate(true);
       if (customTitle != null)
       {
-        foreach (TextMeshProUGUI titleField in this.titleFields.Where<TextMeshProUGUI>((Func<TextMeshProUGUI, bool>) (titleField => titleField.gameObject.activeSelf)))
+        foreach (TextMeshProUGUI titleField in this.titleFields.Where<TextMeshProUGUI>(titleField => titleField.gameObject.activeSelf))
           titleField.text = customTitle;
       }
       // A custom description also hides the objects listed to make room for it; with no
       // description they are left as they are.
       if (customDescription == null)
         return;
-      foreach (TextMeshProUGUI descriptionField in this.descriptionFields.Where<TextMeshProUGUI>((Func<TextMeshProUGUI, bool>) (descriptionField => descriptionField.gameObject.activeSelf)))
+      foreach (TextMeshProUGUI descriptionField in this.descriptionFields.Where<TextMeshProUGUI>(descriptionField => descriptionField.gameObject.activeSelf))
         descriptionField.text = customDescription;
-      this.hideWhileCustomDescriptionIsPresent.ForEach((Action<GameObject>) (element => element.SetActive(false)));
+      this.hideWhileCustomDescriptionIsPresent.ForEach(element => element.SetActive(false));
     }
 
     [Serializable]

@@ -37,9 +37,9 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance
     {
       if (!this.isExitAllowed)
         return;
-      this.xmlLoader.FetchAsync(this.paths.ExitUrl, (Action<XDocument>) (xDocument =>
+      this.xmlLoader.FetchAsync(this.paths.ExitUrl, xDocument =>
       {
-        string messageSourceXml = xDocument?.Root?.Attribute((XName) "error")?.Value;
+        string messageSourceXml = xDocument?.Root?.Attribute("error")?.Value;
         // The server reports success as error="0"; the game state is then rechecked so the client
         // can move out of the mode.
         if (messageSourceXml == "0")
@@ -53,7 +53,7 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance
           
           messageDisplay.ShowMessage(messageSourceXml);
         }
-      }), (Action<string>) (error => Debug.LogError("Could not exit ColosseumEtc, sorry. Error: " + error)));
+      }, error => Debug.LogError("Could not exit ColosseumEtc, sorry. Error: " + error));
     }
 
     /// <summary>

@@ -31,7 +31,7 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance
         array[index] = long.Parse(strArray[index]);
         // Null placeholders record which ids were requested, so missing answers can be reported
         // afterwards.
-        this.articuleIdToItemModel.Add(array[index], (IItemModel) null);
+        this.articuleIdToItemModel.Add(array[index], null);
       }
       MainConvergence.Ask<IItemsInfoProvider>().FetchItemModelsForItemArticuleIds(array, new Action<List<IItemModel>>(this.HandleModels), false);
     }

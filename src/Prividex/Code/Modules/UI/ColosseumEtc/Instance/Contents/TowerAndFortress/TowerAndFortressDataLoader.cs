@@ -40,13 +40,13 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.TowerAndFortre
         return;
       string towerAndFortressStatusUrl = this.paths.TowerAndFortressStatusUrl;
       this.isStatusChannelBusy = true;
-      this.xmlLoader.FetchAsync(towerAndFortressStatusUrl, (Action<XDocument>) (xDocument =>
+      this.xmlLoader.FetchAsync(towerAndFortressStatusUrl, xDocument =>
       {
         // Callbacks may arrive after the window is gone; the flag set in OnDestroy stops them
         // touching destroyed objects.
         if (this.isDestroyed)
           return;
-        string messageSourceXml = xDocument.Root?.Attribute((XName) "error")?.Value;
+        string messageSourceXml = xDocument.Root?.Attribute("error")?.Value;
         if (messageSourceXml != "0")
         {
           // A non-zero error is only logged; the handler still receives the document.
@@ -55,13 +55,13 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.TowerAndFortre
         // The channel is freed before the handler runs, so the handler may start a new request.
         this.isStatusChannelBusy = false;
         handler(xDocument);
-      }), (Action<string>) (errorMessage =>
+      }, errorMessage =>
       {
         if (this.isDestroyed)
           return;
         this.isStatusChannelBusy = false;
         throw new Exception("TowerAndFortressDataLoader could not make a 'status' request, sorry. Error: " + errorMessage);
-      }));
+      });
     }
 
     /// <summary>
@@ -72,18 +72,18 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.TowerAndFortre
     {
       if (this.isStatusChannelBusy)
       {
-        this.tweener.DelayedCall(1f, (Action) (() => this.Bid(forValue, callback)));
+        this.tweener.DelayedCall(1f, () => this.Bid(forValue, callback));
       }
       else
       {
         string bidUrl = this.paths.TowerAndFortressBidUrl + "?bid=" + forValue.ToString();
         this.isStatusChannelBusy = true;
-        this.xmlLoader.FetchAsync(bidUrl, (Action<XDocument>) (xDocument =>
+        this.xmlLoader.FetchAsync(bidUrl, xDocument =>
         {
           if (this.isDestroyed)
             return;
           this.isStatusChannelBusy = false;
-          string messageSourceXml = xDocument.Root?.Attribute((XName) "error")?.Value;
+          string messageSourceXml = xDocument.Root?.Attribute("error")?.Value;
           if (messageSourceXml != "0")
           {
             IMessageDisplay messageDisplay = this.messageDisplay;
@@ -92,13 +92,13 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.TowerAndFortre
           }
           // The callback runs whether or not the server accepted the bid.
           callback();
-        }), (Action<string>) (errorMessage =>
+        }, errorMessage =>
         {
           if (this.isDestroyed)
             return;
           this.isStatusChannelBusy = false;
           throw new Exception("TowerAndFortressDataLoader could not make a bid request, sorry. URL: '" + bidUrl + "'. Error: " + errorMessage);
-        }));
+        });
       }
     }
 
