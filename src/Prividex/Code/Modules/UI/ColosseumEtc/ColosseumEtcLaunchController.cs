@@ -42,15 +42,14 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc
       ColosseumEtcMode mode;
       string title;
       string description;
-      XDocument rawData2 = gameModel.RawData;
+      XDocument rawData = gameModel.RawData;
       // The params live under left_frame/fv in the raw game data; any missing link in that chain
       // yields a null list, and title and description then stay null.
-      List<XElement> list = (rawData2 != null ? rawData2.Root?.Element("left_frame")?.Element("fv")?.Elements("param").ToList<XElement>() : null);
-      List<XElement> xelementList = list;
+      List<XElement> paramElements = (rawData != null ? rawData.Root?.Element("left_frame")?.Element("fv")?.Elements("param").ToList<XElement>() : null);
       // A null title or description is passed through as is; Setup then keeps whatever text the
       // prefab already shows.
-      title = xelementList != null ? xelementList.Find(element => element?.Element("name")?.Value == "title")?.Element("value")?.Value : null;
-      description = xelementList != null ? xelementList.Find(element => element?.Element("name")?.Value == "description")?.Element("value")?.Value : null;
+      title = paramElements != null ? paramElements.Find(element => element?.Element("name")?.Value == "title")?.Element("value")?.Value : null;
+      description = paramElements != null ? paramElements.Find(element => element?.Element("name")?.Value == "description")?.Element("value")?.Value : null;
       switch (gameState)
       {
         case GameStates.DoubleBattle:
@@ -61,7 +60,7 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc
           IXmlLoader xmlLoader = MainConvergence.Ask<IXmlLoader>();
           // For this mode the window opens only after the status request succeeds; the loaded
           // document itself is ignored here.
-          string urlPath = xelementList?.Find(element => element?.Element("name")?.Value == "DespairStatusUrl")?.Element("value")?.Value;
+          string urlPath = paramElements?.Find(element => element?.Element("name")?.Value == "DespairStatusUrl")?.Element("value")?.Value;
           string url = string.Concat(this.hostsProvider.GetMainHostUrl(), urlPath);
           xmlLoader.FetchAsync(url, xDocument =>
           {
@@ -82,10 +81,7 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc
       // assigned it, which for the tower mode happens inside the callback.
       void OpenOrRefresh()
       {
-        IUiManager uiManager = this.uiManager;
-        ColosseumEtcInstance prefab = this.prefab;
-        
-        uiManager.OpenUiByPrefab(prefab).Setup(mode, title, description);
+        this.uiManager.OpenUiByPrefab(this.prefab).Setup(mode, title, description);
       }
     }
   }

@@ -86,9 +86,7 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.TowerAndFortre
           string messageSourceXml = xDocument.Root?.Attribute("error")?.Value;
           if (messageSourceXml != "0")
           {
-            IMessageDisplay messageDisplay = this.messageDisplay;
-            
-            messageDisplay.ShowMessage(messageSourceXml);
+            this.messageDisplay.ShowMessage(messageSourceXml);
           }
           // The callback runs whether or not the server accepted the bid.
           callback();
