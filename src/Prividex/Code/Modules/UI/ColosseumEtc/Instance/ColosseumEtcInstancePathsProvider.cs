@@ -48,20 +48,20 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance
         case GameStates.WorldArena:
           IMainHostNameProvider mainHostNameProvider = MainConvergence.Ask<IMainHostNameProvider>();
           XDocument rawData = gameModel.RawData;
-          List<XElement> list = (rawData != null ? rawData.Root?.Element("left_frame")?.Element("fv")?.Elements("param").ToList<XElement>() : null);
+          List<XElement> paramElements = (rawData != null ? rawData.Root?.Element("left_frame")?.Element("fv")?.Elements("param").ToList<XElement>() : null);
           string mainHostUrl = mainHostNameProvider.GetMainHostUrl();
           // A param that is absent gives a null path, and the resulting URL is just the host.
-          string urlPath1 = list?.Find(element => element?.Element("name")?.Value == "ExitLnk")?.Element("value")?.Value;
+          string exitUrlPath = paramElements?.Find(element => element?.Element("name")?.Value == "ExitLnk")?.Element("value")?.Value;
           // Exit and colosseum paths are URL-unescaped before use; the status, enter, buy-slot and
           // bid paths are appended exactly as received.
-          this.ExitUrl = mainHostUrl + UnityWebRequest.UnEscapeURL(urlPath1);
-          string urlPath2 = list?.Find(element => element?.Element("name")?.Value == "ColiseumXml")?.Element("value")?.Value;
-          this.ColiseumUrl = mainHostUrl + UnityWebRequest.UnEscapeURL(urlPath2);
-          this.DarkVaultsStatusUrl = mainHostUrl + list?.Find(element => element?.Element("name")?.Value == "BttlgroundStatusUrl")?.Element("value")?.Value;
-          this.DarkVaultsEnterUrl = mainHostUrl + list?.Find(element => element?.Element("name")?.Value == "BttlgroundRequestUrl")?.Element("value")?.Value;
-          this.DarkVaultsBuySlotUrl = mainHostUrl + list?.Find(element => element?.Element("name")?.Value == "BttlgroundBuySlotUrl")?.Element("value")?.Value;
-          this.TowerAndFortressStatusUrl = mainHostUrl + list?.Find(element => element?.Element("name")?.Value == "DespairStatusUrl")?.Element("value")?.Value;
-          this.TowerAndFortressBidUrl = mainHostUrl + list?.Find(element => element?.Element("name")?.Value == "DespairBidUrl")?.Element("value")?.Value;
+          this.ExitUrl = mainHostUrl + UnityWebRequest.UnEscapeURL(exitUrlPath);
+          string coliseumUrlPath = paramElements?.Find(element => element?.Element("name")?.Value == "ColiseumXml")?.Element("value")?.Value;
+          this.ColiseumUrl = mainHostUrl + UnityWebRequest.UnEscapeURL(coliseumUrlPath);
+          this.DarkVaultsStatusUrl = mainHostUrl + paramElements?.Find(element => element?.Element("name")?.Value == "BttlgroundStatusUrl")?.Element("value")?.Value;
+          this.DarkVaultsEnterUrl = mainHostUrl + paramElements?.Find(element => element?.Element("name")?.Value == "BttlgroundRequestUrl")?.Element("value")?.Value;
+          this.DarkVaultsBuySlotUrl = mainHostUrl + paramElements?.Find(element => element?.Element("name")?.Value == "BttlgroundBuySlotUrl")?.Element("value")?.Value;
+          this.TowerAndFortressStatusUrl = mainHostUrl + paramElements?.Find(element => element?.Element("name")?.Value == "DespairStatusUrl")?.Element("value")?.Value;
+          this.TowerAndFortressBidUrl = mainHostUrl + paramElements?.Find(element => element?.Element("name")?.Value == "DespairBidUrl")?.Element("value")?.Value;
           break;
         default:
           throw new Exception("Game State '" + gameModel.GameState.ToString() + "' is not supported, sorry.");
