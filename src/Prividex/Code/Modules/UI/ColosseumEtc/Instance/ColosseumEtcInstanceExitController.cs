@@ -39,10 +39,10 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance
         return;
       this.xmlLoader.FetchAsync(this.paths.ExitUrl, xDocument =>
       {
-        string messageSourceXml = xDocument?.Root?.Attribute("error")?.Value;
+        string error = xDocument?.Root?.Attribute("error")?.Value;
         // The server reports success as error="0"; the game state is then rechecked so the client
         // can move out of the mode.
-        if (messageSourceXml == "0")
+        if (error == "0")
         {
           MainConvergence.Ask<IGameStateChangeChecker>().CheckGameStateChange();
         }
@@ -51,7 +51,7 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance
           // Any other value, including a missing attribute, is passed as a message to the display.
           IMessageDisplay messageDisplay = MainConvergence.Ask<IMessageDisplay>();
           
-          messageDisplay.ShowMessage(messageSourceXml);
+          messageDisplay.ShowMessage(error);
         }
       }, error => Debug.LogError("Could not exit ColosseumEtc, sorry. Error: " + error));
     }

@@ -46,11 +46,11 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.TowerAndFortre
         // touching destroyed objects.
         if (this.isDestroyed)
           return;
-        string messageSourceXml = xDocument.Root?.Attribute("error")?.Value;
-        if (messageSourceXml != "0")
+        string error = xDocument.Root?.Attribute("error")?.Value;
+        if (error != "0")
         {
           // A non-zero error is only logged; the handler still receives the document.
-          Debug.LogError(string.IsNullOrWhiteSpace(messageSourceXml) ? "TowerAndFortressDataLoader got null error in 'status' response, sorry." : "TowerAndFortressDataLoader got error in 'status' response, sorry. Error: " + messageSourceXml);
+          Debug.LogError(string.IsNullOrWhiteSpace(error) ? "TowerAndFortressDataLoader got null error in 'status' response, sorry." : "TowerAndFortressDataLoader got error in 'status' response, sorry. Error: " + error);
         }
         // The channel is freed before the handler runs, so the handler may start a new request.
         this.isStatusChannelBusy = false;
@@ -83,10 +83,10 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance.Contents.TowerAndFortre
           if (this.isDestroyed)
             return;
           this.isStatusChannelBusy = false;
-          string messageSourceXml = xDocument.Root?.Attribute("error")?.Value;
-          if (messageSourceXml != "0")
+          string error = xDocument.Root?.Attribute("error")?.Value;
+          if (error != "0")
           {
-            this.messageDisplay.ShowMessage(messageSourceXml);
+            this.messageDisplay.ShowMessage(error);
           }
           // The callback runs whether or not the server accepted the bid.
           callback();
