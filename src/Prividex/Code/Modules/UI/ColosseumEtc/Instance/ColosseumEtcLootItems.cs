@@ -24,16 +24,16 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc.Instance
       this.articuleIdToItemModel = new Dictionary<long, IItemModel>();
       // Each part must parse as a long; an empty or malformed entry makes long.Parse throw, and a
       // repeated id makes Dictionary.Add throw.
-      string[] strArray = this.articuleIdsCommaSeparated.Split(',');
-      long[] array = new long[strArray.Length];
-      for (int index = 0; index < strArray.Length; ++index)
+      string[] articuleIdStrings = this.articuleIdsCommaSeparated.Split(',');
+      long[] articuleIds = new long[articuleIdStrings.Length];
+      for (int index = 0; index < articuleIdStrings.Length; ++index)
       {
-        array[index] = long.Parse(strArray[index]);
+        articuleIds[index] = long.Parse(articuleIdStrings[index]);
         // Null placeholders record which ids were requested, so missing answers can be reported
         // afterwards.
-        this.articuleIdToItemModel.Add(array[index], null);
+        this.articuleIdToItemModel.Add(articuleIds[index], null);
       }
-      MainConvergence.Ask<IItemsInfoProvider>().FetchItemModelsForItemArticuleIds(array, new Action<List<IItemModel>>(this.HandleModels), false);
+      MainConvergence.Ask<IItemsInfoProvider>().FetchItemModelsForItemArticuleIds(articuleIds, new Action<List<IItemModel>>(this.HandleModels), false);
     }
 
     private void HandleModels(List<IItemModel> itemsModels)
