@@ -44,10 +44,10 @@ namespace Prividex.Code.Modules.ChatCommands
 				Debug.Log("Chat Action: " + text);
 				if (text.StartsWith("OpenUrl:"))
 				{
-					string[] array = text.Split(':');
+					string[] parts = text.Split(':');
 					// The suffix must not contain a colon. "OpenUrl:shop" gives suffix "shop", but
 					// "OpenUrl:a:b" splits into three parts and is reported instead.
-					if (array.Length != 2)
+					if (parts.Length != 2)
 					{
 						MainConvergence.Ask<IBugReporter>().SendSilentBugReport("Failed to parse OpenUrl chat action", "Parameter: " + text, false);
 						// This break leaves the for loop, so parameters after a malformed OpenUrl
@@ -55,7 +55,7 @@ namespace Prividex.Code.Modules.ChatCommands
 						break;
 					}
 
-					string urlSuffix = array[1];
+					string urlSuffix = parts[1];
 					MainConvergence.AskAll<IOpenUrlChatCommandResponder>().ForEach(delegate(IOpenUrlChatCommandResponder responder)
 					{
 						responder.RespondToOpenUrlChatCommand(urlSuffix);
@@ -64,10 +64,9 @@ namespace Prividex.Code.Modules.ChatCommands
 					continue;
 				}
 
-				string text2 = text;
 				// Every break inside this switch only leaves the switch, and the loop goes on to
 				// the next parameter.
-				switch (text2)
+				switch (text)
 				{
 				case "update_current_player":
 					MainConvergence.AskAll<IUpdateCurrentPlayerChatCommandResponder>().ForEach(delegate(IUpdateCurrentPlayerChatCommandResponder responder)
@@ -160,10 +159,10 @@ namespace Prividex.Code.Modules.ChatCommands
 					// A trailing "show_window" with no argument does nothing.
 					if (i + 1 < eventData.Parameters.Count)
 					{
-						string text3 = eventData.Parameters[i + 1];
+						string windowName = eventData.Parameters[i + 1];
 						// "BonusSets" is the only window name acted on. Any other argument is
 						// ignored.
-						if (!(text3 == "BonusSets"))
+						if (!(windowName == "BonusSets"))
 						{
 							break;
 						}
