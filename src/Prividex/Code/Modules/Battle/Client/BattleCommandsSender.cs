@@ -38,9 +38,9 @@ namespace Prividex.Code.Modules.Battle.Client
         /// Overloads pick the field width: int and uint 4 bytes, short 2, byte 1, so argument types
         /// define the wire layout.
         /// </summary>
-        private static byte[] BytesOf(int value) => BitConverter.GetBytes((int) value);
-        private static byte[] BytesOf(uint value) => BitConverter.GetBytes((uint) value);
-        private static byte[] BytesOf(short value) => BitConverter.GetBytes((short) value);
+        private static byte[] BytesOf(int value) => BitConverter.GetBytes(value);
+        private static byte[] BytesOf(uint value) => BitConverter.GetBytes(value);
+        private static byte[] BytesOf(short value) => BitConverter.GetBytes(value);
         
         private static byte[] BytesOf(byte value) => new[] { value };
         
