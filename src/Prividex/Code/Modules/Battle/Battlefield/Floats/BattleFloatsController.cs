@@ -348,32 +348,32 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Floats
             // The player-side FieldManaChanged entry absorbs the sum of the player-side
             // FieldHpIncreased values, and those heal entries are then removed. For example, mana
             // 5 plus heals of 3 and 4 shows as a single entry of 12.
-            BattleFloatsEventNotification oppDamaged = floatsEventsStack.Find(@event =>
+            BattleFloatsEventNotification myFieldManaChanged = floatsEventsStack.Find(@event =>
                 @event is BattleFloatsEventNotification notification &&
                 notification.NotificationType == InstantNotificationTypes.FieldManaChanged && notification.IsMe) as BattleFloatsEventNotification;
-            if (oppDamaged != null)
+            if (myFieldManaChanged != null)
             {
                 int value = floatsEventsStack.FindAll(@event =>
                     @event is BattleFloatsEventNotification notification &&
                     notification.NotificationType == InstantNotificationTypes.FieldHpIncreased && notification.IsMe).Sum(@event => ((BattleFloatsEventNotification) @event).Value);
-                oppDamaged.Value += value;
+                myFieldManaChanged.Value += value;
                 // ReferenceEquals keeps the absorbing entry itself in the list, even though its
                 // own type never matches this filter.
-                floatsEventsStack.RemoveAll(@event => !ReferenceEquals(@event, oppDamaged) &&
+                floatsEventsStack.RemoveAll(@event => !ReferenceEquals(@event, myFieldManaChanged) &&
                     @event is BattleFloatsEventNotification notification &&
                     notification.NotificationType == InstantNotificationTypes.FieldHpIncreased && notification.IsMe);
             }
             // This is the same merge for the opponent side.
-            BattleFloatsEventNotification oppHeal = floatsEventsStack.Find(@event =>
+            BattleFloatsEventNotification oppFieldManaChanged = floatsEventsStack.Find(@event =>
                 @event is BattleFloatsEventNotification notification &&
                 notification.NotificationType == InstantNotificationTypes.FieldManaChanged && !notification.IsMe) as BattleFloatsEventNotification;
-            if (oppHeal != null)
+            if (oppFieldManaChanged != null)
             {
                 int value = floatsEventsStack.FindAll(@event =>
                     @event is BattleFloatsEventNotification notification &&
                     notification.NotificationType == InstantNotificationTypes.FieldHpIncreased && !notification.IsMe).Sum(@event => ((BattleFloatsEventNotification) @event).Value);
-                oppHeal.Value += value;
-                floatsEventsStack.RemoveAll(@event => !ReferenceEquals(@event, oppHeal) &&
+                oppFieldManaChanged.Value += value;
+                floatsEventsStack.RemoveAll(@event => !ReferenceEquals(@event, oppFieldManaChanged) &&
                     @event is BattleFloatsEventNotification notification &&
                     notification.NotificationType == InstantNotificationTypes.FieldHpIncreased && !notification.IsMe);
             }
