@@ -132,21 +132,21 @@ namespace Prividex.Code.Modules.UI.AuctionHouse.BirjaNewEntryContent
 				priceMin = auctionModel.BirjaMinimumPriceBase + auctionModel.BirjaMinimumPricePercent * itemCost;
 			}
 
-			long stepper1 = pricePerPieceStepper.GetCurrentValue();
+			long pricePerPiece = pricePerPieceStepper.GetCurrentValue();
 
 			// Setting the values without notify keeps the stepper's change handler from calling
 			// this method again.
 			pricePerPieceStepper.SetValuesWithoutNotify(
 				(long)priceMin,
 				maxPricePerPiece,
-				stepper1);
+				pricePerPiece);
 
 			// The value is read back because the stepper may have clamped it to the new minimum.
-			stepper1 = pricePerPieceStepper.GetCurrentValue();
-			int stepper2 = quantityStepper.GetCurrentValue();
+			pricePerPiece = pricePerPieceStepper.GetCurrentValue();
+			int quantity = quantityStepper.GetCurrentValue();
 
 			// Both operands stay in range: 99990000 × 9999 is about 1e12, well inside a long.
-			long totalPrice = stepper1 * stepper2;
+			long totalPrice = pricePerPiece * quantity;
 
 			totalPriceMoneyView.UpdateFromValues(totalPrice, 0, 0, 0);
 		}
