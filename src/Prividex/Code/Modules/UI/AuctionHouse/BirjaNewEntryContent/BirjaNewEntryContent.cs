@@ -245,7 +245,7 @@ namespace Prividex.Code.Modules.UI.AuctionHouse.BirjaNewEntryContent
 			RemoveCurrentItem();
 			// Quantity resets to 1 within 1..9999; price resets to 0 and is raised to the item
 			// minimum by the refresh below.
-			quantityStepper.SetValuesWithoutNotify(1, 9999, 1, 1);
+			quantityStepper.SetValuesWithoutNotify(1, maxQuantity, 1, 1);
 			pricePerPieceStepper.SetValuesWithoutNotify(0, maxPricePerPiece, 0);
 			durationDropdown.value = durationDropdownValueToLifetimeData.Count - 1;
 			UpdateSteppersAndMoney();
