@@ -104,9 +104,9 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Effects.EffectsEditor
             data.ManyFramesMode = isManyFramesMode;
         }
 
-        internal static void ChangeShowAlwaysMode(EffectEntryCompound seleEntryCompound, bool isShowAlwaysMode)
+        internal static void ChangeShowAlwaysMode(EffectEntryCompound selectedEffectCompound, bool isShowAlwaysMode)
         {
-            var data = seleEntryCompound.EffectData;
+            var data = selectedEffectCompound.EffectData;
             data.ShowAlways = isShowAlwaysMode;
         }
 
