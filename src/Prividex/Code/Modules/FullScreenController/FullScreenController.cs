@@ -29,12 +29,12 @@ namespace Prividex.Code.Modules.FullScreenController
         private void Awake()
         {
             this.convergence
-                .Register((IFullScreenController)this);
+                .Register(this);
         }
         private void OnDestroy()
         {
             this.convergence?
-                .Unregister((IFullScreenController)this);
+                .Unregister(this);
         }
         #endregion Awake/OnDestroy
 
