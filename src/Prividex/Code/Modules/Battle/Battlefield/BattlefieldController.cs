@@ -432,25 +432,23 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
         /// coroutine, so the queue does not wait for the entrance animation.
         /// </summary>
         private void HandleGetFieldCommand(CommandGetField command) {
-            var cm = command;
-
             MyAssert.IsNotNull(queue, "BattlefieldController, HandleGetFieldCommand, queue");
             queue.Enqueue(PerformGetFieldCommand());
 
             IEnumerator PerformGetFieldCommand() {
-                MyAssert.IsNotNull(cm, "BattlefieldController, PerformGetFieldCommand, command");
+                MyAssert.IsNotNull(command, "BattlefieldController, PerformGetFieldCommand, command");
                 MyAssert.IsNotNull(battleCommandsSender, "BattlefieldController, PerformGetFieldCommand, battleCommandsSender");
 
-                if (cm.CommandStatus == CommandStatuses.Success) {
-                    MyAssert.IsNotNull(cm.FieldData, "BattlefieldController, PerformGetFieldCommand, FieldData");
+                if (command.CommandStatus == CommandStatuses.Success) {
+                    MyAssert.IsNotNull(command.FieldData, "BattlefieldController, PerformGetFieldCommand, FieldData");
 
                     // A zero width or height is reported silently, and the field is requested
                     // again after 1 s. haveFieldInfo stays as it was.
-                    if (cm.FieldData.FieldWidth == 0 || cm.FieldData.FieldHeight == 0) {
+                    if (command.FieldData.FieldWidth == 0 || command.FieldData.FieldHeight == 0) {
                         var bugReporter = Convergence.Ask<IBugReporterProxy>();
                         MyAssert.IsNotNull(bugReporter, "BattlefieldController, PerformGetFieldCommand, bugReporter");
 
-                        bugReporter.SendSilentBugReport(string.Format("{0} got zero size field. {1}, {2}", nameof(HandleGetFieldCommand), cm.FieldData.FieldWidth, cm.FieldData.FieldHeight), "");
+                        bugReporter.SendSilentBugReport(string.Format("{0} got zero size field. {1}, {2}", nameof(HandleGetFieldCommand), command.FieldData.FieldWidth, command.FieldData.FieldHeight), "");
 
                         StartCoroutine(WaitAndRepeatRequest());
                         yield break;
@@ -460,7 +458,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
                     // asks for the status. Later fields replace the chips through
                     // PerformNewAfterDrop.
                     if (haveFieldInfo) {
-                        StartCoroutine(PerformNewAfterDrop(cm.FieldData));
+                        StartCoroutine(PerformNewAfterDrop(command.FieldData));
 
                         if (needToRequestInitials) {
                             battleCommandsSender.SendClientListRequest();
@@ -468,7 +466,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
                             needToRequestInitials = false;
                         }
                     } else {
-                        StartCoroutine(PerformInitialize(cm.FieldData));
+                        StartCoroutine(PerformInitialize(command.FieldData));
 
                         battleCommandsSender.SendStatusRequest();
                         needToRequestInitials = false;
@@ -656,19 +654,17 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
         /// user after 0.5 s, outside the queue. A complete one is processed in the queue.
         /// </summary>
         private void HandleClientInfoCommand(CommandClientInfo command) {
-            var cm = command;
-
-            MyAssert.IsNotNull(cm, "BattlefieldController, HandleClientInfoCommand, command");
+            MyAssert.IsNotNull(command, "BattlefieldController, HandleClientInfoCommand, command");
             MyAssert.IsNotNull(queue, "BattlefieldController, HandleClientInfoCommand, queue");
 
-            if (cm.CommandStatus != CommandStatuses.Success) {
+            if (command.CommandStatus != CommandStatuses.Success) {
                 return;
             }
 
-            if (!cm.IsComplete) {
+            if (!command.IsComplete) {
                 StartCoroutine(PerformRepeatingClientInfoRequest());
             } else {
-                queue.Enqueue(PerformClientInfoProcessing(cm.ClientDataExtended));
+                queue.Enqueue(PerformClientInfoProcessing(command.ClientDataExtended));
             }
 
             IEnumerator PerformRepeatingClientInfoRequest() {
@@ -736,9 +732,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
         /// and an OnClientAdded. A large field also asks for the turns left of the local user.
         /// </summary>
         private void HandleClientListCommand(CommandClientList command) {
-            var cm = command;
-
-            MyAssert.IsNotNull(cm, "BattlefieldController, HandleClientListCommand, command");
+            MyAssert.IsNotNull(command, "BattlefieldController, HandleClientListCommand, command");
             MyAssert.IsNotNull(queue, "BattlefieldController, HandleClientListCommand, queue");
             queue.Enqueue(PerformClientListCommandHandling());
 
@@ -867,17 +861,15 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
         /// further down.
         /// </summary>
         private void HandleEventCommand(CommandEvent command) {
-            var cm = command;
-
             PerformEventHandling();
 
             void PerformEventHandling() {
                 MyAssert.IsNotNull(queue, "BattlefieldController, HandleEventCommand, queue");
-                MyAssert.IsNotNull(cm, "BattlefieldController, HandleEventCommand, command");
+                MyAssert.IsNotNull(command, "BattlefieldController, HandleEventCommand, command");
 
-                switch (cm.EventId) {
+                switch (command.EventId) {
                     case EventIds.ClientDisqualified:
-                        var disqualificationData = (ClientDisqualificationData)cm.Data;
+                        var disqualificationData = (ClientDisqualificationData)command.Data;
                         MyAssert.IsNotNull(disqualificationData, "BattlefieldController, HandleEventCommand, disqualificationData");
 
                         MyAssert.IsNotNull(allBattleParticipantsModel, "BattlefieldController, HandleEventCommand, allBattleParticipantsModel");
@@ -932,7 +924,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
                         break;
 
                     case EventIds.ClientDead:
-                        var deadEventData = (ClientDeadEventData)cm.Data;
+                        var deadEventData = (ClientDeadEventData)command.Data;
 
                         MyAssert.IsNotNull(allBattleParticipantsModel, "BattlefieldController, HandleEventCommand, allBattleParticipantsModel 3");
 
@@ -980,14 +972,14 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
                 MyAssert.IsNotNull(allBattleParticipantsModel, "BattlefieldController, HandleEventCommand, allBattleParticipantsModel");
 
                 if (!haveClientListInfo) {
-                    this.Trace("Ignoring Event:", cm.EventId, " because participants have not been received yet.");
+                    this.Trace("Ignoring Event:", command.EventId, " because participants have not been received yet.");
                     return;
                 }
 
                 // The model change is queued, but the info request goes out only after it. Its
                 // reply is handled by HandleClientInfoCommand and so is queued behind this change.
-                if (cm.EventId == EventIds.ClientList) {
-                    var clientListEventData = (ClientListEventData)cm.Data;
+                if (command.EventId == EventIds.ClientList) {
+                    var clientListEventData = (ClientListEventData)command.Data;
                     MyAssert.IsNotNull(clientListEventData, "BattlefieldController, HandleEventCommand, clientListEventData");
 
                     queue.Enqueue(PerformClientDataProcessing(clientListEventData.MainClientData));
@@ -999,18 +991,18 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
                         case ClientListEventTypes.AddNewClient:
                         case ClientListEventTypes.ClientChange: battleCommandsSender.SendClientInfoRequest(clientListEventData.MainClientData.UserId); break;
                     }
-                } else if (cm.EventId == EventIds.ClientDead) {
-                    var deadEventData = (ClientDeadEventData)cm.Data;
+                } else if (command.EventId == EventIds.ClientDead) {
+                    var deadEventData = (ClientDeadEventData)command.Data;
                     MyAssert.IsNotNull(deadEventData, "BattlefieldController, HandleEventCommand, clientDeadEventData");
 
                     if (deadEventData.UserId != 0 && deadEventData.UserId != allBattleParticipantsModel.LeftForeParticipantId) {
                         queue.Enqueue(PerformClientDead(deadEventData.UserId));
                     }
-                } else if (cm.EventId == EventIds.FieldChanged) {
+                } else if (command.EventId == EventIds.FieldChanged) {
                     // Prompts stop immediately, before any change is queued.
                     battlefieldModel.StopPrompts();
 
-                    var eventData = (FieldChangedEventData)cm.Data;
+                    var eventData = (FieldChangedEventData)command.Data;
 
                     // A FieldChanged event without data restarts the whole battle.
                     if (eventData == null) {
@@ -1103,14 +1095,14 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
                 // stored one requests a new field. The id is stored after these checks. For
                 // example, with 12 stored, an event with 13 sends GetField. An event with 0 drops
                 // the field and stores 0, so the next nonzero id also sends GetField.
-                switch (cm.EventId) {
+                switch (command.EventId) {
                     case EventIds.Status:
                         if (!haveFieldInfo) {
-                            this.Trace("Ignoring Event:", cm.EventId, " because field has not been received yet.");
+                            this.Trace("Ignoring Event:", command.EventId, " because field has not been received yet.");
                             break;
                         }
 
-                        var statusEventData = (StatusEventData)cm.Data;
+                        var statusEventData = (StatusEventData)command.Data;
                         MyAssert.IsNotNull(statusEventData, "BattlefieldController, HandleEventCommand, statusEventData");
                         var statusData = statusEventData.StatusData;
                         MyAssert.IsNotNull(statusData, "BattlefieldController, HandleEventCommand, statusData");
@@ -1133,11 +1125,11 @@ namespace Prividex.Code.Modules.Battle.Battlefield {
 
                     case EventIds.Prompts:
                         if (!haveFieldInfo) {
-                            this.Trace("Ignoring Event:", cm.EventId, " because field has not been received yet.");
+                            this.Trace("Ignoring Event:", command.EventId, " because field has not been received yet.");
                             break;
                         }
 
-                        var promptsEventData = (PromptsEventData)cm.Data;
+                        var promptsEventData = (PromptsEventData)command.Data;
                         MyAssert.IsNotNull(promptsEventData, "BattlefieldController, HandleEventCommand, promptsData");
                         queue.Enqueue(PerformShowPrompts(promptsEventData.CellsList));
 
