@@ -167,8 +167,7 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Floats
                          data.Type == InstantNotificationTypes.FieldThermalManaChange || 
                          data.Type == InstantNotificationTypes.FieldHiggsManaChange))
                         return;
-                    int userOneId = data.UserOneId;
-                    bool isMe2 = userOneId == battlefieldModel.UserId;
+                    bool isMe2 = data.UserOneId == battlefieldModel.UserId;
                     BattleFloatsEventNotification beNotification = new BattleFloatsEventNotification
                     { Order = data.Order, NotificationType = data.Type, IsMe = isMe2, Value = data.Value };
                     beNotification.Processor = ProcessNotification(beNotification);
