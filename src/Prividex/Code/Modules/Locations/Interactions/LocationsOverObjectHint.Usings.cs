@@ -1,0 +1,6 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Prividex.Code.Modules.Locations.Interactions
+{
+}
