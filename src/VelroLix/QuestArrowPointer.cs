@@ -60,12 +60,12 @@ namespace VelroLix
                 float distance = 0f;
                 // A negative QuestWayCoords means the waypoint is the whole location and is
                 // measured from its origin.
-                if ((int)wayPoint.QuestWayCoords >= 0)
+                if (wayPoint.QuestWayCoords >= 0)
                 {
                     // A non-negative cell index is row-major, 13 per row. Example: 27 gives x + 1,
                     // y + 2.
-                    x2 += (int)((int)wayPoint.QuestWayCoords % 13);
-                    y2 += (int)((int)wayPoint.QuestWayCoords / 13);
+                    x2 += wayPoint.QuestWayCoords % 13;
+                    y2 += wayPoint.QuestWayCoords / 13;
 
                     int x_ = x2 - x2Sum;
                     int y_ = y2 - y2Sum;
@@ -85,13 +85,13 @@ namespace VelroLix
             x2 = nearestWayPoint.QuestWayLocX * 13;
             y2 = nearestWayPoint.QuestWayLocY * 10;
 
-            if ((int)nearestWayPoint.QuestWayCoords >= 0)
+            if (nearestWayPoint.QuestWayCoords >= 0)
             {
                 x2Sum += cell.LocalCoordinates.x;
                 y2Sum += cell.LocalCoordinates.y;
 
-                x2 += (int)((int)nearestWayPoint.QuestWayCoords % 13);
-                y2 += (int)((int)nearestWayPoint.QuestWayCoords / 13);
+                x2 += nearestWayPoint.QuestWayCoords % 13;
+                y2 += nearestWayPoint.QuestWayCoords / 13;
             }
 
             _currentWaypoint = nearestWayPoint;
