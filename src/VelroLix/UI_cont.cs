@@ -32,9 +32,9 @@ namespace VelroLix
         public void pos_center(int _x, int _y)
         {
 			if(_x != -1)
-        	    this.X = _x - (int)(this.Width / 2);
+        	    this.X = _x - this.Width / 2;
 			if(_y != -1)			
-            	this.Y = _y - (int)(this.Heigth / 2);
+            	this.Y = _y - this.Heigth / 2;
         }
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace VelroLix
             for (int _i = 0; _i < _list.Length; _i++)
                 _width += _list[_i].Width;
 
-            _center_x -= (int)(_width / 2);
+            _center_x -= _width / 2;
 
             for (int _i = 0; _i < _list.Length; _i++)
             {
@@ -66,7 +66,7 @@ namespace VelroLix
             for (var _i = 0; _i < _list.Length; _i++)
                 _height += _list[_i].Heigth;
 
-            _center_y -= (int)(_height / 2);
+            _center_y -= _height / 2;
 
             for (var _i = 0; _i < _list.Length; _i++)
             {
