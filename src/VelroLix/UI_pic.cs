@@ -26,8 +26,8 @@ namespace VelroLix
                     break;
 
                 case PtCc:
-                    X = (int)(_x - Width / 2);
-                    Y = (int)(_y - Heigth / 2);
+                    X = _x - Width / 2;
+                    Y = _y - Heigth / 2;
                     break;
             }
          }
