@@ -42,7 +42,7 @@ namespace VelroLix
 			_loadFogCT = _estimator.Interface.LoadFog.Subscribe(coords =>
 			{
 				var instance = _gameObjectPool.Interface.GetNewInstanceOf((_fogPrefab.Interface as Component).gameObject);
-				var fog = instance.GetComponent<IFogOfWar>() as IFogOfWar;
+				var fog = instance.GetComponent<IFogOfWar>();
 
 				_fogOfWarGrid.PlaceOnGrid(coords, instance.transform);
 				instance.transform.localRotation = Quaternion.identity;
@@ -281,7 +281,7 @@ namespace VelroLix
 				controller.GridCoordinates.Value = gridCoords;
 				controller.Initialize();
 
-				var view = controller.GetComponent<NewBackgroundView>() as NewBackgroundView;
+				var view = controller.GetComponent<NewBackgroundView>();
 				var disposable = view.BackgroundIsShowed
 				    .Where(thatsRight => thatsRight)
 				    .Take(1)
