@@ -88,7 +88,7 @@ namespace VelroLix
 			foreach (var pair in dict)
 			{
 				var obj = pair.Value;
-				var view = obj.GetComponent<IObjectView>() as IObjectView;
+				var view = obj.GetComponent<IObjectView>();
 
 				view.RemoveFromGrid();
 				(view as LoadableGraphicObject).OnGraphicLoadCallback = null;
@@ -212,7 +212,7 @@ namespace VelroLix
 				return false;
 
 			var obj = dict[dictKey];
-			var view = obj.GetComponent<IObjectView>() as IObjectView;
+			var view = obj.GetComponent<IObjectView>();
 
 			view.RemoveFromGrid();
 			(view as LoadableGraphicObject).OnGraphicLoadCallback = null;
