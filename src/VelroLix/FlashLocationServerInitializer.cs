@@ -42,7 +42,7 @@ namespace VelroLix
                 Debug.LogError("FlashLocationServerInitializer - invalid xml: " + _configXML.InnerText);
             }
 
-            var LocationClass = ((XmlNode)_configXML.SelectSingleNode("root").SelectSingleNode("left_frame").SelectSingleNode(_fvNodeName));
+            var LocationClass = _configXML.SelectSingleNode("root").SelectSingleNode("left_frame").SelectSingleNode(_fvNodeName);
 
             FieldInfo[] fields = _locationSetting.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance);
             // Each child needs name and value subnodes, and a later duplicate name overwrites an
@@ -72,7 +72,7 @@ namespace VelroLix
             _actionsXmlUrl.Publish(_locationSetting.actionsXmlUrl);
             _actionUrl.Publish(_locationSetting.actionUrl);
 
-            var _lang = ((XmlNode)_languageXML.SelectSingleNode("root"));
+            var _lang = _languageXML.SelectSingleNode("root");
             serverFlashvars["host"] = string.Format("{0}://{1}", serverFlashvars["protocol"], serverFlashvars["host"]);
 
             var ClientApp = new ClientApp();
