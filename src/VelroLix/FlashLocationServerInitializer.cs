@@ -42,16 +42,16 @@ namespace VelroLix
                 Debug.LogError("FlashLocationServerInitializer - invalid xml: " + _configXML.InnerText);
             }
 
-            var LocationClass = _configXML.SelectSingleNode("root").SelectSingleNode("left_frame").SelectSingleNode(_fvNodeName);
+            var fvNode = _configXML.SelectSingleNode("root").SelectSingleNode("left_frame").SelectSingleNode(_fvNodeName);
 
             FieldInfo[] fields = _locationSetting.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance);
             // Each child needs name and value subnodes, and a later duplicate name overwrites an
             // earlier one. A name equal to a public instance field of the settings object also
             // sets that field to the string value, so such fields must be string-typed or SetValue
             // throws.
-            for (var i = 0; i < LocationClass.ChildNodes.Count; i++)
+            for (var i = 0; i < fvNode.ChildNodes.Count; i++)
             {
-                var node = LocationClass.ChildNodes[i];
+                var node = fvNode.ChildNodes[i];
                 var node_name = node.SelectSingleNode("name").InnerText;
                 var value = node.SelectSingleNode("value").InnerText;
                 serverFlashvars[node_name] = value;
