@@ -111,7 +111,7 @@ namespace VelroLix
             for (int i = 0; i < curChilds.Count; ++i)
             {
                 var curNode = curChilds.Item(i);
-                if (((XmlNode)curNode.Attributes["id"]).Value == lastId)
+                if (curNode.Attributes["id"].Value == lastId)
                 {
                     res = curNode;
                     break;
