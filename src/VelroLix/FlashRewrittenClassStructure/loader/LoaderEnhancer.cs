@@ -63,7 +63,7 @@ namespace VelroLix.FlashRewrittenClassStructure.loader {
 		/// </summary>
 		private void prolongTimeout(FlashEvent e) {
 			cancelTimeout(null);
-			_timeoutTId = FlashUtils.setTimeout((FlashFunction)(Delegate)new Action(onTimeout), _timeout);
+			_timeoutTId = FlashUtils.setTimeout((FlashFunction)new Action(onTimeout), _timeout);
 		}
 		
 		private void cancelTimeout(FlashEvent e) {
