@@ -141,7 +141,7 @@ namespace VelroLix.FlashRewrittenClassStructure.locations.statics
             }
 
             if (data.BytesAreAvailable) AllowHide = data.ReadByte() == 1;
-            if (data.BytesAreAvailable) RaceId = (ActorRace) (sbyte) data.ReadByte();
+            if (data.BytesAreAvailable) RaceId = (ActorRace) data.ReadByte();
             if (data.BytesAreAvailable) AlwaysShowAnimation = data.ReadByte() == 1;
         }
 
