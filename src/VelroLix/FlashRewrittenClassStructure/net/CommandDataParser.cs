@@ -24,7 +24,7 @@ namespace VelroLix.FlashRewrittenClassStructure.net
 			// Only command 14 fills locId, and only from an Int that comes before MapGetMapCells;
 			// every other command passes 0 on to the map-cell reader.
 			int locId = 0;
-			for (int i = 0; (long)i < (long)((ulong)argsInfo.Length); i++)
+			for (int i = 0; i < argsInfo.Length; i++)
 			{
 				if (argsInfo[i] is object[])
 				{
@@ -32,7 +32,7 @@ namespace VelroLix.FlashRewrittenClassStructure.net
 					// negative the list stays empty.
 					short nameofArrayElems = data.ReadShort();
 					List<object> arr = new List<object>();
-					for (int j = 0; j < (int)nameofArrayElems; j++)
+					for (int j = 0; j < nameofArrayElems; j++)
 					{
 						// A row spec with several fields becomes one sub-array per element. A
 						// single-field spec is flattened, so { Int } with count 3 gives three ints
@@ -41,11 +41,11 @@ namespace VelroLix.FlashRewrittenClassStructure.net
 						{
 							// The recursive call passes no command, so locId is never captured
 							// inside a nested list.
-							arr.Add((FlashSubstitutes.FlashArray)Parse(data, (FlashArray)argsInfo[i]));
+							arr.Add(Parse(data, (FlashArray)argsInfo[i]));
 						}
 						else
 						{
-							arr.AddRange((IEnumerable<object>)Parse(data, (FlashArray)argsInfo[i]));
+							arr.AddRange(Parse(data, (FlashArray)argsInfo[i]));
 						}
 					}
 					flashArray.Add(arr.ToArray());
@@ -57,24 +57,24 @@ namespace VelroLix.FlashRewrittenClassStructure.net
 					switch ((CommandDataType)argsInfo[i])
 					{
 						case CommandDataType.Byte:
-							flashArray.Add((object)data.ReadUnsignedByte());
+							flashArray.Add(data.ReadUnsignedByte());
 							break;
 						case CommandDataType.Short:
-							flashArray.Add((object)data.ReadShort());
+							flashArray.Add(data.ReadShort());
 							break;
 						case CommandDataType.Int:
 							if (command == 14)
 							{
 								locId = data.ReadInt();
-								flashArray.Add((object)locId);
+								flashArray.Add(locId);
 							}
 							else
 							{
-								flashArray.Add((object)data.ReadInt());
+								flashArray.Add(data.ReadInt());
 							}
 							break;
 						case CommandDataType.Uint:
-							flashArray.Add((object)data.ReadUnsignedInt());
+							flashArray.Add(data.ReadUnsignedInt());
 							break;
 						case CommandDataType.String:
 							flashArray.Add(data.ReadUTF());
@@ -100,7 +100,7 @@ namespace VelroLix.FlashRewrittenClassStructure.net
 			int num = 0;
 			List<object> list = new List<object>();
 			short num2 = data.ReadShort();
-			while (num < (int)num2)
+			while (num < num2)
 			{
 				MapCellInfo mapCellInfo = new MapCellInfo();
 				mapCellInfo.X = data.ReadUnsignedByte();
@@ -113,7 +113,7 @@ namespace VelroLix.FlashRewrittenClassStructure.net
 				try
 				{
 					int num4 = 0;
-					while (num4 < (int)num3)
+					while (num4 < num3)
 					{
 						byte status = data.ReadUnsignedByte();
 						int id = data.ReadInt();
