@@ -30,9 +30,9 @@ namespace VelroLix.FlashRewrittenClassStructure.net
 				{
 					// A signed 16-bit count comes before every nested list; if it is zero or
 					// negative the list stays empty.
-					short nameofArrayElems = data.ReadShort();
+					short elementCount = data.ReadShort();
 					List<object> arr = new List<object>();
-					for (int j = 0; j < nameofArrayElems; j++)
+					for (int j = 0; j < elementCount; j++)
 					{
 						// A row spec with several fields becomes one sub-array per element. A
 						// single-field spec is flattened, so { Int } with count 3 gives three ints
@@ -97,23 +97,23 @@ namespace VelroLix.FlashRewrittenClassStructure.net
 		/// </summary>
 		private static object[] parseMapGetMapCells(FlashByteArray data, int locId)
 		{
-			int num = 0;
+			int cellIndex = 0;
 			List<object> list = new List<object>();
-			short num2 = data.ReadShort();
-			while (num < num2)
+			short cellCount = data.ReadShort();
+			while (cellIndex < cellCount)
 			{
 				MapCellInfo mapCellInfo = new MapCellInfo();
 				mapCellInfo.X = data.ReadUnsignedByte();
 				mapCellInfo.Y = data.ReadUnsignedByte();
 				mapCellInfo.Status = (MapCellStatus)data.ReadUnsignedByte();
-				short num3 = data.ReadShort();
+				short clientCount = data.ReadShort();
 				FlashVector<MapClientInfo> flashVector = new FlashVector<MapClientInfo>(null);
 				// If a client record fails to read, the cell keeps the clients read so far and
 				// parsing goes on with the next cell from the current position.
 				try
 				{
-					int num4 = 0;
-					while (num4 < num3)
+					int clientIndex = 0;
+					while (clientIndex < clientCount)
 					{
 						byte status = data.ReadUnsignedByte();
 						int id = data.ReadInt();
@@ -124,7 +124,7 @@ namespace VelroLix.FlashRewrittenClassStructure.net
 						byte gender = data.ReadUnsignedByte();
 						MapClientInfo element = new MapClientInfo(status, id, name, art, race, level, gender);
 						flashVector.Push(element);
-						num4++;
+						clientIndex++;
 					}
 				}
 				catch (Exception)
@@ -149,7 +149,7 @@ namespace VelroLix.FlashRewrittenClassStructure.net
 				}
 				mapCellInfo.Clients = flashVector;
 				list.Add(mapCellInfo);
-				num++;
+				cellIndex++;
 			}
 			return list.ToArray();
 		}
