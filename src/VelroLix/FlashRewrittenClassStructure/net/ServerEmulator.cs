@@ -87,7 +87,7 @@ namespace VelroLix.FlashRewrittenClassStructure.net
 
         private void onConcatedEmulatorEventAnswer(FlashEvent e)
         {
-            ServerEmulatorEvent event2 = (ServerEmulatorEvent)((FlashEvent)e);
+            ServerEmulatorEvent event2 = (ServerEmulatorEvent)e;
             this.dispatchEvent(event2);
         }
 
