@@ -34,7 +34,7 @@ namespace VelroLix.FlashRewrittenClassStructure.net
 
         public ServerCommandEvent getCommandAnswer(string name, FlashArray args)
         {
-            ServerCommandEvent event2 = null;
+            ServerCommandEvent answer = null;
             // Key example: name "X" with args [1,2] gives "X 1,2", so a pair only matches the
             // exact argument values joined by commas.
             string key = string.Format("{0} {1}", name, args.join(","));
@@ -52,15 +52,15 @@ namespace VelroLix.FlashRewrittenClassStructure.net
             {
                 // The answer array holds the command name at index 0 and the argument array at
                 // index 1.
-                event2 = new ServerCommandEvent(null, (string)array[0]);
-                event2.Status = 1;
-                event2.Name = (string)array[0];
+                answer = new ServerCommandEvent(null, (string)array[0]);
+                answer.Status = 1;
+                answer.Name = (string)array[0];
                 // Args are sliced so the caller can change them without altering the stored
                 // answer.
-                event2.Args = ((FlashArray)array[1]).Slice();
+                answer.Args = ((FlashArray)array[1]).Slice();
             }
             // Null when neither a function nor a pair matches.
-            return event2;
+            return answer;
         }
 
         /// <summary>
@@ -81,14 +81,14 @@ namespace VelroLix.FlashRewrittenClassStructure.net
 
         private void onConcatedEmulatorScriptAnswer(FlashEvent e)
         {
-            ServerEmulatorEvent event2 = (ServerEmulatorEvent)e;
-            this.dispatchEvent(event2);
+            ServerEmulatorEvent answerEvent = (ServerEmulatorEvent)e;
+            this.dispatchEvent(answerEvent);
         }
 
         private void onConcatedEmulatorEventAnswer(FlashEvent e)
         {
-            ServerEmulatorEvent event2 = (ServerEmulatorEvent)e;
-            this.dispatchEvent(event2);
+            ServerEmulatorEvent answerEvent = (ServerEmulatorEvent)e;
+            this.dispatchEvent(answerEvent);
         }
 
         public void emulateScriptLaunch(string url, FlashObject @params = null)
