@@ -21,7 +21,7 @@ namespace VelroLix
             // Adds the scene entries before the pool starts, so they are instantiated together
             // with the asset entries.
             _gameObjectPool.Interface.AddThings(_sceneThingsInPool);
-            ((IPoolBase)_gameObjectPool.Interface).Initialize(onFinishCallback);
+            _gameObjectPool.Interface.Initialize(onFinishCallback);
         }
 
         public void Responsibility(Action onFinishCallback = null, params object[] arguments)
