@@ -97,11 +97,11 @@ namespace VelroLix
                     texture.wrapMode = wrapMode;
                     texture.LoadImage(b);
 
-                    (result as ReactiveProperty<Texture2D>).Value = texture;
+                    result.Value = texture;
                 }, e =>
                 {
                     networkException = e;
-                    (result as ReactiveProperty<Texture2D>).Value = Texture2D.whiteTexture;
+                    result.Value = Texture2D.whiteTexture;
                 });
             return result
                 .Select(b =>
