@@ -61,7 +61,7 @@ namespace VelroLix {
         public static uint ToUInt32(this string str) {
             // The value is first parsed as Int32, so anything above int.MaxValue throws before the
             // uint conversion runs; negative values clamp to 0.
-            return (uint)(string.IsNullOrEmpty(str) ? 0 : Convert.ToInt32(str) < 0 ? 0 : Convert.ToUInt32(str));
+            return string.IsNullOrEmpty(str) ? 0 : Convert.ToInt32(str) < 0 ? 0 : Convert.ToUInt32(str);
         }
 
         public static float ToFloat(this string str) {
