@@ -71,8 +71,8 @@ namespace VelroLix
 			
 			// The picture-only navigation is shown only while no text is loaded; once texts exist,
 			// the lower block handles navigation.
-			var flag2 = _groupedTextures.Count > 0 && (_texts == null || _texts.Count == 0);
-			if(flag2)
+			var showPictureNavigation = _groupedTextures.Count > 0 && (_texts == null || _texts.Count == 0);
+			if(showPictureNavigation)
 			{
 				GUILayout.BeginHorizontal();
 				if(GUILayout.Button("<<"))
