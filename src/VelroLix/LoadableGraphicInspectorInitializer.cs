@@ -35,10 +35,10 @@ namespace VelroLix
 
 		public override bool Equals(object obj)
 		{
-			var obj2 = obj as Texture2DHashPair;
+			var other = obj as Texture2DHashPair;
 			// Equal hashes alone are not enough; the texture reference must match too, so this
 			// only deduplicates the same texture object.
-			return obj2 != null && Hash == obj2.Hash && EqualityComparer<Texture2D>.Default.Equals(Texture, obj2.Texture);
+			return other != null && Hash == other.Hash && EqualityComparer<Texture2D>.Default.Equals(Texture, other.Texture);
 		}
 
 		public override int GetHashCode()
