@@ -112,8 +112,7 @@ namespace FlashSubstitutes.flash.events
         /// </summary>
         public virtual FlashEvent clone()
         {
-            FlashEvent flashEvent = new FlashEvent(_eventType, _bubbles, _cancelable, Parameter);
-            return flashEvent;
+            return new FlashEvent(_eventType, _bubbles, _cancelable, Parameter);
         }
     }
 }
