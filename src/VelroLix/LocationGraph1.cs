@@ -1270,8 +1270,7 @@ namespace VelroLix
         private float getGCost(Dictionary<Vector2Int, (float gCost, float hCost, Vector2Int parent)> checkedPoints, Vector2Int fromPoint)
         {
             var topParentPair = checkedPoints[fromPoint];
-            float result = topParentPair.gCost + 1;
-            return result;
+            return topParentPair.gCost + 1;
         }
 
         /// <summary>
