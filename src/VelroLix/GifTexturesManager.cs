@@ -71,7 +71,7 @@ namespace VelroLix
 
                 // Gifをデコードして取得する
                 var ret = www.bytes;
-                Action<List<GifTexture>, int, int, int> _test12 =
+                Action<List<GifTexture>, int, int, int> onGifDecoded =
                     (gifTexList, loopCount, width, height) =>
                     {
                         if (gifTexList != null)
@@ -96,7 +96,7 @@ namespace VelroLix
                         }
                     };
 
-                Observable.FromCoroutine(() => UniGif.GetTextureListCoroutine(ret, _test12, filterMode, wrapMode, debugLog, grayScale)).Subscribe();
+                Observable.FromCoroutine(() => UniGif.GetTextureListCoroutine(ret, onGifDecoded, filterMode, wrapMode, debugLog, grayScale)).Subscribe();
             }
         }
     }
