@@ -123,32 +123,32 @@ namespace VelroLix
             MyStopwatch stopwatch = null, string diagnosticInfo = null, string debugInfo = null)
         {
             stopwatch?.Start(diagnosticInfo + " Bytes parsing");
-            int b = 0;
+            int currentPosition = 0;
             byte[] m = new byte[_metaBytesCount];
-            Buffer.BlockCopy(combinedBytes, b, m, 0, _metaBytesCount);
+            Buffer.BlockCopy(combinedBytes, currentPosition, m, 0, _metaBytesCount);
             short s = BitConverter.ToInt16(m, 0);
-            b += _metaBytesCount;
+            currentPosition += _metaBytesCount;
             const int jsonSizeBytesCount = 4;
             
             byte[] rawJsonSizeBytes = new byte[jsonSizeBytesCount];
-            Buffer.BlockCopy(combinedBytes, b, rawJsonSizeBytes, 0, jsonSizeBytesCount);
-            b += rawJsonSizeBytes.Length;
+            Buffer.BlockCopy(combinedBytes, currentPosition, rawJsonSizeBytes, 0, jsonSizeBytesCount);
+            currentPosition += rawJsonSizeBytes.Length;
             var rawJsonSize = BitConverter.ToInt32(rawJsonSizeBytes, 0);
-            checkLength(rawJsonSize, combinedBytes.Length - b);
+            checkLength(rawJsonSize, combinedBytes.Length - currentPosition);
     
             var rawJsonBytes = new byte[rawJsonSize];
-            Buffer.BlockCopy(combinedBytes, b, rawJsonBytes, 0, rawJsonSize);
-            b += rawJsonSize;
+            Buffer.BlockCopy(combinedBytes, currentPosition, rawJsonBytes, 0, rawJsonSize);
+            currentPosition += rawJsonSize;
             
             const int texturesSizeBytesCount = 4;
             byte[] texturesSizeBytes = new byte[texturesSizeBytesCount];
-            Buffer.BlockCopy(combinedBytes, b, texturesSizeBytes, 0, texturesSizeBytesCount);
-            b += texturesSizeBytes.Length;
+            Buffer.BlockCopy(combinedBytes, currentPosition, texturesSizeBytes, 0, texturesSizeBytesCount);
+            currentPosition += texturesSizeBytes.Length;
             var texturesSize = BitConverter.ToInt32(texturesSizeBytes, 0);
-            checkLength(texturesSize, combinedBytes.Length - b);
+            checkLength(texturesSize, combinedBytes.Length - currentPosition);
             
             var texturesBytes = new byte[texturesSize];
-            Buffer.BlockCopy(combinedBytes, b, texturesBytes, 0, texturesSize);
+            Buffer.BlockCopy(combinedBytes, currentPosition, texturesBytes, 0, texturesSize);
 
             var rawJson = Encoding.UTF8.GetString(rawJsonBytes);
             var textures = bytesToTextures(texturesBytes, stopwatch, diagnosticInfo);
