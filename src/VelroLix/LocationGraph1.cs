@@ -425,8 +425,7 @@ namespace VelroLix
                 if (_locationsById.Count == 0)
                 {
                     //global map is cleared, but we still should have an opportunity to save our data
-                    var l = Vector2Int.zero;
-                    RegisterLocation(locationId, l);
+                    RegisterLocation(locationId, Vector2Int.zero);
                     return _locationsById[locationId];
                 }
                 else
