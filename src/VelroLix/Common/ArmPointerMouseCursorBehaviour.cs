@@ -18,7 +18,7 @@ namespace VelroLix.Common
 	{
 		private MouseCursors _cursor = MouseCursors.GunGreenQuarter;
 		[SerializeField] private ConvergenceConnectorValue _convergence;
-		private bool _isPointerOver2;
+		private bool _cursorIsApplied;
 
 		private IMouseCursorController _controllerCache;
 
@@ -40,16 +40,16 @@ namespace VelroLix.Common
 			{
 				// The flag makes sure only a cursor this object set gets reset, so other objects'
 				// cursors are left alone.
-				_isPointerOver2 = true;
+				_cursorIsApplied = true;
 				applyCursor();
 			}
 		}
 
 		protected override void onMouseExit()
 		{
-			if (_isPointerOver2 == true)
+			if (_cursorIsApplied == true)
 			{
-				_isPointerOver2 = false;
+				_cursorIsApplied = false;
 				_controllerCache.SetRegularCursorTo(MouseCursors.RegularCursor);
 			}
 		}
@@ -63,9 +63,9 @@ namespace VelroLix.Common
 		{
 			base.OnDisable();
 
-			if (_isPointerOver2 == true)
+			if (_cursorIsApplied == true)
 			{
-				_isPointerOver2 = false;
+				_cursorIsApplied = false;
 				_controllerCache.SetRegularCursorTo( MouseCursors.RegularCursor );
 			}
 		}
@@ -73,9 +73,9 @@ namespace VelroLix.Common
 		{
 			base.OnDestroy();
 
-			if (_isPointerOver2 == true)
+			if (_cursorIsApplied == true)
 			{
-				_isPointerOver2 = false;
+				_cursorIsApplied = false;
 				_controllerCache.SetRegularCursorTo(MouseCursors.RegularCursor);
 			}
 		}
