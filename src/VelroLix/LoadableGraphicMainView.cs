@@ -28,7 +28,7 @@ namespace VelroLix
         [SerializeField]
         private LoadableGraphicFrame _frame;
 
-        private bool _window0;
+        private bool _templateWindowIsOpen;
 
         private GraphicTemplate _template;
         private Vector2 _scrollPosition;
@@ -121,11 +121,11 @@ namespace VelroLix
             GUILayout.BeginHorizontal();
             GUILayout.Label($"{_template}");
             if (GUILayout.Button("Выбрать темплейт..."))
-                _window0 = true;
+                _templateWindowIsOpen = true;
             GUILayout.EndHorizontal();
             // The popup is placed just under the last layout rect, which is the row that holds the
             // template button.
-            if (_window0)
+            if (_templateWindowIsOpen)
             {
                 var rect = GUILayoutUtility.GetLastRect();
                 GUILayout.Window(0, new Rect(rect.x, rect.y + rect.height, 200, 60), windowFunc, "Доступные темплейты");
@@ -321,27 +321,27 @@ namespace VelroLix
 			if(GUILayout.Button(GraphicTemplate.None.ToString()))
             {
                 _template = GraphicTemplate.None;
-                _window0 = false;
+                _templateWindowIsOpen = false;
             }
 
             if (GUILayout.Button(GraphicTemplate.Actor.ToString()))
             {
                 _template = GraphicTemplate.Actor;
-                _window0 = false;
+                _templateWindowIsOpen = false;
                 _hexagonToggle.isOn = true;
             }
 
             if (GUILayout.Button(GraphicTemplate.Mob.ToString()))
             {
                 _template = GraphicTemplate.Mob;
-                _window0 = false;
+                _templateWindowIsOpen = false;
                 _hexagonToggle.isOn = true;
             }
 
             if (GUILayout.Button(GraphicTemplate.Object.ToString()))
             {
                 _template = GraphicTemplate.Object;
-                _window0 = false;
+                _templateWindowIsOpen = false;
             }
         }
 
