@@ -267,7 +267,7 @@ namespace VelroLix.Chat
 
             // The time uses the ru-RU short format, for example "14:05", whatever the user's
             // locale.
-            String preparedTime = dtDateTime.ToString("t", (IFormatProvider)CultureInfo.CreateSpecificCulture("ru-RU"));
+            String preparedTime = dtDateTime.ToString("t", CultureInfo.CreateSpecificCulture("ru-RU"));
 
             // Channel is treated as a flag set. Log channels show the raw text only, with no time
             // or nick.
