@@ -185,8 +185,8 @@ namespace VelroLix
                 itemModels[i] = im;
             }
 
-            var trid = userType == TradeUserType.We ? _lastStatus.We : _lastStatus.NotWe;
-            var tradeUserItems = trid.Items ?? new TradeUserItem[0];
+            var tradeUser = userType == TradeUserType.We ? _lastStatus.We : _lastStatus.NotWe;
+            var tradeUserItems = tradeUser.Items ?? new TradeUserItem[0];
             for (int iId = 0; iId < itemModels.Length; iId++)
             {
                 var itemModel = itemModels[iId];
@@ -283,13 +283,13 @@ namespace VelroLix
 
             foreach (XmlNode userNode in root.ChildNodes)
             {
-                TradeUser trid = default(TradeUser);
-                trid.UserId = int.Parse(userNode.Attributes["id"].InnerText);
-                trid.Name = userNode.SelectSingleNode("nick").InnerText;
-                trid.Type = (TradeUserType)int.Parse(userNode.Attributes["sender"].InnerText);
-                trid.Status = (TradelikeUserStatus)int.Parse(userNode.Attributes["status"].InnerText);
-                trid.Money = int.Parse(userNode.Attributes["money"].InnerText);
-                trid.Tax = int.Parse(userNode.Attributes["tax"].InnerText);
+                TradeUser tradeUser = default(TradeUser);
+                tradeUser.UserId = int.Parse(userNode.Attributes["id"].InnerText);
+                tradeUser.Name = userNode.SelectSingleNode("nick").InnerText;
+                tradeUser.Type = (TradeUserType)int.Parse(userNode.Attributes["sender"].InnerText);
+                tradeUser.Status = (TradelikeUserStatus)int.Parse(userNode.Attributes["status"].InnerText);
+                tradeUser.Money = int.Parse(userNode.Attributes["money"].InnerText);
+                tradeUser.Tax = int.Parse(userNode.Attributes["tax"].InnerText);
                 List<TradeUserItem> uis = new List<TradeUserItem>();
                 foreach (XmlNode itemNode in userNode)
                 {
@@ -300,27 +300,27 @@ namespace VelroLix
                     tui.Amount = int.Parse(itemNode.Attributes["amount"].InnerText);
                     uis.Add(tui);
                 }
-                trid.Items = uis.ToArray();
+                tradeUser.Items = uis.ToArray();
 
-                if (trid.Type == TradeUserType.We)
-                    lastStatus.We = trid;
+                if (tradeUser.Type == TradeUserType.We)
+                    lastStatus.We = tradeUser;
                 else
-                    lastStatus.NotWe = trid;
+                    lastStatus.NotWe = tradeUser;
 
-                if (trid.Type == TradeUserType.We)
+                if (tradeUser.Type == TradeUserType.We)
                 {
-                    CurrentMoneyAmount = trid.Money;
+                    CurrentMoneyAmount = tradeUser.Money;
                 }
 
                 // Readiness is matched by hero id rather than by the sender flag, so IsReady and
                 // WeAreReady follow the local hero even if the flags disagree.
-                if (_heroId.Value == trid.UserId)
-                    IsReady = trid.Status == TradelikeUserStatus.IsReadyForDeal1 ||
-                              trid.Status == TradelikeUserStatus.IsReadyForDeal2;
+                if (_heroId.Value == tradeUser.UserId)
+                    IsReady = tradeUser.Status == TradelikeUserStatus.IsReadyForDeal1 ||
+                              tradeUser.Status == TradelikeUserStatus.IsReadyForDeal2;
 
-                var changingReadinessProperty = _heroId.Value == trid.UserId ? WeAreReady : TheyAreReady;
-                ((BoolReactiveProperty)changingReadinessProperty).Value = trid.Status == TradelikeUserStatus.IsReadyForDeal1 ||
-                                               trid.Status == TradelikeUserStatus.IsReadyForDeal2;
+                var changingReadinessProperty = _heroId.Value == tradeUser.UserId ? WeAreReady : TheyAreReady;
+                ((BoolReactiveProperty)changingReadinessProperty).Value = tradeUser.Status == TradelikeUserStatus.IsReadyForDeal1 ||
+                                               tradeUser.Status == TradelikeUserStatus.IsReadyForDeal2;
             }
 
             // Stored before the items are requested, because onItemsCame reads _lastStatus to look
@@ -375,13 +375,13 @@ namespace VelroLix
             var @params = getParams("items");
             @params.Add("sender", (int)userType);
 
-            var trid = userType == TradeUserType.We ? status.We : status.NotWe;
+            var tradeUser = userType == TradeUserType.We ? status.We : status.NotWe;
             var sb = new StringBuilder();
-            for (int iItem = 0; iItem < trid.Items.Length; iItem++)
+            for (int iItem = 0; iItem < tradeUser.Items.Length; iItem++)
             {
                 if (iItem > 0)
                     sb.Append(',');
-                sb.Append(trid.Items[iItem].Id);
+                sb.Append(tradeUser.Items[iItem].Id);
             }
 
             var items = sb.ToString();
