@@ -35,10 +35,10 @@ namespace VelroLix {
 			this.FogMayBeReleased.Value = false;
 			this.State = LoaderState.WaitingForRequiredData;
 			var nameHolder = this.GetComponent<IMapInfoProvider>();
-			var llil = this.GetComponent<LocationTimeInfoLoader>();
+			var timeInfoLoader = this.GetComponent<LocationTimeInfoLoader>();
 			// The time info is 0 until known and after a reset, so only a real time starts a
 			// request.
-			this._ct = llil.BackgroundTime.Where((time) => time != 0).Subscribe((time) => {
+			this._ct = timeInfoLoader.BackgroundTime.Where((time) => time != 0).Subscribe((time) => {
 				this.State = LoaderState.Requesting;
 				// The time goes into the query so that a changed background gets a new address,
 				// for example "name.jpg?1234".

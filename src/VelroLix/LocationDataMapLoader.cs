@@ -75,7 +75,7 @@ namespace VelroLix {
 			this.State = LoaderState.WaitingForRequiredData;
 			var idHolder = this.GetComponent<LocationController>();
 			var nameHolder = this.GetComponent<IMapInfoProvider>();
-			var llil = this.GetComponent<LocationTimeInfoLoader>();
+			var timeInfoLoader = this.GetComponent<LocationTimeInfoLoader>();
 			throw new NotImplementedException("Этот класс теперь вообще не нужен");
 		}
 
