@@ -739,8 +739,8 @@ namespace VelroLix
 			var first = text[0];
 			var firstString = string.Concat(first);
 			var bytes = Encoding.UTF8.GetBytes(firstString);
-			var ugly = bytes.Length == 3 && bytes[0] == 239 && bytes[1] == 187 && bytes[2] == 191;
-			if(ugly) text = text.Substring(1);
+			var startsWithBom = bytes.Length == 3 && bytes[0] == 239 && bytes[1] == 187 && bytes[2] == 191;
+			if(startsWithBom) text = text.Substring(1);
 			_texts.Add(text);
 			if(_textFileNames == null)
 				_textFileNames = new List<string>();
