@@ -168,16 +168,16 @@ namespace VelroLix
 
             // Every take calls all OnAfterCreatedInPool hooks first and then all OnBeforeExitPool
             // hooks, not only the first take.
-            var mons = result.GetComponentsInChildren<IPoolObject>();
+            var poolObjects = result.GetComponentsInChildren<IPoolObject>();
             
-            for (int i = 0; i < mons.Length; i++)
+            for (int i = 0; i < poolObjects.Length; i++)
             {
-                mons[i].OnAfterCreatedInPool();
+                poolObjects[i].OnAfterCreatedInPool();
             }
 
-            for (int i = 0; i < mons.Length; i++)
+            for (int i = 0; i < poolObjects.Length; i++)
             {
-                mons[i].OnBeforeExitPool();
+                poolObjects[i].OnBeforeExitPool();
             }
 
             return result;
