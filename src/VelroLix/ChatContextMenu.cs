@@ -58,8 +58,8 @@ namespace VelroLix
             // Each row is 14 units tall, so five items give a height of 70.
             float height = (_buttonHeight - 0) * menuItems.Length;
             var width = _menuItemPrefab.GetComponent<RectTransform>().rect.width;
-            var myrt = transform.parent.GetComponent<RectTransform>();
-            var parentsize = myrt.rect.size;
+            var parentRectTransform = transform.parent.GetComponent<RectTransform>();
+            var parentsize = parentRectTransform.rect.size;
             var parentWidth = parentsize.x;
             
             // Clamps the point so the menu, which grows downward from it, stays inside the parent:
@@ -73,7 +73,7 @@ namespace VelroLix
 
             // The position is measured from the parent's lower-left corner, while anchoredPosition
             // is relative to its centre, so half the parent size is subtracted.
-            _viewRectTransform.anchoredPosition = position - myrt.rect.size * 0.5f;
+            _viewRectTransform.anchoredPosition = position - parentRectTransform.rect.size * 0.5f;
             
             for(int i = 0; i < menuItems.Length; i++)
             {
