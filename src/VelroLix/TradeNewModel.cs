@@ -44,7 +44,7 @@ namespace VelroLix
         
         /// <summary>
         /// Order matters here. The readiness flags and the three user properties are set before the
-        /// item queries go out, because bov reads _we and _notWe when the answers arrive.
+        /// item queries go out, because onItemsCame reads _we and _notWe when the answers arrive.
         /// </summary>
         protected override void onStatusCame(System.Xml.Linq.XDocument xDoc)
         {
@@ -79,7 +79,7 @@ namespace VelroLix
                         .AddParam("t", "items")
                         .AddParam("sender", 1)
                         .AddParam("art_arr", newStatus.We.GetArtArr()),
-                    answer => bov(answer, TradeUserType.We));
+                    answer => onItemsCame(answer, TradeUserType.We));
 
                 queryXml(
                     _url,
@@ -88,7 +88,7 @@ namespace VelroLix
                         .AddParam("t", "items")
                         .AddParam("sender", 0)
                         .AddParam("art_arr", newStatus.NotWe.GetArtArr()),
-                    answer => bov(answer, TradeUserType.NotWe));
+                    answer => onItemsCame(answer, TradeUserType.NotWe));
             }
 
             // Confirm is offered only for this exact pairing: we are at IsReadyForDeal1 and the
@@ -101,7 +101,7 @@ namespace VelroLix
         /// Builds item models from one server answer, copies each offered amount from the side's
         /// current TradeUser, and publishes them as that side's items.
         /// </summary>
-        private void bov(System.Xml.Linq.XDocument answer, TradeUserType whos)
+        private void onItemsCame(System.Xml.Linq.XDocument answer, TradeUserType whos)
         {
             var xItemsArr = answer.Root.Elements("item").ToArray();
             var itemModels = new IItemModel[xItemsArr.Length];
