@@ -62,7 +62,7 @@ namespace VelroLix
                 _text.text =
                     _convergence.GetAndReplaceLocalizedString("LocationClient.coords_hint",
                         ("locationId", _locationId.ToString()),
-                        ("coords", $"{_localGridCoords.x},{_localGridCoords.y},{_localGridCoords.y * 13 + _localGridCoords.x}")
+                        ("coords", $"{_localGridCoords.x},{_localGridCoords.y},{_localGridCoords.y * GlobalMapSettings.HexagonsPerLocationX + _localGridCoords.x}")
                     );
 
                 // Positioning uses the global coordinates while the text shows the local ones, so

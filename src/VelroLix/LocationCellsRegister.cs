@@ -51,8 +51,8 @@ namespace VelroLix
 			{
 				// Cells are in row-major order, 13 per row. Example: index 27 gives x 1, y 2. The
 				// integer division already floors the value.
-				var y = Mathf.FloorToInt(i / 13);
-				var x = i % 13;
+				var y = Mathf.FloorToInt(i / GlobalMapSettings.HexagonsPerLocationX);
+				var x = i % GlobalMapSettings.HexagonsPerLocationX;
 
 				var surface = surfaces[i];
 				

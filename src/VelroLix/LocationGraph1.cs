@@ -317,12 +317,12 @@ namespace VelroLix
             var subList = new List<byte>();
             if (loc.TransitionsAreRegistered())
             {
-                for (int i = 0; i < 13 * 10; i++)
+                for (int i = 0; i < GlobalMapSettings.HexagonsPerLocationX * GlobalMapSettings.HexagonsPerLocationY; i++)
                 {
                     // i / 13 is already integer division, so FloorToInt does not change it.
                     // Example: i = 27 gives row 2, col 1.
-                    var row = Mathf.FloorToInt(i / 13);
-                    var col = i % 13;
+                    var row = Mathf.FloorToInt(i / GlobalMapSettings.HexagonsPerLocationX);
+                    var col = i % GlobalMapSettings.HexagonsPerLocationX;
 
                     if (loc.ContainsTransition(col, row))
                     {
@@ -357,10 +357,10 @@ namespace VelroLix
         {
             bytesList.AddRange(BitConverter.GetBytes(131u));
             bytesList.Add((byte) DataBlockId.Behaviour);
-            for (int i = 0; i < 13 * 10; i++)
+            for (int i = 0; i < GlobalMapSettings.HexagonsPerLocationX * GlobalMapSettings.HexagonsPerLocationY; i++)
             {
-                var row = Mathf.FloorToInt(i / 13);
-                var col = i % 13;
+                var row = Mathf.FloorToInt(i / GlobalMapSettings.HexagonsPerLocationX);
+                var col = i % GlobalMapSettings.HexagonsPerLocationX;
                 Cell cell = GetCellByCellLocalCoordinates(locationId, new Vector2Int(col, row));
                 var raceType = cell.Race;
                 bytesList.Add((byte)raceType);
@@ -376,10 +376,10 @@ namespace VelroLix
         {
             bytesList.AddRange(BitConverter.GetBytes(131u));
             bytesList.Add((byte) DataBlockId.Surface);
-            for (int i = 0; i < 13 * 10; i++)
+            for (int i = 0; i < GlobalMapSettings.HexagonsPerLocationX * GlobalMapSettings.HexagonsPerLocationY; i++)
             {
-                var row = Mathf.FloorToInt(i / 13);
-                var col = i % 13;
+                var row = Mathf.FloorToInt(i / GlobalMapSettings.HexagonsPerLocationX);
+                var col = i % GlobalMapSettings.HexagonsPerLocationX;
                 Cell cell = GetCellByCellLocalCoordinates(locationId, new Vector2Int(col, row));
                 var surfaceType = cell.SurfaceType;
                 byte value = 0;
@@ -557,7 +557,7 @@ namespace VelroLix
                     var localCoordinates = new Vector2Int(localX, localY);
                     var globalCoordinates = GlobalMapSettings.GetHexagonsGlobalPosition(locationCoordinates, localCoordinates);
                     // The index formula 13*y + x matches the row-major order the writers use.
-                    var c = new Cell(13 * localY + localX, locationId,
+                    var c = new Cell(GlobalMapSettings.HexagonsPerLocationX * localY + localX, locationId,
                         globalCoordinates, localCoordinates, CellSurfaceType.Blocked);
                     cellsByCoord.Add(localCoordinates, c);
                     // Add throws if two locations map a cell to the same global coordinate. In

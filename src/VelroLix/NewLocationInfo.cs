@@ -367,7 +367,7 @@ namespace VelroLix
 				for (int y = 0; y < 10; y++) {
 					var localCoordinates = new UnityEngine.Vector2Int(x, y);
 					var globalHexagonalCoordinates = GlobalMapSettings.GetHexagonsGlobalPosition(coordinates, localCoordinates);
-					var index = 13 * y + x;
+					var index = GlobalMapSettings.HexagonsPerLocationX * y + x;
 					var cell = new NewLocationGraph.Cell(index, id, globalHexagonalCoordinates, localCoordinates, CellSurfaceType.Blocked);
 					_cellsByIndecies.Add(index, cell);
 					_cellsByLocalCoordinates.Add(localCoordinates, cell);
@@ -1362,11 +1362,11 @@ namespace VelroLix
 
 			// Walks the 13x10 grid in row order (i = 13*y + x, e.g. i = 27 is x = 1, y = 2) so
 			// transitions come out ordered by cell.
-			for (int i = 0; i < 130; i++) {
+			for (int i = 0; i < GlobalMapSettings.HexagonsPerLocationX * GlobalMapSettings.HexagonsPerLocationY; i++) {
 
 
-				int y = Mathf.FloorToInt(i / 13);
-				int x = i % 13;
+				int y = Mathf.FloorToInt(i / GlobalMapSettings.HexagonsPerLocationX);
+				int x = i % GlobalMapSettings.HexagonsPerLocationX;
 
 
 				if (ContainsTransition(x, y)) {
@@ -1400,9 +1400,9 @@ namespace VelroLix
 			bytesList.AddRange(BitConverter.GetBytes(131u)); 
 			bytesList.Add((byte)DataBlockId.Behaviour);
 
-			for (int i = 0; i < 130; i++) {
-				int y = Mathf.FloorToInt(i / 13);
-				int x = i % 13;
+			for (int i = 0; i < GlobalMapSettings.HexagonsPerLocationX * GlobalMapSettings.HexagonsPerLocationY; i++) {
+				int y = Mathf.FloorToInt(i / GlobalMapSettings.HexagonsPerLocationX);
+				int x = i % GlobalMapSettings.HexagonsPerLocationX;
 				var cell = CellsByLocalCoordinates[new Vector2Int (x, y)];
 
 				CellRaceType type = cell.Race;
@@ -1416,9 +1416,9 @@ namespace VelroLix
 			bytesList.AddRange(BitConverter.GetBytes(131u)); 
 			bytesList.Add((byte)DataBlockId.Surface);
 
-			for (int i = 0; i < 130; i++) {
-				int y = Mathf.FloorToInt(i / 13);
-				int x = i % 13;
+			for (int i = 0; i < GlobalMapSettings.HexagonsPerLocationX * GlobalMapSettings.HexagonsPerLocationY; i++) {
+				int y = Mathf.FloorToInt(i / GlobalMapSettings.HexagonsPerLocationX);
+				int x = i % GlobalMapSettings.HexagonsPerLocationX;
 				var cell = CellsByLocalCoordinates[new Vector2Int (x, y)];
 
 				CellSurfaceType type = cell.SurfaceType;

@@ -46,8 +46,8 @@ namespace VelroLix
             Vector2Int serverHeroCoordinatesStateStorage = _mapGraph.Value.GetLocationServerCoordinates(currentLocationIDHeroStateStorage);
             // Locations are spaced 13 cells on x and 10 on y in this grid, so the location origin
             // is location times that size.
-            int y2Sum = serverHeroCoordinatesStateStorage.y * 10;
-            int x2Sum = serverHeroCoordinatesStateStorage.x * 13;
+            int y2Sum = serverHeroCoordinatesStateStorage.y * GlobalMapSettings.HexagonsPerLocationY;
+            int x2Sum = serverHeroCoordinatesStateStorage.x * GlobalMapSettings.HexagonsPerLocationX;
 
             Waypoint nearestWayPoint = null;
             float minDst = float.MaxValue;
@@ -55,8 +55,8 @@ namespace VelroLix
             for (int i = 0; i < waypoints.Length; i++) // Искать кратчайшее расстояние до отмеченных точек квеста
             {
                 Waypoint wayPoint = waypoints[i];
-                x2 = wayPoint.QuestWayLocX * 13;
-                y2 = wayPoint.QuestWayLocY * 10;
+                x2 = wayPoint.QuestWayLocX * GlobalMapSettings.HexagonsPerLocationX;
+                y2 = wayPoint.QuestWayLocY * GlobalMapSettings.HexagonsPerLocationY;
                 float distance = 0f;
                 // A negative QuestWayCoords means the waypoint is the whole location and is
                 // measured from its origin.
@@ -64,8 +64,8 @@ namespace VelroLix
                 {
                     // A non-negative cell index is row-major, 13 per row. Example: 27 gives x + 1,
                     // y + 2.
-                    x2 += wayPoint.QuestWayCoords % 13;
-                    y2 += wayPoint.QuestWayCoords / 13;
+                    x2 += wayPoint.QuestWayCoords % GlobalMapSettings.HexagonsPerLocationX;
+                    y2 += wayPoint.QuestWayCoords / GlobalMapSettings.HexagonsPerLocationX;
 
                     int x_ = x2 - x2Sum;
                     int y_ = y2 - y2Sum;
@@ -82,16 +82,16 @@ namespace VelroLix
 
             // The nearest waypoint's position is rebuilt; the hero's own cell offset is added only
             // when the waypoint names a cell.
-            x2 = nearestWayPoint.QuestWayLocX * 13;
-            y2 = nearestWayPoint.QuestWayLocY * 10;
+            x2 = nearestWayPoint.QuestWayLocX * GlobalMapSettings.HexagonsPerLocationX;
+            y2 = nearestWayPoint.QuestWayLocY * GlobalMapSettings.HexagonsPerLocationY;
 
             if (nearestWayPoint.QuestWayCoords >= 0)
             {
                 x2Sum += cell.LocalCoordinates.x;
                 y2Sum += cell.LocalCoordinates.y;
 
-                x2 += nearestWayPoint.QuestWayCoords % 13;
-                y2 += nearestWayPoint.QuestWayCoords / 13;
+                x2 += nearestWayPoint.QuestWayCoords % GlobalMapSettings.HexagonsPerLocationX;
+                y2 += nearestWayPoint.QuestWayCoords / GlobalMapSettings.HexagonsPerLocationX;
             }
 
             _currentWaypoint = nearestWayPoint;

@@ -25,9 +25,9 @@ namespace VelroLix.FlashRewrittenClassStructure.locations
         {
             GridCellInvisibleBase cell;
 
-            for (int i = 0; i < 10; i++)
+            for (int i = 0; i < GlobalSettings.FieldH; i++)
             {
-                for (int k = 0; k < 13; k++)
+                for (int k = 0; k < GlobalSettings.FieldW; k++)
                 {
                     cell = this.createCell(k, i);
                     // Key example: column 3, row 7 gives "3_7"; getCell must use the same format.

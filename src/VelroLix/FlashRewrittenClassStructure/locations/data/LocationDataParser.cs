@@ -224,7 +224,7 @@ namespace VelroLix.FlashRewrittenClassStructure.locations.data
             buildTimeBlock.Position = 0;
             var surfaceData = new FlashByteArray();
             // 130 random surface values, each from 0 to 15.
-            for (var i = 0; i < 130; i++) surfaceData.WriteByte((sbyte) UnityEngine.Random.Range(0, 16));
+            for (var i = 0; i < GlobalSettings.FieldS; i++) surfaceData.WriteByte((sbyte) UnityEngine.Random.Range(0, 16));
             surfaceData.Position = 0;
             var surfaceBlock = new FlashByteArray();
             surfaceBlock.WriteByte((sbyte) 2);
