@@ -24,19 +24,19 @@ namespace VelroLix
             switch (_type)
             {
                 case GridWrapperType.Background:
-                    _grid.cellSize = new Vector3(780f, 330f, 1f);
+                    _grid.cellSize = new Vector3(GlobalMapSettings.LocationWidth, GlobalMapSettings.LocationHeight, 1f);
                     break;
 
                 case GridWrapperType.GravityCell:
-                    _grid.cellSize = new Vector3(60f, 67.90369f, 1f);
+                    _grid.cellSize = new Vector3(GlobalMapSettings.GravityHexagonWidth, GlobalMapSettings.GravityHexagonHeight, 1f);
                     break;
                 
                 case GridWrapperType.Cell:
-                    _grid.cellSize = new Vector3(60f, 44f, 1f);
+                    _grid.cellSize = new Vector3(GlobalMapSettings.LocationHexagonWidth, GlobalMapSettings.LocationHexagonHeight, 1f);
                     break;
 
                 case GridWrapperType.GravityBackground:
-                    _grid.cellSize = new Vector3(780f, 606.8474f, 1f);
+                    _grid.cellSize = new Vector3(GlobalMapSettings.LocationWidth, GlobalMapSettings.GravityLocationHeight, 1f);
                     break;
             }
         }
