@@ -26,6 +26,19 @@ namespace Game.Tests.Locations
         }
 
         [Fact]
+        public void ADestroyedQuestArrowNoLongerRunsOnTheFramesAndSettings()
+        {
+            EnterMap();
+            var arrow = Find("QuestArrow").GetComponent<SpriteRenderer>();
+            RunUntil(() => arrow.enabled);
+            Object.Destroy(Find("QuestArrowKostylchik"));
+            Frames(1);
+            Ask<ISettings>().SetSetting(BoolSettings.DontTrackQuests, true);
+            Frames(2);
+            Assert.True(arrow.enabled);
+        }
+
+        [Fact]
         public void TheConnectionStateReachesItsRespondersAndTheChatCommandReloadsTheMap()
         {
             var states = new List<object>();

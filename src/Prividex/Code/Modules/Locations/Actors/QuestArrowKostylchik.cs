@@ -56,6 +56,8 @@ namespace Prividex.Code.Modules.Locations.Actors
 		void OnDestroy()
 		{
 			LocationsConvergence.Unregister(this);
+			settings?.RemoveSettingChangeHandler(BoolSettings.DontTrackQuests, HandleDontTrackQuestsChange);
+			myUpdateRegistry?.UnregisterUpdateFunction(MyUpdate);
 		}
 
 		internal void Run(List<LocationsActor> actorsRunning, Dictionary<int, Vector2Int> actorIdToGlobalCell, List<int> questMobTypeIds)
@@ -66,13 +68,18 @@ namespace Prividex.Code.Modules.Locations.Actors
 			cellsTuples = new List<CellTuple>();
 			myUpdateRegistry = MainConvergence.Ask<IMyUpdateRegistry>();
 			settings = MainConvergence.Ask<ISettings>();
-			settings.AddSettingChangeHandler(BoolSettings.DontTrackQuests, x => PendRefresh());
+			settings.AddSettingChangeHandler(BoolSettings.DontTrackQuests, HandleDontTrackQuestsChange);
 			myUpdateRegistry.RegisterUpdateFunction(MyUpdate);
 		}
 
 		void PendRefresh()
 		{
 			isRefreshPending = true;
+		}
+
+		void HandleDontTrackQuestsChange(bool value)
+		{
+			PendRefresh();
 		}
 
 		internal void SetPlayerGlobalCell(Vector2Int? globalCell)
