@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -63,6 +64,30 @@ namespace Game.Tests.MapClient
             Command("click LocationsEditor/Save");
             RunUntil(() => Message("Сохранено."));
             Assert.Equal(original, Inflated(File.ReadAllBytes(file)));
+        }
+
+        [Fact]
+        public void AMapWithNoBehaviourBlockIsSavedWithEveryCellOpenToBothRaces()
+        {
+            EngineLoop.Reset();
+            Boot.ServerUrl = Server.Url;
+            Boot.RegisterScenes();
+            var file = Path.Combine(DataDir, "www", "files", "locations", $"{LocationsEditorScene.LocationId:D8}.map");
+            var expected = Inflated(File.ReadAllBytes(file));
+            Array.Clear(expected, 1497, 130); // the Behaviour block (1492-1626): every cell 0, both races
+            var withoutBehaviour = expected.Take(1492).Concat(expected.Skip(1627)).ToArray();
+            BitConverter.GetBytes(withoutBehaviour.Length - 4).CopyTo(withoutBehaviour, 0);
+            using (var packed = new MemoryStream())
+            {
+                using (var zlib = new ZLibStream(packed, CompressionMode.Compress, true)) zlib.Write(withoutBehaviour);
+                File.WriteAllBytes(file, packed.ToArray());
+            }
+            SceneManager.LoadScene("LocationsEditor");
+            RunUntil(() => EngineLoop.FindPath("LocationsEditor/Entries/Entry(Clone)") != null);
+
+            Command("click LocationsEditor/Save");
+            RunUntil(() => Message("Сохранено."));
+            Assert.Equal(expected, Inflated(File.ReadAllBytes(file)));
         }
     }
 }

@@ -367,9 +367,8 @@ namespace Prividex.Code.Modules.LocationsEditor
                     },
                     () =>
                     {
-                        // On the "existing" answer the races stay empty. A Save then writes no
-                        // Behaviour byte for those cells, and the block comes out shorter than its
-                        // declared length.
+                        // On the "existing" answer the races stay empty. A Save then writes 0
+                        // (both races) for those cells.
                         messages.ShowMessage(
                             "Значит, что-то пошло не так при скачивании .map файла локации, сорян.\n\r"
                             + "Дальнейшая работа может привести к потере данных.\n\r"
@@ -1057,8 +1056,9 @@ namespace Prividex.Code.Modules.LocationsEditor
             {
                 var cellInLocation = LocationsUtils.CellNumberToCellInLocation(i);
                 var allowedRaces = locationData.CellInLocationToAllowedRaces[cellInLocation];
-                // A cell with neither race writes no byte, which makes the block shorter than the
-                // length written above it.
+                // A cell with neither race on record (no Behaviour block was read) writes 0 too,
+                // open to both races as the game takes a cell with no race entry, so the block
+                // keeps the length written above it.
                 if (allowedRaces.Contains(Races.Human)
                     && allowedRaces.Contains(Races.Dwarf))
                 {
@@ -1071,6 +1071,10 @@ namespace Prividex.Code.Modules.LocationsEditor
                 else if (allowedRaces.Contains(Races.Dwarf))
                 {
                     blocksBytesList.Add(3);
+                }
+                else
+                {
+                    blocksBytesList.Add(0);
                 }
             }
 
