@@ -89,5 +89,17 @@ namespace Game.Tests.MapClient
             RunUntil(() => Message("Сохранено."));
             Assert.Equal(expected, Inflated(File.ReadAllBytes(file)));
         }
+
+        [Fact]
+        public void AFailedListFetchIsShownAndTheMapStillLoads()
+        {
+            EngineLoop.Reset();
+            Boot.ServerUrl = Server.Url;
+            Boot.RegisterScenes();
+            File.Delete(Path.Combine(DataDir, "www", "files", "admin", "localization", "xml", "ru", "actionicons.xml"));
+            SceneManager.LoadScene("LocationsEditor");
+            RunUntil(() => EngineLoop.FindPath("LocationsEditor/Entries/Entry(Clone)") != null);
+            Assert.Contains("Ошибка запроса", EngineLoop.Dump());
+        }
     }
 }

@@ -236,11 +236,11 @@ namespace Prividex.Code.Modules.LocationsEditor
             var xmlLoader = mainConvergence.Ask<IXmlLoader>();
 
             // Fetches one XML document, waits for it, then passes it to the handler. The blocker
-            // is ended on both paths, but on error xDocument stays null and the wait loop never
-            // ends, so that coroutine and Initialize hang.
+            // is ended on both paths; on error the handler is skipped and Initialize goes on.
             IEnumerator LoadAndDeserialize(string url, Action<XDocument> handler)
             {
                 XDocument xDocument = null;
+                var isFailed = false;
                 blocker.LoadBegin();
                 xmlLoader.FetchAsync(
                     url,
@@ -252,10 +252,15 @@ namespace Prividex.Code.Modules.LocationsEditor
                     {
                         messages.ShowMessage($"Ошибка запроса {url}\n\rОшибка: {error}");
                         blocker.LoadEnd();
+                        isFailed = true;
                     }
                 );
                 while (xDocument == null)
                 {
+                    if (isFailed)
+                    {
+                        yield break;
+                    }
                     yield return null;
                 }
                 handler(xDocument);
