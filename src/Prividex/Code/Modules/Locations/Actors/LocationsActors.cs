@@ -154,6 +154,7 @@ namespace Prividex.Code.Modules.Locations.Actors
 		{
 			MainConvergence.Unregister(this);
 			LocationsConvergence.Unregister(this);
+			settings?.RemoveSettingChangeHandler(BoolSettings.SuppressMonsterNamesOnLocations, ProcessSuppressMonsterNamesChange);
 		}
 
 		public void HandleLocationsParameters(LocationsParameters locationsParameters)
