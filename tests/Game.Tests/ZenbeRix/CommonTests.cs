@@ -73,6 +73,18 @@ namespace Game.Tests.ZenbeRix
         }
 
         [Fact]
+        public void NewsLeftUnreadIsStillReportedNewAtTheHourlyReload()
+        {
+            var news = new List<bool>();
+            Shortcuts.Register(Fake<INewsAvailabilityChangeResponder>.Of(("RespondToNewsAvailabilityChange", a => { news.Add((bool)a[0]); return null; })));
+            StartAndSignIn();
+            RunUntil(() => news.Count == 1);
+            Frames(1, 3601f);
+            RunUntil(() => news.Count == 2);
+            Assert.Equal(new[] { true, true }, news);
+        }
+
+        [Fact]
         public void TheSmilesAreLoadedOnceAllIsReadyAndASmilePlaysFromTheStaticsHost()
         {
             StartAndSignIn();

@@ -12,7 +12,7 @@ using UnityEngine;
 namespace ZenbeRix.Common.Scripts
 {
     /// <summary>
-    /// Tracks whether news newer than the last one seen exists, and tells every news availability
+    /// Tracks whether news newer than the last one read exists, and tells every news availability
     /// responder.
     /// </summary>
     public class NewsChecker : ConvergedMonoBehaviour, INewsChecker
@@ -75,10 +75,8 @@ namespace ZenbeRix.Common.Scripts
             // later date.
             if (lastReadedPubDate != lastNewPubDate)
             {
-                // The new date is stored as soon as it is seen, so the next check reports no news
-                // even if it was never read.
-                PlayerPrefs.SetString(lastNewPubDateKey, lastNewPubDate);
-                PlayerPrefs.Save();
+                // The new date is stored only once the news is read (SetLastReadedNewsPubDate), so
+                // the next check reports it again until then.
                 Convergence.AskAll<INewsAvailabilityChangeResponder>().ForEach((responder) => responder.RespondToNewsAvailabilityChange(true));
             }
             else
