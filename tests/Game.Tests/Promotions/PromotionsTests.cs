@@ -5,6 +5,7 @@ using System.Text.RegularExpressions;
 using Game.Tests.Login;
 using Prividex.Code.Common.EnumsAndConstants;
 using Prividex.Code.Common.Interfaces.GameModel;
+using Prividex.Code.Common.MyInput;
 using Start;
 using TMPro;
 using UnityEngine;
@@ -42,6 +43,19 @@ namespace Game.Tests.Promotions
             const string info = "UI/regularContainer/TempEffectItemInfo(Clone)/inner/bindings/";
             RunUntil(() => EngineLoop.FindPath(info + "_titleTextField")?.GetComponent<TMP_Text>().text == "Haste");
             Assert.Matches("^(9m 5\\ds|10m 0s)$", Text(info + "_expiryTextGroup/_expiryTextField"));
+        }
+
+        [Fact]
+        public void HoveringASecondEffectWhileTheFirstsHintIsOnShowsTheSecondsHint()
+        {
+            StartAndSignIn();
+            RunUntil(() => EffectTitles().Count == 2);
+            var items = EngineLoop.FindPath(Effects.TrimEnd('/')).GetComponentsInChildren<PointerEventsDispatcher>();
+            const string hintTitle = "TempEffectItemInfoHint/itemInfoRoot/bindings/_titleTextField";
+            items[0].OnPointerEnter(null);
+            RunUntil(() => EngineLoop.FindPath(hintTitle)?.GetComponent<TMP_Text>().text == "Haste");
+            items[1].OnPointerEnter(null);
+            RunUntil(() => EngineLoop.FindPath(hintTitle)?.GetComponent<TMP_Text>().text == "Blessing of strength");
         }
 
         [Fact]

@@ -89,14 +89,13 @@ namespace ZenbeRix.TempEffects.Scripts
 
         public void ShowHint(IItem item)
         {
-            // Set before CloseHint is called, and CloseHint clears these fields when a hint is
-            // already on. In that case the delayed call reads a null _hintItem.
-            _hintItem = item;
-            _hintItemId = item.Model.Id;
+            // A hint already on is closed first, as CloseHint clears these fields.
             if (isOn)
             {
                 CloseHint();
             }
+            _hintItem = item;
+            _hintItemId = item.Model.Id;
             
             // The 0.25 s delay keeps brief hovers from flashing the hint. CloseHint kills this
             // call if the pointer leaves first.
