@@ -25,6 +25,7 @@ using ZenbeRix.DropAlert.Scripts;
 using ZenbeRix.MoneyItem.Scripts;
 using ZenbeRix.Common.Scripts.HTMLGameObjectBuilder;
 using ZenbeRix.Common.Universal;
+using ZenbeRix.Common.Scripts.DropDown;
 
 namespace Game.Tests.ZenbeRix
 {
@@ -82,6 +83,37 @@ namespace Game.Tests.ZenbeRix
             Frames(1, 3601f);
             RunUntil(() => news.Count == 2);
             Assert.Equal(new[] { true, true }, news);
+        }
+
+        [Fact]
+        public void TheLongListKeepsItsChoiceWhenOpenedAgainFromItsFieldAndClosedWithoutAnother()
+        {
+            StartProgram();
+            // The long list (005) in its plainest form under a canvas: the input field, the list with its row template.
+            var item = ViewBuilder.Prefab<DropDownItemCompound>("item");
+            foreach (var type in new[] { typeof(RectTransform), typeof(Image), typeof(Button) }) item.gameObject.AddComponent(type);
+            var scroll = SceneBuilder.Add<ScrollRect>("scroll", ("m_VerticalScrollbar", SceneBuilder.Add<Scrollbar>("bar")));
+            var canvas = new GameObject("LongList", typeof(RectTransform), typeof(Canvas));
+            var list = ViewBuilder.Build<DropDownLongListCompound>("dropdown", canvas.transform,
+                ("convergenceScriptableObject", Boot.Registry), ("isInputMode", true), ("item", item.gameObject), ("_scrollRect", scroll));
+            var group = SceneBuilder.Get<GameObject>(list, "itemsGroup");
+            ViewBuilder.Ui(group).gameObject.AddComponent<Canvas>();
+            ViewBuilder.Ui(SceneBuilder.Get<GameObject>(list, "itemContent"));
+            ViewBuilder.Ui(SceneBuilder.Get<Button>(list, "arrow").gameObject);
+            Frames(1);
+            list.AddItem("Alpha", 1);
+            list.AddItem("Beta", 2);
+            var field = SceneBuilder.Get<TMP_InputField>(list, "inputField");
+            void Open() { field.OnSelect(null); Frames(1); }
+
+            Open();
+            field.text = "Be";
+            Frames(1);
+            list.GetComponentsInChildren<DropDownItemCompound>().Single(row => row.Label == "Beta").GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(("Beta", 1), (field.text, list.GetCurrentValue()));
+            Open();
+            SceneBuilder.Get<Button>(list, "arrow").onClick.Invoke();
+            Assert.Equal(("Beta", 1), (field.text, list.GetCurrentValue()));
         }
 
         [Fact]

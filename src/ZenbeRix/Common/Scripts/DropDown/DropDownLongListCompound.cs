@@ -145,8 +145,11 @@ public class DropDownLongListCompound : ConvergedMonoBehaviour {
     private void OnInputFieldClick(String value) {
         if (!itemsGroup.activeSelf) {
             // Opening via the field clears its text, which triggers the filter and rebuilds rows
-            // from the full list.
+            // from the full list. The filter drops the selection, so it is kept aside and put back;
+            // closing without a choice shows its label again.
+            Int32 selected = selectedItemIndex;
             inputField.text = string.Empty;
+            selectedItemIndex = selected;
             OnDropdownOpened ();
         }
     }
@@ -267,6 +270,8 @@ public class DropDownLongListCompound : ConvergedMonoBehaviour {
 
         if (selectedItemIndex == -1 && isInputMode)
             inputField.text = "";
+        else if (isInputMode)
+            inputField.SetTextWithoutNotify(_originalList[selectedItemIndex].Item3);
         
         // The prefab type is unregistered on every close and registered again when rows are next
         // needed.
