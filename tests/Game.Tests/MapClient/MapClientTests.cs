@@ -231,5 +231,12 @@ namespace Game.Tests.MapClient
             graph.GetCellByCellLocalCoordinates(5, new Vector2Int(6, 9)).SurfaceType = CellSurfaceType.Blocked;
             Assert.Null(graph.FindPath(from, to, CellSurfaceType.UnBlocked | CellSurfaceType.NeutralZone, ActorRace.Human, none, true));
         }
+
+        [Fact]
+        public void AGridCellStandsAtItsHexagonsPixelPosition()
+        {
+            var cell = new global::VelroLix.FlashRewrittenClassStructure.locations.GridCellBase(2, 1);
+            Assert.Equal((150, 33), (cell.Px, cell.Py));
+        }
     }
 }

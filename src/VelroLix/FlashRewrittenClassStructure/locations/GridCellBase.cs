@@ -12,8 +12,9 @@ namespace VelroLix.FlashRewrittenClassStructure.locations
 
         public GridCellBase(int px, int py, uint lineColor = 0xffffff, float alpha = 0.1f)
         {
-            // The computed point is not stored; Px and Py stay zero.
             var point = Hexagon.getGlobalPoint(px, py);
+            Px = point.x;
+            Py = point.y;
         }
     }
 }
