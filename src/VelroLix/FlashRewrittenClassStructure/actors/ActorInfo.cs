@@ -84,7 +84,7 @@ namespace VelroLix.FlashRewrittenClassStructure.actors {
 				// Bots with no known info use the error model.
 				if (!FlashSubstitutes.FlashSubstitutes.IsTrue(bot)) return getDefaultModelUrl();
 				
-				_url = "locations/locobots/" + _url.Split(new string[] { ".swf" }, StringSplitOptions.None) [0];
+				_url = "locations/locobots/" + bot.url.Split(new string[] { ".swf" }, StringSplitOptions.None) [0];
 				if (ConfigBase.IsLocal) _url = GlobalSettings.OuterPlaceForLocal + "files/" + _url; else _url = GlobalSettings.OuterPlaceForLocal + _url;		
 			}
 			
