@@ -203,9 +203,10 @@ namespace VelroLix
 							                                   }
 							                                   catch (Exception)
 							                                   {
-								                                   // A parse failure is only logged, so a leaves the
-								                                   // catch as null.
+								                                   // A parse failure is logged and read as an answer
+								                                   // with no locations, so the load still finishes.
 								                                   Debug.LogError("Can't parse! " + str);
+								                                   a = new XmlModels.Location.Objects.Root { Location = new List<XmlModels.Location.Objects.Location>() };
 							                                   }
 
 							                                   foreach (var location in a.Location)

@@ -232,6 +232,40 @@ namespace Game.Tests.MapClient
             Assert.Null(graph.FindPath(from, to, CellSurfaceType.UnBlocked | CellSurfaceType.NeutralZone, ActorRace.Human, none, true));
         }
 
+        /// <summary>A location's object types loader asking the server for the types, the admin host there too.</summary>
+        private static ObjectTypesLoader TypesLoader(LocalServer server)
+        {
+            var admin = SceneBuilder.Asset<StringValue>(("_defaultState", server.Url));
+            admin.name = "AdminHttpHost";
+            SceneBuilder.Add<ScriptableObjectsStaticInterface>("ScriptableObjectsStaticInterface", ("_scriptableObjects", new ScriptableObject[] { admin }));
+            T Container<T>(ScriptableObject value) where T : new() { var c = new T(); SceneBuilder.Set(c, "_object", value); return c; }
+            var loader = SceneBuilder.Add<LocationController>("Location").gameObject.AddComponent<ObjectTypesLoader>();
+            foreach (var (field, value) in new (string, object)[]
+            {
+                ("_objecttypesXmlUrl", SceneBuilder.Asset<StringValue>(("_defaultState", server.Url + "objecttype.php?x=1"))),
+                ("_server", Container<IHttpServerContainer>(SceneBuilder.Asset<HttpServer>())), ("_isEditor", SceneBuilder.Asset<BoolReactiveStatefulValue>()),
+                ("_activeLocationIdValue", SceneBuilder.Asset<IntReactiveStatefulValue>()), ("_editorCookieString", SceneBuilder.Asset<StringValue>()),
+                ("_refreshQueries", SceneBuilder.Asset<LocationObjectsRefreshQueryReactiveStatelessValue>()),
+                ("_bonuses", Container<global::VelroLix.Chat.Interfaces.JsActionReactiveValueSubscriberInterfaceInterfaceContainer>(SceneBuilder.Asset<global::VelroLix.Chat.JsActionReactiveStatelessValue>())),
+            })
+                SceneBuilder.Set(loader, field, value);
+            return loader;
+        }
+
+        [Fact]
+        public void AnUnreadableObjectTypesAnswerStillFinishesTheLoad()
+        {
+            using var server = new LocalServer(_ => "not xml");
+            var loader = TypesLoader(server);
+            var finished = false;
+            loader.Initialize(() => finished = true);
+            loader.GetComponent<LocationController>().Id.Value = 7;
+
+            RunUntil(() => finished);
+            Assert.Equal(LoaderState.Loaded, loader.State);
+            Assert.Null(loader._objectTypes.Value);
+        }
+
         [Fact]
         public void AGridCellStandsAtItsHexagonsPixelPosition()
         {
