@@ -330,6 +330,15 @@ namespace VelroLix
 									                                                           Debug.LogError("Can't parse actions! " + objectsStr);
 								                                                           }
 
+								                                                           if (types == null || actions == null)
+								                                                           {
+									                                                           // An answer that can't be parsed adds nothing, but the load
+									                                                           // still finishes.
+									                                                           State = LoaderState.Loaded;
+									                                                           onFinishCallback?.Invoke();
+									                                                           return;
+								                                                           }
+
 								                                                           // Builds a game-format Location from the two editor
 								                                                           // roots so consumers handle both modes alike.
 								                                                           // Present "0" marks no period object.

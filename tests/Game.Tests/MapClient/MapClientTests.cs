@@ -267,6 +267,20 @@ namespace Game.Tests.MapClient
         }
 
         [Fact]
+        public void UnreadableEditorTypesAndActionsStillFinishTheLoad()
+        {
+            using var server = new LocalServer(_ => "not xml");
+            var loader = TypesLoader(server);
+            loader.Initialize();
+            SceneBuilder.Get<BoolReactiveStatefulValue>(loader, "_isEditor").Publish(true);
+            loader.GetComponent<LocationController>().Id.Value = 7;
+
+            RunUntil(() => loader.State == LoaderState.Loaded);
+            Assert.Contains(server.Requests, r => r.PathAndQuery.Contains("locobjectsxml.php?t=actions"));
+            Assert.Null(loader._objectTypes.Value);
+        }
+
+        [Fact]
         public void AGridCellStandsAtItsHexagonsPixelPosition()
         {
             var cell = new global::VelroLix.FlashRewrittenClassStructure.locations.GridCellBase(2, 1);
