@@ -867,8 +867,9 @@ namespace VelroLix
 							root = str.ToXml<Root>();
 						} catch (Exception) {
 							UnityEngine.Debug.LogError($"Can't parse! {str}");
+							root = new Root { Location = new List<XmlModels.Location.Objects.Location> () };
 						}
-						// If parsing failed root is null and this throws inside the subscription.
+						// An answer that can't be parsed reads as one with no locations, so the load still finishes.
 						foreach (var location in root.Location) {
 							int locationId = location.LocID.ToInt32 ();
 							if (locationId != Id) {
