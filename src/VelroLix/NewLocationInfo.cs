@@ -949,6 +949,13 @@ namespace VelroLix
 									UnityEngine.Debug.LogError($"Can't parse actions! {objectsStr}");
 								}
 
+								// An answer that can't be parsed adds nothing, but the load still finishes.
+								if (typesRoot == null || objectsRoot == null) {
+									if (onFinishCallback != null) {
+										onFinishCallback ();
+									}
+									return;
+								}
 
 								VelroLix.XmlModels.Location.Objects.Location location = new VelroLix.XmlModels.Location.Objects.Location();
 								XmlModels.Location.Objects.Locobjects locObjects = new XmlModels.Location.Objects.Locobjects();
