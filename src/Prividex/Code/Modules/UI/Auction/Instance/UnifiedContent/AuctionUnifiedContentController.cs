@@ -300,16 +300,16 @@ namespace Prividex.Code.Modules.UI.Auction.Instance.UnifiedContent
         }
 
         /// <summary>
-        /// A reply can arrive after the object is destroyed; it is dropped then without touching
-        /// the scene.
+        /// A reply can arrive after the object is destroyed; it then only unblocks the UI and is
+        /// dropped without touching the scene.
         /// </summary>
         private void HandleList(global::System.Xml.Linq.XDocument xDocument)
         {
+            NotifyAsyncEnd();
             if (isDestroyed)
             {
                 return;
             }
-            NotifyAsyncEnd();
             contentModel.RemoveAllLots();
             // Missing attributes become null, and Convert.ToInt32(null) returns 0, so absent page
             // data reads as page 0.
@@ -403,7 +403,7 @@ namespace Prividex.Code.Modules.UI.Auction.Instance.UnifiedContent
             }
             tweens.Clear();
             refreshTween?.Kill();
-            // Set last so replies still in flight see it in HandleList and are ignored.
+            // Set last so replies still in flight see it in HandleList and only unblock the UI.
             isDestroyed = true;
         }
     }
