@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Prividex.Code.Common.EnumsAndConstants;
+using Prividex.Code.Common.Interfaces.GameState;
 using Prividex.Code.Common.Interfaces.PlayerData;
 using Prividex.Code.Modules.UI.Management.Abstractions;
 using Start;
@@ -56,6 +57,20 @@ namespace Game.Tests.Battle
             RunUntil(() => EngineLoop.FindPath("UI/regularContainer/BattleChaos(Clone)") == null
                 && !EngineLoop.FindPath("UiBlocker/blockerCanvasGroup").GetComponent<CanvasGroup>().blocksRaycasts);
             Assert.NotNull(EngineLoop.FindPath("UI/overlayContainer/ErrorMessageDisplay(Clone)"));
+        }
+
+        [Fact]
+        public void ADestroyedChaosLauncherNoLongerOpensTheWindowWhenTheStateComes()
+        {
+            SignInAs("MainObject");
+            RunUntil(() => State == GameStates.MainSquare);
+            Object.DestroyImmediate(EngineLoop.FindPath("BattleChaos"));
+            var player = Path.Combine(DataDir, "players", "hero.xml");
+            File.WriteAllText(player, File.ReadAllText(player).Replace("\"MainObject\"", "\"battlechaosBuildingObject\""));
+            Ask<IGameStateChangeChecker>().CheckGameStateChange();
+            RunUntil(() => State == GameStates.Chaos);
+            Frames(10);
+            Assert.Null(EngineLoop.FindPath("UI/regularContainer/BattleChaos(Clone)"));
         }
 
         [Fact]

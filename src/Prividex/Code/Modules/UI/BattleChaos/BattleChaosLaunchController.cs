@@ -22,6 +22,7 @@ namespace Prividex.Code.Modules.UI.BattleChaos
         #region Private Fields
         
         private IUiManager? uiManager;
+        private IGameStateChangeNotifier? gameStateChangeNotifier;
 
         #endregion
         
@@ -37,6 +38,7 @@ namespace Prividex.Code.Modules.UI.BattleChaos
         private void OnDestroy()
         {
             convergence?.Unregister(this);
+            gameStateChangeNotifier?.RemoveStateComeListener(GameStates.Chaos, HandleRelevantStateCome);
         }
 
         #endregion
@@ -59,7 +61,7 @@ namespace Prividex.Code.Modules.UI.BattleChaos
         public void HandleAllReady()
         {
             uiManager = convergence!.Ask<IUiManager>();
-            var gameStateChangeNotifier = convergence.Ask<IGameStateChangeNotifier>();
+            gameStateChangeNotifier = convergence.Ask<IGameStateChangeNotifier>();
             
             gameStateChangeNotifier.AddStateComeListener(GameStates.Chaos, HandleRelevantStateCome);
         }
