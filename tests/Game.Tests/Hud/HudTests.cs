@@ -42,6 +42,22 @@ namespace Game.Tests.Hud
         }
 
         [Fact]
+        public void AVideoAvatarReadAgainKeepsOneVideoPlayerOnTheNameplate()
+        {
+            var file = Path.Combine(DataDir, "players", "hero.xml");
+            File.WriteAllText(file, File.ReadAllText(file).Replace("hero_combat.png", "hero.webm"));
+            SignInAsHero();
+            var avatar = EngineLoop.FindPath("HUD/PlayerNameplate/NameplateRoot/AvatarImage").GetComponent<UnityEngine.UI.RawImage>();
+            RunUntil(() => avatar.enabled && avatar.texture is RenderTexture);
+            var first = avatar.texture;
+            Command("click HUD/Frame/refreshButtonRoot/refreshButton");
+            RunUntil(() => avatar.enabled && avatar.texture is RenderTexture && !ReferenceEquals(avatar.texture, first));
+            Frames(2);
+            Assert.True(first == null);
+            Assert.Single(EngineLoop.FindPath("HUD/PlayerNameplate").GetComponentsInChildren<Prividex.Code.Modules.ManagedVideoPlayerSystem.ManagedManualVideoPlayer>());
+        }
+
+        [Fact]
         public void TheFramesLinksTakeThePlayerIntoTheirBuildingAndTheStateFollows()
         {
             SignInAsHero();

@@ -31,6 +31,8 @@ public class PlayerNameplateView : ConvergedMonoBehaviour
     private string experienceHintFormat;
     private string valorHintFormat;
 
+    private IManagedManualVideoPlayer avatarVideoPlayer;
+
     /// <summary>
     /// The hint formats are read from the hinters' initial text here, so that text must hold the
     /// %current% and %total% placeholders before Start runs.
@@ -221,10 +223,22 @@ public class PlayerNameplateView : ConvergedMonoBehaviour
     }
 
     /// <summary>
-    /// A texture takes precedence over a video URL; with neither, the avatar is hidden.
+    /// A texture takes precedence over a video URL; with neither, the avatar is hidden. The previous
+    /// video player and its render texture are released first.
     /// </summary>
     private void UpdateAvatar()
     {
+        if (avatarVideoPlayer != null)
+        {
+            avatarVideoPlayer.Stop();
+            avatarVideoPlayer.DestroySelf();
+            avatarVideoPlayer = null;
+        }
+        if (bindings.AvatarImage.texture is RenderTexture renderTexture)
+        {
+            Destroy(renderTexture);
+        }
+
         if (currentPlayerModel.CombatAvatarTexture != null)
         {
             bindings.AvatarImage.texture = currentPlayerModel.CombatAvatarTexture;
@@ -236,9 +250,9 @@ public class PlayerNameplateView : ConvergedMonoBehaviour
             // the render texture.
             bindings.AvatarImage.enabled = false;
 
-            // Each call with a video URL creates another player on this object; earlier players
-            // and render textures are not released here.
-            var videoPlayer = Convergence.Ask<IManagedVideoPlayerFactory>()
+            // Each call with a video URL creates another player on this object; the earlier one
+            // and its render texture were released above.
+            var videoPlayer = avatarVideoPlayer = Convergence.Ask<IManagedVideoPlayerFactory>()
                 .ProduceManualVideoPlayer(gameObject);
             videoPlayer.OnPrepareComplete += PlayVideo;
             videoPlayer.Source = VideoSource.Url;
