@@ -70,6 +70,7 @@ namespace Prividex.Code.Modules.UI.Paperdoll {
 		private IUncertainPlayerModelProvider playerModelProvider;
 		private ItemContextActionCheck itemContextActionCheckFunction;
 		private bool isClosed;
+		private IManagedManualVideoPlayer avatarVideoPlayer;
 
 		/// <summary>
 		/// Registration happens in Awake so other components can find this panel by Start; the
@@ -189,10 +190,20 @@ namespace Prividex.Code.Modules.UI.Paperdoll {
 
 		/// <summary>
 		/// A texture avatar wins over a video one; with neither, the avatar image stays disabled.
+		/// The previous video player and its render texture are released first.
 		/// </summary>
 		private void UpdateAvatar() {
 			if (isDestroyed || isClosed) {
 				return;
+			}
+
+			if (avatarVideoPlayer != null) {
+				avatarVideoPlayer.Stop();
+				avatarVideoPlayer.DestroySelf();
+				avatarVideoPlayer = null;
+			}
+			if (bindings.Avatar.texture is RenderTexture renderTexture) {
+				Destroy(renderTexture);
 			}
 
 			IManagedManualVideoPlayer videoPlayer = null;
@@ -202,7 +213,7 @@ namespace Prividex.Code.Modules.UI.Paperdoll {
 				bindings.Avatar.enabled = true;
 			} else if (playerModel.AvatarVideoUrl != null) {
 				bindings.Avatar.enabled = false;
-				videoPlayer = MainConvergence.Ask<IManagedVideoPlayerFactory>().ProduceManualVideoPlayer(gameObject);
+				videoPlayer = avatarVideoPlayer = MainConvergence.Ask<IManagedVideoPlayerFactory>().ProduceManualVideoPlayer(gameObject);
 				videoPlayer.OnPrepareComplete += HandlePrepareComplete;
 				videoPlayer.Source = VideoSource.Url;
 				videoPlayer.Url = playerModel.AvatarVideoUrl;
