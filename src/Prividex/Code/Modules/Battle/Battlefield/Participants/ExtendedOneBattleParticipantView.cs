@@ -174,8 +174,8 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Participants
         }
 
         /// <summary>
-        /// The avatar is rebuilt on every change and the previous video player is always destroyed
-        /// first. A still texture takes precedence over a video URL.
+        /// The avatar is rebuilt on every change and the previous video player and its render texture
+        /// are always destroyed first. A still texture takes precedence over a video URL.
         /// </summary>
         private void UpdateAvatar()
         {
@@ -189,6 +189,10 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Participants
             
             MyAssert.IsNotNull(ModelBackingField, "ExtendedOneBattleParticipantView, UpdateAvatar, ModelBackingField");
             MyAssert.IsNotNull(avatarImage, "ExtendedOneBattleParticipantView, UpdateAvatar, avatarImage");
+            if (avatarImage.texture is RenderTexture renderTexture)
+            {
+                Destroy(renderTexture);
+            }
             
             // In Default mode, or with neither a texture nor a URL, the image stays hidden.
             if ((ModelBackingField.AvatarTexture != null || ModelBackingField.AvatarVideoUrl != null) && gameMode != GameModes.NotSet)
@@ -298,6 +302,10 @@ namespace Prividex.Code.Modules.Battle.Battlefield.Participants
             // violet and pink fields keep their text.
             healthPointsField.text = manaRubyField.text = manaAquaField.text = manaEmeraldField.text = null;
             MyAssert.IsNotNull(avatarImage, "ExtendedOneBattleParticipantView, Clear, avatarImage");
+            if (avatarImage.texture is RenderTexture renderTexture)
+            {
+                Destroy(renderTexture);
+            }
             avatarImage.texture = null;
             avatarImage.enabled = false;
         }
