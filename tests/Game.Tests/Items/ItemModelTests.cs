@@ -38,5 +38,15 @@ namespace Game.Tests.Items
             model.Amount = 1;
             Assert.Equal(2, model.CloneUnmodified().Amount);
         }
+
+        [Fact]
+        public void TheFullDataEventComesOnceTheModelIsFilled()
+        {
+            var model = new ItemModel();
+            string seen = null;
+            model.OnFullDataSet += () => seen = model.Title + " " + string.Join(",", model.Slots);
+            model.PopulateFromFullData(Read<FullItemData>("<item id='5' color='#0c00c4' slots='11,12'><title>Ring</title></item>"));
+            Assert.Equal("Ring 11,12", seen);
+        }
     }
 }

@@ -438,15 +438,13 @@ namespace Prividex.Code.Modules.UI.ItemWorks.Item
 
         /// <summary>
         /// Overwrites almost every field and returns this, so it can be chained after construction.
-        /// IsFullDataSet is raised near the top, so OnFullDataSet listeners run before the
-        /// remaining fields are filled in.
+        /// IsFullDataSet is raised at the end, so OnFullDataSet listeners see every field filled in.
         /// </summary>
         public IItemModel PopulateFromFullData(IFullItemData fullItemData)
         {
             fullData = fullItemData;
 
             IsSupplementaryDataOnTheWay = false;
-            IsFullDataSet = true;
             IsItemInstance = fullItemData.IsItemInstance;
             Timestamp = fullItemData.Timestamp;
             Id = Convert.ToInt64(fullItemData.Id);
@@ -629,6 +627,7 @@ namespace Prividex.Code.Modules.UI.ItemWorks.Item
             int.TryParse(fullItemData.Lifetime, out var life);
             Lifetime = life;
 
+            IsFullDataSet = true;
             return this;
         }
 
