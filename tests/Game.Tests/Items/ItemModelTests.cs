@@ -48,5 +48,15 @@ namespace Game.Tests.Items
             model.PopulateFromFullData(Read<FullItemData>("<item id='5' color='#0c00c4' slots='11,12'><title>Ring</title></item>"));
             Assert.Equal("Ring 11,12", seen);
         }
+
+        [Fact]
+        public void ABadgeModelClonesFromItsBadgeData()
+        {
+            var model = new ItemModel();
+            model.PopulateFromBadgeData(Read<Badge>("<badge_art badge_price='5' badge_amount='3' img='badge.png'>Gold badge</badge_art>"));
+            model.Amount = 1;
+            var clone = model.CloneUnmodified();
+            Assert.Equal(("Gold badge", 5, 3, "badge.png"), (clone.Title, clone.BadgeCost, clone.Amount, clone.PathToForegroundFile));
+        }
     }
 }

@@ -18,6 +18,7 @@ namespace Prividex.Code.Modules.UI.ItemWorks.Item
     class ItemModel : IItemModel
     {
         private IFullItemData fullData;
+        private IBadgeData badgeData;
         private readonly List<ItemTags> tags = new List<ItemTags>();
         private Texture2D imageTexture;
         private Texture2D backgroundTexture;
@@ -376,11 +377,11 @@ namespace Prividex.Code.Modules.UI.ItemWorks.Item
 
         /// <summary>
         /// The costs, amount and IsFullDataSet are set after the paths, so their listeners see the
-        /// final images. Marking full data set here means CloneUnmodified would then rebuild from a
-        /// null fullData.
+        /// final images. The badge data is kept, so CloneUnmodified rebuilds a badge model from it.
         /// </summary>
         public void PopulateFromBadgeData(IBadgeData badgeData)
         {
+            this.badgeData = badgeData;
             IsItemInstance = badgeData.IsItemInstance;
             Timestamp = badgeData.Timestamp;
             Title = badgeData.Title;
@@ -668,8 +669,8 @@ namespace Prividex.Code.Modules.UI.ItemWorks.Item
         }
 
         /// <summary>
-        /// Rebuilds the model from the stored full data, so tags, amounts and flags changed later
-        /// are not carried over.
+        /// Rebuilds the model from the stored full data (a badge model from its badge data), so tags,
+        /// amounts and flags changed later are not carried over.
         /// </summary>
         public IItemModel CloneUnmodified()
         {
@@ -679,6 +680,13 @@ namespace Prividex.Code.Modules.UI.ItemWorks.Item
                     "Cannot comply because this model hasn't yet been initialized with full data, sorry. " +
                     "Please check 'IsFullDataSet' and/or subscribe to 'OnFullDataSet' before trying to clone."
                 );
+            }
+
+            if (fullData == null)
+            {
+                var badgeModel = new ItemModel();
+                badgeModel.PopulateFromBadgeData(badgeData);
+                return badgeModel;
             }
 
             return new ItemModel().PopulateFromFullData(fullData);
