@@ -58,9 +58,7 @@ namespace Prividex.Code.Modules.UI.ItemWorks.ItemHints
                 }
                 if (runeModel.BackTexture == null && !string.IsNullOrWhiteSpace(runeModel.BackImageName))
                 {
-                    // Unlike the socket back image, the rune back image is read from the images
-                    // directory.
-                    textureProvider.GetRemoteTextureAsync(paths.GetPathToImagesDirectory() + runeModel.BackImageName, texture2D => runeModel.BackTexture = texture2D, true);
+                    textureProvider.GetRemoteTextureAsync(paths.GetPathToBackgroundsDirectory() + runeModel.BackImageName, texture2D => runeModel.BackTexture = texture2D, true);
                 }
             }
             // Set after the requests have started, so the view shows whatever is already loaded

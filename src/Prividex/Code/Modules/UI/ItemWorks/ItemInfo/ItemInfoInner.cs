@@ -386,7 +386,7 @@ namespace Prividex.Code.Modules.UI.ItemWorks.ItemInfo
                 }
                 if (runeModel.BackTexture == null && !string.IsNullOrWhiteSpace(runeModel.BackImageName))
                 {
-                    texturesFactory.GetRemoteTextureAsync(itemPathsProvider.GetPathToImagesDirectory() + runeModel.BackImageName, texture2D => runeModel.BackTexture = texture2D);
+                    texturesFactory.GetRemoteTextureAsync(itemPathsProvider.GetPathToBackgroundsDirectory() + runeModel.BackImageName, texture2D => runeModel.BackTexture = texture2D);
                 }
             }
         }
