@@ -50,6 +50,15 @@ namespace Game.Tests.Items
         }
 
         [Fact]
+        public void ARuneOnAnUnshadedRowStaysShown()
+        {
+            OpenInventory();
+            Command($"click {ItemPath(Inventory + "itemsContainer", "Fire axe")}/button");
+            RunUntil(() => Text(Info + "titleTextField") == "Fire axe");
+            Assert.Equal((true, false), (EngineLoop.FindPath(Info + "runeRoot").activeSelf, EngineLoop.FindPath(Info + "runeRootBackground").activeSelf));
+        }
+
+        [Fact]
         public void AnAvatarLinkInTheDescriptionShowsThePictureOrTheVideo()
         {
             OpenInventory();

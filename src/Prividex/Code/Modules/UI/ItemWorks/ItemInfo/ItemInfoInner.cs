@@ -719,9 +719,9 @@ namespace Prividex.Code.Modules.UI.ItemWorks.ItemInfo
             bindings.SlotTypeLineBackground.SetActive(entriesSorted.FindIndex(o => o == bindings.SlotTypeLineRoot) % 2 == 0);
             bindings.KitTextBackground.SetActive(entriesSorted.FindIndex(o => o == bindings.KitTextGroup) % 2 == 0);
             bindings.ExpiryTextBackground.SetActive(entriesSorted.FindIndex(o => o == bindings.ExpiryTextGroup) % 2 == 0);
-            if (bindings.RuneRoot)
+            if (bindings.RuneRootBackground)
             {
-                bindings.RuneRoot.SetActive(entriesSorted.FindIndex(o => o == bindings.RuneRoot) % 2 == 0);
+                bindings.RuneRootBackground.SetActive(entriesSorted.FindIndex(o => o == bindings.RuneRoot) % 2 == 0);
             }
             bindings.SocketsGroupBackground.SetActive(entriesSorted.FindIndex(o => o == bindings.SocketsGroup) % 2 == 0);
 
