@@ -68,6 +68,14 @@ namespace Game.Tests.Economy
         }
 
         [Fact]
+        public void TheArtefactFilterKeepsOnlyArtefacts()
+        {
+            OpenSubSet();
+            Command($"click {Bindings}_filtersGroup/_artefactToggle");
+            Assert.Empty(ItemTitles(Grid));
+        }
+
+        [Fact]
         public void PressingAnItemShowsItsHint()
         {
             OpenSubSet();

@@ -246,7 +246,7 @@ namespace ZenbeRix.Scripts.BonusSets
                 
                 if (activeToggles.Contains(ToggleType.Artefact))
                 {
-                    if (pair.Key.IsGame == "0") continue;
+                    if (pair.Key.IsArtifact == "0") continue;
                 }
                 
                 if (activeToggles.Contains(ToggleType.Individual))
