@@ -10,14 +10,24 @@ namespace Prividex.Code.Modules.UI.Smithy
     internal class SmithyLaunchController : ConvergedMonoBehaviour
     {
         private IUiManager uiManager;
+        private IGameStateChangeNotifier gameStateChangeNotifier;
 
         private void Start()
         {
             // Cached here because the state listener can fire any time after registration.
             uiManager = Convergence.Ask<IUiManager>();
-            Convergence.Ask<IGameStateChangeNotifier>().AddStateComeListener(
+            gameStateChangeNotifier = Convergence.Ask<IGameStateChangeNotifier>();
+            gameStateChangeNotifier.AddStateComeListener(
                     Prividex.Code.Common.EnumsAndConstants.GameStates.Smithy,
                     HandleStateCome);
+        }
+
+        protected override void OnDestroy()
+        {
+            gameStateChangeNotifier?.RemoveStateComeListener(
+                    Prividex.Code.Common.EnumsAndConstants.GameStates.Smithy,
+                    HandleStateCome);
+            base.OnDestroy();
         }
 
         private void HandleStateCome()
