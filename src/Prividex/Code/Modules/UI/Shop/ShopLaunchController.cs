@@ -12,6 +12,7 @@ namespace Prividex.Code.Modules.UI.Shop
         private AbstractConvergence convergence;
 
         private IUiManager uiManager;
+        private IGameStateChangeNotifier gameStateChangeNotifier;
 
 
         /// <summary>
@@ -21,9 +22,14 @@ namespace Prividex.Code.Modules.UI.Shop
         private void Start()
         {
             uiManager = convergence.Ask<IUiManager>();
-            IGameStateChangeNotifier gameStateChangeNotifier = convergence.Ask<IGameStateChangeNotifier>();
+            gameStateChangeNotifier = convergence.Ask<IGameStateChangeNotifier>();
             // The shop opens on every entry into the Shop state, not only the first.
             gameStateChangeNotifier.AddStateComeListener(GameStates.Shop, HandleStateCome);
+        }
+
+        private void OnDestroy()
+        {
+            gameStateChangeNotifier?.RemoveStateComeListener(GameStates.Shop, HandleStateCome);
         }
 
         private void HandleStateCome()
