@@ -18,6 +18,7 @@ namespace Prividex.Code.Modules.UI.Bank
 
         private IUiManager uiManager;
         private IGameModelProvider gameModelProvider;
+        private IGameStateChangeNotifier gameStateChangeNotifier;
 
         /// <summary>
         /// This is null whenever the Bank state is not active.
@@ -34,14 +35,17 @@ namespace Prividex.Code.Modules.UI.Bank
         private void OnDestroy()
         {
             convergence?.Unregister(this);
+            gameStateChangeNotifier?.RemoveStateComeListener(GameStates.Bank, HandleStateCome);
+            gameStateChangeNotifier?.RemoveStateGoneListener(GameStates.Bank, HandleStateGone);
         }
 
         private void Start()
         {
             uiManager = convergence.Ask<IUiManager>();
-            convergence.Ask<IGameStateChangeNotifier>()
+            gameStateChangeNotifier = convergence.Ask<IGameStateChangeNotifier>();
+            gameStateChangeNotifier
                 .AddStateComeListener(GameStates.Bank, HandleStateCome);
-            convergence.Ask<IGameStateChangeNotifier>()
+            gameStateChangeNotifier
                 .AddStateGoneListener(GameStates.Bank, HandleStateGone);
         }
 
