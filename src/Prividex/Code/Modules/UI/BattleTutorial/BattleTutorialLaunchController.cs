@@ -16,6 +16,7 @@ namespace Prividex.Code.Modules.UI.BattleTutorial
         [SerializeField]
         private AbstractConvergence convergence;
         private IUiManager uiManager;
+        private IGameStateChangeNotifier gameStateChangeNotifier;
 
         private void Awake()
         {
@@ -27,13 +28,15 @@ namespace Prividex.Code.Modules.UI.BattleTutorial
         private void OnDestroy()
         {
             convergence?.Unregister(this);
+            gameStateChangeNotifier?.RemoveStateComeListener(GameStates.TutorialBattle, HandleStateCome);
         }
 
         private void Start()
         {
             // Lookups wait until Start, after every Awake has registered its services.
             uiManager = convergence.Ask<IUiManager>();
-            convergence.Ask<IGameStateChangeNotifier>().AddStateComeListener(GameStates.TutorialBattle, HandleStateCome);
+            gameStateChangeNotifier = convergence.Ask<IGameStateChangeNotifier>();
+            gameStateChangeNotifier.AddStateComeListener(GameStates.TutorialBattle, HandleStateCome);
         }
 
         private void HandleStateCome()
