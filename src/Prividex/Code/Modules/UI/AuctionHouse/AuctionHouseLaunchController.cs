@@ -14,6 +14,7 @@ namespace Prividex.Code.Modules.UI.AuctionHouse
         [SerializeField] private AbstractUiConfig prefab;
 
         private IUiManager uiManager;
+        private IGameStateChangeNotifier gameStateChangeNotifier;
 
         private void Start()
         {
@@ -21,7 +22,13 @@ namespace Prividex.Code.Modules.UI.AuctionHouse
             // reach it.
             uiManager = MainConvergence.Ask<IUiManager>();
 
-            MainConvergence.Ask<IGameStateChangeNotifier>().AddStateComeListener(GameStates.Auction, HandleStateCome);
+            gameStateChangeNotifier = MainConvergence.Ask<IGameStateChangeNotifier>();
+            gameStateChangeNotifier.AddStateComeListener(GameStates.Auction, HandleStateCome);
+        }
+
+        private void OnDestroy()
+        {
+            gameStateChangeNotifier?.RemoveStateComeListener(GameStates.Auction, HandleStateCome);
         }
 
         private void HandleStateCome()
