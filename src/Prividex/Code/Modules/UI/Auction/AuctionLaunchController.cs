@@ -15,13 +15,20 @@ namespace Prividex.Code.Modules.UI.Auction
         [SerializeField] private AbstractConvergence convergence;
 
         private IUiManager uiManager;
+        private IGameStateChangeNotifier gameStateChangeNotifier;
 
         private void Start()
         {
             // The UI manager is fetched once here, so it must already be registered with the
             // convergence by the time Start runs.
             uiManager = convergence.Ask<IUiManager>();
-            convergence.Ask<IGameStateChangeNotifier>().AddStateComeListener(GameStates.Auction, HandleStateCome);
+            gameStateChangeNotifier = convergence.Ask<IGameStateChangeNotifier>();
+            gameStateChangeNotifier.AddStateComeListener(GameStates.Auction, HandleStateCome);
+        }
+
+        private void OnDestroy()
+        {
+            gameStateChangeNotifier?.RemoveStateComeListener(GameStates.Auction, HandleStateCome);
         }
 
         private void HandleStateCome() => uiManager.OpenArbitraryUi(Uis.Auction);
