@@ -17,13 +17,20 @@ namespace Prividex.Code.Modules.UI.Graveyard
 
         private IUiManager uiManager;
         private GraveyardInstance instance;
+        private IGameStateChangeNotifier gameStateChangeNotifier;
 
         private void Start()
         {
             uiManager = MainConvergence.Ask<IUiManager>();
-            var gameStateChangeNotifier = MainConvergence.Ask<IGameStateChangeNotifier>();
+            gameStateChangeNotifier = MainConvergence.Ask<IGameStateChangeNotifier>();
             gameStateChangeNotifier.AddStateComeListener(GameStates.Cemetery, HandleStateCome);
             gameStateChangeNotifier.AddStateGoneListener(GameStates.Cemetery, HandleStateGone);
+        }
+
+        private void OnDestroy()
+        {
+            gameStateChangeNotifier?.RemoveStateComeListener(GameStates.Cemetery, HandleStateCome);
+            gameStateChangeNotifier?.RemoveStateGoneListener(GameStates.Cemetery, HandleStateGone);
         }
 
         private void HandleStateCome()
