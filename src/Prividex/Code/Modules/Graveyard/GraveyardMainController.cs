@@ -14,13 +14,22 @@ namespace Prividex.Code.Modules.Graveyard
 	{
 		private IUiManager uiManager;
 		private GameObject instance;
+		private IGameStateChangeNotifier gameStateChangeNotifier;
 
 
 		private void Start()
 		{
 			this.uiManager = this.Convergence.Ask<IUiManager>();
-			this.Convergence.Ask<IGameStateChangeNotifier>().AddStateComeListener(EnumsAndConstants.GameStates.Mortuary, this.HandleStateCome);
-			this.Convergence.Ask<IGameStateChangeNotifier>().AddStateGoneListener(EnumsAndConstants.GameStates.Mortuary, this.HandleStateGone);
+			this.gameStateChangeNotifier = this.Convergence.Ask<IGameStateChangeNotifier>();
+			this.gameStateChangeNotifier.AddStateComeListener(EnumsAndConstants.GameStates.Mortuary, this.HandleStateCome);
+			this.gameStateChangeNotifier.AddStateGoneListener(EnumsAndConstants.GameStates.Mortuary, this.HandleStateGone);
+		}
+
+		protected override void OnDestroy()
+		{
+			this.gameStateChangeNotifier?.RemoveStateComeListener(EnumsAndConstants.GameStates.Mortuary, this.HandleStateCome);
+			this.gameStateChangeNotifier?.RemoveStateGoneListener(EnumsAndConstants.GameStates.Mortuary, this.HandleStateGone);
+			base.OnDestroy();
 		}
 
 		private void HandleStateCome()
