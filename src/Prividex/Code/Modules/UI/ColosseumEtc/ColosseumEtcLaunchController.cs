@@ -24,15 +24,23 @@ namespace Prividex.Code.Modules.UI.ColosseumEtc
     private ColosseumEtcInstance prefab;
     private IUiManager uiManager;
     private IMainHostNameProvider hostsProvider;
+    private IGameStateChangeNotifier gameStateChangeNotifier;
 
     private void Start()
     {
       this.uiManager = MainConvergence.Ask<IUiManager>();
       this.hostsProvider = MainConvergence.Ask<IMainHostNameProvider>();
-      IGameStateChangeNotifier gameStateChangeNotifier = MainConvergence.Ask<IGameStateChangeNotifier>();
+      this.gameStateChangeNotifier = MainConvergence.Ask<IGameStateChangeNotifier>();
       gameStateChangeNotifier.AddStateComeListener(GameStates.DoubleBattle, new Action(this.HandleRelevantStateCome));
       gameStateChangeNotifier.AddStateComeListener(GameStates.DespairRoad, new Action(this.HandleRelevantStateCome));
       gameStateChangeNotifier.AddStateComeListener(GameStates.WorldArena, new Action(this.HandleRelevantStateCome));
+    }
+
+    private void OnDestroy()
+    {
+      this.gameStateChangeNotifier?.RemoveStateComeListener(GameStates.DoubleBattle, new Action(this.HandleRelevantStateCome));
+      this.gameStateChangeNotifier?.RemoveStateComeListener(GameStates.DespairRoad, new Action(this.HandleRelevantStateCome));
+      this.gameStateChangeNotifier?.RemoveStateComeListener(GameStates.WorldArena, new Action(this.HandleRelevantStateCome));
     }
 
     private void HandleRelevantStateCome()
