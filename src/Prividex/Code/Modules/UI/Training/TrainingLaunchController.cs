@@ -19,13 +19,20 @@ namespace Prividex.Code.Modules.UI.Training
 		[SerializeField] private JsActionReactiveValueSubscriberInterfaceInterfaceContainer chatJsActions;
 
 		private IUiManager uiManager;
+		private IGameStateChangeNotifier stateChangeNotifier;
 
 		private void Start()
 		{
 			uiManager = Convergence.Ask<IUiManager>();
-			var stateChangeNotifier = Convergence.Ask<IGameStateChangeNotifier>();
+			stateChangeNotifier = Convergence.Ask<IGameStateChangeNotifier>();
 			stateChangeNotifier.AddStateComeListener(GameStates.EvolutionTrainingBattle, HandleStateCome);
-			chatJsActions.Interface.ReactiveValue.Subscribe(OnJsAction);
+			chatJsActions.Interface.ReactiveValue.Subscribe(OnJsAction).AddTo(this);
+		}
+
+		protected override void OnDestroy()
+		{
+			stateChangeNotifier?.RemoveStateComeListener(GameStates.EvolutionTrainingBattle, HandleStateCome);
+			base.OnDestroy();
 		}
 
 		private void OnJsAction(JsActionMarkupEvent eventData)
