@@ -18,6 +18,12 @@ namespace ZenbeRix.Junkman.Scripts
             Shortcuts.GameStateChangeNotifier.AddStateGoneListener(GameStates.AutoTrade, CloseJunkman);
         }
 
+        private void OnDestroy()
+        {
+            Shortcuts.GameStateChangeNotifier.RemoveStateComeListener(GameStates.AutoTrade, OpenJunkman);
+            Shortcuts.GameStateChangeNotifier.RemoveStateGoneListener(GameStates.AutoTrade, CloseJunkman);
+        }
+
         private void OpenJunkman()
         {
             Shortcuts.UIManager.OpenArbitraryUi(Uis.Junkman);
