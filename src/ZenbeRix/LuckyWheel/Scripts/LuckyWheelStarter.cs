@@ -23,6 +23,12 @@ namespace ZenbeRix.LuckyWheel.Scripts
             Shortcuts.GameStateChangeNotifier.AddStateGoneListener(GameStates.LuckyWheels, CloseLuckyWheel);
         }
 
+        private void OnDestroy()
+        {
+            Shortcuts.GameStateChangeNotifier.RemoveStateComeListener(GameStates.LuckyWheels, OpenLuckyWheel);
+            Shortcuts.GameStateChangeNotifier.RemoveStateGoneListener(GameStates.LuckyWheels, CloseLuckyWheel);
+        }
+
         private void OpenLuckyWheel()
         {
             Shortcuts.UIManager.OpenArbitraryUi(Uis.LuckyWheel);
