@@ -44,6 +44,14 @@ namespace ZenbeRix.Tavern.Scripts
             gameStateChangeNotifier.AddStateGoneListener(GameStates.Tavern, CloseWindowForce);
         }
 
+        protected override void OnDestroy()
+        {
+            gameStateChangeNotifier?.RemoveStateComeListener(GameStates.Tavern, ShowNpcListWindow);
+            gameStateChangeNotifier?.RemoveStateNoChangeListener(GameStates.Tavern, ReloadWindow);
+            gameStateChangeNotifier?.RemoveStateGoneListener(GameStates.Tavern, CloseWindowForce);
+            base.OnDestroy();
+        }
+
         public void ShowNpcListWindow()
         {
             Debug.Log("Tavern: ShowNpcListWindow");
