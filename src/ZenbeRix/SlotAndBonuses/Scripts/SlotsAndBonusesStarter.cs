@@ -15,13 +15,21 @@ namespace ZenbeRix.SlotAndBonuses.Scripts
     public class SlotsAndBonusesStarter : ConvergedMonoBehaviour
     {
         private IUiManager uiManager;
+        private IGameStateChangeNotifier notifier;
 
         private void Start()
         {
             uiManager = Convergence.Ask<IUiManager>();
-            var notifier = Convergence.Ask<IGameStateChangeNotifier>();
+            notifier = Convergence.Ask<IGameStateChangeNotifier>();
             notifier.AddStateComeListener(GameStates.SlotsGame, ShowWindow);
-            notifier.AddStateGoneListener(GameStates.SlotsGame, () => uiManager.CloseUiInstancesByType(Uis.SlotsAndDailyBonuses));
+            notifier.AddStateGoneListener(GameStates.SlotsGame, CloseWindow);
+        }
+
+        protected override void OnDestroy()
+        {
+            notifier?.RemoveStateComeListener(GameStates.SlotsGame, ShowWindow);
+            notifier?.RemoveStateGoneListener(GameStates.SlotsGame, CloseWindow);
+            base.OnDestroy();
         }
 
         private void ShowWindow()
@@ -31,5 +39,7 @@ namespace ZenbeRix.SlotAndBonuses.Scripts
             window.Vars = Convergence.Ask<IGameModelProvider>().GetGameModel().RawData.Root.Element("left_frame")?.Element("fv")?
                 .Elements("param").ToDictionary(param => param.Element("name").Value, param => UnityWebRequest.UnEscapeURL(param.Element("value").Value));
         }
+
+        private void CloseWindow() => uiManager.CloseUiInstancesByType(Uis.SlotsAndDailyBonuses);
     }
 }
