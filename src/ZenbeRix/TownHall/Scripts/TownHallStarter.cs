@@ -25,15 +25,28 @@ namespace ZenbeRix.TownHall.Scripts
     {
         private IUiManager uiManager;
         private TownHallInfoModel model;
+        private IGameStateChangeNotifier notifier;
 
         private void Start()
         {
             uiManager = Convergence.Ask<IUiManager>();
-            var notifier = Convergence.Ask<IGameStateChangeNotifier>();
-            notifier.AddStateComeListener(GameStates.Town, () => LoadModel(ShowWindow));
-            notifier.AddStateGoneListener(GameStates.Town, () => uiManager.CloseUiInstancesByType(Uis.TownHallCommon));
+            notifier = Convergence.Ask<IGameStateChangeNotifier>();
+            notifier.AddStateComeListener(GameStates.Town, LoadAndShowWindow);
+            notifier.AddStateGoneListener(GameStates.Town, CloseWindow);
             uiManager.OnUiClose += OnUiClose;
         }
+
+        protected override void OnDestroy()
+        {
+            notifier?.RemoveStateComeListener(GameStates.Town, LoadAndShowWindow);
+            notifier?.RemoveStateGoneListener(GameStates.Town, CloseWindow);
+            if (uiManager != null) uiManager.OnUiClose -= OnUiClose;
+            base.OnDestroy();
+        }
+
+        private void LoadAndShowWindow() => LoadModel(ShowWindow);
+
+        private void CloseWindow() => uiManager.CloseUiInstancesByType(Uis.TownHallCommon);
 
         private void ShowWindow()
         {
