@@ -43,6 +43,18 @@ namespace ZenbeRix.TempEffects.Scripts
             Shortcuts.UIManager.OnUiClose += OnUiClosed;
         }
 
+        private void OnDestroy()
+        {
+            Shortcuts.UnRegister(this);
+            Shortcuts.GameStateChangeNotifier.RemoveStateComeListener(GameStates.CountdownBeforeMap, Hide);
+            Shortcuts.GameStateChangeNotifier.RemoveStateGoneListener(GameStates.CountdownBeforeMap, Show);
+
+            Shortcuts.GameStateChangeNotifier.RemoveStateComeListener(GameStates.LoadingComputerLabelUiOpen, Hide);
+            Shortcuts.GameStateChangeNotifier.RemoveStateGoneListener(GameStates.LoadingComputerLabelUiOpen, Show);
+
+            Shortcuts.UIManager.OnUiClose -= OnUiClosed;
+        }
+
         public void RespondAfterLogIn()
         {
             _isLogined = true;
