@@ -70,6 +70,14 @@ namespace ZenbeRix.Common.SoundSystem.SoundController
             _themePlayer = GetComponent<ThemePlayer>();
         }
 
+        private void OnDestroy()
+        {
+            _convergence?.Unregister(this);
+            _locationsConvergence?.Unregister(this);
+            _gameStateChangeNotifier?.RemoveStateComeListener(GameStates.Battle, OnBattleCome);
+            _gameStateChangeNotifier?.RemoveStateGoneListener(GameStates.Battle, OnBattleGone);
+        }
+
         /// <summary>
         /// The theme index is only requested once all services are ready, since the URL is built
         /// from the game model and host provider.
@@ -94,9 +102,13 @@ namespace ZenbeRix.Common.SoundSystem.SoundController
             UpdateLocationAndFightStatus(int.Parse(_gameModel.LocID), _gameModel.InCombat == "1");
             // Entering and leaving the battle state only flips the fight flag and keeps the current
             // location.
-            _gameStateChangeNotifier.AddStateComeListener(GameStates.Battle, () => UpdateLocationAndFightStatus(_currentLocId, true));
-            _gameStateChangeNotifier.AddStateGoneListener(GameStates.Battle, () => UpdateLocationAndFightStatus(_currentLocId, false));
+            _gameStateChangeNotifier.AddStateComeListener(GameStates.Battle, OnBattleCome);
+            _gameStateChangeNotifier.AddStateGoneListener(GameStates.Battle, OnBattleGone);
         }
+
+        private void OnBattleCome() => UpdateLocationAndFightStatus(_currentLocId, true);
+
+        private void OnBattleGone() => UpdateLocationAndFightStatus(_currentLocId, false);
 
         public void RespondToCurrentLocationChange(int newLocationId, Vector2Int a)
         {
