@@ -44,50 +44,43 @@ namespace Game.Tests.MapClient
             Assert.True(Requested("logout.php"));
         }
 
-        [Fact]
-        public void AnObjectOfNoRaceIsSavedBackAsItWasRead()
+        private string MapFile => Path.Combine(DataDir, "www", "files", "locations", $"{LocationsEditorScene.LocationId:D8}.map");
+
+        /// <summary>Writes the location's map as <paramref name="map"/>, starts the editor on it, saves, and returns what the save wrote.</summary>
+        private byte[] SavedBackAfterWriting(byte[] map)
         {
             EngineLoop.Reset();
             Boot.ServerUrl = Server.Url;
             Boot.RegisterScenes();
-            var file = Path.Combine(DataDir, "www", "files", "locations", $"{LocationsEditorScene.LocationId:D8}.map");
-            var original = Inflated(File.ReadAllBytes(file));
-            original[70] = 0xFF; // the tavern's race byte: -1, no race
             using (var packed = new MemoryStream())
             {
-                using (var zlib = new ZLibStream(packed, CompressionMode.Compress, true)) zlib.Write(original);
-                File.WriteAllBytes(file, packed.ToArray());
+                using (var zlib = new ZLibStream(packed, CompressionMode.Compress, true)) zlib.Write(map);
+                File.WriteAllBytes(MapFile, packed.ToArray());
             }
             SceneManager.LoadScene("LocationsEditor");
             RunUntil(() => EngineLoop.FindPath("LocationsEditor/Entries/Entry(Clone)") != null);
 
             Command("click LocationsEditor/Save");
             RunUntil(() => Message("Сохранено."));
-            Assert.Equal(original, Inflated(File.ReadAllBytes(file)));
+            return Inflated(File.ReadAllBytes(MapFile));
+        }
+
+        [Fact]
+        public void AnObjectOfNoRaceIsSavedBackAsItWasRead()
+        {
+            var original = Inflated(File.ReadAllBytes(MapFile));
+            original[70] = 0xFF; // the tavern's race byte: -1, no race
+            Assert.Equal(original, SavedBackAfterWriting(original));
         }
 
         [Fact]
         public void AMapWithNoBehaviourBlockIsSavedWithEveryCellOpenToBothRaces()
         {
-            EngineLoop.Reset();
-            Boot.ServerUrl = Server.Url;
-            Boot.RegisterScenes();
-            var file = Path.Combine(DataDir, "www", "files", "locations", $"{LocationsEditorScene.LocationId:D8}.map");
-            var expected = Inflated(File.ReadAllBytes(file));
+            var expected = Inflated(File.ReadAllBytes(MapFile));
             Array.Clear(expected, 1497, 130); // the Behaviour block (1492-1626): every cell 0, both races
             var withoutBehaviour = expected.Take(1492).Concat(expected.Skip(1627)).ToArray();
             BitConverter.GetBytes(withoutBehaviour.Length - 4).CopyTo(withoutBehaviour, 0);
-            using (var packed = new MemoryStream())
-            {
-                using (var zlib = new ZLibStream(packed, CompressionMode.Compress, true)) zlib.Write(withoutBehaviour);
-                File.WriteAllBytes(file, packed.ToArray());
-            }
-            SceneManager.LoadScene("LocationsEditor");
-            RunUntil(() => EngineLoop.FindPath("LocationsEditor/Entries/Entry(Clone)") != null);
-
-            Command("click LocationsEditor/Save");
-            RunUntil(() => Message("Сохранено."));
-            Assert.Equal(expected, Inflated(File.ReadAllBytes(file)));
+            Assert.Equal(expected, SavedBackAfterWriting(withoutBehaviour));
         }
 
         [Fact]
