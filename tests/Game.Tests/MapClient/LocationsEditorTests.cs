@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -93,6 +94,22 @@ namespace Game.Tests.MapClient
             SceneManager.LoadScene("LocationsEditor");
             RunUntil(() => EngineLoop.FindPath("LocationsEditor/Entries/Entry(Clone)") != null);
             Assert.Contains("Ошибка запроса", EngineLoop.Dump());
+        }
+
+        [Fact]
+        public void AFailedObjectTypesFetchIsShownAndTheEditorStopsWithNoException()
+        {
+            EngineLoop.Reset();
+            var exceptions = new List<string>();
+            Application.logMessageReceived += (text, _, type) => { if (type == LogType.Exception) exceptions.Add(text); };
+            Boot.ServerUrl = Server.Url;
+            Boot.RegisterScenes();
+            File.Delete(Path.Combine(DataDir, "locations", "world.xml")); // the object types' answer fails
+            SceneManager.LoadScene("LocationsEditor");
+            RunUntil(() => EngineLoop.Dump().Contains("Ошибка запроса"));
+            var end = DateTime.UtcNow.AddSeconds(1);
+            RunUntil(() => exceptions.Count > 0 || DateTime.UtcNow > end);
+            Assert.Empty(exceptions);
         }
     }
 }

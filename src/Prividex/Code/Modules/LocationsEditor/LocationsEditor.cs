@@ -135,6 +135,12 @@ namespace Prividex.Code.Modules.LocationsEditor
             // The three steps run in order: Initialize fills the object-type list that Load
             // filters against, and Load fills the neighbours and objects that Show draws.
             yield return StartCoroutine(Initialize());
+            // Without the object-type list Load can't filter the map's objects, so the editor
+            // stops after the error message Initialize showed.
+            if (locationsObjectsDataExtensions == null)
+            {
+                yield break;
+            }
             yield return StartCoroutine(Load());
             yield return StartCoroutine(Show());
         }
@@ -225,8 +231,8 @@ namespace Prividex.Code.Modules.LocationsEditor
                 yield return null;
             }
             blocker.LoadEnd();
-            // On failure the rest of Initialize is skipped, yet Start still runs Load and Show.
-            // The object-type list then stays null, and Load's object filter reads it.
+            // On failure the rest of Initialize is skipped and the object-type list stays null,
+            // so Start stops before Load and Show.
             if (!cacheBreakersSuccess)
             {
                 mainConvergence.Ask<IMessageDisplay>().ShowMessage("Ошибка загрузки кеш-брейкеров.");
