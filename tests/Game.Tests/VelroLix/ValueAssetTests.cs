@@ -4,6 +4,7 @@ using Start;
 using UniRx;
 using UnityEngine;
 using VelroLix;
+using VelroLix.FlashRewrittenClassStructure.options;
 using VelroLix.Values.Simple;
 using Xunit;
 
@@ -54,6 +55,13 @@ namespace Game.Tests.VelroLix
             Assert.Same(hp, ScriptableObjectsStaticInterface.Get<IValueReaderInterface<int>>());
             Assert.True(ScriptableObjectsStaticInterface.Get<BoolValue>("Muted").Value);
             Assert.Throws<ApplicationException>(() => ScriptableObjectsStaticInterface.Get<IntReactiveStatefulValue>("Sp"));
+        }
+
+        [Fact]
+        public void TheChatAvatarsOptionIsBuiltWithTheOthersAndShowsAvatarsByDefault()
+        {
+            Language.instance = new Language(null);
+            Assert.True(new OptionsModel().chatShowAvatars.value);
         }
     }
 }

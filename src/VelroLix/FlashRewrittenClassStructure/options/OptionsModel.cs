@@ -179,6 +179,7 @@ namespace VelroLix.FlashRewrittenClassStructure.options {
             __locationHq = new Option<bool>("location_hq", Language.instance.format("common.OptionsModel_location_hq"), false);
             __chatShowLocations = new Option<bool>("show_locations", Language.instance.format("common.OptionsModel_show_locations"), true);
             __chatShowExtendChatList = new Option<bool>("show_extend_chat_list", Language.instance.format("common.OptionsModel_show_extend_chat_list"), true);
+            __chatShowAvatars = new Option<bool>("show_avatars", Language.instance.format("common.OptionsModel_show_avatars"), true);
             // __useProxy is assigned twice in this method; the later assignment with default false
             // is the one the property returns.
             __useProxy = new Option<bool>("use_proxy", Language.instance.format("common.OptionsModel___useProxy"), true);
@@ -205,8 +206,7 @@ namespace VelroLix.FlashRewrittenClassStructure.options {
 		}
 		
 		/// <summary>
-		/// __chatShowAvatars is never assigned in update, so chatShowAvatars is null even before
-		/// dispose.
+		/// Drops every option; the properties return null until update is called again.
 		/// </summary>
 		public void dispose()
 		{
