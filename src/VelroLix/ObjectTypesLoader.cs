@@ -224,7 +224,7 @@ namespace VelroLix
 								                                   if (!_locationGlobalCoordinatesByIds.Value.ContainsKey(locationId))                                     _locationGlobalCoordinatesByIds.Value.Add(locationId, new Vector2Int(location.LocX.ToInt32(), location.LocY.ToInt32()));
 								                                   else _locationGlobalCoordinatesByIds.Value[locationId] = new Vector2Int(location.LocX.ToInt32(), location.LocY.ToInt32());
 								                                   
-								                                   if (id == _heroLocationId.Value)
+								                                   if (locationId == _heroLocationId.Value)
 								                                   {
 									                                   _locationNameValue.Publish(name);
 								                                   }

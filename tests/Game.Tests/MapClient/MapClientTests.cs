@@ -184,7 +184,7 @@ namespace Game.Tests.MapClient
             Assert.False(server.IsOnline);
         }
 
-        private static NewLocationGraph Graph()
+        private static NewLocationGraphValue Graph()
         {
             T Named<T>(string name) where T : ScriptableObject
             {
@@ -204,13 +204,13 @@ namespace Game.Tests.MapClient
             }));
             var value = SceneBuilder.Asset<NewLocationGraphValue>();
             value.Initialize();
-            return value.Value;
+            return value;
         }
 
         [Fact]
         public void APathGoesAroundBlockedCellsAndNoneLeadsIntoAClosedCell()
         {
-            var graph = Graph();
+            var graph = Graph().Value;
             graph.RegisterLocation(5, new Vector2Int(0, 0));
             foreach (var cell in Enumerable.Range(0, 130).Select(i => graph.GetCellByCellLocalCoordinates(5, new Vector2Int(i % 13, i / 13))))
                 cell.SurfaceType = CellSurfaceType.UnBlocked;
@@ -264,6 +264,26 @@ namespace Game.Tests.MapClient
             RunUntil(() => finished);
             Assert.Equal(LoaderState.Loaded, loader.State);
             Assert.Null(loader._objectTypes.Value);
+        }
+
+        [Fact]
+        public void TheHerosLocationNameIsItsOwnTitleNotThatOfANeighbourListedAfterIt()
+        {
+            var graph = Graph();
+            graph.Value.RegisterLocation(7, new Vector2Int(0, 0));
+            graph.Value.RegisterLocation(8, new Vector2Int(1, 0));
+            using var server = new LocalServer(_ => "<root><location id=\"7\" title=\"Main square\"><objects/><period_object present=\"0\"/></location>"
+                                                    + "<location id=\"8\" title=\"East road\"><objects/><period_object present=\"0\"/></location></root>");
+            var loader = TypesLoader(server);
+            var name = SceneBuilder.Asset<StringReactiveStatefulValue>();
+            foreach (var (field, value) in new (string, object)[] { ("_mapGraph", graph), ("_locationNameValue", name),
+                ("_heroLocationId", SceneBuilder.Asset<IntValue>(("_defaultState", 7))), ("_locationGlobalCoordinatesByIds", SceneBuilder.Asset<IntVector2IntDictionaryValue>(("_autoInitialized", true))) })
+                SceneBuilder.Set(loader, field, value);
+            loader.Initialize();
+            loader.GetComponent<LocationController>().Id.Value = 7;
+
+            RunUntil(() => loader.State == LoaderState.Loaded);
+            Assert.Equal("Main square", name.Value);
         }
 
         [Fact]
