@@ -252,29 +252,31 @@ namespace VelroLix
         {
             return Observable.Create <object[][]>(observer =>
             {
-                // Results are collected in arrival order, not argument order, so res[i] need not
-                // belong to args[i].
-                var completed = new List<IEnumerable<object>>();
+                // One slot per source, so res[i] belongs to args[i]; a later value from a source
+                // that already answered this round replaces its slot.
+                var completed = new IEnumerable<object>[args.Length];
+                var answered = new bool[args.Length];
 
                 for (int a = 0; a < args.Length; a++)
                 {
+                    int source = a;
                     args[a].Subscribe(result =>
                     {
-                        completed.Add(result);
+                        completed[source] = result;
+                        answered[source] = true;
 
-                        // A round is emitted when as many values have arrived as there are
-                        // sources; one source emitting twice counts twice.
-                        if (completed.Count == args.Length)
+                        // A round is emitted once every source has answered.
+                        if (answered.All(x => x))
                         {
-                            var res = new object[completed.Count][];
-                            for (int i = 0; i < completed.Count; i++)
+                            var res = new object[completed.Length][];
+                            for (int i = 0; i < completed.Length; i++)
                             {
                                 // A null result stays null instead of being turned into an array.
                                 res[i] = completed[i] == null ? null : completed[i].ToArray();
                             }
-                            // Cleared after each round so the next round starts empty; the result
-                            // never completes.
-                            completed.Clear();
+                            // The answers are cleared after each round so the next round waits for
+                            // every source again; the result never completes.
+                            Array.Clear(answered, 0, answered.Length);
                             observer.OnNext(res);
                         }
                     }, e => observer.OnError(e));
@@ -291,17 +293,20 @@ namespace VelroLix
         {
             return Observable.Create<object[]>(observer =>
             {
-                var completed = new List<object>();
+                var completed = new object[args.Length];
+                var answered = new bool[args.Length];
 
                 for(int a = 0; a < args.Length; a++)
                 {
+                    int source = a;
                     args[a].Subscribe(result => {
-                        completed.Add(result);
+                        completed[source] = result;
+                        answered[source] = true;
 
-                        if (completed.Count == args.Length)
+                        if (answered.All(x => x))
                         {
                             var res = completed.ToArray();
-                            completed.Clear();
+                            Array.Clear(answered, 0, answered.Length);
                             observer.OnNext(res);
                         }
                     }, e => observer.OnError(e));

@@ -58,6 +58,19 @@ namespace Game.Tests.VelroLix
         }
 
         [Fact]
+        public void WhenAllWaitsForEverySourceAndHoldsEachSourcesLatestValueInItsOwnSlot()
+        {
+            var first = new Subject<IEnumerable<object>>();
+            var second = new Subject<IEnumerable<object>>();
+            var rounds = new List<object[][]>();
+            global::VelroLix.ObservableExtensions.WhenAll(first, second).Subscribe(rounds.Add);
+            first.OnNext(new object[] { "a1" });
+            first.OnNext(new object[] { "a2" });
+            second.OnNext(new object[] { "b1" });
+            Assert.Equal(new[] { new object[] { "a2" }, new object[] { "b1" } }, Assert.Single(rounds));
+        }
+
+        [Fact]
         public void TheChatAvatarsOptionIsBuiltWithTheOthersAndShowsAvatarsByDefault()
         {
             Language.instance = new Language(null);
