@@ -73,9 +73,13 @@ namespace Prividex.Code.Modules.DesignerModules.DesignerLogicBranchers
 					return;
 				}
 				
-				// This branch expects an IsMe entry in the list, since its Language and Action are
-				// used directly.
+				// The IsMe entry's Language and Action are used directly; with no IsMe entry in the
+				// list, nothing runs.
 				LanguageActionPair corresponding = langsAndActions.FirstOrDefault(lap => lap.IsMe);
+				if (corresponding == null)
+				{
+					return;
+				}
 
 				languageProvider.ReprogramInjectionByLabel(Literals.ActionPairsNamedMe, corresponding.Language);
 				corresponding.Action.Invoke();
